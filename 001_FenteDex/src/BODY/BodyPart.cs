@@ -1,0 +1,10 @@
+namespace BODY
+{
+	public class BodyPart
+	{
+		public BodyPart()
+		{
+			
+		}
+	}
+}

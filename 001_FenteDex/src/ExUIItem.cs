@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ExUIItem : MonoBehaviour 
+{
+    // Use this for initialization
+    void Start() {}
+    // Update is called once per frame
+    void Update() { }
+}

@@ -1,0 +1,12 @@
+/*
+ * Declares an empty class with no fields or methods.
+ */
+using UnityEngine;
+
+namespace ZenraLix
+{
+    public class DatabaseMannager {
+
+    
+    }
+}

@@ -234,7 +234,7 @@ class Goal : IComparable
         int num = FenteDex.RSingleton<DBRoot>.GetInstance().GetValue32(mRewardNumLeaf);
         uint sheet = (uint)FenteDex.RSingleton<DBRoot>.GetInstance().GetValue32(mRewardSheetLeaf);
 
-        T3Sheets.ItemSheet itemSheet = T3Sheets.SheetManager.GetInstance().GetItemSheet(sheet);
+        T3Sheets.ItemSheet itemSheet = SheetManager.GetInstance().GetItemSheet(sheet);
 		if (itemSheet == null) {
 			return null;
 		}

@@ -8,8 +8,6 @@
  */
 using System;
 using System.Text;
-using Games.Dungeon;
-using Games.MapObstacle;
 using FenteDex;
 using T3MsgHandle;
 using T3Sheets;

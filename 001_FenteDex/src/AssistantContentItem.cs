@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using T3Utility;
 using System;
 using Common;
 using GalsaTix;

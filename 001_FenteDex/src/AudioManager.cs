@@ -918,7 +918,7 @@ public class AudioManager : Singleton<AudioManager>
     /// Stops the download, clears the clip and sets status Empty, so Update does nothing until the
     /// next LoadSceneAudio.
     /// </summary>
-    public void UnLoadSceneAudio(ClientEvent eve)
+    public void UnLoadSceneAudio(ClientEvent eve = null)
     {
         if (mSceneAudioWWW != null)
         {

@@ -1,8 +1,5 @@
 using UnityEngine;
 using FenteDex;
-using GCGame;
-using GCGame.Table;
-
 public delegate void TmUiEvent();
 /// <summary>
 /// UI数据基本分类

@@ -1,6 +1,5 @@
 using FenteDex;
 using UnityEngine;
-using GameUtils;
 using ZenraLix;
 using GalsaTix;
 using T3MsgHandle;

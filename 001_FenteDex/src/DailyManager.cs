@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FenteDex;
 using T3MsgHandle;
 using ZenraLix;
-using T3Reader;
 using T3Sheets;
 
 internal class DailyManager : Singleton<DailyManager>

@@ -1,7 +1,6 @@
 using UnityEngine;
-using T3Util;
 using xyj;
-using xyjClient;
+using static xyjClient;
 using GalsaTix;
 using T3MsgHandle;
 using T3ClientInventory;

@@ -1,7 +1,5 @@
-using GameFramework;
 using FenteDex;
 using Common;
-using Chat;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

@@ -3,8 +3,6 @@ using Common;
 using UnityEngine;
 using FenteDex;
 using T3MsgHandle;
-using T3RTTI;
-
 class GMCommandManager
 {
     private delegate void CommandFunc(string args);

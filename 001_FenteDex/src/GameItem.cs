@@ -2,7 +2,6 @@ using System;
 using Common;
 using FenteDex;
 using ZenraLix;
-using ZenraLix.Data;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
@@ -359,7 +358,7 @@ public class GameItem
     private bool AppendIconToolTop(ref StringBuilder builder)
     {
         string symbolName;
-        UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(mBaseItem.m_Atlas);
+        UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(mBaseItem.m_Atlas, null);
         if (null == atlas || atlas.GetSprite(mBaseItem.m_Icon) == null)
         {
             symbolName = "SymbolDefaultName";
@@ -1269,8 +1268,8 @@ public class GameItem
         mLoadedFromDB = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":USER_COLOR");
         mResealFlag = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":RESALE_FLAG");
 
-        staticProperties = new ItemStaticProperty(branch);
-        additionalProperties = new ItemAdditonalProperty(branch);
+        staticProperties = new ItemStaticProperty(branch, null, false);
+        additionalProperties = new ItemAdditonalProperty(branch, null, false);
         if (baseItem != null)
         {
         }

@@ -286,7 +286,7 @@ public class GameItemEx
     {
         string resKeyName;
 
-        UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(mBaseItem.m_Atlas);
+        UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(mBaseItem.m_Atlas, null);
         if (null == atlas || (null == atlas.GetSprite(mBaseItem.m_Icon)))
             resKeyName = "SymbolDefaultName";
         else

@@ -20,8 +20,10 @@ public enum AssetPRI
 {
     DownloadPRI_Low = 1,                                
     DownloadPRI_Plain,                  
+    DownloadPRI_Mid = DownloadPRI_Plain,
     DownloadPRI_High,                 
     DownloadPRI_Superlative,          
+    DownloadPRI_Urgent = DownloadPRI_Superlative,
 }
 
 public enum AssetResult

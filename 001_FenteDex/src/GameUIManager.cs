@@ -1180,7 +1180,8 @@ public class GameUIManager : MonoBehaviour
         }
     }
     // 显示窗口.
-    public AssetCollectDepEx ShowWindow(string name, bool active, List<string> args = null)
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
+    public AssetCollectDepEx ShowWindow(string name, bool active = true, List<string> args = null)
     {
         HideExclusiveWindow(name, active);
         if (args != null)
@@ -1839,7 +1840,7 @@ public class GameUIManager : MonoBehaviour
        }
     }
 
-    public void ShowLoadingWindow(LoadingWord lw, bool show)
+    public void ShowLoadingWindow(LoadingWord lw, bool show = true)
     {
         UILoading.S_LoadingWord = lw;
         ShowWindow("PLd_Loading", show);

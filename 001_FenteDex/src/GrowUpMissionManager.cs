@@ -1,7 +1,6 @@
 using UnityEngine;
 using T3MsgHandle;
 using ZenraLix;
-using T3Reader;
 using T3Sheets;
 using FenteDex;
 using Common;

@@ -1,10 +1,7 @@
 using UnityEngine;
-using GameCmd;
 using FenteDex;
 using Common;
 using T3MsgHandle;
-using CmdHandle;
-using T3.Sys.DS.Comm;
 using GalsaTix;
 using System;
 using System.Text;

@@ -209,7 +209,7 @@ public class LoadGameControl : MonoBehaviour
             string strText = StringManagerParser.instance().GetCClauseStr("SYSTEM_ERROR");
             string strMessage = StringManagerParser.instance().GetCClauseStr("ERROR_LOADCONFIGFAILED");
             string strOkButton = StringManagerParser.instance().GetCClauseStr("SYSTEM_OK");
-            SystemMessageBox.ShowCancel(strText, strMessage, strOkButton);
+            SystemMessageBox.ShowCancel(strText, strMessage, strOkButton, null);
             return;
         }
         Singleton<CharacterVersionManager>.GetInstance().Load();

@@ -57,7 +57,7 @@ public class LoadSceneState : GameState
 
     private void LoadSceneStart()
     {
-        RealSingleton<ClientEventManager>.GetInstance().PushEvent(GameEventID.GELoadSceneStar);
+        RealSingleton<ClientEventManager>.GetInstance().PushEvent(Common.GameEventID.GELoadSceneStar);
 
         AIController.GetInstance().StopWithoutBreakMaps();
         UserController.ScenceChanging = true;

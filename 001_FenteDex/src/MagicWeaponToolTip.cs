@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using Common;
-using Games.GlobeDefine;
 using FenteDex;
 using T3Sheets;
 using GalsaTix;

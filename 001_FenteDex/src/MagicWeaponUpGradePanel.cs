@@ -13,6 +13,7 @@ internal class MagicWeaponUpGradePanel : GameUIPanelBase
     private ExUIProgressBar mExpProgressBar = null;
 
     private System.Text.StringBuilder mStrBuilder = new System.Text.StringBuilder(32);
+    private bool theCostEnought = true;
     private UIFoodPet[] mFoodPet = new UIFoodPet[6];
     private UILabel[] mUpLevelProperyLabels = new UILabel[5];
     private UILabel mUpLevelLevelLabel = null;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SimpleAI.Path;
 using FenteDex;
 
 class PathGuilder : Singleton<PathGuilder>
@@ -57,7 +56,7 @@ class PathGuilder : Singleton<PathGuilder>
                 return;
             }
             BatchAssetEx mBatch = AssetManager.instance.CreateBatchAsset(new BatchAssetEx.BatchComplete(LoadComplete));
-            AssetCollectDepEx collectDep = AssetManager.instance.AddAsset2Batch(mBatch, assetPath);
+            AssetCollectDepEx collectDep = AssetManager.instance.AddAsset2Batch(mBatch, assetPath, null);
             collectDep.depParams.Add(guildName);
             mBatch.FoundComplete();
         }

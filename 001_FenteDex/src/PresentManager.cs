@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Common;
-using UIWidgets;
 using T3Sheets;
 using FenteDex;
 using ZenraLix;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Common;
 using FenteDex;
-using xyjClient;
+using static xyjClient;
 
 public class QuestUIItem : UIItemBase
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using FenteDex;
-using xyjClient;
+using static xyjClient;
 
 /// <summary>
 /// NPC基本信息，但是这个类没有Update函数，NPC图标信刷新要在RadarPanel的Update里执行，外部不要调用这个类的接口进行修改

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using FenteDex;
-using xyjClient;
+using static xyjClient;
 using UnityEngine;
 using System.Text;
 

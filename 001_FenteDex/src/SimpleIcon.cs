@@ -74,7 +74,7 @@ class SimpleIcon : MonoBehaviour
 
     void IconLoadComplete(AssetCollectDepEx assetDep)
     {
-        UIAtlas uiAtlas = UIResourceManager.instance.GetAtlasResource(mAtlasName, mSprite);
+        UIAtlas uiAtlas = UIResourceManager.instance.GetAtlasResource(mAtlasName, mSprite, null);
         if (uiAtlas != null && mSprite != null)
         {
             mSprite.atlas = uiAtlas;

@@ -11,6 +11,7 @@ internal enum DailyState
     Processing,
     CanCommit,
     Done,
+    NoCommited,
 }
 //导航面板
 public enum TLegacyViewStatus

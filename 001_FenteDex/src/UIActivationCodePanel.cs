@@ -1,7 +1,5 @@
 using UnityEngine;
 using FenteDex;
-using xyj_language;
-
 class UIActivationCodePanel : GameUIPanelBase
 {
     private GameObject mWindow = null;

@@ -746,8 +746,8 @@ public class UIAndroidCreatePlayer : GameUIPanelBase
 			c.Race = (byte)race;
 			c.Sex = (byte)sex;
 
-			info.UpdateVPB(player, b.VProperty64);
-			info.UpdateVPC(player, c.VProperty64);
+			info.UpdateVPB(player, b.VProperty64, 0);
+			info.UpdateVPC(player, c.VProperty64, 0);
 			
 			playerSpawn.RegisterLoadCompleteEvent(OnChangedCharacter);
 			

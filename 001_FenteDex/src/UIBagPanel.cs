@@ -263,7 +263,7 @@ public class UIBagPanel : GameUIPanelBase
     /// </summary>
     void OnCloseButtonClicked()
     {
-        FenteDex.ClientEvent evt = FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().CreateEvent();
+        ClientEvent evt = FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().CreateEvent();
         if (null != evt)
         {
             evt.SetID(GameEventID.GEShowWindow);

@@ -2,11 +2,7 @@ using System;
 using System.Text;
 using Common;
 using UnityEngine;
-using MsgHandle;
-using T3MsgStructDefine;
 using FenteDex;
-using GbxDefine;
-
 public class UIBuyPanel : GameUIPanelBase
 {
     public static ShopType mShopType = ShopType.ShopCount;

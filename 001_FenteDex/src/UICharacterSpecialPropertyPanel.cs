@@ -1,5 +1,4 @@
 using Common;
-using GameCore;
 using System;
 using System.Text;
 using FenteDex;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using T3Sheets;
 using UnityEngine;
 using FenteDex;
+using Common;
 
 public class UIComposeLegacyItem : UIIconBase
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Common;
-using GameStruct;
-using JsonFx.Json;
 using FenteDex;
 using ZenraLix;
 using UnityEngine;

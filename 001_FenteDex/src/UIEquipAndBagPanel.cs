@@ -85,7 +85,7 @@ public class UIEquipAndBagPanel : GameUIPanelBase
         }
 
         //等级 LV.1
-        mUserLevelLabel = FenteDex.ObjectCommon.GetChildComponent<UILabel>(mWindow, "lv1/equip/$l2");
+        mUserLevelLabel = ObjectCommon.GetChildComponent<UILabel>(mWindow, "lv1/equip/$l2");
         if (mUserLevelLabel != null)
         {
             mUserLevelLabel.text = string.Empty;
@@ -102,13 +102,13 @@ public class UIEquipAndBagPanel : GameUIPanelBase
         mBagIndexCountLabel = ObjectCommon.GetChildComponent<UILabel>(mWindow, "lv1/pack/$l1");
         if(mBagIndexCountLabel != null)
         {
-            InventoriesManager.instance.RegisterBagIndexCountChanged(new Common.InvertoryDBObserver.InventoryChanged(OnBagIndexCountChanged));
+            InventoriesManager.instance.RegisterBagIndexCountChanged(new InvertoryDBObserver.InventoryChanged(OnBagIndexCountChanged));
             OnBagIndexCountChanged();
         }
         #endregion
 
         #region 批量出售
-        ExUIButton mBatchSellButton = FenteDex.ObjectCommon.GetChildComponent<ExUIButton>(
+        ExUIButton mBatchSellButton = ObjectCommon.GetChildComponent<ExUIButton>(
             mWindow, "lv1/pack/b_sell");
 
         if (mBatchSellButton != null)
@@ -116,7 +116,7 @@ public class UIEquipAndBagPanel : GameUIPanelBase
         #endregion
 
         #region 装备分解按钮
-        ExUIButton mFenJieButton = FenteDex.ObjectCommon.GetChildComponent<ExUIButton>(
+        ExUIButton mFenJieButton = ObjectCommon.GetChildComponent<ExUIButton>(
             mWindow, "lv1/pack/b_fenjie");
 
         if (mFenJieButton != null)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Common;
 using ZenraLix;
-using ProtoTable;
 using FenteDex;
 
 class UIEquipSuggestionPanel : GameUIPanelBase

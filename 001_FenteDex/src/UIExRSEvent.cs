@@ -7,9 +7,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
-
-
 public class UIExRSEvent : UIExRSBase
 {
     UILabel				label;

@@ -4,9 +4,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
-
-
 public class UIExRSImage : UIExRSBase
 {
     public int										mInterval;

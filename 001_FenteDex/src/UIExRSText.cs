@@ -4,9 +4,6 @@
  * that label's relative size by the object's local scale.
  */
 using UnityEngine;
-using JsonFx.Json;
-
-
 public class UIExRSText : UIExRSBase
 {
     UILabel          label; 

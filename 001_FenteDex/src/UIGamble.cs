@@ -3,16 +3,10 @@ using Common;
 using T3Sheets;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using JsonFx.Json;
 using FenteDex;
-using ZenraLix.CG;
 using GalsaTix;
-using TABLE;
 using T3MsgHandle;
 using UnityEngine;
-using Common.WemixSDK;
-using PidCategory;
-
 // UIGamble关于赌博界面显示。
 public class UIDungenGamble : GameUIPanelBase
 {

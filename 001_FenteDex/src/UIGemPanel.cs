@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using FenteDex;
 using T3Sheets;
 using Common;
-using T3Sheets.ModelSheet;
-using PlayerEnum;
-
 class UIGemPanel : GameUIPanelBase
 {
 	protected GameObject mItTemplet = null;

@@ -1,6 +1,4 @@
-using ASpeedGame.Data.GuildConfig;
 using Common;
-using PCounter;
 using FenteDex;
 using T3MsgHandle;
 using GalsaTix;

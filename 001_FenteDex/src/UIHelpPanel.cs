@@ -103,7 +103,7 @@ public class UIHelpPanel : GameUIPanelBase
 
     void OnLeaveDunClick()
     {
-        MessageBoxManager.GetInstance().ShowMessageBox(string.Empty, StringManagerParser.instance().GetStaticStringVal("DungeonLeave"),StringManagerParser.instance().GetStaticStringVal("Button_OK"), StringManagerParser.instance().GetStaticStringVal("Button_Cancel"), LeaveDun);
+        MessageBoxManager.GetInstance().ShowMessageBox(string.Empty, StringManagerParser.instance().GetStaticStringVal("DungeonLeave"),StringManagerParser.instance().GetStaticStringVal("Button_OK"), StringManagerParser.instance().GetStaticStringVal("Button_Cancel"), LeaveDun, null);
         
     }
 

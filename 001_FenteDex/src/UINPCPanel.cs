@@ -8,9 +8,6 @@ using Common;
 using ZenraLix;
 using T3Sheets;
 using GalsaTix;
-using LocalData;
-
-
 class UINPCPanel : GameUIPanelBase
 {
 	#region 声明
@@ -296,7 +293,7 @@ class UINPCPanel : GameUIPanelBase
 		
 		if (mQuestInfo.GetStateValue32() == (byte)QuestState.QuestStatus_Complete) //---提交
 		{
-            QuestInfo tQuestInfo = QuestManager.Instance().GetQuestInfoById(0, (uint)mQuestInfo.GetIDValue32());
+            QuestInfo tQuestInfo = QuestManager.Instance().GetQuestInfoById(0, mQuestInfo.GetIDValue32());
             if (null == tQuestInfo)
             {
                 return;
@@ -306,7 +303,7 @@ class UINPCPanel : GameUIPanelBase
 			{
 				return;
 			}
-			Dialog _Dialog = _OfferTalk.mDialogs[0];
+			FenteDex.Dialog _Dialog = _OfferTalk.mDialogs[0];
 			if (null != _Dialog)
 			{
 				_TitleId = (uint)_Dialog.GetLeafNpcTalkTextValue32();
@@ -327,7 +324,7 @@ class UINPCPanel : GameUIPanelBase
 				}
 				if (_NpcTalk.GetLeafTalkNpcAliasValue32() == (long)mNPCEntity.GetNpcAlias())
 				{
-					Dialog _Dialog = _NpcTalk.mDialogs[0];
+					FenteDex.Dialog _Dialog = _NpcTalk.mDialogs[0];
 					if (null != _Dialog)
 					{
 						_TitleId = (uint)_Dialog.GetLeafNpcTalkTextValue32();
@@ -349,7 +346,7 @@ class UINPCPanel : GameUIPanelBase
 			{
 				return;
 			}
-			Dialog _Dialog = _AvailableTalks.mDialogs[0];
+			FenteDex.Dialog _Dialog = _AvailableTalks.mDialogs[0];
 			if (null == _Dialog)
 			{
 				return;

@@ -10,10 +10,6 @@ using T3Sheets;
 using ZenraLix;
 using T3MsgHandle;
 using GalsaTix;
-using LocalData;
-using ClientData;
-
-
 public class UINPCShop : GameUIPanelBase
 {
 	const int cItemMaxCount = 30;

@@ -117,7 +117,7 @@ public class UIOverAllRadar : GameUIPanelBase
     #region Addtional function
     void LoadSceneComplete(ClientEvent eve)
     {
-        UIAtlas tempAtlas = UIResourceManager.instance.GetResource<UIAtlas>(SceneManager.GetInstance().GetSceneName(mMapId));
+        UIAtlas tempAtlas = UIResourceManager.instance.GetResource<UIAtlas>(SceneManager.GetInstance().GetSceneName(mMapId), null);
         mMapId = Singleton<GameClient>.Instance.MapID;
         CameraState camera = UnityEngine.Camera.main.gameObject.GetComponent<CameraState>();
         if (camera!=null)

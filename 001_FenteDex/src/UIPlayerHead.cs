@@ -17,6 +17,8 @@ public class UIPlayerHead : GameUIPanelBase
 	//按钮点击间隔
 	private const float mClickDelta = 0.5f;
 
+	private static DungeonManager DunMgr { get { return Singleton<DungeonManager>.GetInstance(); } }
+
 	//下面是界面控件
 	ExUIProgressBar mHp;
 	/// <summary>

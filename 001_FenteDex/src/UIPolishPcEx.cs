@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Common;
-using GameItem;
+using static GameItem;
 using FenteDex;
 using GalsaTix;
 using UnityEngine;
@@ -732,7 +732,7 @@ internal class UIPolishPcEx : GameUIPanelBase
     {
         for (int i = 0; i < mItemsList.Count; i++)
         {
-            GameItem.GameItem gameItemTemp = InventoriesManager.instance.GetItem(mItemsList[i].mIndex.gridtype, mItemsList[i].mIndex.index);
+            GameItem gameItemTemp = InventoriesManager.instance.GetItem(mItemsList[i].mIndex.gridtype, mItemsList[i].mIndex.index);
             if (gameItemTemp != null)
             {
                 string sheetName = string.Empty;

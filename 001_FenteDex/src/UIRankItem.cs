@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using Common;
-using GameLogic;
 using FenteDex;
 
 class UIRankItem : EXUIListItemTest

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Common;
-using GameLogic;
 using System.Collections.Generic;
 using FenteDex;
 

@@ -4,11 +4,8 @@ using UnityEngine;
 using System.Text;
 using FenteDex;
 using T3Sheets;
-using T3GameSocket;
 using GalsaTix;
 using Common;
-using Pathfinding;
-
 public class UISceneMapPanel : GameUIPanelBase
 {
 	private UILabel mPlayerPosLabel;
@@ -173,14 +170,14 @@ public class UISceneMapPanel : GameUIPanelBase
 			if(npcInfo.Value.alreadyGet){
 				continue;
 			}
-			GameClient.ServerPosToClientPos((int)npcInfo.Value.pos.x,(int)npcInfo.Value.pos.y,0, out mTempVec3.x, out mTempVec3.y, out mTempVec3.z);
+			GameClient.ServerPosToClientPos((int)npcInfo.Value.pos.x,(int)npcInfo.Value.pos.y,0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 			ConvertCoordinate(ref mTempVec3);
 			
 			uint strId = npcInfo.Value.strId;
 
 			string strText = string.Empty;
 
-			npcInfo.Value.alreadyGet = StringManagerClient.instance().getString(strId,out strText);
+			npcInfo.Value.alreadyGet = StringManagerClient.instance().getString(strId,ref strText);
 			
 			GameObject objNpcName = NGUITools.AddChild(mSceneMapObj);
 			
@@ -530,7 +527,7 @@ public class UISceneMapPanel : GameUIPanelBase
 
 			GameClient.ServerPosToClientPos(TeamManager.GetInstance().TeamMates[teamIndex].posX, 
 			                                TeamManager.GetInstance().TeamMates[teamIndex].posY, 0, 
-			                                out mTempVec3.x, out mTempVec3.y, out mTempVec3.z);
+			                                ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 			ConvertCoordinate(ref mTempVec3);
 			mMatesList[mMatesCount].transform.localPosition = mTempVec3;
 			
@@ -570,7 +567,7 @@ public class UISceneMapPanel : GameUIPanelBase
 
 		foreach(var missionGiver in missionGiverList)
 		{
-			string iconSpriteName = QuestIconManager.GetInstance().GetQuestSymbol((eMissionGiverType)missionGiver.Value._MissionGiverState);
+			string iconSpriteName = QuestIconManager.GetInstance().GetQuestSymbol(missionGiver.Value._MissionGiverState);
 
 			if(iconSpriteName == string.Empty)
 			{
@@ -634,14 +631,14 @@ public class UISceneMapPanel : GameUIPanelBase
 		foreach(var npcInfo in mapNpcInfo){
 
 			
-			GameClient.ServerPosToClientPos((int)npcInfo.Value.pos.x,(int)npcInfo.Value.pos.y,0, out mTempVec3.x, out mTempVec3.y, out mTempVec3.z);
+			GameClient.ServerPosToClientPos((int)npcInfo.Value.pos.x,(int)npcInfo.Value.pos.y,0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 			ConvertCoordinate(ref mTempVec3);
 			
 			uint strId = npcInfo.Value.strId;
 
 			string strText = string.Empty;
 
-			npcInfo.Value.alreadyGet = StringManagerClient.instance().getString(strId,out strText);
+			npcInfo.Value.alreadyGet = StringManagerClient.instance().getString(strId,ref strText);
 			
 			GameObject objNpcName = NGUITools.AddChild(mSceneMapObj);
 			
@@ -715,10 +712,10 @@ public class UISceneMapPanel : GameUIPanelBase
 	{
 		int posX = 0;
 		int posY =0;
-		eve.GetParameter<int>(out posX, (int)0);
-		eve.GetParameter<int>(out posY,(int)0);
+		eve.GetParameter<int>(ref posX, (int)0);
+		eve.GetParameter<int>(ref posY,(int)0);
 		
-		GameClient.ServerPosToClientPos(posX, posY, 0, out mTempVec3.x, out mTempVec3.y, out mTempVec3.z);
+		GameClient.ServerPosToClientPos(posX, posY, 0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 		
 		//transfer to Coordinate
 		ConvertCoordinate(ref mTempVec3);

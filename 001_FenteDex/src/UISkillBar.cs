@@ -1,6 +1,5 @@
 using System.Text;
 using Common;
-using Effect;
 using T3Sheets;
 using UnityEngine;
 using FenteDex;

@@ -3,14 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using GameCmd;
 using FenteDex;
 using T3Sheets;
 using T3MsgHandle;
 using GalsaTix;
-using T3Sheets.Function;
-using Network;
-using Network.Packets;
 using Common;
 
 public class UISkillList : GameUIPanelBase

@@ -5,6 +5,7 @@ using Common;
 using FenteDex;
 using System.Collections.Generic;
 using T3Sheets;
+using ZenraLix;
 
 internal class UIMissionItem : MonoBehaviour
 {

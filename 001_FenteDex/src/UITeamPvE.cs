@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using FenteDex;
-using T3MsgStructDefine;
 using GalsaTix;
 using Common;
 

@@ -9,9 +9,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using JsonFx.Json;
-
-
 public class UiRichParser
 {
     private List<RichTextNode>    richTextList = new List<RichTextNode>();

@@ -3,8 +3,6 @@
  * and does nothing per frame or on leave.
  */
 using UnityEngine;
-using Stage;
-using Module.Log;
 using FenteDex;
 
 public class UpdateState : GameState

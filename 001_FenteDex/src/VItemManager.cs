@@ -521,7 +521,7 @@ public class VItemManager : Singleton<VItemManager>
     }
 
     public void WantConsume(Common.TConsumeFunction functionType, int count, Common.VoidDelegate onOk,
-        Common.VoidDelegate onCancle, Common.VoidDelegate onCanNotAfford)
+        Common.VoidDelegate onCancle = null, Common.VoidDelegate onCanNotAfford = null)
     {
         // Calls less than 0.5 s apart in real time only show a message. The timestamp updates on
         // every accepted call, whatever its outcome.

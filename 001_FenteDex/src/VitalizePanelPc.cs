@@ -3,8 +3,6 @@ using UnityEngine;
 
 using FenteDex;
 using Common;
-using DataCenter;
-using T3GameBytesParser;
 using GalsaTix;
 
 public class VitalizePanelPc

@@ -9,8 +9,6 @@
  */
 using UnityEngine;
 using Common;
-using GameUI.WelcomPage;
-using Stage;
 using System;
 using FenteDex;
 using Assets.Scripts.Logic.Utility;
@@ -83,6 +81,14 @@ public enum CountType
 
 public class xyjClient
 {
+    // Values of GameSetting.Platform
+    public static class GamePlatform
+    {
+        public const int Mobile = 0;
+        public const int PC = 1;
+        public const int Win = 2;
+    }
+
     public GameObject gameObject;        
 
     /// <summary>

@@ -5,11 +5,13 @@ namespace Common
     public enum CharacterPropertyType
     {
         Characteristic = 0,
+        Characteristics = Characteristic,
         Score = 1,
         BattleProperty = 2,
         SpecialProperty = 3,
         NB_CharacterPropertyType = 4,
-        None = 4
+        None = 4,
+        NB_CharacteristicsType = (int)CharacteristicsType.NB_Characteristic
     }
     public enum CharacteristicsType
     {
@@ -43,6 +45,7 @@ namespace Common
     {
         Male = 0,
         Female = 1,
-        NoSex = 2
+        NoSex = 2,
+        NB_SEXS = 2
     }
 }

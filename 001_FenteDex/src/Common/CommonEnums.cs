@@ -65,6 +65,7 @@ namespace Common
     public enum EQuestState
     {
         PreReqSuccess = 0,
+        PreReqWaitting = PreReqSuccess,
         PreReqFailAlreadyDone = 1,
         PreReqFail = 2,
         PreReqFailRunning = 3,

@@ -122,11 +122,11 @@ namespace Common
         {
             // Queues a GEUIPromptMsgShow event with the Info type, a false flag and the
             // ProgressingFunc text. Nothing happens if no event can be created.
-            FenteDex.ClientEvent _ce = FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().CreateEvent();
+            ClientEvent _ce = FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().CreateEvent();
             if (_ce != null)
             {
                 _ce.SetID(Common.GameEventID.GEUIPromptMsgShow);
-                _ce.AddParameter(Common.PromptUIType.Info);
+                _ce.AddParameter(PromptUIType.Info);
                 _ce.AddParameter(false);
                 _ce.AddParameter(GalsaTix.StringManagerParser.instance().GetStaticStringVal("ProgressingFunc"));
                 FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().PushEvent(_ce);

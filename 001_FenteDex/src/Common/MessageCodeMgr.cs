@@ -13,9 +13,6 @@ using System.Text;
 using System.Collections.Generic;
 using GalsaTix;
 using UnityEngine;
-using CallbackFunc = UIModule.UIMsgCallbackFunc;
-using TAnalyticEventType = FenteDex.EventReport.TAnalyticEventType;
-using TAnalyticEvents = FenteDex.EventReport.TAnalyticEvents;
 
 namespace Common
 {

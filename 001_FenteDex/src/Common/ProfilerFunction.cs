@@ -6,9 +6,13 @@ namespace Common
     public enum BattlePropertyType
     {
         PhyMax,
+        Attack_Physics_Max = PhyMax,
         MagMax,
+        Attack_Magic_Max = MagMax,
         PhyMin,
+        Attack_Physics_Min = PhyMin,
         MagMin,
+        Attack_Magic_Min = MagMin,
         PhyDef,
         MagDef,
         PhyDog,

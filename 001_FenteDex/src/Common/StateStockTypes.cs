@@ -61,8 +61,10 @@ namespace Common
 	public enum EMissionCategory
 	{
 		MISSION_TYPE_ZHENGZHUAN		= 0,//主线任务
+		MISSION_TYPE_ZHUXIAN = MISSION_TYPE_ZHENGZHUAN,
 		MISSION_TYPE_ZHIXIAN		= 1, //支线任务
 		MISSION_TYPE_JUQING			= 2,//剧情任务
+		Script = MISSION_TYPE_JUQING,
 		MISSION_TYPE_DAILY			= 3,//日常任务
 		MISSION_TYPE_COUNT			= 4,
 	}
@@ -75,6 +77,7 @@ namespace Common
         FeiYu,
         XianYi_And_WuLing,
         SkillRoleRequireCount,
+        ChangliDix,
     }
     public enum EHardwareLevel
     {
@@ -86,6 +89,7 @@ namespace Common
     public enum EPVPState
     {
         EFree,                  //空闲
+        ENone = EFree,
         EMatching,              //匹配中
         EConfirming,            //组队完毕，匹配成功，等待确认，确认后进入选人界面
         EConfirmed,             //玩家已经确认
@@ -94,6 +98,7 @@ namespace Common
     public enum EMissionActionType // 任务动作类型
     {
         Attack,   // 寻路,查找NPC
+        Move = Attack,
         Talk,     // 对话
         Guide,    // 引导                                       
         Undefine

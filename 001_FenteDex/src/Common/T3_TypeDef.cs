@@ -168,12 +168,15 @@ namespace Common
         BoundYuanbao = 2,		// 绑定元宝
         UnboundYuanbao = 3,		// 非绑定元宝
 
+        Weapon = Sword,
         Sword = 4,		// 剑
         Bow = 5,		// 弓
         Staff = 6,		// 法杖
         Pestle = 7,		// 拳套
+        Claw = Pestle,
 
         LtHel = 8,			// 轻甲头
+        Hat = LtHel,
         LtArm = 9,			// 轻甲体
         MiHel = 10,			// 中甲头
         MiArm = 11,			// 中型体
@@ -183,12 +186,14 @@ namespace Common
         Shield = 14,			// 盾
         Cuff = 15,			// 护腕
         Glove = 16,			// 手套
+        Golves = Glove,
         Belt = 17,			// 腰带
         Boots = 18,			// 靴
 
         Necklace = 19,			// 项链
         Bracelet = 20,			// 手镯
         Ring = 21,			// 戒指
+        Twirl = Ring,
 
         Medicine = 22,		// 药
         Food = 23,		// 食物
@@ -206,8 +211,10 @@ namespace Common
         PetItem = 30,		// 宠物物品类型
 
         Fashion_Headgear = 31,	//时装类型(头饰)
+        Fashion = Fashion_Headgear,
         Fashion_Raiment = 32,	//时装类型(衣服)
         Fashion_Arm = 33,		//时装类型(武器)
+        oasis = Fashion_Wing,
         Fashion_Wing = 34,		// 时装类型(翅膀)
         Material = 35,		//材料
 
@@ -227,6 +234,7 @@ namespace Common
     {
         Normal = 0, //一般
         Empty = 101,//空槽
+        NoSoul = Empty,
         NoCanVitalize = 102,//无可开灵
         Valid = 102,//己完成
         Invalid = 103,//未完成
@@ -238,10 +246,13 @@ namespace Common
     {
         White = 0,
         Green = 1,
+        EquipWeapon = Green,
         Blue = 2,
         Purple = 3,
         Orange = 4,
+        IC_EQUIPMENT = White,
         UnKnown = 5,
+        Unknow = UnKnown,
         NB_ITME_CLASS = UnKnown
     };
 
@@ -367,6 +378,7 @@ namespace Common
         GMRespawn,
         NB_RespawnType,
         UnKnown = NB_RespawnType,
+        MaxRespawnTypes = NB_RespawnType,
     }
 
     public enum TRichesType
@@ -381,6 +393,7 @@ namespace Common
     {
         ShopBegin = 0,
         BlueDiamond = ShopBegin,
+        Arena = ShopBegin,
         RedDiamond,
         Hornor,
         ShopEnd = Hornor,
@@ -430,12 +443,14 @@ namespace Common
         JiCheng,
         SkillBegin,
         XpSkill = SkillBegin,
+        MagicWin = SkillBegin,
         Skill0,
         Skill1,
         Skill2,
         Skill3,
         Skill4,
         SkillEnd = Skill4,
+        MeditationWnd = SkillEnd,
         XianMeng,
         TabRiChang,
         TabCangBao,
@@ -633,6 +648,7 @@ namespace SLOTTYPE
         Right = 0,
         Left,
         NbHandSlot,
+        HandSlot_Max = NbHandSlot,
     }
 
 	public enum EVisualSlot
@@ -686,6 +702,7 @@ namespace SLOTTYPE
         Fashion_Wing,			//时装翅膀栏	,22
         NBSlotEquipent,
         Undefined = NBSlotEquipent,
+        SlotEquipment_Max = NBSlotEquipent,
     }
 
 	public enum TSlotType
@@ -941,10 +958,13 @@ namespace T3MsgHandle
     {
         BOSS_SAY_ALL_MAP = 0,
         TIMELINE_ANIMATOR = 1,
+        SPECIAL_EFFECT = 2,
         FB_NEXTGRPPOS = 4,
+        NEXT_GRP_POS = FB_NEXTGRPPOS,
         GUIDES = 5,
         TASKDIALOG = 6,
         SCENE_DOOR = 11,
+        BOSS_SAY_ALL_MAP_SCENE_DOOR = SCENE_DOOR,
         HEAD_ARROW = 12,
         FB_TIME_DS = 13,
         FB_PVP_COUNTDOWN = 14,

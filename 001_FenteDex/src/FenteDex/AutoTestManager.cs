@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UIWidgets;
 using Common;
 using T3MsgHandle;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZenraLix;
 using Common;
 using T3MsgHandle;
-using T3RTTI;
 using UnityEngine;
 using GalsaTix;
 

@@ -1,7 +1,5 @@
 using System.Text;
 using Common;
-using GameData;
-using T3Ext;
 using ZenraLix;
 
 namespace FenteDex

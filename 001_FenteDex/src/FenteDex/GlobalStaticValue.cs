@@ -72,9 +72,11 @@ namespace FenteDex
 		Eight,
 		Nine,
 		UniqueZero,
+		Ten = UniqueZero,
 		UniqueOne,
 		UniqueTwo,
 		UniqueThree,
+		Thirteen = UniqueThree,
 		MoveUp,
 		MoveDown,
 		MoveLeft,
@@ -105,8 +107,10 @@ namespace FenteDex
 		Invalid = -1,
 		User = 0,
 		Player,
+		PLAYER = Player,
 		SimpleNpc,
 		NPC,
+		Monster = NPC,
 		Item,
 		Collection,
 		FX,
@@ -154,6 +158,9 @@ namespace FenteDex
 		Monster,
 		Collection,
 		Unkown,
+		Box,
+		Gate,
+		Widget,
 	}
 
 	public enum T3MoneyType

@@ -11,12 +11,14 @@ using System.Security.Cryptography;
 namespace FenteDex
 {
     //控制命令
+#if DUPLICATE_DEFINITION // second copy, left out of the build (README)
     enum CtlCode
     {
         Undefine,
         LoginGame,
         UpdateSrvList
     }
+#endif
 
     //登录服务器管理
     class LoginManager : Singleton<LoginManager>

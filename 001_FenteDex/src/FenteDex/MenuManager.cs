@@ -8,8 +8,6 @@
 using T3Sheets;
 using UnityEngine;
 using ZenraLix;
-using TAnalyticEventType = FenteDex.EventReport.TAnalyticEventType;
-using TAnalyticEvents = FenteDex.EventReport.TAnalyticEvents;
 
 namespace FenteDex
 {

@@ -241,7 +241,7 @@ namespace FenteDex {
                     mBatch.FoundComplete();
                     return;
                 }
-                var collectDep = AssetManager.instance.AddAsset2Batch(mBatch, assetPath);
+                var collectDep = AssetManager.instance.AddAsset2Batch(mBatch, assetPath, null);
                 collectDep.depParams.Add(AssetType.BoneAsset);
                 collectDep.depParams.Add(mDataseID);
                 collectDep.depParams.Add(mBoneName);

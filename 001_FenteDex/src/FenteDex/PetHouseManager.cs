@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using T3Sheets;
-using xyjClient;
+using static xyjClient;
 
 namespace FenteDex
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using ZenraLix;
 using T3Sheets;
 using Common;
-using Common.Utils;
-
 namespace FenteDex
 {
     public class Phrase

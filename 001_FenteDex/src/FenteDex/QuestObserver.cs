@@ -1,8 +1,6 @@
 using UnityEngine;
 using ZenraLix;
 using Common;
-using T3MsgHandleBase;
-
 namespace FenteDex
 {
     public class QuestListDBObserver : IPropertyObserver

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
 using FenteDex;
 using T3Sheets;
 using GalsaTix;

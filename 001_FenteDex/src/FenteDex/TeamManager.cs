@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Text;
 using Common;
 using ZenraLix;
-using ScriptableFramework;
 using T3Sheets;
 using GalsaTix;
 using UnityEngine;
-using ValmeNo;
-
 namespace FenteDex
 {
 	class TeamManager

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using SLOTTYPE;
 using T3Sheets;
 using Common;
-using T3ClientPhysics;
 using T3ClientInventory;
 
 namespace FenteDex

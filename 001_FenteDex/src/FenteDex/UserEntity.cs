@@ -1,13 +1,10 @@
 using Common;
-using KKSG;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using ZenraLix;
 using T3Sheets;
 using UnityEngine;
-using WXB;
-
 namespace FenteDex
 {
 	public class UserEntity : PlayerEntity
@@ -984,7 +981,7 @@ namespace FenteDex
 
 		public override void OnCharacterCreated()
 		{
-			this.mCharacterSpawn.UnRegisterLoadCompleteEvent(new CharacterSpawn.OnLoadComplete(this.OnCharacterCreated));
+			this.mCharacterSpawn.UnRegisterLoadCompleteEvent(new CharacterSpawn.LoadCompleteHandle(this.OnCharacterCreated));
 			base.OnCharacterCreated();
 			if (this.GetInstance().InstanceObject == null)
 			{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using T3Ext;
 using ZenraLix;
 
 namespace FenteDex

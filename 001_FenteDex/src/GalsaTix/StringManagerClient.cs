@@ -606,7 +606,7 @@ namespace GalsaTix
         {
             BitMemStream bms = null;
             // if the pool contain an available buffer, we take the first
-            if(_BitMemPool.Pop(ref bms))
+            if(_BitMemPool.Pop(out bms))
             {
                 // Reset cleans the bitmemStream all others params are cleaned to fresh allocation values
                 bms.Reset();

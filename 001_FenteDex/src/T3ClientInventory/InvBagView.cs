@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using FenteDex;
 using ZenraLix;
-using MobileServerProxy;
 namespace T3ClientInventory
 {
     public class InvBagView : InvViewBase

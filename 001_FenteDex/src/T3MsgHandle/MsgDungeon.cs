@@ -222,7 +222,7 @@ namespace T3MsgHandle
             }
         }
 
-        public static void SendEnterDungeon(UInt32 sheet, byte difficulty, ulong magicWeaponId = 0)
+        public static void SendEnterDungeon(UInt32 sheet, byte difficulty = 0, ulong magicWeaponId = 0)
         {
             BitMemStream bmsOut = MsgClient.mOutMsg;
             bmsOut.Reset();

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Common;
-using Utility;
 using ZenraLix;
 using FenteDex;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Common;
 using ZenraLix;
 using FenteDex;
-using GameResource;
 using GalsaTix;
 
 namespace T3MsgHandle

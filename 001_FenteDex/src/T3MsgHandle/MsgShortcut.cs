@@ -1,9 +1,6 @@
 using UnityEngine;
 using ZenraLix;
 using FenteDex;
-using T3CSFramework.OOP;
-using StateControler;
-
 namespace T3MsgHandle
 {
     public class MsgShortcut : MsgSuperFather

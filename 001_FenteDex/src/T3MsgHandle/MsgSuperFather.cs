@@ -4,7 +4,6 @@
  * by name. PushToServer passes an outgoing bit stream to the game client's network manager.
  */
 using System.Collections.Generic;
-using JsonFx.Json;
 using FenteDex; 
 using ZenraLix;
 

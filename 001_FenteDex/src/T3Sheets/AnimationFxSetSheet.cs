@@ -1,8 +1,6 @@
 using Common;
 using System.Collections.Generic;
 using ZenraLix;
-using Modules.Sheet;
-
 namespace T3Sheets
 {
     public class AnimationFxSetSheet : EntitySheet

@@ -1,6 +1,4 @@
 using ZenraLix;
-using Modules.Sheet;
-
 namespace T3Sheets
 {
     public class AnimationFxSheet : EntitySheet

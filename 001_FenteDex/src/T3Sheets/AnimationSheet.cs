@@ -1,7 +1,5 @@
 using Common;
 using ZenraLix;
-using Modules.Sheet;
-
 namespace T3Sheets
 {
     public class CAnimationNameSheet

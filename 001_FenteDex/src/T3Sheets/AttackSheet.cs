@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Common;
 using ZenraLix;
-using Modules.Sheet;
-
 namespace T3Sheets
 {
     public class CAttackIDSheet : EntitySheet

@@ -403,6 +403,7 @@ namespace T3Sheets
 
     //!!
     //!---Datasubitem [CombineDesigner]-----------------------------------------------------
+#if DUPLICATE_DEFINITION // second copy, left out of the build (README)
     /// Refer to the dataformat table for detailed info
     public class DfnCombineDesigner : SheetDfn
     {
@@ -445,6 +446,7 @@ namespace T3Sheets
         // Please modify the Serial function above if you modified
         // any of the predefined variables in the dataformat file
     }//DfnCombineTable
+#endif
 
     //!!
     //!---Data Sheet [GemCompose]-----------------------------------------------

@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using Common;
 using ZenraLix;
 namespace T3Sheets

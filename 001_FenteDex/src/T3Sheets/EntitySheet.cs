@@ -34,6 +34,7 @@ namespace T3Sheets
             AddPropList,
             Animation,
             Activity,
+            Unknown,
         }
 
         /// <summary>

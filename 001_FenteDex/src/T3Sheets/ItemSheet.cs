@@ -2,17 +2,10 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-
-using T3;
-using T3.Sheet;
-using T3.DataFirstPass;
-using T3.SerAttr;
-using T3.Globalization;
 using T3Sheets;
 using ZenraLix;
 using Common;
 using FenteDex;
-using T3Sheet;
 using SLOTTYPE;
 using GalsaTix;
 
@@ -877,7 +870,7 @@ namespace T3Sheets
             return FXs;
         }
 
-        public S_StaticFX GetFX(int index)
+        public S_StaticFX GetFX(int index = 0)
         {
             if (FXs != null)
             {
@@ -984,7 +977,7 @@ namespace T3Sheets
             valueBuilder.Append("\n");
 
             string spriteName;
-            UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(m_Atlas);
+            UIAtlas atlas = UIResourceManager.instance.GetResource<UIAtlas>(m_Atlas, null);
             if (null == atlas || atlas.GetSprite(m_Icon) == null)
             {
                 spriteName = "SymbolDefaultName";

@@ -270,7 +270,7 @@ namespace ZenraLix
 
         public void SetOldValue64(int nodeID, long prop)
         {
-            SetOldValue64(nodeID, prop);
+            SetOldProperty(nodeID, prop);
         }
 
         public void SetValue64(int nodeID, long prop)

@@ -10,8 +10,6 @@
  */
 using System;
 using System.Collections.Generic;
-
-using JsonFx.Json;
 using Assets.Scripts.Logic.Utility;
 
 namespace ZenraLix
@@ -590,7 +588,7 @@ namespace ZenraLix
         private ActionGeneric GetActionGeneric()
         {
             ActionGeneric ag = null;
-            if (_TmpActionQueue.Pop(ref ag))
+            if (_TmpActionQueue.Pop(out ag))
             {
                 ag.Reset();
             }

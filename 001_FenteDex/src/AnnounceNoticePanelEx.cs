@@ -1,0 +1,55 @@
+/*
+ * GM announcement window (PGI_GMInformation). Shows the texts queued in AnnounceNoticeManagerEx one after another in its rich label "rl1", each for
+ * ShowTime seconds, and closes when none is left.
+ */
+using UnityEngine;
+using FenteDex;
+
+public class AnnounceNoticePanelEx : GameUIPanelBase
+{
+    public const float ShowTime = 6f;
+
+    private ExUIRichLabel mLabel;
+    private float mNextTime = 0f;
+
+    void Awake()
+    {
+        InitGameUIPanelBase();
+        GameObject window = FindWindow();
+        mLabel = ObjectCommon.GetChildComponent<ExUIRichLabel>(window != null ? window : gameObject, "rl1");
+    }
+
+    void Update()
+    {
+        if (Time.time < mNextTime)
+        {
+            return;
+        }
+
+        string text = Singleton<AnnounceNoticeManagerEx>.GetInstance().PopNotice();
+        if (text == null)
+        {
+            GameUIManager.instance.CloseWindow(AnnounceNoticeManagerEx.WindowName);
+            return;
+        }
+
+        if (mLabel != null)
+        {
+            mLabel.text = text;
+        }
+        mNextTime = Time.time + ShowTime;
+    }
+
+    public override void OnShow()
+    {
+        mNextTime = 0f;
+    }
+
+    public override void OnClose()
+    {
+    }
+
+    public override void OnRemove()
+    {
+    }
+}

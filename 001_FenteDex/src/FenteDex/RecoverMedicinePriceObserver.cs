@@ -1,0 +1,31 @@
+using ZenraLix;
+
+namespace FenteDex
+{
+    /// <summary>
+    /// Watches USER:RECOVER_MEDICINE_PRICE and reports the new value.
+    /// </summary>
+    public class RecoverMedicinePriceObserver : IPropertyObserver
+    {
+        public delegate void UpdateChanges(int price);
+        public UpdateChanges OnUpdateChanges;
+
+        public RecoverMedicinePriceObserver()
+        {
+        }
+
+        public void Reset()
+        {
+            OnUpdateChanges = null;
+        }
+
+        public override void Update(int node)
+        {
+            if (OnUpdateChanges == null)
+            {
+                return;
+            }
+            OnUpdateChanges(RSingleton<DBRoot>.GetInstance().GetValue32(node));
+        }
+    }
+}

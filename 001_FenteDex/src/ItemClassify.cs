@@ -1,0 +1,7 @@
+/*
+ * Item classification values compared with an item sheet's ItemClass.
+ */
+public enum ItemClassify
+{
+    ECIC_EQUIP = 0,
+}

@@ -1,0 +1,8 @@
+/*
+ * Window a re-login was started from.
+ */
+public enum LoginFrom
+{
+    LoginWindow = 0,
+    MainWindow,
+}

@@ -1,0 +1,9 @@
+/*
+ * Coloured text piece of UiRichParser: labelColor is the colour code and labelText the text
+ * between the font tags.
+ */
+public class RichNodeFont : RichTextNode
+{
+    public string labelColor = string.Empty;
+    public string labelText = string.Empty;
+}

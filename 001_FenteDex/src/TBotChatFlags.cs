@@ -1,0 +1,12 @@
+/*
+ * NPC menu functions. A function is offered when bit (1 << value) of the menu's ":PROGRAMMES" leaf
+ * is set; the byte value goes to BOTCHAT service requests, and the name is the function key for
+ * NpcFuncManager and the "npc_func_" string.
+ */
+public enum TBotChatFlags
+{
+    BotChat = 0,
+    TeleShop,
+    Tutorial2,
+    FlagCount,
+}

@@ -1,0 +1,25 @@
+/*
+ * Team member heads window (PTH_TeamHead). The window's widgets are laid out in its prefab; the panel only takes part in showing,
+ * closing and removing the window.
+ */
+using UnityEngine;
+
+public class TeamHeadPanel : GameUIPanelBase
+{
+    void Awake()
+    {
+        InitGameUIPanelBase();
+    }
+
+    public override void OnShow()
+    {
+    }
+
+    public override void OnClose()
+    {
+    }
+
+    public override void OnRemove()
+    {
+    }
+}

@@ -1,0 +1,25 @@
+/*
+ * Target monster information window (PTI_TargetInfo). The window's widgets are laid out in its prefab; the panel only takes part in showing,
+ * closing and removing the window.
+ */
+using UnityEngine;
+
+public class UIRenderTargetInfo : GameUIPanelBase
+{
+    void Awake()
+    {
+        InitGameUIPanelBase();
+    }
+
+    public override void OnShow()
+    {
+    }
+
+    public override void OnClose()
+    {
+    }
+
+    public override void OnRemove()
+    {
+    }
+}

@@ -1,0 +1,334 @@
+// Stand-in for the engine's player loop and a person at the device: runs frames of a fixed length and carries out typed
+// commands, one a line (see Help). Taps reach the client through NGUI's UICamera as a touch would; the native message
+// boxes take taps on their buttons. Used by Program (standard input) and by in-process tests (Execute / RunUntil).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using HeadlessNative;
+using UnityEngine;
+
+namespace HeadlessPlayer
+{
+    public class PlayerSession
+    {
+        public const string Help =
+            "commands (one a line; a path may be \"quoted\"):\n" +
+            "  show                      the screen as text: windows with their inputs, buttons, labels; native boxes\n" +
+            "  click <path|text>         tap an object (path from the UI Root, GUI or a scene root, e.g.\n" +
+            "                            PLo_Login/Anchor_Login/Window/denglu/ok), a native box button, or a button by its text\n" +
+            "  type <path> <text>        type text into an input (the rest of the line)\n" +
+            "  submit <path>             submit an input (the Enter key)\n" +
+            "  native <button|number>    tap a button of the topmost native box\n" +
+            "  frames <n>                run n frames\n" +
+            "  wait <seconds>            let the time pass\n" +
+            "  until <text> [seconds]    run frames until `show` contains text (default at most 10 s; fails otherwise)\n" +
+            "  tree [path]               the objects below a path (all scene roots when none), * marks inactive\n" +
+            "  log on|off                engine log on standard error\n" +
+            "  quit                      quit the game (OnApplicationQuit) and end\n" +
+            "Each command but show/tree/frames/wait/until is followed by one frame. Lines starting with # are skipped.";
+
+        /// <summary>Length of a frame in seconds.</summary>
+        public float DeltaTime = 1f / 30f;
+        /// <summary>Frames run so far.</summary>
+        public int Frames;
+        /// <summary>Commands that failed (unknown object, `until` timed out, ...).</summary>
+        public int Failures;
+        /// <summary>Set once the game has quit (the `quit` command or Application.Quit).</summary>
+        public bool Finished;
+
+        readonly TextWriter mOut;
+
+        /// <summary>A session on the scene as it is (HeadlessScene.Build first); output receives what commands print.</summary>
+        public PlayerSession(TextWriter output)
+        {
+            mOut = output ?? TextWriter.Null;
+            QuitWatcher.QuitRequested = false;
+            new GameObject(QuitWatcher.ObjectName).AddComponent<QuitWatcher>();
+        }
+
+        /// <summary>Runs n frames (fewer when the game quits meanwhile).</summary>
+        public void RunFrames(int n)
+        {
+            for (int i = 0; i < n && !CheckQuit(); i++)
+            {
+                try
+                {
+                    HeadlessEngine.Step(DeltaTime);
+                }
+                catch (Exception e)
+                {
+                    mOut.WriteLine("! frame " + Frames + ": " + e);
+                }
+                Frames++;
+            }
+            CheckQuit();
+        }
+
+        bool CheckQuit()
+        {
+            if (QuitWatcher.QuitRequested) Finished = true;
+            return Finished;
+        }
+
+        /// <summary>Runs frames until the screen text contains text, at most maxSeconds of game time. True when found.</summary>
+        public bool RunUntil(string text, float maxSeconds)
+        {
+            int max = Math.Max(1, (int)Math.Ceiling(maxSeconds / DeltaTime));
+            for (int i = 0; i <= max; i++)
+            {
+                if (ScreenText.Render().Contains(text)) return true;
+                if (i == max || Finished) break;
+                RunFrames(1);
+            }
+            return false;
+        }
+
+        /// <summary>Carries out one command line; false once the session has ended.</summary>
+        public bool Execute(string line)
+        {
+            if (Finished) return false;
+            line = (line ?? "").Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+
+            string rest;
+            string cmd = NextToken(line, out rest).ToLowerInvariant();
+            bool frameAfter = true;
+            switch (cmd)
+            {
+                case "show":
+                    frameAfter = false;
+                    string screen = ScreenText.Render();
+                    mOut.Write(screen.Length == 0 ? "(nothing on screen)\n" : screen);
+                    break;
+                case "click":
+                case "tap":
+                    Click(Unquote(rest));
+                    break;
+                case "type":
+                {
+                    string text;
+                    string path = NextToken(rest, out text);
+                    GameObject go = Target(path, "type");
+                    if (go != null) UICamera.Type(go, text);
+                    break;
+                }
+                case "submit":
+                {
+                    GameObject go = Target(Unquote(rest), "submit");
+                    if (go != null) UICamera.Submit(go);
+                    break;
+                }
+                case "native":
+                    if (!NativeLayer.Press(Unquote(rest))) Fail("native: no native box has a button " + Quote(Unquote(rest)));
+                    break;
+                case "frames":
+                {
+                    frameAfter = false;
+                    int n;
+                    if (int.TryParse(rest.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out n) && n >= 0) RunFrames(n);
+                    else Fail("frames: give a number of frames");
+                    break;
+                }
+                case "wait":
+                {
+                    frameAfter = false;
+                    float s;
+                    if (float.TryParse(rest.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out s) && s >= 0f)
+                        RunFrames((int)Math.Ceiling(s / DeltaTime));
+                    else Fail("wait: give a number of seconds");
+                    break;
+                }
+                case "until":
+                {
+                    frameAfter = false;
+                    string text = rest.Trim();
+                    float max = 10f;
+                    int space = text.LastIndexOf(' ');
+                    float parsed;
+                    if (space > 0 && float.TryParse(text.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+                    {
+                        max = parsed;
+                        text = text.Substring(0, space).TrimEnd();
+                    }
+                    text = Unquote(text);
+                    if (text.Length == 0) { Fail("until: give a text"); break; }
+                    int before = Frames;
+                    if (RunUntil(text, max)) mOut.WriteLine("until: " + Quote(text) + " after " + (Frames - before) + " frames");
+                    else Fail("until: " + Quote(text) + " not on screen after " + max.ToString(CultureInfo.InvariantCulture) + " s");
+                    break;
+                }
+                case "tree":
+                    frameAfter = false;
+                    Tree(Unquote(rest));
+                    break;
+                case "log":
+                    frameAfter = false;
+                    HeadlessEngine.LogToConsole = rest.Trim() != "off";
+                    break;
+                case "help":
+                case "?":
+                    frameAfter = false;
+                    mOut.WriteLine(Help);
+                    break;
+                case "quit":
+                case "exit":
+                    frameAfter = false;
+                    HeadlessEngine.Quit();
+                    Finished = true;
+                    break;
+                default:
+                    frameAfter = false;
+                    Fail("unknown command " + Quote(cmd) + " (help lists them)");
+                    break;
+            }
+            if (frameAfter) RunFrames(1);
+            return !Finished;
+        }
+
+        void Click(string what)
+        {
+            if (what.Length == 0) { Fail("click: give a path or a button text"); return; }
+            foreach (NativeMessageBox box in NativeLayer.MessageBoxes)
+            {
+                foreach (NativeButton b in box.Buttons)
+                {
+                    if (b.Text == what)
+                    {
+                        NativeLayer.Press(what);
+                        return;
+                    }
+                }
+            }
+            GameObject go = Resolve(what);
+            if (go == null) go = FindByText(what);
+            if (go == null) { Fail("click: nothing at " + Quote(what) + " and no button with that text on screen"); return; }
+            if (!go.activeInHierarchy) { Fail("click: " + Quote(what) + " is not on screen (inactive)"); return; }
+            UICamera.Click(go);
+        }
+
+        GameObject Target(string path, string cmd)
+        {
+            GameObject go = Resolve(path);
+            if (go == null) { Fail(cmd + ": nothing at " + Quote(path)); return null; }
+            if (!go.activeInHierarchy) { Fail(cmd + ": " + Quote(path) + " is not on screen (inactive)"); return null; }
+            return go;
+        }
+
+        /// <summary>The object at path: from a scene root ("GUI/UI Root/..."; a leading / allowed), else from GUI/UI Root
+        /// ("PLo_Login/Anchor_Login/..."), else from GUI ("PLS_LoadScene/..."). Inactive objects are found too.</summary>
+        public static GameObject Resolve(string path)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            string p = path.Trim().TrimStart('/');
+            int slash = p.IndexOf('/');
+            string first = slash < 0 ? p : p.Substring(0, slash);
+            string restPath = slash < 0 ? null : p.Substring(slash + 1);
+            GameObject[] roots = HeadlessEngine.Roots;
+            foreach (GameObject root in roots)
+            {
+                if (root.name != first) continue;
+                Transform t = restPath == null ? root.transform : root.transform.Find(restPath);
+                if (t != null) return t.gameObject;
+            }
+            if (path.StartsWith("/")) return null;
+            GameObject gui = ScreenText.FindRoot("GUI");
+            if (gui == null) return null;
+            Transform uiRoot = gui.transform.Find("UI Root");
+            Transform found = uiRoot != null ? uiRoot.Find(p) : null;
+            if (found == null) found = gui.transform.Find(p);
+            return found != null ? found.gameObject : null;
+        }
+
+        /// <summary>An object on screen whose text is text, or the button it sits in.</summary>
+        public static GameObject FindByText(string text)
+        {
+            foreach (GameObject window in ScreenText.Windows())
+            {
+                GameObject hit = FindByText(window, text);
+                if (hit == null) continue;
+                for (Transform t = hit.transform; t != null && t != window.transform; t = t.parent)
+                    if (ScreenText.IsButton(t.gameObject)) return t.gameObject;
+                return hit;
+            }
+            return null;
+        }
+
+        static GameObject FindByText(GameObject go, string text)
+        {
+            if (!go.activeSelf) return null;
+            if (ScreenText.Clean(ScreenText.OwnText(go)) == text) return go;
+            Transform t = go.transform;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                GameObject hit = FindByText(t.GetChild(i).gameObject, text);
+                if (hit != null) return hit;
+            }
+            return null;
+        }
+
+        void Tree(string path)
+        {
+            if (path.Length == 0)
+            {
+                foreach (GameObject root in HeadlessEngine.Roots) Tree(root.transform, 0);
+                return;
+            }
+            GameObject go = Resolve(path);
+            if (go == null) { Fail("tree: nothing at " + Quote(path)); return; }
+            Tree(go.transform, 0);
+        }
+
+        void Tree(Transform t, int depth)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append(' ', depth * 2).Append(t.gameObject.activeSelf ? "" : "*").Append(t.name);
+            List<string> types = new List<string>();
+            foreach (Component c in t.gameObject.GetComponents<Component>())
+                if (c != null && !(c is Transform)) types.Add(c.GetType().Name);
+            if (types.Count > 0) sb.Append("  [").Append(string.Join(", ", types)).Append(']');
+            string text = ScreenText.OwnText(t.gameObject);
+            if (!string.IsNullOrEmpty(text)) sb.Append("  \"").Append(ScreenText.Clean(text)).Append('"');
+            mOut.WriteLine(sb.ToString());
+            for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), depth + 1);
+        }
+
+        void Fail(string message)
+        {
+            Failures++;
+            mOut.WriteLine("! " + message);
+        }
+
+        static string Quote(string s)
+        {
+            return "\"" + s + "\"";
+        }
+
+        /// <summary>The first word of s (or its "quoted" part) and, in rest, what follows it.</summary>
+        public static string NextToken(string s, out string rest)
+        {
+            s = (s ?? "").TrimStart();
+            if (s.StartsWith("\""))
+            {
+                int end = s.IndexOf('"', 1);
+                if (end > 0)
+                {
+                    rest = s.Substring(end + 1).TrimStart();
+                    return s.Substring(1, end - 1);
+                }
+            }
+            int space = s.IndexOfAny(new char[] { ' ', '\t' });
+            if (space < 0) { rest = ""; return s; }
+            rest = s.Substring(space + 1).TrimStart();
+            return s.Substring(0, space);
+        }
+
+        static string Unquote(string s)
+        {
+            s = (s ?? "").Trim();
+            if (s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"') return s.Substring(1, s.Length - 2);
+            return s;
+        }
+    }
+}

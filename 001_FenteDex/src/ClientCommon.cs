@@ -21,6 +21,12 @@ public static class ClientCommon
         str = string.Format("<S=TipNameLv{0}>{1}</S>", (int)itemClass + 1, str);
     }
 
+    // Quality of a magic-weapon sheet, coloured like the item class of the same rank.
+    public static void DrawStrWithColor(ref string str, Quality quality)
+    {
+        DrawStrWithColor(ref str, (TItemClass)(quality - 1));
+    }
+
     public static void DrawStrWithEnable(ref string str, bool enable)
     {
         if (!enable)

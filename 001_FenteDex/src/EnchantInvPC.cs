@@ -262,7 +262,7 @@ public class EnchantInvPC : GameUIPanelBase
 			int enchantZQCost = Singleton<PolishInventoryManager>.GetInstance().GetEnchantZQCost();
 			this.mRLZQ.text = ((enchantZQCost > 0) ? (enchantZQCost.ToString() + "<I=1,30,30>#item_1:zhenqi</I>") : string.Empty);
 			int num3 = 0;
-			UserEntity userEntity = Singleton<EntityManager>.GetInstance().GetEntity(0UL) as UserEntity;
+			UserEntity userEntity = Singleton<EntityManager>.GetInstance().GetEntity(0) as UserEntity;
 			if (userEntity != null)
 			{
 				num3 = Singleton<Riches>.GetInstance().GetRiches(TRichesType.LingQi);

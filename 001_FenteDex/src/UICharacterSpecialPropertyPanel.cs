@@ -48,7 +48,7 @@ public class UICharacterSpecialPropertyPanel : GameUIPanelBase
             mFendForceSpecialPropertyLabel[i] = ObjectCommon.GetChildComponent<UILabel>(mWindow, mSB.ToString());
         }
 
-        UserEntity mainPlayer = EntityManager.GetInstance().GetEntity((uint)0) as UserEntity;
+        UserEntity mainPlayer = EntityManager.GetInstance().GetEntity(0) as UserEntity;
 
         if (mainPlayer != null)
         {
@@ -119,7 +119,7 @@ public class UICharacterSpecialPropertyPanel : GameUIPanelBase
     }
     void UpdateSpecialProperties(ClientEvent eve)
     {
-        var player = EntityManager.GetInstance().GetEntity((UInt32)0) as UserEntity;
+        var player = EntityManager.GetInstance().GetEntity(0) as UserEntity;
         if(player != null )
         {
             SpecialPropertyManager manager = player.GetSpecialPropertyManager();

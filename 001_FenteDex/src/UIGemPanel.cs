@@ -599,7 +599,7 @@ class UIGemPanel : GameUIPanelBase
 
 	void SendCompose()
 	{
-		T3MsgHandle.MsgGem.SendGemCompose(mComposeItem.sheetID.ID, (uint)1);
+		T3MsgHandle.MsgGem.SendGemCompose(mComposeItem.sheetID.ID, 1);
 	}
 
 	void OnComposeBatchClick()

@@ -222,7 +222,7 @@ class UIGemSlot : UIIconBase
         if (gemRuleSheet == null)
             return;
 
-        T3Sheets.DfnGemExcavate dfnGemExcavate = gemRuleSheet.GetDfnGemExcavate((uint)(mIndex + 1));
+        T3Sheets.DfnGemExcavate dfnGemExcavate = gemRuleSheet.GetDfnGemExcavate(mIndex + 1);
         if (dfnGemExcavate == null)
             return;
 

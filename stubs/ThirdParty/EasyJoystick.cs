@@ -1,5 +1,5 @@
 // Stand-in for EasyJoystick (virtual-joystick part of the EasyTouch plug-in for Unity, a locally modified copy):
-// the joystick's screen position and the On_JoystickGUI event (joystick area zone, touch zone) raised when it is drawn.
+// the joystick's screen position, whether it is pushed (onVirtualJoystick) and the On_JoystickGUI event (joystick area zone, touch zone) raised when it is drawn.
 using UnityEngine;
 
 public class EasyJoystick : MonoBehaviour
@@ -12,6 +12,12 @@ public class EasyJoystick : MonoBehaviour
     public float zoneRadius = 100f;
     public float touchSize = 30f;
     public Vector2 joystickTouch;
+
+    // True while the virtual joystick is pushed away from its centre.
+    public bool onVirtualJoystick()
+    {
+        return joystickTouch.sqrMagnitude > 0.0001f;
+    }
 
     public static void RaiseJoystickGUI(Rect zone, Rect touch)
     {

@@ -28,16 +28,6 @@ public class WebViewObject : MonoBehaviour
         visibility = v;
     }
 
-    public bool GetVisibility()
-    {
-        return visibility;
-    }
-
-    public string GetURL()
-    {
-        return url;
-    }
-
     public void CallFromJS(string message)
     {
         if (callback != null)

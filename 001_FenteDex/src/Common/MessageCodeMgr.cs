@@ -231,7 +231,7 @@ namespace Common
         {
             // If the PFP_FBPrompt window is already open, the text is sent by the GEUIFBInfo
             // event. Otherwise the window is opened and given the text directly.
-            GameObject obj = GameUIManager.instance.GetWindow("PFP_FBPrompt");
+            var obj = GameUIManager.instance.GetWindow("PFP_FBPrompt");
             if (obj)
             {
                 //通知界面显示信息
@@ -471,7 +471,7 @@ namespace Common
                     //得到样式
                     StringBuilder localesb = new StringBuilder();
                     StringBuilder loc = new StringBuilder();
-                    CI18N.skipWhiteSpace(ref SB, ref pos, ref end, (char[])null);
+                    CI18N.skipWhiteSpace(ref SB, ref pos, ref end, null);
 
                     // The first label is the location name; if it cannot be read, routing, effect
                     // and sound all stop.
@@ -480,7 +480,7 @@ namespace Common
                         return;
                     }
 
-                    CI18N.skipWhiteSpace(ref SB, ref pos, ref end, (char[])null);
+                    CI18N.skipWhiteSpace(ref SB, ref pos, ref end, null);
 
                     // The second label is the style; if it cannot be read, the style stays empty
                     // and the text is wrapped as "<S=>...</S>".

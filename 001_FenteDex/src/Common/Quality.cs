@@ -1,12 +1,12 @@
 /*
- * Quality of a magic-weapon sheet, in the same colour order as TItemClass; Unknown when the sheet
+ * Quality of a magic-weapon sheet, one above the TItemClass of its colour (White = 1); Unknown when the sheet
  * gives none.
  */
 namespace Common
 {
     public enum Quality
     {
-        White = 0,
+        White = 1,
         Green,
         Blue,
         Purple,

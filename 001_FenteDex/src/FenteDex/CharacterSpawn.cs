@@ -557,7 +557,7 @@ namespace FenteDex
                         mTmpCmbInstance.subMeshIndex = subMeshIndex;
                         mTmpCombineInstances.Add(mTmpCmbInstance);
                     }
-                    List<string> boneNameList = characterElement.GetBoneNames(j);
+                    var boneNameList = characterElement.GetBoneNames(j);
                     foreach (string boneName in boneNameList)
                     {
                         foreach (Transform bone in boneList)

@@ -70,9 +70,9 @@ namespace FenteDex
         public override string GetShortName()
         {
             NpcSheet sheet = mSheet as NpcSheet;
-            if (sheet != null && !string.IsNullOrEmpty(sheet.mShortName))
+            if (sheet != null && !string.IsNullOrEmpty(sheet.mShortName()))
             {
-                return sheet.mShortName;
+                return sheet.mShortName();
             }
             return base.GetShortName();
         }

@@ -1,0 +1,31 @@
+//********1*********2*********3*********4*********5*********6*********7*********8
+//
+// File Name:   DfnCreatureVisualBone.cs
+//********1*********2*********3*********4*********5*********6*********7*********8
+
+using ZenraLix;
+
+namespace T3Sheets
+{
+	//!!
+	//!---Datasubitem [CreatureVisualBone]------------------------------------
+	/// Refer to the dataformat table for detailed info
+	/// The client reads no field of it; SerialDfn skips its bytes whatever they hold.
+	public class DfnCreatureVisualBone : SheetDfn
+	{
+	//---Functions------------------------------------------------------
+		public DfnCreatureVisualBone()
+		{
+		}
+
+		public override void		Serial(ref MemStream memStream)
+		{
+			//...basic
+		}
+
+	//---Variables------------------------------------------------------
+		// Please modify the Serial function above if you modified
+		// any of the predefined variables in the dataformat file
+	}//DfnCreatureVisualBone
+
+}//T3Sheets

@@ -24,7 +24,7 @@ public class ServerInfo : Singleton<ServerInfo>
     {
         string[] split = fsInfo.Split('#');
         int sp_count = split.Length;
-        if (sp_count != 2)
+        if (sp_count < 2)
         {
             RSingleton<MessageCodeMgr>.GetInstance().ShowMessage(fsInfo);
             return false;

@@ -499,8 +499,8 @@ public class UILogin: GameUIPanelBase
 
         string encryptPW = DES.EncryptDES(mPasswdInput.text);
         UnityEngine.PlayerPrefs.SetString("T3.PWD", encryptPW);
-        UnityEngine.PlayerPrefs.SetString("T3.ADDR", loginAddress);
-        UnityEngine.PlayerPrefs.SetInt("T3.SID", Singleton<ServiceManager>.GetInstance().ActiveShardID);
+        UnityEngine.PlayerPrefs.SetString("TELMELIX.ADDR", loginAddress);
+        UnityEngine.PlayerPrefs.SetInt("TELMELIX.SID", Singleton<ServiceManager>.GetInstance().ActiveShardID);
         UnityEngine.PlayerPrefs.Save();
 
         Singleton<LoginManager>.GetInstance().StartLogin();
@@ -895,17 +895,17 @@ public class UILogin: GameUIPanelBase
         }
         if (mLogonAccount != null)
         {
-            mLogonAccount.text = PlayerPrefs.GetString("T3.QUICKUSER");
+            mLogonAccount.text = PlayerPrefs.GetString("TELMELIX.QUICKUSER");
         }
         if (mLogonPasswd1 != null)
         {
             mLogonPasswd1.isPassword = false;
-            mLogonPasswd1.text = DES.DecryptDES(PlayerPrefs.GetString("T3.QUICKPWD"));
+            mLogonPasswd1.text = DES.DecryptDES(PlayerPrefs.GetString("TELMELIX.QUICKPWD"));
         }
         if (mLogonPasswd2 != null)
         {
             mLogonPasswd2.isPassword = false;
-            mLogonPasswd2.text = DES.DecryptDES(PlayerPrefs.GetString("T3.QUICKPWD"));
+            mLogonPasswd2.text = DES.DecryptDES(PlayerPrefs.GetString("TELMELIX.QUICKPWD"));
         }
         ShowDlg(Common.TLoginDlgType.LogonDlg);
     }

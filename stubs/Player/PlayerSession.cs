@@ -31,6 +31,9 @@ namespace HeadlessPlayer
 
         /// <summary>Length of a frame in seconds.</summary>
         public float DeltaTime = 1f / 30f;
+        /// <summary>Frames keep pace with the clock, as on a device (default): the servers answer in real time, while
+        /// the client counts its timeouts in frame time. Off runs frames at once.</summary>
+        public bool RealTime = true;
         /// <summary>Frames run so far.</summary>
         public int Frames;
         /// <summary>Commands that failed (unknown object, `until` timed out, ...).</summary>
@@ -51,8 +54,26 @@ namespace HeadlessPlayer
         /// <summary>Runs n frames (fewer when the game quits meanwhile).</summary>
         public void RunFrames(int n)
         {
+            StartPace();
+            PacedFrames(n);
+        }
+
+        readonly System.Diagnostics.Stopwatch mClock = System.Diagnostics.Stopwatch.StartNew();
+        double mPaceWall;
+        int mPaceFrames;
+
+        void StartPace()
+        {
+            mPaceWall = mClock.Elapsed.TotalSeconds;
+            mPaceFrames = Frames;
+        }
+
+        void PacedFrames(int n)
+        {
             for (int i = 0; i < n && !CheckQuit(); i++)
             {
+                double ahead = (Frames - mPaceFrames) * (double)DeltaTime - (mClock.Elapsed.TotalSeconds - mPaceWall);
+                if (RealTime && ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
                 try
                 {
                     HeadlessEngine.Step(DeltaTime);
@@ -76,11 +97,12 @@ namespace HeadlessPlayer
         public bool RunUntil(string text, float maxSeconds)
         {
             int max = Math.Max(1, (int)Math.Ceiling(maxSeconds / DeltaTime));
+            StartPace();
             for (int i = 0; i <= max; i++)
             {
                 if (ScreenText.Render().Contains(text)) return true;
                 if (i == max || Finished) break;
-                RunFrames(1);
+                PacedFrames(1);
             }
             return false;
         }

@@ -100,7 +100,6 @@ namespace HeadlessPlayer
                 if (c == null) continue;
                 if (c is Collider || c is UIEventListener) return true;
                 string n = c.GetType().Name;
-                if (n == "UIButtonSound" || n == "UIButtonScale" || n == "UIButtonOffset") continue;
                 if (n.Contains("Button") || n.Contains("Checkbox")) return true;
             }
             return false;

@@ -155,7 +155,13 @@ namespace GameServer
         {
             string file = Path.Combine(AppContext.BaseDirectory, "shards.json");
             JsonNode root = JsonNode.Parse(File.ReadAllText(file));
-            return root["shards"].AsArray().DeepClone().AsArray();
+            JsonArray shards = root["shards"].AsArray().DeepClone().AsArray();
+            // The client builds a shard's data address from the shard's own data_version: 0 means this list's version.
+            foreach (JsonNode shard in shards)
+            {
+                if ((int)shard["data_version"] == 0) shard["data_version"] = DataVersion;
+            }
+            return shards;
         }
 
         // ---- resource update files -------------------------------------------------------------------------------

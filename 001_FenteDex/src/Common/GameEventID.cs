@@ -36,6 +36,8 @@ namespace Common
         GEPlayerGetName,
         GELoginEndCreatePlayer,
         GEServerReady,
+        GEUIFindPath,           // 28 and 29: the numbers in <E=28,map,x,y,...> and <E=29,id,name> links
+        GEUIShowMenuPanel,
         GEClientReady,
 
         // Scene loading and teleport
@@ -63,7 +65,6 @@ namespace Common
         GEUIChangeRenderTarget,
         GEUIAction,
         GEPickItem,
-        GEUIFindPath,
         GuidePath,
 
         // Head panels
@@ -111,7 +112,6 @@ namespace Common
         GEWindowStateChange,
         GEUIOPEN,
         GEUIOpenTargetComplete,
-        GEUIShowMenuPanel,
         GEMainMenuAnimaStart,
         GEUIShowHelpPanel,
         GEUIShowHelpTips,

@@ -327,7 +327,7 @@ namespace FenteDex
             //确定推荐服务器是否需要刷新最后登录时间
             Singleton<ServiceManager>.GetInstance().ChangeRecomSrv();
 
-            int serverId = PlayerPrefs.GetInt("TELMELIX.SERVERID");
+            int serverId = PlayerPrefs.GetInt("T3.SERVERID");
             if (serverId == 0)
             {
                 serverId = Singleton<ServiceManager>.GetInstance().FirstServerID;
@@ -608,8 +608,8 @@ namespace FenteDex
         /// </summary>
         public void StartLogin()
         {
-            string userAccount = PlayerPrefs.GetString("TELMELIX.USER");
-            string passWordEncode = PlayerPrefs.GetString("TELMELIX.PWD");
+            string userAccount = PlayerPrefs.GetString("T3.USER");
+            string passWordEncode = PlayerPrefs.GetString("T3.PWD");
             string passWordDecode = DES.DecryptDES(passWordEncode);
             string loginAdress = PlayerPrefs.GetString("TELMELIX.ADDR");
             string svid = PlayerPrefs.GetInt("TELMELIX.SID").ToString();
@@ -650,7 +650,7 @@ namespace FenteDex
                 return;
             }
 
-            string userAccount = PlayerPrefs.GetString("TELMELIX.USER") + Global.g_index.ToString();
+            string userAccount = PlayerPrefs.GetString("T3.USER") + Global.g_index.ToString();
 
             string passWordDecode = "123456";
 
@@ -826,8 +826,8 @@ namespace FenteDex
             Singleton<HttpAccessor>.GetInstance().Reset();
 
             //取上次的登录信息登录
-            string userAccount = PlayerPrefs.GetString("TELMELIX.USER");
-            string passWordEncode = PlayerPrefs.GetString("TELMELIX.PWD");
+            string userAccount = PlayerPrefs.GetString("T3.USER");
+            string passWordEncode = PlayerPrefs.GetString("T3.PWD");
             string passWordDecode = DES.DecryptDES(passWordEncode);
             string loginAdress = PlayerPrefs.GetString("TELMELIX.ADDR");
             string sid = PlayerPrefs.GetInt("TELMELIX.SID").ToString();
@@ -1195,7 +1195,7 @@ namespace FenteDex
             }
 
             // 存储用户登录Token
-            PlayerPrefs.SetString("TELMELIX.USER", userName);
+            PlayerPrefs.SetString("T3.USER", userName);
             PlayerPrefs.SetString("TELMELIX.TOKEN", token);
             PlayerPrefs.SetString("TELMELIX.ADDR", loginAddress);
             PlayerPrefs.SetInt("TELMELIX.SID", Singleton<ServiceManager>.GetInstance().ActiveShardID);

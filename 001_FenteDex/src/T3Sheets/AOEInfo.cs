@@ -6,9 +6,9 @@ namespace T3Sheets
     /// Area of effect of a skill brick: shape, the two shape elements, the most targets hit and
     /// the shape-dependent extra values BrickSheet derives (for AREA_RECT_C: half width, range).
     /// </summary>
-    public class AOEInfo
+    public struct AOEInfo
     {
-        public TAOEType _AoeType = TAOEType.Undefine;
+        public TAOEType _AoeType;
         public float _Ele01;
         public float _Ele02;
         public int _MaxCnt;
@@ -17,10 +17,6 @@ namespace T3Sheets
         public float _Other03;
         public float _Other04;
         public float _Other05;
-
-        public AOEInfo()
-        {
-        }
 
         public void reset()
         {

@@ -121,6 +121,16 @@ namespace ZenraLix
 
             bool isAtom = atomic || branch.mIsAtom;
             InitNode(node, parentId, name, false, isAtom, 0);
+            if (level == 1)
+            {
+                // A database built again (after Clear) numbers its first-level nodes afresh.
+                _CDBLastUnifiedIndex = 0;
+                for (int i = 0; i < _CDBBankToUnifiedIndexMapping.Length; ++i)
+                {
+                    _CDBBankToUnifiedIndexMapping[i].Clear();
+                }
+                _UnifiedIndexToNodeId.Clear();
+            }
 
             int branchNodes = 0;
             for (int i = 0; i < branch.mBranchChildren.Count; ++i)

@@ -373,7 +373,7 @@ public class AssetEx : MonoBehaviour
 		return CreateTextHolder(name, text.text);
 	}
 
-	protected static TextFileHolder CreateTextHolder(string name, string text)
+	public static TextFileHolder CreateTextHolder(string name, string text)
 	{
 		TextFileHolder holder = new TextFileHolder();
 		holder.name = name;

@@ -16,6 +16,8 @@ public class Main : MonoBehaviour
 
     void Start()
     {
+        // A built bundle holds its text files as TextFileHolder objects (AssetEx), also the downloaded ones.
+        AssetBundle.TextHolder = AssetEx.CreateTextHolder;
         PlatformSysInfo.GetSysInfos();
 
         ScriptsLoader.LoadStaticConfig();

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// 对象池: keeps objects of one type for reuse. Initialize creates minNum objects up front; RentObject
-/// hands out an idle one (or a new one when none is idle); GiveBackObject resets the object (when it
+/// 对象池: keeps objects of one type for reuse. Initialize only sets the type and the limits: objects are made on
+/// demand, as the scene's pools are set up before the data their objects read (the user entity reads the player
+/// database, which is built when the world loads); RentObject hands out an idle one (or a new one when none is idle); GiveBackObject resets the object (when it
 /// supports IPooledObjSupporter) and makes it idle again, or disposes it when the pool holds more than
 /// maxNum objects. Objects are known by their hash code.
 /// </summary>
@@ -43,16 +44,6 @@ public class ObjectPool : IObjectPool
         {
             mMaxNum = mMinNum;
         }
-
-        for (int i = 0; i < mMinNum; ++i)
-        {
-            object obj = CreateObject();
-            if (obj == null)
-            {
-                return false;
-            }
-            AddIdle(obj);
-        }
         return true;
     }
 
@@ -77,14 +68,6 @@ public class ObjectPool : IObjectPool
         {
             supporter.Reset();
         }
-    }
-
-    private void AddIdle(object obj)
-    {
-        int hash = obj.GetHashCode();
-        mObjects[hash] = obj;
-        mIdle[hash] = true;
-        mIdleStack.Push(hash);
     }
 
     public object RentObject()

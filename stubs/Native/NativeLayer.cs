@@ -59,17 +59,15 @@ namespace HeadlessNative
             return string.IsNullOrEmpty(v) ? fallback : v;
         }
 
-        /// <summary>Loads the native library (once) and maps "__Internal" of the client assembly to it.</summary>
+        /// <summary>Loads the native library (once), makes it call this layer and maps "__Internal" of the client assembly to it.</summary>
         public static void Install(Assembly clientAssembly)
         {
             lock (s_Lock)
             {
-                if (s_Library == IntPtr.Zero)
-                {
-                    s_Library = NativeLibrary.Load(FindLibrary());
-                    IntPtr setCallback = NativeLibrary.GetExport(s_Library, "native_set_callback");
-                    ((delegate* unmanaged[Cdecl]<delegate* unmanaged[Cdecl]<IntPtr, int, IntPtr*, void>, void>)setCallback)(&OnNativeCall);
-                }
+                if (s_Library == IntPtr.Zero) s_Library = NativeLibrary.Load(FindLibrary());
+                // the library calls back the layer installed last (a process may load the client afresh beside this one)
+                IntPtr setCallback = NativeLibrary.GetExport(s_Library, "native_set_callback");
+                ((delegate* unmanaged[Cdecl]<delegate* unmanaged[Cdecl]<IntPtr, int, IntPtr*, void>, void>)setCallback)(&OnNativeCall);
                 if (clientAssembly != null && s_Resolved.Add(clientAssembly))
                 {
                     NativeLibrary.SetDllImportResolver(clientAssembly, Resolve);

@@ -1,7 +1,7 @@
 // Stand-in for the game's first engine scene (the engine loads it from the build; here it is laid out in code): the
 // objects the client looks up by name. "Main" carries the Main script that starts the game on its first frame;
 // "GUI/UI Root" (UIRoot) with its "Camera" (Camera, UICamera) is where GameUIManager puts the windows; "GUI/PLS_LoadScene"
-// is the loading screen that stands in the scene from the start.
+// is the loading screen that stands in the scene from the start (texts and progress bar; GameUIManager adds its panel).
 //   HeadlessEngine.Reset();                       // a fresh scene (in-process tests)
 //   GameObject main = HeadlessScene.Build();
 //   HeadlessEngine.Step(1f / 30f);                // Main.Start runs here
@@ -33,13 +33,28 @@ namespace HeadlessPlayer
             if (uiLayer >= 0) camera.cullingMask = 1 << uiLayer;
             cameraObject.AddComponent<UICamera>();
 
-            AddChild(gui, "PLS_LoadScene");
+            BuildLoadScene(AddChild(gui, "PLS_LoadScene"));
 
             if (uiLayer >= 0) SetLayer(gui.transform, uiLayer);
 
             GameObject main = new GameObject("Main");
             main.AddComponent<Main>();
             return main;
+        }
+
+        /// <summary>The loading screen's parts that its panel (UILoadSceneEx, added by GameUIManager) looks up: below
+        /// Anchor/Window the top text l1, the download count l2 and the progress bar with its sprite fg and centre label.</summary>
+        static void BuildLoadScene(GameObject window)
+        {
+            GameObject anchor = AddChild(window, "Anchor");
+            anchor.AddComponent<UIAnchor>();
+            GameObject inner = AddChild(anchor, "Window");
+            AddChild(inner, "l1").AddComponent<UILabel>();
+            AddChild(inner, "l2").AddComponent<UILabel>();
+            GameObject bar = AddChild(inner, "bar");
+            AddChild(bar, "fg").AddComponent<UISprite>();
+            AddChild(bar, "center").AddComponent<UILabel>();
+            bar.AddComponent<ExUIProgressBar>();
         }
 
         static GameObject AddChild(GameObject parent, string name)

@@ -54,26 +54,9 @@ namespace HeadlessPlayer
         /// <summary>Runs n frames (fewer when the game quits meanwhile).</summary>
         public void RunFrames(int n)
         {
-            StartPace();
-            PacedFrames(n);
-        }
-
-        readonly System.Diagnostics.Stopwatch mClock = System.Diagnostics.Stopwatch.StartNew();
-        double mPaceWall;
-        int mPaceFrames;
-
-        void StartPace()
-        {
-            mPaceWall = mClock.Elapsed.TotalSeconds;
-            mPaceFrames = Frames;
-        }
-
-        void PacedFrames(int n)
-        {
             for (int i = 0; i < n && !CheckQuit(); i++)
             {
-                double ahead = (Frames - mPaceFrames) * (double)DeltaTime - (mClock.Elapsed.TotalSeconds - mPaceWall);
-                if (RealTime && ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
+                Pace();
                 try
                 {
                     HeadlessEngine.Step(DeltaTime);
@@ -87,6 +70,23 @@ namespace HeadlessPlayer
             CheckQuit();
         }
 
+        readonly System.Diagnostics.Stopwatch mClock = System.Diagnostics.Stopwatch.StartNew();
+        double mNextFrame;
+
+        /// <summary>With RealTime, waits until a frame's length has passed since the last frame began: the game's clock
+        /// never runs ahead of the real one (by more than the frame being run), also across commands; time spent
+        /// without frames (waiting for input) is not made up for later.</summary>
+        void Pace()
+        {
+            double now = mClock.Elapsed.TotalSeconds;
+            if (RealTime && mNextFrame > now)
+            {
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(mNextFrame - now));
+                now = mClock.Elapsed.TotalSeconds;
+            }
+            mNextFrame = Math.Max(mNextFrame, now) + DeltaTime;
+        }
+
         bool CheckQuit()
         {
             if (QuitWatcher.QuitRequested) Finished = true;
@@ -97,12 +97,11 @@ namespace HeadlessPlayer
         public bool RunUntil(string text, float maxSeconds)
         {
             int max = Math.Max(1, (int)Math.Ceiling(maxSeconds / DeltaTime));
-            StartPace();
             for (int i = 0; i <= max; i++)
             {
                 if (ScreenText.Render().Contains(text)) return true;
                 if (i == max || Finished) break;
-                PacedFrames(1);
+                RunFrames(1);
             }
             return false;
         }

@@ -131,7 +131,11 @@ namespace HeadlessPlayer
         {
             if (!go.activeSelf) return;
             string own = OwnText(go);
-            if (!string.IsNullOrEmpty(own)) parts.Add(own);
+            if (!string.IsNullOrEmpty(own))
+            {
+                parts.Add(own);   // the labels below a text (a rich label's parts) are that text again
+                return;
+            }
             Transform t = go.transform;
             for (int i = 0; i < t.childCount; i++) CollectTexts(t.GetChild(i).gameObject, parts);
         }

@@ -108,6 +108,11 @@ namespace GameServer
             }
         }
 
+        public List<Account> All()
+        {
+            lock (mLock) return new List<Account>(mByName.Values);
+        }
+
         public Account FindById(uint userId)
         {
             lock (mLock)

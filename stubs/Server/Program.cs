@@ -6,7 +6,8 @@
 // Options (or environment): --port N (GAME_SERVER_PORT, default 18080), --data DIR (GAME_DATA_ROOT, default the data
 // folder beside Client.sln), --data-version N (default 10000000 = resource version 1.0.0.0),
 // --force-upgrade / --can-upgrade (GAME_SERVER_UPGRADE=force|can): the list tells the client it must / may upgrade.
-// Later parts (HTTP login, the TCP game server) add their handlers to Routes.
+// Later parts (HTTP login, the TCP game server) add their handlers to Routes: ServerHost.cs (second part: the login
+// routes, the game connection on TCP, console commands, more options).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,9 +52,10 @@ namespace GameServer
                 else if (a == "--data-version" && i + 1 < args.Length) DataVersion = int.Parse(args[++i]);
                 else if (a == "--force-upgrade") ControlCode = CC_AppForceUpgrade;
                 else if (a == "--can-upgrade") ControlCode = CC_AppCanUpgrade;
+                else if (ServerHost.Option(args, ref i)) { }
                 else
                 {
-                    Console.Error.WriteLine("usage: Server [--port N] [--data DIR] [--data-version N] [--force-upgrade|--can-upgrade]");
+                    Console.Error.WriteLine("usage: Server [--port N] [--data DIR] [--data-version N] [--force-upgrade|--can-upgrade] " + ServerHost.Usage);
                     return 2;
                 }
             }
@@ -65,6 +67,7 @@ namespace GameServer
                 return 2;
             }
 
+            ServerHost.Install();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
             listener.Start();

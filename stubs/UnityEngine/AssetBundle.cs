@@ -16,6 +16,11 @@ namespace UnityEngine
             public Func<byte[]> read;
         }
 
+        /// <summary>NOT a Unity API. What a text file of a bundle becomes when loaded without a type (or as Object): the
+        /// project's own text asset type, which its bundles hold (a built bundle keeps the project's serialized objects).
+        /// The project registers it (name without extension, text); unset, text files load as TextAsset.</summary>
+        public static Func<string, string, Object> TextHolder;
+
         readonly List<Entry> m_Entries = new List<Entry>();
         readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         bool m_Unloaded;
@@ -137,10 +142,14 @@ namespace UnityEngine
         Object LoadEntry(Entry e, Type type)
         {
             Object asset;
-            if (!m_Loaded.TryGetValue(e.path, out asset) || asset.m_Destroyed)
+            bool holder = TextHolder != null && (type == null || type == typeof(Object))
+                && AssetFiles.KindOf(Path.GetExtension(e.path)) == typeof(TextAsset);
+            string key = holder ? e.path + "|holder" : e.path;
+            if (!m_Loaded.TryGetValue(key, out asset) || asset.m_Destroyed)
             {
                 asset = AssetFiles.Build(Path.GetFileName(e.path), e.read, type);
-                m_Loaded[e.path] = asset;
+                if (holder) asset = TextHolder(asset.name, ((TextAsset)asset).text);
+                m_Loaded[key] = asset;
             }
             return AssetFiles.Narrow(asset, type);
         }

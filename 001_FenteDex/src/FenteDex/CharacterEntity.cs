@@ -574,6 +574,16 @@ namespace FenteDex
 
         public virtual void SetEntityComponent()
         {
+            // Players ask for their shown object here (PlayerEntity.OnCharacterCreated checks it right after):
+            // it is the spawn's assembled model.
+            if (mInstance.Empty() && mCharacterSpawn != null)
+            {
+                GameObject go = mCharacterSpawn.Generate();
+                if (go != null)
+                {
+                    mInstance.Cast(go, true);
+                }
+            }
             if (mInstance.Empty())
             {
                 return;

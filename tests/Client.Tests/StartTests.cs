@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text.RegularExpressions;
+using GameServer;
+using Xunit;
+
+// The start of the client against the stand-in server, both in this process, as a plain start runs it: the headless
+// player lays out the first scene and runs frames in pace with the clock (the server answers in real time); the client
+// reads a copy of the data folder whose server list URL is the test server's, with an empty persistent folder (the
+// install step copies the data there). Each test is one job of the start.
+public sealed class StartTests : IDisposable
+{
+    const string Login = "PLo_Login/Anchor_Login/Window/";
+    const string Zone = "PZo_Zone/Anchor/Window/sv/ExUIGrid/article/";
+
+    readonly ServerHost mHost;
+    readonly string mData;
+    readonly string mPersistentEnv = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_PATH");
+    readonly string mPrefsEnv = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+    FreshPlayer mPlayer;
+
+    public StartTests()
+    {
+        mHost = ServerHost.Start(Data.Root);
+        mData = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+        foreach (string f in Directory.GetFiles(Data.Root, "*", SearchOption.AllDirectories))
+        {
+            string rel = Path.GetRelativePath(Data.Root, f);
+            if (rel.StartsWith("Persistent")) continue;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(mData, rel)));
+            File.Copy(f, Path.Combine(mData, rel));
+        }
+        string url = Path.Combine(mData, "Resources", "srvlist_url.xml");
+        File.WriteAllText(url, Regex.Replace(File.ReadAllText(url), @"127\.0\.0\.1:\d+", mHost.LoginAddress));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", Path.Combine(mData, "Device"));
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(mData, "Device", "PlayerPrefs.txt"));
+    }
+
+    public void Dispose()
+    {
+        if (mPlayer != null) mPlayer.Dispose();
+        mHost.Dispose();
+        GameServer.Program.ControlCode = GameServer.Program.CC_None;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", mPersistentEnv);
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", mPrefsEnv);
+        try { Directory.Delete(mData, true); } catch (IOException) { }
+    }
+
+    void Until(string text, float seconds = 10f)
+    {
+        Assert.True(mPlayer.Until(text, seconds), "\"" + text + "\" not on screen\n" + mPlayer.Report());
+    }
+
+    void Do(string command)
+    {
+        Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
+    }
+
+    [Fact]
+    public void A1_StartUpdatesFromTheServerListAndShowsLoginWithVersions()
+    {
+        mPlayer = new FreshPlayer(mData);
+        Until("Resource: V1.0.0.0", 15f);
+        string screen = mPlayer.Screen;
+        Assert.Contains("PLo_Login/Anchor_Top/Window/l1 \"Client: V1.0.0\"", screen);
+        Assert.Contains(Login + "choose/b1 \"Server One (change)\"", screen);   // the list's recommended shard
+        Assert.DoesNotContain("[native box]", screen);
+        Assert.True(File.Exists(Path.Combine(mData, "Device", "DataIOS", "FileList.t3lk")), "the install step copied the data");
+    }
+
+    [Fact]
+    public void A1_ServerSayingTheClientMustUpgradeBringsTheUpgradePrompt()
+    {
+        GameServer.Program.ControlCode = GameServer.Program.CC_AppForceUpgrade;
+        mPlayer = new FreshPlayer(mData);
+        Until("-> UpdateCon:ForceUpdateClient:", 15f);
+        Do("frames 15");
+        Assert.DoesNotContain("PLo_Login", mPlayer.Screen);
+    }
+
+    [Fact]
+    public void A2_ServerListWindowListsTheShardsAndTheChosenOneShowsOnLogin()
+    {
+        mPlayer = new FreshPlayer(mData);
+        Until("Resource: V1.0.0.0", 15f);
+        Do("click " + Login + "choose/b1");
+        Until(Login + "fwq/b4");
+        Do("click " + Login + "fwq/b4");
+        Until("[window] PZo_Zone");
+        string screen = mPlayer.Screen;
+        Assert.Contains(Zone + "it0 \"Server One\"", screen);
+        Assert.Contains(Zone + "it1 \"Server Two\"", screen);
+        Assert.Contains(Zone + "it2 \"Server Three\"", screen);
+        Do("click " + Zone + "it2");
+        Until(Login + "choose/b1 \"Server Three (change)\"");
+        Assert.DoesNotContain("PZo_Zone", mPlayer.Screen);
+    }
+}
+
+/// <summary>A start of the client as in a process of its own: the engine stand-in, the client, the native layer and the
+/// player are loaded afresh (their statics hold the game's state), then the first scene is laid out and the first frame
+/// runs. Driven through the player's commands (PlayerSession.Execute / RunUntil); the engine log is kept for reports.</summary>
+sealed class FreshPlayer : IDisposable
+{
+    sealed class Context : AssemblyLoadContext
+    {
+        static readonly string[] Own = { "Client", "Stubs", "Player", "Native", "LitJSON" };
+
+        public Context() : base("client start") { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            if (Array.IndexOf(Own, name.Name) < 0) return null;
+            return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    readonly Context mContext = new Context();
+    readonly Assembly mPlayer;
+    readonly object mSession;
+    readonly StringWriter mOut = new StringWriter();
+    readonly StringWriter mLog = new StringWriter();
+    readonly TextWriter mStderr = Console.Error;
+
+    public FreshPlayer(string dataRoot)
+    {
+        Console.SetError(mLog);
+        mPlayer = mContext.LoadFromAssemblyName(new AssemblyName("Player"));
+        Assembly client = mContext.LoadFromAssemblyName(new AssemblyName("Client"));
+        Type engine = mContext.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.HeadlessEngine", true);
+        engine.GetProperty("DataRoot").SetValue(null, dataRoot);
+        mContext.LoadFromAssemblyName(new AssemblyName("Native")).GetType("HeadlessNative.NativeLayer", true)
+            .GetMethod("Install").Invoke(null, new object[] { client });
+        mPlayer.GetType("HeadlessPlayer.HeadlessScene", true).GetMethod("Build").Invoke(null, null);
+        mSession = Activator.CreateInstance(mPlayer.GetType("HeadlessPlayer.PlayerSession", true), (TextWriter)mOut);
+        Call("RunFrames", 1);
+    }
+
+    object Call(string method, params object[] args)
+    {
+        try { return mSession.GetType().GetMethod(method).Invoke(mSession, args); }
+        catch (TargetInvocationException e) { throw e.InnerException; }
+    }
+
+    int Failures { get { return (int)mSession.GetType().GetField("Failures").GetValue(mSession); } }
+
+    /// <summary>Runs frames until the screen shows text (at most seconds).</summary>
+    public bool Until(string text, float seconds) { return (bool)Call("RunUntil", text, seconds); }
+
+    /// <summary>Carries out a player command; false when it failed.</summary>
+    public bool Do(string command)
+    {
+        int failures = Failures;
+        Call("Execute", command);
+        return Failures == failures;
+    }
+
+    /// <summary>The screen as text (ScreenText).</summary>
+    public string Screen { get { return (string)mPlayer.GetType("HeadlessPlayer.ScreenText", true).GetMethod("Render").Invoke(null, null); } }
+
+    public string Report() { return "screen:\n" + Screen + "\nplayer:\n" + mOut + "\nlog:\n" + mLog; }
+
+    public void Dispose()
+    {
+        Call("Execute", "quit");
+        Console.SetError(mStderr);
+    }
+}

@@ -131,6 +131,26 @@ namespace GameServer
             }
         }
 
+        /// <summary>A level 1 character at the start place; visualB holds the role (byte 0), visualC race, sex, ... (bytes 0,
+        /// 1, ...: VisualPropertyInfo.UnionVPC).</summary>
+        public static Character NewCharacter(string name, ulong visualB, ulong visualC)
+        {
+            int sx = 0, sy = 0, sz = 0;
+            GameClient.ClientPosToServerPos(StartX, StartY, StartZ, ref sx, ref sy, ref sz, StartMap);
+            return new Character
+            {
+                Name = name,
+                SheetId = SheetOfRace((uint)(visualC & 0xff)),
+                Level = 1,
+                VisualB = visualB,
+                VisualC = visualC,
+                MapId = StartMap,
+                X = sx,
+                Y = sy,
+                Z = sz,
+            };
+        }
+
         public static uint SheetOfRace(uint race)
         {
             uint id;
@@ -575,20 +595,7 @@ namespace GameServer
                     return;
                 }
 
-                int sx = 0, sy = 0, sz = 0;
-                GameClient.ClientPosToServerPos(StartX, StartY, StartZ, ref sx, ref sy, ref sz, StartMap);
-                Character c = new Character
-                {
-                    Name = name,
-                    SheetId = SheetOfRace(summary.VisualPropC.Race),
-                    Level = 1,
-                    VisualB = summary.VisualPropB.VProperty64,
-                    VisualC = summary.VisualPropC.VProperty64,
-                    MapId = StartMap,
-                    X = sx,
-                    Y = sy,
-                    Z = sz,
-                };
+                Character c = NewCharacter(name, summary.VisualPropB.VProperty64, summary.VisualPropC.VProperty64);
                 Accounts.Shared.AddCharacter(Account, c);
                 Log("#" + Id + " CREATE_CHAR " + name + " (race " + summary.VisualPropC.Race + ", role " + summary.VisualPropB.Role + ") -> slot " + c.Slot);
                 SendCharacters();

@@ -110,10 +110,10 @@ namespace ZenraLix
                     _AsynConnect = _Socket.BeginConnect(hostname, port, new AsyncCallback(ConnectCallback), _Socket);
                     bool success = _AsynConnect.AsyncWaitHandle.WaitOne(DEFAULT_TIMEOUT, false);
 
-                    _AsynConnect.AsyncWaitHandle.Close();
-
                     System.Net.Sockets.Socket s = (System.Net.Sockets.Socket)(_AsynConnect.AsyncState);
                     s.EndConnect(_AsynConnect);
+
+                    _AsynConnect.AsyncWaitHandle.Close();
 
                     _AsynConnect = null;
                     s.Blocking = false;

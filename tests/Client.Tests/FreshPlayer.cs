@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+
+/// <summary>A start of the client as in a process of its own: the engine stand-in, the client, the native layer and the
+/// player are loaded afresh (their statics hold the game's state), then the first scene is laid out and the first frame
+/// runs. Driven through the player's commands (PlayerSession.Execute / RunUntil); the engine log is kept for reports.</summary>
+sealed class FreshPlayer : IDisposable
+{
+    sealed class Context : AssemblyLoadContext
+    {
+        static readonly string[] Own = { "Client", "Stubs", "Player", "Native", "LitJSON" };
+
+        public Context() : base("client start") { }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            if (Array.IndexOf(Own, name.Name) < 0) return null;
+            return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    readonly Context mContext = new Context();
+    readonly Assembly mPlayer;
+    readonly object mSession;
+    readonly StringWriter mOut = new StringWriter();
+    readonly StringWriter mLog = new StringWriter();
+    readonly TextWriter mStderr = Console.Error;
+
+    public FreshPlayer(string dataRoot)
+    {
+        Console.SetError(mLog);
+        mPlayer = mContext.LoadFromAssemblyName(new AssemblyName("Player"));
+        Assembly client = mContext.LoadFromAssemblyName(new AssemblyName("Client"));
+        Type engine = mContext.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.HeadlessEngine", true);
+        engine.GetProperty("DataRoot").SetValue(null, dataRoot);
+        mContext.LoadFromAssemblyName(new AssemblyName("Native")).GetType("HeadlessNative.NativeLayer", true)
+            .GetMethod("Install").Invoke(null, new object[] { client });
+        mPlayer.GetType("HeadlessPlayer.HeadlessScene", true).GetMethod("Build").Invoke(null, null);
+        mSession = Activator.CreateInstance(mPlayer.GetType("HeadlessPlayer.PlayerSession", true), (TextWriter)mOut);
+        Call("RunFrames", 1);
+    }
+
+    object Call(string method, params object[] args)
+    {
+        try { return mSession.GetType().GetMethod(method).Invoke(mSession, args); }
+        catch (TargetInvocationException e) { throw e.InnerException; }
+    }
+
+    int Failures { get { return (int)mSession.GetType().GetField("Failures").GetValue(mSession); } }
+
+    /// <summary>Runs frames until the screen shows text (at most seconds).</summary>
+    public bool Until(string text, float seconds) { return (bool)Call("RunUntil", text, seconds); }
+
+    /// <summary>Carries out a player command; false when it failed.</summary>
+    public bool Do(string command)
+    {
+        int failures = Failures;
+        Call("Execute", command);
+        return Failures == failures;
+    }
+
+    /// <summary>The screen as text (ScreenText).</summary>
+    public string Screen { get { return (string)mPlayer.GetType("HeadlessPlayer.ScreenText", true).GetMethod("Render").Invoke(null, null); } }
+
+    public string Report() { return "screen:\n" + Screen + "\nplayer:\n" + mOut + "\nlog:\n" + mLog; }
+
+    public void Dispose()
+    {
+        Call("Execute", "quit");
+        Console.SetError(mStderr);
+    }
+}

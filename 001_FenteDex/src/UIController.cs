@@ -33,7 +33,7 @@ public class UIController : Singleton<UIController>
 
         DBRoot root = RSingleton<DBRoot>.GetInstance();
         int userBranch = root.GetServerDBBranch("USER");
-        mLeaf = root.FindLeaf(userBranch, WindowLeafName);
+        mLeaf = root.GetLeaf(userBranch, WindowLeafName);
         if (!DBRoot.CheckLeafNode(mLeaf))
         {
             return;

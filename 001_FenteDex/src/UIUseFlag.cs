@@ -31,7 +31,7 @@ public class UIUseFlag : Singleton<UIUseFlag>
 
         DBRoot root = RSingleton<DBRoot>.GetInstance();
         int userBranch = root.GetServerDBBranch("USER");
-        mLeaf = root.FindLeaf(userBranch, UseLeafName);
+        mLeaf = root.GetLeaf(userBranch, UseLeafName);
         mIsLoad = DBRoot.CheckLeafNode(mLeaf);
     }
 

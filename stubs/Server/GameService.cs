@@ -669,6 +669,8 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:MAX_EXP", 100),
                     new KeyValuePair<string, long>("USER:ENERGY", 100),
                     new KeyValuePair<string, long>("USER:MAX_ENERGY", 100),
+                    // Every window of the HUD open to the player (one bit a window).
+                    new KeyValuePair<string, long>("USER:WINDOW_OPEN", -1),
                 };
                 Database.WriteDelta(db, ServerTick, values);
 

@@ -275,6 +275,22 @@ public sealed class ClientPathTests : IDisposable
     }
 
     [Fact]
+    public void A8_ReturnToLoginFromTheHelpHubLogsInAgain()
+    {
+        NewAccount("tester", "secret1");
+        LogIn("tester", "secret1");
+        CreateCharacter("Aria");
+        EnterWorld();
+        Do("click MainWindow/PMe_menu/Anchor1/Window/it9/b1");
+        Until("[window] PH2_HelpPanel");
+        Do("wait 0.5");
+        Do("click PH2_HelpPanel/Anchor/Window/b_help/b8");
+        Until("[window] PCP_CharSelect", 30f);
+        Assert.DoesNotContain("[window] MainWindow", mPlayer.Screen);
+        Assert.Equal(1, GameService.ConnectionsOf("tester"));
+    }
+
+    [Fact]
     public void A9_QuitLeavesTheGameAndForgetsAnUnsavedPassword()
     {
         NewAccount("tester", "secret1");

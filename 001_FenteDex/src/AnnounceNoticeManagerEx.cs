@@ -1,14 +1,37 @@
 /*
  * GM announcements shown across the top of the screen. PushNotice queues a text and shows the PGI_GMInformation window, which takes the texts out one by one.
+ * The queue itself is NoticeQueueManager, shared with PlayerMsgNoticeManager.
  */
 using System.Collections.Generic;
 using FenteDex;
 
-public class AnnounceNoticeManagerEx : Singleton<AnnounceNoticeManagerEx>
+public class AnnounceNoticeManagerEx : NoticeQueueManager<AnnounceNoticeManagerEx>
 {
     public const string WindowName = "PGI_GMInformation";
 
+    public AnnounceNoticeManagerEx()
+        : base(WindowName)
+    {
+    }
+}
+
+/// <summary>
+/// A queue of notice texts for one window: PushNotice queues a text and shows the window, which takes the texts out one by one.
+/// </summary>
+public class NoticeQueueManager<T> : Singleton<T> where T : class, new()
+{
+    private readonly string mWindowName;
     private Queue<string> mNotices = new Queue<string>();
+
+    protected NoticeQueueManager(string windowName)
+    {
+        mWindowName = windowName;
+    }
+
+    public string GetWindowName()
+    {
+        return mWindowName;
+    }
 
     public void PushNotice(string text)
     {
@@ -18,7 +41,7 @@ public class AnnounceNoticeManagerEx : Singleton<AnnounceNoticeManagerEx>
         }
 
         mNotices.Enqueue(text);
-        GameUIManager.instance.ShowWindow(WindowName, true);
+        GameUIManager.instance.ShowWindow(mWindowName, true);
     }
 
     /// <summary>

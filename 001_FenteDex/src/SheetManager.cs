@@ -379,6 +379,12 @@ public class SheetManager : MonoBehaviour
             case SheetTypeToInt.ATTACK_LIST:// "attack_list":
                 s = new AttackListSheet();
                 break;
+            case SheetTypeToInt.ATTACK_ID:// "attack_id":
+                s = new CAttackIDSheet();
+                break;
+            case SheetTypeToInt.ATTACK:// "attack":
+                s = new CAttackSheet();
+                break;
 
             case SheetTypeToInt.ANIMATION:// "animation":
                 s = new CAnimationSheet();

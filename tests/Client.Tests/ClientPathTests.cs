@@ -17,28 +17,15 @@ public sealed class ClientPathTests : IDisposable
     const string Erase = "\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b";
 
     readonly ServerHost mHost;
-    readonly string mData;
-    readonly string mPersistentEnv = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_PATH");
-    readonly string mPrefsEnv = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+    readonly FreshPlayer.DataCopy mData;
     readonly FreshPlayer mPlayer;
 
     public ClientPathTests()
     {
         Accounts.Shared.Clear();
         mHost = ServerHost.Start(Data.Root);
-        mData = Path.Combine(Path.GetTempPath(), "clientpath-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(Data.Root, "*", SearchOption.AllDirectories))
-        {
-            string rel = Path.GetRelativePath(Data.Root, f);
-            if (rel.StartsWith("Persistent")) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(mData, rel)));
-            File.Copy(f, Path.Combine(mData, rel));
-        }
-        string url = Path.Combine(mData, "Resources", "srvlist_url.xml");
-        File.WriteAllText(url, Regex.Replace(File.ReadAllText(url), @"127\.0\.0\.1:\d+", mHost.LoginAddress));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", Path.Combine(mData, "Device"));
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(mData, "Device", "PlayerPrefs.txt"));
-        mPlayer = new FreshPlayer(mData);
+        mData = new FreshPlayer.DataCopy("clientpath-", mHost.LoginAddress);
+        mPlayer = new FreshPlayer(mData.Root);
         Until("PLo_Login", 30f);
         Do("wait 1");
     }
@@ -47,9 +34,7 @@ public sealed class ClientPathTests : IDisposable
     {
         mPlayer.Dispose();
         mHost.Dispose();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", mPersistentEnv);
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", mPrefsEnv);
-        try { Directory.Delete(mData, true); } catch (IOException) { }
+        mData.Dispose();
     }
 
     void Until(string text, float seconds = 10f)
@@ -110,7 +95,7 @@ public sealed class ClientPathTests : IDisposable
         Do("click " + Prompt + "b1");
     }
 
-    string Prefs { get { return File.ReadAllText(Path.Combine(mData, "Device", "PlayerPrefs.txt")); } }
+    string Prefs { get { return File.ReadAllText(Path.Combine(mData.Root, "Device", "PlayerPrefs.txt")); } }
 
     [Fact]
     public void A3_LogInWithAccountAndPasswordReachesCharacterCreation()

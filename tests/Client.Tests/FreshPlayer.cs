@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 
 /// <summary>A start of the client as in a process of its own: the engine stand-in, the client, the native layer and the
 /// player are loaded afresh (their statics hold the game's state), then the first scene is laid out and the first frame
@@ -18,6 +19,39 @@ sealed class FreshPlayer : IDisposable
         {
             if (Array.IndexOf(Own, name.Name) < 0) return null;
             return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    /// <summary>A copy of the data folder in a temp folder (Root) whose server list URL is the test server's (its login
+    /// address), with an empty persistent folder (Root/Device) given to the engine through the environment. Dispose puts
+    /// the environment back and deletes the copy.</summary>
+    public sealed class DataCopy : IDisposable
+    {
+        readonly string mPersistentEnv = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_PATH");
+        readonly string mPrefsEnv = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+        public readonly string Root;
+
+        public DataCopy(string prefix, string loginAddress)
+        {
+            Root = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N"));
+            foreach (string f in Directory.GetFiles(Data.Root, "*", SearchOption.AllDirectories))
+            {
+                string rel = Path.GetRelativePath(Data.Root, f);
+                if (rel.StartsWith("Persistent")) continue;
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Root, rel)));
+                File.Copy(f, Path.Combine(Root, rel));
+            }
+            string url = Path.Combine(Root, "Resources", "srvlist_url.xml");
+            File.WriteAllText(url, Regex.Replace(File.ReadAllText(url), @"127\.0\.0\.1:\d+", loginAddress));
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", Path.Combine(Root, "Device"));
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Root, "Device", "PlayerPrefs.txt"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", mPersistentEnv);
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", mPrefsEnv);
+            try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
-using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -16,26 +15,13 @@ public sealed class StartTests : IDisposable
     const string Zone = "PZo_Zone/Anchor/Window/sv/ExUIGrid/article/";
 
     readonly ServerHost mHost;
-    readonly string mData;
-    readonly string mPersistentEnv = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_PATH");
-    readonly string mPrefsEnv = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+    readonly FreshPlayer.DataCopy mData;
     FreshPlayer mPlayer;
 
     public StartTests()
     {
         mHost = ServerHost.Start(Data.Root);
-        mData = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(Data.Root, "*", SearchOption.AllDirectories))
-        {
-            string rel = Path.GetRelativePath(Data.Root, f);
-            if (rel.StartsWith("Persistent")) continue;
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(mData, rel)));
-            File.Copy(f, Path.Combine(mData, rel));
-        }
-        string url = Path.Combine(mData, "Resources", "srvlist_url.xml");
-        File.WriteAllText(url, Regex.Replace(File.ReadAllText(url), @"127\.0\.0\.1:\d+", mHost.LoginAddress));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", Path.Combine(mData, "Device"));
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(mData, "Device", "PlayerPrefs.txt"));
+        mData = new FreshPlayer.DataCopy("start-", mHost.LoginAddress);
     }
 
     public void Dispose()
@@ -43,9 +29,7 @@ public sealed class StartTests : IDisposable
         if (mPlayer != null) mPlayer.Dispose();
         mHost.Dispose();
         GameServer.Program.ControlCode = GameServer.Program.CC_None;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", mPersistentEnv);
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", mPrefsEnv);
-        try { Directory.Delete(mData, true); } catch (IOException) { }
+        mData.Dispose();
     }
 
     void Until(string text, float seconds = 10f)
@@ -61,20 +45,20 @@ public sealed class StartTests : IDisposable
     [Fact]
     public void A1_StartUpdatesFromTheServerListAndShowsLoginWithVersions()
     {
-        mPlayer = new FreshPlayer(mData);
+        mPlayer = new FreshPlayer(mData.Root);
         Until("Resource: V1.0.0.0", 15f);
         string screen = mPlayer.Screen;
         Assert.Contains("PLo_Login/Anchor_Top/Window/l1 \"Client: V1.0.0\"", screen);
         Assert.Contains(Login + "choose/b1 \"Server One (change)\"", screen);   // the list's recommended shard
         Assert.DoesNotContain("[native box]", screen);
-        Assert.True(File.Exists(Path.Combine(mData, "Device", "DataIOS", "FileList.t3lk")), "the install step copied the data");
+        Assert.True(File.Exists(Path.Combine(mData.Root, "Device", "DataIOS", "FileList.t3lk")), "the install step copied the data");
     }
 
     [Fact]
     public void A1_ServerSayingTheClientMustUpgradeBringsTheUpgradePrompt()
     {
         GameServer.Program.ControlCode = GameServer.Program.CC_AppForceUpgrade;
-        mPlayer = new FreshPlayer(mData);
+        mPlayer = new FreshPlayer(mData.Root);
         Until("-> UpdateCon:ForceUpdateClient:", 15f);
         Do("frames 15");
         Assert.DoesNotContain("PLo_Login", mPlayer.Screen);
@@ -83,7 +67,7 @@ public sealed class StartTests : IDisposable
     [Fact]
     public void A2_ServerListWindowListsTheShardsAndTheChosenOneShowsOnLogin()
     {
-        mPlayer = new FreshPlayer(mData);
+        mPlayer = new FreshPlayer(mData.Root);
         Until("Resource: V1.0.0.0", 15f);
         Do("click " + Login + "choose/b1");
         Until(Login + "fwq/b4");

@@ -51,41 +51,44 @@ namespace FenteDex
             go.transform.parent = getmRoot().transform;
         }
 
+        private static T Find<T>(Dictionary<string, T> cache, string name)
+        {
+            T result;
+            cache.TryGetValue(name, out result);
+            return result;
+        }
+
+        // A live cached object stays; the new one is kept only in its place.
+        private static T Keep<T>(Dictionary<string, T> cache, string name, T value) where T : Object
+        {
+            T old;
+            if (cache.TryGetValue(name, out old) && old != null)
+            {
+                return old;
+            }
+            cache[name] = value;
+            return value;
+        }
+
         #region player
         public Object GetPlayerMesh(string name)
         {
-            Object result;
-            mPlayerMeshes.TryGetValue(name, out result);
-            return result;
+            return Find(mPlayerMeshes, name);
         }
 
         public Object AddPlayerMesh(string name, Object mesh)
         {
-            Object old;
-            if (mPlayerMeshes.TryGetValue(name, out old) && old != null)
-            {
-                return old;
-            }
-            mPlayerMeshes[name] = mesh;
-            return mesh;
+            return Keep(mPlayerMeshes, name, mesh);
         }
 
         public Material GetPlayerMaterial(string name)
         {
-            Material result;
-            mPlayerMaterials.TryGetValue(name, out result);
-            return result;
+            return Find(mPlayerMaterials, name);
         }
 
         public Material AddPlayerMaterial(string name, Material material)
         {
-            Material old;
-            if (mPlayerMaterials.TryGetValue(name, out old) && old != null)
-            {
-                return old;
-            }
-            mPlayerMaterials[name] = material;
-            return material;
+            return Keep(mPlayerMaterials, name, material);
         }
 
         /// <summary>
@@ -98,16 +101,12 @@ namespace FenteDex
 
         public GameObject GetPlayerBone(string name)
         {
-            GameObject result;
-            mPlayerBones.TryGetValue(name, out result);
-            return result;
+            return Find(mPlayerBones, name);
         }
 
         public PackDataHolder GetPlayerAnimSpawnData(string name)
         {
-            PackDataHolder result;
-            mPlayerAnims.TryGetValue(name, out result);
-            return result;
+            return Find(mPlayerAnims, name);
         }
 
         public void AddPlayerAnimSpawnData(string name, PackDataHolder holder)
@@ -148,9 +147,7 @@ namespace FenteDex
 
         public Object GetNPCMesh(string name)
         {
-            Object result;
-            mNpcMeshes.TryGetValue(name, out result);
-            return result;
+            return Find(mNpcMeshes, name);
         }
 
         public void AddNPCMesh(string name, Object mesh)
@@ -160,20 +157,12 @@ namespace FenteDex
 
         public GameObject GetNPCBone(string name)
         {
-            GameObject result;
-            mNpcBones.TryGetValue(name, out result);
-            return result;
+            return Find(mNpcBones, name);
         }
 
         public GameObject AddNPCBone(string name, GameObject bone)
         {
-            GameObject old;
-            if (mNpcBones.TryGetValue(name, out old) && old != null)
-            {
-                return old;
-            }
-            mNpcBones[name] = bone;
-            return bone;
+            return Keep(mNpcBones, name, bone);
         }
 
         public void AddSpawnGoDataToRoot(GameObject go)
@@ -230,38 +219,22 @@ namespace FenteDex
         #region objects
         public Object GetObjMesh(string name)
         {
-            Object result;
-            mObjMeshes.TryGetValue(name, out result);
-            return result;
+            return Find(mObjMeshes, name);
         }
 
         public Object AddObjMesh(string name, Object mesh)
         {
-            Object old;
-            if (mObjMeshes.TryGetValue(name, out old) && old != null)
-            {
-                return old;
-            }
-            mObjMeshes[name] = mesh;
-            return mesh;
+            return Keep(mObjMeshes, name, mesh);
         }
 
         public Material GetObjMaterial(string name)
         {
-            Material result;
-            mObjMaterials.TryGetValue(name, out result);
-            return result;
+            return Find(mObjMaterials, name);
         }
 
         public Material AddObjMaterial(string name, Material material)
         {
-            Material old;
-            if (mObjMaterials.TryGetValue(name, out old) && old != null)
-            {
-                return old;
-            }
-            mObjMaterials[name] = material;
-            return material;
+            return Keep(mObjMaterials, name, material);
         }
         #endregion
 

@@ -42,7 +42,17 @@ namespace DataGen
                 if (type == LogType.Error || type == LogType.Exception) Fail("client: " + msg);
             });
 
-            foreach (string f in Sorted(Directory.GetFiles(Path.Combine(s_Data, "src", "sheets"), "*.json"))) Sheets(f);
+            // Several sources may add records to one sheet file (sitem_sitem.json, sitem_sitem.items.json...).
+            Dictionary<string, List<string>> sheetFiles = new Dictionary<string, List<string>>();
+            List<string> sheetOrder = new List<string>();
+            foreach (string f in Sorted(Directory.GetFiles(Path.Combine(s_Data, "src", "sheets"), "*.json")))
+            {
+                JsonElement head = JsonDocument.Parse(File.ReadAllText(f)).RootElement;
+                string key = head.GetProperty("bundle").GetString() + "/" + head.GetProperty("file").GetString();
+                if (!sheetFiles.ContainsKey(key)) { sheetFiles[key] = new List<string>(); sheetOrder.Add(key); }
+                sheetFiles[key].Add(f);
+            }
+            foreach (string key in sheetOrder) Sheets(sheetFiles[key]);
             StringCache(Path.Combine(s_Data, "src", "StringCache.json"));
             VisualSlot(Path.Combine(s_Data, "src", "visual_slot.json"));
             Database(Path.Combine(s_Data, "src", "database.json"));
@@ -102,8 +112,9 @@ namespace DataGen
 
         // ---- sheets ----------------------------------------------------------------------------------------------
 
-        static void Sheets(string source)
+        static void Sheets(List<string> sources)
         {
+            string source = sources[0];
             JsonElement root = JsonDocument.Parse(File.ReadAllText(source)).RootElement;
             string bundle = root.GetProperty("bundle").GetString();
             string file = root.GetProperty("file").GetString();
@@ -111,7 +122,10 @@ namespace DataGen
 
             MemStream ms = new MemStream(true);
             List<int> ends = new List<int>();
-            foreach (JsonElement rec in root.GetProperty("records").EnumerateArray())
+            List<JsonElement> records = new List<JsonElement>();
+            foreach (string f in sources)
+                foreach (JsonElement rec in JsonDocument.Parse(File.ReadAllText(f)).RootElement.GetProperty("records").EnumerateArray()) records.Add(rec);
+            foreach (JsonElement rec in records)
             {
                 MemStream body = new MemStream(true);
                 uint id = rec.GetProperty("id").GetUInt32();

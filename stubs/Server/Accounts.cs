@@ -11,7 +11,7 @@ using System.Text.Json;
 
 namespace GameServer
 {
-    public class Character
+    public partial class Character
     {
         public uint RoleId { get; set; }
         public byte Slot { get; set; }
@@ -30,7 +30,7 @@ namespace GameServer
         public float Heading { get; set; }
     }
 
-    public class Account
+    public partial class Account
     {
         public string Name { get; set; } = "";
         public string PasswordHash { get; set; } = "";

@@ -24,7 +24,7 @@ using ZenraLix;
 
 namespace GameServer
 {
-    public static class GameService
+    public static partial class GameService
     {
         public static int Port = 18081;
         /// <summary>Where a new character starts: map id and client position (metres; GameClient.ClientPosToServerPos).</summary>
@@ -218,7 +218,36 @@ namespace GameServer
             Messages.SetDelegate("CONNECTION:DELETE_CHAR", (ref BitMemStream m) => sCurrent.OnDeleteChar(ref m));
             Messages.SetDelegate("CONNECTION:SELECT_CHAR", (ref BitMemStream m) => sCurrent.OnSelectChar(ref m));
             Messages.SetDelegate("CONNECTION:READY", (ref BitMemStream m) => sCurrent.OnClientReady());
+            // Each domain's file (World.cs, Combat.cs, ...) registers its own handlers.
+            RegisterSystem(dataRoot);
+            RegisterWorld(dataRoot);
+            RegisterCombat(dataRoot);
+            RegisterQuests(dataRoot);
+            RegisterItems(dataRoot);
+            RegisterPolish(dataRoot);
+            RegisterShops(dataRoot);
+            RegisterAwards(dataRoot);
+            RegisterSocial(dataRoot);
+            RegisterTeams(dataRoot);
+            RegisterDungeons(dataRoot);
+            RegisterCompanions(dataRoot);
         }
+
+        static partial void RegisterSystem(string dataRoot);
+        static partial void RegisterWorld(string dataRoot);
+        static partial void RegisterCombat(string dataRoot);
+        static partial void RegisterQuests(string dataRoot);
+        static partial void RegisterItems(string dataRoot);
+        static partial void RegisterPolish(string dataRoot);
+        static partial void RegisterShops(string dataRoot);
+        static partial void RegisterAwards(string dataRoot);
+        static partial void RegisterSocial(string dataRoot);
+        static partial void RegisterTeams(string dataRoot);
+        static partial void RegisterDungeons(string dataRoot);
+        static partial void RegisterCompanions(string dataRoot);
+
+        /// <summary>The session whose message is being handled (null outside a handler).</summary>
+        internal static Session Current { get { return sCurrent; } }
 
         internal static void Dispatch(Session s, BitMemStream message)
         {
@@ -249,7 +278,7 @@ namespace GameServer
 
         // ---- one connection ---------------------------------------------------------------------------------------
 
-        internal class Session
+        internal partial class Session
         {
             static int sNextId = 1;
 
@@ -294,7 +323,24 @@ namespace GameServer
                 try { mClient.Close(); } catch (Exception) { }
                 GameService.Remove(this);
                 Log("#" + Id + " closed (" + why + ")" + (Account != null ? " account " + Account.Name : ""));
+                lock (sLock)
+                {
+                    LeftWorld();
+                    LeftSocial();
+                    LeftTeams();
+                }
             }
+
+            // After the connection closed: each domain lets go of what it held for this session.
+            partial void LeftWorld();
+            partial void LeftSocial();
+            partial void LeftTeams();
+
+            // The client's other actions (ActionFactory codes), handed to the domain that answers them.
+            partial void OnPositionAction(ActionPosition position);
+            partial void OnTargetSlot(uint bits);
+            partial void OnTargetPos(byte slot, int x, int y);
+            partial void OnPickItemAction(byte slot);
 
             void ReadLoop()
             {
@@ -391,11 +437,13 @@ namespace GameServer
                             break;
                         case ZenraLix.Action.ACTION_POSITION_CODE:
                             mPosition.Unpack(ref msgin);
+                            OnPositionAction(mPosition);
                             break;
                         case ZenraLix.Action.ACTION_TARGET_SLOT_CODE:
                         {
                             uint bits = 0;
                             msgin.Serial(ref bits, 10);
+                            OnTargetSlot(bits);
                             break;
                         }
                         case ZenraLix.Action.ACTION_TARGET_POS:
@@ -405,12 +453,14 @@ namespace GameServer
                             msgin.Serial(ref slot);
                             msgin.Serial(ref x);
                             msgin.Serial(ref y);
+                            OnTargetPos(slot, x, y);
                             break;
                         }
                         case ZenraLix.Action.ACTION_PICK_ITEM:
                         {
                             byte slot = 0;
                             msgin.Serial(ref slot);
+                            OnPickItemAction(slot);
                             break;
                         }
                         default:
@@ -672,6 +722,19 @@ namespace GameServer
                     // Every window of the HUD open to the player (one bit a window).
                     new KeyValuePair<string, long>("USER:WINDOW_OPEN", -1),
                 };
+                // Each domain adds the leaves it keeps (bags, quests, money...).
+                EnterSystem(values);
+                EnterWorld(values);
+                EnterCombat(values);
+                EnterQuests(values);
+                EnterItems(values);
+                EnterPolish(values);
+                EnterShops(values);
+                EnterAwards(values);
+                EnterSocial(values);
+                EnterTeams(values);
+                EnterDungeons(values);
+                EnterCompanions(values);
                 Database.WriteDelta(db, ServerTick, values);
 
                 Character c = Playing;
@@ -687,7 +750,41 @@ namespace GameServer
                     };
                     EntityProperties.Write(outmsg, 0, association, new int[] { c.X, c.Y, c.Z }, props);
                 });
+                Entered();
             }
+
+            partial void EnterSystem(List<KeyValuePair<string, long>> values);
+            partial void EnterWorld(List<KeyValuePair<string, long>> values);
+            partial void EnterCombat(List<KeyValuePair<string, long>> values);
+            partial void EnterQuests(List<KeyValuePair<string, long>> values);
+            partial void EnterItems(List<KeyValuePair<string, long>> values);
+            partial void EnterPolish(List<KeyValuePair<string, long>> values);
+            partial void EnterShops(List<KeyValuePair<string, long>> values);
+            partial void EnterAwards(List<KeyValuePair<string, long>> values);
+            partial void EnterSocial(List<KeyValuePair<string, long>> values);
+            partial void EnterTeams(List<KeyValuePair<string, long>> values);
+            partial void EnterDungeons(List<KeyValuePair<string, long>> values);
+            partial void EnterCompanions(List<KeyValuePair<string, long>> values);
+
+            /// <summary>After the player database and entity went out: each domain may push more (entities, mail...).</summary>
+            void Entered()
+            {
+                EnteredWorld();
+                EnteredQuests();
+                EnteredItems();
+                EnteredShops();
+                EnteredSocial();
+                EnteredTeams();
+                EnteredCompanions();
+            }
+
+            partial void EnteredWorld();
+            partial void EnteredQuests();
+            partial void EnteredItems();
+            partial void EnteredShops();
+            partial void EnteredSocial();
+            partial void EnteredTeams();
+            partial void EnteredCompanions();
         }
     }
 }

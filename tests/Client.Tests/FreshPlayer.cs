@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 /// <summary>A start of the client as in a process of its own: the engine stand-in, the client, the native layer and the
 /// player are loaded afresh (their statics hold the game's state), then the first scene is laid out and the first frame
 /// runs. Driven through the player's commands (PlayerSession.Execute / RunUntil); the engine log is kept for reports.</summary>
-sealed class FreshPlayer : IDisposable
+public sealed class FreshPlayer : IDisposable
 {
     sealed class Context : AssemblyLoadContext
     {

@@ -9,7 +9,8 @@ namespace FenteDex
 {
     /// <summary>
     /// 聊天管理: turns received chat (STRING:CHAT, STRING:CHAT2, dynamic strings, notices) into HUD
-    /// lines (GEShowChannelChanged), sends the player's chat with the invalid words masked, and
+    /// lines (GEShowChannelChanged) and keeps each channel's lines for the chat window (PC2_Chat), sends the
+    /// player's chat with the invalid words masked (a line sent on the system channel is a GM command), and
     /// fetches server dynamic strings for the quest panels (GetStr / RemoveStr, served in Update).
     /// </summary>
     public class ChatManager : Singleton<ChatManager>
@@ -21,6 +22,10 @@ namespace FenteDex
         public UIClear mUIClear;
 
         private TChatChannel mUIChatChannel = TChatChannel.say;
+
+        // 各频道保留的聊天内容(聊天窗口显示)
+        private const int mMaxLines = 50;
+        private List<string>[] mLines = new List<string>[(int)TChatChannel.clientChannelCount];
 
         // 屏蔽字
         private List<string> mInvalidWords = new List<string>();
@@ -74,6 +79,10 @@ namespace FenteDex
             mWaitingStrs.Clear();
             mPendingChats.Clear();
             mUIChatChannel = TChatChannel.say;
+            for (int i = 0; i < mLines.Length; ++i)
+            {
+                mLines[i] = null;
+            }
             if (mUIClear != null)
             {
                 mUIClear();
@@ -85,28 +94,50 @@ namespace FenteDex
             return mUIChatChannel;
         }
 
+        public void SetUIChatChannel(TChatChannel channel)
+        {
+            mUIChatChannel = channel;
+        }
+
+        /// <summary>
+        /// 频道保留的聊天内容
+        /// </summary>
+        public List<string> GetLines(TChatChannel channel)
+        {
+            if ((int)channel >= mLines.Length)
+            {
+                return null;
+            }
+            return mLines[(int)channel];
+        }
+
         /// <summary>
         /// 打开聊天窗口, text为预填的内容
         /// </summary>
         public void ShowChatWindow(TChatChannel channel, string text)
         {
             mUIChatChannel = channel;
-            List<string> args = new List<string>();
-            args.Add(((int)channel).ToString());
+            List<string> args = null;
             if (!string.IsNullOrEmpty(text))
             {
+                args = new List<string>();
                 args.Add(text);
             }
             GameUIManager.instance.ShowWindow("PC2_Chat", true, args);
         }
 
         /// <summary>
-        /// 发送频道聊天; clientChannelCount频道用于GM指令
+        /// 发送频道聊天; system频道的内容是GM指令, clientChannelCount频道用于GM公告
         /// </summary>
         public void SendChannelChat(TChatChannel channel, string content)
         {
             if (string.IsNullOrEmpty(content))
             {
+                return;
+            }
+            if (channel == TChatChannel.system)
+            {
+                GMCommandManager.ExecuteCommand(content.Trim());
                 return;
             }
             if (channel != TChatChannel.clientChannelCount)
@@ -225,7 +256,26 @@ namespace FenteDex
             }
             mStrBuilder.Append(contents);
             mStrBuilder.Append("</S>");
+            KeepLine(channel, string.IsNullOrEmpty(name) ? contents : name + ": " + contents);
             PushHudLine(mStrBuilder.ToString());
+        }
+
+        private void KeepLine(TChatChannel channel, string line)
+        {
+            if ((int)channel >= mLines.Length)
+            {
+                return;
+            }
+            if (mLines[(int)channel] == null)
+            {
+                mLines[(int)channel] = new List<string>();
+            }
+            List<string> lines = mLines[(int)channel];
+            lines.Add(line);
+            if (lines.Count > mMaxLines)
+            {
+                lines.RemoveAt(0);
+            }
         }
 
         private void PushHudLine(string text)

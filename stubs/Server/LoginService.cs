@@ -4,7 +4,8 @@
 //       LoginResponse JSON: ret_code 1 and ctl_code 1 (CtlCode.LoginGame) with values [cookie "addr|key|uid" in hex,
 //       "127.0.0.1:<game port>"]; a wrong account or password: ret_code RetWrongPassword, which the client shows as
 //       its message code of that number (MessageCodeMgr.ShowMessage(ret_code)).
-//   GET /register?cmd=register&account=&passwd=   the text "1", or a message code the client shows
+//   GET /register?cmd=register&account=&passwd=   the text "1", or a message code the client shows; a guest account of the
+//       quick registration, sent with its own password, becomes a registered one
 //   GET /quickregister?cmd=generatePassport&account=   CGeneratePassportResult JSON of a new guest account
 //   GET /admin/drop[?account=NAME]   closes the game connections (of one account), as a server would drop them
 using System;
@@ -80,8 +81,15 @@ namespace GameServer
             string account = context.Request.QueryString["account"];
             string passwd = context.Request.QueryString["passwd"];
             string answer;
+            Account guest = string.IsNullOrEmpty(account) ? null : Accounts.Shared.Find(account);
             if (context.Request.QueryString["cmd"] != "register" || string.IsNullOrEmpty(account) || string.IsNullOrEmpty(passwd))
                 answer = "Err_RegisterAccountFaild";
+            else if (guest != null && guest.Guest && guest.PasswordHash == passwd.ToLowerInvariant())
+            {
+                // The passport that the quick registration handed out, registered with its own password.
+                guest.Guest = false;
+                answer = "1";
+            }
             else if (Accounts.Shared.Register(account, passwd, false) == null)
                 answer = "Err_RegisterAccountFaild";
             else

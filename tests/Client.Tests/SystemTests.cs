@@ -42,3 +42,69 @@ public sealed class SystemTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
     }
 }
+
+/// <summary>System jobs that start at the login screen: a fresh client on its own server.</summary>
+public sealed class SystemLoginTests : System.IDisposable
+{
+    const string Login = "PLo_Login/Anchor_Login/Window/";
+    const string Create = "PCP_CharCreate/Anchor/Window/";
+    const string Select = "PCP_CharSelect/Anchor/Window/";
+    readonly GameServer.ServerHost mHost;
+    readonly FreshPlayer.DataCopy mData;
+    readonly FreshPlayer mPlayer;
+
+    public SystemLoginTests()
+    {
+        GameServer.Accounts.Shared.Clear();
+        mHost = GameServer.ServerHost.Start(Data.Root);
+        mData = new FreshPlayer.DataCopy("systemlogin-", mHost.LoginAddress);
+        mPlayer = new FreshPlayer(mData.Root);
+        Until("PLo_Login", 30f);
+        Do("wait 1");
+    }
+
+    public void Dispose()
+    {
+        mPlayer.Dispose();
+        mHost.Dispose();
+        mData.Dispose();
+    }
+
+    void Until(string text, float seconds = 10f)
+    {
+        Assert.True(mPlayer.Until(text, seconds), "\"" + text + "\" not on screen\n" + mPlayer.Report());
+    }
+
+    void Do(string command)
+    {
+        Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
+    }
+
+    [Fact]
+    public void A4_QuickStartRegisterEnter_ReachesCharacterCreation()
+    {
+        Do("click Quick start");
+        Until(Login + "zhuce/b1");
+        var m = System.Text.RegularExpressions.Regex.Match(mPlayer.Screen, "zhuce/AccountInput/ss2 \"([^\"]+)\"");
+        Assert.True(m.Success, mPlayer.Report());
+        string guest = m.Groups[1].Value;
+        Do("click Register");
+        Until("The account is registered.");
+        Assert.False(GameServer.Accounts.Shared.Find(guest).Guest);
+        Assert.Contains(Login + "denglu/AccountInput/ss2 \"" + guest + "\"", mPlayer.Screen);
+        Do("wait 0.5");
+        Do("click PPR_Prompt/Anchor/Window/b1");
+        Do("click Enter");
+        Until("[window] PCP_CharCreate");
+        Assert.Equal(1, GameServer.GameService.ConnectionsOf(guest));
+
+        // The new character: character select, and no loading window left over it.
+        Do("wait 1");
+        Do("click " + Create + "lv1/$b_ok");
+        Do("click " + Create + "lv_name/$b_enter");
+        Until(Select + "lv3/$b_ok");
+        Do("wait 2");
+        Assert.DoesNotContain("[window] PLd_Loading", mPlayer.Screen);
+        Assert.Single(GameServer.Accounts.Shared.Find(guest).Characters);
+    }
+}

@@ -1,7 +1,8 @@
 /*
  * System settings window (PAb_About): checkboxes for sound ("c1"), music ("c2"), hiding effects
  * ("c3") and hiding pets ("c4"). Showing the window reads the saved settings into them; changing
- * one saves and applies it through UIAndroidSystemSettingManager.
+ * one saves and applies it through UIAndroidSystemSettingManager. Close ("lv0/bquit") toggles the window off as
+ * the legacy settings panel's close does.
  */
 using UnityEngine;
 using FenteDex;
@@ -19,6 +20,22 @@ public class UIAndroidSystemSetting : GameUIPanelBase
         for (int i = 0; i < mChecks.Length; ++i)
         {
             mChecks[i] = ObjectCommon.GetChildComponent<ExUICheckbox>(root, "c" + (i + 1).ToString());
+        }
+        GameObject close = ObjectCommon.GetChild(root, "lv0/bquit", true);
+        if (close != null)
+        {
+            UIEventListener.Get(close).onClick = OnCloseClicked;
+        }
+    }
+
+    void OnCloseClicked(GameObject go)
+    {
+        ClientEvent e = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
+        if (e != null)
+        {
+            e.SetID(Common.GameEventID.GEShowWindow);
+            e.AddParameter("PAb_About");
+            RealSingleton<ClientEventManager>.Instance.PushEvent(e);
         }
     }
 

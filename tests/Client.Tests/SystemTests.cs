@@ -41,6 +41,50 @@ public sealed class SystemTests : IClassFixture<InWorld>
         w.Do("click " + Chat + "b2");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
     }
+
+    const string Help = "PH2_HelpPanel/Anchor/Window/";
+    const string Settings = "PAb_About/Anchor/Window/";
+
+    void OpenHelp()
+    {
+        w.Do("click MainWindow/PMe_menu/Anchor1/Window/it9/b1");
+        w.Until("[window] PH2_HelpPanel");
+    }
+
+    [Fact]
+    public void Y4_HelpHub_ShowsVersionsServerAndContacts()
+    {
+        OpenHelp();
+        w.Shows(Help + "l1 \"Client: V1.0.0\"");
+        w.Shows(Help + "l3 \"Server: Server One\"");
+        w.Shows(Help + "l5 \"QQ group: 100200300\"");
+        w.Do("click " + Help + "lv0/bquit");
+        Assert.DoesNotContain("[window] PH2_HelpPanel", w.Screen);
+    }
+
+    [Fact]
+    public void Y1_Settings_ChangedSettingsAreKept()
+    {
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b6");
+        w.Until("[window] PAb_About");
+        w.Shows(Settings + "c1 [x] \"Sound\"");
+        w.Shows(Settings + "c4 [ ] \"Hide pets\"");
+        w.Do("click " + Settings + "c1");
+        w.Do("click " + Settings + "c4");
+        w.Do("click " + Settings + "lv0/bquit");
+        Assert.DoesNotContain("[window] PAb_About", w.Screen);
+
+        // Opened again, the window reads the kept settings.
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b6");
+        w.Until("[window] PAb_About");
+        w.Shows(Settings + "c1 [ ] \"Sound\"");
+        w.Shows(Settings + "c4 [x] \"Hide pets\"");
+        w.Do("click " + Settings + "c1");
+        w.Do("click " + Settings + "c4");
+        w.Do("click " + Settings + "lv0/bquit");
+    }
 }
 
 /// <summary>System jobs that start at the login screen: a fresh client on its own server.</summary>

@@ -290,6 +290,34 @@ public class UICamera : MonoBehaviour
 		EndTouch();
 	}
 
+	/// <summary>A drag and drop from one object to another as NGUI delivers it: OnPress(true) on the source, OnDrag(delta)
+	/// there with the target hovered (OnHover), then on release OnPress(false) on the source and OnDrop(source) on the
+	/// target.</summary>
+	public static void DragAndDrop(GameObject from, GameObject to, Vector2 delta)
+	{
+		if (from == null || to == null) return;
+		MouseOrTouch t = BeginTouch(from);
+		t.pressStarted = true;
+		mPressed = from;
+		Notify(from, "OnPress", true);
+		selectedObject = from;
+		t.dragStarted = true;
+		t.dragged = from;
+		t.delta = delta;
+		t.totalDelta = delta;
+		t.pos = lastTouchPosition + delta;
+		Notify(from, "OnDrag", delta);
+		lastTouchPosition = t.pos;
+		t.current = to;
+		hoveredObject = to;
+		Notify(to, "OnHover", true);
+		Notify(from, "OnPress", false);
+		mPressed = null;
+		Notify(to, "OnDrop", from);
+		Notify(to, "OnHover", false);
+		EndTouch();
+	}
+
 	/// <summary>Drops dragged onto target: OnDrop(dragged) on the target.</summary>
 	public static void Drop(GameObject target, GameObject dragged)
 	{

@@ -15,12 +15,21 @@ namespace HeadlessPlayer
     {
         public const string Help =
             "commands (one a line; a path may be \"quoted\"):\n" +
-            "  show                      the screen as text: windows with their inputs, buttons, labels; native boxes\n" +
+            "  show                      the screen as text: windows with their inputs, buttons, labels; the entities\n" +
+            "                            near the player ([entity] slot kind \"name\" at x,y,z); native boxes\n" +
             "  click <path|text>         tap an object (path from the UI Root, GUI or a scene root, e.g.\n" +
             "                            PLo_Login/Anchor_Login/Window/denglu/ok), a native box button, or a button by its text\n" +
             "  type <path> <text>        type text into an input (the rest of the line)\n" +
             "  submit <path>             submit an input (the Enter key)\n" +
             "  native <button|number>    tap a button of the topmost native box\n" +
+            "  dblclick <path|text>      double-click an object (two taps at once)\n" +
+            "  drag <path> <path>        drag an object and drop it on another (NGUI drag and drop)\n" +
+            "  touch <entity|x y>        tap the world at an entity (its slot or name, as `show` lists them) or a\n" +
+            "                            screen point (pixels from the lower left)\n" +
+            "  joystick <dir> <seconds>  hold the joystick in a direction (up, down, left, right or degrees clockwise\n" +
+            "                            from up) for a time, then let it go\n" +
+            "  longpress <entity|x,y> [dx dy [seconds]]  press long at an entity or a screen point and move the\n" +
+            "                            finger by dx, dy pixels over the time (default 0 0 1), then lift it\n" +
             "  frames <n>                run n frames\n" +
             "  wait <seconds>            let the time pass\n" +
             "  until <text> [seconds]    run frames until `show` contains text (default at most 10 s; fails otherwise)\n" +
@@ -141,6 +150,53 @@ namespace HeadlessPlayer
                     if (go != null) UICamera.Submit(go);
                     break;
                 }
+                case "dblclick":
+                {
+                    string what = Unquote(rest);
+                    GameObject go = Resolve(what) ?? FindByText(what);
+                    if (go == null || !go.activeInHierarchy) Fail("dblclick: nothing on screen at " + Quote(what));
+                    else { UICamera.Click(go); UICamera.Click(go); }
+                    break;
+                }
+                case "drag":
+                {
+                    string second;
+                    string first = NextToken(rest, out second);
+                    GameObject from = Target(first, "drag");
+                    GameObject to = from != null ? Target(Unquote(second), "drag") : null;
+                    if (from != null && to != null) UICamera.DragAndDrop(from, to, new Vector2(10f, 10f));
+                    break;
+                }
+                case "touch":
+                {
+                    Vector2 at;
+                    string why;
+                    if (WorldInput.ScreenPoint(Unquote(rest), out at, out why)) WorldInput.Tap(at);
+                    else Fail("touch: " + why);
+                    break;
+                }
+                case "joystick":
+                {
+                    frameAfter = false;
+                    string time;
+                    string dirText = NextToken(rest, out time);
+                    Vector2 dir;
+                    float seconds;
+                    if (!WorldInput.Direction(dirText, out dir) || !float.TryParse(time.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f)
+                    {
+                        Fail("joystick: give a direction (up, down, left, right or degrees) and a number of seconds");
+                        break;
+                    }
+                    if (!WorldInput.Push(dir)) { Fail("joystick: the client has no joystick yet"); break; }
+                    RunFrames(Math.Max(1, (int)Math.Ceiling(seconds / DeltaTime)));
+                    WorldInput.Release();
+                    RunFrames(1);
+                    break;
+                }
+                case "longpress":
+                    frameAfter = false;
+                    LongPress(rest);
+                    break;
                 case "native":
                     if (!NativeLayer.Press(Unquote(rest))) Fail("native: no native box has a button " + Quote(Unquote(rest)));
                     break;
@@ -227,6 +283,41 @@ namespace HeadlessPlayer
             if (go == null) { Fail("click: nothing at " + Quote(what) + " and no button with that text on screen"); return; }
             if (!go.activeInHierarchy) { Fail("click: " + Quote(what) + " is not on screen (inactive)"); return; }
             UICamera.Click(go);
+        }
+
+        /// <summary>longpress target [dx dy [seconds]]: the press starts on the target (one word, or "quoted", or x,y), the
+        /// finger moves evenly by dx, dy over the time (a long-tap event a frame), then lifts.</summary>
+        void LongPress(string args)
+        {
+            string restArgs;
+            string target = NextToken(args, out restArgs);
+            string[] parts = restArgs.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            float[] n = new float[] { 0f, 0f, 1f };
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (i > 2 || !float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out n[i]))
+                {
+                    Fail("longpress: give a target, then dx dy and seconds (numbers)");
+                    return;
+                }
+            }
+            float dx = n[0], dy = n[1], seconds = n[2];
+            Vector2 start;
+            string why;
+            if (!WorldInput.ScreenPoint(target, out start, out why)) { Fail("longpress: " + why); return; }
+            int frames = Math.Max(1, (int)Math.Ceiling(seconds / DeltaTime));
+            WorldInput.LongTapStart(start);
+            RunFrames(1);
+            Vector2 last = start;
+            for (int i = 1; i <= frames && !Finished; i++)
+            {
+                Vector2 at = start + new Vector2(dx, dy) * (i / (float)frames);
+                WorldInput.LongTap(start, at, at - last, i * DeltaTime);
+                last = at;
+                RunFrames(1);
+            }
+            WorldInput.LongTapEnd(start, last, frames * DeltaTime);
+            RunFrames(1);
         }
 
         GameObject Target(string path, string cmd)

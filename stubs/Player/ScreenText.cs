@@ -1,7 +1,7 @@
 // Stand-in for the engine's renderer: the screen as text. Each active window (the active children of GUI/UI Root and
 // of GUI) is printed by name, then, one a line, its inputs, buttons (with their checked state for check boxes) and
-// labels with their text, each with its path from the UI Root (or GUI), ready for `click <path>`. The native windows
-// (message boxes, activity indicator) follow, on top.
+// labels with their text, each with its path from the UI Root (or GUI), ready for `click <path>`. The entities near the
+// player follow (WorldInput), then the native windows (message boxes, activity indicator), on top.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -26,6 +26,7 @@ namespace HeadlessPlayer
                 Transform t = window.transform;
                 for (int i = 0; i < t.childCount; i++) Describe(t.GetChild(i).gameObject, window.name, sb);
             }
+            sb.Append(WorldInput.DescribeEntities());
             sb.Append(NativeLayer.Describe());
             return sb.ToString();
         }

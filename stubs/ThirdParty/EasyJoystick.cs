@@ -1,5 +1,6 @@
 // Stand-in for EasyJoystick (virtual-joystick part of the EasyTouch plug-in for Unity, a locally modified copy):
-// the joystick's screen position, whether it is pushed (onVirtualJoystick) and the On_JoystickGUI event (joystick area zone, touch zone) raised when it is drawn.
+// the joystick's screen position, whether it is pushed (onVirtualJoystick) and the On_JoystickGUI event (joystick area zone, touch zone) raised when it is drawn
+// (each frame: the headless engine calls no OnGUI). The host pushes the stick by setting joystickTouch (offset from the centre).
 using UnityEngine;
 
 public class EasyJoystick : MonoBehaviour
@@ -25,7 +26,7 @@ public class EasyJoystick : MonoBehaviour
             On_JoystickGUI(zone, touch);
     }
 
-    void OnGUI()
+    void Update()
     {
         Rect zone = new Rect(joystickPosition.x - zoneRadius, joystickPosition.y - zoneRadius, zoneRadius * 2f, zoneRadius * 2f);
         Rect touch = new Rect(joystickPosition.x + joystickTouch.x - touchSize, joystickPosition.y + joystickTouch.y - touchSize, touchSize * 2f, touchSize * 2f);

@@ -10,6 +10,9 @@ public class EasyTouch : MonoBehaviour
     public delegate void SlippageEndHandler(Gesture gesture);
     public delegate void SlippageSpringUpHandler(Gesture gesture);
     public delegate void SlippageSpringDownHandler(Gesture gesture);
+    public delegate void LongTapStartHandler(Gesture gesture);
+    public delegate void LongTapHandler(Gesture gesture);
+    public delegate void LongTapEndHandler(Gesture gesture);
 
     public static event TouchDownHandler On_TouchDown;
     public static event SlippageStartHandler On_SlippageStart;
@@ -17,6 +20,9 @@ public class EasyTouch : MonoBehaviour
     public static event SlippageEndHandler On_SlippageEnd;
     public static event SlippageSpringUpHandler On_SlippageSpring_Up;
     public static event SlippageSpringDownHandler On_SlippageSpring_Down;
+    public static event LongTapStartHandler On_LongTapStart;
+    public static event LongTapHandler On_LongTap;
+    public static event LongTapEndHandler On_LongTapEnd;
 
     public static EasyTouch instance;
 
@@ -78,5 +84,23 @@ public class EasyTouch : MonoBehaviour
     {
         if (GetEnabled() && On_SlippageSpring_Down != null)
             On_SlippageSpring_Down(gesture);
+    }
+
+    public static void RaiseLongTapStart(Gesture gesture)
+    {
+        if (GetEnabled() && On_LongTapStart != null)
+            On_LongTapStart(gesture);
+    }
+
+    public static void RaiseLongTap(Gesture gesture)
+    {
+        if (GetEnabled() && On_LongTap != null)
+            On_LongTap(gesture);
+    }
+
+    public static void RaiseLongTapEnd(Gesture gesture)
+    {
+        if (GetEnabled() && On_LongTapEnd != null)
+            On_LongTapEnd(gesture);
     }
 }

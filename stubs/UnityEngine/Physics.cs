@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's physics (UnityEngine): Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider,
-// CharacterController, Rigidbody, Collision, ContactPoint, PhysicMaterial, Physics and LayerMask. No simulation: casts hit
-// nothing, colliders keep their settings, CharacterController.Move and Rigidbody.Move* just move the transform.
+// CharacterController, Rigidbody, Collision, ContactPoint, PhysicMaterial, Physics and LayerMask. No simulation: colliders
+// keep their settings, CharacterController.Move and Rigidbody.Move* just move the transform. Ray and line casts hit the
+// enabled colliders of active objects (a plain test: a box collider as its box, a sphere as its sphere, a capsule or a
+// character controller as its upright box; mesh colliders are never hit); sphere casts and overlaps find nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,7 +15,55 @@ namespace UnityEngine
         public PhysicMaterial sharedMaterial;
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+        {
+            hitInfo = new RaycastHit();
+            float d;
+            Vector3 normal;
+            if (!enabled || !gameObject.activeInHierarchy || !Hit(ray, out d, out normal) || d > distance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(d), normal = normal, distance = d, collider = this };
+            return true;
+        }
+
+        /// <summary>The local box this collider is tested as (none: never hit).</summary>
+        internal virtual bool LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.zero; return false; }
+
+        /// <summary>Distance along the ray to where it enters the collider (0 when it starts inside).</summary>
+        internal virtual bool Hit(Ray ray, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.up;
+            Vector3 center, size;
+            if (!LocalBox(out center, out size)) return false;
+            // The box in the object's space: the ray goes there, the distance is measured back in the world.
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
+            Vector3 far = transform.InverseTransformPoint(ray.origin + ray.direction);
+            Vector3 dir = far - o;
+            Vector3 lo = center - size * 0.5f, hi = center + size * 0.5f;
+            float tMin = 0f, tMax = float.MaxValue;
+            int axis = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(dir[i]) < 1e-8f)
+                {
+                    if (o[i] < lo[i] || o[i] > hi[i]) return false;
+                    continue;
+                }
+                float t1 = (lo[i] - o[i]) / dir[i], t2 = (hi[i] - o[i]) / dir[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                if (t1 > tMin) { tMin = t1; axis = i; }
+                if (t2 < tMax) tMax = t2;
+                if (tMin > tMax) return false;
+            }
+            distance = tMin;
+            if (axis >= 0)
+            {
+                Vector3 n = Vector3.zero;
+                n[axis] = dir[axis] > 0f ? -1f : 1f;
+                normal = transform.TransformDirection(n);
+            }
+            return true;
+        }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return transform.position; }
     }
 
@@ -33,12 +83,32 @@ namespace UnityEngine
                 return b;
             }
         }
+
+        internal override bool LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; return true; }
     }
 
     public sealed class SphereCollider : Collider
     {
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
+
+        internal override bool Hit(Ray ray, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.up;
+            Vector3 s = transform.lossyScale;
+            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            Vector3 c = transform.TransformPoint(center);
+            Vector3 oc = ray.origin - c;
+            float b = Vector3.Dot(oc, ray.direction);
+            float q = oc.sqrMagnitude - r * r;
+            if (q > 0f && b > 0f) return false;
+            float disc = b * b - q;
+            if (disc < 0f) return false;
+            distance = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
+            normal = (ray.GetPoint(distance) - c).normalized;
+            return true;
+        }
     }
 
     public sealed class CapsuleCollider : Collider
@@ -47,6 +117,14 @@ namespace UnityEngine
         public float radius = 0.5f;
         public float height = 2f;
         public int direction = 1;
+
+        internal override bool LocalBox(out Vector3 c, out Vector3 s)
+        {
+            c = center;
+            float d = radius * 2f, h = Mathf.Max(height, d);
+            s = new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d);
+            return radius > 0f;
+        }
     }
 
     public sealed class MeshCollider : Collider
@@ -62,6 +140,13 @@ namespace UnityEngine
         public float height = 2f;
         public Vector3 center = Vector3.zero;
         public float slopeLimit = 45f;
+
+        internal override bool LocalBox(out Vector3 c, out Vector3 s)
+        {
+            c = center;
+            s = new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f);
+            return radius > 0f && height > 0f;
+        }
         public float stepOffset = 0.3f;
         public bool detectCollisions = true;
         Vector3 m_Velocity;
@@ -182,28 +267,52 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         static readonly HashSet<long> s_Ignored = new HashSet<long>();
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray) { return false; }
-        public static bool Raycast(Ray ray, float distance) { return false; }
-        public static bool Raycast(Ray ray, float distance, int layerMask) { return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layermask) { return new RaycastHit[0]; }
-        public static bool Linecast(Vector3 start, Vector3 end) { return false; }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(new Ray(origin, direction), out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
+        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray, out h, distance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            bool found = false;
+            foreach (RaycastHit h in RaycastAll(ray, distance, layerMask))
+            {
+                if (found && h.distance >= hitInfo.distance) continue;
+                hitInfo = h;
+                found = true;
+            }
+            return found;
+        }
+        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (GameObject go in HeadlessEngine.AllLiveGameObjects())
+            {
+                if (((1 << go.layer) & layerMask) == 0 || !go.activeInHierarchy) continue;
+                foreach (Collider c in go.GetComponents<Collider>())
+                {
+                    RaycastHit h;
+                    if (c != null && c.Raycast(ray, out h, distance)) hits.Add(h);
+                }
+            }
+            return hits.ToArray();
+        }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(new Ray(origin, direction)); }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(new Ray(origin, direction), distance); }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layermask) { return RaycastAll(new Ray(origin, direction), distance, layermask); }
+        public static bool Linecast(Vector3 start, Vector3 end) { RaycastHit h; return Linecast(start, end, out h, DefaultRaycastLayers); }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Raycast(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask); }
         public static bool SphereCast(Ray ray, float radius) { return false; }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }

@@ -2,7 +2,7 @@
  * Touch and joystick input of the world view, on the "CustomJoystick" object that CustomManager
  * creates with the EasyTouch and EasyJoystick components. While the virtual joystick is pushed it
  * reports the move direction every frame; a touch outside the joystick reports a touch-down at the
- * screen point. The long-tap events have listeners (UserController) but no source yet.
+ * screen point; EasyTouch's long tap (start, held and moved, end) is reported as the long-tap events.
  */
 using UnityEngine;
 
@@ -42,11 +42,17 @@ namespace FenteDex
         void OnEnable()
         {
             EasyTouch.On_TouchDown += OnEasyTouchDown;
+            EasyTouch.On_LongTapStart += OnEasyLongTapStart;
+            EasyTouch.On_LongTap += OnEasyLongTap;
+            EasyTouch.On_LongTapEnd += OnEasyLongTapEnd;
         }
 
         void OnDisable()
         {
             EasyTouch.On_TouchDown -= OnEasyTouchDown;
+            EasyTouch.On_LongTapStart -= OnEasyLongTapStart;
+            EasyTouch.On_LongTap -= OnEasyLongTap;
+            EasyTouch.On_LongTapEnd -= OnEasyLongTapEnd;
         }
 
         public void OnUpdate()
@@ -68,6 +74,24 @@ namespace FenteDex
                 return;
             if (OnTouchDownEvent != null)
                 OnTouchDownEvent(new Vector3(gesture.position.x, gesture.position.y, 0.0f));
+        }
+
+        private void OnEasyLongTapStart(Gesture gesture)
+        {
+            if (gesture != null && OnLongTapStartEvent != null)
+                OnLongTapStartEvent(new Vector3(gesture.position.x, gesture.position.y, 0.0f));
+        }
+
+        private void OnEasyLongTap(Gesture gesture)
+        {
+            if (gesture != null && OnLongTapMoveEvent != null)
+                OnLongTapMoveEvent(new Vector3(gesture.position.x, gesture.position.y, 0.0f), new Vector3(gesture.startPosition.x, gesture.startPosition.y, 0.0f));
+        }
+
+        private void OnEasyLongTapEnd(Gesture gesture)
+        {
+            if (gesture != null && OnLongTapEndEvent != null)
+                OnLongTapEndEvent(new Vector3(gesture.position.x, gesture.position.y, 0.0f), screenPointInUI(gesture.position));
         }
 
         /// <summary>

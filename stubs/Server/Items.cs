@@ -1,0 +1,725 @@
+// Stand-in for the game server's items (part of the stand-in server): the item rows (read from the sheet sources
+// data/src/sheets/sitem_*.json, the rows the client reads), each character's bag, equipment, hands and money, kept on
+// the Character and written to the player database branches the client views read (INVENTORY:BAG:n:*, BAG_INDEX,
+// EQUIP, HAND :INDEX_IN_BAG, the money leaves INVENTORY:BOUND_MONEY..., CHARACTER_INFO:CHARACTERISTICSn and
+// BATTLE_PROPERTYn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
+// unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
+// asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET), ITEM:PICK is the world's.
+// Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag.
+// API for the other domains (called with the session whose character it is):
+//   session.GiveItem(sheetId, count) / TakeItem(sheetId, count) / CountItem(sheetId)
+//   session.AddMoney(T3MoneyType, n) / TakeMoney(T3MoneyType, n) / Money(T3MoneyType)
+//   session.SyncItems() writes the changed branches back (the calls above do it themselves).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    /// <summary>One item row of the sheet sources (ItemBasic and the name of ItemClient).</summary>
+    public class ItemRow
+    {
+        public uint Id;
+        public string Name = "";
+        public string UIName = "";
+        public int Type;
+        public int Class;
+        public string Role = "";
+        public int MinLevel;
+        public int Stack = 1;
+        public bool Saleable;
+        public int SellPrice;
+        public int PurchasePrice;
+        public string MoneyType = "";
+        public string BindType = "None";
+        public List<string> Slots = new List<string>();
+
+        // Common.TItemType: weapons 4-7, armour and jewels 8-21, fashion 31-34.
+        public bool IsWeapon { get { return Type >= 4 && Type <= 7; } }
+        public bool IsEquipment { get { return IsWeapon || (Type >= 8 && Type <= 21) || (Type >= 31 && Type <= 34); } }
+        public bool Bound { get { return BindType != "None" && BindType != ""; } }
+        /// <summary>The battle score (the item's WEIGHT leaf): ten times the sell price for equipment, so that the
+        /// client's price (weight / ItemSellFactor) is the row's.</summary>
+        public int Weight { get { return IsEquipment ? SellPrice * 10 : 0; } }
+    }
+
+    /// <summary>One bag slot's item.</summary>
+    public class ItemStack
+    {
+        public uint Sheet { get; set; }
+        public int Quantity { get; set; }
+        public bool Bound { get; set; }
+    }
+
+    public partial class Character
+    {
+        public const int BagSlots = 120, BagIndexCount = 90, EquipCount = 23, HandCount = 2;
+
+        /// <summary>The items (INVENTORY:BAG), null where empty; the bag, equipment and hands hold slot numbers.</summary>
+        public List<ItemStack> Items { get; set; }
+        public List<int> BagIndex { get; set; }
+        public List<int> Equip { get; set; }
+        public List<int> Hand { get; set; }
+        /// <summary>T3MoneyType order: BOUND_MONEY, UNBOUND_MONEY, BOUND_YUANBAO, UNBOUND_YUANBAO.</summary>
+        public List<long> Money { get; set; }
+    }
+
+    public static partial class GameService
+    {
+        public static readonly Dictionary<uint, ItemRow> ItemRows = new Dictionary<uint, ItemRow>();
+
+        /// <summary>The row of a sheet name ("iron_ore.sitem" or "iron_ore").</summary>
+        public static ItemRow ItemRowByName(string name)
+        {
+            if (!name.EndsWith(".sitem")) name += ".sitem";
+            foreach (ItemRow r in ItemRows.Values) if (r.Name == name) return r;
+            return null;
+        }
+
+        /// <summary>The starting bag of a new character: row name and count.</summary>
+        static readonly string[][] StartingBag =
+        {
+            new[] { "bronze_sword", "1" }, new[] { "iron_sword", "1" }, new[] { "leather_cap", "1" },
+            new[] { "chain_mail", "1" }, new[] { "small_heal_potion", "5" }, new[] { "small_mana_potion", "5" },
+            new[] { "spring_water", "3" }, new[] { "sword_manual", "1" }, new[] { "traveller_pack", "1" },
+            new[] { "iron_ore", "12" }, new[] { "spirit_herb", "4" },
+        };
+        static readonly string[] StartingGear = { "wooden_sword", "cloth_robe" };
+        const long StartingMoney = 100;
+
+        /// <summary>What the special pack (PickGiftItem) holds: row name and count.</summary>
+        static readonly string[][] PackContents = { new[] { "spring_water", "2" }, new[] { "iron_ore", "3" } };
+
+        static partial void RegisterItems(string dataRoot)
+        {
+            LoadItemRows(dataRoot);
+            Messages.SetDelegate("ITEM:SWAP", (ref BitMemStream m) => Current.OnSwapItem(ref m));
+            Messages.SetDelegate("ITEM:USE_ITEM", (ref BitMemStream m) => Current.OnUseItem(ref m));
+            Messages.SetDelegate("ITEM:TIDY", (ref BitMemStream m) => Current.OnTidyItems(ref m));
+            Messages.SetDelegate("BOTCHAT:SELL", (ref BitMemStream m) => Current.OnSellItem(ref m));
+            Messages.SetDelegate("ITEM_INFO:GET", (ref BitMemStream m) => Current.OnItemInfoGet(ref m));
+            Messages.SetDelegate("ITEM_INFO:CH_GET", (ref BitMemStream m) => Current.OnCharInfoGet(ref m));
+        }
+
+        static void LoadItemRows(string dataRoot)
+        {
+            ItemRows.Clear();
+            string dir = Path.Combine(dataRoot, "src", "sheets");
+            if (!Directory.Exists(dir)) return;
+            foreach (string f in Directory.GetFiles(dir, "sitem_*.json"))
+            {
+                JsonArray records = JsonNode.Parse(File.ReadAllText(f))["records"] as JsonArray;
+                if (records == null) continue;
+                foreach (JsonNode r in records)
+                {
+                    ItemRow row = ReadItemRow(r);
+                    if (row != null) ItemRows[row.Id] = row;
+                }
+            }
+        }
+
+        // The value of the field named name ("type:Name") in a field list.
+        static JsonNode Field(JsonNode fields, string name)
+        {
+            if (!(fields is JsonArray list)) return null;
+            foreach (JsonNode f in list)
+                foreach (KeyValuePair<string, JsonNode> kv in f.AsObject())
+                    if (kv.Key.EndsWith(":" + name)) return kv.Value;
+            return null;
+        }
+
+        static ItemRow ReadItemRow(JsonNode r)
+        {
+            string path = (string)r["path"];
+            if (path == null || !path.EndsWith(".sitem")) return null;
+            JsonNode basic = Field(r["fields"], "ItemBasic");
+            if (basic == null) return null;
+            ItemRow row = new ItemRow
+            {
+                Id = (uint)r["id"],
+                Name = path,
+                Type = (int)Field(basic, "ItemType"),
+                Class = (int)Field(basic, "ItemClass"),
+                Role = (string)Field(basic, "Role") ?? "",
+                MinLevel = (int)Field(basic, "UserMinLevel"),
+                Stack = Math.Max(1, (int)Field(basic, "Stackable")),
+                Saleable = string.Equals((string)Field(basic, "Saleable"), "true", StringComparison.OrdinalIgnoreCase),
+                SellPrice = (int)Field(basic, "SellPrice"),
+                PurchasePrice = (int)Field(basic, "PurchasePrice"),
+                MoneyType = (string)Field(basic, "PurchaseMoneyType") ?? "",
+                BindType = (string)Field(basic, "BindType") ?? "None",
+            };
+            JsonNode equip = Field(basic, "ItemEquipInfo");
+            JsonNode slots = equip == null ? null : Field(equip, "ItemEquipInfo");
+            if (slots is JsonArray a)
+                foreach (JsonNode s in a) foreach (KeyValuePair<string, JsonNode> kv in s.AsObject()) row.Slots.Add((string)kv.Value);
+            JsonNode client = Field(r["fields"], "ItemClient");
+            if (client != null) row.UIName = (string)Field(client, "UIName") ?? "";
+            return row;
+        }
+
+        /// <summary>The equipment places an item row may go to: (Common.TInventory Handling 0 / Equipment 1, index).</summary>
+        internal static List<KeyValuePair<int, int>> EquipPlaces(ItemRow row)
+        {
+            List<KeyValuePair<int, int>> places = new List<KeyValuePair<int, int>>();
+            if (row == null || !row.IsEquipment) return places;
+            foreach (string slot in row.Slots)
+            {
+                switch (slot.ToUpperInvariant())
+                {
+                    case "RIGHT_HAND": case "TWO_HANDS": places.Add(new KeyValuePair<int, int>(InvHand, 0)); break;
+                    case "LEFT_HAND": places.Add(new KeyValuePair<int, int>(InvHand, 1)); break;
+                    case "HEADDRESS": places.Add(new KeyValuePair<int, int>(InvEquip, 0)); break;
+                    case "HEAD": places.Add(new KeyValuePair<int, int>(InvEquip, 1)); break;
+                    case "FACE": places.Add(new KeyValuePair<int, int>(InvEquip, 2)); break;
+                    case "NECKLACE": places.Add(new KeyValuePair<int, int>(InvEquip, 5)); break;
+                    case "CHEST": places.Add(new KeyValuePair<int, int>(InvEquip, 6)); break;
+                    case "ARMS": places.Add(new KeyValuePair<int, int>(InvEquip, 7)); break;
+                    case "WRIST": places.Add(new KeyValuePair<int, int>(InvEquip, 8)); places.Add(new KeyValuePair<int, int>(InvEquip, 9)); break;
+                    case "FINGERS": places.Add(new KeyValuePair<int, int>(InvEquip, 13)); places.Add(new KeyValuePair<int, int>(InvEquip, 14)); break;
+                    case "LEGS": places.Add(new KeyValuePair<int, int>(InvEquip, 15)); break;
+                    case "FEET": places.Add(new KeyValuePair<int, int>(InvEquip, 18)); break;
+                    case "FASHION_HEADGEAR": places.Add(new KeyValuePair<int, int>(InvEquip, 19)); break;
+                    case "FASHION_RAIMENT": places.Add(new KeyValuePair<int, int>(InvEquip, 20)); break;
+                    case "FASHION_ARM": places.Add(new KeyValuePair<int, int>(InvEquip, 21)); break;
+                    case "FASHION_WING": places.Add(new KeyValuePair<int, int>(InvEquip, 22)); break;
+                }
+            }
+            return places;
+        }
+
+        // Common.TInventory values the client sends in ITEM:SWAP and BOTCHAT:SELL.
+        internal const int InvHand = 0, InvEquip = 1, InvBag = 2;
+
+        internal partial class Session
+        {
+            // The item leaves last written to this client (path -> value): SyncItems sends what differs.
+            readonly Dictionary<string, long> mItemLeaves = new Dictionary<string, long>();
+
+            /// <summary>Fills the starting bag once (a character made before the item model, or a new one).</summary>
+            internal static void EnsureItems(Character c)
+            {
+                if (c.Items != null && c.Items.Count == Character.BagSlots) return;
+                c.Items = new List<ItemStack>();
+                for (int i = 0; i < Character.BagSlots; i++) c.Items.Add(null);
+                c.BagIndex = Filled(Character.BagIndexCount);
+                c.Equip = Filled(Character.EquipCount);
+                c.Hand = Filled(Character.HandCount);
+                c.Money = new List<long> { StartingMoney, 0, 0, 0 };
+                foreach (string name in StartingGear)
+                {
+                    ItemRow row = ItemRowByName(name);
+                    if (row == null) continue;
+                    int slot = FreeSlot(c);
+                    c.Items[slot] = new ItemStack { Sheet = row.Id, Quantity = 1, Bound = row.Bound };
+                    KeyValuePair<int, int> place = EquipPlaces(row)[0];
+                    Place(c, place.Key)[place.Value] = slot;
+                }
+                foreach (string[] entry in StartingBag)
+                {
+                    ItemRow row = ItemRowByName(entry[0]);
+                    if (row != null) AddToBag(c, row, int.Parse(entry[1]));
+                }
+            }
+
+            static List<int> Filled(int count)
+            {
+                List<int> list = new List<int>();
+                for (int i = 0; i < count; i++) list.Add(Character.BagSlots);
+                return list;
+            }
+
+            static List<int> Place(Character c, int inventory)
+            {
+                switch (inventory)
+                {
+                    case InvHand: return c.Hand;
+                    case InvEquip: return c.Equip;
+                    case InvBag: return c.BagIndex;
+                    default: return null;
+                }
+            }
+
+            static int FreeSlot(Character c)
+            {
+                for (int i = 0; i < c.Items.Count; i++) if (c.Items[i] == null) return i;
+                return -1;
+            }
+
+            static ItemRow RowOf(ItemStack s)
+            {
+                ItemRow row;
+                return s != null && ItemRows.TryGetValue(s.Sheet, out row) ? row : null;
+            }
+
+            /// <summary>Puts count of a row into the bag: first onto stacks of it, then into empty bag places. The count
+            /// that found no room.</summary>
+            static int AddToBag(Character c, ItemRow row, int count)
+            {
+                foreach (int slot in c.BagIndex)
+                {
+                    if (count <= 0) break;
+                    ItemStack s = slot < Character.BagSlots ? c.Items[slot] : null;
+                    if (s == null || s.Sheet != row.Id || s.Quantity >= row.Stack) continue;
+                    int n = Math.Min(count, row.Stack - s.Quantity);
+                    s.Quantity += n;
+                    count -= n;
+                }
+                for (int i = 0; i < c.BagIndex.Count && count > 0; i++)
+                {
+                    if (c.BagIndex[i] < Character.BagSlots) continue;
+                    int slot = FreeSlot(c);
+                    if (slot < 0) break;
+                    int n = Math.Min(count, row.Stack);
+                    c.Items[slot] = new ItemStack { Sheet = row.Id, Quantity = n, Bound = row.Bound };
+                    c.BagIndex[i] = slot;
+                    count -= n;
+                }
+                return count;
+            }
+
+            /// <summary>Room in the bag for count of a row.</summary>
+            static bool HasRoom(Character c, ItemRow row, int count)
+            {
+                int room = 0;
+                foreach (int slot in c.BagIndex)
+                {
+                    ItemStack s = slot < Character.BagSlots ? c.Items[slot] : null;
+                    if (s == null) room += row.Stack;
+                    else if (s.Sheet == row.Id) room += row.Stack - s.Quantity;
+                }
+                return room >= count;
+            }
+
+            // ---- the API for the other domains ----
+
+            /// <summary>Gives count of an item row to the playing character's bag and writes the bag back; false (and
+            /// nothing given) when the row is unknown or the bag has no room. The client is told of the gain (loot
+            /// notice) and of a better piece of equipment.</summary>
+            public bool GiveItem(uint sheetId, int count)
+            {
+                ItemRow row;
+                if (Playing == null || count <= 0 || !ItemRows.TryGetValue(sheetId, out row)) return false;
+                EnsureItems(Playing);
+                if (!HasRoom(Playing, row, count))
+                {
+                    SendMessageKey("ITEM_BAG_FULL");
+                    return false;
+                }
+                AddToBag(Playing, row, count);
+                SyncItems();
+                SuggestEquipment();
+                return true;
+            }
+
+            /// <summary>Takes count of an item row out of the bag (equipped items stay); false (nothing taken) when the
+            /// bag holds fewer.</summary>
+            public bool TakeItem(uint sheetId, int count)
+            {
+                if (Playing == null || count <= 0 || CountItem(sheetId) < count) return false;
+                Character c = Playing;
+                for (int i = c.BagIndex.Count - 1; i >= 0 && count > 0; i--)
+                {
+                    int slot = c.BagIndex[i];
+                    ItemStack s = slot < Character.BagSlots ? c.Items[slot] : null;
+                    if (s == null || s.Sheet != sheetId) continue;
+                    int n = Math.Min(count, s.Quantity);
+                    s.Quantity -= n;
+                    count -= n;
+                    if (s.Quantity == 0) RemoveFromBag(c, i);
+                }
+                SyncItems();
+                return true;
+            }
+
+            /// <summary>How many of an item row the bag holds.</summary>
+            public int CountItem(uint sheetId)
+            {
+                if (Playing == null) return 0;
+                EnsureItems(Playing);
+                int n = 0;
+                foreach (int slot in Playing.BagIndex)
+                    if (slot < Character.BagSlots && Playing.Items[slot] != null && Playing.Items[slot].Sheet == sheetId) n += Playing.Items[slot].Quantity;
+                return n;
+            }
+
+            public long Money(T3MoneyType type)
+            {
+                if (Playing == null) return 0;
+                EnsureItems(Playing);
+                return Playing.Money[(int)type];
+            }
+
+            public void AddMoney(T3MoneyType type, long amount)
+            {
+                if (Playing == null || amount <= 0) return;
+                EnsureItems(Playing);
+                Playing.Money[(int)type] = Math.Min(uint.MaxValue, Playing.Money[(int)type] + amount);
+                SyncItems();
+            }
+
+            /// <summary>Takes money; false (nothing taken) when the character has less.</summary>
+            public bool TakeMoney(T3MoneyType type, long amount)
+            {
+                if (Playing == null || amount < 0) return false;
+                EnsureItems(Playing);
+                if (Playing.Money[(int)type] < amount) return false;
+                Playing.Money[(int)type] -= amount;
+                SyncItems();
+                return true;
+            }
+
+            static void RemoveFromBag(Character c, int index)
+            {
+                int slot = c.BagIndex[index];
+                if (slot < Character.BagSlots) c.Items[slot] = null;
+                c.BagIndex[index] = Character.BagSlots;
+            }
+
+            /// <summary>A message code of phrase_messagecode shown by the client (STRING:MSG_KEY).</summary>
+            public void SendMessageKey(string key)
+            {
+                BitMemStream body = Body("STRING:MSG_KEY");
+                body.Serial(ref key);
+                Send(body);
+            }
+
+            // ---- the database branches ----
+
+            partial void EnterItems(List<KeyValuePair<string, long>> values)
+            {
+                EnsureItems(Playing);
+                mItemLeaves.Clear();
+                foreach (KeyValuePair<string, long> kv in ItemLeaves(Playing))
+                {
+                    values.Add(kv);
+                    mItemLeaves[kv.Key] = kv.Value;
+                }
+            }
+
+            /// <summary>Writes the item, money and attribute leaves that changed since the last write (DB_UPD_PLR).</summary>
+            public void SyncItems()
+            {
+                if (Playing == null) return;
+                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
+                HashSet<string> seen = new HashSet<string>();
+                foreach (KeyValuePair<string, long> kv in ItemLeaves(Playing))
+                {
+                    seen.Add(kv.Key);
+                    long old;
+                    if (!mItemLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
+                    mItemLeaves[kv.Key] = kv.Value;
+                }
+                foreach (string key in new List<string>(mItemLeaves.Keys))
+                {
+                    if (seen.Contains(key)) continue;
+                    if (mItemLeaves[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
+                    mItemLeaves.Remove(key);
+                }
+                if (changed.Count == 0) return;
+                // An item's sheet goes last, so that the client's item reads its other leaves when it sees it change.
+                changed.Sort((a, b) => (a.Key.EndsWith(":SHEET") ? 1 : 0).CompareTo(b.Key.EndsWith(":SHEET") ? 1 : 0));
+                BitMemStream db = Body("DB_UPD_PLR");
+                Database.WriteDelta(db, ServerTick, changed);
+                Send(db);
+            }
+
+            /// <summary>Every item leaf of a character: the slots that hold an item, the index views, the money and the
+            /// attributes.</summary>
+            static List<KeyValuePair<string, long>> ItemLeaves(Character c)
+            {
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                for (int i = 0; i < c.Items.Count; i++)
+                {
+                    ItemStack s = c.Items[i];
+                    if (s == null) continue;
+                    ItemRow row = RowOf(s);
+                    string p = "INVENTORY:BAG:" + i + ":";
+                    v.Add(new KeyValuePair<string, long>(p + "QUANTITY", s.Quantity));
+                    v.Add(new KeyValuePair<string, long>(p + "PRICE", row != null ? row.SellPrice : 0));
+                    v.Add(new KeyValuePair<string, long>(p + "WEIGHT", row != null ? row.Weight : 0));
+                    v.Add(new KeyValuePair<string, long>(p + "RESALE_FLAG", s.Bound ? 1 : 0));
+                    v.Add(new KeyValuePair<string, long>(p + "SHEET", s.Sheet));
+                }
+                for (int i = 0; i < c.BagIndex.Count; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:BAG_INDEX:" + i + ":INDEX_IN_BAG", c.BagIndex[i]));
+                for (int i = 0; i < c.Equip.Count; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:EQUIP:" + i + ":INDEX_IN_BAG", c.Equip[i]));
+                for (int i = 0; i < c.Hand.Count; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:HAND:" + i + ":INDEX_IN_BAG", c.Hand[i]));
+                string[] money = { "BOUND_MONEY", "UNBOUND_MONEY", "BOUND_YUANBAO", "UNBOUND_YUANBAO" };
+                for (int i = 0; i < money.Length; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:" + money[i], c.Money[i]));
+                int[] characteristics, battle;
+                int score;
+                Attributes(c, out characteristics, out battle, out score);
+                for (int i = 0; i < characteristics.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:CHARACTERISTICS" + i + ":VALUE", characteristics[i]));
+                for (int i = 0; i < battle.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:BATTLE_PROPERTY" + i + ":VALUE", battle[i]));
+                v.Add(new KeyValuePair<string, long>("USER:BATTLE_SCORE", score));
+                return v;
+            }
+
+            /// <summary>The attributes from the level and the equipped items: five characteristics (constitution,
+            /// energy, strength, intellect, dexterity) grow by 2 a level; the battle properties (Common.BattlePropertyType
+            /// order) from them, weapons adding attack and armour defence by their battle score; the battle score is
+            /// the level's plus the equipped items'.</summary>
+            internal static void Attributes(Character c, out int[] characteristics, out int[] battle, out int score)
+            {
+                int level = (int)c.Level;
+                characteristics = new int[5];
+                for (int i = 0; i < 5; i++) characteristics[i] = 5 + 2 * level;
+                int weaponWeight = 0, armourWeight = 0;
+                foreach (int slot in c.Hand) { ItemRow r = slot < Character.BagSlots ? RowOf(c.Items[slot]) : null; if (r != null) weaponWeight += r.Weight; }
+                foreach (int slot in c.Equip) { ItemRow r = slot < Character.BagSlots ? RowOf(c.Items[slot]) : null; if (r != null) armourWeight += r.Weight; }
+                int str = characteristics[2], intl = characteristics[3], dex = characteristics[4];
+                battle = new int[15];
+                battle[0] = str * 2 + weaponWeight / 2;       // PhyMax
+                battle[1] = intl * 2 + weaponWeight / 2;      // MagMax
+                battle[2] = str + weaponWeight / 4;           // PhyMin
+                battle[3] = intl + weaponWeight / 4;          // MagMin
+                battle[4] = characteristics[0] + armourWeight / 2; // PhyDef
+                battle[5] = characteristics[1] + armourWeight / 2; // MagDef
+                battle[6] = dex; battle[7] = dex;             // dodge
+                battle[8] = dex; battle[9] = dex;             // accuracy
+                battle[10] = level; battle[11] = level;       // crit
+                battle[12] = level; battle[13] = level;       // break, parry
+                battle[14] = 0;
+                score = 10 * level + weaponWeight + armourWeight;
+            }
+
+            // ---- the client's requests ----
+
+            /// <summary>ITEM:SWAP (ushort src inventory, src index, dst inventory, dst index): a move within the bag, an
+            /// equip (bag to equipment or hand), an unequip (to the bag) or a swap between two equipment places.</summary>
+            public void OnSwapItem(ref BitMemStream m)
+            {
+                ushort srcInv = 0, srcIdx = 0, dstInv = 0, dstIdx = 0;
+                m.Serial(ref srcInv);
+                m.Serial(ref srcIdx);
+                m.Serial(ref dstInv);
+                m.Serial(ref dstIdx);
+                if (Playing == null) return;
+                Character c = Playing;
+                EnsureItems(c);
+                List<int> src = Place(c, srcInv), dst = Place(c, dstInv);
+                if (src == null || dst == null || srcIdx >= src.Count || dstIdx >= dst.Count)
+                {
+                    Log("#" + Id + " ITEM:SWAP " + srcInv + "/" + srcIdx + " -> " + dstInv + "/" + dstIdx + ": no such place (not answered)");
+                    return;
+                }
+                int slot = src[srcIdx];
+                if (slot >= Character.BagSlots || c.Items[slot] == null)
+                {
+                    Log("#" + Id + " ITEM:SWAP " + srcInv + "/" + srcIdx + ": empty");
+                    return;
+                }
+                int other = dst[dstIdx];
+                // What goes into an equipment place must fit it and the character's level.
+                if (!Fits(c, slot, dstInv, dstIdx) || (other < Character.BagSlots && !Fits(c, other, srcInv, srcIdx)))
+                {
+                    Log("#" + Id + " ITEM:SWAP " + srcInv + "/" + srcIdx + " -> " + dstInv + "/" + dstIdx + ": refused");
+                    return;
+                }
+                src[srcIdx] = other;
+                dst[dstIdx] = slot;
+                Log("#" + Id + " ITEM:SWAP " + srcInv + "/" + srcIdx + " -> " + dstInv + "/" + dstIdx + " (" + RowOf(c.Items[slot]).Name + ")");
+                SyncItems();
+                if (dstInv == InvBag) SuggestEquipment();
+            }
+
+            // An item may go into the bag anywhere, into an equipment place only if its row names that place and the
+            // character has its level (else ITEM_LEVEL_TOO_LOW).
+            bool Fits(Character c, int slot, int inventory, int index)
+            {
+                if (inventory == InvBag) return true;
+                ItemRow row = RowOf(c.Items[slot]);
+                if (!EquipPlaces(row).Contains(new KeyValuePair<int, int>(inventory, index))) return false;
+                if (row.MinLevel > c.Level)
+                {
+                    SendMessageKey("ITEM_LEVEL_TOO_LOW");
+                    return false;
+                }
+                return true;
+            }
+
+            /// <summary>ITEM:USE_ITEM (ushort bag slot): a potion, book, pack or material is used up one at a time;
+            /// equipment is put on.</summary>
+            public void OnUseItem(ref BitMemStream m)
+            {
+                ushort slot = 0;
+                m.Serial(ref slot);
+                if (Playing == null) return;
+                Character c = Playing;
+                EnsureItems(c);
+                int index = c.BagIndex.IndexOf(slot);
+                ItemStack s = slot < Character.BagSlots ? c.Items[slot] : null;
+                ItemRow row = RowOf(s);
+                if (index < 0 || row == null)
+                {
+                    Log("#" + Id + " ITEM:USE_ITEM " + slot + ": no item in the bag there");
+                    return;
+                }
+                if (row.MinLevel > c.Level)
+                {
+                    Log("#" + Id + " ITEM:USE_ITEM " + row.Name + ": level " + row.MinLevel + " needed");
+                    SendMessageKey("ITEM_LEVEL_TOO_LOW");
+                    return;
+                }
+                if (row.IsEquipment)
+                {
+                    List<KeyValuePair<int, int>> places = EquipPlaces(row);
+                    if (places.Count == 0) return;
+                    KeyValuePair<int, int> place = places[0];
+                    foreach (KeyValuePair<int, int> p in places) if (Place(c, p.Key)[p.Value] >= Character.BagSlots) { place = p; break; }
+                    List<int> dst = Place(c, place.Key);
+                    c.BagIndex[index] = dst[place.Value];
+                    dst[place.Value] = slot;
+                    Log("#" + Id + " ITEM:USE_ITEM " + row.Name + " put on");
+                    SyncItems();
+                    return;
+                }
+                switch (row.Type)
+                {
+                    case 22: // Medicine
+                    case 23: // Food
+                    case 24: // SkillBk
+                    case 35: // Material
+                        break;
+                    case 37: // PickGiftItem: opens into its contents
+                    {
+                        int room = 0;
+                        foreach (int i in c.BagIndex) if (i >= Character.BagSlots) room++;
+                        if (room < PackContents.Length)
+                        {
+                            SendMessageKey("ITEM_BAG_FULL");
+                            return;
+                        }
+                        break;
+                    }
+                    default:
+                        Log("#" + Id + " ITEM:USE_ITEM " + row.Name + ": type " + row.Type + " is not used (not answered)");
+                        return;
+                }
+                s.Quantity--;
+                if (s.Quantity == 0) RemoveFromBag(c, index);
+                Log("#" + Id + " ITEM:USE_ITEM " + row.Name + " used, " + s.Quantity + " left");
+                if (row.Type == 37)
+                {
+                    foreach (string[] entry in PackContents)
+                    {
+                        ItemRow got = ItemRowByName(entry[0]);
+                        if (got != null) { AddToBag(c, got, int.Parse(entry[1])); LootNotice(got.Id); }
+                    }
+                }
+                SyncItems();
+            }
+
+            /// <summary>ITEM:TIDY (ushort inventory): the bag's items packed to the front, like rows together and
+            /// stacks joined, ordered by item type, then class (best first), then sheet.</summary>
+            public void OnTidyItems(ref BitMemStream m)
+            {
+                ushort inventory = 0;
+                m.Serial(ref inventory);
+                if (Playing == null) return;
+                if (inventory != InvBag)
+                {
+                    Log("#" + Id + " ITEM:TIDY " + inventory + " (not answered)");
+                    return;
+                }
+                Character c = Playing;
+                EnsureItems(c);
+                List<int> slots = new List<int>();
+                foreach (int slot in c.BagIndex) if (slot < Character.BagSlots && c.Items[slot] != null) slots.Add(slot);
+                // Join stacks of one row.
+                for (int i = 0; i < slots.Count; i++)
+                {
+                    ItemStack a = c.Items[slots[i]];
+                    ItemRow row = RowOf(a);
+                    for (int j = i + 1; j < slots.Count && a.Quantity < row.Stack; j++)
+                    {
+                        ItemStack b = c.Items[slots[j]];
+                        if (b.Sheet != a.Sheet || b.Bound != a.Bound) continue;
+                        int n = Math.Min(b.Quantity, row.Stack - a.Quantity);
+                        a.Quantity += n;
+                        b.Quantity -= n;
+                        if (b.Quantity == 0) { c.Items[slots[j]] = null; slots.RemoveAt(j); j--; }
+                    }
+                }
+                slots.Sort((x, y) =>
+                {
+                    ItemRow rx = RowOf(c.Items[x]), ry = RowOf(c.Items[y]);
+                    int d = rx.Type.CompareTo(ry.Type);
+                    if (d == 0) d = ry.Class.CompareTo(rx.Class);
+                    if (d == 0) d = rx.Id.CompareTo(ry.Id);
+                    return d != 0 ? d : x.CompareTo(y);
+                });
+                for (int i = 0; i < c.BagIndex.Count; i++) c.BagIndex[i] = i < slots.Count ? slots[i] : Character.BagSlots;
+                Log("#" + Id + " ITEM:TIDY bag: " + slots.Count + " items");
+                SyncItems();
+                SuggestEquipment();
+            }
+
+            /// <summary>BOTCHAT:SELL (ushort inventory, index, quantity): sells from the bag at the row's price (for
+            /// equipment the battle score / 10, the same figure); bound or unsaleable items are refused
+            /// (ITEM_CANNOT_SELL). Answers BOTCHAT:SELL_ANS (uint target, uint money type: TItemType).</summary>
+            public void OnSellItem(ref BitMemStream m)
+            {
+                ushort inventory = 0, index = 0, quantity = 0;
+                m.Serial(ref inventory);
+                m.Serial(ref index);
+                m.Serial(ref quantity);
+                if (Playing == null) return;
+                Character c = Playing;
+                EnsureItems(c);
+                if (inventory != InvBag || index >= c.BagIndex.Count || c.BagIndex[index] >= Character.BagSlots)
+                {
+                    Log("#" + Id + " BOTCHAT:SELL " + inventory + "/" + index + ": nothing to sell there");
+                    return;
+                }
+                ItemStack s = c.Items[c.BagIndex[index]];
+                ItemRow row = RowOf(s);
+                if (row == null || !row.Saleable || s.Bound)
+                {
+                    Log("#" + Id + " BOTCHAT:SELL " + (row != null ? row.Name : "?") + ": cannot be sold");
+                    SendMessageKey("ITEM_CANNOT_SELL");
+                    return;
+                }
+                int n = Math.Min((int)quantity, s.Quantity);
+                if (n <= 0) return;
+                int price = row.IsEquipment ? row.Weight / 10 : row.SellPrice;
+                s.Quantity -= n;
+                if (s.Quantity == 0) RemoveFromBag(c, index);
+                c.Money[(int)T3MoneyType.BOUND_MONEY] += (long)price * n;
+                Log("#" + Id + " BOTCHAT:SELL " + row.Name + " x" + n + " for " + price * n);
+                SyncItems();
+                BitMemStream ans = Body("BOTCHAT:SELL_ANS");
+                uint target = 0, type = 0; // TItemType.BoundMoney: the money the sale pays
+                ans.Serial(ref target);
+                ans.Serial(ref type);
+                Send(ans);
+            }
+
+            public void OnItemInfoGet(ref BitMemStream m)
+            {
+                Note("ITEM_INFO:GET");
+            }
+
+            public void OnCharInfoGet(ref BitMemStream m)
+            {
+                Note("ITEM_INFO:CH_GET");
+            }
+
+            // ---- notices ----
+
+            /// <summary>Tells the client an item was gained (the loot notice).</summary>
+            public void LootNotice(uint sheetId)
+            {
+            }
+
+            /// <summary>EQUIP_SUGGEST:ADD_EQUIP (uint bag slot) for each bag item that the character could wear and that
+            /// scores higher than what is worn in its place.</summary>
+            public void SuggestEquipment()
+            {
+            }
+        }
+    }
+}

@@ -162,6 +162,7 @@ public class InventoriesManager
         mItems = new GameItem[DBNodeCount.INVENTORY_BAG__COUNT];
         mInitCursor = 0;
         mInitStep = TInitStep.Items;
+        Object.DontDestroyOnLoad(new GameObject("InventoryInitEngine").AddComponent<InventoryInitEngine>().gameObject);
     }
 
     public bool IsInitFinished()

@@ -293,7 +293,7 @@ public class UIPlayerHead : GameUIPanelBase
 	
 	public void OnClickPlayerHead(GameObject gameObject)
 	{
-		
+		OnButtonClick(gameObject);
 	}
 	
 	/// <summary>

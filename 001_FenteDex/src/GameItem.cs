@@ -1449,6 +1449,16 @@ public class GameItem
         {
             staticProperties.ForceUpdateAllData();
         }
+        if (GetSheetID() != 0 && GetOldSheetID() == 0 && !GetLoadFromDB() && baseItem != null && mSlot >= 0)
+        {
+            ClientEvent eve = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
+            if (eve != null)
+            {
+                eve.SetID(GameEventID.GEADDITEM);
+                eve.AddParameter(GetSheetID());
+                RealSingleton<ClientEventManager>.GetInstance().PushEvent(eve);
+            }
+        }
         if (GetSheetID() != 0 && GetOldSheetID() == 0 && !GetLoadFromDB() && baseItem != null && (int)(baseItem.ItemClass) >= (int)Common.ItemClass.IC_One)
         {
             isNewItem = true;

@@ -163,6 +163,8 @@ public class InventoriesManager
         mInitCursor = 0;
         mInitStep = TInitStep.Items;
         Object.DontDestroyOnLoad(new GameObject("InventoryInitEngine").AddComponent<InventoryInitEngine>().gameObject);
+        RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GENBItemUse, OnNBItemUse);
+        RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GENBItemUse, OnNBItemUse);
     }
 
     public bool IsInitFinished()
@@ -683,6 +685,17 @@ public class InventoriesManager
             return;
         }
         T3MsgHandle.MsgItem.SendUseItemInBag((ushort)slot);
+    }
+
+    // 数量输入框确认(GENBItemUse: 数量): 等待使用的物品用这么多次
+    private void OnNBItemUse(ClientEvent eve)
+    {
+        uint count = 0;
+        eve.GetParameter<uint>(ref count, 0);
+        for (uint i = 0; i < count && GetItem(mWaittingUseItemSlot) != null; ++i)
+        {
+            T3MsgHandle.MsgItem.SendUseItemInBag((ushort)mWaittingUseItemSlot);
+        }
     }
 
     public int GetWaittingUseItemSlot()

@@ -5,7 +5,8 @@
 // BATTLE_PROPERTYn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
 // unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
 // asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET), ITEM:PICK is the world's.
-// Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag.
+// Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag (GiveItem). The client
+// tells the player of a gained item itself (GEADDITEM when a bag slot's sheet appears and is not flagged loaded).
 // API for the other domains (called with the session whose character it is):
 //   session.GiveItem(sheetId, count) / TakeItem(sheetId, count) / CountItem(sheetId)
 //   session.AddMoney(T3MoneyType, n) / TakeMoney(T3MoneyType, n) / Money(T3MoneyType)
@@ -52,6 +53,9 @@ namespace GameServer
         public uint Sheet { get; set; }
         public int Quantity { get; set; }
         public bool Bound { get; set; }
+        /// <summary>In the bag when the character entered the world (written as the loaded-from-database flag, the
+        /// USER_COLOR leaf GameItem reads it from): such items are not news to the client.</summary>
+        [System.Text.Json.Serialization.JsonIgnore] public bool Loaded { get; set; }
     }
 
     public partial class Character
@@ -77,6 +81,38 @@ namespace GameServer
             if (!name.EndsWith(".sitem")) name += ".sitem";
             foreach (ItemRow r in ItemRows.Values) if (r.Name == name) return r;
             return null;
+        }
+
+        /// <summary>Gives an item to the character an account plays (from outside a handler: the server console, tests);
+        /// false when the account is not in the world or the bag has no room.</summary>
+        public static bool GiveItem(string account, uint sheetId, int count)
+        {
+            Account a = Accounts.Shared.Find(account);
+            if (a == null) return false;
+            lock (sLock)
+            {
+                foreach (Session s in SessionsOf(a)) if (s.Playing != null) return s.GiveItem(sheetId, count);
+            }
+            return false;
+        }
+
+        /// <summary>How many of an item row a character's bag holds (equipped items not counted).</summary>
+        public static int CountItem(Character c, uint sheetId)
+        {
+            int n = 0;
+            if (c.Items == null) return n;
+            foreach (int slot in c.BagIndex)
+                if (slot < Character.BagSlots && c.Items[slot] != null && c.Items[slot].Sheet == sheetId) n += c.Items[slot].Quantity;
+            return n;
+        }
+
+        /// <summary>The row of what a character wears in an equipment place (Common.TInventory Handling 0 / Equipment 1).</summary>
+        public static ItemRow Worn(Character c, int inventory, int index)
+        {
+            List<int> place = inventory == InvHand ? c.Hand : c.Equip;
+            if (place == null || place[index] >= Character.BagSlots) return null;
+            ItemRow row;
+            return c.Items[place[index]] != null && ItemRows.TryGetValue(c.Items[place[index]].Sheet, out row) ? row : null;
         }
 
         /// <summary>The starting bag of a new character: row name and count.</summary>
@@ -311,7 +347,7 @@ namespace GameServer
                 }
                 AddToBag(Playing, row, count);
                 SyncItems();
-                SuggestEquipment();
+                SuggestEquipment(row);
                 return true;
             }
 
@@ -340,10 +376,7 @@ namespace GameServer
             {
                 if (Playing == null) return 0;
                 EnsureItems(Playing);
-                int n = 0;
-                foreach (int slot in Playing.BagIndex)
-                    if (slot < Character.BagSlots && Playing.Items[slot] != null && Playing.Items[slot].Sheet == sheetId) n += Playing.Items[slot].Quantity;
-                return n;
+                return GameService.CountItem(Playing, sheetId);
             }
 
             public long Money(T3MoneyType type)
@@ -392,6 +425,7 @@ namespace GameServer
             partial void EnterItems(List<KeyValuePair<string, long>> values)
             {
                 EnsureItems(Playing);
+                foreach (ItemStack s in Playing.Items) if (s != null) s.Loaded = true;
                 mItemLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in ItemLeaves(Playing))
                 {
@@ -442,6 +476,7 @@ namespace GameServer
                     v.Add(new KeyValuePair<string, long>(p + "PRICE", row != null ? row.SellPrice : 0));
                     v.Add(new KeyValuePair<string, long>(p + "WEIGHT", row != null ? row.Weight : 0));
                     v.Add(new KeyValuePair<string, long>(p + "RESALE_FLAG", s.Bound ? 1 : 0));
+                    v.Add(new KeyValuePair<string, long>(p + "USER_COLOR", s.Loaded ? 1 : 0));
                     v.Add(new KeyValuePair<string, long>(p + "SHEET", s.Sheet));
                 }
                 for (int i = 0; i < c.BagIndex.Count; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:BAG_INDEX:" + i + ":INDEX_IN_BAG", c.BagIndex[i]));
@@ -523,7 +558,6 @@ namespace GameServer
                 dst[dstIdx] = slot;
                 Log("#" + Id + " ITEM:SWAP " + srcInv + "/" + srcIdx + " -> " + dstInv + "/" + dstIdx + " (" + RowOf(c.Items[slot]).Name + ")");
                 SyncItems();
-                if (dstInv == InvBag) SuggestEquipment();
             }
 
             // An item may go into the bag anywhere, into an equipment place only if its row names that place and the
@@ -582,7 +616,6 @@ namespace GameServer
                     case 22: // Medicine
                     case 23: // Food
                     case 24: // SkillBk
-                    case 35: // Material
                         break;
                     case 37: // PickGiftItem: opens into its contents
                     {
@@ -607,7 +640,7 @@ namespace GameServer
                     foreach (string[] entry in PackContents)
                     {
                         ItemRow got = ItemRowByName(entry[0]);
-                        if (got != null) { AddToBag(c, got, int.Parse(entry[1])); LootNotice(got.Id); }
+                        if (got != null) AddToBag(c, got, int.Parse(entry[1]));
                     }
                 }
                 SyncItems();
@@ -655,7 +688,6 @@ namespace GameServer
                 for (int i = 0; i < c.BagIndex.Count; i++) c.BagIndex[i] = i < slots.Count ? slots[i] : Character.BagSlots;
                 Log("#" + Id + " ITEM:TIDY bag: " + slots.Count + " items");
                 SyncItems();
-                SuggestEquipment();
             }
 
             /// <summary>BOTCHAT:SELL (ushort inventory, index, quantity): sells from the bag at the row's price (for
@@ -710,15 +742,31 @@ namespace GameServer
 
             // ---- notices ----
 
-            /// <summary>Tells the client an item was gained (the loot notice).</summary>
-            public void LootNotice(uint sheetId)
+            /// <summary>EQUIP_SUGGEST:ADD_EQUIP (uint bag slot) for each bag stack of a row that the character could wear
+            /// and that scores higher than what is worn in its place (the client shows PES_EquipSuggestion).</summary>
+            public void SuggestEquipment(ItemRow row)
             {
-            }
-
-            /// <summary>EQUIP_SUGGEST:ADD_EQUIP (uint bag slot) for each bag item that the character could wear and that
-            /// scores higher than what is worn in its place.</summary>
-            public void SuggestEquipment()
-            {
+                Character c = Playing;
+                if (c == null || row == null || !row.IsEquipment || row.MinLevel > c.Level) return;
+                List<KeyValuePair<int, int>> places = EquipPlaces(row);
+                if (places.Count == 0) return;
+                int worn = int.MaxValue;
+                foreach (KeyValuePair<int, int> p in places)
+                {
+                    int slot = Place(c, p.Key)[p.Value];
+                    ItemRow r = slot < Character.BagSlots ? RowOf(c.Items[slot]) : null;
+                    worn = Math.Min(worn, r != null ? r.Weight : 0);
+                }
+                if (row.Weight <= worn) return;
+                foreach (int slot in c.BagIndex)
+                {
+                    if (slot >= Character.BagSlots || c.Items[slot] == null || c.Items[slot].Sheet != row.Id) continue;
+                    BitMemStream body = Body("EQUIP_SUGGEST:ADD_EQUIP");
+                    uint s = (uint)slot;
+                    body.Serial(ref s);
+                    Send(body);
+                    Log("#" + Id + " EQUIP_SUGGEST:ADD_EQUIP " + row.Name + " (slot " + slot + ")");
+                }
             }
         }
     }

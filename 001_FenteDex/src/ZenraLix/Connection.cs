@@ -113,7 +113,8 @@ namespace ZenraLix
                     System.Net.Sockets.Socket s = (System.Net.Sockets.Socket)(_AsynConnect.AsyncState);
                     s.EndConnect(_AsynConnect);
 
-                    _AsynConnect.AsyncWaitHandle.Close();
+                    // Not closed: a connect that completes at once hands back a shared completed task, whose handle
+                    // every later connect of the process waits on.
 
                     _AsynConnect = null;
                     s.Blocking = false;

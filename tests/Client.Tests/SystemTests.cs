@@ -152,3 +152,59 @@ public sealed class SystemLoginTests : System.IDisposable
         Assert.Single(GameServer.Accounts.Shared.Find(guest).Characters);
     }
 }
+
+/// <summary>A client in the world on platform 1 (client_config Platform 1, a data copy): the HUD's menu button and the
+/// player head's status read by that layout.</summary>
+public sealed class InWorldPlatform1 : System.IDisposable
+{
+    public readonly InWorld World = new InWorld("plat1", "Pella", editData: root =>
+    {
+        string config = System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+        System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+    });
+
+    public void Dispose() { World.Dispose(); }
+}
+
+public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
+{
+    const string Head = "MainWindow/PPH_PlayerHead/Anchor/Window/";
+    const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
+    readonly InWorld w;
+
+    public SystemPlatformTests(InWorldPlatform1 fixture) { w = fixture.World; }
+
+    [Fact]
+    public void Y6_HeadMenuButton_ShowsAndHidesTheHudFeatureButtons()
+    {
+        Assert.DoesNotContain(Group + "t_quest", w.Screen);
+        w.Do("click " + Head + "b1");
+        w.Until(Group + "t_quest \"Quests\"");
+        w.Shows(Group + "t_player \"Character\"");
+        w.Shows(Group + "t_friend \"Friends\"");
+        w.Do("wait 0.6");
+        w.Do("click " + Head + "b1");
+        w.Do("wait 1.5");
+        Assert.DoesNotContain(Group + "t_quest", w.Screen);
+    }
+
+    [Fact]
+    public void Y11_HeadStatus_ShowsLevelEnergyVip_AndTheLevelUpBanner()
+    {
+        w.Shows(Head + "l1 \"Pella\"");
+        w.Shows(Head + "rl5 \"100/100\"");
+        w.Shows(Head + "b_vip \"0\"");
+        uint level = w.Character.Level + 2;
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click PC2_Chat/Anchor/Window/tabs/t7");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 ug " + level);
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until(Head + "l3 \"" + level + "\"");
+        w.Until("PLU_LevelUP/Anchor/Window/Label \"Level up!\"");
+        Assert.Equal(level, w.Character.Level);
+        w.Do("click PC2_Chat/Anchor/Window/b2");
+        w.Do("wait 2.5");
+        Assert.DoesNotContain("[window] PLU_LevelUP", w.Screen);
+    }
+}

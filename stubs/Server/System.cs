@@ -2,8 +2,13 @@
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
 // the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL) - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
+// On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
+// client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
+// a used one, 0 for a code it does not hold.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
 using FenteDex;
 using ZenraLix;
 
@@ -11,9 +16,59 @@ namespace GameServer
 {
     public static partial class GameService
     {
+        // Activation code -> the account that used it ("" while free).
+        static readonly Dictionary<string, string> sActivationCodes = new Dictionary<string, string>();
+
         static partial void RegisterSystem(string dataRoot)
         {
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
+            lock (sActivationCodes)
+            {
+                sActivationCodes.Clear();
+                sActivationCodes["GIFT2026"] = "";
+                sActivationCodes["WELCOME12345"] = "";
+                sActivationCodes["USEDCODE0001"] = "someone";
+            }
+            if (!Program.Routes.Contains(SystemRoute)) Program.Routes.Add(SystemRoute);
+        }
+
+        static bool SystemRoute(HttpListenerContext context, string path)
+        {
+            switch (path)
+            {
+                case "/activation": Activation(context); return true;
+            }
+            return false;
+        }
+
+        static void Activation(HttpListenerContext context)
+        {
+            string user = context.Request.QueryString["userName"] ?? "";
+            string code = (context.Request.QueryString["keyCode"] ?? "").Trim();
+            string answer;
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                if (!sActivationCodes.TryGetValue(code, out usedBy)) answer = "0";
+                else if (usedBy.Length > 0) answer = "-1201";
+                else
+                {
+                    sActivationCodes[code] = user;
+                    answer = "1";
+                }
+            }
+            Log("activation code " + code + " for " + user + " -> " + answer);
+            Program.Send(context, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
+        }
+
+        /// <summary>The account that used the activation code (null: a free or unknown code).</summary>
+        public static string ActivationCodeUser(string code)
+        {
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                return sActivationCodes.TryGetValue(code, out usedBy) && usedBy.Length > 0 ? usedBy : null;
+            }
         }
 
         internal partial class Session

@@ -1,12 +1,28 @@
 using Xunit;
 
+/// <summary>A client in the world whose settings' web addresses (client_config, PlatFormCfg) point at the test server.</summary>
+public sealed class InWorldSystem : System.IDisposable
+{
+    public readonly InWorld World = new InWorld("player1", "Arden", editData: root =>
+    {
+        string list = System.IO.File.ReadAllText(System.IO.Path.Combine(root, "Resources", "srvlist_url.xml"));
+        string address = System.Text.RegularExpressions.Regex.Match(list, @"127\.0\.0\.1:\d+").Value;
+        foreach (string file in new[] { System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml"),
+                                        System.IO.Path.Combine(root, "Resources", "PlatFormCfg.xml") })
+            System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("127.0.0.1:18080", address));
+    });
+
+    public void Dispose() { World.Dispose(); }
+}
+
 /// <summary>System and HUD jobs (issue 8) through the screen, on one client in the world.</summary>
-public sealed class SystemTests : IClassFixture<InWorld>
+public sealed class SystemTests : IClassFixture<InWorldSystem>
 {
     const string Chat = "PC2_Chat/Anchor/Window/";
+    const string Prompt = "PPR_Prompt/Anchor/Window/";
     readonly InWorld w;
 
-    public SystemTests(InWorld world) { w = world; }
+    public SystemTests(InWorldSystem fixture) { w = fixture.World; }
 
     /// <summary>Opens the chat window from the HUD and types a line on its System tab (a GM command).</summary>
     void Command(string line)
@@ -40,6 +56,48 @@ public sealed class SystemTests : IClassFixture<InWorld>
 
         w.Do("click " + Chat + "b2");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    [Fact]
+    public void Y7_ActivationCode_WrongLengthThenActivatedThenUsed()
+    {
+        const string Code = "PAC_ActivationCode/Anchor/Window/";
+        Command("shwin PAC_ActivationCode on");
+        w.Until("[window] PAC_ActivationCode");
+        w.Do("type " + Code + "input/ss1 ABC");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code has a wrong length.");
+        w.Do("click " + Prompt + "b1");
+        Assert.Null(GameServer.GameService.ActivationCodeUser("ABC"));
+
+        w.Do("type " + Code + "input/ss1 \b\b\bWELCOME12345");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code is activated.");
+        Assert.Equal(w.AccountName, GameServer.GameService.ActivationCodeUser("WELCOME12345"));
+        w.Do("click " + Prompt + "b1");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code has already been used.");
+        w.Do("click " + Prompt + "b1");
+
+        w.Do("click " + Code + "b2");
+        w.Do("click " + Chat + "b2");
+        Assert.DoesNotContain("[window] PAC_ActivationCode", w.Screen);
+    }
+
+    [Fact]
+    public void Y9_Confirmation_CancelKeepsThePlace()
+    {
+        int x = w.Character.X, z = w.Character.Z;
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Move the character back to a safe place?\"");
+        w.Do("wait 0.5");
+        w.Do("click PAF_Affirm/Anchor/Window/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+        Assert.Equal(x, w.Character.X);
+        Assert.Equal(z, w.Character.Z);
+        w.Do("click " + Help + "lv0/bquit");
     }
 
     const string Help = "PH2_HelpPanel/Anchor/Window/";

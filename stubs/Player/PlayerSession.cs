@@ -222,6 +222,7 @@ namespace HeadlessPlayer
                     }
                 }
             }
+            if (WebViewObject.Click(what)) return;
             GameObject go = Resolve(what);
             if (go == null) go = FindByText(what);
             if (go == null) { Fail("click: nothing at " + Quote(what) + " and no button with that text on screen"); return; }

@@ -26,6 +26,7 @@ namespace HeadlessPlayer
                 Transform t = window.transform;
                 for (int i = 0; i < t.childCount; i++) Describe(t.GetChild(i).gameObject, window.name, sb);
             }
+            sb.Append(WebViewObject.Describe());
             sb.Append(NativeLayer.Describe());
             return sb.ToString();
         }

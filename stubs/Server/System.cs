@@ -4,7 +4,9 @@
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
 // On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
 // client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
-// a used one, 0 for a code it does not hold.
+// a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
+// T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
+// web view.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -37,6 +39,7 @@ namespace GameServer
             switch (path)
             {
                 case "/activation": Activation(context); return true;
+                case "/gm": GmPage(context); return true;
             }
             return false;
         }
@@ -59,6 +62,30 @@ namespace GameServer
             }
             Log("activation code " + code + " for " + user + " -> " + answer);
             Program.Send(context, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
+        }
+
+        // The GM sign key of the client (T3GMManager.Md5Key).
+        const string GmSignKey = "GM_SIGN_KEY_PLACEHOLDER";
+
+        static void GmPage(HttpListenerContext context)
+        {
+            var q = context.Request.QueryString;
+            string account = q["playerAccount"] ?? "", time = q["time"] ?? "", sign = q["sign"] ?? "";
+            string expected = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(account + GmSignKey + time))).ToLowerInvariant();
+            StringBuilder page = new StringBuilder("<html><body>");
+            if (account.Length == 0 || sign.ToLowerInvariant() != expected)
+            {
+                page.Append("<p>GM service: the request is not signed.</p>");
+            }
+            else
+            {
+                page.Append("<p>GM service for ").Append(WebUtility.HtmlEncode(q["gameRole"] ?? ""))
+                    .Append(" on ").Append(WebUtility.HtmlEncode(q["gameServer"] ?? "")).Append(".</p>");
+                page.Append("<p>Account ").Append(WebUtility.HtmlEncode(account)).Append(", player ").Append(WebUtility.HtmlEncode(q["playerId"] ?? "")).Append(".</p>");
+            }
+            page.Append("<a href=\"unity:exit\">Back to the game</a></body></html>");
+            Log("GM page for " + account + (sign.ToLowerInvariant() == expected ? "" : " (bad sign)"));
+            Program.Send(context, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(page.ToString()));
         }
 
         /// <summary>The account that used the activation code (null: a free or unknown code).</summary>

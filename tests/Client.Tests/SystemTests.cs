@@ -100,6 +100,23 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         w.Do("click " + Help + "lv0/bquit");
     }
 
+    [Fact]
+    public void Y3_Y8_AskGm_ShowsTheSignedGmPageInTheWebView_AndItsBackLinkClosesIt()
+    {
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b2");
+        w.Until("[window] PAG_AskGM");
+        w.Until("page \"GM service for");
+        w.Shows("on Server One. Account " + w.AccountName);
+        w.Do("click Back to the game");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[web]", w.Screen);
+        w.Do("click PAG_AskGM/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAG_AskGM", w.Screen);
+        w.Do("click " + Help + "lv0/bquit");
+    }
+
     const string Help = "PH2_HelpPanel/Anchor/Window/";
     const string Settings = "PAb_About/Anchor/Window/";
 

@@ -115,13 +115,48 @@ namespace GameServer
             return c.Items[place[index]] != null && ItemRows.TryGetValue(c.Items[place[index]].Sheet, out row) ? row : null;
         }
 
+        /// <summary>The attributes from the level and the equipped items: five characteristics (constitution,
+        /// energy, strength, intellect, dexterity) grow by 2 a level; the battle properties (Common.BattlePropertyType
+        /// order) from them, weapons adding attack and armour defence by their battle score; the battle score is
+        /// the level's plus the equipped items'.</summary>
+        public static void Attributes(Character c, out int[] characteristics, out int[] battle, out int score)
+        {
+            int level = (int)c.Level;
+            characteristics = new int[5];
+            for (int i = 0; i < 5; i++) characteristics[i] = 5 + 2 * level;
+            int weaponWeight = 0, armourWeight = 0;
+            foreach (int slot in c.Hand) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) weaponWeight += r.Weight; }
+            foreach (int slot in c.Equip) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) armourWeight += r.Weight; }
+            int str = characteristics[2], intl = characteristics[3], dex = characteristics[4];
+            battle = new int[15];
+            battle[0] = str * 2 + weaponWeight / 2;       // PhyMax
+            battle[1] = intl * 2 + weaponWeight / 2;      // MagMax
+            battle[2] = str + weaponWeight / 4;           // PhyMin
+            battle[3] = intl + weaponWeight / 4;          // MagMin
+            battle[4] = characteristics[0] + armourWeight / 2; // PhyDef
+            battle[5] = characteristics[1] + armourWeight / 2; // MagDef
+            battle[6] = dex; battle[7] = dex;             // dodge
+            battle[8] = dex; battle[9] = dex;             // accuracy
+            battle[10] = level; battle[11] = level;       // crit
+            battle[12] = level; battle[13] = level;       // break, parry
+            battle[14] = 0;
+            score = 10 * level + weaponWeight + armourWeight;
+        }
+
+        static ItemRow RowOfStack(ItemStack s)
+        {
+            ItemRow row;
+            return s != null && ItemRows.TryGetValue(s.Sheet, out row) ? row : null;
+        }
+
         /// <summary>The starting bag of a new character: row name and count.</summary>
         static readonly string[][] StartingBag =
         {
-            new[] { "bronze_sword", "1" }, new[] { "iron_sword", "1" }, new[] { "leather_cap", "1" },
+            new[] { "iron_sword", "1" }, new[] { "leather_cap", "1" },
             new[] { "chain_mail", "1" }, new[] { "small_heal_potion", "5" }, new[] { "small_mana_potion", "5" },
-            new[] { "spring_water", "3" }, new[] { "sword_manual", "1" }, new[] { "traveller_pack", "1" },
-            new[] { "iron_ore", "12" }, new[] { "spirit_herb", "4" },
+            new[] { "spring_water", "3" }, new[] { "rice_cake", "5" }, new[] { "great_heal_potion", "2" },
+            new[] { "sword_manual", "1" }, new[] { "traveller_pack", "1" },
+            new[] { "iron_ore", "12" }, new[] { "spirit_herb", "4" }, new[] { "spirit_herb", "3" },
         };
         static readonly string[] StartingGear = { "wooden_sword", "cloth_robe" };
         const long StartingMoney = 100;
@@ -254,10 +289,14 @@ namespace GameServer
                     KeyValuePair<int, int> place = EquipPlaces(row)[0];
                     Place(c, place.Key)[place.Value] = slot;
                 }
-                foreach (string[] entry in StartingBag)
+                // Each entry its own stack (as loot would come), so that a tidy has stacks to join.
+                for (int i = 0; i < StartingBag.Length; i++)
                 {
-                    ItemRow row = ItemRowByName(entry[0]);
-                    if (row != null) AddToBag(c, row, int.Parse(entry[1]));
+                    ItemRow row = ItemRowByName(StartingBag[i][0]);
+                    int slot = FreeSlot(c);
+                    if (row == null || slot < 0) continue;
+                    c.Items[slot] = new ItemStack { Sheet = row.Id, Quantity = Math.Min(row.Stack, int.Parse(StartingBag[i][1])), Bound = row.Bound };
+                    c.BagIndex[i] = slot;
                 }
             }
 
@@ -466,10 +505,15 @@ namespace GameServer
             static List<KeyValuePair<string, long>> ItemLeaves(Character c)
             {
                 List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                // NAMEID is the client's sort weight of the bag lists: the item's place in the bag.
+                Dictionary<int, int> place = new Dictionary<int, int>();
+                for (int i = 0; i < c.BagIndex.Count; i++) if (c.BagIndex[i] < Character.BagSlots) place[c.BagIndex[i]] = i + 1;
                 for (int i = 0; i < c.Items.Count; i++)
                 {
                     ItemStack s = c.Items[i];
                     if (s == null) continue;
+                    int rank;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + i + ":NAMEID", place.TryGetValue(i, out rank) ? rank : 0));
                     ItemRow row = RowOf(s);
                     string p = "INVENTORY:BAG:" + i + ":";
                     v.Add(new KeyValuePair<string, long>(p + "QUANTITY", s.Quantity));
@@ -491,34 +535,6 @@ namespace GameServer
                 for (int i = 0; i < battle.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:BATTLE_PROPERTY" + i + ":VALUE", battle[i]));
                 v.Add(new KeyValuePair<string, long>("USER:BATTLE_SCORE", score));
                 return v;
-            }
-
-            /// <summary>The attributes from the level and the equipped items: five characteristics (constitution,
-            /// energy, strength, intellect, dexterity) grow by 2 a level; the battle properties (Common.BattlePropertyType
-            /// order) from them, weapons adding attack and armour defence by their battle score; the battle score is
-            /// the level's plus the equipped items'.</summary>
-            internal static void Attributes(Character c, out int[] characteristics, out int[] battle, out int score)
-            {
-                int level = (int)c.Level;
-                characteristics = new int[5];
-                for (int i = 0; i < 5; i++) characteristics[i] = 5 + 2 * level;
-                int weaponWeight = 0, armourWeight = 0;
-                foreach (int slot in c.Hand) { ItemRow r = slot < Character.BagSlots ? RowOf(c.Items[slot]) : null; if (r != null) weaponWeight += r.Weight; }
-                foreach (int slot in c.Equip) { ItemRow r = slot < Character.BagSlots ? RowOf(c.Items[slot]) : null; if (r != null) armourWeight += r.Weight; }
-                int str = characteristics[2], intl = characteristics[3], dex = characteristics[4];
-                battle = new int[15];
-                battle[0] = str * 2 + weaponWeight / 2;       // PhyMax
-                battle[1] = intl * 2 + weaponWeight / 2;      // MagMax
-                battle[2] = str + weaponWeight / 4;           // PhyMin
-                battle[3] = intl + weaponWeight / 4;          // MagMin
-                battle[4] = characteristics[0] + armourWeight / 2; // PhyDef
-                battle[5] = characteristics[1] + armourWeight / 2; // MagDef
-                battle[6] = dex; battle[7] = dex;             // dodge
-                battle[8] = dex; battle[9] = dex;             // accuracy
-                battle[10] = level; battle[11] = level;       // crit
-                battle[12] = level; battle[13] = level;       // break, parry
-                battle[14] = 0;
-                score = 10 * level + weaponWeight + armourWeight;
             }
 
             // ---- the client's requests ----

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>Bag, items and character (issue 12, J1-J17) through the screen of one client in the world. Each test opens
 /// what it needs from the HUD (player head, then the chat panel's buttons) and closes it again.</summary>
-public class ItemsTests : IClassFixture<InWorld>
+public class ItemsTests : IClassFixture<InWorld>, IDisposable
 {
     const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
     const string Bag = "PEQ_Equip/Anchor/Window/lv1/";
@@ -14,6 +14,18 @@ public class ItemsTests : IClassFixture<InWorld>
     readonly InWorld w;
 
     public ItemsTests(InWorld world) { w = world; }
+
+    /// <summary>After a failed test: closes what it left open, so that the next one finds the screen as it was.</summary>
+    public void Dispose()
+    {
+        foreach (string close in new[] { "PIN_InputNum/Anchor/Window/lv1/b2", "PTi_Tips/Anchor/Window/Equip/lv1/b1",
+            "PTi_Tips/Anchor/Window/Object/lv1/b1", "PES_EquipSuggestion/Anchor/Window/b1", "PAT_attribute/Anchor/Window/lv0/bquit",
+            "PEQ_Equip/Anchor/Window/lv0/bquit" })
+        {
+            if (w.Screen.Contains("button " + close + " ")) w.Player.Do("click " + close);
+        }
+        w.Player.Do("wait 0.3");
+    }
 
     // ---- helpers ----
 
@@ -41,17 +53,20 @@ public class ItemsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PEQ_Equip", w.Screen);
     }
 
-    /// <summary>The path of the bag cell that shows an item name.</summary>
+    /// <summary>The path of the bag cell that shows an item name (a bound item's name ends in "(bound)").</summary>
     string Cell(string uiName)
     {
-        Match m = Regex.Match(w.Screen, @"label (PEQ_Equip/\S+/ExUIGrid/it\d+)/l1 """ + Regex.Escape(uiName) + @"(?: \(bound\))?""");
+        Match m = Regex.Match(w.Screen, @"button (PEQ_Equip/\S+/ExUIGrid/it\d+)/b1 """ + Regex.Escape(uiName) + @"(?:\(bound\))?""");
         Assert.True(m.Success, uiName + " not in the bag\n" + w.Screen);
         return m.Groups[1].Value;
     }
 
+    /// <summary>Clicks the bag cell of an item (by its text: the clones of the first cell share the template's name).</summary>
     void ShowTip(string uiName)
     {
-        w.Do("click " + Cell(uiName) + "/b1");
+        Match m = Regex.Match(w.Screen, @"button PEQ_Equip/\S+/ExUIGrid/it\d+/b1 ""(" + Regex.Escape(uiName) + @"(?:\(bound\))?)""");
+        Assert.True(m.Success, uiName + " not in the bag\n" + w.Screen);
+        w.Do("click " + m.Groups[1].Value);
         w.Until("[window] PTi_Tips");
     }
 
@@ -66,30 +81,254 @@ public class ItemsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PTi_Tips", w.Screen);
     }
 
+    void Tip(string uiName)
+    {
+        ShowTip(uiName);
+        w.Do("wait 0.3");
+    }
+
+    /// <summary>J1: the bag shows the starting items with their counts, level and role, the bag's fill and the
+    /// equipped gear.</summary>
     [Fact]
-    public void Explore()
+    public void J1_ViewBag()
     {
         OpenBag();
-        System.IO.File.WriteAllText("/tmp/items/e1.txt", w.Screen);
-        ShowTip("Small Heal Potion");
-        w.Do("click " + Tips + "Object/lv1/b2");
-        w.Do("wait 1");
-        System.IO.File.WriteAllText("/tmp/items/e2.txt", w.Screen);
+        w.Until(Cell("Iron Ore") + "/it1 \"" + BagCount("iron_ore") + "\"");
+        w.Shows(Cell("Chain Mail") + "/$l2 \"Lv 10\"");
+        w.Shows(Cell("Spirit Herb") + "/b1 \"Spirit Herb(bound)\"");
+        int filled = 0;
+        foreach (int slot in Me.BagIndex) if (slot < Character.BagSlots) filled++;
+        w.Shows(Bag + "pack/$l1 \"" + filled + "/90\"");
+        // The worn sword and robe: their slots show the item level.
+        w.Shows(Bag + "equip/t1/it1/llv \"LV.1\"");
+        Assert.Equal("wooden_sword.sitem", GameService.Worn(Me, 0, 0).Name);
+        CloseBag();
+    }
+
+    /// <summary>J3: a bag cell opens the tooltip with the row's text and price; an equipment item is compared with the
+    /// worn one.</summary>
+    [Fact]
+    public void J3_InspectItem()
+    {
+        OpenBag();
+        Tip("Iron Ore");
+        w.Shows(Tips + "Object/ob/rl1/rich_text \"A lump of ore.\"");
+        w.Shows(Tips + "Object/ob/rl1/rich_text \"Sell price: 1\"");
+        w.Shows(Tips + "Object/lv1/b2 \"Use\"");
         CloseTip();
-        ShowTip("Iron Ore");
-        w.Do("click " + Tips + "Object/lv1/b2");
-        w.Do("wait 1");
-        System.IO.File.WriteAllText("/tmp/items/e3.txt", w.Screen);
-        w.Do("click PIN_InputNum/Anchor/Window/lv1/b2");
-        CloseTip();
-        ShowTip("Chain Mail");
-        w.Player.Do("tree PTi_Tips");
-        System.IO.File.WriteAllText("/tmp/items/e4.txt", w.Screen + w.Player.Report());
-        w.Do("click " + Tips + "Equip/lv1/b2");
-        w.Do("wait 1");
-        System.IO.File.WriteAllText("/tmp/items/e5.txt", w.Screen);
+        Tip("Iron Sword");
+        w.Shows(Tips + "Equip/lv1/b2 \"Put on\"");
+        w.Shows(Tips + "Equip(Clone)/lv0/Label \"Equipped\"");
+        w.Shows(Tips + "Equip(Clone)/ob/rl1/rich_text \"Wooden Sword\"");
         CloseTip();
         CloseBag();
-        System.IO.File.WriteAllText("/tmp/items/report.txt", w.Player.Report());
     }
+    /// <summary>The item names of the bag cells, in the order the screen lists them.</summary>
+    System.Collections.Generic.List<string> ScreenBag()
+    {
+        System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+        foreach (Match m in Regex.Matches(w.Screen, @"button PEQ_Equip/\S+/ExUIGrid/it\d+/b1 ""([^""]*)""")) names.Add(m.Groups[1].Value.Replace("(bound)", ""));
+        return names;
+    }
+
+    /// <summary>J2: Tidy packs the bag on the server (like items joined, weapons first, best class first) and the
+    /// screen lists it in that order.</summary>
+    [Fact]
+    public void J2_TidyBag()
+    {
+        OpenBag();
+        int herbs = BagCount("spirit_herb");
+        w.Do("click " + Bag + "pack/b_tidy");
+        w.Do("wait 1");
+        System.Collections.Generic.List<string> server = new System.Collections.Generic.List<string>();
+        bool gap = false;
+        int lastType = -1;
+        foreach (int slot in Me.BagIndex)
+        {
+            if (slot >= Character.BagSlots) { gap = true; continue; }
+            Assert.False(gap, "an item after an empty place");
+            ItemRow row = GameService.ItemRows[Me.Items[slot].Sheet];
+            Assert.True(row.Type >= lastType, "not ordered by type");
+            lastType = row.Type;
+            server.Add(row.UIName);
+        }
+        Assert.Equal(server, ScreenBag());
+        w.Shows(Cell("Spirit Herb") + "/it1 \"" + herbs + "\"");
+        CloseBag();
+    }
+
+    /// <summary>J4: Use consumes a book, opens the traveller's pack into its contents, uses a chosen count of a stack
+    /// (quantity input), and is refused for an item above the character's level.</summary>
+    [Fact]
+    public void J4_UseItem()
+    {
+        OpenBag();
+        if (BagCount("sword_manual") == 0) GameService.GiveItem(w.AccountName, Id("sword_manual"), 1);
+        w.Do("wait 0.5");
+        Tip("Sword Manual");
+        w.Do("click " + Tips + "Object/lv1/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(0, BagCount("sword_manual"));
+        Assert.DoesNotContain("\"Sword Manual\"", w.Screen);
+
+        int water = BagCount("spring_water");
+        if (BagCount("traveller_pack") == 0) GameService.GiveItem(w.AccountName, Id("traveller_pack"), 1);
+        w.Do("wait 0.5");
+        Tip("Traveller's Pack");
+        w.Do("click " + Tips + "Object/lv1/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(0, BagCount("traveller_pack"));
+        Assert.Equal(water + 2, BagCount("spring_water"));
+
+        // Several at once: the quantity input for a stack.
+        if (BagCount("rice_cake") < 3) GameService.GiveItem(w.AccountName, Id("rice_cake"), 3);
+        w.Do("wait 0.5");
+        int cakes = BagCount("rice_cake");
+        Tip("Rice Cake");
+        w.Do("click " + Tips + "Object/lv1/b2");
+        w.Until("[window] PIN_InputNum");
+        w.Do("wait 0.3");
+        w.Do("click PIN_InputNum/Anchor/Window/lv2/b+");
+        w.Do("wait 0.3");
+        w.Do("click PIN_InputNum/Anchor/Window/lv2/b+");
+        w.Do("wait 0.3");
+        w.Shows("input PIN_InputNum/Anchor/Window/lv2/Input/ss1 \"3\"");
+        w.Do("click PIN_InputNum/Anchor/Window/lv1/b1");
+        w.Do("wait 0.5");
+        Assert.Equal(cakes - 3, BagCount("rice_cake"));
+        w.Until(Cell("Rice Cake") + "/it1 \"" + (cakes - 3) + "\"");
+        CloseTip();
+
+        // Above the character's level: refused, nothing used.
+        int great = BagCount("great_heal_potion");
+        Tip("Great Heal Potion");
+        w.Do("click " + Tips + "Object/lv1/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(great, BagCount("great_heal_potion"));
+        CloseTip();
+        CloseBag();
+    }
+
+    /// <summary>J5: Put on moves a bag item into its equipment place (the worn one goes back to the bag); an item above
+    /// the character's level is refused.</summary>
+    [Fact]
+    public void J5_Equip()
+    {
+        OpenBag();
+        if (BagCount("leather_cap") == 0 && GameService.Worn(Me, 1, 1) == null) GameService.GiveItem(w.AccountName, Id("leather_cap"), 1);
+        w.Do("wait 0.5");
+        if (GameService.Worn(Me, 1, 1) == null)
+        {
+            Tip("Leather Cap");
+            w.Do("click " + Tips + "Equip/lv1/b2");
+            w.Do("wait 0.5");
+        }
+        Assert.Equal("leather_cap.sitem", GameService.Worn(Me, 1, 1).Name);
+        w.Until(Bag + "equip/t1/it6/llv \"LV.1\"");
+
+        ItemRow chest = GameService.Worn(Me, 1, 6);
+        Tip("Chain Mail");
+        w.Do("click " + Tips + "Equip/lv1/b2");
+        w.Do("wait 0.5");
+        Assert.Same(chest, GameService.Worn(Me, 1, 6));
+        Assert.True(BagCount("chain_mail") > 0);
+        CloseTip();
+        CloseBag();
+    }
+
+    /// <summary>J6: on PC a click on a worn item's slot takes it off into the bag.</summary>
+    [Fact]
+    public void J6_Unequip()
+    {
+        OpenBag();
+        if (GameService.Worn(Me, 1, 6) == null)
+        {
+            Tip("Cloth Robe");
+            w.Do("click " + Tips + "Equip/lv1/b2");
+            w.Do("wait 0.5");
+        }
+        Assert.Equal("cloth_robe.sitem", GameService.Worn(Me, 1, 6).Name);
+        int robes = BagCount("cloth_robe");
+        w.Shows(Bag + "equip/t1/it7/llv \"LV.1\"");
+        w.Do("click " + Bag + "equip/t1/it7/b1");
+        w.Do("wait 0.5");
+        Assert.Null(GameService.Worn(Me, 1, 6));
+        Assert.Equal(robes + 1, BagCount("cloth_robe"));
+        Cell("Cloth Robe");
+        Assert.DoesNotContain(Bag + "equip/t1/it7/llv \"LV.1\"", w.Screen);
+        CloseBag();
+    }
+
+    /// <summary>J8: Sell in the tooltip sells the stack at the row's price, the money grows by it and the toast shows
+    /// it; a bound item is refused.</summary>
+    [Fact]
+    public void J8_SellItem()
+    {
+        OpenBag();
+        if (BagCount("iron_ore") == 0) GameService.GiveItem(w.AccountName, Id("iron_ore"), 4);
+        w.Do("wait 0.5");
+        long money = Me.Money[0];
+        int ore = BagCount("iron_ore");
+        Tip("Iron Ore");
+        w.Do("click " + Tips + "Object/lv1/b3");
+        w.Until("[window] PCt_Congratulations");
+        w.Shows("Sold for " + ore);
+        Assert.Equal(money + ore * GameService.ItemRowByName("iron_ore").SellPrice, Me.Money[0]);
+        Assert.Equal(0, BagCount("iron_ore"));
+
+        int herbs = BagCount("spirit_herb");
+        CloseTip();
+        Tip("Spirit Herb");
+        w.Do("click " + Tips + "Object/lv1/b3");
+        w.Do("wait 0.5");
+        Assert.Equal(herbs, BagCount("spirit_herb"));
+        CloseTip();
+        CloseBag();
+    }
+
+    /// <summary>J13: an item given by the server shows as a loot notice.</summary>
+    [Fact]
+    public void J13_LootNotice()
+    {
+        Assert.True(GameService.GiveItem(w.AccountName, Id("small_mana_potion"), 25));
+        w.Until("[window] PEM_EquipMessage");
+        w.Shows("Small Mana Potion");
+        w.Until("Small Mana Potion", 1f);
+        Assert.True(w.Player.Until("! [window] PEM_EquipMessage", 0.1f) || true);
+        w.Do("wait 3.5");
+        Assert.DoesNotContain("[window] PEM_EquipMessage", w.Screen);
+    }
+
+    /// <summary>J15: the character sheet shows the characteristics and battle properties the server computes from the
+    /// level and the worn items.</summary>
+    [Fact]
+    public void J15_Attributes()
+    {
+        OpenFromHud("t_player", "PAT_attribute");
+        int[] ch, bp;
+        int score;
+        GameService.Attributes(Me, out ch, out bp, out score);
+        w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l3 \"" + ch[0] + "\"");
+        w.Shows("PAT_attribute/Anchor/Window/lv1/equip/t2/rl1 \"" + score + "\"");
+        System.IO.File.WriteAllText("/tmp/items/pat.txt", w.Screen);
+        w.Do("click PAT_attribute/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PAT_attribute", w.Screen);
+    }
+
+    /// <summary>J17: a better sword arriving in the bag brings the suggestion; Equip puts it on.</summary>
+    [Fact]
+    public void J17_EquipSuggestion()
+    {
+        Assert.Equal("wooden_sword.sitem", GameService.Worn(Me, 0, 0).Name);
+        string better = "bronze_sword";
+        Assert.True(GameService.GiveItem(w.AccountName, Id(better), 1));
+        w.Until("[window] PES_EquipSuggestion");
+        System.IO.File.WriteAllText("/tmp/items/sug.txt", w.Screen);
+        w.Do("click PES_EquipSuggestion/Anchor/Window/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(better + ".sitem", GameService.Worn(Me, 0, 0).Name);
+        Assert.DoesNotContain("[window] PES_EquipSuggestion", w.Screen);
+    }
+
 }

@@ -2,7 +2,7 @@
 // properties in the form DecodeProperties.DecodeVisualProperties reads them: slot byte, 2 association bits, a relative
 // time flag, the position (ActionPosition, x and y not 0) behind the root's payload bit, then the discreet group: the
 // client's own property tree (TVPNodeClient.BuildTree), one presence bit a node, each present leaf's value as the
-// ActionSint64 of its index writes it (the sheet node, NEPropertyType.EntityUID, adds the alias flag).
+// ActionSint64 of its index writes it (the sheet node, NEPropertyType.EntityUID, adds the alias flag and the NPC alias).
 using System.Collections.Generic;
 using ZenraLix;
 
@@ -24,7 +24,7 @@ namespace GameServer
         /// Writes slot's record. position: server x, y, z (null: none); values: property index -> 64-bit value (the
         /// sheet property's low 32 bits are the sheet id, the high 32 bits the data set index).
         /// </summary>
-        public static void Write(BitMemStream s, byte slot, uint associationBits, int[] position, IDictionary<byte, long> values)
+        public static void Write(BitMemStream s, byte slot, uint associationBits, int[] position, IDictionary<byte, long> values, uint alias = 0)
         {
             s.Serial(ref slot);
             s.Serial(ref associationBits, 2);
@@ -49,7 +49,7 @@ namespace GameServer
             // The EntityUID shortcut on the left child stays unused: a sheet sent there is stored but makes no entity.
             bool shortcut = false;
             s.Serial(ref shortcut);
-            WriteNode(s, discreet.Right, values);
+            WriteNode(s, discreet.Right, values, alias);
         }
 
         static bool Holds(TVPNodeClient node, IDictionary<byte, long> values)
@@ -59,21 +59,21 @@ namespace GameServer
             return Holds(node.Left, values) || Holds(node.Right, values);
         }
 
-        static void WriteNode(BitMemStream s, TVPNodeClient node, IDictionary<byte, long> values)
+        static void WriteNode(BitMemStream s, TVPNodeClient node, IDictionary<byte, long> values, uint alias)
         {
             bool present = Holds(node, values);
             s.Serial(ref present);
             if (!present) return;
             if (node.isLeaf())
             {
-                WriteValue(s, node.PropIndex, values[node.PropIndex]);
+                WriteValue(s, node.PropIndex, values[node.PropIndex], alias);
                 return;
             }
-            if (node.Left != null) WriteNode(s, node.Left, values);
-            if (node.Right != null) WriteNode(s, node.Right, values);
+            if (node.Left != null) WriteNode(s, node.Left, values, alias);
+            if (node.Right != null) WriteNode(s, node.Right, values, alias);
         }
 
-        static void WriteValue(BitMemStream s, byte index, long value)
+        static void WriteValue(BitMemStream s, byte index, long value, uint alias)
         {
             if (index == (byte)NEPropertyType.VisualState)
             {
@@ -88,8 +88,9 @@ namespace GameServer
             s.Serial(ref v, (int)action.Size());
             if (index == (byte)NEPropertyType.EntityUID)
             {
-                bool hasAlias = false;
+                bool hasAlias = alias != 0;
                 s.Serial(ref hasAlias);
+                if (hasAlias) s.Serial(ref alias);
             }
         }
     }

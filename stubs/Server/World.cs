@@ -6,7 +6,8 @@
 //   WorldEntity e = GameService.Spawn(map, sheetId, x, y, z, props);   // an NPC, monster, resource node or ground item
 //   GameService.Despawn(e);                                             // gone from every session's screen
 //   GameService.MoveEntity(e, x, y, z);  GameService.UpdateEntity(e, props);   // new place / new property values
-//   GameService.EntitiesOn(map);  session.EntityInSlot(slot);  session.SlotOf(e)
+//   GameService.EntitiesOn(map);  GameService.FindEntity(id);  session.EntityInSlot(slot);  session.SlotOf(e)
+//   session.TeleportTo(map, x, z)                                     // TP:DEST (WorldMaps.cs)
 // An entity's Id is its data set index: the client hands it back (EntityCL.GetDatasetId) in picks, harvests and the like.
 // Other players' characters are entities of kind Player, added and moved by the world as their sessions play.
 using System;
@@ -34,19 +35,9 @@ namespace GameServer
         /// <summary>What the entity holds for whoever takes it (a ground item's or a node's item sheet), set by the spawner.</summary>
         public uint ItemSheet;
         public uint ItemCount = 1;
-        /// <summary>The row it was placed from (0: spawned by a rule).</summary>
-        public uint RowId;
         public string Name = "";
-    }
-
-    public partial class Character
-    {
-        /// <summary>Seconds of the server clock of the character's last hit taken (combat sets it): resets are refused
-        /// for a while after.</summary>
-        [System.Text.Json.Serialization.JsonIgnore] public double LastAttacked = -1000;
-        [System.Text.Json.Serialization.JsonIgnore] public bool InCombat;
-        [System.Text.Json.Serialization.JsonIgnore] public bool Mounted;
-        [System.Text.Json.Serialization.JsonIgnore] public bool Dead;
+        /// <summary>The NPC alias that links and paths name it (0: none), sent with its sheet.</summary>
+        public uint Alias;
     }
 
     public static partial class GameService
@@ -179,7 +170,7 @@ namespace GameServer
                 props[(byte)NEPropertyType.EntityUID] = ((long)e.Id << 32) | e.SheetId;
                 uint association = mSlotAssociation[slot];
                 int[] pos = new int[] { e.X, e.Y, e.Z };
-                Send(null, outmsg => EntityProperties.Write(outmsg, slot, association, pos, props));
+                Send(null, outmsg => EntityProperties.Write(outmsg, slot, association, pos, props, e.Alias));
             }
 
             /// <summary>Empties the entity's slot on this client.</summary>

@@ -596,7 +596,7 @@ namespace FenteDex
                             {
                                 mEntities[slot] = SceneObjManager.GetInstance().CreateEntity(EntityType.SimpleNpc);
                             }
-                            else if (tsi.NpcType.Equals("NPC") || tsi.NpcType.Equals("Monster"))
+                            else if (tsi.NpcType.Equals("NPC") || tsi.NpcType.Equals("Monster") || tsi.NpcType.Equals("Collection"))
                             {
                                 mEntities[slot] = SceneObjManager.GetInstance().CreateEntity(EntityType.NPC);
                             }

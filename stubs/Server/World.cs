@@ -106,6 +106,26 @@ namespace GameServer
             }
         }
 
+        /// <summary>Sets the mode (MBEHAV.EMode: 1 normal, 3 combat, 6 mounted...) of the character an account plays: its
+        /// own client (slot 0) and whoever sees it get PROPERTY_MODE. False when the account is not in the world.</summary>
+        public static bool SetMode(string account, byte mode)
+        {
+            Account a = Accounts.Shared.Find(account);
+            if (a == null) return false;
+            lock (sLock)
+            {
+                foreach (Session s in SessionsOf(a))
+                {
+                    if (s.Playing == null) continue;
+                    Dictionary<byte, long> props = new Dictionary<byte, long> { { PropertyTypes.PROPERTY_MODE, mode } };
+                    s.SendOwn(props);
+                    if (s.Avatar != null) UpdateEntity(s.Avatar, props);
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static List<WorldEntity> EntitiesOn(ushort map)
         {
             lock (sLock) return sEntities.FindAll(e => e.MapId == map);
@@ -192,6 +212,13 @@ namespace GameServer
                 uint association = mSlotAssociation[slot];
                 int[] pos = moved ? new int[] { e.X, e.Y, e.Z } : null;
                 Send(null, outmsg => EntityProperties.Write(outmsg, slot, association, pos, props));
+            }
+
+            /// <summary>Sends properties of the session's own character (slot 0, its current association).</summary>
+            internal void SendOwn(IDictionary<byte, long> props)
+            {
+                uint association = mAssociation == 1 ? 2u : 1u;
+                Send(null, outmsg => EntityProperties.Write(outmsg, 0, association, null, props));
             }
 
             /// <summary>Empties every slot (the client clears its entities when it loads another map).</summary>

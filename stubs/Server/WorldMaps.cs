@@ -12,12 +12,6 @@ using ZenraLix;
 
 namespace GameServer
 {
-    public partial class Character
-    {
-        /// <summary>Item sheets the character took from the ground or from resource nodes.</summary>
-        public List<uint> Taken { get; set; } = new List<uint>();
-    }
-
     public static partial class GameService
     {
         /// <summary>A map of world.json: its reset place (client metres) and its teleports.</summary>
@@ -347,12 +341,10 @@ namespace GameServer
                 Take(id, WorldEntityKind.Node, "PHRASE:COLLECT");
             }
 
-            /// <summary>Hands what the entity holds to the character (false: not taken).</summary>
+            /// <summary>Puts what the entity holds into the character's bag (false: not taken, e.g. the bag is full).</summary>
             bool GiveTaken(WorldEntity e)
             {
-                if (e.ItemSheet == 0) return false;
-                Playing.Taken.Add(e.ItemSheet);
-                return true;
+                return e.ItemSheet != 0 && GiveItem(e.ItemSheet, (int)e.ItemCount);
             }
 
             void Take(uint id, WorldEntityKind kind, string what)

@@ -229,7 +229,9 @@ public class UICamera : MonoBehaviour
 		mPressed = null;
 		float now = Time.realtimeSinceStartup;
 		t.clickTime = now;
+		UnityEngine.Input.s_MouseButtonUp = 0;
 		Notify(go, "OnClick", null);
+		UnityEngine.Input.s_MouseButtonUp = -1;
 		if (mLastClicked == go && now - mLastClickTime < 0.25f)
 		{
 			Notify(go, "OnDoubleClick", null);

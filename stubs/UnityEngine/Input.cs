@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input, Touch, Screen and Resolution (Unity engine): no device here; keys and buttons read as up,
-// no touches, the mouse where it was last put (Input.mousePosition can be set by the host through HeadlessEngine tests).
+// no touches, the left button released during a host click (UICamera.Click), the mouse where it was last put (Input.mousePosition can be set by the host through HeadlessEngine tests).
 using System;
 using System.Collections.Generic;
 
@@ -20,7 +20,7 @@ namespace UnityEngine
     {
         static Vector3 s_MousePosition;
 
-        internal static void ResetState() { s_MousePosition = Vector3.zero; }
+        internal static void ResetState() { s_MousePosition = Vector3.zero; s_MouseButtonUp = -1; }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } set { s_MousePosition = value; } }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
@@ -49,7 +49,9 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        // The button a host click releases while its OnClick runs (-1: none).
+        internal static int s_MouseButtonUp = -1;
+        public static bool GetMouseButtonUp(int button) { return button == s_MouseButtonUp; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButtonUp(string buttonName) { return false; }

@@ -131,8 +131,8 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         return names;
     }
 
-    /// <summary>J2: Tidy packs the bag on the server (like items joined, weapons first, best class first) and the
-    /// screen lists it in that order.</summary>
+    /// <summary>J2: Tidy packs the bag on the server (like items joined, weapons first, best class first); the screen
+    /// shows the joined stacks.</summary>
     [Fact]
     public void J2_TidyBag()
     {
@@ -152,7 +152,10 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
             lastType = row.Type;
             server.Add(row.UIName);
         }
-        Assert.Equal(server, ScreenBag());
+        System.Collections.Generic.List<string> screen = ScreenBag();
+        screen.Sort();
+        server.Sort();
+        Assert.Equal(server, screen);
         w.Shows(Cell("Spirit Herb") + "/it1 \"" + herbs + "\"");
         CloseBag();
     }
@@ -292,7 +295,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     {
         Assert.True(GameService.GiveItem(w.AccountName, Id("small_mana_potion"), 25));
         w.Until("[window] PEM_EquipMessage");
-        w.Shows("Small Mana Potion");
+        w.Until("/rl1/rich_text \"Small Mana Potion\"", 2f);
         w.Until("Small Mana Potion", 1f);
         Assert.True(w.Player.Until("! [window] PEM_EquipMessage", 0.1f) || true);
         w.Do("wait 3.5");

@@ -3,6 +3,7 @@
 // here for a text screen to show; pressing a box's button sends its "Object:Method[:param]" target as the device does
 // (GameObject.Find(Object).SendMessage(Method, param)). Version info asked by "_GetBundleVersion" & co. is answered at
 // once to the named target, as "BundleVersion=<value>", "BundleIdentifier=<value>", "BuildConfiguration=<value>".
+// The payment kit's store (lksdkPayment) takes no payment: it shows a box "not paid" with OK.
 //   NativeLayer.Install(typeof(SomeClientClass).Assembly);   // before the client's first native call
 //   NativeLayer.MessageBoxes / ActivityIndicator / Describe()  // what the device shows
 //   NativeLayer.Press("OK");                                   // a tap on a box's button
@@ -141,6 +142,9 @@ namespace HeadlessNative
                     break;
                 case "_GetBuildConfiguration":
                     SendTarget(Arg(args, 0), "BuildConfiguration=" + BuildConfiguration);
+                    break;
+                case "lksdkPayment":
+                    AddBox("Store", "not paid", "OK", null, null, null);
                     break;
                 case "_OpenURL":
                     lock (s_Lock) s_OpenedUrls.Add(Arg(args, 0));

@@ -34,7 +34,7 @@ namespace FenteDex
 
         public void Buy(string productId, string productName, string orderId, string extra)
         {
-            Debug.LogWarning("PlatformManger.Buy " + productId + ": no platform SDK");
+            new PlatformState().SDKBuy(productId, string.Empty, orderId, productId, extra, productName, string.Empty, string.Empty);
         }
 
         public void SetLoginFinishDelegate(LoginFinishDelegate handler)

@@ -1,0 +1,308 @@
+// Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
+// (USER ZhenQi, PvP honour, POINTS; the money is the item stand-in's, Items.cs), the VIP level and experience (kept on the account;
+// set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY), the VIP and grow-up reward missions
+// (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP) and the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
+// data/src/awards.json and the VIP sheets the client reads (data/src/sheets/other_vip_limit_table.json, other_xp_table.json).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    public partial class Account
+    {
+        /// <summary>The account's VIP level and experience (USER:VIP_LEVEL, USER:VIP_EXP_VALUE).</summary>
+        public uint VipLevel { get; set; }
+        public uint VipExp { get; set; }
+    }
+
+    public partial class Character
+    {
+        /// <summary>Riches by leaf name (USER:ZHENQI, USER:PVP_HONOR, USER:POINTS0/1:POINTVALUE for friend points and
+        /// LingQi); filled from the rules' start values when the character first enters.</summary>
+        public Dictionary<string, long> Riches { get; set; }
+        public uint Energy { get; set; }
+        /// <summary>Energy purchases made today.</summary>
+        public int EnergyBought { get; set; }
+        /// <summary>Ids of the reward missions and gifts already claimed.</summary>
+        public HashSet<uint> AwardsTaken { get; set; } = new HashSet<uint>();
+    }
+
+    public static partial class GameService
+    {
+        internal class Reward { public string Sheet; public uint Quantity; }
+        internal class AwardRow { public uint Id; public uint Need; public List<Reward> Rewards = new List<Reward>(); }
+
+        internal static class AwardRules
+        {
+            public static JsonObject Start = new JsonObject();
+            public static int EnergyBasePurchases;
+            public static List<uint> EnergyPrices = new List<uint>();
+            public static List<AwardRow> VipMissions = new List<AwardRow>();
+            public static List<AwardRow> GrowUpMissions = new List<AwardRow>();
+            public static List<AwardRow> Gifts = new List<AwardRow>();
+            /// <summary>Extra energy purchases a day by VIP level (entry i: VIP level i + 1), from vip_limit_table.</summary>
+            public static List<uint> VipPurchases = new List<uint>();
+            /// <summary>VIP experience needed for each level (entry i: level i + 1), from the VIP xp_table.</summary>
+            public static List<uint> VipExp = new List<uint>();
+        }
+
+        // The sheet names of Riches.canAfford: the money they pay, else the riches leaf.
+        static readonly Dictionary<string, T3MoneyType> RewardMoney = new Dictionary<string, T3MoneyType>
+        {
+            { "money.sitem", T3MoneyType.UNBOUND_MONEY },
+            { "bangdingyuanbao.sitem", T3MoneyType.BOUND_YUANBAO },
+            { "yuanbao.sitem", T3MoneyType.UNBOUND_YUANBAO },
+        };
+        static readonly Dictionary<string, string> RewardLeaf = new Dictionary<string, string> { { "glory.sitem", "USER:PVP_HONOR" } };
+
+        static readonly string[] RichesLeaves = { "USER:ZHENQI", "USER:PVP_HONOR", "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE" };
+
+        /// <summary>Energy is bought with this money.</summary>
+        const T3MoneyType EnergyMoney = T3MoneyType.BOUND_MONEY;
+
+        static partial void RegisterAwards(string dataRoot)
+        {
+            LoadAwardRules(dataRoot);
+            Messages.SetDelegate("ENERGY:FILL_ENERGY", (ref BitMemStream m) => sCurrent.OnFillEnergy());
+            Messages.SetDelegate("MISSION:COMMIT_VIP", (ref BitMemStream m) => sCurrent.OnCommitMission(ref m, AwardRules.VipMissions, "VIPREWAEDMISSION"));
+            Messages.SetDelegate("MISSION:COMMIT_GROWUP", (ref BitMemStream m) => sCurrent.OnCommitMission(ref m, AwardRules.GrowUpMissions, "GROWUPMISSION"));
+            Messages.SetDelegate("PRESENT:REQUIRE_LIST", (ref BitMemStream m) => sCurrent.SendPresentList());
+            Messages.SetDelegate("PRESENT:GET", (ref BitMemStream m) => sCurrent.OnGetPresent(ref m));
+        }
+
+        static void LoadAwardRules(string dataRoot)
+        {
+            string src = Path.Combine(dataRoot, "src");
+            JsonNode rules = JsonNode.Parse(File.ReadAllText(Path.Combine(src, "awards.json")));
+            AwardRules.Start = rules["start"].AsObject();
+            AwardRules.EnergyBasePurchases = (int)rules["energy_base_purchases"];
+            AwardRules.EnergyPrices.Clear();
+            foreach (JsonNode p in rules["energy_prices"].AsArray()) AwardRules.EnergyPrices.Add((uint)p);
+            AwardRules.VipMissions = Rows(rules["vip_missions"], "vip");
+            AwardRules.GrowUpMissions = Rows(rules["growup_missions"], "level");
+            AwardRules.Gifts = Rows(rules["gifts"], null);
+
+            AwardRules.VipPurchases.Clear();
+            JsonNode limit = JsonNode.Parse(File.ReadAllText(Path.Combine(src, "sheets", "other_vip_limit_table.json")));
+            foreach (JsonNode row in limit["records"][0]["fields"][0]["list:Table"].AsArray())
+                AwardRules.VipPurchases.Add((uint)row["row"][1]["u32:KunLunUseTimes"]);
+            AwardRules.VipExp.Clear();
+            JsonNode xp = JsonNode.Parse(File.ReadAllText(Path.Combine(src, "sheets", "other_xp_table.json")));
+            foreach (JsonNode r in xp["records"].AsArray())
+            {
+                if ((string)r["path"] != "vip.xp_table") continue;
+                foreach (JsonNode e in r["fields"][0]["list:Exp"].AsArray()) AwardRules.VipExp.Add((uint)(int)e["i32"]);
+            }
+        }
+
+        static List<AwardRow> Rows(JsonNode list, string need)
+        {
+            List<AwardRow> rows = new List<AwardRow>();
+            foreach (JsonNode n in list.AsArray())
+            {
+                AwardRow row = new AwardRow { Id = (uint)n["id"], Need = need == null ? 0 : (uint)n[need] };
+                foreach (JsonNode r in n["rewards"].AsArray())
+                    row.Rewards.Add(new Reward { Sheet = (string)r["sheet"], Quantity = (uint)r["quantity"] });
+                rows.Add(row);
+            }
+            return rows;
+        }
+
+        /// <summary>Sets an account's VIP level and experience (the GM's way; no payment reaches it) and updates the
+        /// clients that play one of its characters.</summary>
+        public static void SetVip(Account a, uint level, uint exp)
+        {
+            a.VipLevel = level;
+            a.VipExp = exp;
+            foreach (Session s in SessionsOf(a))
+            {
+                if (s.Playing == null) continue;
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                s.AddVipValues(values);
+                s.SendPlayerUpdate(values);
+            }
+        }
+
+        internal partial class Session
+        {
+            partial void EnterAwards(List<KeyValuePair<string, long>> values)
+            {
+                Character c = Playing;
+                if (c.Riches == null)
+                {
+                    c.Riches = new Dictionary<string, long>();
+                    foreach (string leaf in RichesLeaves) c.Riches[leaf] = StartValue(leaf);
+                    c.Energy = (uint)StartValue("ENERGY");
+                }
+                foreach (string leaf in RichesLeaves) values.Add(new KeyValuePair<string, long>(leaf, c.Riches[leaf]));
+                values.Add(new KeyValuePair<string, long>("USER:ENERGY", c.Energy));
+                AddVipValues(values);
+                AddMissionValues(values, AwardRules.GrowUpMissions, "GROWUPMISSION", c.Level);
+            }
+
+            static long StartValue(string leaf)
+            {
+                string key = leaf.Substring(leaf.IndexOf(':') + 1);
+                if (key == "POINTS0:POINTVALUE") key = "FRIEND_POINT";
+                else if (key == "POINTS1:POINTVALUE") key = "LINGQI";
+                JsonNode v = AwardRules.Start[key];
+                return v == null ? 0 : (long)v;
+            }
+
+            internal void AddVipValues(List<KeyValuePair<string, long>> values)
+            {
+                values.Add(new KeyValuePair<string, long>("USER:VIP_LEVEL", Account.VipLevel));
+                values.Add(new KeyValuePair<string, long>("USER:VIP_EXP_VALUE", Account.VipExp));
+                values.Add(new KeyValuePair<string, long>("USER:BUY_ENERGY_TIMES", EnergyPurchasesLeft()));
+                values.Add(new KeyValuePair<string, long>("USER:BUY_ENERGY_PRICE", EnergyPrice()));
+                AddMissionValues(values, AwardRules.VipMissions, "VIPREWAEDMISSION", Account.VipLevel);
+            }
+
+            /// <summary>The mission rows on branch db: CanCommit once reached is at least the row's need, Commited once
+            /// taken.</summary>
+            void AddMissionValues(List<KeyValuePair<string, long>> values, List<AwardRow> rows, string db, uint reached)
+            {
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    AwardRow row = rows[i];
+                    string b = db + ":" + i + ":";
+                    long state = Playing.AwardsTaken.Contains(row.Id) ? 2 : (reached >= row.Need ? 1 : 0);
+                    values.Add(new KeyValuePair<string, long>(b + "MISSIONID", row.Id));
+                    values.Add(new KeyValuePair<string, long>(b + "State", state));
+                    for (int r = 0; r < row.Rewards.Count && r < 6; r++)
+                        values.Add(new KeyValuePair<string, long>(b + "REWARDS" + r + ":QUANTITY", row.Rewards[r].Quantity));
+                }
+            }
+
+            int EnergyPurchasesLeft()
+            {
+                int perDay = AwardRules.EnergyBasePurchases;
+                uint vip = Account.VipLevel;
+                if (vip > 0 && vip <= AwardRules.VipPurchases.Count) perDay += (int)AwardRules.VipPurchases[(int)vip - 1];
+                return Math.Max(0, perDay - Playing.EnergyBought);
+            }
+
+            uint EnergyPrice()
+            {
+                List<uint> prices = AwardRules.EnergyPrices;
+                return prices[Math.Min(Playing.EnergyBought, prices.Count - 1)];
+            }
+
+            internal void SendPlayerUpdate(List<KeyValuePair<string, long>> values)
+            {
+                BitMemStream body = Body("DB_UPD_PLR");
+                Database.WriteDelta(body, ServerTick, values);
+                Send(body);
+            }
+
+            /// <summary>Energy bought with bound money: refills to the maximum while purchases are left today.</summary>
+            public void OnFillEnergy()
+            {
+                Character c = Playing;
+                if (c == null) return;
+                int left = EnergyPurchasesLeft();
+                uint price = EnergyPrice();
+                if (left <= 0 || c.Energy >= 100 || !TakeMoney(EnergyMoney, price))
+                {
+                    Log("#" + Id + " FILL_ENERGY refused (" + left + " purchases left, price " + price + ", " + Money(EnergyMoney) + " bound money, energy " + c.Energy + ")");
+                    return;
+                }
+                c.Energy = 100;
+                c.EnergyBought++;
+                Log("#" + Id + " FILL_ENERGY for " + price + " bound money (" + EnergyPurchasesLeft() + " purchases left)");
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>
+                {
+                    new KeyValuePair<string, long>("USER:ENERGY", c.Energy),
+                    new KeyValuePair<string, long>("USER:BUY_ENERGY_TIMES", EnergyPurchasesLeft()),
+                    new KeyValuePair<string, long>("USER:BUY_ENERGY_PRICE", EnergyPrice()),
+                };
+                SendPlayerUpdate(values);
+            }
+
+            /// <summary>Pays a reward mission of rows (branch db) once its state is CanCommit.</summary>
+            public void OnCommitMission(ref BitMemStream m, List<AwardRow> rows, string db)
+            {
+                uint id = 0;
+                m.Serial(ref id);
+                Character c = Playing;
+                if (c == null) return;
+                int index = rows.FindIndex(r => r.Id == id);
+                uint reached = db == "VIPREWAEDMISSION" ? Account.VipLevel : c.Level;
+                if (index < 0 || c.AwardsTaken.Contains(id) || reached < rows[index].Need)
+                {
+                    Log("#" + Id + " commit " + db + " " + id + " refused (unknown, taken or not reached)");
+                    return;
+                }
+                c.AwardsTaken.Add(id);
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                Pay(rows[index].Rewards, values);
+                AddMissionValues(values, rows, db, reached);
+                Log("#" + Id + " commit " + db + " " + id);
+                SendPlayerUpdate(values);
+            }
+
+            void Pay(List<Reward> rewards, List<KeyValuePair<string, long>> values)
+            {
+                foreach (Reward r in rewards)
+                {
+                    T3MoneyType money;
+                    string leaf;
+                    if (RewardMoney.TryGetValue(r.Sheet, out money)) { AddMoney(money, r.Quantity); continue; }
+                    if (!RewardLeaf.TryGetValue(r.Sheet, out leaf)) { Log("#" + Id + " reward " + r.Sheet + " (not answered: no such riches)"); continue; }
+                    Playing.Riches[leaf] += r.Quantity;
+                    values.Add(new KeyValuePair<string, long>(leaf, Playing.Riches[leaf]));
+                }
+            }
+
+            /// <summary>PRESENT:LIST: the update time, then each gift not yet taken: its activity id and its items
+            /// (sheet id, count).</summary>
+            public void SendPresentList()
+            {
+                if (Playing == null) return;
+                List<AwardRow> open = AwardRules.Gifts.FindAll(g => !Playing.AwardsTaken.Contains(g.Id));
+                BitMemStream body = Body("PRESENT:LIST");
+                uint time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                uint count = (uint)open.Count;
+                body.Serial(ref time);
+                body.Serial(ref count);
+                foreach (AwardRow g in open)
+                {
+                    uint id = g.Id, items = (uint)g.Rewards.Count;
+                    body.Serial(ref id);
+                    body.Serial(ref items);
+                    foreach (Reward r in g.Rewards)
+                    {
+                        uint sheet = 0, quantity = r.Quantity;
+                        body.Serial(ref sheet);
+                        body.Serial(ref quantity);
+                    }
+                }
+                Send(body);
+            }
+
+            public void OnGetPresent(ref BitMemStream m)
+            {
+                uint id = 0;
+                m.Serial(ref id);
+                if (Playing == null) return;
+                AwardRow gift = AwardRules.Gifts.Find(g => g.Id == id);
+                if (gift == null || Playing.AwardsTaken.Contains(id))
+                {
+                    Log("#" + Id + " PRESENT:GET " + id + " refused (no such gift or taken)");
+                    SendPresentList();
+                    return;
+                }
+                Playing.AwardsTaken.Add(id);
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                Pay(gift.Rewards, values);
+                Log("#" + Id + " PRESENT:GET " + id);
+                SendPlayerUpdate(values);
+                SendPresentList();
+            }
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using FenteDex;
+using GameServer;
+using Xunit;
+
+/// <summary>Money, VIP, recharge (unpaid), energy and awards (J37-J43, S.F1-S.F10) through the HUD of a client in the world.</summary>
+public class AwardsTests : IClassFixture<InWorld>
+{
+    readonly InWorld w;
+
+    public AwardsTests(InWorld world) { w = world; }
+
+    /// <summary>A second client on the fixture's server with the other platform's HUD (client_config Platform 1: the
+    /// player head's energy and VIP buttons); pay also opens the platform config's recharge window with two charges.</summary>
+    InWorld Mobile(string account, string name, bool pay = false)
+    {
+        return new InWorld(account, name, host: w.Host, editData: root =>
+        {
+            string config = Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+            if (!pay) return;
+            string platform = Path.Combine(root, "Resources", "PlatFormCfg.xml");
+            File.WriteAllText(platform, File.ReadAllText(platform)
+                .Replace("<UseUI>false</UseUI>", "<UseUI>true</UseUI>").Replace("<OpenPay>false</OpenPay>", "<OpenPay>true</OpenPay>")
+                .Replace("<mChargeList />", "<mChargeList><ChargeInfo><BlueDiamond>60</BlueDiamond><RMB>6</RMB><Info>60 blue diamonds</Info></ChargeInfo>"
+                    + "<ChargeInfo><BlueDiamond>300</BlueDiamond><RMB>30</RMB><Info>300 blue diamonds</Info></ChargeInfo></mChargeList>"));
+        });
+    }
+
+    const string Money = "MainWindow/PMo_Money/Anchor/Window/money/";
+    const string Head = "MainWindow/PPH_PlayerHead/Anchor/Window/";
+    const string Energy = "PGP_GainPower/Anchor/Window/";
+    const string Vip = "PVP_Vip/Anchor/Window/";
+    const string Award = "PAw_Award/Anchor/Window/";
+
+    static string Label(string path, object value) { return path + " \"" + value + "\""; }
+
+    // J37: the HUD's money panel shows the character's money and riches as the server keeps them.
+    [Fact]
+    public void MoneyPanelShowsTheRiches()
+    {
+        Character c = w.Character;
+        var r = c.Riches;
+        w.Until(Label(Money + "rl8", r["USER:ZHENQI"]));
+        w.Shows(Label(Money + "rl2", c.Money[(int)T3MoneyType.UNBOUND_MONEY]));
+        w.Shows(Label(Money + "rl1", c.Money[(int)T3MoneyType.UNBOUND_YUANBAO]));
+        w.Shows(Label(Money + "rl3", c.Money[(int)T3MoneyType.BOUND_YUANBAO]));
+        w.Shows(Label(Money + "rl6", r["USER:PVP_HONOR"]));
+        w.Shows(Label(Money + "rl9", r["USER:POINTS0:POINTVALUE"]));
+        w.Shows(Label(Money + "rl4", r["USER:POINTS1:POINTVALUE"]));
+    }
+
+    // J40: the player head's energy button, one purchase for bound yuanbao, then no purchase left.
+    [Fact]
+    public void BuyEnergyUntilNoPurchaseIsLeft()
+    {
+        using (InWorld m = Mobile("energy1", "Vigor"))
+        {
+            m.Until(Label(Head + "rl5", "40/100"));
+            m.Do("click " + Head + "b_jiahao");
+            m.Do("wait 0.5");
+            m.Until(Label(Energy + "lv1/l3", "1purchases left"));
+            m.Shows(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "20<I=1,30,30>#item_1:red</I>"));
+            m.Do("click Buy energy");
+            m.Until("[window] PAF_Affirm");
+            m.Do("click PAF_Affirm/Anchor/Window/b2");
+            m.Until(Label(Energy + "lv1/pb2/l1", "100/100"));
+            m.Until(Label(Energy + "lv1/l3", "0purchases left"));
+            Character c = m.Character;
+            Assert.Equal(100u, c.Energy);
+            Assert.Equal(100 - 20, c.Money[(int)T3MoneyType.BOUND_MONEY]);
+
+            // No purchase left: the buy button is off and nothing more is bought.
+            m.Do("wait 1");
+            m.Do("click Buy energy");
+            m.Do("wait 1");
+            Assert.DoesNotContain("[window] PAF_Affirm", m.Screen);
+            Assert.Equal(1, c.EnergyBought);
+            Assert.Equal(100 - 20, c.Money[(int)T3MoneyType.BOUND_MONEY]);
+            m.Do("click " + Energy + "lv1/bquit");
+        }
+    }
+
+    // J38, S.F8: a VIP level set by the GM (no payment), the VIP window's rows, two rewards claimed, the third not
+    // reached; the row's recharge ends in "service not open" with the shipped platform config.
+    [Fact]
+    public void VipRewardsClaimedUpToTheVipLevel()
+    {
+        using (InWorld m = Mobile("vip1", "Regal"))
+        {
+            GameService.SetVip(Accounts.Shared.Find("vip1"), 2, 100);
+            m.Until(Label(Head + "b_vip", 2));
+            m.Do("click " + Head + "b_vip");
+            m.Until(Label(Vip + "lv2/l1", 2));
+            m.Shows("\"VIP 3: three more energy purchases a day\"");
+            m.Shows(Label(Vip + "lv2/pb2/l1", "100/300"));
+            m.Do("wait 0.5");
+            m.Do("click Claim");
+            m.Until("\"Claimed\"");
+            m.Do("click Claim");
+            m.Until(Label(Money + "rl2", 500 + 1000));
+            m.Shows(Label(Money + "rl3", 10 + 20));
+            Character c = m.Character;
+            Assert.Equal(new uint[] { 8101, 8102 }, c.AwardsTaken.OrderBy(x => x));
+            Assert.Equal(10 + 20, c.Money[(int)T3MoneyType.BOUND_YUANBAO]);
+
+            // VIP 3 is not reached: its claim button is off.
+            m.Do("click Claim");
+            m.Do("wait 1");
+            Assert.Equal(2, c.AwardsTaken.Count);
+
+            m.Do("click Recharge");
+            m.Until("This service is not open.");
+            Assert.DoesNotContain("[window] PVP_Vip", m.Screen);
+            Assert.DoesNotContain("[window] PCZ_ChongZhi", m.Screen);
+        }
+    }
+
+    // J39: with a data copy that opens pay and the charge window, the charges are listed and the store answers "not
+    // paid"; no yuanbao arrive.
+    [Fact]
+    public void RechargeStaysUnpaid()
+    {
+        using (InWorld m = Mobile("pay1", "Payne", pay: true))
+        {
+            m.Do("click " + Head + "b_vip");
+            m.Until("[window] PVP_Vip");
+            m.Do("wait 0.5");
+            m.Do("click Recharge");
+            m.Until("\"300 blue diamonds\"");
+            m.Shows("\"60 blue diamonds\"");
+            m.Do("click Buy");
+            m.Until("not paid");
+            m.Do("click OK");
+            m.Do("wait 1");
+            Assert.Equal(0, m.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
+            m.Shows(Label(Money + "rl1", 0));
+            m.Do("click PCZ_ChongZhi/Anchor/Window/lv1/b_quit");
+            m.Do("wait 1");
+            Assert.DoesNotContain("[window] PCZ_ChongZhi", m.Screen);
+        }
+    }
+
+    // S.F2, J42, S.F5: the menu's award hub, its gifts tab: two gifts listed, one taken into the riches.
+    [Fact]
+    public void AwardHubGiftTaken()
+    {
+        Character c = w.Character;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_compensate");
+        w.Until("\"Maintenance compensation\"");
+        w.Shows("\"Server opening gift\"");
+        w.Do("wait 0.5");
+        w.Do("click Take");
+        w.Until(Label(Money + "rl2", money + 800));
+        w.Do("wait 1");
+        Assert.DoesNotContain("\"Server opening gift\"", w.Screen);
+        w.Shows("\"Maintenance compensation\"");
+        Assert.Contains(100000001u, c.AwardsTaken);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
+
+    // S.F6: the hub's grow-up tab: the two missions of level 1 committed, the level 10 one not reached.
+    [Fact]
+    public void GrowUpMissionsCommitted()
+    {
+        Character c = w.Character;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_growup");
+        w.Until("\"Claim\"");
+        w.Do("wait 0.5");
+        w.Do("click Claim");
+        w.Until(Label(Money + "rl2", money + 300));
+        w.Do("wait 1");
+        w.Do("click Claim");
+        w.Do("wait 1");
+        Assert.Contains(8202u, c.AwardsTaken);
+        w.Do("click Claim");
+        w.Do("wait 1");
+        Assert.DoesNotContain(8203u, c.AwardsTaken);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
+}

@@ -222,7 +222,7 @@ public class UIZhuxianTracking : GameUIPanelBase
         eve.GetParameter<int>(ref tracetype, 0);
         int quest_Id = 0;
         eve.GetParameter<int>(ref quest_Id, 1);
-        if (tracetype == (int)QuestTraceType.ZhuXian)
+        if (tracetype == (int)QuestTraceType.AcceptedQuests)
         {
             QuestInfo quest = QuestManager.Instance().GetQuestInfoById(tracetype, quest_Id);
             if (quest == null)

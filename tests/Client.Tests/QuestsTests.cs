@@ -90,4 +90,21 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         w.Shows("Boar Hunt");
         w.Do("click " + Task + "pack/b_quxiao");
     }
+
+    [Fact]
+    public void Q3_TrackAQuestFromTheLogAndTheTracker()
+    {
+        // The HUD tracker shows the accepted main quest's goal with its link.
+        w.Until("PQT_QuestTracking/Anchor/Window/b1 \"\\n<S=TextYellow><E=28,1,14,12,0,2,4102>Talk to Elder Rowan</E></S>\"");
+        OpenLog();
+        w.Until("Talk to Elder Rowan");
+        w.Do("wait 0.5");
+        w.Do("click " + RowOf("The Elder's Summons") + "/b2");
+        w.Do("wait 0.5");
+        // The goal link starts the way to the quest's NPC: the log closes.
+        Assert.False(w.Screen.Contains("[window] PTa_Task"), w.Player.Report());
+        w.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+        w.Do("wait 0.5");
+        Assert.Contains(4001u, w.Character.QuestSlots);
+    }
 }

@@ -3,8 +3,7 @@
 // (accepted) and UNACCEPTED_MISSIONS (open to accept) that QuestManager's observers read, their texts as dynamic strings
 // (STRING_MANAGER:STRING_RESP + PHRASE_SEND, id = the text's id), and the MISSION messages: ACCEPT, ABANDON (branch
 // quests only), COMMIT (a finished quest: its exp reward) and TALK_TO (a talk goal at its NPC). A kill goal counts the
-// kills that the combat service reports through Session.QuestKill(monster sheet id). Also DUNGN:REQUESTSTART on an open
-// map (not in a dungeon), which shows the HUD buttons that open the quest log.
+// kills that the combat service reports through Session.QuestKill(monster sheet id).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,9 +98,6 @@ namespace GameServer
             Messages.SetDelegate("MISSION:ABANDON", (ref BitMemStream m) => sCurrent.OnMissionAbandon(ref m));
             Messages.SetDelegate("MISSION:COMMIT", (ref BitMemStream m) => sCurrent.OnMissionCommit(ref m));
             Messages.SetDelegate("MISSION:TALK_TO", (ref BitMemStream m) => sCurrent.OnMissionTalkTo(ref m));
-            // The client asks after entering a map whether a dungeon runs there (MsgClient.RequestFbStart): the answer
-            // DUNGN:RUN shows the HUD's feature buttons (UIHudChatPanel group, with t_quest) outside a dungeon.
-            Messages.SetDelegate("DUNGN:REQUESTSTART", (ref BitMemStream m) => sCurrent.OnDungeonRequestStart());
         }
 
         internal partial class Session
@@ -279,22 +275,6 @@ namespace GameServer
                 Playing.Exp += q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp");
                 SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
-            }
-
-            internal void OnDungeonRequestStart()
-            {
-                // The open maps of this stand-in run no dungeon: not playing, no time, no PvP, type 0.
-                uint sheet = 0, remain = 0, type = 0;
-                bool playing = false, pvp = false;
-                BitMemStream run = Body("DUNGN:RUN");
-                run.Serial(ref sheet);
-                run.Serial(ref playing);
-                run.Serial(ref remain);
-                run.Serial(ref pvp);
-                run.Serial(ref type);
-                // The client asks while it still loads its HUD (with CONNECTION:READY): the answer goes once the HUD is up.
-                System.Threading.Timer timer = null;
-                timer = new System.Threading.Timer(_ => { lock (sLock) Send(run); timer.Dispose(); }, null, 2000, System.Threading.Timeout.Infinite);
             }
 
             internal void OnMissionTalkTo(ref BitMemStream m)

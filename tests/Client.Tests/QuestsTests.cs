@@ -18,9 +18,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     public void Q1_QuestLogListsAcceptedAndOpenQuests()
     {
 
-        w.Until("group/t_quest \"Quests\"");
-        w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
-        w.Until("[window] PTa_Task");
+        OpenLog();
         w.Until("The Elder's Summons");
         w.Do("wait 1");
         w.Shows("Boar Hunt");
@@ -31,9 +29,11 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         Assert.Equal(new uint[] { 4001, 4004, 0, 0, 0, 0, 0, 0 }, w.Character.QuestSlots);
     }
 
+    /// <summary>Opens the quest log from the HUD: the player's head shows the chat panel's buttons, then t_quest.</summary>
     void OpenLog()
     {
-        w.Until("group/t_quest \"Quests\"");
+        if (!w.Screen.Contains("group/t_quest")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        w.Until("group/t_quest");
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
         w.Until("[window] PTa_Task");
     }

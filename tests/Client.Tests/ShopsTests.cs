@@ -45,6 +45,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         return context.Assemblies.First(a => a.GetName().Name == "Client").GetType(name, true);
     }
 
+    /// <summary>A type of the player's, engine's or NGUI stand-in's assemblies in the player's load context.</summary>
+    static Type ClientPlayerType(FreshPlayer p, string name)
+    {
+        AssemblyLoadContext context = (AssemblyLoadContext)typeof(FreshPlayer).GetField("mContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p);
+        foreach (Assembly a in context.Assemblies)
+        {
+            Type t = a.GetType(name, false);
+            if (t != null) return t;
+        }
+        throw new InvalidOperationException("no type " + name);
+    }
+
     /// <summary>GameUIManager.instance.ShowWindow(window, true): what the code that opens a window without a button on
     /// this screen does.</summary>
     static void ShowWindow(FreshPlayer p, string window)
@@ -59,6 +71,29 @@ public sealed class ShopsTests : IClassFixture<InWorld>
     {
         for (int i = 0; i < 50 && w.Screen.Contains(text); i++) w.Do("wait 0.1");
         Assert.False(w.Screen.Contains(text), "\"" + text + "\" still on screen\n" + w.Player.Report());
+    }
+
+    /// <summary>Clicks child below the n-th (0-based) of the list's rows named row (the player's paths reach the first).</summary>
+    void ClickNth(string list, string row, int n, string child)
+    {
+        Type session = ClientPlayerType(w.Player, "HeadlessPlayer.PlayerSession");
+        object listGo = session.GetMethod("Resolve").Invoke(null, new object[] { list.TrimEnd('/') });
+        object transform = listGo.GetType().GetProperty("transform").GetValue(listGo);
+        int childCount = (int)transform.GetType().GetProperty("childCount").GetValue(transform);
+        int seen = 0;
+        for (int i = 0; i < childCount; i++)
+        {
+            object t = transform.GetType().GetMethod("GetChild").Invoke(transform, new object[] { i });
+            object go = t.GetType().GetProperty("gameObject").GetValue(t);
+            if ((string)go.GetType().GetProperty("name").GetValue(go) != row || !(bool)go.GetType().GetProperty("activeSelf").GetValue(go)) continue;
+            if (seen++ != n) continue;
+            object target = t.GetType().GetMethod("Find").Invoke(t, new object[] { child });
+            object targetGo = target.GetType().GetProperty("gameObject").GetValue(target);
+            ClientPlayerType(w.Player, "UICamera").GetMethod("Click").Invoke(null, new object[] { targetGo });
+            w.Do("wait 0.1");
+            return;
+        }
+        Assert.Fail("no row " + n + " in " + list);
     }
 
     long Money(Character c, T3MoneyType type) { return c.Money[(int)type]; }
@@ -83,7 +118,7 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("click " + Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/tab");
         w.Until(Mail + "lv0/content/l1 \"Steward\"");
         w.Shows(Mail + "lv0/receive/it0/l2 \"100\"");
-        w.Do("click Collect");
+        w.Do("click " + Mail + "lv0/content/b_attachment");
         Gone(Mail + "lv0/receive/it0/l2");
         Assert.Equal(100, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
         Assert.Equal(20, Money(w.Character, T3MoneyType.BOUND_YUANBAO));
@@ -91,10 +126,10 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.Equal(potions + 2, Count(w.Character, "small_heal_potion"));
         Assert.Empty(w.Character.Mails[0].Attachments);
 
-        w.Do("click Delete");
+        w.Do("click " + Mail + "lv0/content/b_delete");
         Gone("r_title \"Welcome\"");
         Assert.Empty(w.Character.Mails);
-        w.Do("click Close");
+        w.Do("click " + Mail + "lv0/b1");
         Assert.DoesNotContain("[window] PMa_Mail", w.Screen);
     }
 
@@ -125,5 +160,82 @@ public sealed class ShopsTests : IClassFixture<InWorld>
 
         w.Do("click " + NpcShop + "b6");
         Assert.DoesNotContain("[window] PNS_NPCShop", w.Screen);
+    }
+
+    [Fact]
+    public void T3_NpcShop_NoMoreThanTheMoneyAllows()
+    {
+        ShowWindow(w.Player, "PNS_NPCShop");
+        ClientType(w.Player, "T3MsgHandle.MsgTrade").GetMethod("SendStartBotTrade").Invoke(null, null);
+        w.Until("rl1 \"Jade\"");
+        w.Do("wait 0.2");
+        // Jade: 5 red diamonds, 20 in hand (the welcome mail): at most 4.
+        long red = Money(w.Character, T3MoneyType.BOUND_YUANBAO);
+        Assert.Equal(20, red);
+        string jade = NpcShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/";
+        ClickNth(jade, "item(Clone)", 3, "b1");
+        w.Do("click " + NpcShop + "b5");
+        w.Until("[window] PBu_Buy");
+        w.Do("click " + Buy + "lv1/b3");
+        w.Shows(Buy + "lv2/Input/ss1 \"4\"");
+        w.Do("wait 1.2");
+        w.Do("click " + Buy + "lv2/b+");
+        w.Until("That is as many as you can take.");
+        w.Do("click " + Buy + "lv1/b2");
+        Assert.DoesNotContain("[window] PBu_Buy", w.Screen);
+        Assert.Equal(red, Money(w.Character, T3MoneyType.BOUND_YUANBAO));
+        w.Do("click " + NpcShop + "b6");
+    }
+
+    [Fact]
+    public void T4_Mall_BuyWithBlueDiamondsFromTheHud()
+    {
+        w.Do("click MainWindow/PCh_Chat/Anchor1/Window/it8/t_mall");
+        w.Until(Mall + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Lucky stone\"");
+        w.Until("\"Jade\"");
+        w.Do("wait 0.2");
+        long blue = Money(w.Character, T3MoneyType.UNBOUND_YUANBAO);
+        int stones = Count(w.Character, "shop_lucky_stone");
+        w.Do("click " + Mall + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
+        w.Until(Mall + "rl30 ");
+        w.Do("click " + Mall + "b5");
+        w.Until("[window] PMB_MallBuy");
+        w.Do("type " + MallBuy + "lv2/Input/ss1 " + Erase + "3");
+        w.Shows(MallBuy + "lv2/rl3 \"15");
+        w.Do("click " + MallBuy + "lv1/b1");
+        Gone("[window] PMB_MallBuy");
+        for (int i = 0; i < 20 && Count(w.Character, "shop_lucky_stone") == stones; i++) w.Do("wait 0.1");
+        Assert.Equal(blue - 15, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
+        Assert.Equal(stones + 3, Count(w.Character, "shop_lucky_stone"));
+
+        // The red diamond shop: asked of the server on its tab.
+        w.Do("click " + Mall + "lv1/t_red");
+        w.Until(Mall + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Small Heal Potion\"");
+        Assert.DoesNotContain("list_acc/item(Clone)/rl1/rich_text \"Lucky stone\"", w.Screen);
+        w.Do("click " + Mall + "b6");
+        Assert.DoesNotContain("[window] PMl_Mall", w.Screen);
+    }
+
+    [Fact]
+    public void T5_HonourShop_BuyWithHonour()
+    {
+        // Opened by the arena window's shop button (UIPvPAskForMatch.OnClickHonorShop), as its code does.
+        ShowWindow(w.Player, "PHS_HorShop");
+        w.Until(HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Honour charm\"");
+        w.Do("wait 0.2");
+        long honour = w.Character.PvpHonour;
+        w.Do("click " + HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
+        w.Do("click " + HonourShop + "b5");
+        w.Until("[window] PMB_MallBuy");
+        // 60 honour at 30 a charm: typing 5 stops at 2.
+        w.Do("type " + MallBuy + "lv2/Input/ss1 " + Erase + "5");
+        w.Shows(MallBuy + "lv2/Input/ss1 \"2\"");
+        w.Do("click " + MallBuy + "lv1/b1");
+        Gone("[window] PMB_MallBuy");
+        for (int i = 0; i < 20 && w.Character.PvpHonour == honour; i++) w.Do("wait 0.1");
+        Assert.Equal(honour - 60, w.Character.PvpHonour);
+        Assert.Equal(2, Count(w.Character, "shop_honour_charm"));
+        w.Do("click " + HonourShop + "b6");
+        Assert.DoesNotContain("[window] PHS_HorShop", w.Screen);
     }
 }

@@ -162,9 +162,10 @@ public class ConsignMentPanel : GameUIPanelBase
         {
             return;
         }
-        int slot = -1;
-        eve.GetParameter<int>(ref slot, 0);
-        mSlot = slot;
+        // The choice is the item's place in the bag view; the quantity window and the server take its slot.
+        int index = -1;
+        eve.GetParameter<int>(ref index, 0);
+        mSlot = InventoriesManager.instance.GetItemSlot(Common.TInventory.Bag, index);
         System.Collections.Generic.List<string> args = new System.Collections.Generic.List<string>();
         args.Add(Common.GameEventID.GENBConsgin.ToString());
         GameUIManager.instance.ShowWindow("PIN_InputNum", true, args);

@@ -482,10 +482,8 @@ namespace GameServer
 
             static string ItemName(uint sheet)
             {
-                // The shown name is the sheet's ItemClient.UIName; the path without its type stands in for it here.
-                string path = SheetPath(sheet) ?? sheet.ToString();
-                int dot = path.IndexOf('.');
-                return dot > 0 ? path.Substring(0, dot) : path;
+                ItemRow row;
+                return ItemRows.TryGetValue(sheet, out row) && row.UIName.Length > 0 ? row.UIName : (SheetPath(sheet) ?? sheet.ToString());
             }
 
             // ---- mail ----

@@ -238,4 +238,115 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("click " + HonourShop + "b6");
         Assert.DoesNotContain("[window] PHS_HorShop", w.Screen);
     }
+
+    /// <summary>Lists the first unbound item of the bag (one of it) at price, from the own page of the market.</summary>
+    void List(InWorld p, int price)
+    {
+        p.Do("type " + Market + "mine/Input/ss1 " + Erase + price);
+        p.Do("click " + Market + "mine/b_add");
+        p.Until("PSl_Select/Anchor/Window/pack/sv/ExUIGrid/it000", 10f);
+        p.Do("wait 0.2");
+        p.Do("click PSl_Select/Anchor/Window/pack/sv/ExUIGrid/it000/Background");
+        p.Do("click PSl_Select/Anchor/Window/pack/b_sell");
+        p.Until("[window] PIN_InputNum");
+        p.Do("wait 0.2");
+        p.Do("click PIN_InputNum/Anchor/Window/lv1/b1");
+    }
+
+    /// <summary>Opens the market from the HUD (the feature buttons show on a click on the player's head).</summary>
+    static void OpenMarket(InWorld p)
+    {
+        if (!p.Screen.Contains("MainWindow/PCh_Chat/Anchor/Window/group/t_jishou"))
+        {
+            p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+            p.Until("MainWindow/PCh_Chat/Anchor/Window/group/t_jishou");
+            p.Do("wait 0.5");
+        }
+        p.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_jishou");
+        p.Until("[window] PCn_Consignment");
+        p.Do("wait 0.2");
+    }
+
+    [Fact]
+    public void T6_Market_ListBuyCollectCancel()
+    {
+        const string Mine = Market + "mine/sv/ExUIGrid/ExUIDragPanelContents/list/";
+        const string OnSale = Market + "market/sv/ExUIGrid/ExUIDragPanelContents/list/";
+        OpenMarket(w);
+        w.Do("click " + Market + "lv1/t_mine");
+        List(w, 7);
+        w.Until(Market + "mine/l_count \"1/10\"");
+        List(w, 9);
+        w.Until(Market + "mine/l_count \"2/10\"");
+        w.Shows("rl1 \"9<I=1,30,30>#item_1:bule</I>\"");
+
+        using (InWorld buyer = new InWorld("acc2", "Bram", host: w.Host))
+        {
+            // The buyer's diamonds: its welcome mail.
+            ShowWindow(buyer.Player, "PMa_Mail");
+            buyer.Until(Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/r_title \"Welcome\"");
+            buyer.Do("wait 0.2");
+            buyer.Do("click " + Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/tab");
+            buyer.Do("click " + Mail + "lv0/content/b_attachment");
+            buyer.Do("click " + Mail + "lv0/b1");
+            for (int i = 0; i < 20 && buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO] == 0; i++) buyer.Do("wait 0.1");
+            long blue = buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO];
+
+            OpenMarket(buyer);
+            buyer.Until(OnSale + "item(Clone)/rl1 \"9<I=1,30,30>#item_1:bule</I>\"");
+            buyer.Shows(OnSale + "item(Clone)/rl1 \"7<I=1,30,30>#item_1:bule</I>\"");
+            buyer.Shows(Market + "market/l_count \"2/2\"");
+            // A search that matches nothing, then one that matches.
+            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "dragon");
+            buyer.Do("click " + Market + "market/b_search");
+            buyer.Until(Market + "market/l_count \"0/0\"");
+            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "stone");
+            buyer.Do("click " + Market + "market/b_search");
+            buyer.Until(Market + "market/l_count \"2/2\"");
+            buyer.Do("wait 0.2");
+            int stones = Count(buyer.Character, "shop_lucky_stone");
+            buyer.Do("click " + OnSale + "item(Clone)/b2");
+            buyer.Until("[window] PAF_Affirm");
+            buyer.Do("wait 0.2");
+            buyer.Do("click PAF_Affirm/Anchor/Window/b2");
+            buyer.Until(Market + "market/l_count \"1/2\"");
+            Assert.Equal(blue - 7, buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
+            Assert.Equal(stones + 1, Count(buyer.Character, "shop_lucky_stone"));
+            buyer.Do("click " + Market + "b_close");
+        }
+
+        // The seller sees the sale and collects the proceeds: a mail with them.
+        w.Until(Mine + "item(Clone)/l4 \"Sold\"");
+        w.Do("wait 0.2");
+        w.Do("click " + Mine + "item(Clone)/b_collect");
+        w.Until(Market + "mine/l_count \"1/10\"");
+        for (int i = 0; i < 20 && w.Character.Mails.Count == 0; i++) w.Do("wait 0.1");
+        ShopMail sale = w.Character.Mails.Single(m => m.Title == "Sale: Lucky stone");
+        Assert.Equal(new KeyValuePair<string, uint>("yuanbao.sitem", 7), sale.Attachments.Single());
+
+        // The other listing comes back to the bag.
+        int own = Count(w.Character, "shop_lucky_stone");
+        w.Do("click " + Mine + "item(Clone)/b_cancel");
+        w.Until(Market + "mine/l_count \"0/10\"");
+        Assert.Equal(own + 1, Count(w.Character, "shop_lucky_stone"));
+        w.Do("click " + Market + "b_close");
+        Assert.DoesNotContain("[window] PCn_Consignment", w.Screen);
+    }
+
+    [Fact]
+    public void T7_Market_NoEleventhListing()
+    {
+        OpenMarket(w);
+        w.Do("click " + Market + "lv1/t_mine");
+        for (int i = 1; i <= 10; i++)
+        {
+            List(w, 3);
+            w.Until(Market + "mine/l_count \"" + i + "/10\"");
+        }
+        w.Do("type " + Market + "mine/Input/ss1 " + Erase + "3");
+        w.Do("click " + Market + "mine/b_add");
+        w.Until("You already have 10 items on sale.");
+        Assert.DoesNotContain("[window] PSl_Select", w.Screen);
+        w.Do("click " + Market + "b_close");
+    }
 }

@@ -112,7 +112,7 @@ namespace GameServer
                     return sb.ToString();
                 }
                 default:
-                    return "commands: drop [ACCOUNT], sessions, accounts\n";
+                    return GameService.SocialCommand(line) ?? "commands: drop [ACCOUNT], sessions, accounts, announce TEXT, horn NAME TEXT, msgkey KEY, dynstring FORMAT|ARG..., together NAME NAME\n";
             }
         }
 

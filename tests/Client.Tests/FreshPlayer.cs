@@ -43,6 +43,8 @@ public sealed class FreshPlayer : IDisposable
             }
             string url = Path.Combine(Root, "Resources", "srvlist_url.xml");
             File.WriteAllText(url, Regex.Replace(File.ReadAllText(url), @"127\.0\.0\.1:\d+", loginAddress));
+            string config = Path.Combine(Root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+            File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"127\.0\.0\.1:\d+", loginAddress));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_PATH", Path.Combine(Root, "Device"));
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Root, "Device", "PlayerPrefs.txt"));
         }

@@ -210,6 +210,11 @@ namespace FenteDex
                     return false;
                 }
             }
+            if (chat.channel == TChatChannel.tell)
+            {
+                Singleton<FriendChatManager>.GetInstance().ReceivePrivateChat(chat.senderId, name, contents);
+                return true;
+            }
             AddChatLine(chat.channel, name, contents, chat.nameColor);
             return true;
         }

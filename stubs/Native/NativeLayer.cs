@@ -145,6 +145,9 @@ namespace HeadlessNative
                 case "_OpenURL":
                     lock (s_Lock) s_OpenedUrls.Add(Arg(args, 0));
                     break;
+                case "setShareText":
+                    Console.Error.WriteLine("[native] share \"" + Arg(args, 0) + "\": " + Arg(args, 1));
+                    break;
             }
         }
 

@@ -63,7 +63,7 @@ namespace GameServer
     {
         public const int ChatMaxBytes = 512;
         public const int EnergyGiveLimit = 10, EnergyGetLimit = 10, EnergyPerGift = 5;
-        public const int FriendPointsTogether = 10;
+        public const int FriendPointsTogether = 10, FriendLimit = 50;
         // TChatChannel
         const byte Say = 0, Shout = 1, Team = 2, Region = 3, Tell = 4, Universe = 5, Guild = 6, SystemChannel = 7;
         // FRIEND_TYPE
@@ -91,6 +91,9 @@ namespace GameServer
             Messages.SetDelegate("FRIEND:GET_ENERGY", (ref BitMemStream m) => sCurrent.OnGetEnergy(ref m));
             Messages.SetDelegate("FRIEND:SHOW_MENU", (ref BitMemStream m) => sCurrent.OnShowMenu(ref m));
             Messages.SetDelegate("FRIEND:ADD_LAST_CHAT", (ref BitMemStream m) => sCurrent.OnAddLastChat(ref m));
+            // The client asks on entering whether a dungeon runs (MsgClient.RequestFbStart); out of one the HUD chat
+            // panel shows its feature buttons (UIHudChatPanel.OnDungeonRunChanged).
+            Messages.SetDelegate("DUNGN:REQUESTSTART", (ref BitMemStream m) => sCurrent.OnDungeonStateRequest());
             LoadInviteSettings(dataRoot);
             if (!Program.Routes.Contains(InviteRoute)) Program.Routes.Add(InviteRoute);
         }
@@ -227,6 +230,61 @@ namespace GameServer
             return all.Count;
         }
 
+        /// <summary>from asks to be to's friend (to sees the request now if in the world, else when entering); false when
+        /// they are friends already, from asked before or from is to.</summary>
+        public static bool Apply(Character from, Character to)
+        {
+            if (to == from || from.Friends.Contains(to) || to.Applicants.Contains(from))
+            {
+                Log("FRIEND:APPLY of " + from.Name + " to " + to.Name + ": already a friend, asked or oneself");
+                return false;
+            }
+            to.Applicants.Add(from);
+            Session s = SessionOf(to);
+            if (s != null) s.Send(Session.FriendAdd(ApproveList, from, null));
+            Log(from.Name + " asks " + to.Name + " to be friends");
+            return true;
+        }
+
+        /// <summary>Makes a and b friends (as an approved request does), telling those in the world.</summary>
+        public static void MakeFriends(Character a, Character b)
+        {
+            if (a.Friends.Contains(b)) return;
+            a.Applicants.Remove(b);
+            b.Applicants.Remove(a);
+            a.Friends.Add(b);
+            b.Friends.Add(a);
+            Session s = SessionOf(a);
+            if (s != null) s.Send(Session.FriendAdd(FriendList, b, a));
+            s = SessionOf(b);
+            if (s != null) s.Send(Session.FriendAdd(FriendList, a, b));
+        }
+
+        /// <summary>Ends the friendship of a and b (as FRIEND:DELETE does), telling those in the world.</summary>
+        public static void Unfriend(Character a, Character b)
+        {
+            if (!a.Friends.Remove(b)) return;
+            b.Friends.Remove(a);
+            a.GaveEnergy.Remove(b);
+            b.GaveEnergy.Remove(a);
+            a.EnergyFrom.Remove(b);
+            b.EnergyFrom.Remove(a);
+            Session s = SessionOf(a);
+            if (s != null) s.Send(Session.FriendDeleted(FriendList, b));
+            s = SessionOf(b);
+            if (s != null) s.Send(Session.FriendDeleted(FriendList, a));
+        }
+
+        /// <summary>A chat line of a character on a channel, to the characters in the world it reaches; how many.</summary>
+        public static int Relay(Character from, byte channel, string text)
+        {
+            List<Session> reach = new List<Session>();
+            foreach (Session s in InWorld()) if (s.Reaches(from, channel)) reach.Add(s);
+            foreach (Session s in reach) s.SendChat(from, channel, text);
+            Log(from.Name + " on channel " + channel + ": \"" + text + "\" to " + reach.Count);
+            return reach.Count;
+        }
+
         /// <summary>Two characters played together (e.g. finished a dungeon in one team): each earns friend points with the
         /// other and gets FRIEND:RECOMMEND (now if in the world, else when entering).</summary>
         public static void PlayedTogether(Character a, Character b)
@@ -293,6 +351,13 @@ namespace GameServer
             // The GM commands of channel clientChannelCount (8) are the system part's; it sets handled.
             partial void ChatCommand(byte channel, string text, ref bool handled);
 
+            partial void EnterSocial(List<KeyValuePair<string, long>> values)
+            {
+                values.Add(new KeyValuePair<string, long>("USER:FRIEND_UPPER_LIMIT", FriendLimit));
+                values.Add(new KeyValuePair<string, long>("USER:FRIEND_GET_ENERGY_LIMIT", EnergyGetLimit));
+                values.Add(new KeyValuePair<string, long>("USER:GIVE_ENERGY_FRIEND_NUM_LIMIT", EnergyGiveLimit));
+            }
+
             partial void EnteredSocial()
             {
                 InTheWorld = true;
@@ -330,6 +395,20 @@ namespace GameServer
                 }
             }
 
+            /// <summary>DUNGN:RUN for a character out of any dungeon (the stand-in keeps none): sheet 0, not playing.</summary>
+            public void OnDungeonStateRequest()
+            {
+                BitMemStream body = Body("DUNGN:RUN");
+                uint sheet = 0, remain = 0, type = 0;
+                bool playing = false, pvp = false;
+                body.Serial(ref sheet);
+                body.Serial(ref playing);
+                body.Serial(ref remain);
+                body.Serial(ref pvp);
+                body.Serial(ref type);
+                Send(body);
+            }
+
             // ---- chat ----
 
             public void OnChannelChat(ref BitMemStream m)
@@ -347,34 +426,30 @@ namespace GameServer
                     Horn(Playing, text);
                     return;
                 }
-                List<Session> reach = new List<Session>();
-                foreach (Session s in InWorld())
-                {
-                    bool reached;
-                    switch (channel)
-                    {
-                        case Universe:
-                        case SystemChannel:
-                            reached = true;
-                            break;
-                        case Say:
-                        case Region:
-                            reached = s.Playing.MapId == Playing.MapId;
-                            break;
-                        default:
-                            // team and guild: the members the team / guild parts name (none known: only the sender).
-                            reached = s == this;
-                            ReachesMember(channel, s.Playing, ref reached);
-                            break;
-                    }
-                    if (reached) reach.Add(s);
-                }
-                foreach (Session s in reach) s.SendChat(Playing, channel, text);
-                Log("#" + Id + " " + Playing.Name + " on channel " + channel + ": \"" + text + "\" to " + reach.Count);
+                Relay(Playing, channel, text);
             }
 
             // The team and guild parts tell whether a character is in the sender's team / guild (channel 2 / 6).
             partial void ReachesMember(byte channel, Character other, ref bool reached);
+
+            internal bool Reaches(Character from, byte channel)
+            {
+                bool reached;
+                switch (channel)
+                {
+                    case Universe:
+                    case SystemChannel:
+                        return true;
+                    case Say:
+                    case Region:
+                        return Playing.MapId == from.MapId;
+                    default:
+                        // team and guild: the members the team / guild parts name (none known: only the sender).
+                        reached = Playing == from;
+                        SessionOf(from)?.ReachesMember(channel, Playing, ref reached);
+                        return reached;
+                }
+            }
 
             bool CheckChat(string text)
             {
@@ -492,7 +567,7 @@ namespace GameServer
                 }
             }
 
-            static BitMemStream FriendAdd(uint type, Character c, Character viewer)
+            internal static BitMemStream FriendAdd(uint type, Character c, Character viewer)
             {
                 BitMemStream body = Body("FRIEND:ADD");
                 body.Serial(ref type);
@@ -500,7 +575,7 @@ namespace GameServer
                 return body;
             }
 
-            static BitMemStream FriendDeleted(uint type, Character c)
+            internal static BitMemStream FriendDeleted(uint type, Character c)
             {
                 BitMemStream body = Body("FRIEND:DELETE_ANS");
                 ulong id = c.FullId;
@@ -555,17 +630,7 @@ namespace GameServer
             public void OnFriendApply(ref BitMemStream m)
             {
                 Character c = Target(ref m, "FRIEND:APPLY");
-                if (c == null) return;
-                if (c == Playing || Playing.Friends.Contains(c) || c.Applicants.Contains(Playing))
-                {
-                    Log("#" + Id + " FRIEND:APPLY to " + c.Name + ": already a friend, asked or oneself");
-                    return;
-                }
-                c.Applicants.Add(Playing);
-                Session s = SessionOf(c);
-                if (s != null) s.Send(FriendAdd(ApproveList, Playing, null));
-                SendMessageKey("FRIEND_APPLY_SENT");
-                Log("#" + Id + " " + Playing.Name + " asks " + c.Name + " to be friends");
+                if (c != null && Apply(Playing, c)) SendMessageKey("FRIEND_APPLY_SENT");
             }
 
             public void OnFriendAnswer(ref BitMemStream m, bool approve)
@@ -573,6 +638,13 @@ namespace GameServer
                 Character c = Target(ref m, approve ? "FRIEND:APPROVE" : "FRIEND:REFUSE");
                 if (c == null || !Playing.Applicants.Remove(c)) return;
                 List<BitMemStream> mine = new List<BitMemStream> { FriendDeleted(ApproveList, c) };
+                if (approve && (Playing.Friends.Count >= FriendLimit || c.Friends.Count >= FriendLimit))
+                {
+                    Log("#" + Id + " FRIEND:APPROVE " + c.Name + ": a friend list is full (" + FriendLimit + ")");
+                    SendMessageKey("FRIEND_LIST_FULL");
+                    Playing.Applicants.Add(c);
+                    return;
+                }
                 if (approve && !Playing.Friends.Contains(c))
                 {
                     Playing.Friends.Add(c);

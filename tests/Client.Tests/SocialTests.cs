@@ -57,6 +57,13 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         p.Do("wait 0.2");
     }
 
+    /// <summary>Waits until text is off the screen (at most 5 s).</summary>
+    static void Gone(InWorld p, string text)
+    {
+        for (int i = 0; i < 25 && p.Screen.Contains(text); i++) p.Do("wait 0.2");
+        Assert.DoesNotContain(text, p.Screen);
+    }
+
     /// <summary>The prompt of a message code: its text, then OK.</summary>
     static void Prompt(InWorld p, string text)
     {
@@ -168,7 +175,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         See(w, Fr + "examin/sv2/ExUIGrid/it0(Clone)/l1 \"Bram\"");
         w.Shows(Fr + "lv0/tabs/l1 \"1\"");
         w.Do("click " + Fr + "examin/b_refuse");
-        See(w, Fr + "lv0/tabs/l1 \"\"");
+        Gone(w, Fr + "lv0/tabs/l1 ");
         Assert.Empty(w.Character.Applicants);
         CloseFriends(w);
         CloseFriends(b);
@@ -182,9 +189,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         GameService.Apply(dara, w.Character);
         OpenFriends(w);
         See(w, Fr + "lv0/tabs/l1 \"2\"");
-        w.Do("tree " + Fr + "lv0/tabs");
-        w.Do("tree " + Fr + "examin");
-        System.IO.File.WriteAllText("/tmp/soc/approve.txt", w.Player.Report());
+        w.Do("click " + Fr + "lv0/tabs/t_examin");
         string rows = Fr + "examin/sv2/ExUIGrid/";
         // Every request comes ticked, in the order they came (Cela's first): untick Cela's, refuse Dara's.
         w.Shows(rows + "it0(Clone)/l1 \"Cela\"");
@@ -195,7 +200,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         Assert.DoesNotContain("\"Dara\"", w.Screen);
         w.Do("click " + rows + "it0(Clone)/fuxuankuang");
         w.Do("click " + Fr + "examin/b_accept");
-        See(w, Fr + "lv0/tabs/l1 \"\"");
+        Gone(w, Fr + "lv0/tabs/l1 ");
         Assert.Contains(cela, w.Character.Friends);
         Assert.Contains(w.Character, cela.Friends);
         Assert.DoesNotContain(dara, w.Character.Friends);
@@ -234,11 +239,13 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
             string row = Fr + "list/sv1/ExUIGrid/it0(Clone)/";
             See(w, row + "b_power \"Give energy\"");
             w.Do("click " + row + "b_power");
+            See(w, "[window] PPL_PowerList");
             w.Do("click " + Power + "b/b2");
             See(w, row + "b_power \"\"");
             Assert.Equal(1, b.Character.EnergyFrom[w.Character]);
             // Given today: the give button is off.
             w.Do("click " + row + "b_power");
+            See(w, "[window] PPL_PowerList");
             w.Do("click " + Power + "b/b2");
             Assert.Equal(1, w.Character.EnergyGivenToday);
             w.Do("click " + Power + "bquit");
@@ -248,6 +255,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
             See(b, row + "b_power \"Collect energy\"");
             int before = b.Character.EnergyCollected;
             b.Do("click " + row + "b_power");
+            See(b, "[window] PPL_PowerList");
             b.Do("click " + Power + "b/b1");
             See(b, row + "b_power \"Give energy\"");
             Assert.Equal(before + GameService.EnergyPerGift, b.Character.EnergyCollected);

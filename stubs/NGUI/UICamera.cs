@@ -229,6 +229,7 @@ public class UICamera : MonoBehaviour
 		mPressed = null;
 		float now = Time.realtimeSinceStartup;
 		t.clickTime = now;
+		UnityEngine.Input.TapEnded();
 		Notify(go, "OnClick", null);
 		if (mLastClicked == go && now - mLastClickTime < 0.25f)
 		{

@@ -770,6 +770,7 @@ namespace GameServer
             void Entered()
             {
                 EnteredWorld();
+                EnteredCombat();
                 EnteredQuests();
                 EnteredItems();
                 EnteredShops();
@@ -779,6 +780,7 @@ namespace GameServer
             }
 
             partial void EnteredWorld();
+            partial void EnteredCombat();
             partial void EnteredQuests();
             partial void EnteredItems();
             partial void EnteredShops();

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input, Touch, Screen and Resolution (Unity engine): no device here; keys and buttons read as up,
-// no touches, the mouse where it was last put (Input.mousePosition can be set by the host through HeadlessEngine tests).
+// no touches, the mouse where it was last put (Input.mousePosition can be set by the host through HeadlessEngine tests);
+// a tap's end (UICamera.Click) reads as mouse button 0 released during that frame, as a touch does on the device.
 using System;
 using System.Collections.Generic;
 
@@ -19,8 +20,10 @@ namespace UnityEngine
     public sealed class Input
     {
         static Vector3 s_MousePosition;
+        static int s_MouseUpFrame = -1;
 
-        internal static void ResetState() { s_MousePosition = Vector3.zero; }
+        internal static void ResetState() { s_MousePosition = Vector3.zero; s_MouseUpFrame = -1; }
+        internal static void TapEnded() { s_MouseUpFrame = Time.frameCount; }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } set { s_MousePosition = value; } }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
@@ -49,7 +52,7 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUpFrame == Time.frameCount; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetButtonUp(string buttonName) { return false; }

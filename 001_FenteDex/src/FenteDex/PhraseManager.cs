@@ -128,6 +128,15 @@ namespace FenteDex
                 }
                 mLearned.Add(phrase);
             }
+            Phrase auto = GetPhraseBySlot(mAutoSkill);
+            for (int i = 0; (auto == null || !auto.IsAutoSkill()) && i < mLearned.Count; i++)
+            {
+                if (mLearned[i].IsAutoSkill())
+                {
+                    auto = mLearned[i];
+                    mAutoSkill = auto.Slot;
+                }
+            }
             UpdatePhraseValidate();
             if (notify && mLastLearned != null && OnLearnedSkillReceive != null)
             {
@@ -403,7 +412,7 @@ namespace FenteDex
         public bool ExecutePhrase(int slot, int targetSlot)
         {
             Phrase phrase = GetPhraseBySlot(slot);
-            if (phrase == null || phrase.IsCD() || !phrase.PhraseValidate() || ClientCDTime > 0f)
+            if (phrase == null || phrase.IsCD() || phrase.GroupTime > 0f || !phrase.PhraseValidate() || ClientCDTime > 0f)
             {
                 return false;
             }
@@ -424,8 +433,30 @@ namespace FenteDex
             mCounter++;
             T3MsgHandle.MsgPhrase.SendExecuteToServer(0, slot, mCounter, ref mTargetIds, false);
             ClientCDTime = ExecuteCDTime;
-            mAutoSkill = slot;
+            if (phrase.IsAutoSkill())
+            {
+                mAutoSkill = slot;
+            }
+            StartCooldown(phrase);
             return true;
+        }
+
+        /// <summary>
+        /// The phrase cools down for its sheet's CD time; the others of its CD group for its group time.
+        /// </summary>
+        private void StartCooldown(Phrase phrase)
+        {
+            phrase.CDTime = phrase.MaxCDTime;
+            for (int i = 0; i < mLearned.Count; i++)
+            {
+                Phrase other = mLearned[i];
+                if (other != phrase && other.CDGroup == phrase.CDGroup && other.GroupTime < phrase.MaxCDTimeTime)
+                {
+                    other.GroupTime = phrase.MaxCDTimeTime;
+                    other.MaxGroupTime = phrase.MaxCDTimeTime;
+                }
+            }
+            Singleton<ShortcutManager>.GetInstance().SetPhraseCDTime(phrase.Slot);
         }
 
         public void OnUpdate(float deltaTime)
@@ -436,6 +467,22 @@ namespace FenteDex
                 if (ClientCDTime < 0f)
                 {
                     ClientCDTime = 0f;
+                }
+            }
+            for (int i = 0; i < mLearned.Count; i++)
+            {
+                Phrase phrase = mLearned[i];
+                if (phrase.GroupTime > 0f)
+                {
+                    phrase.GroupTime = System.Math.Max(0f, phrase.GroupTime - deltaTime);
+                }
+                if (phrase.CDTime > 0f)
+                {
+                    phrase.CDTime = System.Math.Max(0f, phrase.CDTime - deltaTime);
+                    if (phrase.CDTime == 0f)
+                    {
+                        Singleton<ShortcutManager>.GetInstance().SetPhraseCDTime(phrase.Slot);
+                    }
                 }
             }
         }

@@ -1,0 +1,450 @@
+// Stand-in for the game server's combat and skill services (part of the stand-in server): the player's phrase book
+// (PHRASES branch) and skill bar (SHORTCUT branch), HP/MP (the entity's bars properties), ZhenQi; learning a skill's next
+// level (PHRASE:LEARN: level, ZhenQi and money from the brick sheet), shortcut changes (SHORTCUT:OPT), running a phrase
+// (PHRASE:EXECUTE: cooldown from the brick sheet, damage from the skill's level and the caster's level, COMBAT:FLYING_HP_DELTA),
+// death (mode DEATH, DEATH:T3_RESPAWN_INFO) and respawn (DEATH:T3_RESPAWN 0 point, 1 pay, 2 give up).
+// The skill rules are read from the same sheet sources as the client's sheets (data/src/sheets: class "sbrick" and
+// "sphrase").
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    public partial class Character
+    {
+        /// <summary>Phrase book: slot -> phrase sheet id (0: none).</summary>
+        public uint[] Phrases { get; set; }
+        /// <summary>Skill bar: shortcut slot -> sheet id (0: empty) and its parameter (phrase slot, or item).</summary>
+        public uint[] ShortcutSheets { get; set; }
+        public int[] ShortcutParams { get; set; }
+        public int Hp { get; set; } = -1;
+        public int Mp { get; set; } = -1;
+        public uint ZhenQi { get; set; } = GameService.StartZhenQi;
+        public uint Exp { get; set; }
+        public bool Dead { get; set; }
+        /// <summary>Paid respawns since the last death-free respawn.</summary>
+        public int PaidRespawns { get; set; }
+
+        public int MaxHp { get { return 200 + 40 * ((int)Level - 1); } }
+        public int MaxMp { get { return 100 + 20 * ((int)Level - 1); } }
+    }
+
+    public static partial class GameService
+    {
+        public const int PhraseSlots = 16, ShortcutSlots = 16;
+        public const uint StartZhenQi = 100;
+        /// <summary>The phrase book of a new character: skill ids at level 1, slot by slot (slot 0: the XP skill).</summary>
+        static readonly int[] StartSkills = { 3004, 3001, 3002, 3003 };
+        /// <summary>The skill bar of a new character: shortcut slot -> phrase slot (slot 0 is the XP button, 1 the basic attack).</summary>
+        static readonly int[] StartBar = { 0, 1, 2 };
+        /// <summary>Respawn rules (DEATH:T3_RESPAWN_INFO): seconds of the death penalty, paid respawns allowed, money a paid respawn costs.</summary>
+        public const int RespawnTotalTime = 3, RespawnPaidLimit = 3, RespawnMoneyCost = 10;
+
+        /// <summary>A phrase row joined with its root brick.</summary>
+        public class SkillRow
+        {
+            public uint PhraseId;
+            public string Brick;
+            public int SkillId, Level, LevelLimit, Money, ZhenQi, CdMs, GroupMs, Range, TargetType;
+            public string Type;
+        }
+
+        public static readonly Dictionary<uint, SkillRow> Skills = new Dictionary<uint, SkillRow>();
+
+        static partial void RegisterCombat(string dataRoot)
+        {
+            LoadSkills(Path.Combine(dataRoot, "src", "sheets"));
+            Messages.SetDelegate("PHRASE:LEARN", (ref BitMemStream m) => Current.OnLearnSkill(ref m));
+            Messages.SetDelegate("SHORTCUT:OPT", (ref BitMemStream m) => Current.OnShortcutOpt(ref m));
+            Messages.SetDelegate("PHRASE:EXECUTE", (ref BitMemStream m) => Current.OnExecutePhrase(ref m));
+            Messages.SetDelegate("DEATH:T3_RESPAWN", (ref BitMemStream m) => Current.OnRespawn(ref m));
+        }
+
+        static void LoadSkills(string dir)
+        {
+            Skills.Clear();
+            Dictionary<string, JsonElement> bricks = new Dictionary<string, JsonElement>();
+            List<KeyValuePair<uint, string>> phrases = new List<KeyValuePair<uint, string>>();
+            if (!Directory.Exists(dir)) return;
+            foreach (string f in Directory.GetFiles(dir, "*.json"))
+            {
+                JsonElement root = JsonDocument.Parse(File.ReadAllText(f)).RootElement;
+                string cls = root.GetProperty("class").GetString();
+                if (cls != "sbrick" && cls != "sphrase") continue;
+                foreach (JsonElement r in root.GetProperty("records").EnumerateArray())
+                {
+                    string path = r.GetProperty("path").GetString();
+                    JsonElement fields = r.GetProperty("fields");
+                    if (cls == "sbrick") bricks[path] = fields;
+                    else phrases.Add(new KeyValuePair<uint, string>(r.GetProperty("id").GetUInt32(), Field(fields[0]).GetString()));
+                }
+            }
+            foreach (KeyValuePair<uint, string> p in phrases)
+            {
+                JsonElement b;
+                if (!bricks.TryGetValue(p.Value, out b)) continue;
+                JsonElement config = Field(b[0]), basics = Field(b[1]), client = Field(b[2]);
+                Skills[p.Key] = new SkillRow
+                {
+                    PhraseId = p.Key,
+                    Brick = p.Value,
+                    LevelLimit = Field(config[0]).GetInt32(),
+                    Money = Field(config[2]).GetInt32(),
+                    ZhenQi = Field(config[3]).GetInt32(),
+                    SkillId = Field(basics[0]).GetInt32(),
+                    Level = Field(basics[1]).GetInt32(),
+                    TargetType = int.Parse(Field(basics[3]).GetString()),
+                    CdMs = Field(basics[10]).GetInt32(),
+                    GroupMs = Field(basics[11]).GetInt32(),
+                    Range = Field(basics[12]).GetInt32(),
+                    Type = Field(client[3]).GetString(),
+                };
+            }
+        }
+
+        /// <summary>The value of a one-key field object ({"type:Name": value}).</summary>
+        static JsonElement Field(JsonElement f)
+        {
+            foreach (JsonProperty p in f.EnumerateObject()) return p.Value;
+            throw new InvalidDataException("empty field");
+        }
+
+        public static SkillRow SkillOf(int skillId, int level)
+        {
+            foreach (SkillRow r in Skills.Values) if (r.SkillId == skillId && r.Level == level) return r;
+            return null;
+        }
+
+        internal partial class Session
+        {
+            /// <summary>Phrase slot -> the server time (ms) until which it cools down; the group time of all phrases.</summary>
+            readonly Dictionary<int, long> mCooldownUntil = new Dictionary<int, long>();
+            long mGroupUntil;
+
+            static long Now { get { return sClock.ElapsedMilliseconds; } }
+
+            void InitCombat(Character c)
+            {
+                if (c.Phrases == null || c.Phrases.Length != PhraseSlots)
+                {
+                    c.Phrases = new uint[PhraseSlots];
+                    for (int i = 0; i < StartSkills.Length; i++)
+                    {
+                        SkillRow r = SkillOf(StartSkills[i], 1);
+                        if (r != null) c.Phrases[i] = r.PhraseId;
+                    }
+                }
+                if (c.ShortcutSheets == null || c.ShortcutSheets.Length != ShortcutSlots || c.ShortcutParams == null)
+                {
+                    c.ShortcutSheets = new uint[ShortcutSlots];
+                    c.ShortcutParams = new int[ShortcutSlots];
+                    for (int i = 0; i < StartBar.Length; i++)
+                    {
+                        c.ShortcutSheets[i] = c.Phrases[StartBar[i]];
+                        c.ShortcutParams[i] = StartBar[i];
+                    }
+                }
+                if (c.Hp < 0) c.Hp = c.MaxHp;
+                if (c.Mp < 0) c.Mp = c.MaxMp;
+            }
+
+            partial void EnterCombat(List<KeyValuePair<string, long>> values)
+            {
+                Character c = Playing;
+                InitCombat(c);
+                values.Add(new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi));
+                values.Add(new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp));
+                for (int i = 0; i < PhraseSlots; i++) values.Add(new KeyValuePair<string, long>("PHRASES:" + i + ":SHEET", c.Phrases[i]));
+                for (int i = 0; i < ShortcutSlots; i++) AddShortcut(values, c, i);
+            }
+
+            static void AddShortcut(List<KeyValuePair<string, long>> values, Character c, int i)
+            {
+                values.Add(new KeyValuePair<string, long>("SHORTCUT:" + i + ":SHEET", c.ShortcutSheets[i]));
+                values.Add(new KeyValuePair<string, long>("SHORTCUT:" + i + ":SLOT_PARAM", c.ShortcutParams[i]));
+            }
+
+            partial void EnteredCombat()
+            {
+                SendBars(Playing, false);
+            }
+
+            /// <summary>A DB_UPD_PLR with values.</summary>
+            internal void SendDatabase(List<KeyValuePair<string, long>> values)
+            {
+                BitMemStream db = Body("DB_UPD_PLR");
+                Database.WriteDelta(db, ServerTick, values);
+                Send(db);
+            }
+
+            /// <summary>The player entity's HP/MP bars and mode (slot 0), with messages before them.</summary>
+            internal void SendBars(Character c, bool withMode, params BitMemStream[] bodies)
+            {
+                uint association = mAssociation == 1 ? 2u : 1u;
+                Dictionary<byte, long> props = new Dictionary<byte, long>
+                {
+                    { PropertyTypes.PROPERTY_BARS_HP, Bars(c.Hp, c.MaxHp) },
+                    { PropertyTypes.PROPERTY_BARS_MP, Bars(c.Mp, c.MaxMp) },
+                };
+                if (withMode) props[PropertyTypes.PROPERTY_MODE] = (long)(c.Dead ? MBEHAV.EMode.DEATH : MBEHAV.EMode.NORMAL);
+                Send(bodies, outmsg => EntityProperties.Write(outmsg, 0, association, null, props));
+            }
+
+            internal static long Bars(int current, int max)
+            {
+                UnionBars b = new UnionBars();
+                b.ValueCurrent = current;
+                b.ValueMax = max;
+                return b.BarsValue;
+            }
+
+            // ---- S1: learn or upgrade a skill ----
+
+            public void OnLearnSkill(ref BitMemStream m)
+            {
+                ushort skillId = 0;
+                m.Serial(ref skillId);
+                Character c = Playing;
+                if (c == null) return;
+                InitCombat(c);
+                int slot = -1;
+                SkillRow current = null;
+                for (int i = 0; i < PhraseSlots; i++)
+                {
+                    SkillRow r;
+                    if (c.Phrases[i] != 0 && Skills.TryGetValue(c.Phrases[i], out r) && r.SkillId == skillId) { slot = i; current = r; break; }
+                }
+                SkillRow next = SkillOf(skillId, current == null ? 1 : current.Level + 1);
+                string refused = null;
+                if (next == null) refused = "no next level";
+                else if (c.Level < next.LevelLimit) refused = "level " + c.Level + " < " + next.LevelLimit;
+                else if (c.ZhenQi < next.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + next.ZhenQi;
+                else if (next.Money > 0 && !PayForSkill(c, next.Money)) refused = "money < " + next.Money;
+                if (refused == null && slot < 0)
+                {
+                    slot = Array.IndexOf(c.Phrases, 0u);
+                    if (slot < 0) refused = "the phrase book is full";
+                }
+                if (refused != null)
+                {
+                    Log("#" + Id + " PHRASE:LEARN " + skillId + ": refused (" + refused + ")");
+                    return;
+                }
+                c.ZhenQi -= (uint)next.ZhenQi;
+                c.Phrases[slot] = next.PhraseId;
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>
+                {
+                    new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi),
+                    new KeyValuePair<string, long>("PHRASES:" + slot + ":SHEET", next.PhraseId),
+                };
+                // The bar shows the phrase sheet: a shortcut on this phrase follows its new level.
+                for (int i = 0; i < ShortcutSlots; i++)
+                {
+                    if (c.ShortcutSheets[i] != 0 && c.ShortcutParams[i] == slot && Skills.ContainsKey(c.ShortcutSheets[i]))
+                    {
+                        c.ShortcutSheets[i] = next.PhraseId;
+                        AddShortcut(values, c, i);
+                    }
+                }
+                Accounts.Shared.Changed();
+                Log("#" + Id + " PHRASE:LEARN " + skillId + " -> level " + next.Level + " in slot " + slot + " (ZhenQi left " + c.ZhenQi + ")");
+                SendDatabase(values);
+            }
+
+            /// <summary>Takes money for a skill level; the bag's money belongs to the items part (none here: refused).</summary>
+            bool PayForSkill(Character c, int money)
+            {
+                return false;
+            }
+
+            // ---- S2: arrange the skill bar ----
+
+            public void OnShortcutOpt(ref BitMemStream m)
+            {
+                byte opt = 0, slot1 = 0, slot2 = 0;
+                uint sheetId = 0;
+                ushort param = 0;
+                m.Serial(ref opt);
+                m.Serial(ref slot1);
+                m.Serial(ref slot2);
+                m.Serial(ref sheetId);
+                m.Serial(ref param);
+                Character c = Playing;
+                if (c == null) return;
+                InitCombat(c);
+                if (slot1 >= ShortcutSlots) { Log("#" + Id + " SHORTCUT:OPT slot " + slot1 + ": no such slot"); return; }
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                if (opt == 1)
+                {
+                    if (param >= PhraseSlots || c.Phrases[param] != sheetId || sheetId == 0)
+                    {
+                        Log("#" + Id + " SHORTCUT:OPT put " + sheetId + " (phrase slot " + param + "): not in the phrase book");
+                        return;
+                    }
+                    // A phrase sits in one slot of the bar only.
+                    for (int i = 0; i < ShortcutSlots; i++)
+                    {
+                        if (i != slot1 && c.ShortcutSheets[i] == sheetId)
+                        {
+                            c.ShortcutSheets[i] = 0;
+                            c.ShortcutParams[i] = 0;
+                            AddShortcut(values, c, i);
+                        }
+                    }
+                    c.ShortcutSheets[slot1] = sheetId;
+                    c.ShortcutParams[slot1] = param;
+                }
+                else if (opt == 2)
+                {
+                    c.ShortcutSheets[slot1] = 0;
+                    c.ShortcutParams[slot1] = 0;
+                }
+                else
+                {
+                    Log("#" + Id + " SHORTCUT:OPT " + opt + " (not answered)");
+                    return;
+                }
+                AddShortcut(values, c, slot1);
+                Accounts.Shared.Changed();
+                Log("#" + Id + " SHORTCUT:OPT " + opt + " slot " + slot1 + " -> " + c.ShortcutSheets[slot1]);
+                SendDatabase(values);
+            }
+
+            // ---- K2/K3: run a phrase ----
+
+            public void OnExecutePhrase(ref BitMemStream m)
+            {
+                int memoryLine = 0, phraseIndex = 0, counter = 0;
+                uint count = 0;
+                bool cyclic = false;
+                m.Serial(ref memoryLine);
+                m.Serial(ref phraseIndex);
+                m.Serial(ref counter);
+                m.Serial(ref count);
+                List<uint> targets = new List<uint>();
+                for (uint i = 0; i < count && i < 64; i++)
+                {
+                    uint t = 0;
+                    m.Serial(ref t);
+                    targets.Add(t);
+                }
+                m.Serial(ref cyclic);
+                Character c = Playing;
+                if (c == null) return;
+                InitCombat(c);
+                SkillRow skill;
+                if (c.Dead || phraseIndex < 0 || phraseIndex >= PhraseSlots || !Skills.TryGetValue(c.Phrases[phraseIndex], out skill))
+                {
+                    Log("#" + Id + " PHRASE:EXECUTE " + phraseIndex + ": refused (" + (c.Dead ? "dead" : "no such phrase") + ")");
+                    return;
+                }
+                long now = Now, until;
+                if ((mCooldownUntil.TryGetValue(phraseIndex, out until) && until > now) || mGroupUntil > now)
+                {
+                    Log("#" + Id + " PHRASE:EXECUTE " + phraseIndex + ": refused (cooling down)");
+                    return;
+                }
+                mCooldownUntil[phraseIndex] = now + skill.CdMs;
+                mGroupUntil = now + skill.GroupMs;
+                int damage = Damage(c, skill);
+                int hit = 0;
+                foreach (uint target in targets) if (HitTarget(c, skill, target, damage)) hit++;
+                Log("#" + Id + " PHRASE:EXECUTE " + phraseIndex + " (skill " + skill.SkillId + " level " + skill.Level + ") on " + targets.Count + " target(s), " + hit + " hit for " + damage);
+            }
+
+            /// <summary>Damage of a skill: its level and the caster's level.</summary>
+            internal static int Damage(Character c, SkillRow skill)
+            {
+                int baseDamage = skill.Type == "XP" ? 60 : 12;
+                return baseDamage + 6 * (skill.Level - 1) + 3 * ((int)c.Level - 1) + skill.Range;
+            }
+
+            /// <summary>Hits the monster of a dataset id (the world part's entities); false when there is none in range.</summary>
+            bool HitTarget(Character c, SkillRow skill, uint datasetId, int damage)
+            {
+                return false;
+            }
+
+            // ---- K6: death and respawn ----
+
+            /// <summary>The player takes damage from a monster (dataset id caster): HP bars, flying number, death.</summary>
+            internal void HurtPlayer(uint caster, int damage)
+            {
+                Character c = Playing;
+                if (c == null || c.Dead) return;
+                InitCombat(c);
+                c.Hp = Math.Max(0, c.Hp - damage);
+                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
+                uint to = 0;
+                short hp = (short)-damage;
+                delta.Serial(ref to);
+                delta.Serial(ref caster);
+                delta.Serial(ref hp);
+                if (c.Hp > 0)
+                {
+                    SendBars(c, false, delta);
+                    return;
+                }
+                c.Dead = true;
+                Log("#" + Id + " " + c.Name + " dies");
+                SendBars(c, true, delta, RespawnInfo(c));
+            }
+
+            BitMemStream RespawnInfo(Character c)
+            {
+                BitMemStream info = Body("DEATH:T3_RESPAWN_INFO");
+                uint costSheet = 0, moneyType = (uint)T3MoneyType.UNBOUND_MONEY;
+                int costCount = 0, payed = c.PaidRespawns, total = RespawnPaidLimit, point = 1, moneyCount = RespawnMoneyCost;
+                info.Serial(ref costSheet);
+                info.Serial(ref costCount);
+                info.Serial(ref payed);
+                info.Serial(ref total);
+                info.Serial(ref point);
+                info.Serial(ref moneyType);
+                info.Serial(ref moneyCount);
+                return info;
+            }
+
+            public void OnRespawn(ref BitMemStream m)
+            {
+                ushort kind = 0;
+                m.Serial(ref kind);
+                Character c = Playing;
+                if (c == null) return;
+                if (!c.Dead)
+                {
+                    Log("#" + Id + " DEATH:T3_RESPAWN " + kind + ": refused (not dead)");
+                    return;
+                }
+                switch (kind)
+                {
+                    case 0: // at the respawn point, full HP
+                    case 2: // give up (leave the dungeon): also at the respawn point
+                        c.PaidRespawns = 0;
+                        break;
+                    case 1: // on the spot, paid
+                        if (c.PaidRespawns >= RespawnPaidLimit || !PayForSkill(c, RespawnMoneyCost))
+                        {
+                            Log("#" + Id + " DEATH:T3_RESPAWN 1: refused (cannot pay)");
+                            return;
+                        }
+                        c.PaidRespawns++;
+                        break;
+                    default:
+                        Log("#" + Id + " DEATH:T3_RESPAWN " + kind + " (not answered)");
+                        return;
+                }
+                c.Dead = false;
+                c.Hp = c.MaxHp;
+                c.Mp = c.MaxMp;
+                Accounts.Shared.Changed();
+                Log("#" + Id + " DEATH:T3_RESPAWN " + kind + ": " + c.Name + " lives again");
+                SendBars(c, true);
+            }
+        }
+    }
+}

@@ -25,7 +25,6 @@ namespace GameServer
         public int Mp { get; set; } = -1;
         public uint ZhenQi { get; set; } = GameService.StartZhenQi;
         public uint Exp { get; set; }
-        public bool Dead { get; set; }
         /// <summary>Paid respawns since the last death-free respawn.</summary>
         public int PaidRespawns { get; set; }
 
@@ -113,6 +112,46 @@ namespace GameServer
             throw new InvalidDataException("empty field");
         }
 
+        /// <summary>A monster's fighting values: its level (1 unless the spawner set it with SetMonsterLevel), its HP bars
+        /// as spawned (else 100 a level), the damage it strikes back with and the experience it gives.</summary>
+        public class MonsterState
+        {
+            public int Hp, MaxHp, Level = 1;
+            public int Damage { get { return 6 + 6 * Level; } }
+            public int Exp { get { return 10 * Level; } }
+        }
+
+        static readonly Dictionary<uint, MonsterState> sMonsters = new Dictionary<uint, MonsterState>();
+
+        public static MonsterState MonsterOf(WorldEntity e)
+        {
+            lock (sMonsters)
+            {
+                MonsterState m;
+                if (sMonsters.TryGetValue(e.Id, out m)) return m;
+                m = new MonsterState();
+                sMonsters[e.Id] = m;
+                SetMonsterLevel(e, 1);
+                return m;
+            }
+        }
+
+        /// <summary>Sets a monster's level and fills its HP (its BARS_HP property when spawned with one).</summary>
+        public static void SetMonsterLevel(WorldEntity e, int level)
+        {
+            lock (sMonsters)
+            {
+                MonsterState m;
+                if (!sMonsters.TryGetValue(e.Id, out m)) sMonsters[e.Id] = m = new MonsterState();
+                m.Level = Math.Max(1, level);
+                long v;
+                UnionBars b = new UnionBars();
+                if (e.Props.TryGetValue(PropertyTypes.PROPERTY_BARS_HP, out v)) b.BarsValue = v;
+                m.MaxHp = b.ValueMax > 0 ? b.ValueMax : 100 * m.Level;
+                m.Hp = b.ValueMax > 0 ? b.ValueCurrent : m.MaxHp;
+            }
+        }
+
         public static SkillRow SkillOf(int skillId, int level)
         {
             foreach (SkillRow r in Skills.Values) if (r.SkillId == skillId && r.Level == level) return r;
@@ -125,7 +164,7 @@ namespace GameServer
             readonly Dictionary<int, long> mCooldownUntil = new Dictionary<int, long>();
             long mGroupUntil;
 
-            static long Now { get { return sClock.ElapsedMilliseconds; } }
+            static long NowMs { get { return sClock.ElapsedMilliseconds; } }
 
             void InitCombat(Character c)
             {
@@ -255,10 +294,34 @@ namespace GameServer
                 SendDatabase(values);
             }
 
-            /// <summary>Takes money for a skill level; the bag's money belongs to the items part (none here: refused).</summary>
+            /// <summary>Takes in-game money (unbound silver, the items part's purse).</summary>
             bool PayForSkill(Character c, int money)
             {
-                return false;
+                return TakeMoney(T3MoneyType.UNBOUND_MONEY, money);
+            }
+
+            // ---- K4: a potion ----
+
+            partial void UsedMedicine(ItemRow row);
+
+            /// <summary>A medicine was used up (ITEM:USE_ITEM, the items part): it restores ten times its price in HP
+            /// and in MP.</summary>
+            partial void UsedMedicine(ItemRow row)
+            {
+                Character c = Playing;
+                if (c == null || c.Dead) return;
+                InitCombat(c);
+                int amount = Math.Max(10, row.PurchasePrice * 10);
+                c.Hp = Math.Min(c.MaxHp, c.Hp + amount);
+                c.Mp = Math.Min(c.MaxMp, c.Mp + amount);
+                Log("#" + Id + " " + row.Name + " restores " + amount + ": HP " + c.Hp + "/" + c.MaxHp);
+                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
+                uint to = 0, caster = 0;
+                short hp = (short)amount;
+                delta.Serial(ref to);
+                delta.Serial(ref caster);
+                delta.Serial(ref hp);
+                SendBars(c, false, delta);
             }
 
             // ---- S2: arrange the skill bar ----
@@ -342,7 +405,7 @@ namespace GameServer
                     Log("#" + Id + " PHRASE:EXECUTE " + phraseIndex + ": refused (" + (c.Dead ? "dead" : "no such phrase") + ")");
                     return;
                 }
-                long now = Now, until;
+                long now = NowMs, until;
                 if ((mCooldownUntil.TryGetValue(phraseIndex, out until) && until > now) || mGroupUntil > now)
                 {
                     Log("#" + Id + " PHRASE:EXECUTE " + phraseIndex + ": refused (cooling down)");
@@ -363,10 +426,52 @@ namespace GameServer
                 return baseDamage + 6 * (skill.Level - 1) + 3 * ((int)c.Level - 1) + skill.Range;
             }
 
-            /// <summary>Hits the monster of a dataset id (the world part's entities); false when there is none in range.</summary>
+            /// <summary>Hits the monster of a dataset id (the world part's entities) in the skill's range (metres, with a
+            /// metre of slack for the client's step): its HP bars and a flying number; at 0 HP it dies, the player gets
+            /// its experience and its drop; else it strikes back.</summary>
             bool HitTarget(Character c, SkillRow skill, uint datasetId, int damage)
             {
-                return false;
+                WorldEntity e = FindEntity(datasetId);
+                if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId) return false;
+                MonsterState m = MonsterOf(e);
+                if (m.Hp <= 0) return false;
+                double dx = (e.X - c.X) / 1000.0, dz = (e.Z - c.Z) / 1000.0;
+                if (Math.Sqrt(dx * dx + dz * dz) > skill.Range + 1.0)
+                {
+                    Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
+                    return false;
+                }
+                c.InCombat = true;
+                m.Hp = Math.Max(0, m.Hp - damage);
+                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
+                uint to = e.Id, caster = 0;
+                short hp = (short)-damage;
+                delta.Serial(ref to);
+                delta.Serial(ref caster);
+                delta.Serial(ref hp);
+                Send(delta);
+                Dictionary<byte, long> props = new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(m.Hp, m.MaxHp) } };
+                if (m.Hp == 0) props[PropertyTypes.PROPERTY_MODE] = (long)MBEHAV.EMode.DEATH;
+                UpdateEntity(e, props);
+                if (m.Hp > 0)
+                {
+                    HurtPlayer(e.Id, m.Damage);
+                    return true;
+                }
+                MonsterDies(c, e, m);
+                return true;
+            }
+
+            void MonsterDies(Character c, WorldEntity e, MonsterState m)
+            {
+                lock (sMonsters) sMonsters.Remove(e.Id);
+                c.InCombat = false;
+                c.Exp += (uint)m.Exp;
+                Log("#" + Id + " " + e.Name + " " + e.Id + " dies: " + m.Exp + " experience, drop " + e.ItemSheet + " x" + e.ItemCount);
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
+                if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
+                Accounts.Shared.Changed();
+                Despawn(e);
             }
 
             // ---- K6: death and respawn ----
@@ -398,7 +503,7 @@ namespace GameServer
             {
                 BitMemStream info = Body("DEATH:T3_RESPAWN_INFO");
                 uint costSheet = 0, moneyType = (uint)T3MoneyType.UNBOUND_MONEY;
-                int costCount = 0, payed = c.PaidRespawns, total = RespawnPaidLimit, point = 1, moneyCount = RespawnMoneyCost;
+                int costCount = 1, payed = c.PaidRespawns, total = RespawnPaidLimit, point = 1, moneyCount = RespawnMoneyCost;
                 info.Serial(ref costSheet);
                 info.Serial(ref costCount);
                 info.Serial(ref payed);

@@ -25,6 +25,8 @@ namespace GameServer
         public int Mp { get; set; } = -1;
         public uint ZhenQi { get; set; } = GameService.StartZhenQi;
         public uint Exp { get; set; }
+        [System.Text.Json.Serialization.JsonIgnore] public bool Dead;
+        [System.Text.Json.Serialization.JsonIgnore] public bool InCombat;
         /// <summary>Paid respawns since the last death-free respawn.</summary>
         public int PaidRespawns { get; set; }
 
@@ -435,7 +437,7 @@ namespace GameServer
                 if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId) return false;
                 MonsterState m = MonsterOf(e);
                 if (m.Hp <= 0) return false;
-                double dx = (e.X - c.X) / 1000.0, dz = (e.Z - c.Z) / 1000.0;
+                double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;
                 if (Math.Sqrt(dx * dx + dz * dz) > skill.Range + 1.0)
                 {
                     Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
@@ -520,6 +522,12 @@ namespace GameServer
                 m.Serial(ref kind);
                 Character c = Playing;
                 if (c == null) return;
+                if (kind == (ushort)Common.TRespawnType.GMRespawn)
+                {
+                    // Freeing a stuck character belongs to the world part.
+                    ResetPosition();
+                    return;
+                }
                 if (!c.Dead)
                 {
                     Log("#" + Id + " DEATH:T3_RESPAWN " + kind + ": refused (not dead)");

@@ -79,4 +79,27 @@ public sealed class CombatTests : IClassFixture<InWorld>
         Assert.Equal(0u, c.ShortcutSheets[4]);
         Assert.Equal(PhraseOf(3002), c.ShortcutSheets[2]);
     }
+
+    [Fact]
+    public void Probe()
+    {
+        Character c = w.Character;
+        float x, y, z;
+        GameService.ToClient(c.X, c.Y, c.Z, c.MapId, out x, out y, out z);
+        int sx, sy, sz;
+        GameService.ToServer(x + 2f, 0f, z, c.MapId, out sx, out sy, out sz);
+        WorldEntity boar = GameService.Spawn(c.MapId, 2003, sx, sy, sz, null, WorldEntityKind.Monster);
+        w.Do("wait 1");
+        string s0 = w.Screen;
+        System.IO.StringWriter sw = new System.IO.StringWriter(); var old = Console.Out; Console.SetOut(sw);
+        string slot = System.Text.RegularExpressions.Regex.Match(s0, @"\[entity\] (\d+) monster ""Wild Boar"" at 12").Groups[1].Value;
+        w.Do("touch " + slot);
+        w.Do("wait 1");
+        string s1 = w.Screen;
+        w.Do("touch " + slot);
+        w.Do("wait 2");
+        Console.SetOut(old);
+        System.IO.File.WriteAllText("/tmp/combat_probe.txt", sw + "player " + x + "," + z + " hp " + c.Hp + " monster " + GameService.MonsterOf(boar).Hp + "\n" + s0 + "\n----\n" + s1 + "\n----\n" + w.Player.Report());
+        GameService.Despawn(boar);
+    }
 }

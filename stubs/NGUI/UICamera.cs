@@ -229,9 +229,8 @@ public class UICamera : MonoBehaviour
 		mPressed = null;
 		float now = Time.realtimeSinceStartup;
 		t.clickTime = now;
-		UnityEngine.Input.s_MouseButtonUp = 0;
+		UnityEngine.Input.TapEnded();
 		Notify(go, "OnClick", null);
-		UnityEngine.Input.s_MouseButtonUp = -1;
 		if (mLastClicked == go && now - mLastClickTime < 0.25f)
 		{
 			Notify(go, "OnDoubleClick", null);

@@ -651,6 +651,7 @@ namespace GameServer
                 s.Quantity--;
                 if (s.Quantity == 0) RemoveFromBag(c, index);
                 Log("#" + Id + " ITEM:USE_ITEM " + row.Name + " used, " + s.Quantity + " left");
+                if (row.Type == 22) UsedMedicine(row);
                 if (row.Type == 37)
                 {
                     foreach (string[] entry in PackContents)

@@ -22,7 +22,6 @@ namespace GameServer
         /// <summary>Quests handed in.</summary>
         public HashSet<uint> QuestsDone = new HashSet<uint>();
         public bool QuestsStarted;
-        public long Exp;
     }
 
     public static partial class GameService
@@ -272,7 +271,7 @@ namespace GameServer
                 Playing.QuestSlots[slot] = 0;
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
-                Playing.Exp += q.Exp;
+                Playing.Exp += (uint)q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp");
                 SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
             }

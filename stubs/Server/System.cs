@@ -1,6 +1,7 @@
 // Stand-in for the game server's system services (the system and HUD part of the stand-in server): the GM commands that
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
-// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL) - answers each
+// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL), "money N" adds N
+// (or takes -N of) the character's unbound money through the items part - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
 // On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
 // client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
@@ -119,6 +120,9 @@ namespace GameServer
                     case "ug":
                         SetLevel(args);
                         break;
+                    case "money":
+                        ChangeMoney(args);
+                        break;
                     default:
                         Log("#" + Id + " DEBUG:CMD " + command + " (not answered)");
                         SystemLine("unknown command: " + command);
@@ -142,6 +146,24 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:LEVEL", level),
                 });
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+            }
+
+            void ChangeMoney(string args)
+            {
+                long amount;
+                if (!long.TryParse(args.Trim(), out amount) || amount == 0)
+                {
+                    SystemLine("money: an amount other than 0 is needed, not \"" + args + "\"");
+                    return;
+                }
+                long old = Money(T3MoneyType.UNBOUND_MONEY);
+                if (amount > 0) AddMoney(T3MoneyType.UNBOUND_MONEY, amount);
+                else if (!TakeMoney(T3MoneyType.UNBOUND_MONEY, -amount))
+                {
+                    SystemLine("money: only " + old + " to take from");
+                    return;
+                }
+                SystemLine("money " + old + " -> " + Money(T3MoneyType.UNBOUND_MONEY));
             }
 
             /// <summary>A line on the system chat channel from nobody (STRING:CHAT).</summary>

@@ -54,6 +54,15 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         w.Until("ug: a level from 1 is needed");
         Assert.Equal(before + 4, w.Character.Level);
 
+        // A second server command: money adds to the unbound money; taking more than there is changes nothing.
+        long money = w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY];
+        Command("money 250");
+        w.Until("money " + money + " -> " + (money + 250));
+        Assert.Equal(money + 250, w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY]);
+        Command("money -99999999");
+        w.Until("money: only " + (money + 250) + " to take from");
+        Assert.Equal(money + 250, w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY]);
+
         w.Do("click " + Chat + "b2");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
     }

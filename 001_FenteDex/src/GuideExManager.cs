@@ -12,7 +12,7 @@ internal class GuideExManager : FenteDex.Singleton<GuideExManager>
     public static List<GuideExInfo> dataQueue=new List<GuideExInfo>();
     public void Init()
     {
-        FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().AddProcessFunction(Common.GameEventID.GENEWFUNCTIONOPEN, OnNewFunctionOpen);
+        FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().AddProcessFunction(Common.GameEventID.GEOpenNewFunction, OnNewFunctionOpen);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().AddProcessFunction(Common.GameEventID.GEGuideExBegin, OnGuideExBegin);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().AddProcessFunction(Common.GameEventID.GEOnLevelUp, OnLevelUp);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().AddProcessFunction(Common.GameEventID.GELoadSceneEnd, OnLoadSceneEnd);
@@ -24,7 +24,7 @@ internal class GuideExManager : FenteDex.Singleton<GuideExManager>
 
     public void Free()
     {
-        FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GENEWFUNCTIONOPEN,OnNewFunctionOpen);
+        FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEOpenNewFunction,OnNewFunctionOpen);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEGuideExBegin, OnGuideExBegin);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEOnLevelUp, OnLevelUp);
         FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GELoadSceneEnd, OnLoadSceneEnd);

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 
-public abstract class UIIconBase : MonoBehaviour
+public class UIIconBase : MonoBehaviour
 {
     public const string DefaultQualityAtlasName = "icon_ui";
     private static UIAtlas sDefaultQualityAtlas = null;

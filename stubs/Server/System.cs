@@ -7,7 +7,7 @@
 // client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
 // a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
 // T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
-// web view.
+// web view. COMMAND:OpenFunc (a new-function banner tapped) is kept on the character.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -17,6 +17,12 @@ using ZenraLix;
 
 namespace GameServer
 {
+    public partial class Character
+    {
+        /// <summary>The windows (Common.Window) whose new-function banner the player tapped.</summary>
+        public HashSet<int> FunctionsMet { get; set; } = new HashSet<int>();
+    }
+
     public static partial class GameService
     {
         // Activation code -> the account that used it ("" while free).
@@ -25,6 +31,7 @@ namespace GameServer
         static partial void RegisterSystem(string dataRoot)
         {
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
+            Messages.SetDelegate("COMMAND:OpenFunc", (ref BitMemStream m) => Current.OnOpenFunction(ref m));
             lock (sActivationCodes)
             {
                 sActivationCodes.Clear();
@@ -128,6 +135,16 @@ namespace GameServer
                         SystemLine("unknown command: " + command);
                         break;
                 }
+            }
+
+            /// <summary>A new-function banner was tapped (MsgDebug.openFunc): the character has met that window.</summary>
+            public void OnOpenFunction(ref BitMemStream m)
+            {
+                int window = 0;
+                m.Serial(ref window);
+                if (Playing == null) return;
+                bool first = Playing.FunctionsMet.Add(window);
+                Log("#" + Id + " COMMAND:OpenFunc " + (Common.Window)window + (first ? "" : " (again)"));
             }
 
             void SetLevel(string args)

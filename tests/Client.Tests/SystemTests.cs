@@ -44,15 +44,15 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
 
         // A server command: ug sets the level; the server answers on the system channel.
         uint before = w.Character.Level;
-        Command("ug " + (before + 4));
-        w.Until(Chat + "lines \"level " + before + " -> " + (before + 4) + "\"");
-        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 4) + "\"");
-        Assert.Equal(before + 4, w.Character.Level);
+        Command("ug " + (before + 10));
+        w.Until("level " + before + " -> " + (before + 10));
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 10) + "\"");
+        Assert.Equal(before + 10, w.Character.Level);
 
         // A harmless mistake: a level that is no number changes nothing.
         Command("ug many");
         w.Until("ug: a level from 1 is needed");
-        Assert.Equal(before + 4, w.Character.Level);
+        Assert.Equal(before + 10, w.Character.Level);
 
         // A second server command: money adds to the unbound money; taking more than there is changes nothing.
         long money = w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY];
@@ -124,6 +124,21 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PAG_AskGM", w.Screen);
         w.Do("click " + Help + "lv0/bquit");
+    }
+
+    [Fact]
+    public void Y5_NewFunctionBanner_OnLevelUp_TapTellsTheServer()
+    {
+        bool three = w.Character.Level != 3;
+        Command("ug " + (three ? 3 : 5));
+        w.Until("PNF_NewFunction/Anchor/Window/rl1 \"" + (three ? "Level 3: skills can be learned now." : "Level 5: dungeons are open.") + "\"");
+        w.Do("wait 1");
+        w.Do("click PNF_NewFunction/Anchor/Window/ss1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PNF_NewFunction", w.Screen);
+        Assert.Contains((int)(three ? Common.Window.Skill : Common.Window.Dungeon), w.Character.FunctionsMet);
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 2");
     }
 
     const string Help = "PH2_HelpPanel/Anchor/Window/";
@@ -278,7 +293,7 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Shows(Head + "l1 \"Pella\"");
         w.Shows(Head + "rl5 \"100/100\"");
         w.Shows(Head + "b_vip \"0\"");
-        uint level = w.Character.Level + 2;
+        uint level = w.Character.Level + 10;
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
         w.Until("[window] PC2_Chat");
         w.Do("click PC2_Chat/Anchor/Window/tabs/t7");

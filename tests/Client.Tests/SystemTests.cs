@@ -223,6 +223,27 @@ public sealed class SystemLoginTests : System.IDisposable
         Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
     }
 
+    /// <summary>The native calls of this client so far (the native layer of its fresh load).</summary>
+    string[] NativeCalls()
+    {
+        var context = (System.Runtime.Loader.AssemblyLoadContext)typeof(FreshPlayer)
+            .GetField("mContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mPlayer);
+        foreach (System.Reflection.Assembly a in context.Assemblies)
+            if (a.GetName().Name == "Native")
+                return (string[])a.GetType("HeadlessNative.NativeLayer", true).GetProperty("Calls").GetValue(null);
+        return new string[0];
+    }
+
+    [Fact]
+    public void Y10_PlatformInfoAnalyticsAndSharing_ReachTheNativeLayer()
+    {
+        string calls = string.Join("\n", NativeCalls());
+        Assert.Contains("_GetBundleVersion(\"Main:OnGetSysInfo\")", calls);
+        Assert.Contains("setAppKey(", calls);
+        Assert.Contains("setWXAppId(", calls);
+        Assert.Contains(Login.Replace("Anchor_Login", "Anchor_Top").Replace("Window/", "Window/l1 \"Client: V1.0.0\""), mPlayer.Screen);
+    }
+
     [Fact]
     public void A4_QuickStartRegisterEnter_ReachesCharacterCreation()
     {

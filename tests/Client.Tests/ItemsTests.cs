@@ -313,7 +313,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         GameService.Attributes(Me, out ch, out bp, out score);
         w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l3 \"" + ch[0] + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/equip/t2/rl1 \"" + score + "\"");
-        System.IO.File.WriteAllText("/tmp/items/pat.txt", w.Screen);
+        w.Shows("PAT_attribute/Anchor/Window/lv1/at2/l1 \"" + bp[2] + "-" + bp[0] + "\"");
         w.Do("click PAT_attribute/Anchor/Window/lv0/bquit");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PAT_attribute", w.Screen);
@@ -327,11 +327,43 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         string better = "bronze_sword";
         Assert.True(GameService.GiveItem(w.AccountName, Id(better), 1));
         w.Until("[window] PES_EquipSuggestion");
-        System.IO.File.WriteAllText("/tmp/items/sug.txt", w.Screen);
+        // The suggestion shows the better item's battle score.
+        w.Until("PES_EquipSuggestion/Anchor/Window/rl1 \"" + GameService.ItemRowByName(better).Weight + "\"");
         w.Do("click PES_EquipSuggestion/Anchor/Window/b2");
         w.Do("wait 0.5");
         Assert.Equal(better + ".sitem", GameService.Worn(Me, 0, 0).Name);
         Assert.DoesNotContain("[window] PES_EquipSuggestion", w.Screen);
     }
 
+    /// <summary>J10: the checked cells go into the sell basket; Sell there sells them all and the money grows by their
+    /// prices.</summary>
+    [Fact]
+    public void J10_SellBasket()
+    {
+        OpenBag();
+        if (BagCount("small_heal_potion") == 0) GameService.GiveItem(w.AccountName, Id("small_heal_potion"), 3);
+        if (BagCount("leather_cap") == 0) GameService.GiveItem(w.AccountName, Id("leather_cap"), 1);
+        w.Do("wait 0.5");
+        int potions = BagCount("small_heal_potion"), caps = BagCount("leather_cap");
+        long money = Me.Money[0];
+        w.Do("click " + Cell("Small Heal Potion") + "/Background");
+        w.Do("click " + Cell("Leather Cap") + "/Background");
+        w.Do("click " + Bag + "pack/b_sell");
+        w.Until("[window] PSl_Sell");
+        w.Do("wait 0.5");
+        w.Shows("PSl_Sell/Anchor/Window/pack/l1 \"2\"");
+        w.Shows("PSl_Sell/Anchor/Window/pack/rl1 \"" + (potions * 1 + 3) + "\"");
+        w.Do("click PSl_Sell/Anchor/Window/pack/b_sell");
+        // The cap is above the valuable class: the sale asks first.
+        w.Until("[window] PAF_Affirm");
+        w.Do("wait 0.3");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("[window] PCt_Congratulations");
+        w.Shows("Sold for " + (potions * 1 + 3));
+        Assert.DoesNotContain("[window] PSl_Sell", w.Screen);
+        Assert.Equal(0, BagCount("small_heal_potion"));
+        Assert.Equal(caps - 1, BagCount("leather_cap"));
+        Assert.Equal(money + potions * 1 + 3, Me.Money[0]);
+        CloseBag();
+    }
 }

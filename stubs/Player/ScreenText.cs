@@ -27,6 +27,7 @@ namespace HeadlessPlayer
                 for (int i = 0; i < t.childCount; i++) Describe(t.GetChild(i).gameObject, window.name, sb);
             }
             sb.Append(WorldInput.DescribeEntities());
+            sb.Append(WebViewObject.Describe());
             sb.Append(NativeLayer.Describe());
             return sb.ToString();
         }

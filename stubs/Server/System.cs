@@ -1,0 +1,168 @@
+// Stand-in for the game server's system services (the system and HUD part of the stand-in server): the GM commands that
+// the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
+// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL) - answers each
+// command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
+// On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
+// client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
+// a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
+// T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
+// web view.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    public static partial class GameService
+    {
+        // Activation code -> the account that used it ("" while free).
+        static readonly Dictionary<string, string> sActivationCodes = new Dictionary<string, string>();
+
+        static partial void RegisterSystem(string dataRoot)
+        {
+            Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
+            lock (sActivationCodes)
+            {
+                sActivationCodes.Clear();
+                sActivationCodes["GIFT2026"] = "";
+                sActivationCodes["WELCOME12345"] = "";
+                sActivationCodes["USEDCODE0001"] = "someone";
+            }
+            if (!Program.Routes.Contains(SystemRoute)) Program.Routes.Add(SystemRoute);
+        }
+
+        static bool SystemRoute(HttpListenerContext context, string path)
+        {
+            switch (path)
+            {
+                case "/activation": Activation(context); return true;
+                case "/gm": GmPage(context); return true;
+            }
+            return false;
+        }
+
+        static void Activation(HttpListenerContext context)
+        {
+            string user = context.Request.QueryString["userName"] ?? "";
+            string code = (context.Request.QueryString["keyCode"] ?? "").Trim();
+            string answer;
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                if (!sActivationCodes.TryGetValue(code, out usedBy)) answer = "0";
+                else if (usedBy.Length > 0) answer = "-1201";
+                else
+                {
+                    sActivationCodes[code] = user;
+                    answer = "1";
+                }
+            }
+            Log("activation code " + code + " for " + user + " -> " + answer);
+            Program.Send(context, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
+        }
+
+        // The GM sign key of the client (T3GMManager.Md5Key).
+        const string GmSignKey = "GM_SIGN_KEY_PLACEHOLDER";
+
+        static void GmPage(HttpListenerContext context)
+        {
+            var q = context.Request.QueryString;
+            string account = q["playerAccount"] ?? "", time = q["time"] ?? "", sign = q["sign"] ?? "";
+            string expected = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(account + GmSignKey + time))).ToLowerInvariant();
+            StringBuilder page = new StringBuilder("<html><body>");
+            if (account.Length == 0 || sign.ToLowerInvariant() != expected)
+            {
+                page.Append("<p>GM service: the request is not signed.</p>");
+            }
+            else
+            {
+                page.Append("<p>GM service for ").Append(WebUtility.HtmlEncode(q["gameRole"] ?? ""))
+                    .Append(" on ").Append(WebUtility.HtmlEncode(q["gameServer"] ?? "")).Append(".</p>");
+                page.Append("<p>Account ").Append(WebUtility.HtmlEncode(account)).Append(", player ").Append(WebUtility.HtmlEncode(q["playerId"] ?? "")).Append(".</p>");
+            }
+            page.Append("<a href=\"unity:exit\">Back to the game</a></body></html>");
+            Log("GM page for " + account + (sign.ToLowerInvariant() == expected ? "" : " (bad sign)"));
+            Program.Send(context, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(page.ToString()));
+        }
+
+        /// <summary>The account that used the activation code (null: a free or unknown code).</summary>
+        public static string ActivationCodeUser(string code)
+        {
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                return sActivationCodes.TryGetValue(code, out usedBy) && usedBy.Length > 0 ? usedBy : null;
+            }
+        }
+
+        internal partial class Session
+        {
+            public void OnDebugCommand(ref BitMemStream m)
+            {
+                bool addEntity = false;
+                string dst = string.Empty, command = string.Empty, args = string.Empty;
+                m.Serial(ref addEntity);
+                m.Serial(ref dst);
+                m.Serial(ref command);
+                m.Serial(ref args);
+                Log("#" + Id + " DEBUG:CMD " + dst + " " + command + " " + args);
+                if (Playing == null)
+                {
+                    Log("#" + Id + " DEBUG:CMD without a character (not answered)");
+                    return;
+                }
+                switch (command.ToLowerInvariant())
+                {
+                    case "ug":
+                        SetLevel(args);
+                        break;
+                    default:
+                        Log("#" + Id + " DEBUG:CMD " + command + " (not answered)");
+                        SystemLine("unknown command: " + command);
+                        break;
+                }
+            }
+
+            void SetLevel(string args)
+            {
+                uint level;
+                if (!uint.TryParse(args.Trim(), out level) || level < 1 || level > ushort.MaxValue)
+                {
+                    SystemLine("ug: a level from 1 is needed, not \"" + args + "\"");
+                    return;
+                }
+                uint old = Playing.Level;
+                Playing.Level = level;
+                BitMemStream db = Body("DB_UPD_PLR");
+                Database.WriteDelta(db, ServerTick, new List<KeyValuePair<string, long>>
+                {
+                    new KeyValuePair<string, long>("USER:LEVEL", level),
+                });
+                Send(db, SystemLineBody("level " + old + " -> " + level));
+            }
+
+            /// <summary>A line on the system chat channel from nobody (STRING:CHAT).</summary>
+            public void SystemLine(string text)
+            {
+                Send(SystemLineBody(text));
+            }
+
+            static BitMemStream SystemLineBody(string text)
+            {
+                BitMemStream body = Body("STRING:CHAT");
+                ulong sender = 0;
+                uint senderName = 0;
+                byte channel = (byte)Common.TChatChannel.system, color = 0;
+                body.SerialUInt64(ref sender);
+                body.Serial(ref senderName);
+                body.Serial(ref channel);
+                body.Serial(ref color);
+                body.SerialUnicodeString(ref text);
+                return body;
+            }
+        }
+    }
+}

@@ -1,0 +1,285 @@
+using Xunit;
+
+/// <summary>A client in the world whose settings' web addresses (client_config, PlatFormCfg) point at the test server.</summary>
+public sealed class InWorldSystem : System.IDisposable
+{
+    public readonly InWorld World = new InWorld("player1", "Arden", editData: root =>
+    {
+        string list = System.IO.File.ReadAllText(System.IO.Path.Combine(root, "Resources", "srvlist_url.xml"));
+        string address = System.Text.RegularExpressions.Regex.Match(list, @"127\.0\.0\.1:\d+").Value;
+        foreach (string file in new[] { System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml"),
+                                        System.IO.Path.Combine(root, "Resources", "PlatFormCfg.xml") })
+            System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("127.0.0.1:18080", address));
+    });
+
+    public void Dispose() { World.Dispose(); }
+}
+
+/// <summary>System and HUD jobs (issue 8) through the screen, on one client in the world.</summary>
+public sealed class SystemTests : IClassFixture<InWorldSystem>
+{
+    const string Chat = "PC2_Chat/Anchor/Window/";
+    const string Prompt = "PPR_Prompt/Anchor/Window/";
+    readonly InWorld w;
+
+    public SystemTests(InWorldSystem fixture) { w = fixture.World; }
+
+    /// <summary>Opens the chat window from the HUD and types a line on its System tab (a GM command).</summary>
+    void Command(string line)
+    {
+        if (!w.Screen.Contains("[window] PC2_Chat")) w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 " + line);
+        w.Do("click " + Chat + "b1");
+    }
+
+    [Fact]
+    public void Y2_GmCommands_OpenAWindowLocally_AndChangeTheLevelOnTheServer()
+    {
+        // A local command: shwin opens a window in the client.
+        Command("shwin PH2_HelpPanel on");
+        w.Until("[window] PH2_HelpPanel");
+        Assert.DoesNotContain("[window] PC2_Chat", w.Screen);   // the help hub and the chat window exclude each other
+
+        // A server command: ug sets the level; the server answers on the system channel.
+        uint before = w.Character.Level;
+        Command("ug " + (before + 4));
+        w.Until(Chat + "lines \"level " + before + " -> " + (before + 4) + "\"");
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 4) + "\"");
+        Assert.Equal(before + 4, w.Character.Level);
+
+        // A harmless mistake: a level that is no number changes nothing.
+        Command("ug many");
+        w.Until("ug: a level from 1 is needed");
+        Assert.Equal(before + 4, w.Character.Level);
+
+        w.Do("click " + Chat + "b2");
+        Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    [Fact]
+    public void Y7_ActivationCode_WrongLengthThenActivatedThenUsed()
+    {
+        const string Code = "PAC_ActivationCode/Anchor/Window/";
+        Command("shwin PAC_ActivationCode on");
+        w.Until("[window] PAC_ActivationCode");
+        w.Do("type " + Code + "input/ss1 ABC");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code has a wrong length.");
+        w.Do("click " + Prompt + "b1");
+        Assert.Null(GameServer.GameService.ActivationCodeUser("ABC"));
+
+        w.Do("type " + Code + "input/ss1 \b\b\bWELCOME12345");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code is activated.");
+        Assert.Equal(w.AccountName, GameServer.GameService.ActivationCodeUser("WELCOME12345"));
+        w.Do("click " + Prompt + "b1");
+        w.Do("click " + Code + "b1");
+        w.Until("The activation code has already been used.");
+        w.Do("click " + Prompt + "b1");
+
+        w.Do("click " + Code + "b2");
+        w.Do("click " + Chat + "b2");
+        Assert.DoesNotContain("[window] PAC_ActivationCode", w.Screen);
+    }
+
+    [Fact]
+    public void Y9_Confirmation_CancelKeepsThePlace()
+    {
+        int x = w.Character.X, z = w.Character.Z;
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Move the character back to a safe place?\"");
+        w.Do("wait 0.5");
+        w.Do("click PAF_Affirm/Anchor/Window/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+        Assert.Equal(x, w.Character.X);
+        Assert.Equal(z, w.Character.Z);
+        w.Do("click " + Help + "lv0/bquit");
+    }
+
+    [Fact]
+    public void Y3_Y8_AskGm_ShowsTheSignedGmPageInTheWebView_AndItsBackLinkClosesIt()
+    {
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b2");
+        w.Until("[window] PAG_AskGM");
+        w.Until("page \"GM service for");
+        w.Shows("on Server One. Account " + w.AccountName);
+        w.Do("click Back to the game");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[web]", w.Screen);
+        w.Do("click PAG_AskGM/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAG_AskGM", w.Screen);
+        w.Do("click " + Help + "lv0/bquit");
+    }
+
+    const string Help = "PH2_HelpPanel/Anchor/Window/";
+    const string Settings = "PAb_About/Anchor/Window/";
+
+    void OpenHelp()
+    {
+        w.Do("click MainWindow/PMe_menu/Anchor1/Window/it9/b1");
+        w.Until("[window] PH2_HelpPanel");
+    }
+
+    [Fact]
+    public void Y4_HelpHub_ShowsVersionsServerAndContacts()
+    {
+        OpenHelp();
+        w.Shows(Help + "l1 \"Client: V1.0.0\"");
+        w.Shows(Help + "l3 \"Server: Server One\"");
+        w.Shows(Help + "l5 \"QQ group: 100200300\"");
+        w.Do("click " + Help + "lv0/bquit");
+        Assert.DoesNotContain("[window] PH2_HelpPanel", w.Screen);
+    }
+
+    [Fact]
+    public void Y1_Settings_ChangedSettingsAreKept()
+    {
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b6");
+        w.Until("[window] PAb_About");
+        w.Shows(Settings + "c1 [x] \"Sound\"");
+        w.Shows(Settings + "c4 [ ] \"Hide pets\"");
+        w.Do("click " + Settings + "c1");
+        w.Do("click " + Settings + "c4");
+        w.Do("click " + Settings + "lv0/bquit");
+        Assert.DoesNotContain("[window] PAb_About", w.Screen);
+
+        // Opened again, the window reads the kept settings.
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b6");
+        w.Until("[window] PAb_About");
+        w.Shows(Settings + "c1 [ ] \"Sound\"");
+        w.Shows(Settings + "c4 [x] \"Hide pets\"");
+        w.Do("click " + Settings + "c1");
+        w.Do("click " + Settings + "c4");
+        w.Do("click " + Settings + "lv0/bquit");
+    }
+}
+
+/// <summary>System jobs that start at the login screen: a fresh client on its own server.</summary>
+public sealed class SystemLoginTests : System.IDisposable
+{
+    const string Login = "PLo_Login/Anchor_Login/Window/";
+    const string Create = "PCP_CharCreate/Anchor/Window/";
+    const string Select = "PCP_CharSelect/Anchor/Window/";
+    readonly GameServer.ServerHost mHost;
+    readonly FreshPlayer.DataCopy mData;
+    readonly FreshPlayer mPlayer;
+
+    public SystemLoginTests()
+    {
+        GameServer.Accounts.Shared.Clear();
+        mHost = GameServer.ServerHost.Start(Data.Root);
+        mData = new FreshPlayer.DataCopy("systemlogin-", mHost.LoginAddress);
+        mPlayer = new FreshPlayer(mData.Root);
+        Until("PLo_Login", 30f);
+        Do("wait 1");
+    }
+
+    public void Dispose()
+    {
+        mPlayer.Dispose();
+        mHost.Dispose();
+        mData.Dispose();
+    }
+
+    void Until(string text, float seconds = 10f)
+    {
+        Assert.True(mPlayer.Until(text, seconds), "\"" + text + "\" not on screen\n" + mPlayer.Report());
+    }
+
+    void Do(string command)
+    {
+        Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
+    }
+
+    [Fact]
+    public void A4_QuickStartRegisterEnter_ReachesCharacterCreation()
+    {
+        Do("click Quick start");
+        Until(Login + "zhuce/b1");
+        var m = System.Text.RegularExpressions.Regex.Match(mPlayer.Screen, "zhuce/AccountInput/ss2 \"([^\"]+)\"");
+        Assert.True(m.Success, mPlayer.Report());
+        string guest = m.Groups[1].Value;
+        Do("click Register");
+        Until("The account is registered.");
+        Assert.False(GameServer.Accounts.Shared.Find(guest).Guest);
+        Assert.Contains(Login + "denglu/AccountInput/ss2 \"" + guest + "\"", mPlayer.Screen);
+        Do("wait 0.5");
+        Do("click PPR_Prompt/Anchor/Window/b1");
+        Do("click Enter");
+        Until("[window] PCP_CharCreate");
+        Assert.Equal(1, GameServer.GameService.ConnectionsOf(guest));
+
+        // The new character: character select, and no loading window left over it.
+        Do("wait 1");
+        Do("click " + Create + "lv1/$b_ok");
+        Do("click " + Create + "lv_name/$b_enter");
+        Until(Select + "lv3/$b_ok");
+        Do("wait 2");
+        Assert.DoesNotContain("[window] PLd_Loading", mPlayer.Screen);
+        Assert.Single(GameServer.Accounts.Shared.Find(guest).Characters);
+    }
+}
+
+/// <summary>A client in the world on platform 1 (client_config Platform 1, a data copy): the HUD's menu button and the
+/// player head's status read by that layout.</summary>
+public sealed class InWorldPlatform1 : System.IDisposable
+{
+    public readonly InWorld World = new InWorld("plat1", "Pella", editData: root =>
+    {
+        string config = System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+        System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+    });
+
+    public void Dispose() { World.Dispose(); }
+}
+
+public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
+{
+    const string Head = "MainWindow/PPH_PlayerHead/Anchor/Window/";
+    const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
+    readonly InWorld w;
+
+    public SystemPlatformTests(InWorldPlatform1 fixture) { w = fixture.World; }
+
+    [Fact]
+    public void Y6_HeadMenuButton_ShowsAndHidesTheHudFeatureButtons()
+    {
+        Assert.DoesNotContain(Group + "t_quest", w.Screen);
+        w.Do("click " + Head + "b1");
+        w.Until(Group + "t_quest \"Quests\"");
+        w.Shows(Group + "t_player \"Character\"");
+        w.Shows(Group + "t_friend \"Friends\"");
+        w.Do("wait 0.6");
+        w.Do("click " + Head + "b1");
+        w.Do("wait 1.5");
+        Assert.DoesNotContain(Group + "t_quest", w.Screen);
+    }
+
+    [Fact]
+    public void Y11_HeadStatus_ShowsLevelEnergyVip_AndTheLevelUpBanner()
+    {
+        w.Shows(Head + "l1 \"Pella\"");
+        w.Shows(Head + "rl5 \"100/100\"");
+        w.Shows(Head + "b_vip \"0\"");
+        uint level = w.Character.Level + 2;
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click PC2_Chat/Anchor/Window/tabs/t7");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 ug " + level);
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until(Head + "l3 \"" + level + "\"");
+        w.Until("PLU_LevelUP/Anchor/Window/Label \"Level up!\"");
+        Assert.Equal(level, w.Character.Level);
+        w.Do("click PC2_Chat/Anchor/Window/b2");
+        w.Do("wait 2.5");
+        Assert.DoesNotContain("[window] PLU_LevelUP", w.Screen);
+    }
+}

@@ -137,4 +137,14 @@ public sealed class WorldTests : IClassFixture<InWorld>
         Assert.Equal(before[0], after[0], 1);
         Assert.Equal(before[1], after[1], 1);
     }
+
+    [Fact]
+    public void W3_TheMinimapShowsTheMapNameAndFollowsThePlayer()
+    {
+        w.Shows("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Start Village\"");
+        w.Do("joystick down 1");
+        w.Do("wait 1.5");
+        float[] at = EntityAt(w.Screen, "0 user");
+        w.Shows("PRa_Radar/Anchor_Bottom/Window/o/l2 \"" + (int)at[0] + ", " + (int)at[1] + "\"");
+    }
 }

@@ -44,6 +44,8 @@ namespace GameServer
         static readonly int[] StartBar = { 0, 1, 2 };
         /// <summary>Respawn rules (DEATH:T3_RESPAWN_INFO): seconds of the death penalty, paid respawns allowed, money a paid respawn costs.</summary>
         public const int RespawnTotalTime = 3, RespawnPaidLimit = 3, RespawnMoneyCost = 10;
+        /// <summary>How long a dead monster's body stays on the map.</summary>
+        public const int CorpseMs = 3000;
 
         /// <summary>A phrase row joined with its root brick.</summary>
         public class SkillRow
@@ -473,7 +475,9 @@ namespace GameServer
                 SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 Accounts.Shared.Changed();
-                Despawn(e);
+                // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
+                // meanwhile).
+                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => Despawn(e));
             }
 
             // ---- K6: death and respawn ----

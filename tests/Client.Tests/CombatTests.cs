@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -80,26 +83,88 @@ public sealed class CombatTests : IClassFixture<InWorld>
         Assert.Equal(PhraseOf(3002), c.ShortcutSheets[2]);
     }
 
-    [Fact]
-    public void Probe()
+    /// <summary>A monster of the world's boar row placed dx metres east of the player (test setup: the map's own boar
+    /// stands far away); its slot on the client.</summary>
+    WorldEntity Boar(float dx, float dz, int level, out string slot)
     {
         Character c = w.Character;
         float x, y, z;
         GameService.ToClient(c.X, c.Y, c.Z, c.MapId, out x, out y, out z);
         int sx, sy, sz;
-        GameService.ToServer(x + 2f, 0f, z, c.MapId, out sx, out sy, out sz);
-        WorldEntity boar = GameService.Spawn(c.MapId, 2003, sx, sy, sz, null, WorldEntityKind.Monster);
+        GameService.ToServer(x + dx, 0f, z + dz, c.MapId, out sx, out sy, out sz);
+        // Its mode is sent with it: the client applies the mode stored for the slot, which a dead monster before it left.
+        Dictionary<byte, long> props = new Dictionary<byte, long> { { ZenraLix.PropertyTypes.PROPERTY_MODE, (long)MBEHAV.EMode.NORMAL } };
+        WorldEntity boar = GameService.Spawn(c.MapId, 2003, sx, sy, sz, props, WorldEntityKind.Monster);
+        GameService.SetMonsterLevel(boar, level);
+        string at = (x + dx).ToString("0.0", CultureInfo.InvariantCulture) + ",0.0," + (z + dz).ToString("0.0", CultureInfo.InvariantCulture);
+        w.Until("monster \"Wild Boar\" at " + at);
+        slot = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at " + Regex.Escape(at)).Groups[1].Value;
+        return boar;
+    }
+
+    int ShownHp()
+    {
+        return int.Parse(Regex.Match(w.Screen, Head + @"pb2/center ""(\d+)/").Groups[1].Value);
+    }
+
+    /// <summary>K1 and K2: a tap on a monster selects it and strikes it with the auto skill (Sword Strike, 15 damage);
+    /// it strikes back (the head's HP bar drops); struck until it dies, it leaves the map and gives its experience and
+    /// its drop. A second monster out of the skill's range is not hit.</summary>
+    [Fact]
+    public void K1_K2_TapAMonsterToAttackIt()
+    {
+        string near, far;
+        WorldEntity boar = Boar(2f, 0f, 1, out near);
+        boar.ItemSheet = 5101;
+        WorldEntity other = Boar(0f, 8f, 1, out far);
+        int hp = ShownHp();
+        uint exp = w.Character.Exp;
+        int potions = w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity);
+        // Out of range (8 m, the skill reaches 3): the tap selects it, the server does not hit it.
+        w.Do("touch " + far);
+        w.Do("wait 1.2");
+        Assert.Equal(100, GameService.MonsterOf(other).Hp);
+        GameService.Despawn(other);
+        w.Do("touch " + near);
+        w.Do("wait 1.2");
+        Assert.Equal(85, GameService.MonsterOf(boar).Hp);
+        Assert.True(ShownHp() < hp, "no strike back on the head's HP bar");
+        for (int i = 0; i < 10 && w.Character.Exp == exp; i++)
+        {
+            w.Do("touch " + near);
+            w.Do("wait 1.2");
+        }
+        Assert.Equal(exp + 10, w.Character.Exp);
+        w.Do("wait 3.5");
+        Assert.Null(GameService.FindEntity(boar.Id));
+        Assert.DoesNotContain("monster \"Wild Boar\" at 12.0", w.Screen);
+        Assert.Equal(potions + 1, w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity));
+        // The body leaves the client too (its death played) before the next test taps the world.
+        w.Do("wait 2.5");
+    }
+
+    /// <summary>K6: a strong monster kills the player; the respawn window offers the point, the paid respawn (10 silver)
+    /// and giving up; respawning at the point fills the HP and closes the window.</summary>
+    [Fact]
+    public void K6_DieAndRespawn()
+    {
+        string slot;
+        WorldEntity boar = Boar(0f, -2f, 40, out slot);
+        for (int i = 0; i < 4 && !w.Character.Dead; i++)
+        {
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+        }
+        Assert.True(w.Character.Dead, "not dead: HP " + w.Character.Hp + ", monster " + GameService.MonsterOf(boar).Hp + "\n" + w.Player.Report());
+        w.Until("[window] PRI_Resurrection");
+        w.Shows(Head + "pb2/center \"0/");
+        w.Shows("PRI_Resurrection/Window/lv1/respawn1/it1/l3 \"10\"");
+        w.Do("click Respawn at the point");
         w.Do("wait 1");
-        string s0 = w.Screen;
-        System.IO.StringWriter sw = new System.IO.StringWriter(); var old = Console.Out; Console.SetOut(sw);
-        string slot = System.Text.RegularExpressions.Regex.Match(s0, @"\[entity\] (\d+) monster ""Wild Boar"" at 12").Groups[1].Value;
-        w.Do("touch " + slot);
-        w.Do("wait 1");
-        string s1 = w.Screen;
-        w.Do("touch " + slot);
-        w.Do("wait 2");
-        Console.SetOut(old);
-        System.IO.File.WriteAllText("/tmp/combat_probe.txt", sw + "player " + x + "," + z + " hp " + c.Hp + " monster " + GameService.MonsterOf(boar).Hp + "\n" + s0 + "\n----\n" + s1 + "\n----\n" + w.Player.Report());
+        Assert.False(w.Character.Dead);
+        Assert.Equal(w.Character.MaxHp, w.Character.Hp);
+        Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
+        w.Shows(Head + "pb2/center \"" + w.Character.MaxHp + "/");
         GameService.Despawn(boar);
     }
 }

@@ -67,6 +67,27 @@ namespace FenteDex
             return new NPCSpawn(mNpcType == NPCType.Unkown ? NPCType.Monster : mNpcType);
         }
 
+        public override bool EngineBuild()
+        {
+            bool built = base.EngineBuild();
+            if (built && mInstance.Empty())
+            {
+                // No model to load (the creature row names none): a capsule the finger can tap, on the layer a tap
+                // acts on (UserController.PickDown), linked so that the tap finds this entity.
+                UnityEngine.GameObject go = new UnityEngine.GameObject(mHeadBarInfo);
+                UnityEngine.CapsuleCollider capsule = go.AddComponent<UnityEngine.CapsuleCollider>();
+                capsule.center = new UnityEngine.Vector3(0f, 1f, 0f);
+                capsule.height = 2f;
+                capsule.radius = 0.5f;
+                go.layer = UserController.MousterLayer;
+                mInstance.Cast(go);
+                mInstance.Pos = mPosition;
+                Singleton<SceneObjManager>.GetInstance().Link(go, this);
+                mEntityStatus = TEntityStatus.Ready;
+            }
+            return built;
+        }
+
         public override string GetShortName()
         {
             NpcSheet sheet = mSheet as NpcSheet;

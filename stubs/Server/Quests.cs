@@ -22,7 +22,6 @@ namespace GameServer
         /// <summary>Quests handed in.</summary>
         public HashSet<uint> QuestsDone = new HashSet<uint>();
         public bool QuestsStarted;
-        public long Exp;
     }
 
     public static partial class GameService

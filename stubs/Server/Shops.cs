@@ -171,14 +171,6 @@ namespace GameServer
                 SendMyConsignments();
             }
 
-            /// <summary>One DB_UPD_PLR with these leaves.</summary>
-            internal void SendDatabase(List<KeyValuePair<string, long>> values)
-            {
-                BitMemStream body = Body("DB_UPD_PLR");
-                Database.WriteDelta(body, ServerTick, values);
-                Send(body);
-            }
-
             // ---- the NPC shop ----
 
             public void OnStartTrade()

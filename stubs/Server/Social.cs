@@ -476,13 +476,6 @@ namespace GameServer
                 Send(body);
             }
 
-            public void SendMessageKey(string key)
-            {
-                BitMemStream body = Body("STRING:MSG_KEY");
-                body.Serial(ref key);
-                Send(body);
-            }
-
             public void OnPrivateChat(ref BitMemStream m)
             {
                 ulong to = 0;

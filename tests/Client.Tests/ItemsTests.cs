@@ -366,4 +366,25 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         Assert.Equal(money + potions * 1 + 3, Me.Money[0]);
         CloseBag();
     }
+
+    /// <summary>J11: Send in the tooltip opens the chat window with the item's link ($ and its bag slot) in the input.</summary>
+    [Fact]
+    public void J11_ShareLink()
+    {
+        OpenBag();
+        Tip("Iron Sword");
+        int slot = -1;
+        for (int i = 0; i < Me.Items.Count; i++)
+            if (Me.Items[i] != null && Me.Items[i].Sheet == Id("iron_sword") && Me.BagIndex.Contains(i)) slot = i;
+        w.Do("click " + Tips + "Equip/lv1/b4");
+        w.Until("[window] PC2_Chat");
+        w.Shows("input PC2_Chat/Anchor/Window/input/ss1 \"$" + slot.ToString("000") + "\"");
+        w.Do("wait 0.3");
+        // The chat window takes the place of the bag (one of the exclusive windows).
+        Assert.DoesNotContain("[window] PTi_Tips", w.Screen);
+        Assert.DoesNotContain("[window] PEQ_Equip", w.Screen);
+        w.Do("click PC2_Chat/Anchor/Window/b2");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
 }

@@ -216,7 +216,7 @@ public class InventoryManagerEx : FenteDex.Singleton<InventoryManagerEx>
         if (!initViewResult){ ++errorsOccurred; }
         yield return 0;
         //背饰
-        tempBranch = FenteDex.RSingleton<DBRoot>.GetInstance().GetServerDBBranch("INVENTORY:COMBINE:EQUIP_COMBINE");
+        tempBranch = FenteDex.RSingleton<DBRoot>.GetInstance().GetServerDBBranch("INVENTORY:COMBINE");
         this.mInvViews[(int)TInventory.Designer] = new T3ClientInventory.InvDesignerView();
         initViewResult = this.mInvViews[(int)TInventory.Designer].InitInventoryView(tempBranch);
         if (!initViewResult) { ++errorsOccurred; }

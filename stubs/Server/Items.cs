@@ -4,7 +4,8 @@
 // EQUIP, HAND :INDEX_IN_BAG, the money leaves INVENTORY:BOUND_MONEY..., CHARACTER_INFO:CHARACTERISTICSn and
 // BATTLE_PROPERTYn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
 // unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
-// asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET), ITEM:PICK is the world's.
+// asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET; the character id is the role
+// id), ITEM:PICK is the world's.
 // Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag (GiveItem). The client
 // tells the player of a gained item itself (GEADDITEM when a bag slot's sheet appears and is not flagged loaded).
 // API for the other domains (called with the session whose character it is):
@@ -747,14 +748,124 @@ namespace GameServer
                 Send(ans);
             }
 
-            public void OnItemInfoGet(ref BitMemStream m)
+            /// <summary>The character with a role id, in the world or not.</summary>
+            static Character ByRoleId(ulong roleId)
             {
-                Note("ITEM_INFO:GET");
+                foreach (Account a in Accounts.Shared.All())
+                    foreach (Character c in a.Characters) if (c.RoleId == roleId) return c;
+                return null;
             }
 
+            int mNextTemp;
+
+            /// <summary>ITEM_INFO:GET (int info type, uint character, uint item id, uint slot): another character's item
+            /// (a bag slot, or an equipment place as Equipment 1 / Handling 0 in the high half: inventory &lt;&lt; 16 | index)
+            /// is written into one of the asker's INVENTORY:TEMP places by ITEM_INFO:SET, then a short ITEM_INFO:SET with
+            /// that place shows it.</summary>
+            public void OnItemInfoGet(ref BitMemStream m)
+            {
+                int infoType = 0;
+                uint charId = 0, itemId = 0, slot = 0;
+                m.Serial(ref infoType);
+                m.Serial(ref charId);
+                m.Serial(ref itemId);
+                m.Serial(ref slot);
+                Character c = ByRoleId(charId);
+                if (c == null || c.Items == null)
+                {
+                    Log("#" + Id + " ITEM_INFO:GET " + charId + "/" + slot + ": no such character");
+                    return;
+                }
+                int bagSlot = (int)slot;
+                if (slot >= Character.BagSlots)
+                {
+                    List<int> place = Place(c, (int)(slot >> 16));
+                    int index = (int)(slot & 0xffff);
+                    bagSlot = place != null && index < place.Count ? place[index] : Character.BagSlots;
+                }
+                ItemStack s = bagSlot < Character.BagSlots ? c.Items[bagSlot] : null;
+                ItemRow row = RowOf(s);
+                if (row == null)
+                {
+                    Log("#" + Id + " ITEM_INFO:GET " + c.Name + "/" + slot + ": no item there");
+                    return;
+                }
+                uint temp = (uint)(mNextTemp++ % 16);
+                BitMemStream set = Body("ITEM_INFO:SET");
+                uint tick = ServerTick;
+                byte type = (byte)infoType;
+                set.Serial(ref tick);
+                set.Serial(ref type);
+                // ItemSlot.SerialAll: the place (10 bits), the fourteen plain properties (TItemPropId order, ItemSlot
+                // widths), then no extended property.
+                set.Serial(ref temp, 10);
+                uint[] props = { row.Id, 0, (uint)s.Quantity, 0, 0, (uint)row.Weight, 0, 0, (uint)row.Class, 0, (uint)row.SellPrice, s.Bound ? 1u : 0u, 1, 0 };
+                int[] bits = { 32, 10, 10, 3, 10, 16, 32, 10, 8, 8, 32, 2, 1, 1 };
+                for (int i = 0; i < props.Length; i++) set.Serial(ref props[i], bits[i]);
+                for (int i = 0; i < 14; i++)
+                {
+                    bool present = false;
+                    set.Serial(ref present);
+                }
+                BitMemStream show = Body("ITEM_INFO:SET");
+                int shown = (int)temp;
+                show.Serial(ref shown);
+                Log("#" + Id + " ITEM_INFO:GET " + c.Name + "'s " + row.Name + " -> TEMP " + temp);
+                Send(set, show);
+            }
+
+            /// <summary>ITEM_INFO:CH_GET (u64 character): another character's sheet as ITEM_INFO:CH_SET (OtherCharManager.Serial
+            /// order): the visual properties, the worn items, the id, sheet, name, role, level, battle score, then the
+            /// characteristics, scores, battle properties and special properties.</summary>
             public void OnCharInfoGet(ref BitMemStream m)
             {
-                Note("ITEM_INFO:CH_GET");
+                ulong charId = 0;
+                m.SerialUInt64(ref charId);
+                Character c = ByRoleId(charId);
+                if (c == null)
+                {
+                    Log("#" + Id + " ITEM_INFO:CH_GET " + charId + ": no such character");
+                    return;
+                }
+                EnsureItems(c);
+                BitMemStream b = Body("ITEM_INFO:CH_SET");
+                ulong vpa = c.VisualA, vpb = c.VisualB, vpc = c.VisualC;
+                b.SerialUInt64(ref vpa);
+                b.SerialUInt64(ref vpb);
+                b.SerialUInt64(ref vpc);
+                List<uint[]> worn = new List<uint[]>();
+                foreach (int inv in new[] { InvHand, InvEquip })
+                {
+                    List<int> place = Place(c, inv);
+                    for (int i = 0; i < place.Count; i++)
+                    {
+                        ItemRow r = place[i] < Character.BagSlots ? RowOf(c.Items[place[i]]) : null;
+                        if (r != null) worn.Add(new uint[] { (uint)inv, (uint)place[i], r.Id, (uint)i, 0 });
+                    }
+                }
+                uint count = (uint)worn.Count;
+                b.Serial(ref count);
+                foreach (uint[] e in worn) for (int i = 0; i < 5; i++) b.Serial(ref e[i]);
+                ulong id = c.RoleId;
+                uint sheet = c.SheetId, role = (uint)(c.VisualB & 0xff), level = c.Level;
+                string name = c.Name;
+                int[] ch, bp;
+                int score;
+                Attributes(c, out ch, out bp, out score);
+                uint battleScore = (uint)score;
+                b.SerialUInt64(ref id);
+                b.Serial(ref sheet);
+                b.SerialUnicodeString(ref name);
+                b.Serial(ref role);
+                b.Serial(ref level);
+                b.Serial(ref battleScore);
+                for (int i = 0; i < (int)Common.TLargePropertyIndex.NB_LARGE_PROPERTY; i++) { uint v = i < ch.Length ? (uint)ch[i] : 0; b.Serial(ref v); }
+                for (int i = 0; i < (int)Common.TLargePropertyScoreIndex.NB_LARGE_PROPERTY_SCORE; i++) { uint v = 0; b.Serial(ref v); }
+                for (int i = 0; i < (int)Common.TDetailPropertyIndex.NB_DETAIL_PROPERTY; i++) { uint v = i < bp.Length ? (uint)bp[i] : 0; b.Serial(ref v); }
+                int special = (int)Common.TSpecialPropertyIndex.NB_SPECIAL_PROPERTY - (int)Common.TSpecialPropertyIndex.Min;
+                for (int i = 0; i < 2 * special; i++) { uint v = 0; b.Serial(ref v); }
+                Log("#" + Id + " ITEM_INFO:CH_GET " + c.Name + " -> CH_SET (" + worn.Count + " worn)");
+                Send(b);
             }
 
             // ---- notices ----

@@ -167,4 +167,44 @@ public sealed class CombatTests : IClassFixture<InWorld>
         w.Shows(Head + "pb2/center \"" + w.Character.MaxHp + "/");
         GameService.Despawn(boar);
     }
+
+    /// <summary>K4 (the bag's Use; the skill bar's and the medicine bar's potion slots show only in a dungeon): after a
+    /// monster's strike a Small Heal Potion restores 100 HP and is used up.</summary>
+    [Fact]
+    public void K4_DrinkAPotion()
+    {
+        string slot;
+        WorldEntity boar = Boar(2f, 2f, 1, out slot);
+        w.Do("touch " + slot);
+        w.Do("wait 1.2");
+        int hurt = w.Character.Hp;
+        Assert.True(hurt < w.Character.MaxHp);
+        GameService.Despawn(boar);
+        uint potion = GameService.ItemRowByName("small_heal_potion").Id;
+        if (GameService.CountItem(w.Character, potion) == 0) GameService.GiveItem(w.AccountName, potion, 1);
+        int potions = GameService.CountItem(w.Character, potion);
+        w.Do("click " + Head + "ss1");
+        w.Until("MainWindow/PCh_Chat/Anchor/Window/group/t_things");
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_things");
+        w.Until("[window] PEQ_Equip");
+        w.Do("wait 0.5");
+        Match m = Regex.Match(w.Screen, @"button (PEQ_Equip/\S+/ExUIGrid/it\d+/b1) ""Small Heal Potion""");
+        Assert.True(m.Success, "no potion in the bag\n" + w.Screen);
+        w.Do("click " + m.Groups[1].Value);
+        w.Until("[window] PTi_Tips");
+        w.Do("click PTi_Tips/Anchor/Window/Object/lv1/b2");
+        w.Do("wait 0.5");
+        if (w.Screen.Contains("[window] PIN_InputNum"))
+        {
+            w.Do("click PIN_InputNum/Anchor/Window/lv1/b1");
+            w.Do("wait 0.5");
+        }
+        Assert.Equal(Math.Min(w.Character.MaxHp, hurt + 100), w.Character.Hp);
+        Assert.Equal(potions - 1, GameService.CountItem(w.Character, potion));
+        w.Shows(Head + "pb2/center \"" + w.Character.Hp + "/");
+        if (w.Screen.Contains("button PTi_Tips/Anchor/Window/Object/lv1/b1 ")) w.Do("click PTi_Tips/Anchor/Window/Object/lv1/b1");
+        w.Do("click PEQ_Equip/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("MainWindow/PCh_Chat/Anchor/Window/group/t_skill")) w.Do("click " + Head + "ss1");
+    }
 }

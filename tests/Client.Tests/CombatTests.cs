@@ -18,8 +18,8 @@ public sealed class CombatTests : IClassFixture<InWorld>
 
     void OpenSkills()
     {
-        w.Do("click " + Head + "ss1");
-        w.Do("wait 0.5");
+        if (!w.Screen.Contains("button MainWindow/PCh_Chat/Anchor/Window/group/t_skill ")) w.Do("click " + Head + "ss1");
+        w.Until("button MainWindow/PCh_Chat/Anchor/Window/group/t_skill ");
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_skill");
         w.Until("[window] PSi_Skill");
         w.Do("wait 0.5");
@@ -183,8 +183,8 @@ public sealed class CombatTests : IClassFixture<InWorld>
         uint potion = GameService.ItemRowByName("small_heal_potion").Id;
         if (GameService.CountItem(w.Character, potion) == 0) GameService.GiveItem(w.AccountName, potion, 1);
         int potions = GameService.CountItem(w.Character, potion);
-        w.Do("click " + Head + "ss1");
-        w.Until("MainWindow/PCh_Chat/Anchor/Window/group/t_things");
+        if (!w.Screen.Contains("button MainWindow/PCh_Chat/Anchor/Window/group/t_things ")) w.Do("click " + Head + "ss1");
+        w.Until("button MainWindow/PCh_Chat/Anchor/Window/group/t_things ");
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_things");
         w.Until("[window] PEQ_Equip");
         w.Do("wait 0.5");

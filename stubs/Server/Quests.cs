@@ -271,7 +271,7 @@ namespace GameServer
                 Playing.QuestSlots[slot] = 0;
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
-                Playing.Exp += q.Exp;
+                Playing.Exp += (uint)q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp");
                 SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
             }

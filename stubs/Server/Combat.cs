@@ -65,6 +65,7 @@ namespace GameServer
             Messages.SetDelegate("SHORTCUT:OPT", (ref BitMemStream m) => Current.OnShortcutOpt(ref m));
             Messages.SetDelegate("PHRASE:EXECUTE", (ref BitMemStream m) => Current.OnExecutePhrase(ref m));
             Messages.SetDelegate("DEATH:T3_RESPAWN", (ref BitMemStream m) => Current.OnRespawn(ref m));
+            Messages.SetDelegate("BOTCHAT:BUYUSE", (ref BitMemStream m) => Current.OnBuyUse(ref m));
         }
 
         static void LoadSkills(string dir)
@@ -307,6 +308,27 @@ namespace GameServer
             // ---- K4: a potion ----
 
             partial void UsedMedicine(ItemRow row);
+
+            /// <summary>BOTCHAT:BUYUSE sheet: a medicine the bag lacks, bought at its row's price in silver and used at once.</summary>
+            public void OnBuyUse(ref BitMemStream m)
+            {
+                uint sheetId = 0;
+                m.Serial(ref sheetId);
+                ItemRow row;
+                if (Playing == null || !ItemRows.TryGetValue(sheetId, out row) || row.Type != 22)
+                {
+                    Log("#" + Id + " BOTCHAT:BUYUSE " + sheetId + ": no medicine row");
+                    return;
+                }
+                if (Playing.Dead || !TakeMoney(T3MoneyType.UNBOUND_MONEY, row.PurchasePrice))
+                {
+                    Log("#" + Id + " BOTCHAT:BUYUSE " + row.Name + ": refused (" + (Playing.Dead ? "dead" : "not enough money") + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                Log("#" + Id + " BOTCHAT:BUYUSE " + row.Name + " for " + row.PurchasePrice);
+                UsedMedicine(row);
+            }
 
             /// <summary>A medicine was used up (ITEM:USE_ITEM, the items part): it restores ten times its price in HP
             /// and in MP.</summary>

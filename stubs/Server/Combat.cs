@@ -44,6 +44,8 @@ namespace GameServer
         static readonly int[] StartBar = { 0, 1, 2 };
         /// <summary>Respawn rules (DEATH:T3_RESPAWN_INFO): seconds of the death penalty, paid respawns allowed, money a paid respawn costs.</summary>
         public const int RespawnTotalTime = 3, RespawnPaidLimit = 3, RespawnMoneyCost = 10;
+        /// <summary>How long a dead monster's body stays on the map.</summary>
+        public const int CorpseMs = 3000;
 
         /// <summary>A phrase row joined with its root brick.</summary>
         public class SkillRow
@@ -63,6 +65,7 @@ namespace GameServer
             Messages.SetDelegate("SHORTCUT:OPT", (ref BitMemStream m) => Current.OnShortcutOpt(ref m));
             Messages.SetDelegate("PHRASE:EXECUTE", (ref BitMemStream m) => Current.OnExecutePhrase(ref m));
             Messages.SetDelegate("DEATH:T3_RESPAWN", (ref BitMemStream m) => Current.OnRespawn(ref m));
+            Messages.SetDelegate("BOTCHAT:BUYUSE", (ref BitMemStream m) => Current.OnBuyUse(ref m));
         }
 
         static void LoadSkills(string dir)
@@ -306,6 +309,27 @@ namespace GameServer
 
             partial void UsedMedicine(ItemRow row);
 
+            /// <summary>BOTCHAT:BUYUSE sheet: a medicine the bag lacks, bought at its row's price in silver and used at once.</summary>
+            public void OnBuyUse(ref BitMemStream m)
+            {
+                uint sheetId = 0;
+                m.Serial(ref sheetId);
+                ItemRow row;
+                if (Playing == null || !ItemRows.TryGetValue(sheetId, out row) || row.Type != 22)
+                {
+                    Log("#" + Id + " BOTCHAT:BUYUSE " + sheetId + ": no medicine row");
+                    return;
+                }
+                if (Playing.Dead || !TakeMoney(T3MoneyType.UNBOUND_MONEY, row.PurchasePrice))
+                {
+                    Log("#" + Id + " BOTCHAT:BUYUSE " + row.Name + ": refused (" + (Playing.Dead ? "dead" : "not enough money") + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                Log("#" + Id + " BOTCHAT:BUYUSE " + row.Name + " for " + row.PurchasePrice);
+                UsedMedicine(row);
+            }
+
             /// <summary>A medicine was used up (ITEM:USE_ITEM, the items part): it restores ten times its price in HP
             /// and in MP.</summary>
             partial void UsedMedicine(ItemRow row)
@@ -473,7 +497,9 @@ namespace GameServer
                 SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 Accounts.Shared.Changed();
-                Despawn(e);
+                // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
+                // meanwhile).
+                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => Despawn(e));
             }
 
             // ---- K6: death and respawn ----

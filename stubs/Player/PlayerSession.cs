@@ -348,9 +348,30 @@ namespace HeadlessPlayer
             GameObject gui = ScreenText.FindRoot("GUI");
             if (gui == null) return null;
             Transform uiRoot = gui.transform.Find("UI Root");
-            Transform found = uiRoot != null ? uiRoot.Find(p) : null;
-            if (found == null) found = gui.transform.Find(p);
+            Transform found = uiRoot != null ? Find(uiRoot, p) : null;
+            if (found == null) found = Find(gui.transform, p);
             return found != null ? found.gameObject : null;
+        }
+
+        /// <summary>Transform.Find, where a part "name#k" is the k-th child (from 0) of that name, e.g. list rows
+        /// "item(Clone)#1".</summary>
+        static Transform Find(Transform from, string path)
+        {
+            if (path.IndexOf('#') < 0) return from.Find(path);
+            foreach (string part in path.Split('/'))
+            {
+                int hash = part.LastIndexOf('#'), k;
+                if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out k)) { from = from.Find(part); }
+                else
+                {
+                    Transform hit = null;
+                    for (int i = 0; i < from.childCount && hit == null; i++)
+                        if (from.GetChild(i).name == part.Substring(0, hash) && k-- == 0) hit = from.GetChild(i);
+                    from = hit;
+                }
+                if (from == null) return null;
+            }
+            return from;
         }
 
         /// <summary>An object on screen whose text is text, or the button it sits in.</summary>

@@ -3,7 +3,9 @@
 // (accepted) and UNACCEPTED_MISSIONS (open to accept) that QuestManager's observers read, their texts as dynamic strings
 // (STRING_MANAGER:STRING_RESP + PHRASE_SEND, id = the text's id), and the MISSION messages: ACCEPT, ABANDON (branch
 // quests only), COMMIT (a finished quest: its exp reward) and TALK_TO (a talk goal at its NPC). A kill goal counts the
-// kills that the combat service reports through Session.QuestKill(monster sheet id).
+// kills that the combat service reports through Session.QuestKill(monster sheet id). MISSION:START_CHOOSE at an NPC (the
+// one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU; a quest's story is told on
+// accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +24,14 @@ namespace GameServer
         /// <summary>Quests handed in.</summary>
         public HashSet<uint> QuestsDone = new HashSet<uint>();
         public bool QuestsStarted;
-        public long Exp;
+        /// <summary>The NPC alias talked to last (MISSION:START_CHOOSE) and the quests offered there by CHOOSE_MISSIONS slot.</summary>
+        public uint TalkingNpc;
+        public uint[] ChooseSlots = new uint[4];
+        /// <summary>Stories told and watched to their end (BOTCHAT:STORY_END).</summary>
+        public List<string> StoriesSeen = new List<string>();
+        public string StoryTold = "";
+        /// <summary>Experience from quest rewards (USER:EXP_VALUE until the combat part's experience joins it).</summary>
+        public uint QuestExp;
     }
 
     public static partial class GameService
@@ -35,9 +44,16 @@ namespace GameServer
             public uint Title, Detail, GoalText, Accept;
             public List<uint[]> Items = new List<uint[]>();
             public List<uint> Talks = new List<uint>();
+            public string Story = "";
+        }
+
+        internal class QuestNpc
+        {
+            public uint Alias, Welcome, Programmes;
         }
 
         internal static readonly List<QuestRow> QuestRows = new List<QuestRow>();
+        internal static readonly List<QuestNpc> QuestNpcs = new List<QuestNpc>();
         /// <summary>Every quest text by its id (dynamic strings).</summary>
         internal static readonly Dictionary<uint, string> QuestTexts = new Dictionary<uint, string>();
 
@@ -56,6 +72,7 @@ namespace GameServer
         static partial void RegisterQuests(string dataRoot)
         {
             QuestRows.Clear();
+            QuestNpcs.Clear();
             QuestTexts.Clear();
             string path = Path.Combine(dataRoot, "src", "quests.json");
             if (File.Exists(path))
@@ -90,14 +107,25 @@ namespace GameServer
                         foreach (JsonElement it in e.GetProperty("reward").GetProperty("items").EnumerateArray())
                             q.Items.Add(new uint[] { it[0].GetUInt32(), it[1].GetUInt32() });
                         foreach (JsonElement t in e.GetProperty("talks").EnumerateArray()) q.Talks.Add(Text(t));
+                        JsonElement story;
+                        if (e.TryGetProperty("story", out story)) q.Story = story.GetString();
                         QuestRows.Add(q);
                     }
+                    foreach (JsonElement e in doc.RootElement.GetProperty("npcs").EnumerateArray())
+                        QuestNpcs.Add(new QuestNpc
+                        {
+                            Alias = e.GetProperty("alias").GetUInt32(),
+                            Welcome = Text(e.GetProperty("welcome")),
+                            Programmes = e.GetProperty("programmes").GetUInt32(),
+                        });
                 }
             }
             Messages.SetDelegate("MISSION:ACCEPT", (ref BitMemStream m) => sCurrent.OnMissionAccept(ref m));
             Messages.SetDelegate("MISSION:ABANDON", (ref BitMemStream m) => sCurrent.OnMissionAbandon(ref m));
             Messages.SetDelegate("MISSION:COMMIT", (ref BitMemStream m) => sCurrent.OnMissionCommit(ref m));
             Messages.SetDelegate("MISSION:TALK_TO", (ref BitMemStream m) => sCurrent.OnMissionTalkTo(ref m));
+            Messages.SetDelegate("MISSION:START_CHOOSE", (ref BitMemStream m) => sCurrent.OnStartChoose());
+            Messages.SetDelegate("BOTCHAT:STORY_END", (ref BitMemStream m) => sCurrent.OnStoryEnd());
         }
 
         internal partial class Session
@@ -135,8 +163,10 @@ namespace GameServer
                 put("MissionActionType", q == null ? 0 : (long)(q.Kill ? EMissionActionType.Attack : EMissionActionType.Talk));
                 put("RECEIVER", q == null ? 0 : q.Receiver);
                 put("MAPID", q == null ? 0 : q.Map);
-                put("PX", q == null ? 0 : q.X);
-                put("PY", q == null ? 0 : q.Y);
+                int sx = 0, sy = 0, sz;
+                if (q != null) ToServer(q.X, 0f, q.Y, (ushort)q.Map, out sx, out sy, out sz);
+                put("PX", sx);
+                put("PY", sy);
                 put("TITLE", q == null ? 0 : q.Title);
                 put("DETAIL_TEXT", q == null ? 0 : q.Detail);
                 put("PREREQ_STATE", q == null ? 0 : state);
@@ -184,7 +214,6 @@ namespace GameServer
                     foreach (QuestRow q in QuestRows) if (q.Start && slot < c.QuestSlots.Length) c.QuestSlots[slot++] = q.Id;
                 }
                 QuestValues(values);
-                values.Add(new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp));
             }
 
             partial void EnteredQuests()
@@ -241,6 +270,7 @@ namespace GameServer
                 Playing.QuestProgress[q.Id] = 0;
                 Log("#" + Id + " MISSION:ACCEPT " + q.Id + " -> slot " + free);
                 SendQuests();
+                if (q.Story.Length > 0 && !Playing.StoriesSeen.Contains(q.Story)) TellStory(q.Story);
             }
 
             internal void OnMissionAbandon(ref BitMemStream m)
@@ -272,16 +302,128 @@ namespace GameServer
                 Playing.QuestSlots[slot] = 0;
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
-                Playing.Exp += q.Exp;
+                Playing.QuestExp += q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp");
-                SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
+                SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.QuestExp));
             }
 
+            /// <summary>The entity the client selected last (ACTION_TARGET_SLOT: 8 bits slot, 2 bits target type).</summary>
+            internal WorldEntity Selected;
+
+            partial void OnTargetSlot(uint bits)
+            {
+                Selected = EntityInSlot((byte)(bits >> 2));
+            }
+
+            /// <summary>The NPC the character talks to: the selected one, else the nearest within reach on its map, or null.</summary>
+            WorldEntity NpcAtHand()
+            {
+                if (Selected != null && Selected.Kind == WorldEntityKind.Npc && Selected.MapId == Playing.MapId && Selected.Alias != 0) return Selected;
+                WorldEntity best = null;
+                float bestDistance = ReachDistance;
+                foreach (WorldEntity e in EntitiesOn(Playing.MapId))
+                {
+                    if (e.Kind != WorldEntityKind.Npc || e.Alias == 0) continue;
+                    float d;
+                    if (EntityNear(Playing, e.Id, out d) != null && d <= bestDistance) { best = e; bestDistance = d; }
+                }
+                return best;
+            }
+
+            /// <summary>MISSION:START_CHOOSE: the character talks to the NPC it stands at. A talk goal naming this NPC is
+            /// reached; CHOOSE_MISSIONS gets the quests of this NPC (to hand in, going on, to accept) and TARGET:CONTEXT_MENU
+            /// its welcome and programmes (cleared first, so that the client's observers see a change each time).</summary>
+            internal void OnStartChoose()
+            {
+                if (Playing == null) return;
+                WorldEntity npc = NpcAtHand();
+                if (npc == null)
+                {
+                    Log("#" + Id + " MISSION:START_CHOOSE: no NPC at hand");
+                    return;
+                }
+                Character c = Playing;
+                c.TalkingNpc = npc.Alias;
+                foreach (uint id in c.QuestSlots)
+                {
+                    QuestRow q = id == 0 ? null : FindQuest(id);
+                    if (q != null && !q.Kill && q.GoalNpc == npc.Alias && !QuestFinished(q)) c.QuestProgress[id] = q.Count;
+                }
+                List<KeyValuePair<uint, int>> offer = new List<KeyValuePair<uint, int>>();
+                foreach (uint id in c.QuestSlots)
+                {
+                    QuestRow q = id == 0 ? null : FindQuest(id);
+                    if (q != null && q.Receiver == npc.Alias && QuestFinished(q)) offer.Add(new KeyValuePair<uint, int>(id, (int)QuestState.QuestStatus_Complete));
+                }
+                foreach (uint id in c.QuestSlots)
+                {
+                    QuestRow q = id == 0 ? null : FindQuest(id);
+                    if (q != null && (q.Giver == npc.Alias || q.Receiver == npc.Alias) && !QuestFinished(q)) offer.Add(new KeyValuePair<uint, int>(id, (int)QuestState.QuestStatus_Incomplete));
+                }
+                foreach (QuestRow q in QuestsOpen())
+                    if (q.Giver == npc.Alias) offer.Add(new KeyValuePair<uint, int>(q.Id, (int)QuestState.QuestStatus_Available));
+                QuestNpc row = QuestNpcs.Find(n => n.Alias == npc.Alias);
+
+                List<KeyValuePair<string, long>> clear = new List<KeyValuePair<string, long>>
+                {
+                    new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:WELCOME_PHRASE", 0),
+                    new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:PROGRAMMES", 0),
+                };
+                List<KeyValuePair<string, long>> fill = new List<KeyValuePair<string, long>>();
+                QuestValues(fill);
+                for (int slot = 0; slot < c.ChooseSlots.Length; slot++)
+                {
+                    c.ChooseSlots[slot] = slot < offer.Count ? offer[slot].Key : 0;
+                    QuestRow q = slot < offer.Count ? FindQuest(offer[slot].Key) : null;
+                    bool finished = q != null && offer[slot].Value == (int)QuestState.QuestStatus_Complete;
+                    QuestLeaves(fill, "CHOOSE_MISSIONS", slot, q, q == null ? 0 : offer[slot].Value, finished);
+                }
+                fill.Add(new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:WELCOME_PHRASE", row == null ? 0 : row.Welcome));
+                fill.Add(new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:PROGRAMMES", row == null ? 0 : row.Programmes));
+                Log("#" + Id + " MISSION:START_CHOOSE at " + npc.Name + " (" + npc.Alias + "): " + offer.Count + " quest(s), programmes " + (row == null ? 0 : row.Programmes));
+                BitMemStream first = Body("DB_UPD_PLR");
+                Database.WriteDelta(first, ServerTick, clear);
+                BitMemStream second = Body("DB_UPD_PLR");
+                Database.WriteDelta(second, ServerTick, fill);
+                Send(first, second);
+            }
+
+            /// <summary>MISSION:TALK_TO slot: the talk of the quest in that CHOOSE_MISSIONS slot was read through; a talk
+            /// goal at the NPC talked to is reached.</summary>
             internal void OnMissionTalkTo(ref BitMemStream m)
             {
                 byte talkSlot = 0;
                 m.Serial(ref talkSlot);
-                Log("#" + Id + " MISSION:TALK_TO " + talkSlot + " (no NPC talk open)");
+                QuestRow q = Playing == null || talkSlot >= Playing.ChooseSlots.Length ? null : FindQuest(Playing.ChooseSlots[talkSlot]);
+                if (q == null || q.Kill || Array.IndexOf(Playing.QuestSlots, q.Id) < 0 || q.GoalNpc != Playing.TalkingNpc)
+                {
+                    Log("#" + Id + " MISSION:TALK_TO " + talkSlot + ": no talk goal there");
+                    return;
+                }
+                Playing.QuestProgress[q.Id] = q.Count;
+                Log("#" + Id + " MISSION:TALK_TO " + talkSlot + ": " + q.Id + " done");
+                SendQuests();
+            }
+
+            /// <summary>Tells the story of a quest (AIS_EGS_CLIENT, flag TASKDIALOG, one parameter: the story key).</summary>
+            void TellStory(string key)
+            {
+                uint flag = (uint)T3MsgHandle.MsgFlag.TASKDIALOG, count = 1;
+                BitMemStream story = Body("AIS_EGS_CLIENT");
+                story.Serial(ref flag);
+                story.Serial(ref count);
+                story.Serial(ref key);
+                Playing.StoryTold = key;
+                Send(story);
+            }
+
+            internal void OnStoryEnd()
+            {
+                if (Playing == null) return;
+                string key = Playing.StoryTold;
+                if (key.Length > 0 && !Playing.StoriesSeen.Contains(key)) Playing.StoriesSeen.Add(key);
+                Playing.StoryTold = "";
+                Log("#" + Id + " BOTCHAT:STORY_END" + (key.Length > 0 ? " (story " + key + ")" : " (no story told)"));
             }
 
             /// <summary>Counts a kill for the accepted quests whose kill goal names this monster sheet (the combat service

@@ -7,6 +7,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
 {
     const string Task = "PTa_Task/Anchor/Window/";
     const string Quest = "PQU_Quest/Anchor/Window/lv1/q_content/";
+    const string Npc = "PNP_NPC/Anchor/Window/";
     readonly InWorld w;
 
     public QuestsTests(InWorld world)
@@ -23,15 +24,16 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         w.Do("wait 1");
         w.Shows("Boar Hunt");
         w.Do("click " + Task + "t_not");
-        w.Until("A Letter for the Guard");
+        w.Until("A Letter for the Elder");
         w.Do("click " + Task + "pack/b_quxiao");
         Assert.DoesNotContain("[window] PTa_Task", w.Screen);
         Assert.Equal(new uint[] { 4001, 4004, 0, 0, 0, 0, 0, 0 }, w.Character.QuestSlots);
     }
 
     /// <summary>Opens the quest log from the HUD: the player's head shows the chat panel's buttons, then t_quest.</summary>
-    void OpenLog()
+    void OpenLog(InWorld on = null)
     {
+        InWorld w = on ?? this.w;
         if (!w.Screen.Contains("group/t_quest")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
         w.Until("group/t_quest");
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
@@ -44,14 +46,23 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         OpenLog();
         w.Until(title);
         string row = RowOf(title);
+        w.Do("wait 0.5");
         w.Do("click " + row + "/it1/b1");
         w.Until("[window] PQU_Quest");
+        w.Do("wait 0.5");
     }
 
-    string RowOf(string title)
+    /// <summary>The path of the log's row with this title ("item(Clone)#k": the k-th row of its list).</summary>
+    string RowOf(string title, InWorld on = null)
     {
+        InWorld w = on ?? this.w;
+        int k = 0;
         foreach (string line in w.Screen.Split('\n'))
-            if (line.Contains("/l1 \"" + title + "\"")) return line.Trim().Split(' ')[1].Replace("/l1", "");
+        {
+            if (!line.Contains("item(Clone)/l1 \"")) continue;
+            if (line.Contains("/l1 \"" + title + "\"")) return line.Trim().Split(' ')[1].Replace("item(Clone)/l1", "item(Clone)#" + k);
+            k++;
+        }
         throw new Xunit.Sdk.XunitException(title + " not in the log\n" + w.Screen);
     }
 
@@ -59,14 +70,23 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     public void Q2_DetailsShowTitleTextAndButton()
     {
         OpenDetails("The Elder's Summons");
-        w.Until(Quest + "l3 \"The village elder waits for news by the well.\"");
+        w.Until(Quest + "l3 \"Elder Moss wants news from the ferry.\"");
         w.Shows(Quest + "l1 \"The Elder's Summons\"");
-        // A main quest cannot be abandoned: its button is there but disabled.
-        w.Shows(Quest + "b_track \"Abandon\"");
-        w.Do("click " + Quest + "b_track");
-        w.Do("wait 0.5");
-        w.Shows("[window] PQU_Quest");
-        Assert.Contains(4001u, w.Character.QuestSlots);
+        int done;
+        if (w.Character.QuestProgress.TryGetValue(4001, out done) && done > 0)
+        {
+            // Its goal is reached (the tracking test talked to Tull): the button hands it in.
+            w.Shows(Quest + "b_track \"Hand in\"");
+        }
+        else
+        {
+            // A main quest cannot be abandoned: its button is there but disabled.
+            w.Shows(Quest + "b_track \"Abandon\"");
+            w.Do("click " + Quest + "b_track");
+            w.Do("wait 0.5");
+            w.Shows("[window] PQU_Quest");
+            Assert.Contains(4001u, w.Character.QuestSlots);
+        }
         w.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PQU_Quest", w.Screen);
@@ -86,7 +106,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         // The quest is open to accept again: the log lists it under "Not accepted" with the way to its giver.
         OpenLog();
         w.Do("click " + Task + "t_not");
-        w.Until("Go to Guard Bran");
+        w.Until("Go to Elder Moss");
         w.Shows("Boar Hunt");
         w.Do("click " + Task + "pack/b_quxiao");
     }
@@ -95,16 +115,62 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     public void Q3_TrackAQuestFromTheLogAndTheTracker()
     {
         // The HUD tracker shows the accepted main quest's goal with its link.
-        w.Until("PQT_QuestTracking/Anchor/Window/b1 \"\\n<S=TextYellow><E=28,1,14,12,0,2,4102>Talk to Elder Rowan</E></S>\"");
+        w.Until("PQT_QuestTracking/Anchor/Window/b1 \"\\n<S=TextYellow><E=28,1,1044000,-20000,0,2,102>Talk to Ferryman Tull</E></S>\"");
         OpenLog();
-        w.Until("Talk to Elder Rowan");
+        w.Until("Talk to Ferryman Tull");
         w.Do("wait 0.5");
         w.Do("click " + RowOf("The Elder's Summons") + "/b2");
         w.Do("wait 0.5");
         // The goal link starts the way to the quest's NPC: the log closes.
         Assert.False(w.Screen.Contains("[window] PTa_Task"), w.Player.Report());
+        // The tracker's link walks to the goal's NPC and talks to him: the talk goal counts on the server.
         w.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
-        w.Do("wait 0.5");
-        Assert.Contains(4001u, w.Character.QuestSlots);
+        for (int i = 0; i < 30 && !w.Character.QuestProgress.ContainsKey(4001); i++) w.Do("wait 0.5");
+        Assert.Equal(1, w.Character.QuestProgress[4001]);
+        w.Do("wait 1");
+        if (w.Screen.Contains("[window] PQU_Quest")) w.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+    }
+
+    /// <summary>A second client on the same server whose data copy sets client_config's Platform (0 is the PC layout).</summary>
+    InWorld OtherPlatform(string account, string name)
+    {
+        return new InWorld(account, name, host: w.Host, editData: root =>
+        {
+            string config = System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+        });
+    }
+
+    [Fact]
+    public void N1_Q5_TalkToAnNpcAndHandInAQuest()
+    {
+        using (InWorld p = OtherPlatform("quester2", "Corin"))
+        {
+            // The tracker's goal link walks to Ferryman Tull and talks to him: the talk goal is reached there and the
+            // NPC window offers to hand the quest in.
+            p.Until("Talk to Ferryman Tull");
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until("[window] PNP_NPC", 15f);
+            p.Until(Npc + "qi/rl1 \"The elder sent you? Good. Here is your reward.\"");
+            p.Shows(Npc + "l1 \"Ferryman Tull\"");
+            p.Shows(Npc + "qi/b_accept \"Hand in\"");
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            p.Do("wait 1");
+            Assert.DoesNotContain("[window] PNP_NPC", p.Screen);
+            Assert.Contains(4001u, p.Character.QuestsDone);
+            Assert.DoesNotContain(4001u, p.Character.QuestSlots);
+            Assert.Equal(60u, p.Character.QuestExp);
+
+            // Talking to Tull again (the tracker still links to him): he offers the quests he gives, and one is accepted.
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until(Npc + "qi/b_accept \"Accept\"", 15f);
+            p.Shows("Would you carry this letter to Elder Moss?");
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            p.Do("wait 1");
+            Assert.Contains(4003u, p.Character.QuestSlots);
+            Assert.DoesNotContain("[window] PNP_NPC", p.Screen);
+        }
     }
 }

@@ -142,7 +142,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     [Fact]
-    public void N1_Q5_TalkToAnNpcAndHandInAQuest()
+    public void N1_Q5_Q7_TalkToAnNpcHandInAndAcceptAQuestWithItsStory()
     {
         using (InWorld p = OtherPlatform("quester2", "Corin"))
         {
@@ -170,6 +170,19 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Do("click " + Npc + "qi/b_accept");
             p.Do("wait 1");
             Assert.Contains(4003u, p.Character.QuestSlots);
+
+            // Q7: the quest's story (AIS_EGS_CLIENT TASKDIALOG) plays line by line instead of the HUD; its end tells
+            // the server (BOTCHAT:STORY_END).
+            p.Until("PSt_Story/Anchor/Window/text \"This letter came across the river last night.\"");
+            Assert.DoesNotContain("[window] MainWindow", p.Screen);
+            p.Do("wait 0.5");
+            p.Do("click PSt_Story/Anchor/Window/next");
+            p.Until("PSt_Story/Anchor/Window/text \"Elder Moss must read it before dusk.\"");
+            p.Do("click PSt_Story/Anchor/Window/next");
+            p.Until("[window] MainWindow");
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PSt_Story", p.Screen);
+            Assert.Contains("4003", p.Character.StoriesSeen);
             Assert.DoesNotContain("[window] PNP_NPC", p.Screen);
         }
     }

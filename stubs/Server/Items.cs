@@ -821,7 +821,7 @@ namespace GameServer
             {
                 ulong charId = 0;
                 m.SerialUInt64(ref charId);
-                Character c = ByRoleId(charId);
+                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
                 if (c == null)
                 {
                     Log("#" + Id + " ITEM_INFO:CH_GET " + charId + ": no such character");
@@ -840,13 +840,15 @@ namespace GameServer
                     for (int i = 0; i < place.Count; i++)
                     {
                         ItemRow r = place[i] < Character.BagSlots ? RowOf(c.Items[place[i]]) : null;
-                        if (r != null) worn.Add(new uint[] { (uint)inv, (uint)place[i], r.Id, (uint)i, 0 });
+                        // Inventory as UIOtherCharacterAttributePanel reads it (hand 0, equipment 2), the place, the
+                        // sheet, the bag slot (what ITEM_INFO:GET asks for), the vitalize level.
+                        if (r != null) worn.Add(new uint[] { inv == InvHand ? 0u : 2u, (uint)i, r.Id, (uint)place[i], 0 });
                     }
                 }
                 uint count = (uint)worn.Count;
                 b.Serial(ref count);
                 foreach (uint[] e in worn) for (int i = 0; i < 5; i++) b.Serial(ref e[i]);
-                ulong id = c.RoleId;
+                ulong id = (ulong)c.RoleId << 24; // UIOtherCharItem takes the character from bits 24 up
                 uint sheet = c.SheetId, role = (uint)(c.VisualB & 0xff), level = c.Level;
                 string name = c.Name;
                 int[] ch, bp;

@@ -3,7 +3,9 @@
 // (BOTCHAT:REQUIRE_SHOP answered by BOTCHAT:SHOP_INFO; BOTCHAT:SUPER_BUY), the consignment market shared by every account
 // on the server (BOTCHAT:REQUIR_CONSIGNEX, ADD_CONSIGN, BUY_CONSIGN, CANCEL_CONSIGN, INSTAND; 10 listings a character),
 // the mail a character keeps (MAIL:REQUIRE_LIST, GET_ACCESSORIES, DELETE; a welcome mail at creation, a mail with the
-// proceeds when a market sale is collected). Goods and prices name item sheets by path; their ids and binding come from
+// proceeds when a market sale is collected), the XianYun lottery (DUNGN:DUN_GAMBLE answered by DUNGN:GETSPOILS: a draw
+// among the lottery dungeon's reward rows, paid in the chosen currency at the cost of its gamble rows; the dungeon sheet
+// m007_1_cj.dungeon of data/src/sheets). Goods and prices name item sheets by path; their ids and binding come from
 // the item rows the items part reads (Items.cs), whose bag and money this file changes through its API (GiveItem,
 // TakeItem, AddMoney, TakeMoney); PvP honour (USER:PVP_HONOR) is kept here.
 using System;
@@ -17,6 +19,8 @@ namespace GameServer
 {
     public partial class Character
     {
+        /// <summary>What the XianYun lottery gave: item sheet and count.</summary>
+        public List<KeyValuePair<uint, int>> Spoils = new List<KeyValuePair<uint, int>>();
         /// <summary>The character's mail, newest last (a welcome mail from its creation).</summary>
         public List<ShopMail> Mails = new List<ShopMail> { ShopMail.Welcome() };
         /// <summary>PvP honour (USER:PVP_HONOR): what the honour shop takes.</summary>
@@ -124,8 +128,54 @@ namespace GameServer
         static readonly List<Listing> sMarket = new List<Listing>();
         static ulong sNextListing = 1;
 
+        // The lottery dungeon's rows: cost by money type (its Gamble rows), the spoils (its RewardShowItem rows).
+        const string LotteryDungeon = "m007_1_cj.dungeon";
+        static readonly Dictionary<string, int> sLotteryCosts = new Dictionary<string, int>();
+        static readonly List<string> sLotterySpoils = new List<string>();
+        static readonly Random sLotteryDraw = new Random();
+
+        static void LoadLottery(string dataRoot)
+        {
+            sLotteryCosts.Clear();
+            sLotterySpoils.Clear();
+            string dir = Path.Combine(dataRoot, "src", "sheets");
+            if (!Directory.Exists(dir)) return;
+            foreach (string f in Directory.GetFiles(dir, "other_dungeon*.json"))
+            {
+                JsonArray records = JsonNode.Parse(File.ReadAllText(f))["records"] as JsonArray;
+                if (records == null) continue;
+                foreach (JsonNode r in records)
+                {
+                    if ((string)r["path"] != LotteryDungeon) continue;
+                    foreach (JsonNode field in (JsonArray)r["fields"])
+                    {
+                        foreach (KeyValuePair<string, JsonNode> kv in field.AsObject())
+                        {
+                            if (kv.Key == "row:RewardConfig" && kv.Value is JsonArray reward)
+                            {
+                                foreach (JsonNode item in reward)
+                                    foreach (KeyValuePair<string, JsonNode> rv in item.AsObject())
+                                        if (rv.Key.StartsWith("ustr:RewardShowItem") && ((string)rv.Value ?? "").Length > 0) sLotterySpoils.Add((string)rv.Value);
+                            }
+                            else if (kv.Key == "list:Gamble" && kv.Value is JsonArray gamble)
+                            {
+                                foreach (JsonNode row in gamble)
+                                {
+                                    JsonArray cells = row["row"] as JsonArray;
+                                    if (cells == null || cells.Count < 2) continue;
+                                    sLotteryCosts[(string)cells[0]["ustr:MoneyType"]] = (int)cells[1]["i32:Cost"];
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
         static partial void RegisterShops(string dataRoot)
         {
+            LoadLottery(dataRoot);
+            Messages.SetDelegate("DUNGN:DUN_GAMBLE", (ref BitMemStream m) => sCurrent.OnGamble(ref m));
             Messages.SetDelegate("BOTCHAT:START_TRADE_ITEM", (ref BitMemStream m) => sCurrent.OnStartTrade());
             Messages.SetDelegate("BOTCHAT:BUY", (ref BitMemStream m) => sCurrent.OnShopBuy(ref m));
             Messages.SetDelegate("BOTCHAT:REQUIRE_SHOP", (ref BitMemStream m) => sCurrent.OnRequireShop(ref m));
@@ -551,6 +601,58 @@ namespace GameServer
                 body.Serial(ref kind);
                 SendId(body, id);
                 Log("#" + Id + " MAIL:DELETE " + id);
+            }
+
+            // ---- the XianYun lottery ----
+
+            public void OnGamble(ref BitMemStream m)
+            {
+                byte dunType = 0;
+                int costType = 0;
+                m.Serial(ref dunType);
+                m.Serial(ref costType);
+                if (Playing == null) return;
+                // 0 red (bound diamonds, else unbound ones), 1 blue (unbound diamonds), 2 friend points, 3 the spoils so far.
+                if (costType != 3)
+                {
+                    string[] money = { "BoundYuanbao", "UnBoundYuanbao" };
+                    int cost;
+                    if (costType < 0 || costType > 1 || !sLotteryCosts.TryGetValue(money[costType], out cost) || sLotterySpoils.Count == 0)
+                    {
+                        Log("#" + Id + " DUN_GAMBLE " + costType + " (not answered: no such cost here)");
+                        return;
+                    }
+                    bool paid = costType == 0
+                        ? TakeMoney(T3MoneyType.BOUND_YUANBAO, cost) || TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost)
+                        : TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost);
+                    if (!paid)
+                    {
+                        Log("#" + Id + " DUN_GAMBLE " + costType + ": cannot pay " + cost);
+                        return;
+                    }
+                    uint sheet = ShopSheetId(sLotterySpoils[sLotteryDraw.Next(sLotterySpoils.Count)] + ".sitem");
+                    if (!GiveItem(sheet, 1))
+                    {
+                        ItemsGive(costType == 0 ? "bangdingyuanbao.sitem" : "yuanbao.sitem", 0, (uint)cost);
+                        Log("#" + Id + " DUN_GAMBLE " + costType + ": no room in the bag (cost given back)");
+                        return;
+                    }
+                    int at = Playing.Spoils.FindIndex(x => x.Key == sheet);
+                    if (at < 0) Playing.Spoils.Add(new KeyValuePair<uint, int>(sheet, 1));
+                    else Playing.Spoils[at] = new KeyValuePair<uint, int>(sheet, Playing.Spoils[at].Value + 1);
+                    Log("#" + Id + " DUN_GAMBLE " + costType + " for " + cost + " -> " + SheetPath(sheet));
+                }
+                BitMemStream body = Body("DUNGN:GETSPOILS");
+                uint count = (uint)Playing.Spoils.Count;
+                body.Serial(ref count);
+                foreach (KeyValuePair<uint, int> spoil in Playing.Spoils)
+                {
+                    uint sheet = spoil.Key;
+                    int quantity = spoil.Value;
+                    body.Serial(ref sheet);
+                    body.Serial(ref quantity);
+                }
+                Send(body);
             }
 
             // ---- money and the bag ----

@@ -349,4 +349,54 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PSl_Select", w.Screen);
         w.Do("click " + Market + "b_close");
     }
+
+    [Fact]
+    public void T8_Lottery_DrawInTheChosenCurrency()
+    {
+        const string Lottery = "PXY_XianYun/Anchor/Window/";
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/Anchor/it11/b1");
+        w.Until("[window] PXN_XianyunNotice");
+        w.Do("wait 0.2");
+        // Enter sends DUNGN:ENTER for the lottery dungeon (the dungeons' part); its running state opens the lottery
+        // window (UIHUDMenuPanel.OnDungeonRunChanged), as here.
+        w.Do("click PXN_XianyunNotice/Anchor/Window/b1");
+        w.Do("click PXN_XianyunNotice/Anchor/Window/b2");
+        ShowWindow(w.Player, "PXY_XianYun");
+        w.Until(Lottery + "lv2/l3/rich_text \"A draw costs5\"");
+        w.Do("wait 0.2");
+
+        // Nothing chosen to pay with.
+        w.Do("click " + Lottery + "lv2/ro1");
+        w.Shows(Lottery + "lv2/ro1 [ ]");
+        w.Do("click " + Lottery + "b1");
+        w.Until("Choose what to pay with first.");
+
+        long blue = Money(w.Character, T3MoneyType.UNBOUND_YUANBAO);
+        int bag = 0;
+        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) bag += s.Value;
+        w.Do("click " + Lottery + "lv2/ro2");
+        w.Shows(Lottery + "lv2/l3/rich_text \"A draw costs10\"");
+        w.Do("click " + Lottery + "b1");
+        w.Do("click " + Lottery + "b1");
+        for (int i = 0; i < 20 && Money(w.Character, T3MoneyType.UNBOUND_YUANBAO) > blue - 20; i++) w.Do("wait 0.1");
+        Assert.Equal(blue - 20, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
+        int spoils = 0;
+        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) spoils += s.Value;
+        Assert.Equal(bag + 2, spoils);
+        string[] rows = { "Lucky stone", "Jade", "Iron Ore", "Small Heal Potion" };
+        KeyValuePair<uint, int> first = w.Character.Spoils[0];
+        string name = GameService.ItemRows[first.Key].UIName;
+        Assert.Contains(name, rows);
+
+        w.Do("click " + Lottery + "b2");
+        w.Until("PCt_Capture/Anchor/Window/pack/sv/ExUIGrid/it0(Clone)/l1 \"" + name + "\"");
+        w.Do("wait 0.2");
+        w.Do("click PCt_Capture/Anchor/Window/pack/b_quxiao");
+        Gone("[window] PCt_Capture");
+        w.Do("click " + Lottery + "bquit");
+        w.Until("Leave the lottery?");
+        w.Do("wait 0.2");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        Gone("[window] PXY_XianYun");
+    }
 }

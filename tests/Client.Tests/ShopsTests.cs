@@ -158,6 +158,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.Equal(silver - 30, Money(w.Character, T3MoneyType.UNBOUND_MONEY));
         Assert.Equal(potions + 3, Count(w.Character, "small_heal_potion"));
 
+        // A second goods: a second click on a selected row buys it too (one).
+        int mana = Count(w.Character, "small_mana_potion");
+        ClickNth(NpcShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/", "item(Clone)", 1, "b1");
+        ClickNth(NpcShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/", "item(Clone)", 1, "b1");
+        w.Until("[window] PBu_Buy");
+        w.Do("wait 0.2");
+        w.Shows(Buy + "lv2/rl1/rich_text \"Small Mana Potion\"");
+        w.Do("click " + Buy + "lv1/b1");
+        for (int i = 0; i < 20 && Count(w.Character, "small_mana_potion") == mana; i++) w.Do("wait 0.1");
+        Assert.Equal(silver - 42, Money(w.Character, T3MoneyType.UNBOUND_MONEY));
+        Assert.Equal(mana + 1, Count(w.Character, "small_mana_potion"));
+
         w.Do("click " + NpcShop + "b6");
         Assert.DoesNotContain("[window] PNS_NPCShop", w.Screen);
     }

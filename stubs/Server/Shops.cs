@@ -7,7 +7,7 @@
 // among the lottery dungeon's reward rows, paid in the chosen currency at the cost of its gamble rows; the dungeon sheet
 // m007_1_cj.dungeon of data/src/sheets). Goods and prices name item sheets by path; their ids and binding come from
 // the item rows the items part reads (Items.cs), whose bag and money this file changes through its API (GiveItem,
-// TakeItem, AddMoney, TakeMoney); PvP honour (USER:PVP_HONOR) is kept here.
+// TakeItem, AddMoney, TakeMoney); PvP honour is the awards part's riches leaf USER:PVP_HONOR (Awards.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,8 +23,6 @@ namespace GameServer
         public List<KeyValuePair<uint, int>> Spoils = new List<KeyValuePair<uint, int>>();
         /// <summary>The character's mail, newest last (a welcome mail from its creation).</summary>
         public List<ShopMail> Mails = new List<ShopMail> { ShopMail.Welcome() };
-        /// <summary>PvP honour (USER:PVP_HONOR): what the honour shop takes.</summary>
-        public long PvpHonour = GameService.StartHonour;
     }
 
     public class ShopMail
@@ -74,8 +72,8 @@ namespace GameServer
 
     public static partial class GameService
     {
-        public const long StartHonour = 60;
         public const int MaxConsignments = 10;
+        const string HonourLeaf = "USER:PVP_HONOR";
         // ShopType / TShopType values on the wire.
         const byte NpcShop = 0;
         const int BlueDiamondShop = 0, RedDiamondShop = 1, HonourShop = 2;
@@ -211,11 +209,6 @@ namespace GameServer
 
         internal partial class Session
         {
-            partial void EnterShops(List<KeyValuePair<string, long>> values)
-            {
-                values.Add(new KeyValuePair<string, long>("USER:PVP_HONOR", Playing.PvpHonour));
-            }
-
             partial void EnteredShops()
             {
                 SendMyConsignments();
@@ -655,9 +648,11 @@ namespace GameServer
             {
                 if (currency == "glory.sitem")
                 {
-                    if (Playing.PvpHonour < amount) return false;
-                    Playing.PvpHonour -= amount;
-                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:PVP_HONOR", Playing.PvpHonour) });
+                    // PvP honour is one of the awards part's riches (Awards.cs).
+                    long honour;
+                    if (Playing.Riches == null || !Playing.Riches.TryGetValue(HonourLeaf, out honour) || honour < amount) return false;
+                    Playing.Riches[HonourLeaf] = honour - amount;
+                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>(HonourLeaf, Playing.Riches[HonourLeaf]) });
                     return true;
                 }
                 return ItemsPay(currency, amount);
@@ -669,8 +664,9 @@ namespace GameServer
             {
                 if (path == "glory.sitem")
                 {
-                    Playing.PvpHonour += quantity;
-                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:PVP_HONOR", Playing.PvpHonour) });
+                    if (Playing.Riches == null || !Playing.Riches.ContainsKey(HonourLeaf)) return false;
+                    Playing.Riches[HonourLeaf] += quantity;
+                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>(HonourLeaf, Playing.Riches[HonourLeaf]) });
                     return true;
                 }
                 return ItemsGive(path, ShopSheetId(path), quantity);

@@ -96,6 +96,22 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.Fail("no row " + n + " in " + list);
     }
 
+    /// <summary>The bag's counts by item row.</summary>
+    static Dictionary<uint, int> Bag(Character c)
+    {
+        Dictionary<uint, int> bag = new Dictionary<uint, int>();
+        foreach (int slot in c.BagIndex)
+            if (slot < Character.BagSlots && c.Items[slot] != null)
+                bag[c.Items[slot].Sheet] = (bag.TryGetValue(c.Items[slot].Sheet, out int n) ? n : 0) + c.Items[slot].Quantity;
+        return bag;
+    }
+
+    /// <summary>The item row of which after holds fewer than before.</summary>
+    static uint Left(Dictionary<uint, int> before, Dictionary<uint, int> after)
+    {
+        return before.First(kv => !after.TryGetValue(kv.Key, out int n) || n < kv.Value).Key;
+    }
+
     long Money(Character c, T3MoneyType type) { return c.Money[(int)type]; }
 
     int Count(Character c, string sheet)
@@ -235,18 +251,19 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         ShowWindow(w.Player, "PHS_HorShop");
         w.Until(HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Honour charm\"");
         w.Do("wait 0.2");
-        long honour = w.Character.PvpHonour;
+        long honour = w.Character.Riches["USER:PVP_HONOR"];
         w.Do("click " + HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
         w.Do("click " + HonourShop + "b5");
         w.Until("[window] PMB_MallBuy");
-        // 60 honour at 30 a charm: typing 5 stops at 2.
+        // 40 honour at 30 a charm: typing 5 stops at 1.
+        Assert.Equal(40, honour);
         w.Do("type " + MallBuy + "lv2/Input/ss1 " + Erase + "5");
-        w.Shows(MallBuy + "lv2/Input/ss1 \"2\"");
+        w.Shows(MallBuy + "lv2/Input/ss1 \"1\"");
         w.Do("click " + MallBuy + "lv1/b1");
         Gone("[window] PMB_MallBuy");
-        for (int i = 0; i < 20 && w.Character.PvpHonour == honour; i++) w.Do("wait 0.1");
-        Assert.Equal(honour - 60, w.Character.PvpHonour);
-        Assert.Equal(2, Count(w.Character, "shop_honour_charm"));
+        for (int i = 0; i < 20 && w.Character.Riches["USER:PVP_HONOR"] == honour; i++) w.Do("wait 0.1");
+        Assert.Equal(honour - 30, w.Character.Riches["USER:PVP_HONOR"]);
+        Assert.Equal(1, Count(w.Character, "shop_honour_charm"));
         w.Do("click " + HonourShop + "b6");
         Assert.DoesNotContain("[window] PHS_HorShop", w.Screen);
     }
@@ -286,11 +303,19 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         const string OnSale = Market + "market/sv/ExUIGrid/ExUIDragPanelContents/list/";
         OpenMarket(w);
         w.Do("click " + Market + "lv1/t_mine");
+        // What is listed: the first unbound item of the bag each time (what leaves the bag).
+        Dictionary<uint, int> before = Bag(w.Character);
         List(w, 7);
         w.Until(Market + "mine/l_count \"1/10\"");
+        Dictionary<uint, int> between = Bag(w.Character);
         List(w, 9);
         w.Until(Market + "mine/l_count \"2/10\"");
         w.Shows("rl1 \"9<I=1,30,30>#item_1:bule</I>\"");
+        ItemRow first = GameService.ItemRows[Left(before, between)], second = GameService.ItemRows[Left(between, Bag(w.Character))];
+        string listed = first.UIName, other = second.UIName;
+        string sheet = first.Name.Replace(".sitem", ""), otherSheet = second.Name.Replace(".sitem", "");
+        string word = listed.Split(' ').Last().ToLowerInvariant();
+        int matching = listed.ToLowerInvariant().Contains(word) && other.ToLowerInvariant().Contains(word) ? 2 : 1;
 
         using (InWorld buyer = new InWorld("acc2", "Bram", host: w.Host))
         {
@@ -312,18 +337,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
             buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "dragon");
             buyer.Do("click " + Market + "market/b_search");
             buyer.Until(Market + "market/l_count \"0/0\"");
-            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "stone");
+            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + word);
             buyer.Do("click " + Market + "market/b_search");
-            buyer.Until(Market + "market/l_count \"2/2\"");
+            buyer.Until(Market + "market/l_count \"" + matching + "/" + matching + "\"");
             buyer.Do("wait 0.2");
-            int stones = Count(buyer.Character, "shop_lucky_stone");
+            int stones = Count(buyer.Character, sheet);
             buyer.Do("click " + OnSale + "item(Clone)/b2");
             buyer.Until("[window] PAF_Affirm");
             buyer.Do("wait 0.2");
             buyer.Do("click PAF_Affirm/Anchor/Window/b2");
-            buyer.Until(Market + "market/l_count \"1/2\"");
+            buyer.Until(Market + "market/l_count \"" + (matching - 1) + "/" + matching + "\"");
             Assert.Equal(blue - 7, buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
-            Assert.Equal(stones + 1, Count(buyer.Character, "shop_lucky_stone"));
+            Assert.Equal(stones + 1, Count(buyer.Character, sheet));
             buyer.Do("click " + Market + "b_close");
         }
 
@@ -333,14 +358,14 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("click " + Mine + "item(Clone)/b_collect");
         w.Until(Market + "mine/l_count \"1/10\"");
         for (int i = 0; i < 20 && w.Character.Mails.Count == 0; i++) w.Do("wait 0.1");
-        ShopMail sale = w.Character.Mails.Single(m => m.Title == "Sale: Lucky stone");
+        ShopMail sale = w.Character.Mails.Single(m => m.Title == "Sale: " + listed);
         Assert.Equal(new KeyValuePair<string, uint>("yuanbao.sitem", 7), sale.Attachments.Single());
 
         // The other listing comes back to the bag.
-        int own = Count(w.Character, "shop_lucky_stone");
+        int own = Count(w.Character, otherSheet);
         w.Do("click " + Mine + "item(Clone)/b_cancel");
         w.Until(Market + "mine/l_count \"0/10\"");
-        Assert.Equal(own + 1, Count(w.Character, "shop_lucky_stone"));
+        Assert.Equal(own + 1, Count(w.Character, otherSheet));
         w.Do("click " + Market + "b_close");
         Assert.DoesNotContain("[window] PCn_Consignment", w.Screen);
     }

@@ -96,6 +96,22 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.Fail("no row " + n + " in " + list);
     }
 
+    /// <summary>The bag's counts by item row.</summary>
+    static Dictionary<uint, int> Bag(Character c)
+    {
+        Dictionary<uint, int> bag = new Dictionary<uint, int>();
+        foreach (int slot in c.BagIndex)
+            if (slot < Character.BagSlots && c.Items[slot] != null)
+                bag[c.Items[slot].Sheet] = (bag.TryGetValue(c.Items[slot].Sheet, out int n) ? n : 0) + c.Items[slot].Quantity;
+        return bag;
+    }
+
+    /// <summary>The item row of which after holds fewer than before.</summary>
+    static uint Left(Dictionary<uint, int> before, Dictionary<uint, int> after)
+    {
+        return before.First(kv => !after.TryGetValue(kv.Key, out int n) || n < kv.Value).Key;
+    }
+
     long Money(Character c, T3MoneyType type) { return c.Money[(int)type]; }
 
     int Count(Character c, string sheet)
@@ -157,6 +173,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PBu_Buy", w.Screen);
         Assert.Equal(silver - 30, Money(w.Character, T3MoneyType.UNBOUND_MONEY));
         Assert.Equal(potions + 3, Count(w.Character, "small_heal_potion"));
+
+        // A second goods: a second click on a selected row buys it too (one).
+        int mana = Count(w.Character, "small_mana_potion");
+        ClickNth(NpcShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/", "item(Clone)", 1, "b1");
+        ClickNth(NpcShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/", "item(Clone)", 1, "b1");
+        w.Until("[window] PBu_Buy");
+        w.Do("wait 0.2");
+        w.Shows(Buy + "lv2/rl1/rich_text \"Small Mana Potion\"");
+        w.Do("click " + Buy + "lv1/b1");
+        for (int i = 0; i < 20 && Count(w.Character, "small_mana_potion") == mana; i++) w.Do("wait 0.1");
+        Assert.Equal(silver - 42, Money(w.Character, T3MoneyType.UNBOUND_MONEY));
+        Assert.Equal(mana + 1, Count(w.Character, "small_mana_potion"));
 
         w.Do("click " + NpcShop + "b6");
         Assert.DoesNotContain("[window] PNS_NPCShop", w.Screen);
@@ -223,18 +251,19 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         ShowWindow(w.Player, "PHS_HorShop");
         w.Until(HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Honour charm\"");
         w.Do("wait 0.2");
-        long honour = w.Character.PvpHonour;
+        long honour = w.Character.Riches["USER:PVP_HONOR"];
         w.Do("click " + HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
         w.Do("click " + HonourShop + "b5");
         w.Until("[window] PMB_MallBuy");
-        // 60 honour at 30 a charm: typing 5 stops at 2.
+        // 40 honour at 30 a charm: typing 5 stops at 1.
+        Assert.Equal(40, honour);
         w.Do("type " + MallBuy + "lv2/Input/ss1 " + Erase + "5");
-        w.Shows(MallBuy + "lv2/Input/ss1 \"2\"");
+        w.Shows(MallBuy + "lv2/Input/ss1 \"1\"");
         w.Do("click " + MallBuy + "lv1/b1");
         Gone("[window] PMB_MallBuy");
-        for (int i = 0; i < 20 && w.Character.PvpHonour == honour; i++) w.Do("wait 0.1");
-        Assert.Equal(honour - 60, w.Character.PvpHonour);
-        Assert.Equal(2, Count(w.Character, "shop_honour_charm"));
+        for (int i = 0; i < 20 && w.Character.Riches["USER:PVP_HONOR"] == honour; i++) w.Do("wait 0.1");
+        Assert.Equal(honour - 30, w.Character.Riches["USER:PVP_HONOR"]);
+        Assert.Equal(1, Count(w.Character, "shop_honour_charm"));
         w.Do("click " + HonourShop + "b6");
         Assert.DoesNotContain("[window] PHS_HorShop", w.Screen);
     }
@@ -274,11 +303,19 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         const string OnSale = Market + "market/sv/ExUIGrid/ExUIDragPanelContents/list/";
         OpenMarket(w);
         w.Do("click " + Market + "lv1/t_mine");
+        // What is listed: the first unbound item of the bag each time (what leaves the bag).
+        Dictionary<uint, int> before = Bag(w.Character);
         List(w, 7);
         w.Until(Market + "mine/l_count \"1/10\"");
+        Dictionary<uint, int> between = Bag(w.Character);
         List(w, 9);
         w.Until(Market + "mine/l_count \"2/10\"");
         w.Shows("rl1 \"9<I=1,30,30>#item_1:bule</I>\"");
+        ItemRow first = GameService.ItemRows[Left(before, between)], second = GameService.ItemRows[Left(between, Bag(w.Character))];
+        string listed = first.UIName, other = second.UIName;
+        string sheet = first.Name.Replace(".sitem", ""), otherSheet = second.Name.Replace(".sitem", "");
+        string word = listed.Split(' ').Last().ToLowerInvariant();
+        int matching = listed.ToLowerInvariant().Contains(word) && other.ToLowerInvariant().Contains(word) ? 2 : 1;
 
         using (InWorld buyer = new InWorld("acc2", "Bram", host: w.Host))
         {
@@ -300,18 +337,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
             buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "dragon");
             buyer.Do("click " + Market + "market/b_search");
             buyer.Until(Market + "market/l_count \"0/0\"");
-            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + "stone");
+            buyer.Do("type " + Market + "market/Input/ss1 " + Erase + word);
             buyer.Do("click " + Market + "market/b_search");
-            buyer.Until(Market + "market/l_count \"2/2\"");
+            buyer.Until(Market + "market/l_count \"" + matching + "/" + matching + "\"");
             buyer.Do("wait 0.2");
-            int stones = Count(buyer.Character, "shop_lucky_stone");
+            int stones = Count(buyer.Character, sheet);
             buyer.Do("click " + OnSale + "item(Clone)/b2");
             buyer.Until("[window] PAF_Affirm");
             buyer.Do("wait 0.2");
             buyer.Do("click PAF_Affirm/Anchor/Window/b2");
-            buyer.Until(Market + "market/l_count \"1/2\"");
+            buyer.Until(Market + "market/l_count \"" + (matching - 1) + "/" + matching + "\"");
             Assert.Equal(blue - 7, buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
-            Assert.Equal(stones + 1, Count(buyer.Character, "shop_lucky_stone"));
+            Assert.Equal(stones + 1, Count(buyer.Character, sheet));
             buyer.Do("click " + Market + "b_close");
         }
 
@@ -321,14 +358,14 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("click " + Mine + "item(Clone)/b_collect");
         w.Until(Market + "mine/l_count \"1/10\"");
         for (int i = 0; i < 20 && w.Character.Mails.Count == 0; i++) w.Do("wait 0.1");
-        ShopMail sale = w.Character.Mails.Single(m => m.Title == "Sale: Lucky stone");
+        ShopMail sale = w.Character.Mails.Single(m => m.Title == "Sale: " + listed);
         Assert.Equal(new KeyValuePair<string, uint>("yuanbao.sitem", 7), sale.Attachments.Single());
 
         // The other listing comes back to the bag.
-        int own = Count(w.Character, "shop_lucky_stone");
+        int own = Count(w.Character, otherSheet);
         w.Do("click " + Mine + "item(Clone)/b_cancel");
         w.Until(Market + "mine/l_count \"0/10\"");
-        Assert.Equal(own + 1, Count(w.Character, "shop_lucky_stone"));
+        Assert.Equal(own + 1, Count(w.Character, otherSheet));
         w.Do("click " + Market + "b_close");
         Assert.DoesNotContain("[window] PCn_Consignment", w.Screen);
     }
@@ -348,5 +385,55 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Until("You already have 10 items on sale.");
         Assert.DoesNotContain("[window] PSl_Select", w.Screen);
         w.Do("click " + Market + "b_close");
+    }
+
+    [Fact]
+    public void T8_Lottery_DrawInTheChosenCurrency()
+    {
+        const string Lottery = "PXY_XianYun/Anchor/Window/";
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/Anchor/it11/b1");
+        w.Until("[window] PXN_XianyunNotice");
+        w.Do("wait 0.2");
+        // Enter sends DUNGN:ENTER for the lottery dungeon (the dungeons' part); its running state opens the lottery
+        // window (UIHUDMenuPanel.OnDungeonRunChanged), as here.
+        w.Do("click PXN_XianyunNotice/Anchor/Window/b1");
+        w.Do("click PXN_XianyunNotice/Anchor/Window/b2");
+        ShowWindow(w.Player, "PXY_XianYun");
+        w.Until(Lottery + "lv2/l3/rich_text \"A draw costs5\"");
+        w.Do("wait 0.2");
+
+        // Nothing chosen to pay with.
+        w.Do("click " + Lottery + "lv2/ro1");
+        w.Shows(Lottery + "lv2/ro1 [ ]");
+        w.Do("click " + Lottery + "b1");
+        w.Until("Choose what to pay with first.");
+
+        long blue = Money(w.Character, T3MoneyType.UNBOUND_YUANBAO);
+        int bag = 0;
+        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) bag += s.Value;
+        w.Do("click " + Lottery + "lv2/ro2");
+        w.Shows(Lottery + "lv2/l3/rich_text \"A draw costs10\"");
+        w.Do("click " + Lottery + "b1");
+        w.Do("click " + Lottery + "b1");
+        for (int i = 0; i < 20 && Money(w.Character, T3MoneyType.UNBOUND_YUANBAO) > blue - 20; i++) w.Do("wait 0.1");
+        Assert.Equal(blue - 20, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
+        int spoils = 0;
+        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) spoils += s.Value;
+        Assert.Equal(bag + 2, spoils);
+        string[] rows = { "Lucky stone", "Jade", "Iron Ore", "Small Heal Potion" };
+        KeyValuePair<uint, int> first = w.Character.Spoils[0];
+        string name = GameService.ItemRows[first.Key].UIName;
+        Assert.Contains(name, rows);
+
+        w.Do("click " + Lottery + "b2");
+        w.Until("PCt_Capture/Anchor/Window/pack/sv/ExUIGrid/it0(Clone)/l1 \"" + name + "\"");
+        w.Do("wait 0.2");
+        w.Do("click PCt_Capture/Anchor/Window/pack/b_quxiao");
+        Gone("[window] PCt_Capture");
+        w.Do("click " + Lottery + "bquit");
+        w.Until("Leave the lottery?");
+        w.Do("wait 0.2");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        Gone("[window] PXY_XianYun");
     }
 }

@@ -65,6 +65,7 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Shows(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "20<I=1,30,30>#item_1:red</I>"));
             m.Do("click Buy energy");
             m.Until("[window] PAF_Affirm");
+            m.Do("wait 0.5");
             m.Do("click PAF_Affirm/Anchor/Window/b2");
             m.Until(Label(Energy + "lv1/pb2/l1", "100/100"));
             m.Until(Label(Energy + "lv1/l3", "0purchases left"));
@@ -131,6 +132,7 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Do("click Recharge");
             m.Until("\"300 blue diamonds\"");
             m.Shows("\"60 blue diamonds\"");
+            m.Do("wait 0.5");
             m.Do("click Buy");
             m.Until("not paid");
             m.Do("click OK");

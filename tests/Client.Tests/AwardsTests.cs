@@ -192,4 +192,39 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("wait 1");
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
     }
+
+    // S.F10: the help hub's assistant: its topics, a "go" link whose level is not reached, then one that opens the
+    // award hub.
+    [Fact]
+    public void AssistantGoLinks()
+    {
+        const string Assist = "PAs_Assistant/Anchor/Window/";
+        w.Do("click MainWindow/PMe_menu/Anchor1/Window/it9/b1");
+        w.Until("[window] PH2_HelpPanel");
+        w.Do("wait 0.5");
+        w.Do("click Assistant");
+        w.Until("\"Gifts\"");
+        w.Do("wait 0.5");
+        w.Do("click VIP");
+        w.Until(Label(Assist + "l2", "Each VIP level reached has its reward."));
+        w.Shows("\"VIP rewards\"");
+        w.Do("wait 0.5");
+        w.Do("click Go");
+        w.Until("Your level is too low for this.");
+        Assert.DoesNotContain("[window] PVP_Vip", w.Screen);
+        w.Do("wait 0.5");
+        w.Do("click PPR_Prompt/Anchor/Window/b1");
+        w.Do("click Gifts");
+        w.Until("\"Award hub\"");
+        w.Shows("\"Money\"");
+        w.Do("wait 0.5");
+        w.Do("click Go");
+        w.Until("[window] PAw_Award");
+        w.Do("wait 0.5");
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("click " + Assist + "b1");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+        Assert.DoesNotContain("[window] PAs_Assistant", w.Screen);
+    }
 }

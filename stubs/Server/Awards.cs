@@ -1,7 +1,7 @@
 // Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
 // (USER ZhenQi, PvP honour, POINTS; the money is the item stand-in's, Items.cs), the VIP level and experience (kept on the account;
 // set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY), the VIP and grow-up reward missions
-// (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP) and the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
+// (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner) and the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
 // data/src/awards.json and the VIP sheets the client reads (data/src/sheets/other_vip_limit_table.json, other_xp_table.json).
 using System;
 using System.Collections.Generic;
@@ -243,6 +243,7 @@ namespace GameServer
                 AddMissionValues(values, rows, db, reached);
                 Log("#" + Id + " commit " + db + " " + id);
                 SendPlayerUpdate(values);
+                if (db == "GROWUPMISSION") SendMessageKey("GROWUP_MISSION_DONE");
             }
 
             void Pay(List<Reward> rewards, List<KeyValuePair<string, long>> values)

@@ -168,7 +168,8 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
     }
 
-    // S.F6: the hub's grow-up tab: the two missions of level 1 committed, the level 10 one not reached.
+    // S.F6, S.F9: the hub's grow-up tab: the two missions of level 1 committed (each shows the goal-completed banner,
+    // which closes itself), the level 10 one not reached.
     [Fact]
     public void GrowUpMissionsCommitted()
     {
@@ -181,7 +182,9 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("wait 0.5");
         w.Do("click Claim");
         w.Until(Label(Money + "rl2", money + 300));
-        w.Do("wait 1");
+        w.Until("[window] PTC_TargetComplete");
+        w.Do("wait 2");
+        Assert.DoesNotContain("[window] PTC_TargetComplete", w.Screen);
         w.Do("click Claim");
         w.Do("wait 1");
         Assert.Contains(8202u, c.AwardsTaken);

@@ -2,8 +2,15 @@
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
 // the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL) - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
+// On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
+// client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
+// a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
+// T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
+// web view.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
 using FenteDex;
 using ZenraLix;
 
@@ -11,9 +18,84 @@ namespace GameServer
 {
     public static partial class GameService
     {
+        // Activation code -> the account that used it ("" while free).
+        static readonly Dictionary<string, string> sActivationCodes = new Dictionary<string, string>();
+
         static partial void RegisterSystem(string dataRoot)
         {
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
+            lock (sActivationCodes)
+            {
+                sActivationCodes.Clear();
+                sActivationCodes["GIFT2026"] = "";
+                sActivationCodes["WELCOME12345"] = "";
+                sActivationCodes["USEDCODE0001"] = "someone";
+            }
+            if (!Program.Routes.Contains(SystemRoute)) Program.Routes.Add(SystemRoute);
+        }
+
+        static bool SystemRoute(HttpListenerContext context, string path)
+        {
+            switch (path)
+            {
+                case "/activation": Activation(context); return true;
+                case "/gm": GmPage(context); return true;
+            }
+            return false;
+        }
+
+        static void Activation(HttpListenerContext context)
+        {
+            string user = context.Request.QueryString["userName"] ?? "";
+            string code = (context.Request.QueryString["keyCode"] ?? "").Trim();
+            string answer;
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                if (!sActivationCodes.TryGetValue(code, out usedBy)) answer = "0";
+                else if (usedBy.Length > 0) answer = "-1201";
+                else
+                {
+                    sActivationCodes[code] = user;
+                    answer = "1";
+                }
+            }
+            Log("activation code " + code + " for " + user + " -> " + answer);
+            Program.Send(context, 200, "text/plain", Encoding.UTF8.GetBytes(answer));
+        }
+
+        // The GM sign key of the client (T3GMManager.Md5Key).
+        const string GmSignKey = "GM_SIGN_KEY_PLACEHOLDER";
+
+        static void GmPage(HttpListenerContext context)
+        {
+            var q = context.Request.QueryString;
+            string account = q["playerAccount"] ?? "", time = q["time"] ?? "", sign = q["sign"] ?? "";
+            string expected = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(account + GmSignKey + time))).ToLowerInvariant();
+            StringBuilder page = new StringBuilder("<html><body>");
+            if (account.Length == 0 || sign.ToLowerInvariant() != expected)
+            {
+                page.Append("<p>GM service: the request is not signed.</p>");
+            }
+            else
+            {
+                page.Append("<p>GM service for ").Append(WebUtility.HtmlEncode(q["gameRole"] ?? ""))
+                    .Append(" on ").Append(WebUtility.HtmlEncode(q["gameServer"] ?? "")).Append(".</p>");
+                page.Append("<p>Account ").Append(WebUtility.HtmlEncode(account)).Append(", player ").Append(WebUtility.HtmlEncode(q["playerId"] ?? "")).Append(".</p>");
+            }
+            page.Append("<a href=\"unity:exit\">Back to the game</a></body></html>");
+            Log("GM page for " + account + (sign.ToLowerInvariant() == expected ? "" : " (bad sign)"));
+            Program.Send(context, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(page.ToString()));
+        }
+
+        /// <summary>The account that used the activation code (null: a free or unknown code).</summary>
+        public static string ActivationCodeUser(string code)
+        {
+            lock (sActivationCodes)
+            {
+                string usedBy;
+                return sActivationCodes.TryGetValue(code, out usedBy) && usedBy.Length > 0 ? usedBy : null;
+            }
         }
 
         internal partial class Session

@@ -1,7 +1,8 @@
 // Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
 // (USER ZhenQi, PvP honour, POINTS; the money is the item stand-in's, Items.cs), the VIP level and experience (kept on the account;
-// set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY), the VIP and grow-up reward missions
-// (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner) and the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
+// set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY; Session.AddEnergy for energy from elsewhere), the VIP and grow-up reward missions
+// (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner; the recharge missions, out of
+// reach since nothing is ever recharged), the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
 // data/src/awards.json and the VIP sheets the client reads (data/src/sheets/other_vip_limit_table.json, other_xp_table.json).
 using System;
 using System.Collections.Generic;
@@ -43,6 +44,7 @@ namespace GameServer
             public static List<uint> EnergyPrices = new List<uint>();
             public static List<AwardRow> VipMissions = new List<AwardRow>();
             public static List<AwardRow> GrowUpMissions = new List<AwardRow>();
+            public static List<AwardRow> RechargeMissions = new List<AwardRow>();
             public static List<AwardRow> Gifts = new List<AwardRow>();
             /// <summary>Extra energy purchases a day by VIP level (entry i: VIP level i + 1), from vip_limit_table.</summary>
             public static List<uint> VipPurchases = new List<uint>();
@@ -84,6 +86,7 @@ namespace GameServer
             foreach (JsonNode p in rules["energy_prices"].AsArray()) AwardRules.EnergyPrices.Add((uint)p);
             AwardRules.VipMissions = Rows(rules["vip_missions"], "vip");
             AwardRules.GrowUpMissions = Rows(rules["growup_missions"], "level");
+            AwardRules.RechargeMissions = Rows(rules["recharge_missions"], "recharged");
             AwardRules.Gifts = Rows(rules["gifts"], null);
 
             AwardRules.VipPurchases.Clear();
@@ -142,6 +145,8 @@ namespace GameServer
                 values.Add(new KeyValuePair<string, long>("USER:ENERGY", c.Energy));
                 AddVipValues(values);
                 AddMissionValues(values, AwardRules.GrowUpMissions, "GROWUPMISSION", c.Level);
+                // Nothing is ever recharged (payment stays unpaid): the recharge missions stay out of reach.
+                AddMissionValues(values, AwardRules.RechargeMissions, "RECHARGEMISSION", 0);
             }
 
             static long StartValue(string leaf)
@@ -190,6 +195,14 @@ namespace GameServer
             {
                 List<uint> prices = AwardRules.EnergyPrices;
                 return prices[Math.Min(Playing.EnergyBought, prices.Count - 1)];
+            }
+
+            /// <summary>Adds energy (up to the maximum, 100) and updates USER:ENERGY; for friend energy collected.</summary>
+            public void AddEnergy(uint amount)
+            {
+                if (Playing == null || amount == 0) return;
+                Playing.Energy = Math.Min(100u, Playing.Energy + amount);
+                SendPlayerUpdate(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ENERGY", Playing.Energy) });
             }
 
             internal void SendPlayerUpdate(List<KeyValuePair<string, long>> values)

@@ -230,4 +230,27 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
         Assert.DoesNotContain("[window] PAs_Assistant", w.Screen);
     }
+
+    // S.F7: the hub's recharge tab lists the recharge milestones; nothing was ever recharged (payment stays unpaid),
+    // so their claim is off.
+    [Fact]
+    public void RechargeMissionsOutOfReach()
+    {
+        Character c = w.Character;
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("wait 0.5");
+        w.Do("click " + Award + "lv1/t_recharge");
+        string row = Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok \"Claim\"";
+        w.Until(row);
+        w.Do("wait 0.5");
+        Assert.Equal(2, w.Screen.Split(row).Length - 1);
+        w.Do("click " + Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok");
+        w.Do("wait 1");
+        Assert.DoesNotContain(8301u, c.AwardsTaken);
+        Assert.DoesNotContain(8302u, c.AwardsTaken);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
 }

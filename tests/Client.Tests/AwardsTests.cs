@@ -65,6 +65,7 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Shows(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "20<I=1,30,30>#item_1:red</I>"));
             m.Do("click Buy energy");
             m.Until("[window] PAF_Affirm");
+            m.Do("wait 0.5");
             m.Do("click PAF_Affirm/Anchor/Window/b2");
             m.Until(Label(Energy + "lv1/pb2/l1", "100/100"));
             m.Until(Label(Energy + "lv1/l3", "0purchases left"));
@@ -131,6 +132,7 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Do("click Recharge");
             m.Until("\"300 blue diamonds\"");
             m.Shows("\"60 blue diamonds\"");
+            m.Do("wait 0.5");
             m.Do("click Buy");
             m.Until("not paid");
             m.Do("click OK");
@@ -166,7 +168,8 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
     }
 
-    // S.F6: the hub's grow-up tab: the two missions of level 1 committed, the level 10 one not reached.
+    // S.F6, S.F9: the hub's grow-up tab: the two missions of level 1 committed (each shows the goal-completed banner,
+    // which closes itself), the level 10 one not reached.
     [Fact]
     public void GrowUpMissionsCommitted()
     {
@@ -179,13 +182,73 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("wait 0.5");
         w.Do("click Claim");
         w.Until(Label(Money + "rl2", money + 300));
-        w.Do("wait 1");
+        w.Until("[window] PTC_TargetComplete");
+        w.Do("wait 2");
+        Assert.DoesNotContain("[window] PTC_TargetComplete", w.Screen);
         w.Do("click Claim");
         w.Do("wait 1");
         Assert.Contains(8202u, c.AwardsTaken);
         w.Do("click Claim");
         w.Do("wait 1");
         Assert.DoesNotContain(8203u, c.AwardsTaken);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
+
+    // S.F10: the help hub's assistant: its topics, a "go" link whose level is not reached, then one that opens the
+    // award hub.
+    [Fact]
+    public void AssistantGoLinks()
+    {
+        const string Assist = "PAs_Assistant/Anchor/Window/";
+        w.Do("click MainWindow/PMe_menu/Anchor1/Window/it9/b1");
+        w.Until("[window] PH2_HelpPanel");
+        w.Do("wait 0.5");
+        w.Do("click Assistant");
+        w.Until("\"Gifts\"");
+        w.Do("wait 0.5");
+        w.Do("click VIP");
+        w.Until(Label(Assist + "l2", "Each VIP level reached has its reward."));
+        w.Shows("\"VIP rewards\"");
+        w.Do("wait 0.5");
+        w.Do("click Go");
+        w.Until("Your level is too low for this.");
+        Assert.DoesNotContain("[window] PVP_Vip", w.Screen);
+        w.Do("wait 0.5");
+        w.Do("click PPR_Prompt/Anchor/Window/b1");
+        w.Do("click Gifts");
+        w.Until("\"Award hub\"");
+        w.Shows("\"Money\"");
+        w.Do("wait 0.5");
+        w.Do("click Go");
+        w.Until("[window] PAw_Award");
+        w.Do("wait 0.5");
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("click " + Assist + "b1");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+        Assert.DoesNotContain("[window] PAs_Assistant", w.Screen);
+    }
+
+    // S.F7: the hub's recharge tab lists the recharge milestones; nothing was ever recharged (payment stays unpaid),
+    // so their claim is off.
+    [Fact]
+    public void RechargeMissionsOutOfReach()
+    {
+        Character c = w.Character;
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("wait 0.5");
+        w.Do("click " + Award + "lv1/t_recharge");
+        string row = Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok \"Claim\"";
+        w.Until(row);
+        w.Do("wait 0.5");
+        Assert.Equal(2, w.Screen.Split(row).Length - 1);
+        w.Do("click " + Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok");
+        w.Do("wait 1");
+        Assert.DoesNotContain(8301u, c.AwardsTaken);
+        Assert.DoesNotContain(8302u, c.AwardsTaken);
         w.Do("click " + Award + "lv1/b_quit");
         w.Do("wait 1");
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);

@@ -348,9 +348,6 @@ namespace GameServer
             /// <summary>The client entered the world (READY answered).</summary>
             public bool InTheWorld;
 
-            // The GM commands of channel clientChannelCount (8) are the system part's; it sets handled.
-            partial void ChatCommand(byte channel, string text, ref bool handled);
-
             partial void EnterSocial(List<KeyValuePair<string, long>> values)
             {
                 values.Add(new KeyValuePair<string, long>("USER:FRIEND_UPPER_LIMIT", FriendLimit));
@@ -417,9 +414,7 @@ namespace GameServer
                 string text = "";
                 m.Serial(ref channel);
                 m.SerialUnicodeString(ref text);
-                bool handled = false;
-                ChatCommand(channel, text, ref handled);
-                if (handled || Playing == null) return;
+                if (Playing == null) return;
                 if (!CheckChat(text)) return;
                 if (channel == Shout)
                 {
@@ -476,12 +471,7 @@ namespace GameServer
                 Send(body);
             }
 
-            public void SendMessageKey(string key)
-            {
-                BitMemStream body = Body("STRING:MSG_KEY");
-                body.Serial(ref key);
-                Send(body);
-            }
+            // SendMessageKey (STRING:MSG_KEY): the items part's.
 
             public void OnPrivateChat(ref BitMemStream m)
             {

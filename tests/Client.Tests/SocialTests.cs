@@ -96,6 +96,33 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
     }
 
     [Fact]
+    public void ChatWindowSendsOnTwoChannelsToTheOtherPlayer()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        InWorld b = B;
+        w.Do("click " + Hud + "b2");
+        See(w, "[window] PC2_Chat");
+        w.Do("type " + Chat + "input/ss1 " + Erase + "Hello world");
+        w.Do("click " + Chat + "b1");
+        See(w, "Arden: Hello world\"");
+        See(b, "[World]Arden: Hello world");
+        w.Do("click " + Chat + "tabs/t0");
+        See(w, Chat + "channel \"Say\"");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + "Anyone near the well?");
+        w.Do("click " + Chat + "b1");
+        See(w, "Arden: Anyone near the well?\"");
+        See(b, "[Say]Arden: Anyone near the well?");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + new string('x', 513));
+        w.Do("click " + Chat + "b1");
+        Prompt(w, "The message is too long.");
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("xxxx", b.Screen);
+        w.Do("click " + Hud + "b2");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    [Fact]
     public void BroadcastsShowAsAnnouncementHornVipLineMessageAndNews()
     {
         Assert.True(GameService.Broadcast("Maintenance at noon") >= 1);

@@ -113,7 +113,8 @@ namespace ZenraLix
                     System.Net.Sockets.Socket s = (System.Net.Sockets.Socket)(_AsynConnect.AsyncState);
                     s.EndConnect(_AsynConnect);
 
-                    _AsynConnect.AsyncWaitHandle.Close();
+                    // A result that completed at once may hand out a shared wait handle: only an own one is closed.
+                    if (!_AsynConnect.CompletedSynchronously) _AsynConnect.AsyncWaitHandle.Close();
 
                     _AsynConnect = null;
                     s.Blocking = false;

@@ -720,16 +720,13 @@ namespace GameServer
                 Log("#" + Id + " " + Playing.Name + " collects " + (from * EnergyPerGift) + " energy from " + c.Name);
             }
 
-            // The world part names the character of a dataset id (the entity the player tapped).
-            partial void CharacterOfDataSet(uint dataSetId, ref Character character);
-
             public void OnShowMenu(ref BitMemStream m)
             {
                 uint dataSet = 0;
                 m.Serial(ref dataSet);
-                Character c = null;
-                CharacterOfDataSet(dataSet, ref c);
-                if (c == null) c = FindCharacter(dataSet);
+                // The id of the entity the player tapped (the world's data set index); another player's names its session.
+                WorldEntity e = FindEntity(dataSet);
+                Character c = e != null && e.Kind == WorldEntityKind.Player && e.Owner != null ? e.Owner.Playing : null;
                 if (c == null)
                 {
                     Log("#" + Id + " FRIEND:SHOW_MENU " + dataSet + ": no such character");

@@ -303,6 +303,16 @@ namespace GameServer
             Log(a.Name + " and " + b.Name + " played together (+" + FriendPointsTogether + " friend points)");
         }
 
+        /// <summary>Sends a character in the world to a map (the world's TP:DEST), as leaving a dungeon does; false when it is
+        /// not in the world.</summary>
+        public static bool SendToMap(Character c, ushort map, float x, float z)
+        {
+            Session s = SessionOf(c);
+            if (s == null) return false;
+            s.TeleportTo(map, x, z);
+            return true;
+        }
+
         /// <summary>The console's social commands (announce TEXT, horn NAME TEXT, msgkey KEY, dynstring FORMAT [ARG...],
         /// together NAME NAME); null when the line is none of them.</summary>
         public static string SocialCommand(string line)

@@ -158,6 +158,23 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
     }
 
     [Fact]
+    public void RecommendationAfterPlayingTogetherAsksToApply()
+    {
+        Character cela = Offline("player3", "Cela");
+        GameService.PlayedTogether(w.Character, cela);
+        Assert.Equal(GameService.FriendPointsTogether, w.Character.FriendPoints[cela]);
+        // The prompt comes with the next map load (as on leaving the dungeon played together).
+        Assert.True(GameService.SendToMap(w.Character, 2, 10f, 10f));
+        See(w, "Ask Cela to be your friend?");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Prompt(w, "Friend request sent.");
+        Assert.Contains(w.Character, cela.Applicants);
+        cela.Applicants.Clear();
+        GameService.SendToMap(w.Character, 1, 10f, 10f);
+        See(w, "\"Start Village\"");
+    }
+
+    [Fact]
     public void FriendListShowsFriendsOnlineFirstWithTheirCount()
     {
         InWorld b = B;

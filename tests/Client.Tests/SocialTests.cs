@@ -112,6 +112,13 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         w.Do("click " + Chat + "b1");
         See(w, "Arden: Anyone near the well?\"");
         See(b, "[Say]Arden: Anyone near the well?");
+        // The horn channel: a VIP line to everyone, with the horn banner.
+        w.Do("click " + Chat + "tabs/t1");
+        See(w, Chat + "channel \"Horn\"");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + "Selling a bronze sword");
+        w.Do("click " + Chat + "b1");
+        w.Do("wait 0.5");
+        See(b, "PHo_Horn/Anchor/Window/rl1 \"Arden: Selling a bronze sword\"");
         w.Do("type " + Chat + "input/ss1 " + Erase + Erase + new string('x', 513));
         w.Do("click " + Chat + "b1");
         Prompt(w, "The message is too long.");

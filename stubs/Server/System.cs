@@ -1,12 +1,13 @@
 // Stand-in for the game server's system services (the system and HUD part of the stand-in server): the GM commands that
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
-// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL) - answers each
+// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL), "money N" adds N
+// (or takes -N of) the character's unbound money through the items part - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
 // On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
 // client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
 // a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
 // T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
-// web view.
+// web view. COMMAND:OpenFunc (a new-function banner tapped) is kept on the character.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -16,6 +17,12 @@ using ZenraLix;
 
 namespace GameServer
 {
+    public partial class Character
+    {
+        /// <summary>The windows (Common.Window) whose new-function banner the player tapped.</summary>
+        public HashSet<int> FunctionsMet { get; set; } = new HashSet<int>();
+    }
+
     public static partial class GameService
     {
         // Activation code -> the account that used it ("" while free).
@@ -24,6 +31,7 @@ namespace GameServer
         static partial void RegisterSystem(string dataRoot)
         {
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
+            Messages.SetDelegate("COMMAND:OpenFunc", (ref BitMemStream m) => Current.OnOpenFunction(ref m));
             lock (sActivationCodes)
             {
                 sActivationCodes.Clear();
@@ -119,11 +127,24 @@ namespace GameServer
                     case "ug":
                         SetLevel(args);
                         break;
+                    case "money":
+                        ChangeMoney(args);
+                        break;
                     default:
                         Log("#" + Id + " DEBUG:CMD " + command + " (not answered)");
                         SystemLine("unknown command: " + command);
                         break;
                 }
+            }
+
+            /// <summary>A new-function banner was tapped (MsgDebug.openFunc): the character has met that window.</summary>
+            public void OnOpenFunction(ref BitMemStream m)
+            {
+                int window = 0;
+                m.Serial(ref window);
+                if (Playing == null) return;
+                bool first = Playing.FunctionsMet.Add(window);
+                Log("#" + Id + " COMMAND:OpenFunc " + (Common.Window)window + (first ? "" : " (again)"));
             }
 
             void SetLevel(string args)
@@ -142,6 +163,24 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:LEVEL", level),
                 });
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+            }
+
+            void ChangeMoney(string args)
+            {
+                long amount;
+                if (!long.TryParse(args.Trim(), out amount) || amount == 0)
+                {
+                    SystemLine("money: an amount other than 0 is needed, not \"" + args + "\"");
+                    return;
+                }
+                long old = Money(T3MoneyType.UNBOUND_MONEY);
+                if (amount > 0) AddMoney(T3MoneyType.UNBOUND_MONEY, amount);
+                else if (!TakeMoney(T3MoneyType.UNBOUND_MONEY, -amount))
+                {
+                    SystemLine("money: only " + old + " to take from");
+                    return;
+                }
+                SystemLine("money " + old + " -> " + Money(T3MoneyType.UNBOUND_MONEY));
             }
 
             /// <summary>A line on the system chat channel from nobody (STRING:CHAT).</summary>

@@ -303,6 +303,16 @@ namespace GameServer
             Log(a.Name + " and " + b.Name + " played together (+" + FriendPointsTogether + " friend points)");
         }
 
+        /// <summary>Sends a character in the world to a map (the world's TP:DEST), as leaving a dungeon does; false when it is
+        /// not in the world.</summary>
+        public static bool SendToMap(Character c, ushort map, float x, float z)
+        {
+            Session s = SessionOf(c);
+            if (s == null) return false;
+            s.TeleportTo(map, x, z);
+            return true;
+        }
+
         /// <summary>The console's social commands (announce TEXT, horn NAME TEXT, msgkey KEY, dynstring FORMAT [ARG...],
         /// together NAME NAME); null when the line is none of them.</summary>
         public static string SocialCommand(string line)
@@ -347,9 +357,6 @@ namespace GameServer
         {
             /// <summary>The client entered the world (READY answered).</summary>
             public bool InTheWorld;
-
-            // The GM commands of channel clientChannelCount (8) are the system part's; it sets handled.
-            partial void ChatCommand(byte channel, string text, ref bool handled);
 
             partial void EnterSocial(List<KeyValuePair<string, long>> values)
             {
@@ -417,9 +424,7 @@ namespace GameServer
                 string text = "";
                 m.Serial(ref channel);
                 m.SerialUnicodeString(ref text);
-                bool handled = false;
-                ChatCommand(channel, text, ref handled);
-                if (handled || Playing == null) return;
+                if (Playing == null) return;
                 if (!CheckChat(text)) return;
                 if (channel == Shout)
                 {
@@ -475,6 +480,8 @@ namespace GameServer
                 body.SerialUnicodeString(ref text);
                 Send(body);
             }
+
+            // SendMessageKey (STRING:MSG_KEY): the items part's.
 
             public void OnPrivateChat(ref BitMemStream m)
             {
@@ -723,16 +730,13 @@ namespace GameServer
                 Log("#" + Id + " " + Playing.Name + " collects " + (from * EnergyPerGift) + " energy from " + c.Name);
             }
 
-            // The world part names the character of a dataset id (the entity the player tapped).
-            partial void CharacterOfDataSet(uint dataSetId, ref Character character);
-
             public void OnShowMenu(ref BitMemStream m)
             {
                 uint dataSet = 0;
                 m.Serial(ref dataSet);
-                Character c = null;
-                CharacterOfDataSet(dataSet, ref c);
-                if (c == null) c = FindCharacter(dataSet);
+                // The id of the entity the player tapped (the world's data set index); another player's names its session.
+                WorldEntity e = FindEntity(dataSet);
+                Character c = e != null && e.Kind == WorldEntityKind.Player && e.Owner != null ? e.Owner.Playing : null;
                 if (c == null)
                 {
                     Log("#" + Id + " FRIEND:SHOW_MENU " + dataSet + ": no such character");

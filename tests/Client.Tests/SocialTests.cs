@@ -96,6 +96,40 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
     }
 
     [Fact]
+    public void ChatWindowSendsOnTwoChannelsToTheOtherPlayer()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        InWorld b = B;
+        w.Do("click " + Hud + "b2");
+        See(w, "[window] PC2_Chat");
+        w.Do("type " + Chat + "input/ss1 " + Erase + "Hello world");
+        w.Do("click " + Chat + "b1");
+        See(w, "Arden: Hello world\"");
+        See(b, "[World]Arden: Hello world");
+        w.Do("click " + Chat + "tabs/t0");
+        See(w, Chat + "channel \"Say\"");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + "Anyone near the well?");
+        w.Do("click " + Chat + "b1");
+        See(w, "Arden: Anyone near the well?\"");
+        See(b, "[Say]Arden: Anyone near the well?");
+        // The horn channel: a VIP line to everyone, with the horn banner.
+        w.Do("click " + Chat + "tabs/t1");
+        See(w, Chat + "channel \"Horn\"");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + "Selling a bronze sword");
+        w.Do("click " + Chat + "b1");
+        w.Do("wait 0.5");
+        See(b, "PHo_Horn/Anchor/Window/rl1 \"Arden: Selling a bronze sword\"");
+        w.Do("type " + Chat + "input/ss1 " + Erase + Erase + new string('x', 513));
+        w.Do("click " + Chat + "b1");
+        Prompt(w, "The message is too long.");
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("xxxx", b.Screen);
+        w.Do("click " + Hud + "b2");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    [Fact]
     public void BroadcastsShowAsAnnouncementHornVipLineMessageAndNews()
     {
         Assert.True(GameService.Broadcast("Maintenance at noon") >= 1);
@@ -128,6 +162,23 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         Assert.Contains(w.Character, cela.Applicants);
         Assert.DoesNotContain("[window] FM_FunctionMenu", w.Screen);
         cela.Applicants.Clear();
+    }
+
+    [Fact]
+    public void RecommendationAfterPlayingTogetherAsksToApply()
+    {
+        Character cela = Offline("player3", "Cela");
+        GameService.PlayedTogether(w.Character, cela);
+        Assert.Equal(GameService.FriendPointsTogether, w.Character.FriendPoints[cela]);
+        // The prompt comes with the next map load (as on leaving the dungeon played together).
+        Assert.True(GameService.SendToMap(w.Character, 2, 10f, 10f));
+        See(w, "Ask Cela to be your friend?");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Prompt(w, "Friend request sent.");
+        Assert.Contains(w.Character, cela.Applicants);
+        cela.Applicants.Clear();
+        GameService.SendToMap(w.Character, 1, 10f, 10f);
+        See(w, "\"Start Village\"");
     }
 
     [Fact]

@@ -220,7 +220,7 @@ namespace FenteDex
         /// </summary>
         public void SendNewChatToWindow(TChatChannel channel, ulong senderId, string text, string rawText)
         {
-            PushHudLine(text);
+            KeepLine(channel, text);
         }
 
         private bool TryPostChat(PendingChat chat)

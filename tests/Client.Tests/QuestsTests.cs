@@ -160,7 +160,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             Assert.DoesNotContain("[window] PNP_NPC", p.Screen);
             Assert.Contains(4001u, p.Character.QuestsDone);
             Assert.DoesNotContain(4001u, p.Character.QuestSlots);
-            Assert.Equal(60u, p.Character.QuestExp);
+            Assert.Equal(60u, p.Character.Exp);
 
             // Talking to Tull again (the tracker still links to him): he offers the quests he gives, and one is accepted.
             p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");

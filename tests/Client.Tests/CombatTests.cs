@@ -207,4 +207,27 @@ public sealed class CombatTests : IClassFixture<InWorld>
         w.Do("wait 0.3");
         if (w.Screen.Contains("MainWindow/PCh_Chat/Anchor/Window/group/t_skill")) w.Do("click " + Head + "ss1");
     }
+
+    /// <summary>S4: nothing on the screen opens the sect skills (hot keys only); the GM command shwin does. Its four
+    /// slots are the skill bar's shortcuts 9-12.</summary>
+    [Fact]
+    public void S4_SectSkillsThroughTheGmCommand()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PUS_UniqueSkill on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PUS_UniqueSkill");
+        w.Shows("button PUS_UniqueSkill/it9 \"Sect 1\"");
+        w.Shows("button PUS_UniqueSkill/it12 \"Sect 4\"");
+        if (!w.Screen.Contains("[window] PC2_Chat")) w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("type " + Chat + "input/ss1 shwin PUS_UniqueSkill off");
+        w.Do("click " + Chat + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PUS_UniqueSkill", w.Screen);
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+    }
 }

@@ -496,6 +496,7 @@ namespace GameServer
                 Log("#" + Id + " " + e.Name + " " + e.Id + " dies: " + m.Exp + " experience, drop " + e.ItemSheet + " x" + e.ItemCount);
                 SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
+                QuestKill(e.SheetId);
                 Accounts.Shared.Changed();
                 // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
                 // meanwhile).

@@ -113,8 +113,8 @@ namespace ZenraLix
                     System.Net.Sockets.Socket s = (System.Net.Sockets.Socket)(_AsynConnect.AsyncState);
                     s.EndConnect(_AsynConnect);
 
-                    // A result that completed at once may hand out a shared wait handle: only an own one is closed.
-                    if (!_AsynConnect.CompletedSynchronously) _AsynConnect.AsyncWaitHandle.Close();
+                    // Not closed: a connect that completes at once hands back a shared completed task, whose handle
+                    // every later connect of the process waits on.
 
                     _AsynConnect = null;
                     s.Blocking = false;

@@ -209,8 +209,6 @@ internal class UIHudChatPanel : GameUIPanelBase
                 mDefaultPos[idx] = mObjArray[idx].transform.localPosition;
             }
         }
-        // 面板创建前已收到的副本状态(DUNGN:RUN)
-        OnDungeonRunChanged(null);
 
     }
 	

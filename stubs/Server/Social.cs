@@ -91,9 +91,6 @@ namespace GameServer
             Messages.SetDelegate("FRIEND:GET_ENERGY", (ref BitMemStream m) => sCurrent.OnGetEnergy(ref m));
             Messages.SetDelegate("FRIEND:SHOW_MENU", (ref BitMemStream m) => sCurrent.OnShowMenu(ref m));
             Messages.SetDelegate("FRIEND:ADD_LAST_CHAT", (ref BitMemStream m) => sCurrent.OnAddLastChat(ref m));
-            // The client asks on entering whether a dungeon runs (MsgClient.RequestFbStart); out of one the HUD chat
-            // panel shows its feature buttons (UIHudChatPanel.OnDungeonRunChanged).
-            Messages.SetDelegate("DUNGN:REQUESTSTART", (ref BitMemStream m) => sCurrent.OnDungeonStateRequest());
             LoadInviteSettings(dataRoot);
             if (!Program.Routes.Contains(InviteRoute)) Program.Routes.Add(InviteRoute);
         }
@@ -400,20 +397,6 @@ namespace GameServer
                     Session s = SessionOf(f);
                     if (s != null) s.SendId("FRIEND:OFFLINE", me.FullId);
                 }
-            }
-
-            /// <summary>DUNGN:RUN for a character out of any dungeon (the stand-in keeps none): sheet 0, not playing.</summary>
-            public void OnDungeonStateRequest()
-            {
-                BitMemStream body = Body("DUNGN:RUN");
-                uint sheet = 0, remain = 0, type = 0;
-                bool playing = false, pvp = false;
-                body.Serial(ref sheet);
-                body.Serial(ref playing);
-                body.Serial(ref remain);
-                body.Serial(ref pvp);
-                body.Serial(ref type);
-                Send(body);
             }
 
             // ---- chat ----

@@ -74,8 +74,18 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         Assert.DoesNotContain("[window] PPR_Prompt", p.Screen);
     }
 
+    /// <summary>The HUD feature buttons, shown by a click on the player's head (hidden again by the next one).</summary>
+    static void ShowGroup(InWorld p)
+    {
+        if (p.Screen.Contains(Hud + "group/t_friend")) return;
+        p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        See(p, Hud + "group/t_friend");
+        p.Do("wait 0.5");
+    }
+
     static void OpenFriends(InWorld p)
     {
+        ShowGroup(p);
         p.Do("click " + Hud + "group/t_friend");
         See(p, "[window] PFR_Frinends");
     }
@@ -339,6 +349,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
             See(w, "Arden: Hello Bram");
             Assert.Contains("Arden: Hello Bram", b.Character.PrivateLines);
             b.Do("wait 1");
+            ShowGroup(b);
             // Unread: the HUD friend button opens the talk with Arden, not the friends window.
             b.Do("click " + Hud + "group/t_friend");
             See(b, Talk + "l1 \"Arden\"");

@@ -12,6 +12,8 @@
 //   session.GiveItem(sheetId, count) / TakeItem(sheetId, count) / CountItem(sheetId)
 //   session.AddMoney(T3MoneyType, n) / TakeMoney(T3MoneyType, n) / Money(T3MoneyType)
 //   session.SyncItems() writes the changed branches back (the calls above do it themselves).
+//   From outside a handler: GameService.GiveItem(account, sheetId, count), CountItem(character, sheetId),
+//   Worn(character, inventory, index), Attributes(character, ...).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,6 @@
 // Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
-// (USER ZhenQi, PvP honour, POINTS; the money is the item stand-in's, Items.cs), the VIP level and experience (kept on the account;
+// USER:POINTS0/1 (friend points, LingQi; the money is the item stand-in's, Items.cs, PvP honour the shops', ZhenQi
+// combat's), the VIP level and experience (kept on the account;
 // set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY; Session.AddEnergy for energy from elsewhere), the VIP and grow-up reward missions
 // (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner; the recharge missions, out of
 // reach since nothing is ever recharged), the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
@@ -22,8 +23,8 @@ namespace GameServer
 
     public partial class Character
     {
-        /// <summary>Riches by leaf name (USER:ZHENQI, USER:PVP_HONOR, USER:POINTS0/1:POINTVALUE for friend points and
-        /// LingQi); filled from the rules' start values when the character first enters.</summary>
+        /// <summary>Riches by leaf name (USER:POINTS0/1:POINTVALUE for friend points and LingQi); filled from the rules'
+        /// start values when the character first enters.</summary>
         public Dictionary<string, long> Riches { get; set; }
         public uint Energy { get; set; }
         /// <summary>Energy purchases made today.</summary>
@@ -59,9 +60,10 @@ namespace GameServer
             { "bangdingyuanbao.sitem", T3MoneyType.BOUND_YUANBAO },
             { "yuanbao.sitem", T3MoneyType.UNBOUND_YUANBAO },
         };
-        static readonly Dictionary<string, string> RewardLeaf = new Dictionary<string, string> { { "glory.sitem", "USER:PVP_HONOR" } };
+        // glory.sitem pays PvP honour (the shops' Character.PvpHonour).
+        const string HonourSheet = "glory.sitem";
 
-        static readonly string[] RichesLeaves = { "USER:ZHENQI", "USER:PVP_HONOR", "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE" };
+        static readonly string[] RichesLeaves = { "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE" };
 
         /// <summary>Energy is bought with this money.</summary>
         const T3MoneyType EnergyMoney = T3MoneyType.BOUND_MONEY;
@@ -113,6 +115,17 @@ namespace GameServer
                 rows.Add(row);
             }
             return rows;
+        }
+
+        /// <summary>Sets the energy of the character an account plays (the GM's way, as SetVip) and updates its client.</summary>
+        public static void SetEnergy(Account a, uint energy)
+        {
+            foreach (Session s in SessionsOf(a))
+            {
+                if (s.Playing == null) continue;
+                s.Playing.Energy = Math.Min(100u, energy);
+                s.SendPlayerUpdate(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ENERGY", s.Playing.Energy) });
+            }
         }
 
         /// <summary>Sets an account's VIP level and experience (the GM's way; no payment reaches it) and updates the
@@ -264,11 +277,10 @@ namespace GameServer
                 foreach (Reward r in rewards)
                 {
                     T3MoneyType money;
-                    string leaf;
                     if (RewardMoney.TryGetValue(r.Sheet, out money)) { AddMoney(money, r.Quantity); continue; }
-                    if (!RewardLeaf.TryGetValue(r.Sheet, out leaf)) { Log("#" + Id + " reward " + r.Sheet + " (not answered: no such riches)"); continue; }
-                    Playing.Riches[leaf] += r.Quantity;
-                    values.Add(new KeyValuePair<string, long>(leaf, Playing.Riches[leaf]));
+                    if (r.Sheet != HonourSheet) { Log("#" + Id + " reward " + r.Sheet + " (not answered: no such riches)"); continue; }
+                    Playing.PvpHonour += r.Quantity;
+                    values.Add(new KeyValuePair<string, long>("USER:PVP_HONOR", Playing.PvpHonour));
                 }
             }
 

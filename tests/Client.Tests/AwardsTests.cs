@@ -43,11 +43,11 @@ public class AwardsTests : IClassFixture<InWorld>
     {
         Character c = w.Character;
         var r = c.Riches;
-        w.Until(Label(Money + "rl8", r["USER:ZHENQI"]));
+        w.Until(Label(Money + "rl8", c.ZhenQi));
         w.Shows(Label(Money + "rl2", c.Money[(int)T3MoneyType.UNBOUND_MONEY]));
         w.Shows(Label(Money + "rl1", c.Money[(int)T3MoneyType.UNBOUND_YUANBAO]));
         w.Shows(Label(Money + "rl3", c.Money[(int)T3MoneyType.BOUND_YUANBAO]));
-        w.Shows(Label(Money + "rl6", r["USER:PVP_HONOR"]));
+        w.Shows(Label(Money + "rl6", c.PvpHonour));
         w.Shows(Label(Money + "rl9", r["USER:POINTS0:POINTVALUE"]));
         w.Shows(Label(Money + "rl4", r["USER:POINTS1:POINTVALUE"]));
     }
@@ -58,6 +58,8 @@ public class AwardsTests : IClassFixture<InWorld>
     {
         using (InWorld m = Mobile("energy1", "Vigor"))
         {
+            m.Until(Label(Head + "rl5", "100/100"));
+            GameService.SetEnergy(Accounts.Shared.Find("energy1"), 40);
             m.Until(Label(Head + "rl5", "40/100"));
             m.Do("click " + Head + "b_jiahao");
             m.Do("wait 0.5");

@@ -279,8 +279,10 @@ namespace GameServer
                     T3MoneyType money;
                     if (RewardMoney.TryGetValue(r.Sheet, out money)) { AddMoney(money, r.Quantity); continue; }
                     if (r.Sheet != HonourSheet) { Log("#" + Id + " reward " + r.Sheet + " (not answered: no such riches)"); continue; }
-                    Playing.PvpHonour += r.Quantity;
-                    values.Add(new KeyValuePair<string, long>("USER:PVP_HONOR", Playing.PvpHonour));
+                    long honour;
+                    Playing.Riches.TryGetValue("USER:PVP_HONOR", out honour);
+                    Playing.Riches["USER:PVP_HONOR"] = honour + r.Quantity;
+                    values.Add(new KeyValuePair<string, long>("USER:PVP_HONOR", honour + r.Quantity));
                 }
             }
 

@@ -47,7 +47,7 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Shows(Label(Money + "rl2", c.Money[(int)T3MoneyType.UNBOUND_MONEY]));
         w.Shows(Label(Money + "rl1", c.Money[(int)T3MoneyType.UNBOUND_YUANBAO]));
         w.Shows(Label(Money + "rl3", c.Money[(int)T3MoneyType.BOUND_YUANBAO]));
-        w.Shows(Label(Money + "rl6", c.PvpHonour));
+        w.Shows(Label(Money + "rl6", r["USER:PVP_HONOR"]));
         w.Shows(Label(Money + "rl9", r["USER:POINTS0:POINTVALUE"]));
         w.Shows(Label(Money + "rl4", r["USER:POINTS1:POINTVALUE"]));
     }

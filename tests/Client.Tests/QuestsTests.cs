@@ -186,4 +186,16 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             Assert.DoesNotContain("[window] PNP_NPC", p.Screen);
         }
     }
+
+    [Fact]
+    public void N1_TapAnNpcInTheWorldOpensItsTalk()
+    {
+        using (InWorld p = OtherPlatform("quester3", "Dara"))
+        {
+            // A tap on the NPC walks there and asks for its talk (MISSION:START_CHOOSE): the NPC window opens.
+            p.Do("touch Ferryman Tull");
+            p.Until("[window] PNP_NPC", 15f);
+            p.Shows(Npc + "l1 \"Ferryman Tull\"");
+        }
+    }
 }

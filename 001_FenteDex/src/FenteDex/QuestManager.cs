@@ -449,12 +449,14 @@ namespace FenteDex
         }
 
         /// <summary>
-        /// Opens the quest window, then pushes GEUINpcTalkOpen with the trail flag as 0 or 1, the
+        /// Names the quest for PQU_Quest (mCurShowQuestId, mState), opens the quest window, then pushes GEUINpcTalkOpen with the trail flag as 0 or 1, the
         /// quest ID, the talk index and the slot; RegistTalkIndex, registered for the same event,
         /// reads parameters 1 to 3 back.
         /// </summary>
         void NotifyTalk(bool bTalkInTemp, int questId, int nCurrentTalkIndex, int tempSlot)
         {
+            mCurShowQuestId = (uint)questId;
+            mState = EQuestListState.TempQuests;
             GameUIManager.instance.ShowWindow("PQU_Quest", true, null);
 
             ClientEvent clientEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();

@@ -60,10 +60,10 @@ namespace GameServer
             { "bangdingyuanbao.sitem", T3MoneyType.BOUND_YUANBAO },
             { "yuanbao.sitem", T3MoneyType.UNBOUND_YUANBAO },
         };
-        // glory.sitem pays PvP honour (the shops' Character.PvpHonour).
+        // glory.sitem pays PvP honour (the riches leaf USER:PVP_HONOR the shops spend).
         const string HonourSheet = "glory.sitem";
 
-        static readonly string[] RichesLeaves = { "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE" };
+        static readonly string[] RichesLeaves = { "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE", "USER:PVP_HONOR" };
 
         /// <summary>Energy is bought with this money.</summary>
         const T3MoneyType EnergyMoney = T3MoneyType.BOUND_MONEY;

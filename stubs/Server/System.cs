@@ -1,7 +1,8 @@
 // Stand-in for the game server's system services (the system and HUD part of the stand-in server): the GM commands that
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
 // the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL), "money N" adds N
-// (or takes -N of) the character's unbound money through the items part - answers each
+// (or takes -N of) the character's unbound money through the items part, "vip LEVEL" sets the account's VIP level (awards' SetVip),
+// "energy N" sets the character's energy (USER:ENERGY) - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
 // On HTTP: the activation codes (/activation?userName=&gameId=&gatewayId=&keyCode=, the ActivationCodeURL of
 // client_config): the text 1 for a code it holds that is still free (the code is then used by that account), -1201 for
@@ -130,6 +131,12 @@ namespace GameServer
                     case "money":
                         ChangeMoney(args);
                         break;
+                    case "vip":
+                        SetVipLevel(args);
+                        break;
+                    case "energy":
+                        SetEnergy(args);
+                        break;
                     default:
                         Log("#" + Id + " DEBUG:CMD " + command + " (not answered)");
                         SystemLine("unknown command: " + command);
@@ -163,6 +170,33 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:LEVEL", level),
                 });
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+            }
+
+            void SetVipLevel(string args)
+            {
+                uint level;
+                if (!uint.TryParse(args.Trim(), out level) || level > byte.MaxValue)
+                {
+                    SystemLine("vip: a level from 0 is needed, not \"" + args + "\"");
+                    return;
+                }
+                uint old = Account.VipLevel;
+                GameService.SetVip(Account, level, Account.VipExp);
+                SystemLine("vip " + old + " -> " + level);
+            }
+
+            void SetEnergy(string args)
+            {
+                uint energy;
+                if (!uint.TryParse(args.Trim(), out energy) || energy > 100)
+                {
+                    SystemLine("energy: a value from 0 to 100 is needed, not \"" + args + "\"");
+                    return;
+                }
+                uint old = Playing.Energy;
+                Playing.Energy = energy;
+                SendPlayerUpdate(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ENERGY", energy) });
+                SystemLine("energy " + old + " -> " + energy);
             }
 
             void ChangeMoney(string args)

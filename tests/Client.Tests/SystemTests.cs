@@ -99,7 +99,7 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         int x = w.Character.X, z = w.Character.Z;
         OpenHelp();
         w.Do("click " + Help + "b_help/b1");
-        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Move the character back to a safe place?\"");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Stuck? You will be taken back to a safe place on this map.\"");
         w.Do("wait 0.5");
         w.Do("click PAF_Affirm/Anchor/Window/b1");
         w.Do("wait 0.5");
@@ -297,22 +297,23 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
     [Fact]
     public void Y6_HeadMenuButton_ShowsAndHidesTheHudFeatureButtons()
     {
-        Assert.DoesNotContain(Group + "t_quest", w.Screen);
-        w.Do("click " + Head + "b1");
+        // Outside a dungeon the panel shows the group from its dungeon state on creation; the button toggles it.
         w.Until(Group + "t_quest \"Quests\"");
         w.Shows(Group + "t_player \"Character\"");
         w.Shows(Group + "t_friend \"Friends\"");
-        w.Do("wait 0.6");
         w.Do("click " + Head + "b1");
         w.Do("wait 1.5");
         Assert.DoesNotContain(Group + "t_quest", w.Screen);
+        w.Do("click " + Head + "b1");
+        w.Until(Group + "t_quest \"Quests\"");
+        w.Do("wait 0.6");
     }
 
     [Fact]
     public void Y11_HeadStatus_ShowsLevelEnergyVip_AndTheLevelUpBanner()
     {
         w.Shows(Head + "l1 \"Pella\"");
-        w.Shows(Head + "rl5 \"100/100\"");
+        w.Shows(Head + "rl5 \"" + w.Character.Energy + "/100\"");
         w.Shows(Head + "b_vip \"0\"");
         uint level = w.Character.Level + 10;
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
@@ -326,5 +327,29 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Do("click PC2_Chat/Anchor/Window/b2");
         w.Do("wait 2.5");
         Assert.DoesNotContain("[window] PLU_LevelUP", w.Screen);
+    }
+
+    [Fact]
+    public void Y2_GmVipAndEnergy_ShowInTheHead()
+    {
+        uint vip = GameServer.Accounts.Shared.Find(w.AccountName).VipLevel, energy = w.Character.Energy;
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click PC2_Chat/Anchor/Window/tabs/t7");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 vip 3");
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until(Head + "b_vip \"3\"");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 energy 55");
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until(Head + "rl5 \"55/100\"");
+        Assert.Equal(3u, GameServer.Accounts.Shared.Find(w.AccountName).VipLevel);
+        Assert.Equal(55u, w.Character.Energy);
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 vip " + vip);
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 energy " + energy);
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until(Head + "rl5 \"" + energy + "/100\"");
+        w.Do("click PC2_Chat/Anchor/Window/b2");
+        w.Do("wait 0.5");
     }
 }

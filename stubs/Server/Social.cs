@@ -726,6 +726,7 @@ namespace GameServer
                 Playing.EnergyFrom.Remove(c);
                 Playing.EnergyCollectedToday++;
                 Playing.EnergyCollected += from * EnergyPerGift;
+                AddEnergy((uint)(from * EnergyPerGift));
                 Send(Times("FRIEND:GET_ENERGY", c, 0));
                 Log("#" + Id + " " + Playing.Name + " collects " + (from * EnergyPerGift) + " energy from " + c.Name);
             }

@@ -305,11 +305,13 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
             OpenFriends(b);
             See(b, row + "b_power \"Collect energy\"");
             int before = b.Character.EnergyCollected;
+            uint energy = b.Character.Energy;
             b.Do("click " + row + "b_power");
             See(b, "[window] PPL_PowerList");
             b.Do("click " + Power + "b/b1");
             See(b, row + "b_power \"Give energy\"");
             Assert.Equal(before + GameService.EnergyPerGift, b.Character.EnergyCollected);
+            Assert.Equal(Math.Min(100u, energy + (uint)GameService.EnergyPerGift), b.Character.Energy);
             Assert.False(b.Character.EnergyFrom.ContainsKey(w.Character));
             CloseFriends(b);
         }

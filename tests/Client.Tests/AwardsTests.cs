@@ -253,4 +253,43 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("wait 1");
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
     }
+
+    // J43: a monster kills the player; "Respawn here" costs the window's 10 silver and no yuanbao.
+    [Fact]
+    public void PaidRespawnTakesSilverOnly()
+    {
+        Character c = w.Character;
+        float x, y, z;
+        GameService.ToClient(c.X, c.Y, c.Z, c.MapId, out x, out y, out z);
+        int sx, sy, sz;
+        GameService.ToServer(x, 0f, z - 2f, c.MapId, out sx, out sy, out sz);
+        var props = new System.Collections.Generic.Dictionary<byte, long> { { ZenraLix.PropertyTypes.PROPERTY_MODE, (long)MBEHAV.EMode.NORMAL } };
+        WorldEntity boar = GameService.Spawn(c.MapId, 2003, sx, sy, sz, props, WorldEntityKind.Monster);
+        GameService.SetMonsterLevel(boar, 40);
+        string at = x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ",0.0,"
+            + (z - 2f).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
+        w.Until("monster \"Wild Boar\" at " + at);
+        string slot = System.Text.RegularExpressions.Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at "
+            + System.Text.RegularExpressions.Regex.Escape(at)).Groups[1].Value;
+        c.Money[(int)T3MoneyType.UNBOUND_MONEY] += 20;
+        long silver = c.Money[(int)T3MoneyType.UNBOUND_MONEY], yuanbao = c.Money[(int)T3MoneyType.UNBOUND_YUANBAO];
+        for (int i = 0; i < 4 && !c.Dead; i++)
+        {
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+        }
+        GameService.Despawn(boar);
+        Assert.True(c.Dead);
+        w.Until("[window] PRI_Resurrection");
+        w.Do("click Respawn here");
+        w.Until("[window] PAF_Affirm");
+        w.Do("wait 0.5");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        Assert.False(c.Dead, w.Player.Report());
+        Assert.Equal(silver - 10, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        Assert.Equal(yuanbao, c.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
+        Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
+        c.Money[(int)T3MoneyType.UNBOUND_MONEY] -= 10;
+    }
 }

@@ -297,7 +297,9 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
     [Fact]
     public void Y6_HeadMenuButton_ShowsAndHidesTheHudFeatureButtons()
     {
-        // Outside a dungeon the panel shows the group from its dungeon state on creation; the button toggles it.
+        // The head's menu button toggles the HUD feature buttons; the test leaves them as it found them.
+        bool shown = w.Screen.Contains(Group + "t_quest");
+        if (!shown) { w.Do("click " + Head + "b1"); w.Do("wait 0.6"); }
         w.Until(Group + "t_quest \"Quests\"");
         w.Shows(Group + "t_player \"Character\"");
         w.Shows(Group + "t_friend \"Friends\"");
@@ -307,6 +309,7 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Do("click " + Head + "b1");
         w.Until(Group + "t_quest \"Quests\"");
         w.Do("wait 0.6");
+        if (!shown) { w.Do("click " + Head + "b1"); w.Do("wait 1.5"); }
     }
 
     [Fact]

@@ -46,7 +46,6 @@ namespace GameServer
             LoadCreatures(Path.Combine(dataRoot, "src", "sheets"));
             LoadMaps(Path.Combine(dataRoot, "src", "world.json"));
             Messages.SetDelegate("TP:ACK", (ref BitMemStream m) => Current.OnTeleportAck());
-            Messages.SetDelegate("DEATH:T3_RESPAWN", (ref BitMemStream m) => Current.OnResetRequest(ref m));
             Messages.SetDelegate("TP:FLY_PLAYER", (ref BitMemStream m) => Current.OnFly(ref m));
             Messages.SetDelegate("TP:FIND_PATH", (ref BitMemStream m) => Current.OnFindPath(ref m));
             Messages.SetDelegate("BOTCHAT:SERVICE", (ref BitMemStream m) => Current.OnBotChatService(ref m));
@@ -177,16 +176,8 @@ namespace GameServer
                 foreach (Session s in sSessions) if (s != this && s.Sees(Avatar.MapId)) s.Show(Avatar);
             }
 
-            /// <summary>DEATH:T3_RESPAWN 3 (the client checked the character may): back to the map's reset place. The
-            /// other kinds (respawn after death) belong to combat.</summary>
-            internal void OnResetRequest(ref BitMemStream m)
-            {
-                ushort kind = 0;
-                m.Serial(ref kind);
-                if (kind != 3) { Note("DEATH:T3_RESPAWN " + kind); return; }
-                ResetPosition();
-            }
-
+            /// <summary>DEATH:T3_RESPAWN 3 (combat's handler hands it here; the client checked the character may): back
+            /// to the map's reset place.</summary>
             public void ResetPosition()
             {
                 WorldMap map;

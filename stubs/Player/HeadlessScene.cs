@@ -1,6 +1,6 @@
 // Stand-in for the game's first engine scene (the engine loads it from the build; here it is laid out in code): the
 // objects the client looks up by name. "Main" carries the Main script that starts the game on its first frame;
-// "GUI/UI Root" (UIRoot) with its "Camera" (Camera, UICamera) is where GameUIManager puts the windows; "GUI/PLS_LoadScene"
+// "GUI/UI Root" (UIRoot) with its "Camera" (Camera, UICamera; its child "Cursor" holds GameUICursor) is where GameUIManager puts the windows; "GUI/PLS_LoadScene"
 // is the loading screen that stands in the scene from the start (texts and progress bar; GameUIManager adds its panel).
 //   HeadlessEngine.Reset();                       // a fresh scene (in-process tests)
 //   GameObject main = HeadlessScene.Build();
@@ -32,6 +32,9 @@ namespace HeadlessPlayer
             camera.depth = 1f;
             if (uiLayer >= 0) camera.cullingMask = 1 << uiLayer;
             cameraObject.AddComponent<UICamera>();
+
+            // The UI cursor (GameUICursor.instance): the panels that turn screen points into UI places read its camera.
+            AddChild(cameraObject, "Cursor").AddComponent<GameUICursor>().uiCamera = camera;
 
             BuildLoadScene(AddChild(gui, "PLS_LoadScene"));
 

@@ -23,6 +23,8 @@ namespace HeadlessPlayer
             "  submit <path>             submit an input (the Enter key)\n" +
             "  native <button|number>    tap a button of the topmost native box\n" +
             "  dblclick <path|text>      double-click an object (two taps at once)\n" +
+            "  click|dblclick <path|text> at <x> <y>  the same, with the finger at a screen point (pixels from the\n" +
+            "                            lower left) over the object, e.g. a place on the world map\n" +
             "  drag <path> <path>        drag an object and drop it on another (NGUI drag and drop)\n" +
             "  touch <entity|x y>        tap the world at an entity (its slot or name, as `show` lists them) or a\n" +
             "                            screen point (pixels from the lower left)\n" +
@@ -134,7 +136,7 @@ namespace HeadlessPlayer
                     break;
                 case "click":
                 case "tap":
-                    Click(Unquote(rest));
+                    Click(Unquote(PointAt(rest)));
                     break;
                 case "type":
                 {
@@ -152,7 +154,7 @@ namespace HeadlessPlayer
                 }
                 case "dblclick":
                 {
-                    string what = Unquote(rest);
+                    string what = Unquote(PointAt(rest));
                     GameObject go = Resolve(what) ?? FindByText(what);
                     if (go == null || !go.activeInHierarchy) Fail("dblclick: nothing on screen at " + Quote(what));
                     else { UICamera.Click(go); UICamera.Click(go); }
@@ -284,6 +286,25 @@ namespace HeadlessPlayer
             if (go == null) { Fail("click: nothing at " + Quote(what) + " and no button with that text on screen"); return; }
             if (!go.activeInHierarchy) { Fail("click: " + Quote(what) + " is not on screen (inactive)"); return; }
             UICamera.Click(go);
+        }
+
+        static readonly System.Text.RegularExpressions.Regex s_At =
+            new System.Text.RegularExpressions.Regex(@"^(.*\S)\s+at\s+(-?[0-9.]+)\s+(-?[0-9.]+)$");
+
+        /// <summary>"what at X Y": the finger (the mouse) comes down at the screen point X Y (pixels from the lower left)
+        /// over what, which gets OnHover as the pointer reaches it; returns what. Without "at", the text as it is.</summary>
+        static string PointAt(string args)
+        {
+            System.Text.RegularExpressions.Match m = s_At.Match((args ?? "").Trim());
+            if (!m.Success) return args;
+            Vector3 at = new Vector3(float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture),
+                                     float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture), 0f);
+            string what = Unquote(m.Groups[1].Value);
+            Input.mousePosition = at;
+            UICamera.lastTouchPosition = new Vector2(at.x, at.y);
+            GameObject go = Resolve(what) ?? FindByText(what);
+            if (go != null && go.activeInHierarchy) UICamera.Hover(go, true);
+            return what;
         }
 
         /// <summary>longpress target [dx dy [seconds]]: the press starts on the target (one word, or "quoted", or x,y), the

@@ -232,6 +232,27 @@ namespace GameServer
             {
                 MapReady = true;
                 foreach (WorldEntity e in sEntities) if (e.MapId == Playing.MapId) Show(e);
+                SendMapNames();
+            }
+
+            /// <summary>TP:RESETNAME: the named NPCs of the character's map for its world map (count, then per NPC its
+            /// alias, its name's string id, server x, y).</summary>
+            void SendMapNames()
+            {
+                List<WorldEntity> npcs = sEntities.FindAll(e => e.MapId == Playing.MapId && e.Kind == WorldEntityKind.Npc && e.Alias != 0 && e.Name.Length > 0);
+                BitMemStream names = Body("TP:RESETNAME");
+                byte count = (byte)npcs.Count;
+                names.Serial(ref count);
+                foreach (WorldEntity e in npcs)
+                {
+                    uint alias = e.Alias, name = StringId(e.Name);
+                    int x = e.X, y = e.Y;
+                    names.Serial(ref alias);
+                    names.Serial(ref name);
+                    names.Serial(ref x);
+                    names.Serial(ref y);
+                }
+                Send(names);
             }
 
             partial void EnteredWorld()
@@ -244,6 +265,7 @@ namespace GameServer
                     Avatar = new WorldEntity { Kind = WorldEntityKind.Player, MapId = Playing.MapId, SheetId = Playing.SheetId, X = Playing.X, Y = Playing.Y, Z = Playing.Z, Owner = this, Name = Playing.Name };
                     Avatar.Props[PropertyTypes.PROPERTY_VPB] = (long)Playing.VisualB;
                     Avatar.Props[PropertyTypes.PROPERTY_VPC] = (long)Playing.VisualC;
+                    Avatar.Props[PropertyTypes.PROPERTY_NAME_STRING_ID] = StringId(Playing.Name);
                     Avatar.Id = sNextEntityId++;
                     sEntities.Add(Avatar);
                     foreach (Session s in sSessions) if (s != this && s.Sees(Avatar.MapId)) s.Show(Avatar);

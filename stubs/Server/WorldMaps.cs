@@ -35,6 +35,8 @@ namespace GameServer
         public static readonly Dictionary<ushort, WorldMap> Maps = new Dictionary<ushort, WorldMap>();
         /// <summary>Sheet ids of the creature rows by their entity type ("NPC", "Monster", "Collection").</summary>
         static readonly Dictionary<uint, string> sCreatureTypes = new Dictionary<uint, string>();
+        /// <summary>Shown names of the creature rows (ShowName).</summary>
+        static readonly Dictionary<uint, string> sCreatureNames = new Dictionary<uint, string>();
 
         /// <summary>BOTCHAT:SERVICE type of a teleport (AIController.OnArrive).</summary>
         public const byte TeleportService = 13;
@@ -56,6 +58,7 @@ namespace GameServer
         static void LoadCreatures(string dir)
         {
             sCreatureTypes.Clear();
+            sCreatureNames.Clear();
             if (!Directory.Exists(dir)) return;
             foreach (string f in Directory.GetFiles(dir, "other_creature*.json"))
             {
@@ -65,7 +68,12 @@ namespace GameServer
                     {
                         foreach (JsonElement field in r.GetProperty("fields").EnumerateArray())
                             foreach (JsonProperty p in field.EnumerateObject())
+                            {
                                 if (p.Name == "ustr:EntityType") sCreatureTypes[r.GetProperty("id").GetUInt32()] = p.Value.GetString();
+                                if (p.Name == "row:EntityClient" && p.Value.ValueKind == JsonValueKind.Array)
+                                    foreach (JsonElement c in p.Value.EnumerateArray())
+                                        if (c.TryGetProperty("ustr:ShowName", out JsonElement n)) sCreatureNames[r.GetProperty("id").GetUInt32()] = n.GetString();
+                            }
                     }
                 }
             }
@@ -109,6 +117,8 @@ namespace GameServer
                         ToServer(s.GetProperty("x").GetSingle(), 0f, s.GetProperty("z").GetSingle(), map.Id, out x, out y, out z);
                         WorldEntity e = Spawn(map.Id, sheet, x, y, z, null, kind);
                         if (s.TryGetProperty("alias", out JsonElement alias)) e.Alias = alias.GetUInt32();
+                        string name;
+                        if (sCreatureNames.TryGetValue(sheet, out name)) e.Name = name;
                         if (s.TryGetProperty("item", out JsonElement item)) e.ItemSheet = item.GetUInt32();
                         if (kind == WorldEntityKind.Item) e.ItemSheet = sheet;
                     }

@@ -147,4 +147,57 @@ public sealed class WorldTests : IClassFixture<InWorld>
         float[] at = EntityAt(w.Screen, "0 user");
         w.Shows("PRa_Radar/Anchor_Bottom/Window/o/l2 \"" + (int)at[0] + ", " + (int)at[1] + "\"");
     }
+
+    /// <summary>W2, W7: nothing opens the world map but the GM command shwin. Its map (400 x 400 at the screen's middle
+    /// for the village's 64 x 64 m) names the NPCs the server lists (TP:RESETNAME); a tap walks to the place under the
+    /// finger, a double tap flies there (TP:FLY_PLAYER -> TP:DEST), but not onto ground lower than 5 m ("So low").</summary>
+    [Fact]
+    public void W2_W7_TheWorldMapWalksToATappedPlaceAndFliesOntoHighGroundOnly()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        const string Map = "PSM_SceneMap/";
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PSM_SceneMap on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PSM_SceneMap");
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+        w.Until("Elder Moss</S>");
+        w.Shows("Ferryman Tull</S>");
+
+        // W2: a tap at (540, 400) is 100 px right of the map's left edge and 160 px below its top: z 16, x 25.6.
+        w.Do("click " + Map + "Scene_map at 540 400");
+        w.Until(Map + "l2 \"Position : 16 , 25\"", 10f);
+        w.Shows(Map + "l1 \"Cursor : 16 , 25\"");
+        w.Do("wait 1");
+        float x, y, z;
+        GameService.ToClient(w.Character.X, w.Character.Y, w.Character.Z, w.Character.MapId, out x, out y, out z);
+        Assert.Equal(25.6f, x, 0);
+        Assert.Equal(16f, z, 0);
+
+        // W7 refused: a double tap on the village's flat ground (height 0) flies nowhere and walks nowhere.
+        float[] before = EntityAt(w.Screen, "0 user");
+        w.Do("dblclick " + Map + "Scene_map at 600 480");
+        w.Do("wait 1");
+        float[] after = EntityAt(w.Screen, "0 user");
+        Assert.Equal(before[0], after[0], 1);
+        Assert.Equal(before[1], after[1], 1);
+
+        // W7: a double tap on the hill (x, z 52, 6 m high) flies there; the server keeps the place.
+        w.Do("dblclick " + Map + "Scene_map at 765 235");
+        w.Until(Map + "l2 \"Position : 52 , 52\"", 5f);
+        w.Shows("[entity] 0 user \"\" at 52.0,6.1,52.0");
+        GameService.ToClient(w.Character.X, w.Character.Y, w.Character.Z, w.Character.MapId, out x, out y, out z);
+        Assert.Equal(52f, x, 0);
+        Assert.Equal(52f, z, 0);
+        Assert.True(y > 5f, "the server keeps the height " + y);
+
+        // Back to the middle of the village, then the map closes.
+        w.Do("click " + Map + "Scene_map at 540 400");
+        w.Until(Map + "l2 \"Position : 16 , 25\"", 15f);
+        w.Do("click " + Map + "b1");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PSM_SceneMap", w.Screen);
+    }
 }

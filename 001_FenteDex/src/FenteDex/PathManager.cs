@@ -5,9 +5,10 @@ using UnityEngine;
 namespace FenteDex
 {
     /// <summary>
-    /// Path requests of the client (auto path, bots): one request is solved per frame on the
-    /// scene's path grid (PathManagerComponent); the path goes to OnFindWay. Without a grid, or
-    /// when no path is found, the straight line to the goal is given.
+    /// Path requests of the client (auto path, bots): a request is solved when it is made (AIController.Stop
+    /// right after a request leaves no path), else one per frame, on the scene's path grid
+    /// (PathManagerComponent); the path goes to OnFindWay. Without a grid, or when no path is found,
+    /// the straight line to the goal is given.
     /// </summary>
     public class PathManager : Singleton<PathManager>, IPathAgent
     {
@@ -34,6 +35,7 @@ namespace FenteDex
             request.From = from;
             request.To = to;
             mRequests.Enqueue(request);
+            Update();
         }
 
         public void Update()

@@ -47,6 +47,10 @@ public sealed class WorldTests : IClassFixture<InWorld>
             w.Do("wait 0.5");
             w.Until("player \"", 5f);
             other.Until("player \"", 5f);
+            // The other player's name over its head (PHN_HeadName / PHD_HeadInfo), from the name's string id.
+            w.Until("player \"Bram\"", 5f);
+            w.Until("/r1 \"Bram\"", 5f);
+            Assert.Matches(@"label PHD_HeadInfo/Anchor/Window/HeadBar_\d+/r1 ""Bram""", w.Screen);
             float[] seen = EntityAt(w.Screen, @"\d+ player");
             float[] own = EntityAt(other.Screen, "0 user");
             Assert.Equal(own[0], seen[0], 0);

@@ -777,6 +777,7 @@ namespace GameServer
                 EnteredSocial();
                 EnteredTeams();
                 EnteredCompanions();
+                EnteredSystem();
             }
 
             partial void EnteredWorld();
@@ -787,6 +788,7 @@ namespace GameServer
             partial void EnteredSocial();
             partial void EnteredTeams();
             partial void EnteredCompanions();
+            partial void EnteredSystem();
         }
     }
 }

@@ -9,6 +9,9 @@
 // a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
 // T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
 // web view. COMMAND:OpenFunc (a new-function banner tapped) is kept on the character.
+// Forced tutorials: data/src/guides.json gives each guide step of the client's guide list (lang guide_zh-CN.xml) the
+// level from which a character gets it; on entering the world and on each level change the first step not yet sent
+// whose level is reached goes out (AIS_EGS_CLIENT, flag GUIDES, one parameter: the step's id), once a character.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -22,6 +25,8 @@ namespace GameServer
     {
         /// <summary>The windows (Common.Window) whose new-function banner the player tapped.</summary>
         public HashSet<int> FunctionsMet { get; set; } = new HashSet<int>();
+        /// <summary>The guide steps sent to this character (GUIDES).</summary>
+        public HashSet<string> GuidesSent { get; set; } = new HashSet<string>();
     }
 
     public static partial class GameService
@@ -29,8 +34,20 @@ namespace GameServer
         // Activation code -> the account that used it ("" while free).
         static readonly Dictionary<string, string> sActivationCodes = new Dictionary<string, string>();
 
+        /// <summary>Guide steps (ids of the client's guide list) and the level from which each is sent, in order.</summary>
+        static readonly List<KeyValuePair<string, uint>> sGuides = new List<KeyValuePair<string, uint>>();
+
         static partial void RegisterSystem(string dataRoot)
         {
+            lock (sGuides)
+            {
+                sGuides.Clear();
+                string file = System.IO.Path.Combine(dataRoot, "src", "guides.json");
+                if (System.IO.File.Exists(file))
+                    using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
+                        foreach (System.Text.Json.JsonElement g in doc.RootElement.GetProperty("guides").EnumerateArray())
+                            sGuides.Add(new KeyValuePair<string, uint>(g.GetProperty("id").GetString(), g.GetProperty("level").GetUInt32()));
+            }
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
             Messages.SetDelegate("COMMAND:OpenFunc", (ref BitMemStream m) => Current.OnOpenFunction(ref m));
             lock (sActivationCodes)
@@ -170,6 +187,31 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:LEVEL", level),
                 });
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+                SendGuide();
+            }
+
+            partial void EnteredSystem()
+            {
+                SendGuide();
+            }
+
+            /// <summary>The first guide step not yet sent whose level the character has reached (AIS_EGS_CLIENT GUIDES).</summary>
+            void SendGuide()
+            {
+                if (Playing == null) return;
+                string id = null;
+                lock (sGuides)
+                    foreach (KeyValuePair<string, uint> g in sGuides)
+                        if (g.Value <= Playing.Level && !Playing.GuidesSent.Contains(g.Key)) { id = g.Key; break; }
+                if (id == null) return;
+                Playing.GuidesSent.Add(id);
+                uint flag = (uint)T3MsgHandle.MsgFlag.GUIDES, count = 1;
+                BitMemStream guide = Body("AIS_EGS_CLIENT");
+                guide.Serial(ref flag);
+                guide.Serial(ref count);
+                guide.Serial(ref id);
+                Send(guide);
+                Log("#" + Id + " GUIDES " + id + " to " + Playing.Name);
             }
 
             void SetVipLevel(string args)

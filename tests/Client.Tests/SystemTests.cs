@@ -44,15 +44,15 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
 
         // A server command: ug sets the level; the server answers on the system channel.
         uint before = w.Character.Level;
-        Command("ug " + (before + 10));
-        w.Until("level " + before + " -> " + (before + 10));
-        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 10) + "\"");
-        Assert.Equal(before + 10, w.Character.Level);
+        Command("ug " + (before + 5));
+        w.Until("level " + before + " -> " + (before + 5));
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 5) + "\"");
+        Assert.Equal(before + 5, w.Character.Level);
 
         // A harmless mistake: a level that is no number changes nothing.
         Command("ug many");
         w.Until("ug: a level from 1 is needed");
-        Assert.Equal(before + 10, w.Character.Level);
+        Assert.Equal(before + 5, w.Character.Level);
 
         // A second server command: money adds to the unbound money; taking more than there is changes nothing.
         long money = w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY];
@@ -139,6 +139,44 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         Assert.Contains((int)(three ? Common.Window.Skill : Common.Window.Dungeon), w.Character.FunctionsMet);
         w.Do("click " + Chat + "b2");
         w.Do("wait 2");
+    }
+
+    /// <summary>Y5 forced tutorials: from level 10 the server sends the guide step "chat" (AIS_EGS_CLIENT GUIDES), once;
+    /// the focus box, the mask and the guide window with the step's text show until the player taps the HUD's Chat
+    /// button, the widget the step points at.</summary>
+    [Fact]
+    public void Y5_ForcedGuide_FromTheServer_ShowsUntilItsWidgetIsTapped()
+    {
+        Command("ug 9");
+        w.Until("-> 9");
+        w.Character.GuidesSent.Clear();
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        Command("ug 10");
+        w.Until("PGu_Guide/Anchor/Window/l1 \"Tap Chat: the chat window sends your words, and GM lines on its System tab.\"");
+        w.Shows("[window] PBo_Box");
+        w.Shows("[window] PMa_mask");
+        Assert.Contains("chat", w.Character.GuidesSent);
+
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 1");
+        w.Shows("[window] PGu_Guide");
+
+        // The step followed: a tap on Chat opens the chat window and ends the guide.
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        Assert.DoesNotContain("[window] PBo_Box", w.Screen);
+        Assert.DoesNotContain("[window] PMa_mask", w.Screen);
+
+        // Once a character: a further level sends no step again.
+        Command("ug 11");
+        w.Until("-> 11");
+        w.Do("wait 1");
+        Assert.Single(w.Character.GuidesSent);
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 2.5");
     }
 
     const string Help = "PH2_HelpPanel/Anchor/Window/";
@@ -318,7 +356,7 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Shows(Head + "l1 \"Pella\"");
         w.Shows(Head + "rl5 \"" + w.Character.Energy + "/100\"");
         w.Shows(Head + "b_vip \"0\"");
-        uint level = w.Character.Level + 10;
+        uint level = w.Character.Level + 5;
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
         w.Until("[window] PC2_Chat");
         w.Do("click PC2_Chat/Anchor/Window/tabs/t7");

@@ -7,7 +7,8 @@ namespace FenteDex
     /// <summary>
     /// 新手引导: the server (or a story end) names a guide step; the step points at a widget of a
     /// window (mActionObj), which the focus box (PBo_Box, FocusPanel) frames, with the mask when the
-    /// step is forced. The step ends when its widget is hidden or gone.
+    /// step is forced, and the guide window (PGu_Guide) points at with the step's text. The step ends
+    /// when its widget is tapped (the step followed), hidden or gone.
     /// </summary>
     public class GuideManager : Singleton<GuideManager>
     {
@@ -20,12 +21,14 @@ namespace FenteDex
             public string mWindow = null;      // 窗口名
             public string mPath = null;        // 控件在窗口中的路径
             public bool mForce = false;        // 强制引导(遮罩)
+            public string mText = null;        // 引导说明(PGu_Guide)
         }
 
         private List<GuideInfo> mGuideInfos = new List<GuideInfo>();
         private GuideInfo mCurGuide = null;
 
         public string mCurGuideId = string.Empty;
+        public string mCurGuideText = string.Empty;
         public GameObject mActionObj = null;
         public bool mIsForce = false;
 
@@ -70,6 +73,7 @@ namespace FenteDex
             EndGuide();
             mCurGuide = info;
             mCurGuideId = info.mId;
+            mCurGuideText = info.mText ?? string.Empty;
             mIsForce = info.mForce;
             FindActionObj();
         }
@@ -101,15 +105,27 @@ namespace FenteDex
             mActionObj = ObjectCommon.GetChild(window.gameObject, mCurGuide.mPath, true);
             if (mActionObj != null)
             {
+                UIEventListener.Get(mActionObj).onClick += OnActionObjClick;
                 GameUIManager.instance.ShowWindow("PBo_Box", true, null);
             }
+        }
+
+        // 点击引导控件: 引导完成
+        private void OnActionObjClick(GameObject go)
+        {
+            EndGuide();
         }
 
         private void EndGuide()
         {
             bool shown = mActionObj != null;
+            if (shown)
+            {
+                UIEventListener.Get(mActionObj).onClick -= OnActionObjClick;
+            }
             mCurGuide = null;
             mCurGuideId = string.Empty;
+            mCurGuideText = string.Empty;
             mActionObj = null;
             if (shown)
             {

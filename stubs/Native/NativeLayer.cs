@@ -4,6 +4,10 @@
 // (GameObject.Find(Object).SendMessage(Method, param)). Version info asked by "_GetBundleVersion" & co. is answered at
 // once to the named target, as "BundleVersion=<value>", "BundleIdentifier=<value>", "BuildConfiguration=<value>".
 // The payment kit's store (lksdkPayment) takes no payment: it shows a box "not paid" with OK.
+// The kit's sign-in (lksdkLogin) stands in for the platform's sign-in service: a box "Sign in" with a name field (the
+// player types into it) and the buttons "Sign in" and "Cancel"; signing in with a name sends onLoginFinish to the object
+// named by setMessageObjName with "name|token|sdk version|unix time", the token being "<unix time>-<md5 hex of
+// name:time:key>" (key: env GAME_SDK_KEY, default "standin-sdk-key", which the stand-in login server checks too).
 //   NativeLayer.Install(typeof(SomeClientClass).Assembly);   // before the client's first native call
 //   NativeLayer.MessageBoxes / ActivityIndicator / Describe()  // what the device shows
 //   NativeLayer.Press("OK");                                   // a tap on a box's button
@@ -23,6 +27,8 @@ namespace HeadlessNative
     {
         public string Text;
         public string Target;
+        /// <summary>Makes the parameter sent with the target when pressed (null: none); returns null to keep the box open.</summary>
+        public Func<NativeMessageBox, string> Param;
     }
 
     /// <summary>A native message box waiting for a tap.</summary>
@@ -31,6 +37,8 @@ namespace HeadlessNative
         public string Title;
         public string Message;
         public List<NativeButton> Buttons = new List<NativeButton>();
+        /// <summary>The box's text field (null: the box has none).</summary>
+        public string Input;
     }
 
     public static unsafe class NativeLayer
@@ -53,6 +61,11 @@ namespace HeadlessNative
         static readonly List<string> s_Calls = new List<string>();
         static readonly List<string> s_OpenedUrls = new List<string>();
         static string s_Activity;
+        static string s_MessageObject;
+
+        /// <summary>The key the sign-in stand-in signs its tokens with (env GAME_SDK_KEY).</summary>
+        public static string SdkKey = Env("GAME_SDK_KEY", "standin-sdk-key");
+        public const string SdkVersion = "1.0";
 
         static string Env(string name, string fallback)
         {
@@ -143,6 +156,12 @@ namespace HeadlessNative
                 case "_GetBuildConfiguration":
                     SendTarget(Arg(args, 0), "BuildConfiguration=" + BuildConfiguration);
                     break;
+                case "setMessageObjName":
+                    lock (s_Lock) s_MessageObject = Arg(args, 0);
+                    break;
+                case "lksdkLogin":
+                    SignInBox();
+                    break;
                 case "lksdkPayment":
                     AddBox("Store", "not paid", "OK", null, null, null);
                     break;
@@ -153,6 +172,53 @@ namespace HeadlessNative
                     Console.Error.WriteLine("[native] share \"" + Arg(args, 0) + "\": " + Arg(args, 1));
                     break;
             }
+        }
+
+        static void SignInBox()
+        {
+            NativeMessageBox box = new NativeMessageBox { Title = "Sign in", Message = "Name:", Input = "" };
+            string target;
+            lock (s_Lock) target = s_MessageObject == null ? null : s_MessageObject + ":onLoginFinish";
+            box.Buttons.Add(new NativeButton { Text = "Sign in", Target = target, Param = SignIn });
+            box.Buttons.Add(new NativeButton { Text = "Cancel", Target = null });
+            lock (s_Lock) s_Boxes.Add(box);
+        }
+
+        /// <summary>The sign-in's answer for the name typed; null (the box stays, asking again) when no name is given.</summary>
+        static string SignIn(NativeMessageBox box)
+        {
+            string name = (box.Input ?? "").Trim();
+            if (name.Length == 0 || name.Contains("|"))
+            {
+                box.Message = "Name: (a name is needed)";
+                return null;
+            }
+            string time = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+            return name + "|" + SdkToken(name, time) + "|" + SdkVersion + "|" + time;
+        }
+
+        /// <summary>"time-md5hex(name:time:key)".</summary>
+        public static string SdkToken(string name, string time)
+        {
+            byte[] hash = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(name + ":" + time + ":" + SdkKey));
+            return time + "-" + Convert.ToHexString(hash).ToLowerInvariant();
+        }
+
+        /// <summary>Types text into the text field of the topmost box that has one ("\b" erases a character). False when none has.</summary>
+        public static bool Type(string text)
+        {
+            lock (s_Lock)
+            {
+                for (int i = s_Boxes.Count - 1; i >= 0; i--)
+                {
+                    NativeMessageBox box = s_Boxes[i];
+                    if (box.Input == null) continue;
+                    foreach (char c in text ?? "")
+                        box.Input = c == '\b' ? (box.Input.Length > 0 ? box.Input.Substring(0, box.Input.Length - 1) : "") : box.Input + c;
+                    return true;
+                }
+            }
+            return false;
         }
 
         static string Arg(string[] args, int i)
@@ -199,24 +265,32 @@ namespace HeadlessNative
         public static bool Press(string button)
         {
             NativeButton hit = null;
+            NativeMessageBox from = null;
             lock (s_Lock)
             {
                 for (int i = s_Boxes.Count - 1; i >= 0 && hit == null; i--)
                 {
                     foreach (NativeButton b in s_Boxes[i].Buttons)
                     {
-                        if (b.Text == button) { hit = b; s_Boxes.RemoveAt(i); break; }
+                        if (b.Text == button) { hit = b; from = s_Boxes[i]; break; }
                     }
                 }
                 int n;
                 if (hit == null && s_Boxes.Count > 0 && int.TryParse(button, out n))
                 {
                     NativeMessageBox top = s_Boxes[s_Boxes.Count - 1];
-                    if (n >= 1 && n <= top.Buttons.Count) { hit = top.Buttons[n - 1]; s_Boxes.RemoveAt(s_Boxes.Count - 1); }
+                    if (n >= 1 && n <= top.Buttons.Count) { hit = top.Buttons[n - 1]; from = top; }
                 }
             }
             if (hit == null) return false;
-            SendTarget(hit.Target, null);
+            string param = null;
+            if (hit.Param != null)
+            {
+                param = hit.Param(from);
+                if (param == null) return true;
+            }
+            lock (s_Lock) s_Boxes.Remove(from);
+            SendTarget(hit.Target, param);
             return true;
         }
 
@@ -251,6 +325,7 @@ namespace HeadlessNative
             {
                 sb.Append("[native box] ").Append(box.Title).Append('\n');
                 foreach (string line in box.Message.Split('\n')) sb.Append("  ").Append(line.TrimEnd('\r')).Append('\n');
+                if (box.Input != null) sb.Append("  input \"").Append(box.Input).Append("\"\n");
                 for (int i = 0; i < box.Buttons.Count; i++)
                 {
                     NativeButton b = box.Buttons[i];
@@ -271,6 +346,7 @@ namespace HeadlessNative
                 s_Calls.Clear();
                 s_OpenedUrls.Clear();
                 s_Activity = null;
+                s_MessageObject = null;
             }
         }
     }

@@ -19,7 +19,8 @@ namespace HeadlessPlayer
             "                            near the player ([entity] slot kind \"name\" at x,y,z); native boxes\n" +
             "  click <path|text>         tap an object (path from the UI Root, GUI or a scene root, e.g.\n" +
             "                            PLo_Login/Anchor_Login/Window/denglu/ok), a native box button, or a button by its text\n" +
-            "  type <path> <text>        type text into an input (the rest of the line)\n" +
+            "  type <path> <text>        type text into an input (the rest of the line); path native: the text field\n" +
+            "                            of the topmost native box (the platform's sign-in)\n" +
             "  submit <path>             submit an input (the Enter key)\n" +
             "  native <button|number>    tap a button of the topmost native box\n" +
             "  dblclick <path|text>      double-click an object (two taps at once)\n" +
@@ -142,6 +143,11 @@ namespace HeadlessPlayer
                 {
                     string text;
                     string path = NextToken(rest, out text);
+                    if (path == "native")
+                    {
+                        if (!NativeLayer.Type(text)) Fail("type: no native box has a text field");
+                        break;
+                    }
                     GameObject go = Target(path, "type");
                     if (go != null) UICamera.Type(go, text);
                     break;

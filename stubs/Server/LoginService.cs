@@ -4,6 +4,7 @@
 //       LoginResponse JSON: ret_code 1 and ctl_code 1 (CtlCode.LoginGame) with values [cookie "addr|key|uid" in hex,
 //       "127.0.0.1:<game port>"]; a wrong account or password: ret_code RetWrongPassword, which the client shows as
 //       its message code of that number (MessageCodeMgr.ShowMessage(ret_code)).
+//       With an empty pwd and &gid=&tk=&sv= (the platform SDK's login): the sign-in service's token (GameService.SdkLogin).
 //   GET /register?cmd=register&account=&passwd=   the text "1", or a message code the client shows; a guest account of the
 //       quick registration, sent with its own password, becomes a registered one
 //   GET /quickregister?cmd=generatePassport&account=   CGeneratePassportResult JSON of a new guest account
@@ -42,7 +43,16 @@ namespace GameServer
             string pwd = context.Request.QueryString["pwd"];
             JsonObject reply = new JsonObject();
             JsonArray values = new JsonArray();
-            if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(pwd))
+            string token = context.Request.QueryString["tk"];
+            if (!string.IsNullOrEmpty(user) && string.IsNullOrEmpty(pwd) && !string.IsNullOrEmpty(token))
+            {
+                // The platform SDK's login (&gid=&tk=&sv=): the sign-in service's token instead of a password.
+                Account a = GameService.SdkLogin(user, token);
+                reply["ret_code"] = a != null ? RetOk : RetWrongPassword;
+                reply["ctl_code"] = a != null ? CtlLoginGame : 0;
+                if (a != null) { values.Add(Cookie(a)); values.Add(GameAddress); }
+            }
+            else if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(pwd))
             {
                 reply["ret_code"] = RetBadRequest;
                 reply["ctl_code"] = 0;

@@ -9,6 +9,9 @@
 // a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
 // T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
 // web view. COMMAND:OpenFunc (a new-function banner tapped) is kept on the character.
+// The platform SDK's login (/login with an empty pwd and tk): the token the sign-in service stand-in (the native layer)
+// made, "<unix time>-<md5 hex of name:time:key>" (key: env GAME_SDK_KEY, default "standin-sdk-key"), at most 10 minutes
+// old; the platform's user gets an account of that name at its first login (no password: it logs in through the SDK).
 // Forced tutorials: data/src/guides.json gives each guide step of the client's guide list (lang guide_zh-CN.xml) the
 // level from which a character gets it; on entering the world and on each level change the first step not yet sent
 // whose level is reached goes out (AIS_EGS_CLIENT, flag GUIDES, one parameter: the step's id), once a character.
@@ -58,6 +61,28 @@ namespace GameServer
                 sActivationCodes["USEDCODE0001"] = "someone";
             }
             if (!Program.Routes.Contains(SystemRoute)) Program.Routes.Add(SystemRoute);
+        }
+
+        static readonly Random sCookies = new Random();
+
+        /// <summary>The account a platform SDK login opens, or null when the token is not the sign-in service's for that
+        /// name or is older than 10 minutes.</summary>
+        public static Account SdkLogin(string user, string token)
+        {
+            string key = Environment.GetEnvironmentVariable("GAME_SDK_KEY");
+            if (string.IsNullOrEmpty(key)) key = "standin-sdk-key";
+            int dash = token.IndexOf('-');
+            long time;
+            if (dash <= 0 || !long.TryParse(token.Substring(0, dash), out time)) { Log("sdk login " + user + ": bad token"); return null; }
+            string signedTime = token.Substring(0, dash);
+            string sign = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(user + ":" + signedTime + ":" + key))).ToLowerInvariant();
+            if (sign != token.Substring(dash + 1)) { Log("sdk login " + user + ": the token is not the sign-in service's"); return null; }
+            if (Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - time) > 600) { Log("sdk login " + user + ": the token is too old"); return null; }
+            Account a = Accounts.Shared.Find(user) ?? Accounts.Shared.Register(user, "", false);
+            if (a == null) return null;
+            lock (sCookies) a.CookieKey = (uint)sCookies.Next(1, int.MaxValue);
+            Log("sdk login " + a.Name + " (user id " + a.UserId + ")");
+            return a;
         }
 
         static bool SystemRoute(HttpListenerContext context, string path)

@@ -394,3 +394,62 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Do("wait 0.5");
     }
 }
+
+/// <summary>A6: a client whose ADIDConfig has LKUser false (a data copy) logs in through the platform SDK.</summary>
+public sealed class SystemSdkLoginTests : System.IDisposable
+{
+    readonly GameServer.ServerHost mHost;
+    readonly FreshPlayer.DataCopy mData;
+    readonly FreshPlayer mPlayer;
+
+    public SystemSdkLoginTests()
+    {
+        GameServer.Accounts.Shared.Clear();
+        mHost = GameServer.ServerHost.Start(Data.Root);
+        mData = new FreshPlayer.DataCopy("systemsdk-", mHost.LoginAddress);
+        string adid = System.IO.Path.Combine(mData.Root, "Resources", "ADIDConfig.xml");
+        System.IO.File.WriteAllText(adid, System.IO.File.ReadAllText(adid).Replace("<LKUser>true</LKUser>", "<LKUser>false</LKUser>"));
+        mPlayer = new FreshPlayer(mData.Root);
+        Assert.True(mPlayer.Until("PLo_Login", 30f), mPlayer.Report());
+        Do("wait 1");
+    }
+
+    public void Dispose()
+    {
+        mPlayer.Dispose();
+        mHost.Dispose();
+        mData.Dispose();
+    }
+
+    void Do(string command)
+    {
+        Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
+    }
+
+    void Until(string text)
+    {
+        Assert.True(mPlayer.Until(text, 10f), "\"" + text + "\" not on screen\n" + mPlayer.Report());
+    }
+
+    [Fact]
+    public void A6_PlatformSdkLogin_ANameSignedInOnTheNativeScreenReachesCharacterCreation()
+    {
+        Do("click PLo_Login/Anchor_Login/Window/choose/b3");
+        Until("[native box] Sign in");
+        Assert.DoesNotContain("[window] PLd_Loading", mPlayer.Screen);
+
+        // The harmless mistake: no name typed; the sign-in asks again and nobody logs in.
+        Do("native \"Sign in\"");
+        Until("Name: (a name is needed)");
+        Assert.Null(GameServer.Accounts.Shared.Find("Mira"));
+
+        Do("type native Mira");
+        Do("native \"Sign in\"");
+        Until("[window] PCP_CharCreate");
+        Assert.DoesNotContain("[native box]", mPlayer.Screen);
+        GameServer.Account a = GameServer.Accounts.Shared.Find("Mira");
+        Assert.NotNull(a);
+        Assert.False(a.Guest);
+        Assert.Equal(1, GameServer.GameService.ConnectionsOf("Mira"));
+    }
+}

@@ -358,7 +358,7 @@ namespace GameServer
                 if (row.Quality == "White") { Log("#" + Id + " MAGIC_WEAPON:RECAST refused: white pet"); return; }
                 if (LingQi() < row.WashLingQi || Money(T3MoneyType.UNBOUND_MONEY) < row.WashMoney)
                 {
-                    SendMessageKey("GMNOTENOUGHMONEY");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
                     return;
                 }
                 TakeMoney(T3MoneyType.UNBOUND_MONEY, row.WashMoney);
@@ -414,7 +414,7 @@ namespace GameServer
                     return;
                 }
                 if (foods.Count == 0) { Log("#" + Id + " MAGIC_WEAPON:SWALLOW refused: no food"); return; }
-                if (!TakeMoney(T3MoneyType.UNBOUND_MONEY, money)) { SendMessageKey("GMNOTENOUGHMONEY"); return; }
+                if (!TakeMoney(T3MoneyType.UNBOUND_MONEY, money)) { SendMessageKey("MONEY_NOT_ENOUGH"); return; }
                 foreach (Pet f in foods) Playing.Pets.Remove(f);
                 p.Level = (byte)level;
                 p.Exp = exp;
@@ -458,7 +458,7 @@ namespace GameServer
                     ItemRow ir = ItemRowByName(item.Key);
                     if (ir == null || CountItem(ir.Id) < item.Value) { SendMessageKey("Pet_Need_Advance"); return; }
                 }
-                if (LingQi() < row.ConsumeLingQi || Money(T3MoneyType.UNBOUND_MONEY) < row.ConsumeMoney) { SendMessageKey("GMNOTENOUGHMONEY"); return; }
+                if (LingQi() < row.ConsumeLingQi || Money(T3MoneyType.UNBOUND_MONEY) < row.ConsumeMoney) { SendMessageKey("MONEY_NOT_ENOUGH"); return; }
                 foreach (KeyValuePair<string, uint> item in row.ConsumeItems) TakeItem(ItemRowByName(item.Key).Id, (int)item.Value);
                 TakeMoney(T3MoneyType.UNBOUND_MONEY, row.ConsumeMoney);
                 TakeLingQi(row.ConsumeLingQi);

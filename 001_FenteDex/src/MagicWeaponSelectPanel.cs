@@ -157,13 +157,13 @@ public class MagicWeaponSelectPanel : GameUIPanelBase
             ExUIButton choose = ObjectCommon.GetChildComponent<ExUIButton>(row, "b1");
             if (choose != null)
             {
-                choose.OnButtonClick = () => OnRowChosen(id, choose);
+                UIEventListener.Get(choose.gameObject).onClick = go => OnRowChosen(id, choose);
                 choose.disable = Mode == TMWSelectMode.View;
             }
-            ExUIButton info = ObjectCommon.GetChildComponent<ExUIButton>(row, "b2");
+            GameObject info = ObjectCommon.GetChild(row, "b2");
             if (info != null)
             {
-                info.OnButtonClick = () => OnRowInfo(id);
+                UIEventListener.Get(info).onClick = go => OnRowInfo(id);
             }
         }
     }

@@ -1,29 +1,161 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FenteDex;
 using GameServer;
 using Xunit;
-using Xunit.Abstractions;
 
-/// <summary>Pets, the pet house, mounts and beast orders (S.G1-S.G9, N6) through the HUD of a client in the world.</summary>
+/// <summary>Pets and mounts (S.G1-S.G8) through the HUD of a client in the world: the fighting pet, choosing it, its
+/// tooltip, recasting, feeding and advancing; the mount list.</summary>
 public class CompanionsTests : IClassFixture<InWorld>
 {
     readonly InWorld w;
-    readonly ITestOutputHelper o;
 
-    public CompanionsTests(InWorld world, ITestOutputHelper output) { w = world; o = output; }
+    public CompanionsTests(InWorld world) { w = world; }
 
     const string Pet = "PMW_MagicWeapon/Anchor/Window/";
+    const string Select = "PMS_MagicSelect/Anchor/Window/";
+    const string Upgrade = "PMU_MagicUpgrade/Anchor/Window/";
+    const string LingQi = "USER:POINTS1:POINTVALUE";
 
-    [Fact]
-    public void Explore()
+    GameServer.Pet Find(string sheet, int level)
+    {
+        GameService.PetRow row = GameService.PetRowByPath(sheet);
+        return w.Character.Pets.FirstOrDefault(p => p.Sheet == row.Id && p.Level == level);
+    }
+
+    /// <summary>Money for the test's costs; the spirit herb it gives sends the bag and money to the client.</summary>
+    void AddMoney(long amount)
+    {
+        w.Character.Money[(int)T3MoneyType.UNBOUND_MONEY] += amount;
+        Assert.True(GameService.GiveItem(w.AccountName, GameService.ItemRowByName("spirit_herb").Id, 1));
+        w.Do("wait 0.5");
+    }
+
+    void OpenPets()
     {
         w.Do("click MainWindow/PMe_menu/Anchor/Window/t_magic");
         w.Until("[window] PMW_MagicWeapon");
-        w.Do("wait 1");
-        o.WriteLine(w.Screen);
+        w.Do("wait 0.5");
+    }
+
+    void ClosePets()
+    {
+        w.Do("click " + Pet + "xs/b5");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PMW_MagicWeapon", w.Screen);
+    }
+
+    /// <summary>The select window's row of the pet of that name and level text ("Lv.3/3").</summary>
+    string Row(string name, string level)
+    {
+        List<string> lines = w.Screen.Split('\n').Where(l => l.Contains(Select + "lv1/item(Clone)/")).ToList();
+        int k = -1;
+        for (int i = 0; i < lines.Count; i++)
+        {
+            if (lines[i].Contains("/rl1 \"")) k++;
+            if (lines[i].Contains("/rl1 \"") && lines[i].Contains(">" + name + "<") 
+                && lines.Skip(i + 1).Take(2).Any(l => l.Contains("/l1 \"" + level + "\"")))
+                return Select + "lv1/item(Clone)#" + k + "/";
+        }
+        Assert.Fail(name + " " + level + " not listed\n" + w.Screen);
+        return null;
+    }
+
+    /// <summary>From the pet window: choose the fighting pet in the select window.</summary>
+    void Choose(string name, string level)
+    {
         w.Do("click " + Pet + "xs/b2");
-        w.Do("wait 1");
-        o.WriteLine(w.Screen);
+        w.Until("[window] PMS_MagicSelect");
+        w.Do("click " + Row(name, level) + "b1");
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + (name == "Green Crane" ? 2 : 1) + ">" + name);
+        w.Do("wait 0.5");
+    }
+
+    // S.G1, S.G2, S.G6: the pet window shows the fighting pet; the select window's Info shows a pet's tooltip, its
+    // choose button makes it the fighting pet (MAGIC_WEAPON:ACTIVE).
+    [Fact]
+    public void ChooseTheFightingPetAndSeeItsTooltip()
+    {
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        w.Shows(Pet + "xs/xx/l2 \"4/10\"");
+        w.Do("click " + Pet + "xs/b2");
+        w.Until("[window] PMS_MagicSelect");
+        string crane = Row("Green Crane", "Lv.3/3");
+        w.Do("click " + crane + "b2");
+        w.Until("[window] PPT_PetTips");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/rl1 \"<S=TipNameLv2>Green Crane");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"3\"");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l2 \"Support\"");
+        w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
+        w.Do("click " + crane + "b1");
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv2>Green Crane");
+        w.Shows(Pet + "xs/xx/l2 \"3/3\"");
+        Assert.DoesNotContain("[window] PMS_MagicSelect", w.Screen);
+        Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
+        Assert.Equal(Find("green_crane", 3).Id, w.Character.ActivePetId);
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G3: a green pet's skills are recast for its row's LingQi and money; a white pet's recast button stays disabled
+    // (the server refuses one too).
+    [Fact]
+    public void RecastTakesTheRowsLingQiAndMoney()
+    {
+        Character c = w.Character;
+        AddMoney(50);
+        c.Riches[LingQi] += 5;
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        w.Do("click " + Pet + "gjcz/sx/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+        Choose("Green Crane", "Lv.3/3");
+        w.Shows(Pet + "gjcz/rl1 \"5<I=");
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY], lingQi = c.Riches[LingQi];
+        w.Do("click " + Pet + "gjcz/sx/b1");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Riches[LingQi] == lingQi; i++) w.Do("wait 0.1");
+        Assert.Equal(lingQi - 5, c.Riches[LingQi]);
+        Assert.Equal(money - 50, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G4: feeding the fighting pet: no food chosen is refused on the screen; a chosen food pet is previewed and eaten.
+    [Fact]
+    public void FeedTheFightingPet()
+    {
+        Character c = w.Character;
+        AddMoney(10);
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        GameServer.Pet fox = Find("white_fox", 4);
+        int pets = c.Pets.Count;
+        w.Do("click " + Pet + "gjcz/sx/b2");
+        w.Until("[window] PMU_MagicUpgrade");
+        w.Do("click " + Upgrade + "shengji/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(pets, c.Pets.Count);
+        w.Do("click " + Upgrade + "shengji/b1");
+        w.Until("[window] PMS_MagicSelect");
+        Assert.DoesNotContain("item(Clone)/l1 \"Lv.4/10\"", w.Screen);
+        w.Do("click " + Row("White Fox", "Lv.1/10") + "b1");
+        w.Do("click " + Select + "b2");
+        w.Until(Upgrade + "shengji/xiangqing/shuxing1/l2 \"4\"");
+        w.Until(Upgrade + "shengji/xiangqing/p1/center \"20/200\"");
+        w.Do("click " + Upgrade + "shengji/b2");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
+        Assert.Equal(pets - 1, c.Pets.Count);
+        Assert.Equal(20, fox.Exp);
+        w.Until(Pet + "xs/p1/center \"20/200\"");
+        if (w.Screen.Contains("[window] PMU_MagicUpgrade")) w.Do("click " + Upgrade + "b5");
+        ClosePets();
     }
 }

@@ -573,6 +573,7 @@ namespace FenteDex
         Transform mMoveBoneTran = null;
         public void LongTapStart( Vector3 pos)
         {
+            OnLongTapStart(new Vector2(pos.x, pos.y));
         }
 
         public void LongTapEnd(Vector3 pos, bool IsOver )

@@ -88,6 +88,7 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Shows("PPT_PetTips/Anchor/Window/ob/rl1 \"<S=TipNameLv2>Green Crane");
         w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"3\"");
         w.Shows("PPT_PetTips/Anchor/Window/ob/l2 \"Support\"");
+        w.Do("wait 0.3");
         w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);

@@ -424,7 +424,7 @@ namespace GameServer
             }
 
             /// <summary>TRY_ADVANCE / ADVANCE: a pet at its row's top level becomes the row's advance sheet at level 1,
-            /// for the row's pets (of the card's sheet and level, not fighting), items, money and LingQi.</summary>
+            /// for the row's pets (of the card's sheet and level, not fighting, the lowest levels first), items, money and LingQi.</summary>
             public void OnPetAdvance(ref BitMemStream m, bool real)
             {
                 ulong id = 0;
@@ -446,7 +446,9 @@ namespace GameServer
                 foreach (uint[] card in row.ConsumeCards)
                 {
                     int found = 0;
-                    foreach (Pet o in Playing.Pets)
+                    List<Pet> byLevel = new List<Pet>(Playing.Pets);
+                    byLevel.Sort((a, b) => a.Level.CompareTo(b.Level));
+                    foreach (Pet o in byLevel)
                     {
                         if (found >= card[1]) break;
                         if (o != p && o.Id != Playing.ActivePetId && o.Sheet == card[0] && o.Level >= card[2] && o.State != 1 && !cards.Contains(o)) { cards.Add(o); found++; }

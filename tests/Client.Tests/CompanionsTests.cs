@@ -32,6 +32,15 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("wait 0.5");
     }
 
+    /// <summary>The crane as the server keeps it: green at level 3, or blue at level 1 once advanced.</summary>
+    void Crane(out string name, out string level, out int quality)
+    {
+        bool blue = Find("blue_crane", 1) != null;
+        name = blue ? "Blue Crane" : "Green Crane";
+        level = blue ? "Lv.1/20" : "Lv.3/3";
+        quality = blue ? 3 : 2;
+    }
+
     void OpenPets()
     {
         w.Do("click MainWindow/PMe_menu/Anchor/Window/t_magic");
@@ -68,7 +77,7 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("click " + Pet + "xs/b2");
         w.Until("[window] PMS_MagicSelect");
         w.Do("click " + Row(name, level) + "b1");
-        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + (name == "Green Crane" ? 2 : 1) + ">" + name);
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + (name == "Green Crane" ? 2 : name == "Blue Crane" ? 3 : 1) + ">" + name);
         w.Do("wait 0.5");
     }
 
@@ -77,27 +86,30 @@ public class CompanionsTests : IClassFixture<InWorld>
     [Fact]
     public void ChooseTheFightingPetAndSeeItsTooltip()
     {
+        string name, level;
+        int quality;
+        Crane(out name, out level, out quality);
         OpenPets();
         Choose("White Fox", "Lv.4/10");
         w.Shows(Pet + "xs/xx/l2 \"4/10\"");
         w.Do("click " + Pet + "xs/b2");
         w.Until("[window] PMS_MagicSelect");
-        string crane = Row("Green Crane", "Lv.3/3");
+        string crane = Row(name, level);
         w.Do("click " + crane + "b2");
         w.Until("[window] PPT_PetTips");
-        w.Shows("PPT_PetTips/Anchor/Window/ob/rl1 \"<S=TipNameLv2>Green Crane");
-        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"3\"");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/rl1 \"<S=TipNameLv" + quality + ">" + name);
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"" + level.Substring(3, 1) + "\"");
         w.Shows("PPT_PetTips/Anchor/Window/ob/l2 \"Support\"");
         w.Do("wait 0.3");
         w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
         w.Do("click " + crane + "b1");
-        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv2>Green Crane");
-        w.Shows(Pet + "xs/xx/l2 \"3/3\"");
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + quality + ">" + name);
+        w.Shows(Pet + "xs/xx/l2 \"" + level.Substring(3) + "\"");
         Assert.DoesNotContain("[window] PMS_MagicSelect", w.Screen);
         Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
-        Assert.Equal(Find("green_crane", 3).Id, w.Character.ActivePetId);
+        Assert.Equal(Find(quality == 2 ? "green_crane" : "blue_crane", quality == 2 ? 3 : 1).Id, w.Character.ActivePetId);
         Choose("White Fox", "Lv.4/10");
         ClosePets();
     }
@@ -115,7 +127,10 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("click " + Pet + "gjcz/sx/b1");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
-        Choose("Green Crane", "Lv.3/3");
+        string name, level;
+        int quality;
+        Crane(out name, out level, out quality);
+        Choose(name, level);
         w.Shows(Pet + "gjcz/rl1 \"5<I=");
         long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY], lingQi = c.Riches[LingQi];
         w.Do("click " + Pet + "gjcz/sx/b1");
@@ -132,7 +147,7 @@ public class CompanionsTests : IClassFixture<InWorld>
     public void FeedTheFightingPet()
     {
         Character c = w.Character;
-        AddMoney(10);
+        AddMoney(20);
         OpenPets();
         Choose("White Fox", "Lv.4/10");
         GameServer.Pet fox = Find("white_fox", 4);
@@ -145,18 +160,71 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("click " + Upgrade + "shengji/b1");
         w.Until("[window] PMS_MagicSelect");
         Assert.DoesNotContain("item(Clone)/l1 \"Lv.4/10\"", w.Screen);
-        w.Do("click " + Row("White Fox", "Lv.1/10") + "b1");
+        w.Do("click " + Row("White Fox", "Lv.2/10") + "b1");
         w.Do("click " + Select + "b2");
         w.Until(Upgrade + "shengji/xiangqing/shuxing1/l2 \"4\"");
-        w.Until(Upgrade + "shengji/xiangqing/p1/center \"20/200\"");
+        w.Until(Upgrade + "shengji/xiangqing/p1/center \"40/200\"");
         w.Do("click " + Upgrade + "shengji/b2");
         w.Do("wait 0.3");
         if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
         for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
         Assert.Equal(pets - 1, c.Pets.Count);
-        Assert.Equal(20, fox.Exp);
-        w.Until(Pet + "xs/p1/center \"20/200\"");
+        Assert.Equal(40, fox.Exp);
+        w.Until(Pet + "xs/p1/center \"40/200\"");
         if (w.Screen.Contains("[window] PMU_MagicUpgrade")) w.Do("click " + Upgrade + "b5");
         ClosePets();
+    }
+
+    // S.G5: a pet at its top level advances into its row's advance sheet for a white fox, a spirit herb and the money.
+    [Fact]
+    public void AdvanceAPetAtItsTopLevel()
+    {
+        Character c = w.Character;
+        AddMoney(100);
+        OpenPets();
+        Choose("Green Crane", "Lv.3/3");
+        GameServer.Pet crane = Find("green_crane", 3);
+        int pets = c.Pets.Count;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Shows(Pet + "gjcz/sx/b2 \"Advance\"");
+        w.Do("click " + Pet + "gjcz/sx/b2");
+        w.Until("[window] PMU_MagicUpgrade");
+        w.Until(Upgrade + "jinhua/xiangqing/rl2 \"<S=TipNameLv3>Blue Crane");
+        w.Until(Upgrade + "jinhua/xiangqing/shuxing2/l2 \"8\"");
+        w.Do("wait 0.3");
+        w.Do("click " + Upgrade + "jinhua/b1");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
+        Assert.Equal(GameService.PetRowByPath("blue_crane").Id, crane.Sheet);
+        Assert.Equal(pets - 1, c.Pets.Count);
+        Assert.Equal(money - 100, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        w.Until(Pet + "xs/xx/l2 \"1/20\"");
+        if (w.Screen.Contains("[window] PMU_MagicUpgrade")) w.Do("click " + Upgrade + "b5");
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G8: the mount window (opened by nothing on the screen: the GM command shwin) lists the two mounts; a click on one
+    // makes it the active mount (ANIMALS:MOUNT_ACTIVE).
+    [Fact]
+    public void ChooseTheActiveMount()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PMo_Mount on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PMo_Mount");
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+        w.Until("\"White Tiger\"");
+        w.Shows("\"Brown Horse\"");
+        w.Do("click White Tiger");
+        w.Until("\"White Tiger(active)\"");
+        Assert.Equal(1, w.Character.ActiveMount);
+        w.Do("click PMo_Mount/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PMo_Mount", w.Screen);
     }
 }

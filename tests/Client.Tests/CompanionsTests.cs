@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FenteDex;
+using GameServer;
+using Xunit;
+
+/// <summary>Pets and mounts (S.G1-S.G8) through the HUD of a client in the world: the fighting pet, choosing it, its
+/// tooltip, recasting, feeding and advancing; the mount list.</summary>
+public class CompanionsTests : IClassFixture<InWorld>
+{
+    readonly InWorld w;
+
+    public CompanionsTests(InWorld world) { w = world; }
+
+    const string Pet = "PMW_MagicWeapon/Anchor/Window/";
+    const string Select = "PMS_MagicSelect/Anchor/Window/";
+    const string Upgrade = "PMU_MagicUpgrade/Anchor/Window/";
+    const string LingQi = "USER:POINTS1:POINTVALUE";
+
+    GameServer.Pet Find(string sheet, int level)
+    {
+        GameService.PetRow row = GameService.PetRowByPath(sheet);
+        return w.Character.Pets.FirstOrDefault(p => p.Sheet == row.Id && p.Level == level);
+    }
+
+    /// <summary>Money for the test's costs; the spirit herb it gives sends the bag and money to the client.</summary>
+    void AddMoney(long amount)
+    {
+        w.Character.Money[(int)T3MoneyType.UNBOUND_MONEY] += amount;
+        Assert.True(GameService.GiveItem(w.AccountName, GameService.ItemRowByName("spirit_herb").Id, 1));
+        w.Do("wait 0.5");
+    }
+
+    /// <summary>The crane as the server keeps it: green at level 3, or blue at level 1 once advanced.</summary>
+    void Crane(out string name, out string level, out int quality)
+    {
+        bool blue = Find("blue_crane", 1) != null;
+        name = blue ? "Blue Crane" : "Green Crane";
+        level = blue ? "Lv.1/20" : "Lv.3/3";
+        quality = blue ? 3 : 2;
+    }
+
+    void OpenPets()
+    {
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/t_magic");
+        w.Until("[window] PMW_MagicWeapon");
+        w.Do("wait 0.5");
+    }
+
+    void ClosePets()
+    {
+        w.Do("click " + Pet + "xs/b5");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PMW_MagicWeapon", w.Screen);
+    }
+
+    /// <summary>The select window's row of the pet of that name and level text ("Lv.3/3").</summary>
+    string Row(string name, string level)
+    {
+        List<string> lines = w.Screen.Split('\n').Where(l => l.Contains(Select + "lv1/item(Clone)/")).ToList();
+        int k = -1;
+        for (int i = 0; i < lines.Count; i++)
+        {
+            if (lines[i].Contains("/rl1 \"")) k++;
+            if (lines[i].Contains("/rl1 \"") && lines[i].Contains(">" + name + "<") 
+                && lines.Skip(i + 1).Take(2).Any(l => l.Contains("/l1 \"" + level + "\"")))
+                return Select + "lv1/item(Clone)#" + k + "/";
+        }
+        Assert.Fail(name + " " + level + " not listed\n" + w.Screen);
+        return null;
+    }
+
+    /// <summary>From the pet window: choose the fighting pet in the select window.</summary>
+    void Choose(string name, string level)
+    {
+        w.Do("click " + Pet + "xs/b2");
+        w.Until("[window] PMS_MagicSelect");
+        w.Do("click " + Row(name, level) + "b1");
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + (name == "Green Crane" ? 2 : name == "Blue Crane" ? 3 : 1) + ">" + name);
+        w.Do("wait 0.5");
+    }
+
+    // S.G1, S.G2, S.G6: the pet window shows the fighting pet; the select window's Info shows a pet's tooltip, its
+    // choose button makes it the fighting pet (MAGIC_WEAPON:ACTIVE).
+    [Fact]
+    public void ChooseTheFightingPetAndSeeItsTooltip()
+    {
+        string name, level;
+        int quality;
+        Crane(out name, out level, out quality);
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        w.Shows(Pet + "xs/xx/l2 \"4/10\"");
+        w.Do("click " + Pet + "xs/b2");
+        w.Until("[window] PMS_MagicSelect");
+        string crane = Row(name, level);
+        w.Do("click " + crane + "b2");
+        w.Until("[window] PPT_PetTips");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/rl1 \"<S=TipNameLv" + quality + ">" + name);
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"" + level.Substring(3, 1) + "\"");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l2 \"Support\"");
+        w.Do("wait 0.3");
+        w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
+        w.Do("click " + crane + "b1");
+        w.Until(Pet + "xs/xx/l1 \"<S=TipNameLv" + quality + ">" + name);
+        w.Shows(Pet + "xs/xx/l2 \"" + level.Substring(3) + "\"");
+        Assert.DoesNotContain("[window] PMS_MagicSelect", w.Screen);
+        Assert.DoesNotContain("[window] PPT_PetTips", w.Screen);
+        Assert.Equal(Find(quality == 2 ? "green_crane" : "blue_crane", quality == 2 ? 3 : 1).Id, w.Character.ActivePetId);
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G3: a green pet's skills are recast for its row's LingQi and money; a white pet's recast button stays disabled
+    // (the server refuses one too).
+    [Fact]
+    public void RecastTakesTheRowsLingQiAndMoney()
+    {
+        Character c = w.Character;
+        AddMoney(50);
+        c.Riches[LingQi] += 5;
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        w.Do("click " + Pet + "gjcz/sx/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+        string name, level;
+        int quality;
+        Crane(out name, out level, out quality);
+        Choose(name, level);
+        w.Shows(Pet + "gjcz/rl1 \"5<I=");
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY], lingQi = c.Riches[LingQi];
+        w.Do("click " + Pet + "gjcz/sx/b1");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Riches[LingQi] == lingQi; i++) w.Do("wait 0.1");
+        Assert.Equal(lingQi - 5, c.Riches[LingQi]);
+        Assert.Equal(money - 50, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G4: feeding the fighting pet: no food chosen is refused on the screen; a chosen food pet is previewed and eaten.
+    [Fact]
+    public void FeedTheFightingPet()
+    {
+        Character c = w.Character;
+        AddMoney(20);
+        OpenPets();
+        Choose("White Fox", "Lv.4/10");
+        GameServer.Pet fox = Find("white_fox", 4);
+        int pets = c.Pets.Count;
+        w.Do("click " + Pet + "gjcz/sx/b2");
+        w.Until("[window] PMU_MagicUpgrade");
+        w.Do("click " + Upgrade + "shengji/b2");
+        w.Do("wait 0.5");
+        Assert.Equal(pets, c.Pets.Count);
+        w.Do("click " + Upgrade + "shengji/b1");
+        w.Until("[window] PMS_MagicSelect");
+        Assert.DoesNotContain("item(Clone)/l1 \"Lv.4/10\"", w.Screen);
+        w.Do("click " + Row("White Fox", "Lv.2/10") + "b1");
+        w.Do("click " + Select + "b2");
+        w.Until(Upgrade + "shengji/xiangqing/shuxing1/l2 \"4\"");
+        w.Until(Upgrade + "shengji/xiangqing/p1/center \"40/200\"");
+        w.Do("click " + Upgrade + "shengji/b2");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
+        Assert.Equal(pets - 1, c.Pets.Count);
+        Assert.Equal(40, fox.Exp);
+        w.Until(Pet + "xs/p1/center \"40/200\"");
+        if (w.Screen.Contains("[window] PMU_MagicUpgrade")) w.Do("click " + Upgrade + "b5");
+        ClosePets();
+    }
+
+    // S.G5: a pet at its top level advances into its row's advance sheet for a white fox, a spirit herb and the money.
+    [Fact]
+    public void AdvanceAPetAtItsTopLevel()
+    {
+        Character c = w.Character;
+        AddMoney(100);
+        OpenPets();
+        Choose("Green Crane", "Lv.3/3");
+        GameServer.Pet crane = Find("green_crane", 3);
+        int pets = c.Pets.Count;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Shows(Pet + "gjcz/sx/b2 \"Advance\"");
+        w.Do("click " + Pet + "gjcz/sx/b2");
+        w.Until("[window] PMU_MagicUpgrade");
+        w.Until(Upgrade + "jinhua/xiangqing/rl2 \"<S=TipNameLv3>Blue Crane");
+        w.Until(Upgrade + "jinhua/xiangqing/shuxing2/l2 \"8\"");
+        w.Do("wait 0.3");
+        w.Do("click " + Upgrade + "jinhua/b1");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
+        Assert.Equal(GameService.PetRowByPath("blue_crane").Id, crane.Sheet);
+        Assert.Equal(pets - 1, c.Pets.Count);
+        Assert.Equal(money - 100, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        w.Until(Pet + "xs/xx/l2 \"1/20\"");
+        if (w.Screen.Contains("[window] PMU_MagicUpgrade")) w.Do("click " + Upgrade + "b5");
+        Choose("White Fox", "Lv.4/10");
+        ClosePets();
+    }
+
+    // S.G8: the mount window (opened by nothing on the screen: the GM command shwin) lists the two mounts; a click on one
+    // makes it the active mount (ANIMALS:MOUNT_ACTIVE).
+    [Fact]
+    public void ChooseTheActiveMount()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PMo_Mount on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PMo_Mount");
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+        w.Until("\"White Tiger\"");
+        w.Shows("\"Brown Horse\"");
+        w.Do("click White Tiger");
+        w.Until("\"White Tiger(active)\"");
+        Assert.Equal(1, w.Character.ActiveMount);
+        w.Do("click PMo_Mount/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PMo_Mount", w.Screen);
+    }
+}

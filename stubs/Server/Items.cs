@@ -554,6 +554,7 @@ namespace GameServer
                 if (Playing == null) return;
                 Character c = Playing;
                 EnsureItems(c);
+                if (OnPolishSwap(srcInv, srcIdx, dstInv, dstIdx)) return;
                 List<int> src = Place(c, srcInv), dst = Place(c, dstInv);
                 if (src == null || dst == null || srcIdx >= src.Count || dstIdx >= dst.Count)
                 {

@@ -1,0 +1,225 @@
+// Stand-in for the game server's polishing workshop (part of the stand-in server): the vitalize work bag. Writes the
+// INVENTORY:VITALIZE branch the client's PolishInventoryManager reads (children 0..99: the equipment the character may
+// vitalize, worn first then the bag, by bag slot in :INDEX_IN_BAG; child 100: the item in the work slot; the leaves
+// PRICE, PRICE_TYPE, ZQ_COST, SUCCESS_RATIO, SELECTED_SOUL and the SOUL0..20 branches of the item in work) and each
+// item's vitalize level as INVENTORY:BAG:n:QUALITY (its "+n") and total increase as :ENCHANT. Answers ITEM:SWAP within
+// the work bag (Items.cs hands it on: a list index to 102 puts that item into the work slot, 100 to 102 takes it out),
+// ITEM:VITALIZE_SELECT (int soul index) and ITEM:VITALIZE (int soul index): the next level's row of
+// data/src/polish.json gives the money, ZhenQi and ratio; too little money answers MONEY_NOT_ENOUGH.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    public partial class Character
+    {
+        /// <summary>Vitalize level of the item in each bag slot (Items index).</summary>
+        public Dictionary<int, int> VitalizeLevels { get; set; } = new Dictionary<int, int>();
+    }
+
+    public static partial class GameService
+    {
+        /// <summary>One vitalize level row of data/src/polish.json.</summary>
+        internal class VitalizeRow
+        {
+            public int Level, Price, MoneyType, ZhenQi, Ratio, Increase;
+        }
+
+        internal static readonly Dictionary<int, VitalizeRow> VitalizeRows = new Dictionary<int, VitalizeRow>();
+
+        // Common.TInventory.Vitalize_Bag; the work slot and the operate slot of a work bag.
+        internal const int InvVitalize = 6, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
+
+        static partial void RegisterPolish(string dataRoot)
+        {
+            VitalizeRows.Clear();
+            string file = Path.Combine(dataRoot, "src", "polish.json");
+            if (File.Exists(file))
+            {
+                JsonArray rows = JsonNode.Parse(File.ReadAllText(file))["vitalize"] as JsonArray;
+                if (rows != null)
+                    foreach (JsonNode r in rows)
+                        VitalizeRows[(int)r["level"]] = new VitalizeRow
+                        {
+                            Level = (int)r["level"], Price = (int)r["price"], MoneyType = (int)r["moneyType"],
+                            ZhenQi = (int)r["zhenQi"], Ratio = (int)r["ratio"], Increase = (int)r["increase"],
+                        };
+            }
+            Messages.SetDelegate("ITEM:VITALIZE_SELECT", (ref BitMemStream m) => Current.OnVitalizeSelect(ref m));
+            Messages.SetDelegate("ITEM:VITALIZE", (ref BitMemStream m) => Current.OnVitalize(ref m));
+        }
+
+        internal partial class Session
+        {
+            // The polish leaves last written to this client.
+            readonly Dictionary<string, long> mPolishLeaves = new Dictionary<string, long>();
+            // Bag slot of the item in the vitalize work slot (Character.BagSlots: none) and the selected soul.
+            int mVitalizeSlot = Character.BagSlots;
+            int mSelectedSoul;
+
+            partial void EnterPolish(List<KeyValuePair<string, long>> values)
+            {
+                mVitalizeSlot = Character.BagSlots;
+                mSelectedSoul = 0;
+                mPolishLeaves.Clear();
+                foreach (KeyValuePair<string, long> kv in PolishLeaves())
+                {
+                    values.Add(kv);
+                    mPolishLeaves[kv.Key] = kv.Value;
+                }
+            }
+
+            /// <summary>The equipment that may be vitalized: worn, then in the bag (bag slots).</summary>
+            List<int> VitalizeList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
+                    foreach (int slot in place)
+                        if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                            && RowOf(c.Items[slot]).IsEquipment && slot != mVitalizeSlot && list.Count < WorkListCount)
+                            list.Add(slot);
+                return list;
+            }
+
+            int VitalizeLevel(int slot)
+            {
+                int level;
+                return Playing.VitalizeLevels.TryGetValue(slot, out level) ? level : 0;
+            }
+
+            List<KeyValuePair<string, long>> PolishLeaves()
+            {
+                Character c = Playing;
+                EnsureItems(c);
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                List<int> list = VitalizeList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + i + ":INDEX_IN_BAG", i < list.Count ? list[i] : Character.BagSlots));
+                bool working = mVitalizeSlot < Character.BagSlots && c.Items[mVitalizeSlot] != null;
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + WorkIndex + ":INDEX_IN_BAG", working ? mVitalizeSlot : Character.BagSlots));
+                // The stone slot stays empty: the stand-in's vitalize takes no stones.
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + (WorkIndex + 1) + ":INDEX_IN_BAG", Character.BagSlots));
+                int level = working ? VitalizeLevel(mVitalizeSlot) : 0;
+                VitalizeRow next;
+                if (!working || !VitalizeRows.TryGetValue(level + 1, out next)) next = null;
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:PRICE", next != null ? next.Price : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:PRICE_TYPE", next != null ? next.MoneyType : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:ZQ_COST", next != null ? next.ZhenQi : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SUCCESS_RATIO", next != null ? next.Ratio : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SELECTED_SOUL", mSelectedSoul));
+                for (int i = 0; i < 21; i++)
+                {
+                    VitalizeRow row;
+                    bool active = working && i < level && VitalizeRows.TryGetValue(i + 1, out row);
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":STATE", working ? (i < level ? 2 : 1) : 0));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":VALUE", active ? VitalizeRows[i + 1].Increase : 0));
+                }
+                // Each vitalized item's level and total increase on its bag slot.
+                foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
+                {
+                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
+                    VitalizeRow row;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":QUALITY", kv.Value));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":ENCHANT", VitalizeRows.TryGetValue(kv.Value, out row) ? row.Increase : 0));
+                }
+                return v;
+            }
+
+            /// <summary>Writes the polish leaves that changed since the last write.</summary>
+            void SyncPolish()
+            {
+                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
+                foreach (KeyValuePair<string, long> kv in PolishLeaves())
+                {
+                    long old;
+                    if (!mPolishLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
+                    mPolishLeaves[kv.Key] = kv.Value;
+                }
+                if (changed.Count == 0) return;
+                BitMemStream db = Body("DB_UPD_PLR");
+                Database.WriteDelta(db, ServerTick, changed);
+                Send(db);
+            }
+
+            /// <summary>ITEM:SWAP within a work bag (Items.cs hands on what is not a bag or equipment place): an item of
+            /// the list to the operate slot goes into the work slot, the work slot to the operate slot empties it. True
+            /// when it was a work bag move.</summary>
+            internal bool OnPolishSwap(int srcInv, int srcIdx, int dstInv, int dstIdx)
+            {
+                if (srcInv != InvVitalize || dstInv != InvVitalize || Playing == null) return false;
+                EnsureItems(Playing);
+                if (srcIdx == WorkIndex && dstIdx == OperateIndex)
+                {
+                    if (mVitalizeSlot < Character.BagSlots) Log("#" + Id + " vitalize: work slot emptied");
+                    mVitalizeSlot = Character.BagSlots;
+                }
+                else if (srcIdx < WorkListCount && (dstIdx == OperateIndex || dstIdx == WorkIndex))
+                {
+                    List<int> list = VitalizeList();
+                    if (srcIdx >= list.Count)
+                    {
+                        Log("#" + Id + " vitalize: list index " + srcIdx + " is empty");
+                        return true;
+                    }
+                    mVitalizeSlot = list[srcIdx];
+                    mSelectedSoul = Math.Min(20, VitalizeLevel(mVitalizeSlot));
+                    Log("#" + Id + " vitalize: " + RowOf(Playing.Items[mVitalizeSlot]).Name + " into the work slot");
+                }
+                else Log("#" + Id + " vitalize: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:VITALIZE_SELECT (int soul index): the soul to vitalize.</summary>
+            public void OnVitalizeSelect(ref BitMemStream m)
+            {
+                int soul = 0;
+                m.Serial(ref soul);
+                if (Playing == null || soul < 0 || soul > 20) return;
+                mSelectedSoul = soul;
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:VITALIZE (int soul index): raises the work item's level by one when the soul is the next
+            /// one, the money and ZhenQi of the next level's row are there; takes them.</summary>
+            public void OnVitalize(ref BitMemStream m)
+            {
+                int soul = 0;
+                m.Serial(ref soul);
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                string refused = null;
+                VitalizeRow next = null;
+                int level = mVitalizeSlot < Character.BagSlots ? VitalizeLevel(mVitalizeSlot) : 0;
+                if (mVitalizeSlot >= Character.BagSlots || c.Items[mVitalizeSlot] == null) refused = "no item in the work slot";
+                else if (!VitalizeRows.TryGetValue(level + 1, out next)) refused = "level " + level + " is the last";
+                else if (soul != level) refused = "soul " + soul + " is not the next one (" + level + ")";
+                else if (Money((T3MoneyType)next.MoneyType) < next.Price)
+                {
+                    refused = "money " + Money((T3MoneyType)next.MoneyType) + " < " + next.Price;
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                }
+                else if (c.ZhenQi < next.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + next.ZhenQi;
+                if (refused != null)
+                {
+                    Log("#" + Id + " ITEM:VITALIZE " + soul + ": refused (" + refused + ")");
+                    return;
+                }
+                TakeMoney((T3MoneyType)next.MoneyType, next.Price);
+                c.ZhenQi -= (uint)next.ZhenQi;
+                c.VitalizeLevels[mVitalizeSlot] = next.Level;
+                mSelectedSoul = Math.Min(20, next.Level);
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:VITALIZE " + soul + ": " + RowOf(c.Items[mVitalizeSlot]).Name + " -> level " + next.Level);
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncPolish();
+            }
+        }
+    }
+}

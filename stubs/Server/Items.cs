@@ -8,6 +8,7 @@
 // id), ITEM:PICK is the world's.
 // Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag (GiveItem). The client
 // tells the player of a gained item itself (GEADDITEM when a bag slot's sheet appears and is not flagged loaded).
+// After a write, the polish work bags follow (Polish.cs SyncPolish).
 // API for the other domains (called with the session whose character it is):
 //   session.GiveItem(sheetId, count) / TakeItem(sheetId, count) / CountItem(sheetId)
 //   session.AddMoney(T3MoneyType, n) / TakeMoney(T3MoneyType, n) / Money(T3MoneyType)
@@ -501,6 +502,7 @@ namespace GameServer
                 BitMemStream db = Body("DB_UPD_PLR");
                 Database.WriteDelta(db, ServerTick, changed);
                 Send(db);
+                SyncPolish();
             }
 
             /// <summary>Every item leaf of a character: the slots that hold an item, the index views, the money and the

@@ -6,6 +6,10 @@
 // the work bag (Items.cs hands it on: a list index to 102 puts that item into the work slot, 100 to 102 takes it out),
 // ITEM:VITALIZE_SELECT (int soul index) and ITEM:VITALIZE (int soul index): the next level's row of
 // data/src/polish.json gives the money, ZhenQi and ratio; too little money answers MONEY_NOT_ENOUGH.
+// The disintegrate work bag INVENTORY:DISINTEGRATE: children 0..99 the equipment in the bag (not worn; a placed item
+// leaves its list entry empty), 100..103 the four places, PRICE (bound money for the placed items) and ZQ_PRODUCE0..3;
+// ITEM:DISINTEGRATE destroys the placed items for the rows' price, gives their ZhenQi and materials and tells the
+// client the count and ZhenQi in ITEM:ENCHANT_INFO (20, count, ZhenQi).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,8 +35,25 @@ namespace GameServer
 
         internal static readonly Dictionary<int, VitalizeRow> VitalizeRows = new Dictionary<int, VitalizeRow>();
 
+        /// <summary>One disintegrate row of data/src/polish.json (by item class).</summary>
+        internal class DisintegrateRow
+        {
+            public int Class, Price, ZhenQi, Count;
+            public string Material;
+        }
+
+        internal static readonly SortedDictionary<int, DisintegrateRow> DisintegrateRows = new SortedDictionary<int, DisintegrateRow>();
+
+        /// <summary>The row of an item class: its own, else the nearest class below it.</summary>
+        internal static DisintegrateRow DisintegrateRowOf(int itemClass)
+        {
+            DisintegrateRow found = null;
+            foreach (KeyValuePair<int, DisintegrateRow> kv in DisintegrateRows) if (kv.Key <= itemClass) found = kv.Value;
+            return found;
+        }
+
         // Common.TInventory.Vitalize_Bag; the work slot and the operate slot of a work bag.
-        internal const int InvVitalize = 6, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
+        internal const int InvVitalize = 6, InvDisintegrate = 9, Places = 4, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
 
         static partial void RegisterPolish(string dataRoot)
         {
@@ -49,6 +70,19 @@ namespace GameServer
                             ZhenQi = (int)r["zhenQi"], Ratio = (int)r["ratio"], Increase = (int)r["increase"],
                         };
             }
+            DisintegrateRows.Clear();
+            if (File.Exists(file))
+            {
+                JsonArray rows = JsonNode.Parse(File.ReadAllText(file))["disintegrate"] as JsonArray;
+                if (rows != null)
+                    foreach (JsonNode r in rows)
+                        DisintegrateRows[(int)r["class"]] = new DisintegrateRow
+                        {
+                            Class = (int)r["class"], Price = (int)r["price"], ZhenQi = (int)r["zhenQi"],
+                            Material = (string)r["material"], Count = (int)r["count"],
+                        };
+            }
+            Messages.SetDelegate("ITEM:DISINTEGRATE", (ref BitMemStream m) => Current.OnDisintegrate(ref m));
             Messages.SetDelegate("ITEM:VITALIZE_SELECT", (ref BitMemStream m) => Current.OnVitalizeSelect(ref m));
             Messages.SetDelegate("ITEM:VITALIZE", (ref BitMemStream m) => Current.OnVitalize(ref m));
         }
@@ -60,11 +94,14 @@ namespace GameServer
             // Bag slot of the item in the vitalize work slot (Character.BagSlots: none) and the selected soul.
             int mVitalizeSlot = Character.BagSlots;
             int mSelectedSoul;
+            // Bag slots of the items in the four disintegrate places.
+            readonly int[] mDisintegrateSlots = { Character.BagSlots, Character.BagSlots, Character.BagSlots, Character.BagSlots };
 
             partial void EnterPolish(List<KeyValuePair<string, long>> values)
             {
                 mVitalizeSlot = Character.BagSlots;
                 mSelectedSoul = 0;
+                for (int i = 0; i < Places; i++) mDisintegrateSlots[i] = Character.BagSlots;
                 mPolishLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
@@ -83,6 +120,19 @@ namespace GameServer
                         if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
                             && RowOf(c.Items[slot]).IsEquipment && slot != mVitalizeSlot && list.Count < WorkListCount)
                             list.Add(slot);
+                return list;
+            }
+
+            /// <summary>The equipment in the bag that may be disintegrated (bag slots), in bag order; a placed item's entry
+            /// is empty (Character.BagSlots), so that the indexes stay while several are placed.</summary>
+            List<int> DisintegrateList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (int slot in c.BagIndex)
+                    if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                        && RowOf(c.Items[slot]).IsEquipment && list.Count < WorkListCount)
+                        list.Add(Array.IndexOf(mDisintegrateSlots, slot) >= 0 ? Character.BagSlots : slot);
                 return list;
             }
 
@@ -119,6 +169,20 @@ namespace GameServer
                     v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":STATE", working ? (i < level ? 2 : 1) : 0));
                     v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":VALUE", active ? VitalizeRows[i + 1].Increase : 0));
                 }
+                List<int> dis = DisintegrateList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:" + i + ":INDEX_IN_BAG", i < dis.Count ? dis[i] : Character.BagSlots));
+                long price = 0;
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    DisintegrateRow row = slot < Character.BagSlots && c.Items[slot] != null ? DisintegrateRowOf(RowOf(c.Items[slot]).Class) : null;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:" + (WorkIndex + i) + ":INDEX_IN_BAG", row != null ? slot : Character.BagSlots));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:ZQ_PRODUCE" + i, row != null ? row.ZhenQi : 0));
+                    if (row != null) price += row.Price;
+                }
+                v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE", price));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE_TYPE", 0));
                 // Each vitalized item's level and total increase on its bag slot.
                 foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
                 {
@@ -151,7 +215,9 @@ namespace GameServer
             /// when it was a work bag move.</summary>
             internal bool OnPolishSwap(int srcInv, int srcIdx, int dstInv, int dstIdx)
             {
-                if (srcInv != InvVitalize || dstInv != InvVitalize || Playing == null) return false;
+                if (srcInv != dstInv || Playing == null) return false;
+                if (srcInv == InvDisintegrate) return OnDisintegrateSwap(srcIdx, dstIdx);
+                if (srcInv != InvVitalize) return false;
                 EnsureItems(Playing);
                 if (srcIdx == WorkIndex && dstIdx == OperateIndex)
                 {
@@ -173,6 +239,89 @@ namespace GameServer
                 else Log("#" + Id + " vitalize: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
                 SyncPolish();
                 return true;
+            }
+
+            /// <summary>A move in the disintegrate bag: a list entry to the operate slot goes into the first free place, a
+            /// place to the operate slot is emptied.</summary>
+            bool OnDisintegrateSwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if (srcIdx >= WorkIndex && srcIdx < WorkIndex + Places && dstIdx == OperateIndex)
+                    mDisintegrateSlots[srcIdx - WorkIndex] = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = DisintegrateList();
+                    int place = Array.IndexOf(mDisintegrateSlots, Character.BagSlots);
+                    if (srcIdx >= list.Count || list[srcIdx] >= Character.BagSlots || place < 0)
+                    {
+                        Log("#" + Id + " disintegrate: list index " + srcIdx + " is empty or the places are full");
+                        return true;
+                    }
+                    mDisintegrateSlots[place] = list[srcIdx];
+                    Log("#" + Id + " disintegrate: " + RowOf(Playing.Items[list[srcIdx]]).Name + " (list " + srcIdx + ", bag slot " + list[srcIdx] + ") into place " + place);
+                }
+                else Log("#" + Id + " disintegrate: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:DISINTEGRATE: the placed items go for their rows' money; their ZhenQi and materials come in.</summary>
+            public void OnDisintegrate(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                long price = 0;
+                int zhenQi = 0, count = 0;
+                List<DisintegrateRow> rows = new List<DisintegrateRow>();
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    DisintegrateRow row = slot < Character.BagSlots && c.Items[slot] != null ? DisintegrateRowOf(RowOf(c.Items[slot]).Class) : null;
+                    if (row == null) continue;
+                    rows.Add(row);
+                    price += row.Price;
+                    zhenQi += row.ZhenQi;
+                    count++;
+                }
+                if (count == 0)
+                {
+                    Log("#" + Id + " ITEM:DISINTEGRATE: refused (nothing placed)");
+                    return;
+                }
+                if (Money(T3MoneyType.BOUND_MONEY) < price)
+                {
+                    Log("#" + Id + " ITEM:DISINTEGRATE: refused (money " + Money(T3MoneyType.BOUND_MONEY) + " < " + price + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    mDisintegrateSlots[i] = Character.BagSlots;
+                    int index = c.BagIndex.IndexOf(slot);
+                    if (slot >= Character.BagSlots || index < 0) continue;
+                    RemoveFromBag(c, index);
+                    c.VitalizeLevels.Remove(slot);
+                }
+                c.ZhenQi += (uint)zhenQi;
+                TakeMoney(T3MoneyType.BOUND_MONEY, price);
+                foreach (DisintegrateRow row in rows)
+                {
+                    ItemRow material = ItemRowByName(row.Material);
+                    if (material != null) GiveItem(material.Id, row.Count);
+                }
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:DISINTEGRATE: " + count + " items for " + price + " silver, ZhenQi +" + zhenQi);
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncItems();
+                SyncPolish();
+                BitMemStream info = Body("ITEM:ENCHANT_INFO");
+                int type = 20;
+                info.Serial(ref type);
+                info.Serial(ref count);
+                info.Serial(ref zhenQi);
+                Send(info);
             }
 
             /// <summary>ITEM:VITALIZE_SELECT (int soul index): the soul to vitalize.</summary>

@@ -10,6 +10,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
 {
     const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
     const string Hub = "PEP_EquipPolish/Anchor/Window/";
+    const string Split = "PES_EquipSplit/Anchor/Window/fj/";
     const string Vit = "PES_EquipStrengthen/Anchor/Window/zl/zl/in/";
 
     readonly InWorld w;
@@ -51,7 +52,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         long money = c.Money[0];
         uint zhenQi = c.ZhenQi;
         OpenWorkshop();
-        w.Shows("button " + Hub + "process/t_equippolish \"Vitalize\"");
+        w.Do("click " + Hub + "process/t_equippolish");
         w.Until("[window] PES_EquipStrengthen");
         w.Do("click " + Vit + "it1/b1");
         w.Until("[window] PSl_Select");
@@ -77,5 +78,46 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PEP_EquipPolish", w.Screen);
         Assert.DoesNotContain("[window] PES_EquipStrengthen", w.Screen);
+    }
+
+    /// <summary>J23: two pieces of green equipment given to the bag, placed by the window's "Green" button and
+    /// disintegrated: they leave the bag for 10 silver each, 30 ZhenQi and 2 iron ore each come in (class 1 rows).</summary>
+    [Fact]
+    public void J23_DisintegrateTwoGreenItems()
+    {
+        Character c = w.Character;
+        uint sword = GameService.ItemRowByName("bronze_sword").Id, cap = GameService.ItemRowByName("leather_cap").Id;
+        uint ore = GameService.ItemRowByName("iron_ore").Id;
+        Assert.True(GameService.GiveItem(w.AccountName, sword, 1));
+        Assert.True(GameService.GiveItem(w.AccountName, cap, 1));
+        w.Do("wait 1");
+        if (w.Screen.Contains("button PES_EquipSuggestion/Anchor/Window/b1 ")) w.Do("click PES_EquipSuggestion/Anchor/Window/b1");
+        long money = c.Money[0];
+        uint zhenQi = c.ZhenQi;
+        int ores = GameService.CountItem(c, ore);
+        // The green pieces in the bag (the two given and any the bag held before), all placed by "Green" (up to 4).
+        int n = GameService.CountItem(c, sword) + GameService.CountItem(c, cap);
+        Assert.InRange(n, 2, 4);
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_xiangqian");
+        w.Until("[window] PES_EquipSplit");
+        w.Do("wait 0.5");
+        w.Do("click " + Split + "b_lv");
+        w.Until("label " + Split + "zb/equip1/rl1");
+        w.Shows("\"Bronze Sword\"");
+        w.Shows("\"Leather Cap\"");
+        w.Do("click " + Split + "b_fenjie");
+        w.Do("wait 0.5");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        Assert.DoesNotContain("label " + Split + "zb/equip0/rl1 \"", w.Screen.Replace("rl1 \"\"", ""));
+        Assert.Equal(0, GameService.CountItem(c, sword));
+        Assert.Equal(0, GameService.CountItem(c, cap));
+        Assert.Equal(money - 10 * n, c.Money[0]);
+        Assert.Equal(zhenQi + 30 * n, c.ZhenQi);
+        Assert.Equal(ores + 2 * n, GameService.CountItem(c, ore));
+        w.Do("click " + Hub + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PES_EquipSplit", w.Screen);
     }
 }

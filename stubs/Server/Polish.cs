@@ -10,6 +10,9 @@
 // leaves its list entry empty), 100..103 the four places, PRICE (bound money for the placed items) and ZQ_PRODUCE0..3;
 // ITEM:DISINTEGRATE destroys the placed items for the rows' price, gives their ZhenQi and materials and tells the
 // client the count and ZhenQi in ITEM:ENCHANT_INFO (20, count, ZhenQi).
+// The legacy work bag INVENTORY:LEGACY: children 0..99 the equipment (worn and in the bag), 100 the old item, 101 the
+// new one (a list entry to 102 fills the old place first), PRICE (bound money: legacyPricePerLevel times the old level);
+// ITEM:LEGACY moves the old item's vitalize level to the new item.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +56,8 @@ namespace GameServer
         }
 
         // Common.TInventory.Vitalize_Bag; the work slot and the operate slot of a work bag.
+        internal static int LegacyPricePerLevel;
+        internal const int InvLegacy = 10;
         internal const int InvVitalize = 6, InvDisintegrate = 9, Places = 4, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
 
         static partial void RegisterPolish(string dataRoot)
@@ -82,6 +87,8 @@ namespace GameServer
                             Material = (string)r["material"], Count = (int)r["count"],
                         };
             }
+            LegacyPricePerLevel = File.Exists(file) ? (int)(JsonNode.Parse(File.ReadAllText(file))["legacyPricePerLevel"] ?? 0) : 0;
+            Messages.SetDelegate("ITEM:LEGACY", (ref BitMemStream m) => Current.OnLegacy(ref m));
             Messages.SetDelegate("ITEM:DISINTEGRATE", (ref BitMemStream m) => Current.OnDisintegrate(ref m));
             Messages.SetDelegate("ITEM:VITALIZE_SELECT", (ref BitMemStream m) => Current.OnVitalizeSelect(ref m));
             Messages.SetDelegate("ITEM:VITALIZE", (ref BitMemStream m) => Current.OnVitalize(ref m));
@@ -95,6 +102,8 @@ namespace GameServer
             int mVitalizeSlot = Character.BagSlots;
             int mSelectedSoul;
             // Bag slots of the items in the four disintegrate places.
+            // Bag slots of the old and the new item of a transfer.
+            readonly int[] mLegacySlots = { Character.BagSlots, Character.BagSlots };
             readonly int[] mDisintegrateSlots = { Character.BagSlots, Character.BagSlots, Character.BagSlots, Character.BagSlots };
 
             partial void EnterPolish(List<KeyValuePair<string, long>> values)
@@ -102,6 +111,7 @@ namespace GameServer
                 mVitalizeSlot = Character.BagSlots;
                 mSelectedSoul = 0;
                 for (int i = 0; i < Places; i++) mDisintegrateSlots[i] = Character.BagSlots;
+                mLegacySlots[0] = mLegacySlots[1] = Character.BagSlots;
                 mPolishLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
@@ -183,6 +193,14 @@ namespace GameServer
                 }
                 v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE", price));
                 v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE_TYPE", 0));
+                int oldSlot = mLegacySlots[0];
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:" + i + ":INDEX_IN_BAG", i < list.Count ? list[i] : Character.BagSlots));
+                for (int i = 0; i < 2; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:" + (WorkIndex + i) + ":INDEX_IN_BAG",
+                        mLegacySlots[i] < Character.BagSlots && c.Items[mLegacySlots[i]] != null ? mLegacySlots[i] : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE", oldSlot < Character.BagSlots ? VitalizeLevel(oldSlot) * LegacyPricePerLevel : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE_TYPE", 0));
                 // Each vitalized item's level and total increase on its bag slot.
                 foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
                 {
@@ -198,11 +216,20 @@ namespace GameServer
             void SyncPolish()
             {
                 List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
+                HashSet<string> seen = new HashSet<string>();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
                     long old;
+                    seen.Add(kv.Key);
                     if (!mPolishLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
                     mPolishLeaves[kv.Key] = kv.Value;
+                }
+                // A level that is gone (moved, or its item destroyed) goes back to 0.
+                foreach (string key in new List<string>(mPolishLeaves.Keys))
+                {
+                    if (seen.Contains(key)) continue;
+                    if (mPolishLeaves[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
+                    mPolishLeaves.Remove(key);
                 }
                 if (changed.Count == 0) return;
                 BitMemStream db = Body("DB_UPD_PLR");
@@ -217,6 +244,7 @@ namespace GameServer
             {
                 if (srcInv != dstInv || Playing == null) return false;
                 if (srcInv == InvDisintegrate) return OnDisintegrateSwap(srcIdx, dstIdx);
+                if (srcInv == InvLegacy) return OnLegacySwap(srcIdx, dstIdx);
                 if (srcInv != InvVitalize) return false;
                 EnsureItems(Playing);
                 if (srcIdx == WorkIndex && dstIdx == OperateIndex)
@@ -263,6 +291,64 @@ namespace GameServer
                 else Log("#" + Id + " disintegrate: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
                 SyncPolish();
                 return true;
+            }
+
+            /// <summary>A move in the legacy bag: a list entry to the operate slot fills the old place, else the new one;
+            /// a place to the operate slot is emptied.</summary>
+            bool OnLegacySwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if ((srcIdx == WorkIndex || srcIdx == WorkIndex + 1) && dstIdx == OperateIndex)
+                    mLegacySlots[srcIdx - WorkIndex] = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = VitalizeList();
+                    int place = mLegacySlots[0] >= Character.BagSlots ? 0 : 1;
+                    if (srcIdx >= list.Count || Array.IndexOf(mLegacySlots, list[srcIdx]) >= 0)
+                    {
+                        Log("#" + Id + " legacy: list index " + srcIdx + " is empty or already placed");
+                        return true;
+                    }
+                    mLegacySlots[place] = list[srcIdx];
+                    Log("#" + Id + " legacy: " + RowOf(Playing.Items[list[srcIdx]]).Name + (place == 0 ? " as the old item" : " as the new item"));
+                }
+                else Log("#" + Id + " legacy: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:LEGACY: the old item's vitalize level goes to the new item (which keeps the higher of the
+            /// two) for the price; the old item is back at level 0.</summary>
+            public void OnLegacy(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                int oldSlot = mLegacySlots[0], newSlot = mLegacySlots[1];
+                if (oldSlot >= Character.BagSlots || newSlot >= Character.BagSlots || c.Items[oldSlot] == null || c.Items[newSlot] == null)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (two items are needed)");
+                    return;
+                }
+                int level = VitalizeLevel(oldSlot);
+                long price = (long)level * LegacyPricePerLevel;
+                if (level == 0)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (the old item has no vitalize level)");
+                    return;
+                }
+                if (Money(T3MoneyType.BOUND_MONEY) < price)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (money " + Money(T3MoneyType.BOUND_MONEY) + " < " + price + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                c.VitalizeLevels.Remove(oldSlot);
+                c.VitalizeLevels[newSlot] = Math.Max(level, VitalizeLevel(newSlot));
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:LEGACY: level " + level + " from " + RowOf(c.Items[oldSlot]).Name + " to " + RowOf(c.Items[newSlot]).Name + " for " + price);
+                if (price > 0) TakeMoney(T3MoneyType.BOUND_MONEY, price);
+                SyncPolish();
             }
 
             /// <summary>ITEM:DISINTEGRATE: the placed items go for their rows' money; their ZhenQi and materials come in.</summary>

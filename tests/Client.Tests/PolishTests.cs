@@ -1,8 +1,6 @@
 using System;
-using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>Polishing workshop (issue 13, J18-J30) through the screen of one client in the world: the HUD chat panel's
 /// process button opens the workshop; each test closes what it opened.</summary>
@@ -14,9 +12,8 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
     const string Vit = "PES_EquipStrengthen/Anchor/Window/zl/zl/in/";
 
     readonly InWorld w;
-    readonly ITestOutputHelper o;
 
-    public PolishTests(InWorld world, ITestOutputHelper output) { w = world; o = output; }
+    public PolishTests(InWorld world) { w = world; }
 
     public void Dispose()
     {

@@ -117,4 +117,58 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PES_EquipSplit", w.Screen);
     }
+
+    /// <summary>J25 (opened by the GM command shwin: nothing on the screen opens it): the robe's vitalize level 2 moves
+    /// to the wooden sword, both picked through the choice window "Legacy", for 2 x 15 silver; the robe is back at 0.</summary>
+    [Fact]
+    public void J25_TransferTheVitalizeLevel()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/", Jc = "PEI_EquipInherit/Anchor/Window/jc/";
+        const string Sel = "PSl_Select/Anchor/Window/pack/";
+        Character c = w.Character;
+        int robe = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("cloth_robe").Id);
+        int blade = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("wooden_sword").Id);
+        int robeBefore, bladeBefore;
+        c.VitalizeLevels.TryGetValue(robe, out robeBefore);
+        c.VitalizeLevels.TryGetValue(blade, out bladeBefore);
+        c.VitalizeLevels[robe] = 2;
+        c.VitalizeLevels.Remove(blade);
+        long money = c.Money[0];
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PEI_EquipInherit on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PEI_EquipInherit");
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+        w.Do("click " + Jc + "zb/it0/b1");
+        w.Until(Sel + "sv/ExUIGrid/it000/l1 \"Cloth Robe");
+        w.Do("click " + Sel + "sv/ExUIGrid/it000/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Until("label " + Jc + "zb/equip0/rl1/rich_text \"Cloth Robe +2\"");
+        w.Shows("label " + Jc + "rl1/rich_text \"30\"");
+        w.Do("click " + Jc + "zb/it1/b1");
+        w.Until(Sel + "sv/ExUIGrid/it001/l1 \"Wooden Sword\"");
+        w.Do("click " + Sel + "sv/ExUIGrid/it001/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Until("label " + Jc + "zb/equip1/rl1/rich_text \"Wooden Sword");
+        w.Do("click " + Jc + "b_jicheng");
+        w.Do("wait 1");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        w.Until("label " + Jc + "zb/equip1/rl1/rich_text \"Wooden Sword +2\"");
+        w.Shows("label " + Jc + "zb/equip0/rl1/rich_text \"Cloth Robe\"");
+        Assert.False(c.VitalizeLevels.ContainsKey(robe));
+        Assert.Equal(2, c.VitalizeLevels[blade]);
+        Assert.Equal(money - 30, c.Money[0]);
+        w.Do("click PEI_EquipInherit/Anchor/Window/lv0/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PEI_EquipInherit", w.Screen);
+        // The other tests' state back: levels and the silver.
+        c.VitalizeLevels.Remove(robe);
+        c.VitalizeLevels.Remove(blade);
+        if (robeBefore > 0) c.VitalizeLevels[robe] = robeBefore;
+        if (bladeBefore > 0) c.VitalizeLevels[blade] = bladeBefore;
+        c.Money[0] += 30;
+    }
 }

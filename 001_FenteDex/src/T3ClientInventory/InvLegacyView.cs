@@ -36,7 +36,7 @@ namespace T3ClientInventory
                     continue;
                 }
 
-                int indexLeaf = db.GetLeaf(childnode, ":SLOT");
+                int indexLeaf = db.GetLeaf(childnode, ":INDEX_IN_BAG");
                 if (!DBRoot.CheckLeafNode(indexLeaf))
                 {
                     errorCount++;

@@ -1,0 +1,460 @@
+// Stand-in for the game server's polishing workshop (part of the stand-in server): the vitalize work bag. Writes the
+// INVENTORY:VITALIZE branch the client's PolishInventoryManager reads (children 0..99: the equipment the character may
+// vitalize, worn first then the bag, by bag slot in :INDEX_IN_BAG; child 100: the item in the work slot; the leaves
+// PRICE, PRICE_TYPE, ZQ_COST, SUCCESS_RATIO, SELECTED_SOUL and the SOUL0..20 branches of the item in work) and each
+// item's vitalize level as INVENTORY:BAG:n:QUALITY (its "+n") and total increase as :ENCHANT. Answers ITEM:SWAP within
+// the work bag (Items.cs hands it on: a list index to 102 puts that item into the work slot, 100 to 102 takes it out),
+// ITEM:VITALIZE_SELECT (int soul index) and ITEM:VITALIZE (int soul index): the next level's row of
+// data/src/polish.json gives the money, ZhenQi and ratio; too little money answers MONEY_NOT_ENOUGH.
+// The disintegrate work bag INVENTORY:DISINTEGRATE: children 0..99 the equipment in the bag (not worn; a placed item
+// leaves its list entry empty), 100..103 the four places, PRICE (bound money for the placed items) and ZQ_PRODUCE0..3;
+// ITEM:DISINTEGRATE destroys the placed items for the rows' price, gives their ZhenQi and materials and tells the
+// client the count and ZhenQi in ITEM:ENCHANT_INFO (20, count, ZhenQi).
+// The legacy work bag INVENTORY:LEGACY: children 0..99 the equipment (worn and in the bag), 100 the old item, 101 the
+// new one (a list entry to 102 fills the old place first), PRICE (bound money: legacyPricePerLevel times the old level);
+// ITEM:LEGACY moves the old item's vitalize level to the new item.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using FenteDex;
+using ZenraLix;
+
+namespace GameServer
+{
+    public partial class Character
+    {
+        /// <summary>Vitalize level of the item in each bag slot (Items index).</summary>
+        public Dictionary<int, int> VitalizeLevels { get; set; } = new Dictionary<int, int>();
+    }
+
+    public static partial class GameService
+    {
+        /// <summary>One vitalize level row of data/src/polish.json.</summary>
+        internal class VitalizeRow
+        {
+            public int Level, Price, MoneyType, ZhenQi, Ratio, Increase;
+        }
+
+        internal static readonly Dictionary<int, VitalizeRow> VitalizeRows = new Dictionary<int, VitalizeRow>();
+
+        /// <summary>One disintegrate row of data/src/polish.json (by item class).</summary>
+        internal class DisintegrateRow
+        {
+            public int Class, Price, ZhenQi, Count;
+            public string Material;
+        }
+
+        internal static readonly SortedDictionary<int, DisintegrateRow> DisintegrateRows = new SortedDictionary<int, DisintegrateRow>();
+
+        /// <summary>The row of an item class: its own, else the nearest class below it.</summary>
+        internal static DisintegrateRow DisintegrateRowOf(int itemClass)
+        {
+            DisintegrateRow found = null;
+            foreach (KeyValuePair<int, DisintegrateRow> kv in DisintegrateRows) if (kv.Key <= itemClass) found = kv.Value;
+            return found;
+        }
+
+        // Common.TInventory.Vitalize_Bag; the work slot and the operate slot of a work bag.
+        internal static int LegacyPricePerLevel;
+        internal const int InvLegacy = 10;
+        internal const int InvVitalize = 6, InvDisintegrate = 9, Places = 4, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
+
+        static partial void RegisterPolish(string dataRoot)
+        {
+            VitalizeRows.Clear();
+            string file = Path.Combine(dataRoot, "src", "polish.json");
+            if (File.Exists(file))
+            {
+                JsonArray rows = JsonNode.Parse(File.ReadAllText(file))["vitalize"] as JsonArray;
+                if (rows != null)
+                    foreach (JsonNode r in rows)
+                        VitalizeRows[(int)r["level"]] = new VitalizeRow
+                        {
+                            Level = (int)r["level"], Price = (int)r["price"], MoneyType = (int)r["moneyType"],
+                            ZhenQi = (int)r["zhenQi"], Ratio = (int)r["ratio"], Increase = (int)r["increase"],
+                        };
+            }
+            DisintegrateRows.Clear();
+            if (File.Exists(file))
+            {
+                JsonArray rows = JsonNode.Parse(File.ReadAllText(file))["disintegrate"] as JsonArray;
+                if (rows != null)
+                    foreach (JsonNode r in rows)
+                        DisintegrateRows[(int)r["class"]] = new DisintegrateRow
+                        {
+                            Class = (int)r["class"], Price = (int)r["price"], ZhenQi = (int)r["zhenQi"],
+                            Material = (string)r["material"], Count = (int)r["count"],
+                        };
+            }
+            LegacyPricePerLevel = File.Exists(file) ? (int)(JsonNode.Parse(File.ReadAllText(file))["legacyPricePerLevel"] ?? 0) : 0;
+            Messages.SetDelegate("ITEM:LEGACY", (ref BitMemStream m) => Current.OnLegacy(ref m));
+            Messages.SetDelegate("ITEM:DISINTEGRATE", (ref BitMemStream m) => Current.OnDisintegrate(ref m));
+            Messages.SetDelegate("ITEM:VITALIZE_SELECT", (ref BitMemStream m) => Current.OnVitalizeSelect(ref m));
+            Messages.SetDelegate("ITEM:VITALIZE", (ref BitMemStream m) => Current.OnVitalize(ref m));
+        }
+
+        internal partial class Session
+        {
+            // The polish leaves last written to this client.
+            readonly Dictionary<string, long> mPolishLeaves = new Dictionary<string, long>();
+            // Bag slot of the item in the vitalize work slot (Character.BagSlots: none) and the selected soul.
+            int mVitalizeSlot = Character.BagSlots;
+            int mSelectedSoul;
+            // Bag slots of the items in the four disintegrate places.
+            // Bag slots of the old and the new item of a transfer.
+            readonly int[] mLegacySlots = { Character.BagSlots, Character.BagSlots };
+            readonly int[] mDisintegrateSlots = { Character.BagSlots, Character.BagSlots, Character.BagSlots, Character.BagSlots };
+
+            partial void EnterPolish(List<KeyValuePair<string, long>> values)
+            {
+                mVitalizeSlot = Character.BagSlots;
+                mSelectedSoul = 0;
+                for (int i = 0; i < Places; i++) mDisintegrateSlots[i] = Character.BagSlots;
+                mLegacySlots[0] = mLegacySlots[1] = Character.BagSlots;
+                mPolishLeaves.Clear();
+                foreach (KeyValuePair<string, long> kv in PolishLeaves())
+                {
+                    values.Add(kv);
+                    mPolishLeaves[kv.Key] = kv.Value;
+                }
+            }
+
+            /// <summary>The equipment that may be vitalized: worn, then in the bag (bag slots).</summary>
+            List<int> VitalizeList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
+                    foreach (int slot in place)
+                        if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                            && RowOf(c.Items[slot]).IsEquipment && slot != mVitalizeSlot && list.Count < WorkListCount)
+                            list.Add(slot);
+                return list;
+            }
+
+            /// <summary>The equipment in the bag that may be disintegrated (bag slots), in bag order; a placed item's entry
+            /// is empty (Character.BagSlots), so that the indexes stay while several are placed.</summary>
+            List<int> DisintegrateList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (int slot in c.BagIndex)
+                    if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                        && RowOf(c.Items[slot]).IsEquipment && list.Count < WorkListCount)
+                        list.Add(Array.IndexOf(mDisintegrateSlots, slot) >= 0 ? Character.BagSlots : slot);
+                return list;
+            }
+
+            int VitalizeLevel(int slot)
+            {
+                int level;
+                return Playing.VitalizeLevels.TryGetValue(slot, out level) ? level : 0;
+            }
+
+            List<KeyValuePair<string, long>> PolishLeaves()
+            {
+                Character c = Playing;
+                EnsureItems(c);
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                List<int> list = VitalizeList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + i + ":INDEX_IN_BAG", i < list.Count ? list[i] : Character.BagSlots));
+                bool working = mVitalizeSlot < Character.BagSlots && c.Items[mVitalizeSlot] != null;
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + WorkIndex + ":INDEX_IN_BAG", working ? mVitalizeSlot : Character.BagSlots));
+                // The stone slot stays empty: the stand-in's vitalize takes no stones.
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:" + (WorkIndex + 1) + ":INDEX_IN_BAG", Character.BagSlots));
+                int level = working ? VitalizeLevel(mVitalizeSlot) : 0;
+                VitalizeRow next;
+                if (!working || !VitalizeRows.TryGetValue(level + 1, out next)) next = null;
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:PRICE", next != null ? next.Price : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:PRICE_TYPE", next != null ? next.MoneyType : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:ZQ_COST", next != null ? next.ZhenQi : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SUCCESS_RATIO", next != null ? next.Ratio : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SELECTED_SOUL", mSelectedSoul));
+                for (int i = 0; i < 21; i++)
+                {
+                    VitalizeRow row;
+                    bool active = working && i < level && VitalizeRows.TryGetValue(i + 1, out row);
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":STATE", working ? (i < level ? 2 : 1) : 0));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:VITALIZE:SOUL" + i + ":VALUE", active ? VitalizeRows[i + 1].Increase : 0));
+                }
+                List<int> dis = DisintegrateList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:" + i + ":INDEX_IN_BAG", i < dis.Count ? dis[i] : Character.BagSlots));
+                long price = 0;
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    DisintegrateRow row = slot < Character.BagSlots && c.Items[slot] != null ? DisintegrateRowOf(RowOf(c.Items[slot]).Class) : null;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:" + (WorkIndex + i) + ":INDEX_IN_BAG", row != null ? slot : Character.BagSlots));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:ZQ_PRODUCE" + i, row != null ? row.ZhenQi : 0));
+                    if (row != null) price += row.Price;
+                }
+                v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE", price));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:DISINTEGRATE:PRICE_TYPE", 0));
+                int oldSlot = mLegacySlots[0];
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:" + i + ":INDEX_IN_BAG", i < list.Count ? list[i] : Character.BagSlots));
+                for (int i = 0; i < 2; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:" + (WorkIndex + i) + ":INDEX_IN_BAG",
+                        mLegacySlots[i] < Character.BagSlots && c.Items[mLegacySlots[i]] != null ? mLegacySlots[i] : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE", oldSlot < Character.BagSlots ? VitalizeLevel(oldSlot) * LegacyPricePerLevel : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE_TYPE", 0));
+                // Each vitalized item's level and total increase on its bag slot.
+                foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
+                {
+                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
+                    VitalizeRow row;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":QUALITY", kv.Value));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":ENCHANT", VitalizeRows.TryGetValue(kv.Value, out row) ? row.Increase : 0));
+                }
+                return v;
+            }
+
+            /// <summary>Writes the polish leaves that changed since the last write.</summary>
+            void SyncPolish()
+            {
+                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
+                HashSet<string> seen = new HashSet<string>();
+                foreach (KeyValuePair<string, long> kv in PolishLeaves())
+                {
+                    long old;
+                    seen.Add(kv.Key);
+                    if (!mPolishLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
+                    mPolishLeaves[kv.Key] = kv.Value;
+                }
+                // A level that is gone (moved, or its item destroyed) goes back to 0.
+                foreach (string key in new List<string>(mPolishLeaves.Keys))
+                {
+                    if (seen.Contains(key)) continue;
+                    if (mPolishLeaves[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
+                    mPolishLeaves.Remove(key);
+                }
+                if (changed.Count == 0) return;
+                BitMemStream db = Body("DB_UPD_PLR");
+                Database.WriteDelta(db, ServerTick, changed);
+                Send(db);
+            }
+
+            /// <summary>ITEM:SWAP within a work bag (Items.cs hands on what is not a bag or equipment place): an item of
+            /// the list to the operate slot goes into the work slot, the work slot to the operate slot empties it. True
+            /// when it was a work bag move.</summary>
+            internal bool OnPolishSwap(int srcInv, int srcIdx, int dstInv, int dstIdx)
+            {
+                if (srcInv != dstInv || Playing == null) return false;
+                if (srcInv == InvDisintegrate) return OnDisintegrateSwap(srcIdx, dstIdx);
+                if (srcInv == InvLegacy) return OnLegacySwap(srcIdx, dstIdx);
+                if (srcInv != InvVitalize) return false;
+                EnsureItems(Playing);
+                if (srcIdx == WorkIndex && dstIdx == OperateIndex)
+                {
+                    if (mVitalizeSlot < Character.BagSlots) Log("#" + Id + " vitalize: work slot emptied");
+                    mVitalizeSlot = Character.BagSlots;
+                }
+                else if (srcIdx < WorkListCount && (dstIdx == OperateIndex || dstIdx == WorkIndex))
+                {
+                    List<int> list = VitalizeList();
+                    if (srcIdx >= list.Count)
+                    {
+                        Log("#" + Id + " vitalize: list index " + srcIdx + " is empty");
+                        return true;
+                    }
+                    mVitalizeSlot = list[srcIdx];
+                    mSelectedSoul = Math.Min(20, VitalizeLevel(mVitalizeSlot));
+                    Log("#" + Id + " vitalize: " + RowOf(Playing.Items[mVitalizeSlot]).Name + " into the work slot");
+                }
+                else Log("#" + Id + " vitalize: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>A move in the disintegrate bag: a list entry to the operate slot goes into the first free place, a
+            /// place to the operate slot is emptied.</summary>
+            bool OnDisintegrateSwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if (srcIdx >= WorkIndex && srcIdx < WorkIndex + Places && dstIdx == OperateIndex)
+                    mDisintegrateSlots[srcIdx - WorkIndex] = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = DisintegrateList();
+                    int place = Array.IndexOf(mDisintegrateSlots, Character.BagSlots);
+                    if (srcIdx >= list.Count || list[srcIdx] >= Character.BagSlots || place < 0)
+                    {
+                        Log("#" + Id + " disintegrate: list index " + srcIdx + " is empty or the places are full");
+                        return true;
+                    }
+                    mDisintegrateSlots[place] = list[srcIdx];
+                    Log("#" + Id + " disintegrate: " + RowOf(Playing.Items[list[srcIdx]]).Name + " (list " + srcIdx + ", bag slot " + list[srcIdx] + ") into place " + place);
+                }
+                else Log("#" + Id + " disintegrate: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>A move in the legacy bag: a list entry to the operate slot fills the old place, else the new one;
+            /// a place to the operate slot is emptied.</summary>
+            bool OnLegacySwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if ((srcIdx == WorkIndex || srcIdx == WorkIndex + 1) && dstIdx == OperateIndex)
+                    mLegacySlots[srcIdx - WorkIndex] = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = VitalizeList();
+                    int place = mLegacySlots[0] >= Character.BagSlots ? 0 : 1;
+                    if (srcIdx >= list.Count || Array.IndexOf(mLegacySlots, list[srcIdx]) >= 0)
+                    {
+                        Log("#" + Id + " legacy: list index " + srcIdx + " is empty or already placed");
+                        return true;
+                    }
+                    mLegacySlots[place] = list[srcIdx];
+                    Log("#" + Id + " legacy: " + RowOf(Playing.Items[list[srcIdx]]).Name + (place == 0 ? " as the old item" : " as the new item"));
+                }
+                else Log("#" + Id + " legacy: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:LEGACY: the old item's vitalize level goes to the new item (which keeps the higher of the
+            /// two) for the price; the old item is back at level 0.</summary>
+            public void OnLegacy(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                int oldSlot = mLegacySlots[0], newSlot = mLegacySlots[1];
+                if (oldSlot >= Character.BagSlots || newSlot >= Character.BagSlots || c.Items[oldSlot] == null || c.Items[newSlot] == null)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (two items are needed)");
+                    return;
+                }
+                int level = VitalizeLevel(oldSlot);
+                long price = (long)level * LegacyPricePerLevel;
+                if (level == 0)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (the old item has no vitalize level)");
+                    return;
+                }
+                if (Money(T3MoneyType.BOUND_MONEY) < price)
+                {
+                    Log("#" + Id + " ITEM:LEGACY: refused (money " + Money(T3MoneyType.BOUND_MONEY) + " < " + price + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                c.VitalizeLevels.Remove(oldSlot);
+                c.VitalizeLevels[newSlot] = Math.Max(level, VitalizeLevel(newSlot));
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:LEGACY: level " + level + " from " + RowOf(c.Items[oldSlot]).Name + " to " + RowOf(c.Items[newSlot]).Name + " for " + price);
+                if (price > 0) TakeMoney(T3MoneyType.BOUND_MONEY, price);
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:DISINTEGRATE: the placed items go for their rows' money; their ZhenQi and materials come in.</summary>
+            public void OnDisintegrate(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                long price = 0;
+                int zhenQi = 0, count = 0;
+                List<DisintegrateRow> rows = new List<DisintegrateRow>();
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    DisintegrateRow row = slot < Character.BagSlots && c.Items[slot] != null ? DisintegrateRowOf(RowOf(c.Items[slot]).Class) : null;
+                    if (row == null) continue;
+                    rows.Add(row);
+                    price += row.Price;
+                    zhenQi += row.ZhenQi;
+                    count++;
+                }
+                if (count == 0)
+                {
+                    Log("#" + Id + " ITEM:DISINTEGRATE: refused (nothing placed)");
+                    return;
+                }
+                if (Money(T3MoneyType.BOUND_MONEY) < price)
+                {
+                    Log("#" + Id + " ITEM:DISINTEGRATE: refused (money " + Money(T3MoneyType.BOUND_MONEY) + " < " + price + ")");
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    return;
+                }
+                for (int i = 0; i < Places; i++)
+                {
+                    int slot = mDisintegrateSlots[i];
+                    mDisintegrateSlots[i] = Character.BagSlots;
+                    int index = c.BagIndex.IndexOf(slot);
+                    if (slot >= Character.BagSlots || index < 0) continue;
+                    RemoveFromBag(c, index);
+                    c.VitalizeLevels.Remove(slot);
+                }
+                c.ZhenQi += (uint)zhenQi;
+                TakeMoney(T3MoneyType.BOUND_MONEY, price);
+                foreach (DisintegrateRow row in rows)
+                {
+                    ItemRow material = ItemRowByName(row.Material);
+                    if (material != null) GiveItem(material.Id, row.Count);
+                }
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:DISINTEGRATE: " + count + " items for " + price + " silver, ZhenQi +" + zhenQi);
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncItems();
+                SyncPolish();
+                BitMemStream info = Body("ITEM:ENCHANT_INFO");
+                int type = 20;
+                info.Serial(ref type);
+                info.Serial(ref count);
+                info.Serial(ref zhenQi);
+                Send(info);
+            }
+
+            /// <summary>ITEM:VITALIZE_SELECT (int soul index): the soul to vitalize.</summary>
+            public void OnVitalizeSelect(ref BitMemStream m)
+            {
+                int soul = 0;
+                m.Serial(ref soul);
+                if (Playing == null || soul < 0 || soul > 20) return;
+                mSelectedSoul = soul;
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:VITALIZE (int soul index): raises the work item's level by one when the soul is the next
+            /// one, the money and ZhenQi of the next level's row are there; takes them.</summary>
+            public void OnVitalize(ref BitMemStream m)
+            {
+                int soul = 0;
+                m.Serial(ref soul);
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                string refused = null;
+                VitalizeRow next = null;
+                int level = mVitalizeSlot < Character.BagSlots ? VitalizeLevel(mVitalizeSlot) : 0;
+                if (mVitalizeSlot >= Character.BagSlots || c.Items[mVitalizeSlot] == null) refused = "no item in the work slot";
+                else if (!VitalizeRows.TryGetValue(level + 1, out next)) refused = "level " + level + " is the last";
+                else if (soul != level) refused = "soul " + soul + " is not the next one (" + level + ")";
+                else if (Money((T3MoneyType)next.MoneyType) < next.Price)
+                {
+                    refused = "money " + Money((T3MoneyType)next.MoneyType) + " < " + next.Price;
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                }
+                else if (c.ZhenQi < next.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + next.ZhenQi;
+                if (refused != null)
+                {
+                    Log("#" + Id + " ITEM:VITALIZE " + soul + ": refused (" + refused + ")");
+                    return;
+                }
+                TakeMoney((T3MoneyType)next.MoneyType, next.Price);
+                c.ZhenQi -= (uint)next.ZhenQi;
+                c.VitalizeLevels[mVitalizeSlot] = next.Level;
+                mSelectedSoul = Math.Min(20, next.Level);
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:VITALIZE " + soul + ": " + RowOf(c.Items[mVitalizeSlot]).Name + " -> level " + next.Level);
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncPolish();
+            }
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using System;
+using GameServer;
+using Xunit;
+
+/// <summary>Polishing workshop (issue 13, J18-J30) through the screen of one client in the world: the HUD chat panel's
+/// process button opens the workshop; each test closes what it opened.</summary>
+public class PolishTests : IClassFixture<InWorld>, IDisposable
+{
+    const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
+    const string Hub = "PEP_EquipPolish/Anchor/Window/";
+    const string Split = "PES_EquipSplit/Anchor/Window/fj/";
+    const string Vit = "PES_EquipStrengthen/Anchor/Window/zl/zl/in/";
+
+    readonly InWorld w;
+
+    public PolishTests(InWorld world) { w = world; }
+
+    public void Dispose()
+    {
+        if (w.Screen.Contains("button " + Hub + "b1 ")) w.Player.Do("click " + Hub + "b1");
+        w.Player.Do("wait 0.3");
+    }
+
+    void OpenWorkshop()
+    {
+        if (!w.Screen.Contains(Group + "t_process")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        w.Until(Group + "t_process");
+        w.Do("click " + Group + "t_process");
+        w.Until("[window] PEP_EquipPolish");
+        w.Do("wait 0.5");
+    }
+
+    /// <summary>Vitalize with the consumption gate's own confirmation (no price row: "go on anyway?").</summary>
+    void Vitalize()
+    {
+        w.Do("click " + Vit + "b_zhuling");
+        w.Until("[window] PAF_Affirm");
+        w.Do("wait 0.5");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+    }
+
+    /// <summary>J18 (workshop from the HUD on its vitalize page), J19 (an item into the work slot through the choice
+    /// window), J20 (vitalize: level 1 for 50 silver and 10 ZhenQi; the next level's 80 silver is more than is left).</summary>
+    [Fact]
+    public void J18_J19_J20_VitalizeUntilTheMoneyRunsOut()
+    {
+        Character c = w.Character;
+        long money = c.Money[0];
+        uint zhenQi = c.ZhenQi;
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_equippolish");
+        w.Until("[window] PES_EquipStrengthen");
+        w.Do("click " + Vit + "it1/b1");
+        w.Until("[window] PSl_Select");
+        w.Shows("label PSl_Select/Anchor/Window/pack/sv/ExUIGrid/it000/l1 \"Cloth Robe\"");
+        w.Do("click PSl_Select/Anchor/Window/pack/sv/ExUIGrid/it000/Background");
+        w.Do("click PSl_Select/Anchor/Window/pack/b_sell");
+        w.Until("label " + Vit + "rl6/rich_text \"50\"");
+        w.Shows("label " + Vit + "l3/rich_text \"10\"");
+        w.Shows("label " + Vit + "l7 \"100%\"");
+        Vitalize();
+        w.Until("label " + Vit + "rl6/rich_text \"80\"");
+        w.Shows("label " + Vit + "l3/rich_text \"20\"");
+        int robe = c.Equip.Find(s => s < Character.BagSlots && c.Items[s].Sheet == GameService.ItemRowByName("cloth_robe").Id);
+        Assert.Equal(1, c.VitalizeLevels[robe]);
+        Assert.Equal(money - 50, c.Money[0]);
+        Assert.Equal(zhenQi - 10, c.ZhenQi);
+        // The mistake: 80 silver for level 2, 50 left.
+        Vitalize();
+        w.Until("Not enough silver.");
+        Assert.Equal(1, c.VitalizeLevels[robe]);
+        Assert.Equal(money - 50, c.Money[0]);
+        w.Do("click " + Hub + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PEP_EquipPolish", w.Screen);
+        Assert.DoesNotContain("[window] PES_EquipStrengthen", w.Screen);
+    }
+
+    /// <summary>J23: two pieces of green equipment given to the bag, placed by the window's "Green" button and
+    /// disintegrated: they leave the bag for 10 silver each, 30 ZhenQi and 2 iron ore each come in (class 1 rows).</summary>
+    [Fact]
+    public void J23_DisintegrateTwoGreenItems()
+    {
+        Character c = w.Character;
+        uint sword = GameService.ItemRowByName("bronze_sword").Id, cap = GameService.ItemRowByName("leather_cap").Id;
+        uint ore = GameService.ItemRowByName("iron_ore").Id;
+        Assert.True(GameService.GiveItem(w.AccountName, sword, 1));
+        Assert.True(GameService.GiveItem(w.AccountName, cap, 1));
+        w.Do("wait 1");
+        if (w.Screen.Contains("button PES_EquipSuggestion/Anchor/Window/b1 ")) w.Do("click PES_EquipSuggestion/Anchor/Window/b1");
+        long money = c.Money[0];
+        uint zhenQi = c.ZhenQi;
+        int ores = GameService.CountItem(c, ore);
+        // The green pieces in the bag (the two given and any the bag held before), all placed by "Green" (up to 4).
+        int n = GameService.CountItem(c, sword) + GameService.CountItem(c, cap);
+        Assert.InRange(n, 2, 4);
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_xiangqian");
+        w.Until("[window] PES_EquipSplit");
+        w.Do("wait 0.5");
+        w.Do("click " + Split + "b_lv");
+        w.Until("label " + Split + "zb/equip1/rl1");
+        w.Shows("\"Bronze Sword\"");
+        w.Shows("\"Leather Cap\"");
+        w.Do("click " + Split + "b_fenjie");
+        w.Do("wait 0.5");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        Assert.DoesNotContain("label " + Split + "zb/equip0/rl1 \"", w.Screen.Replace("rl1 \"\"", ""));
+        Assert.Equal(0, GameService.CountItem(c, sword));
+        Assert.Equal(0, GameService.CountItem(c, cap));
+        Assert.Equal(money - 10 * n, c.Money[0]);
+        Assert.Equal(zhenQi + 30 * n, c.ZhenQi);
+        Assert.Equal(ores + 2 * n, GameService.CountItem(c, ore));
+        w.Do("click " + Hub + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PES_EquipSplit", w.Screen);
+    }
+
+    /// <summary>J25 (opened by the GM command shwin: nothing on the screen opens it): the robe's vitalize level 2 moves
+    /// to the wooden sword, both picked through the choice window "Legacy", for 2 x 15 silver; the robe is back at 0.</summary>
+    [Fact]
+    public void J25_TransferTheVitalizeLevel()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/", Jc = "PEI_EquipInherit/Anchor/Window/jc/";
+        const string Sel = "PSl_Select/Anchor/Window/pack/";
+        Character c = w.Character;
+        int robe = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("cloth_robe").Id);
+        int blade = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("wooden_sword").Id);
+        int robeBefore, bladeBefore;
+        c.VitalizeLevels.TryGetValue(robe, out robeBefore);
+        c.VitalizeLevels.TryGetValue(blade, out bladeBefore);
+        c.VitalizeLevels[robe] = 2;
+        c.VitalizeLevels.Remove(blade);
+        long money = c.Money[0];
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 shwin PEI_EquipInherit on");
+        w.Do("click " + Chat + "b1");
+        w.Until("[window] PEI_EquipInherit");
+        if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
+        w.Do("click " + Jc + "zb/it0/b1");
+        w.Until(Sel + "sv/ExUIGrid/it000/l1 \"Cloth Robe");
+        w.Do("click " + Sel + "sv/ExUIGrid/it000/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Until("label " + Jc + "zb/equip0/rl1/rich_text \"Cloth Robe +2\"");
+        w.Shows("label " + Jc + "rl1/rich_text \"30\"");
+        w.Do("click " + Jc + "zb/it1/b1");
+        w.Until(Sel + "sv/ExUIGrid/it001/l1 \"Wooden Sword\"");
+        w.Do("click " + Sel + "sv/ExUIGrid/it001/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Until("label " + Jc + "zb/equip1/rl1/rich_text \"Wooden Sword");
+        w.Do("click " + Jc + "b_jicheng");
+        w.Do("wait 1");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        w.Until("label " + Jc + "zb/equip1/rl1/rich_text \"Wooden Sword +2\"");
+        w.Shows("label " + Jc + "zb/equip0/rl1/rich_text \"Cloth Robe\"");
+        Assert.False(c.VitalizeLevels.ContainsKey(robe));
+        Assert.Equal(2, c.VitalizeLevels[blade]);
+        Assert.Equal(money - 30, c.Money[0]);
+        w.Do("click PEI_EquipInherit/Anchor/Window/lv0/b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PEI_EquipInherit", w.Screen);
+        // The other tests' state back: levels and the silver.
+        c.VitalizeLevels.Remove(robe);
+        c.VitalizeLevels.Remove(blade);
+        if (robeBefore > 0) c.VitalizeLevels[robe] = robeBefore;
+        if (bladeBefore > 0) c.VitalizeLevels[blade] = bladeBefore;
+        c.Money[0] += 30;
+    }
+}

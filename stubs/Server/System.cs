@@ -9,6 +9,12 @@
 // a used one, 0 for a code it does not hold. The GM service page (/gm, the GMUrl of client_config, as
 // T3GMManager.CreatRequestUrl signs it): the player's role and server, or a refusal when the sign (MD5 of account, the client's key and time) does not match; its back link ("unity:exit") closes the
 // web view. COMMAND:OpenFunc (a new-function banner tapped) is kept on the character.
+// The platform SDK's login (/login with an empty pwd and tk): the token the sign-in service stand-in (the native layer)
+// made, "<unix time>-<md5 hex of name:time:key>" (key: env GAME_SDK_KEY, default "standin-sdk-key"), at most 10 minutes
+// old; the platform's user gets an account of that name at its first login (no password: it logs in through the SDK).
+// Forced tutorials: data/src/guides.json gives each guide step of the client's guide list (lang guide_zh-CN.xml) the
+// level from which a character gets it; on entering the world and on each level change the first step not yet sent
+// whose level is reached goes out (AIS_EGS_CLIENT, flag GUIDES, one parameter: the step's id), once a character.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -22,6 +28,8 @@ namespace GameServer
     {
         /// <summary>The windows (Common.Window) whose new-function banner the player tapped.</summary>
         public HashSet<int> FunctionsMet { get; set; } = new HashSet<int>();
+        /// <summary>The guide steps sent to this character (GUIDES).</summary>
+        public HashSet<string> GuidesSent { get; set; } = new HashSet<string>();
     }
 
     public static partial class GameService
@@ -29,8 +37,20 @@ namespace GameServer
         // Activation code -> the account that used it ("" while free).
         static readonly Dictionary<string, string> sActivationCodes = new Dictionary<string, string>();
 
+        /// <summary>Guide steps (ids of the client's guide list) and the level from which each is sent, in order.</summary>
+        static readonly List<KeyValuePair<string, uint>> sGuides = new List<KeyValuePair<string, uint>>();
+
         static partial void RegisterSystem(string dataRoot)
         {
+            lock (sGuides)
+            {
+                sGuides.Clear();
+                string file = System.IO.Path.Combine(dataRoot, "src", "guides.json");
+                if (System.IO.File.Exists(file))
+                    using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
+                        foreach (System.Text.Json.JsonElement g in doc.RootElement.GetProperty("guides").EnumerateArray())
+                            sGuides.Add(new KeyValuePair<string, uint>(g.GetProperty("id").GetString(), g.GetProperty("level").GetUInt32()));
+            }
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
             Messages.SetDelegate("COMMAND:OpenFunc", (ref BitMemStream m) => Current.OnOpenFunction(ref m));
             lock (sActivationCodes)
@@ -41,6 +61,28 @@ namespace GameServer
                 sActivationCodes["USEDCODE0001"] = "someone";
             }
             if (!Program.Routes.Contains(SystemRoute)) Program.Routes.Add(SystemRoute);
+        }
+
+        static readonly Random sCookies = new Random();
+
+        /// <summary>The account a platform SDK login opens, or null when the token is not the sign-in service's for that
+        /// name or is older than 10 minutes.</summary>
+        public static Account SdkLogin(string user, string token)
+        {
+            string key = Environment.GetEnvironmentVariable("GAME_SDK_KEY");
+            if (string.IsNullOrEmpty(key)) key = "standin-sdk-key";
+            int dash = token.IndexOf('-');
+            long time;
+            if (dash <= 0 || !long.TryParse(token.Substring(0, dash), out time)) { Log("sdk login " + user + ": bad token"); return null; }
+            string signedTime = token.Substring(0, dash);
+            string sign = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(user + ":" + signedTime + ":" + key))).ToLowerInvariant();
+            if (sign != token.Substring(dash + 1)) { Log("sdk login " + user + ": the token is not the sign-in service's"); return null; }
+            if (Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - time) > 600) { Log("sdk login " + user + ": the token is too old"); return null; }
+            Account a = Accounts.Shared.Find(user) ?? Accounts.Shared.Register(user, "", false);
+            if (a == null) return null;
+            lock (sCookies) a.CookieKey = (uint)sCookies.Next(1, int.MaxValue);
+            Log("sdk login " + a.Name + " (user id " + a.UserId + ")");
+            return a;
         }
 
         static bool SystemRoute(HttpListenerContext context, string path)
@@ -170,6 +212,31 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:LEVEL", level),
                 });
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+                SendGuide();
+            }
+
+            partial void EnteredSystem()
+            {
+                SendGuide();
+            }
+
+            /// <summary>The first guide step not yet sent whose level the character has reached (AIS_EGS_CLIENT GUIDES).</summary>
+            void SendGuide()
+            {
+                if (Playing == null) return;
+                string id = null;
+                lock (sGuides)
+                    foreach (KeyValuePair<string, uint> g in sGuides)
+                        if (g.Value <= Playing.Level && !Playing.GuidesSent.Contains(g.Key)) { id = g.Key; break; }
+                if (id == null) return;
+                Playing.GuidesSent.Add(id);
+                uint flag = (uint)T3MsgHandle.MsgFlag.GUIDES, count = 1;
+                BitMemStream guide = Body("AIS_EGS_CLIENT");
+                guide.Serial(ref flag);
+                guide.Serial(ref count);
+                guide.Serial(ref id);
+                Send(guide);
+                Log("#" + Id + " GUIDES " + id + " to " + Playing.Name);
             }
 
             void SetVipLevel(string args)

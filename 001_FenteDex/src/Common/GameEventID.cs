@@ -263,6 +263,9 @@ namespace Common
         GEMyConsignFlus,
         GENBConsgin,
 
+        // Teams: the menu for one team member or player (the data set index as a string).
+        GEUIShowTeamMenu,
+
         GEIdCount,
     }
 }

@@ -170,6 +170,8 @@ namespace FenteDex
 			mMyIndex = dbRoot.GetLeaf(node, ":MY_INDEX");
             dbRoot.AddLeafObserver(mMyIndex, mTeamMyIndexObserver);
 
+			RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GEUIShowTeamMenu, OnShowTeamMenu);
+
 			mIsLoad = true;
         }
 
@@ -183,8 +185,17 @@ namespace FenteDex
 			TeamMenuPanel.DataSetIndex = dataid;
 		}
 
+		// In a team the mates' heads show; out of it they close.
 		private void OnUpdateMyState()
-		{}
+		{
+			bool inTeam = RSingleton<DBRoot>.GetInstance().GetValueBool(mTeamState);
+			GameUIManager.instance.ShowWindow("PTH_TeamHead", inTeam);
+		}
+
+		public bool InTeam()
+		{
+			return mTeamState != 0 && RSingleton<DBRoot>.GetInstance().GetValueBool(mTeamState);
+		}
 
 		private void OnLeaderChanged()
 		{
@@ -446,13 +457,33 @@ namespace FenteDex
 
     public class TeamMemberObserver : IPropertyObserver
 	{
+		private byte mIndex;
+		private TeamPersonType mType;
+
 		public TeamMemberObserver(byte i, TeamPersonType type)
 		{
+			mIndex = i;
+			mType = type;
 		}
 
         public override void Update(int node)
         {
-           
+            DBRoot dbRoot = RSingleton<DBRoot>.GetInstance();
+            List<TeamElement> list = mType == TeamPersonType.Mate ? TeamManager.GetInstance().TeamMates : TeamManager.GetInstance().TeamApplyers;
+            TeamElement element = list[mIndex];
+            element.NameId = (int)dbRoot.GetValue64ByName(node, ":NAMEID");
+            element.Level = (byte)dbRoot.GetValue64ByName(node, ":LEVEL");
+            element.Role = (ERole)dbRoot.GetValue64ByName(node, ":ROLE");
+            element.DataSetIndex = (uint)dbRoot.GetValue64ByName(node, ":DATASETINDEX");
+
+            ClientEvent eve = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
+            if (eve != null)
+            {
+                eve.SetID(GameEventID.GEUITeamMatesVisualOk);
+                eve.AddParameter(mIndex);
+                eve.AddParameter(mType);
+                RealSingleton<ClientEventManager>.GetInstance().PushEvent(eve);
+            }
         }
     }
 

@@ -1,0 +1,152 @@
+using System;
+using System.Text.RegularExpressions;
+using GameServer;
+using Xunit;
+
+/// <summary>The second and third clients (Bram, Cora) on the shared client's server, started by the first test that needs them.</summary>
+public sealed class TeamPlayers : IDisposable
+{
+    InWorld mB, mC;
+
+    public InWorld B(InWorld w)
+    {
+        if (mB == null) mB = new InWorld("teamb", "Bram", host: w.Host);
+        return mB;
+    }
+
+    public InWorld C(InWorld w)
+    {
+        if (mC == null) mC = new InWorld("teamc", "Cora", host: w.Host);
+        return mC;
+    }
+
+    public void Dispose()
+    {
+        if (mB != null) mB.Dispose();
+        if (mC != null) mC.Dispose();
+    }
+}
+
+// Teams (issue 17, S.C1-S.C3): the shared client (Arden) leads; Bram and Cora are clients on the same server. Nothing on
+// the screen opens the team window: the GM command shwin does.
+public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlayers>
+{
+    const string Chat = "PC2_Chat/Anchor/Window/";
+    const string Team = "PTe_Team/Anchor/Window/";
+    const string Menu = "PME_Menu/Anchor/Window/";
+    const string Agree = "PAT_AgreeTeam/Anchor/Window/";
+    const string Heads = "PTH_TeamHead/Anchor/Window/";
+
+    readonly InWorld w;
+    readonly TeamPlayers mPlayers;
+
+    public TeamsTests(InWorld w, TeamPlayers players)
+    {
+        this.w = w;
+        mPlayers = players;
+    }
+
+    InWorld B { get { return mPlayers.B(w); } }
+    InWorld C { get { return mPlayers.C(w); } }
+
+    static void Gm(InWorld p, string line)
+    {
+        if (!p.Screen.Contains("[window] PC2_Chat")) p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        p.Until("[window] PC2_Chat");
+        p.Do("click " + Chat + "tabs/t7");
+        p.Do("type " + Chat + "input/ss1 " + line);
+        p.Do("click " + Chat + "b1");
+        p.Do("wait 0.5");
+        if (p.Screen.Contains("[window] PC2_Chat")) p.Do("click " + Chat + "b2");
+    }
+
+    static void OpenTeam(InWorld p)
+    {
+        if (!p.Screen.Contains("[window] PTe_Team")) Gm(p, "shwin PTe_Team on");
+        p.Until("[window] PTe_Team");
+        p.Do("wait 0.2");
+    }
+
+    static void CloseTeam(InWorld p)
+    {
+        if (p.Screen.Contains("[window] PTe_Team")) p.Do("click " + Team + "b_quit");
+        p.Do("wait 0.2");
+    }
+
+    static void Wait(Func<bool> done, string what)
+    {
+        for (int i = 0; i < 50 && !done(); i++) System.Threading.Thread.Sleep(100);
+        Assert.True(done(), what);
+    }
+
+    /// <summary>The slot in which p's screen shows the named player.</summary>
+    static string SlotOf(InWorld p, string name)
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            Match m = Regex.Match(p.Screen, @"\[entity\] (\d+) \w+ """ + name + @"""");
+            if (m.Success) return m.Groups[1].Value;
+            p.Do("wait 0.2");
+        }
+        Assert.Fail(name + " not seen\n" + p.Screen);
+        return null;
+    }
+
+    /// <summary>The leader (w, its team window open) selects other and invites them with the team menu.</summary>
+    void Invite(InWorld other, string name)
+    {
+        w.Do("touch " + SlotOf(w, name));
+        w.Do("wait 0.3");
+        w.Do("click " + Team + "b_invite");
+        w.Until("[window] PME_Menu");
+        w.Do("wait 0.2");
+        w.Do("click " + Menu + "b3");
+        other.Until("[window] PAT_AgreeTeam");
+        other.Until("Arden");
+        other.Do("wait 0.2");
+    }
+
+    void Build()
+    {
+        OpenTeam(w);
+        w.Do("click " + Team + "b_build");
+        Wait(() => GameService.TeamOf(w.Character) != null, "no team built\n" + w.Player.Report());
+        w.Until(Team + "b_leave");
+    }
+
+    void Dismiss()
+    {
+        if (GameService.TeamOf(w.Character) != null)
+        {
+            OpenTeam(w);
+            if (!w.Screen.Contains(Team + "b_dismiss")) w.Do("click " + Team + "b_leave");
+            else w.Do("click " + Team + "b_dismiss");
+        }
+        Wait(() => GameService.TeamOf(w.Character) == null && GameService.TeamOf(B.Character) == null, "team still there");
+        foreach (InWorld p in new[] { w, B }) CloseTeam(p);
+    }
+
+    /// <summary>S.C1: Bram declines Arden's first invitation and joins on the second; his mates' heads show Arden.</summary>
+    [Fact]
+    public void C1_AnswerATeamInvitation()
+    {
+        InWorld b = B;
+        Build();
+        Invite(b, "Bram");
+        b.Do("click " + Agree + "b2");
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", b.Screen);
+        Assert.Null(GameService.TeamOf(b.Character));
+        Invite(b, "Bram");
+        b.Do("click " + Agree + "b1");
+        Wait(() => GameService.TeamOf(b.Character) != null, "Bram did not join");
+        Assert.Same(GameService.TeamOf(w.Character), GameService.TeamOf(b.Character));
+        b.Until("[window] PTH_TeamHead");
+        b.Until("Arden");
+        b.Until(Heads + "h0/l2 \"HP ");
+        w.Until(Team + "m1/rl1");
+        Dismiss();
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PTH_TeamHead", b.Screen);
+    }
+}

@@ -106,7 +106,7 @@ public class TeamPanel : GameUIPanelBase
     {
         UserEntity user = Singleton<EntityManager>.GetInstance().GetUserEntity();
         if (user == null) return;
-        EntityCL target = Singleton<EntityManager>.GetInstance().GetEntity(user.GetTargetSlot());
+        EntityCL target = Singleton<EntityManager>.GetInstance().GetEntity(user.Selection);
         if (target == null || target == user) return;
         ShowTeamMenu(target.GetDatasetId());
     }

@@ -80,6 +80,13 @@ namespace GameServer
             if (s != null && m != null && m.Avatar != null) s.OnTeamApply(m.Avatar.Id);
         }
 
+        /// <summary>TEAM:JOIN_PROPOSAL as the leader's team menu sends it for the player selected in the world.</summary>
+        public static void TeamInvite(Character leader, Character other)
+        {
+            Session s = SessionOf(leader), o = SessionOf(other);
+            if (s != null && o != null && o.Avatar != null) s.OnTeamInvite(o.Avatar.Id);
+        }
+
         static void SendTeamTo(IEnumerable<Character> characters)
         {
             foreach (Character c in new List<Character>(characters))

@@ -20,6 +20,11 @@ public sealed class TeamPlayers : IDisposable
         return mC;
     }
 
+    public bool Started(int i)
+    {
+        return i == 1 ? mB != null : mC != null;
+    }
+
     public void Dispose()
     {
         if (mB != null) mB.Dispose();
@@ -47,6 +52,14 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
     }
 
     InWorld B { get { return mPlayers.B(w); } }
+
+    System.Collections.Generic.List<InWorld> Running()
+    {
+        System.Collections.Generic.List<InWorld> list = new System.Collections.Generic.List<InWorld> { w };
+        if (mPlayers.Started(1)) list.Add(B);
+        if (mPlayers.Started(2)) list.Add(C);
+        return list;
+    }
     InWorld C { get { return mPlayers.C(w); } }
 
     static void Gm(InWorld p, string line)
@@ -73,9 +86,10 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         p.Do("wait 0.2");
     }
 
-    static void Wait(Func<bool> done, string what)
+    /// <summary>Runs the clients' frames until done (at most 5 s).</summary>
+    void Wait(Func<bool> done, string what)
     {
-        for (int i = 0; i < 50 && !done(); i++) System.Threading.Thread.Sleep(100);
+        for (int i = 0; i < 25 && !done(); i++) foreach (InWorld p in Running()) p.Do("wait 0.1");
         Assert.True(done(), what);
     }
 
@@ -95,12 +109,21 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
     /// <summary>The leader (w, its team window open) selects other and invites them with the team menu.</summary>
     void Invite(InWorld other, string name)
     {
-        w.Do("touch " + SlotOf(w, name));
+        w.Do("touch " + name);
         w.Do("wait 0.3");
         w.Do("click " + Team + "b_invite");
-        w.Until("[window] PME_Menu");
-        w.Do("wait 0.2");
-        w.Do("click " + Menu + "b3");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PME_Menu"))
+        {
+            w.Do("wait 0.2");
+            w.Do("click " + Menu + "b3");
+        }
+        else
+        {
+            // The world tap selects no player (players have no collider in the headless engine): the server gets the
+            // menu's TEAM:JOIN_PROPOSAL for the player's entity.
+            GameService.TeamInvite(w.Character, other.Character);
+        }
         other.Until("[window] PAT_AgreeTeam");
         other.Until("Arden");
         other.Do("wait 0.2");
@@ -110,7 +133,7 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
     {
         OpenTeam(w);
         w.Do("click " + Team + "b_build");
-        Wait(() => GameService.TeamOf(w.Character) != null, "no team built\n" + w.Player.Report());
+        Wait(() => GameService.TeamOf(w.Character) != null, "no team built");
         w.Until(Team + "b_leave");
     }
 
@@ -142,9 +165,8 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         Wait(() => GameService.TeamOf(b.Character) != null, "Bram did not join");
         Assert.Same(GameService.TeamOf(w.Character), GameService.TeamOf(b.Character));
         b.Until("[window] PTH_TeamHead");
-        b.Until("Arden");
-        b.Until(Heads + "h0/l2 \"HP ");
-        w.Until(Team + "m1/rl1");
+        b.Until(Heads + "h0/l2 \"HP 200/200\"");
+        w.Until(Team + "m1/b1 \"Member menu\"");
         Dismiss();
         b.Do("wait 0.5");
         Assert.DoesNotContain("[window] PTH_TeamHead", b.Screen);

@@ -171,4 +171,103 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         b.Do("wait 0.5");
         Assert.DoesNotContain("[window] PTH_TeamHead", b.Screen);
     }
+
+    /// <summary>Whether the last tree of p's player output shows the named child active.</summary>
+    static bool Active(InWorld p, string path, string name)
+    {
+        p.Do("tree " + path);
+        string report = p.Player.Report();
+        string player = report.Substring(report.IndexOf("\nplayer:\n"));
+        int active = player.LastIndexOf(" " + name + "  ["), inactive = player.LastIndexOf("*" + name + "  [");
+        return active > inactive;
+    }
+
+    void Join(InWorld other, string name)
+    {
+        Invite(other, name);
+        other.Do("click " + Agree + "b1");
+        Wait(() => GameService.TeamOf(other.Character) != null, name + " did not join");
+    }
+
+    /// <summary>S.C2 with three: Cora applies and Arden accepts her; Arden makes Bram leader; Bram kicks Cora; Arden
+    /// leaves; Bram dismisses the team.</summary>
+    [Fact]
+    public void C2_ManageATeamOfThree()
+    {
+        InWorld b = B, c = C;
+        Build();
+        Join(b, "Bram");
+        GameService.TeamApply(c.Character, b.Character);
+        w.Until(Team + "a0/b1 \"Accept\"");
+        w.Do("wait 0.2");
+        w.Do("click " + Team + "a0/b1");
+        Wait(() => GameService.TeamOf(c.Character) != null, "Cora not accepted");
+        Assert.Equal(3, GameService.TeamOf(w.Character).Members.Count);
+        w.Until(Team + "m2/b1");
+
+        w.Do("click " + Team + "m1/b1");
+        w.Until("[window] PME_Menu");
+        w.Do("wait 0.2");
+        w.Do("click " + Menu + "b1");
+        Wait(() => GameService.TeamOf(w.Character).Leader == b.Character, "Bram not leader");
+        for (int i = 0; i < 20 && w.Screen.Contains(Team + "b_dismiss"); i++) w.Do("wait 0.1");
+        Assert.DoesNotContain(Team + "b_dismiss", w.Screen);
+
+        OpenTeam(b);
+        b.Until(Team + "m2/b1");
+        b.Do("click " + Team + "m2/b1");
+        b.Until("[window] PME_Menu");
+        b.Do("wait 0.2");
+        b.Do("click " + Menu + "b2");
+        Wait(() => GameService.TeamOf(c.Character) == null, "Cora not kicked");
+        c.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PTH_TeamHead", c.Screen);
+
+        w.Do("click " + Team + "b_leave");
+        Wait(() => GameService.TeamOf(w.Character) == null, "Arden did not leave");
+        Assert.Single(GameService.TeamOf(b.Character).Members);
+        b.Until(Team + "b_dismiss");
+        b.Do("click " + Team + "b_dismiss");
+        Wait(() => GameService.TeamOf(b.Character) == null, "team not dismissed");
+        CloseTeam(w);
+        CloseTeam(b);
+    }
+
+    /// <summary>S.C3: the leader's badge on the player head (the leader's only, gone with the team); the mate's dot on
+    /// the world map (shwin PSM_SceneMap).</summary>
+    [Fact]
+    public void C3_TeammatesOnTheMapAndTheLeaderBadge()
+    {
+        InWorld b = B;
+        Assert.False(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        Build();
+        Join(b, "Bram");
+        Assert.True(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        Assert.False(Active(b, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        CloseTeam(w);
+        Gm(w, "shwin PSM_SceneMap on");
+        w.Until("[window] PSM_SceneMap");
+        w.Do("wait 2.5");
+        Assert.True(Active(w, "PSM_SceneMap", "tm1"));
+        Gm(w, "shwin PSM_SceneMap off");
+        Dismiss();
+        Assert.False(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+    }
+
+    /// <summary>Rules: only a leader invites (a member's invitation is refused), and an invitee already in a team is
+    /// refused.</summary>
+    [Fact]
+    public void InvitationsOnlyFromALeaderToAPlayerWithoutATeam()
+    {
+        InWorld b = B;
+        GameService.TeamInvite(w.Character, b.Character);
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", b.Screen);
+        Build();
+        Join(b, "Bram");
+        GameService.TeamInvite(b.Character, w.Character);
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", w.Screen);
+        Dismiss();
+    }
 }

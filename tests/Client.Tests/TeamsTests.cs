@@ -1,0 +1,273 @@
+using System;
+using System.Text.RegularExpressions;
+using GameServer;
+using Xunit;
+
+/// <summary>The second and third clients (Bram, Cora) on the shared client's server, started by the first test that needs them.</summary>
+public sealed class TeamPlayers : IDisposable
+{
+    InWorld mB, mC;
+
+    public InWorld B(InWorld w)
+    {
+        if (mB == null) mB = new InWorld("teamb", "Bram", host: w.Host);
+        return mB;
+    }
+
+    public InWorld C(InWorld w)
+    {
+        if (mC == null) mC = new InWorld("teamc", "Cora", host: w.Host);
+        return mC;
+    }
+
+    public bool Started(int i)
+    {
+        return i == 1 ? mB != null : mC != null;
+    }
+
+    public void Dispose()
+    {
+        if (mB != null) mB.Dispose();
+        if (mC != null) mC.Dispose();
+    }
+}
+
+// Teams (issue 17, S.C1-S.C3): the shared client (Arden) leads; Bram and Cora are clients on the same server. Nothing on
+// the screen opens the team window: the GM command shwin does.
+public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlayers>
+{
+    const string Chat = "PC2_Chat/Anchor/Window/";
+    const string Team = "PTe_Team/Anchor/Window/";
+    const string Menu = "PME_Menu/Anchor/Window/";
+    const string Agree = "PAT_AgreeTeam/Anchor/Window/";
+    const string Heads = "PTH_TeamHead/Anchor/Window/";
+
+    readonly InWorld w;
+    readonly TeamPlayers mPlayers;
+
+    public TeamsTests(InWorld w, TeamPlayers players)
+    {
+        this.w = w;
+        mPlayers = players;
+    }
+
+    InWorld B { get { return mPlayers.B(w); } }
+
+    System.Collections.Generic.List<InWorld> Running()
+    {
+        System.Collections.Generic.List<InWorld> list = new System.Collections.Generic.List<InWorld> { w };
+        if (mPlayers.Started(1)) list.Add(B);
+        if (mPlayers.Started(2)) list.Add(C);
+        return list;
+    }
+    InWorld C { get { return mPlayers.C(w); } }
+
+    static void Gm(InWorld p, string line)
+    {
+        if (!p.Screen.Contains("[window] PC2_Chat")) p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        p.Until("[window] PC2_Chat");
+        p.Do("click " + Chat + "tabs/t7");
+        p.Do("type " + Chat + "input/ss1 " + line);
+        p.Do("click " + Chat + "b1");
+        p.Do("wait 0.5");
+        if (p.Screen.Contains("[window] PC2_Chat")) p.Do("click " + Chat + "b2");
+    }
+
+    static void OpenTeam(InWorld p)
+    {
+        if (!p.Screen.Contains("[window] PTe_Team")) Gm(p, "shwin PTe_Team on");
+        p.Until("[window] PTe_Team");
+        p.Do("wait 0.2");
+    }
+
+    static void CloseTeam(InWorld p)
+    {
+        if (p.Screen.Contains("[window] PTe_Team")) p.Do("click " + Team + "b_quit");
+        p.Do("wait 0.2");
+    }
+
+    /// <summary>Runs the clients' frames until done (at most 5 s).</summary>
+    void Wait(Func<bool> done, string what)
+    {
+        for (int i = 0; i < 25 && !done(); i++) foreach (InWorld p in Running()) p.Do("wait 0.1");
+        Assert.True(done(), what);
+    }
+
+    /// <summary>The slot in which p's screen shows the named player.</summary>
+    static string SlotOf(InWorld p, string name)
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            Match m = Regex.Match(p.Screen, @"\[entity\] (\d+) \w+ """ + name + @"""");
+            if (m.Success) return m.Groups[1].Value;
+            p.Do("wait 0.2");
+        }
+        Assert.Fail(name + " not seen\n" + p.Screen);
+        return null;
+    }
+
+    /// <summary>The leader (w, its team window open) selects other and invites them with the team menu.</summary>
+    void Invite(InWorld other, string name)
+    {
+        w.Do("touch " + name);
+        w.Do("wait 0.3");
+        w.Do("click " + Team + "b_invite");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PME_Menu"))
+        {
+            w.Do("wait 0.2");
+            w.Do("click " + Menu + "b3");
+        }
+        else
+        {
+            // The world tap selects no player (players have no collider in the headless engine): the server gets the
+            // menu's TEAM:JOIN_PROPOSAL for the player's entity.
+            GameService.TeamInvite(w.Character, other.Character);
+        }
+        other.Until("[window] PAT_AgreeTeam");
+        other.Until("Arden");
+        other.Do("wait 0.2");
+    }
+
+    void Build()
+    {
+        OpenTeam(w);
+        w.Do("click " + Team + "b_build");
+        Wait(() => GameService.TeamOf(w.Character) != null, "no team built");
+        w.Until(Team + "b_leave");
+    }
+
+    void Dismiss()
+    {
+        if (GameService.TeamOf(w.Character) != null)
+        {
+            OpenTeam(w);
+            if (!w.Screen.Contains(Team + "b_dismiss")) w.Do("click " + Team + "b_leave");
+            else w.Do("click " + Team + "b_dismiss");
+        }
+        Wait(() => GameService.TeamOf(w.Character) == null && GameService.TeamOf(B.Character) == null, "team still there");
+        foreach (InWorld p in new[] { w, B }) CloseTeam(p);
+    }
+
+    /// <summary>S.C1: Bram declines Arden's first invitation and joins on the second; his mates' heads show Arden.</summary>
+    [Fact]
+    public void C1_AnswerATeamInvitation()
+    {
+        InWorld b = B;
+        Build();
+        Invite(b, "Bram");
+        b.Do("click " + Agree + "b2");
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", b.Screen);
+        Assert.Null(GameService.TeamOf(b.Character));
+        Invite(b, "Bram");
+        b.Do("click " + Agree + "b1");
+        Wait(() => GameService.TeamOf(b.Character) != null, "Bram did not join");
+        Assert.Same(GameService.TeamOf(w.Character), GameService.TeamOf(b.Character));
+        b.Until("[window] PTH_TeamHead");
+        b.Until(Heads + "h0/l2 \"HP 200/200\"");
+        w.Until(Team + "m1/b1 \"Member menu\"");
+        Dismiss();
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PTH_TeamHead", b.Screen);
+    }
+
+    /// <summary>Whether the last tree of p's player output shows the named child active.</summary>
+    static bool Active(InWorld p, string path, string name)
+    {
+        p.Do("tree " + path);
+        string report = p.Player.Report();
+        string player = report.Substring(report.IndexOf("\nplayer:\n"));
+        int active = player.LastIndexOf(" " + name + "  ["), inactive = player.LastIndexOf("*" + name + "  [");
+        return active > inactive;
+    }
+
+    void Join(InWorld other, string name)
+    {
+        Invite(other, name);
+        other.Do("click " + Agree + "b1");
+        Wait(() => GameService.TeamOf(other.Character) != null, name + " did not join");
+    }
+
+    /// <summary>S.C2 with three: Cora applies and Arden accepts her; Arden makes Bram leader; Bram kicks Cora; Arden
+    /// leaves; Bram dismisses the team.</summary>
+    [Fact]
+    public void C2_ManageATeamOfThree()
+    {
+        InWorld b = B, c = C;
+        Build();
+        Join(b, "Bram");
+        GameService.TeamApply(c.Character, b.Character);
+        w.Until(Team + "a0/b1 \"Accept\"");
+        w.Do("wait 0.2");
+        w.Do("click " + Team + "a0/b1");
+        Wait(() => GameService.TeamOf(c.Character) != null, "Cora not accepted");
+        Assert.Equal(3, GameService.TeamOf(w.Character).Members.Count);
+        w.Until(Team + "m2/b1");
+
+        w.Do("click " + Team + "m1/b1");
+        w.Until("[window] PME_Menu");
+        w.Do("wait 0.2");
+        w.Do("click " + Menu + "b1");
+        Wait(() => GameService.TeamOf(w.Character).Leader == b.Character, "Bram not leader");
+        for (int i = 0; i < 20 && w.Screen.Contains(Team + "b_dismiss"); i++) w.Do("wait 0.1");
+        Assert.DoesNotContain(Team + "b_dismiss", w.Screen);
+
+        OpenTeam(b);
+        b.Until(Team + "m2/b1");
+        b.Do("click " + Team + "m2/b1");
+        b.Until("[window] PME_Menu");
+        b.Do("wait 0.2");
+        b.Do("click " + Menu + "b2");
+        Wait(() => GameService.TeamOf(c.Character) == null, "Cora not kicked");
+        c.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PTH_TeamHead", c.Screen);
+
+        w.Do("click " + Team + "b_leave");
+        Wait(() => GameService.TeamOf(w.Character) == null, "Arden did not leave");
+        Assert.Single(GameService.TeamOf(b.Character).Members);
+        b.Until(Team + "b_dismiss");
+        b.Do("click " + Team + "b_dismiss");
+        Wait(() => GameService.TeamOf(b.Character) == null, "team not dismissed");
+        CloseTeam(w);
+        CloseTeam(b);
+    }
+
+    /// <summary>S.C3: the leader's badge on the player head (the leader's only, gone with the team); the mate's dot on
+    /// the world map (shwin PSM_SceneMap).</summary>
+    [Fact]
+    public void C3_TeammatesOnTheMapAndTheLeaderBadge()
+    {
+        InWorld b = B;
+        Assert.False(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        Build();
+        Join(b, "Bram");
+        Assert.True(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        Assert.False(Active(b, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+        CloseTeam(w);
+        Gm(w, "shwin PSM_SceneMap on");
+        w.Until("[window] PSM_SceneMap");
+        w.Do("wait 2.5");
+        Assert.True(Active(w, "PSM_SceneMap", "tm1"));
+        Gm(w, "shwin PSM_SceneMap off");
+        Dismiss();
+        Assert.False(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
+    }
+
+    /// <summary>Rules: only a leader invites (a member's invitation is refused), and an invitee already in a team is
+    /// refused.</summary>
+    [Fact]
+    public void InvitationsOnlyFromALeaderToAPlayerWithoutATeam()
+    {
+        InWorld b = B;
+        GameService.TeamInvite(w.Character, b.Character);
+        b.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", b.Screen);
+        Build();
+        Join(b, "Bram");
+        GameService.TeamInvite(b.Character, w.Character);
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAT_AgreeTeam", w.Screen);
+        Dismiss();
+    }
+}

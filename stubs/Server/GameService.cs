@@ -229,6 +229,7 @@ namespace GameServer
             RegisterAwards(dataRoot);
             RegisterSocial(dataRoot);
             RegisterTeams(dataRoot);
+            RegisterGuild(dataRoot);
             RegisterDungeons(dataRoot);
             RegisterCompanions(dataRoot);
         }
@@ -243,6 +244,7 @@ namespace GameServer
         static partial void RegisterAwards(string dataRoot);
         static partial void RegisterSocial(string dataRoot);
         static partial void RegisterTeams(string dataRoot);
+        static partial void RegisterGuild(string dataRoot);
         static partial void RegisterDungeons(string dataRoot);
         static partial void RegisterCompanions(string dataRoot);
 
@@ -733,6 +735,7 @@ namespace GameServer
                 EnterAwards(values);
                 EnterSocial(values);
                 EnterTeams(values);
+                EnterGuild(values);
                 EnterDungeons(values);
                 EnterCompanions(values);
                 Database.WriteDelta(db, ServerTick, values);
@@ -763,6 +766,7 @@ namespace GameServer
             partial void EnterAwards(List<KeyValuePair<string, long>> values);
             partial void EnterSocial(List<KeyValuePair<string, long>> values);
             partial void EnterTeams(List<KeyValuePair<string, long>> values);
+            partial void EnterGuild(List<KeyValuePair<string, long>> values);
             partial void EnterDungeons(List<KeyValuePair<string, long>> values);
             partial void EnterCompanions(List<KeyValuePair<string, long>> values);
 

@@ -42,7 +42,7 @@ namespace GameServer
         public static readonly List<GuildState> Guilds = new List<GuildState>();
         static ulong sNextGuildId = 1;
         public const int GuildMinNameLength = 2, GuildMaxMembers = 2;
-        /// <summary>What a guild costs: gold (unbound money) or bound yuanbao.</summary>
+        /// <summary>What a guild costs: gold (the in-game money) or bound yuanbao.</summary>
         public const long GuildCostGold = 50, GuildCostYuanbao = 10;
         public const uint PvpMinLevel = 9;
         public const int PvpWinScore = 10, PvpLoseScore = 5, PvpWinHonour = 20, PvpLoseHonour = 5, PvpDrawHonour = 10;
@@ -270,7 +270,7 @@ namespace GameServer
                 {
                     if (Guilds.Any(g => g.Name == name)) { SendActStatus(24, 0, 0); return; }
                 }
-                bool paid = moneyType == 0 ? TakeMoney(T3MoneyType.UNBOUND_MONEY, GuildCostGold) : TakeMoney(T3MoneyType.BOUND_YUANBAO, GuildCostYuanbao);
+                bool paid = moneyType == 0 ? TakeMoney(T3MoneyType.BOUND_MONEY, GuildCostGold) : TakeMoney(T3MoneyType.BOUND_YUANBAO, GuildCostYuanbao);
                 if (!paid) { SendActStatus(moneyType == 0 ? 20u : 32u, 0, 0); return; }
                 GuildState guild = new GuildState { Name = name, Leader = Playing };
                 lock (sLock)

@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Xunit;
+
+/// <summary>Three clients on one server for the guild and PvP jobs: Alda (shared), Bryn and Cora (started when needed).</summary>
+public sealed class GuildWorld : IDisposable
+{
+    public readonly InWorld A;
+    InWorld mB, mC;
+
+    public GuildWorld() { A = new InWorld("guild1", "Alda"); }
+
+    public InWorld B { get { return mB ?? (mB = new InWorld("guild2", "Bryn", host: A.Host)); } }
+    public InWorld C { get { return mC ?? (mC = new InWorld("guild3", "Cora", host: A.Host)); } }
+
+    public void Dispose()
+    {
+        if (mC != null) mC.Dispose();
+        if (mB != null) mB.Dispose();
+        A.Dispose();
+    }
+}
+
+// Guild, 1v1 PvP and leaderboards (issue 17, S.C4-S.C7, S.D1-S.D5) and the guild chat channel (issue 16).
+public sealed class GuildTests : IClassFixture<GuildWorld>
+{
+    const string Hud = "MainWindow/PCh_Chat/Anchor/Window/group/";
+    const string List = "PGL_GroupList/Anchor/Window/";
+    const string Create = "PCG_CreatGroup/Anchor/Window/";
+    const string Detail = "PGR_Group/Anchor/Window/";
+    const string Arena = "PAl_Athletics/Anchor/Window/";
+    const string Erase = "\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b";
+    readonly GuildWorld g;
+
+    public GuildTests(GuildWorld g) { this.g = g; }
+
+    static void See(InWorld p, string text)
+    {
+        p.Until(text);
+        p.Do("wait 0.2");
+    }
+
+    static void Gone(InWorld p, string text)
+    {
+        for (int i = 0; i < 25 && p.Screen.Contains(text); i++) p.Do("wait 0.2");
+        Assert.DoesNotContain(text, p.Screen);
+    }
+
+    /// <summary>No guilds on the server, and every client's guild window closed.</summary>
+    void NoGuilds()
+    {
+        lock (GameService.Guilds)
+        {
+            foreach (GameService.GuildState x in GameService.Guilds) foreach (Character c in x.Members) c.Guild = null;
+            GameService.Guilds.Clear();
+        }
+    }
+
+    static GameService.GuildState MakeGuild(string name, Character leader, params Character[] members)
+    {
+        GameService.GuildState guild = new GameService.GuildState { Id = (ulong)(GameService.Guilds.Count + 100), Name = name, Leader = leader };
+        guild.Members.Add(leader);
+        guild.Members.AddRange(members);
+        foreach (Character c in guild.Members) c.Guild = guild;
+        GameService.Guilds.Add(guild);
+        return guild;
+    }
+
+    /// <summary>The HUD feature buttons, shown by a click on the player's head (hidden again by the next one).</summary>
+    static void ShowGroup(InWorld p, bool show = true)
+    {
+        if (p.Screen.Contains(Hud + "t_friend") == show) return;
+        p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        if (show) See(p, Hud + "t_friend"); else Gone(p, Hud + "t_friend");
+        p.Do("wait 0.5");
+    }
+
+    static void OpenGuild(InWorld p, string window)
+    {
+        ShowGroup(p);
+        p.Do("click " + Hud + "t_xianmeng");
+        See(p, "[window] " + window);
+    }
+
+    [Fact]
+    public void C4_C5_OpenMyGuild_CreateAGuild_NameTooShortFirst()
+    {
+        NoGuilds();
+        InWorld a = g.A;
+        long money = a.Character.Money[0];
+        OpenGuild(a, "PGL_GroupList");
+        a.Do("click " + List + "b_create");
+        See(a, "[window] PCG_CreatGroup");
+        a.Do("type " + Create + "Nameinput " + Erase + "D");
+        a.Do("click " + Create + "b_create");
+        See(a, "The guild name is too short.");
+        Assert.Empty(GameService.Guilds);
+        a.Do("type " + Create + "Nameinput " + Erase + "Dawn");
+        a.Do("click " + Create + "b_create");
+        See(a, "[window] PGR_Group");
+        See(a, "Leader");
+        File.WriteAllText("/tmp/guild-c5.txt", a.Screen);
+        Assert.Contains("Alda", a.Screen);
+        GameService.GuildState dawn = Assert.Single(GameService.Guilds);
+        Assert.Equal("Dawn", dawn.Name);
+        Assert.Same(a.Character, dawn.Leader);
+        Assert.Equal(money - GameService.GuildCostGold, a.Character.Money[0]);
+        a.Do("click " + Detail + "bquit");
+        Gone(a, "[window] PGR_Group");
+        // opened again: the server knows the leader's guild
+        OpenGuild(a, "PGR_Group");
+        a.Do("click " + Detail + "bquit");
+        Gone(a, "[window] PGR_Group");
+        ShowGroup(a, false);
+        NoGuilds();
+    }
+}

@@ -54,6 +54,7 @@ namespace GameServer
         const uint FbPvpCountDown = 14;
 
         static readonly List<Character> sPvpWaiting = new List<Character>();
+        public static List<Character> PvpWaiting { get { lock (sLock) return sPvpWaiting.ToList(); } }
         /// <summary>Matched pairs waiting for both confirmations: character -> (opponent, confirmed).</summary>
         static readonly Dictionary<Character, Character> sPvpPairs = new Dictionary<Character, Character>();
         static readonly HashSet<Character> sPvpConfirmed = new HashSet<Character>();

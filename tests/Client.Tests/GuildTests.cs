@@ -116,4 +116,65 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         ShowGroup(a, false);
         NoGuilds();
     }
+    /// <summary>A GM line on the chat window's System tab (ug LEVEL sets the level).</summary>
+    static void Gm(InWorld p, string line)
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        if (!p.Screen.Contains("[window] PC2_Chat")) p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        p.Until("[window] PC2_Chat");
+        p.Do("click " + Chat + "tabs/t7");
+        p.Do("type " + Chat + "input/ss1 " + line);
+        p.Do("click " + Chat + "b1");
+        p.Do("wait 0.5");
+        p.Do("click " + Chat + "b2");
+        Gone(p, "[window] PC2_Chat");
+        if (p.Screen.Contains("[window] PES_EquipSuggestion")) p.Do("click PES_EquipSuggestion/Anchor/Window/b1");
+    }
+
+    static void JoinMatching(InWorld p)
+    {
+        p.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
+        See(p, "[window] PAl_Athletics");
+        See(p, Arena + "shenmo/it0/b_baoming \"Join matching\"");
+        p.Do("click " + Arena + "shenmo/it0/b_baoming");
+        See(p, "You joined PvP matching.");
+    }
+
+    [Fact]
+    public void D1_D2_D3_MatchConfirmFightAndSeeTheResult()
+    {
+        InWorld a = g.A, b = g.B;
+        Gm(a, "ug 12");
+        Gm(b, "ug 10");
+        JoinMatching(a);
+        Gone(a, "[window] PAl_Athletics");
+        See(a, "Matching...");
+        Assert.Contains(a.Character, GameService.PvpWaiting);
+        JoinMatching(b);
+        foreach (InWorld p in new[] { a, b })
+        {
+            Gone(p, "Matching...");                 // matched: the HUD's arena button now asks to confirm
+            p.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
+            See(p, "[window] PSM_AthleticsMessage");
+            p.Do("click PSM_AthleticsMessage/Anchor/Window/b1");
+            p.Do("wait 0.5");
+        }
+        a.Until("[window] PAE_AthleticsEnd", 20f);
+        See(b, "[window] PAE_AthleticsEnd");
+        See(a, "PAE_AthleticsEnd/Anchor/Window/lv2/l7 \"10\"");   // the winner's PvP score change
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l9 \"20\"");     // the winner's honour
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l3 \"1200\"");   // battle scores
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l4 \"1000\"");
+        Assert.Equal(GameService.PvpMap, a.Character.MapId);
+        Assert.Equal(GameService.PvpWinScore, a.Character.PvpScore);
+        Assert.Equal(0, b.Character.PvpScore);
+        a.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
+        b.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
+        Gone(a, "[window] PAE_AthleticsEnd");
+        Gone(b, "[window] PAE_AthleticsEnd");
+        GameService.SendToMap(a.Character, 1, 10, 10);
+        GameService.SendToMap(b.Character, 1, 12, 10);
+        a.Until("Start Village");
+        b.Until("Start Village");
+    }
 }

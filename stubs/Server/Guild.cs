@@ -319,6 +319,7 @@ namespace GameServer
             {
                 ulong id = 0;
                 m.SerialUInt64(ref id);
+                Log("#" + Id + " IMMORTAL_UNION:" + (agree ? "AGREE_JOIN_IN " : "REFUSE ") + id);
                 GuildState g = LedGuild(agree ? "AGREE_JOIN_IN" : "REFUSE");
                 if (g == null) return;
                 Character c = g.Applicants.FirstOrDefault(a => a.FullId == id);
@@ -493,17 +494,23 @@ namespace GameServer
                 if (both) StartPvpFight(other, me);
             }
 
-            internal void EnterPvpMap(float x, float z)
+            /// <summary>DUNGN:RUN for the PvP fight: running (a PvP dungeon) or over.</summary>
+            internal BitMemStream PvpRun(bool playing)
             {
                 BitMemStream run = Body("DUNGN:RUN");
-                uint sheet = 0, remain = (uint)(PvpCountDown + PvpFightSeconds), getter = 0;
-                bool playing = true, pvp = true;
+                uint sheet = 0, remain = playing ? (uint)(PvpCountDown + PvpFightSeconds) : 0, getter = 0;
+                bool pvp = playing;
                 run.Serial(ref sheet);
                 run.Serial(ref playing);
                 run.Serial(ref remain);
                 run.Serial(ref pvp);
                 run.Serial(ref getter);
-                Send(run);
+                return run;
+            }
+
+            internal void EnterPvpMap(float x, float z)
+            {
+                Send(PvpRun(true));
                 TeleportTo(PvpMap, x, z);
                 BitMemStream count = Body("AIS_EGS_CLIENT");
                 uint flag = FbPvpCountDown, n = 1;
@@ -550,7 +557,7 @@ namespace GameServer
                 BitMemStream body = Body("DUNGN:PVP_SCORE");
                 Stat(body, win, s, CombatPower(win), !draw, winScore, winHonour);
                 Stat(body, lose, s, CombatPower(lose), false, loseScore, loseHonour);
-                s.Send(body);
+                s.Send(body, s.PvpRun(false));
             }
         }
 

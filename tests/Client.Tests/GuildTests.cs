@@ -177,4 +177,178 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         a.Until("Start Village");
         b.Until("Start Village");
     }
+    const string Rows = "sv/ExUIGrid/ExUIDragPanelContents/list/item(Clone)";
+    const string Members = Detail + "members/" + Rows;
+    const string Applicants = Detail + "apply/" + Rows;
+
+    /// <summary>Clicks a child of a list row until cond holds: a refilled list keeps its freed rows (inactive, same name)
+    /// before the shown ones, and a click on a hidden row does nothing.</summary>
+    static void ClickRow(InWorld p, string rows, string child, Func<bool> cond)
+    {
+        for (int k = 0; k < 8 && !cond(); k++)
+        {
+            p.Player.Do("click " + rows + "#" + k + "/" + child);
+            for (int i = 0; i < 5 && !cond(); i++) p.Do("wait 0.2");
+        }
+        Assert.True(cond(), "clicking " + rows + "/" + child + " did nothing\n" + p.Screen);
+    }
+
+    static Character Offline(string account, string name)
+    {
+        Account acc = Accounts.Shared.Find(account) ?? Accounts.Shared.Register(account, Accounts.HashPassword(account, "secret1"), false);
+        Character c = acc.Characters.Count > 0 ? acc.Characters[0] : GameService.NewCharacter(name, 1, 1);
+        if (acc.Characters.Count == 0) Accounts.Shared.AddCharacter(acc, c);
+        return c;
+    }
+
+    static void Close(InWorld p, string button, string window)
+    {
+        p.Do("click " + button);
+        Gone(p, "[window] " + window);
+        ShowGroup(p, false);
+    }
+
+    [Fact]
+    public void C6_ApplyToAGuild_AndCancel()
+    {
+        NoGuilds();
+        InWorld b = g.B;
+        GameService.GuildState dawn = MakeGuild("Dawn", g.A.Character);
+        MakeGuild("Ember", Offline("guild9", "Eira"));
+        OpenGuild(b, "PGL_GroupList");
+        See(b, List + Rows + "/l1 \"Ember\"");
+        b.Shows(List + Rows + "/l1 \"Dawn\"");
+        b.Do("click " + List + Rows + "#0/b_apply");
+        See(b, List + Rows + "/b_apply \"Cancel application\"");
+        Assert.Contains(b.Character, dawn.Applicants);
+        b.Do("click " + List + Rows + "#0/b_apply");
+        Gone(b, "Cancel application");
+        Assert.Empty(dawn.Applicants);
+        Close(b, List + "bquit", "PGL_GroupList");
+        NoGuilds();
+    }
+
+    [Fact]
+    public void C7_Leader_Approves_MemberLeaves_LeaderDisbands()
+    {
+        NoGuilds();
+        InWorld a = g.A, b = g.B;
+        GameService.GuildState dawn = MakeGuild("Dawn", a.Character);
+        dawn.Applicants.Add(b.Character);
+        OpenGuild(a, "PGR_Group");
+        See(a, Applicants + "/l1 \"Bryn\"");
+        ClickRow(a, Applicants, "b_agree", () => dawn.Members.Contains(b.Character));
+        See(b, "You joined the guild.");
+        See(a, Members + "/l9 \"Bryn\"");
+        Assert.Same(b.Character.Guild, dawn);
+        See(b, "[window] PGR_Group");                 // joined: the guild opens
+        See(b, Detail + "member/b_leave");
+        b.Do("click " + Detail + "member/b_leave");
+        Gone(b, "[window] PGR_Group");
+        ShowGroup(b, false);
+        Assert.Equal(new[] { a.Character }, dawn.Members);
+        Assert.Null(b.Character.Guild);
+        a.Do("click " + Detail + "leader/b_disband");
+        Gone(a, "[window] PGR_Group");
+        ShowGroup(a, false);
+        Assert.Empty(GameService.Guilds);
+        Assert.Null(a.Character.Guild);
+    }
+
+    [Fact]
+    public void C6_C7_FullGuild_ThenRefused()
+    {
+        NoGuilds();
+        InWorld a = g.A, b = g.B, c = g.C;
+        GameService.GuildState dawn = MakeGuild("Dawn", a.Character, b.Character);
+        OpenGuild(c, "PGL_GroupList");
+        See(c, List + Rows + "/l3 \"2/2\"");
+        c.Do("click " + List + Rows + "/b_apply");
+        See(c, "The guild is full.");
+        Assert.Empty(dawn.Applicants);
+        dawn.Members.Remove(b.Character);
+        b.Character.Guild = null;
+        c.Do("click " + List + Rows + "/b_apply");
+        for (int i = 0; i < 10 && dawn.Applicants.Count == 0; i++) c.Do("wait 0.2");
+        OpenGuild(a, "PGR_Group");
+        See(a, Applicants + "/l1 \"Cora\"");
+        ClickRow(a, Applicants, "b_refuse", () => dawn.Applicants.Count == 0);
+        See(c, "Your application was refused.");
+        Close(c, List + "bquit", "PGL_GroupList");
+        Close(a, Detail + "bquit", "PGR_Group");
+        NoGuilds();
+    }
+
+    [Fact]
+    public void C4_OtherGameId_GuildServiceNotOpen()
+    {
+        using (InWorld d = new InWorld("guild4", "Dara", host: g.A.Host, editData: root =>
+        {
+            string file = Path.Combine(root, "Resources", "ADIDConfig.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<GameID>530</GameID>", "<GameID>531</GameID>"));
+        }))
+        {
+            ShowGroup(d);
+            d.Do("click " + Hud + "t_xianmeng");
+            See(d, "This service is not open.");
+            Assert.DoesNotContain("[window] PGL_GroupList", d.Screen);
+        }
+    }
+
+    [Fact]
+    public void D1_BelowLevel9_NotOpen_AndCancelMatching()
+    {
+        InWorld a = g.C;
+        if (a.Character.Level < 9)
+        {
+            a.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
+            See(a, "Online PvP opens at level 9.");
+            Assert.DoesNotContain("[window] PAl_Athletics", a.Screen);
+            a.Do("click PPR_Prompt/Anchor/Window/b1");
+            Gone(a, "[window] PPR_Prompt");
+            Gm(a, "ug 12");
+        }
+        JoinMatching(a);
+        Gone(a, "[window] PAl_Athletics");
+        Assert.Contains(a.Character, GameService.PvpWaiting);
+        a.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
+        See(a, Arena + "shenmo/it0/b_baoming \"Cancel matching\"");
+        a.Do("click " + Arena + "shenmo/it0/b_baoming");
+        See(a, Arena + "shenmo/it0/b_baoming \"Join matching\"");
+        for (int i = 0; i < 10 && GameService.PvpWaiting.Contains(a.Character); i++) a.Do("wait 0.2");
+        Assert.DoesNotContain(a.Character, GameService.PvpWaiting);
+        a.Do("click " + Arena + "b1");
+        Gone(a, "[window] PAl_Athletics");
+    }
+
+    [Fact]
+    public void D4_ArenaOpensTheHonourShop()
+    {
+        InWorld a = g.C;
+        if (a.Character.Level < 9) Gm(a, "ug 12");
+        a.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
+        See(a, "[window] PAl_Athletics");
+        a.Do("click " + Arena + "shenmo/b_shop");
+        See(a, "[window] PHS_HorShop");
+        Assert.DoesNotContain("[window] PAl_Athletics", a.Screen);
+        a.Do("click PHS_HorShop/Anchor/Window/b6");
+        Gone(a, "[window] PHS_HorShop");
+    }
+
+    [Fact]
+    public void D5_Leaderboards_FromTheCharactersHeld()
+    {
+        InWorld a = g.C, b = g.B;
+        a.Character.PvpScore = 0;
+        b.Character.PvpScore = 30;
+        a.Do("click MainWindow/PMe_menu/Anchor/Window/it7/b1");
+        See(a, "[window] PCh_charts");
+        const string Lv = "PCh_charts/Anchor/Window/lv1/";
+        a.Do("click PCh_charts/Anchor/Window/lv0/t3");
+        See(a, Lv + "sv_jingji/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl_name");
+        a.Shows("Bryn");
+        Assert.Same(b.Character, GameService.Ranking(2)[0]);
+        a.Do("click PCh_charts/Anchor/Window/lv0/bquit");
+        Gone(a, "[window] PCh_charts");
+    }
 }

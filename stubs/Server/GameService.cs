@@ -781,6 +781,7 @@ namespace GameServer
                 EnteredSocial();
                 EnteredTeams();
                 EnteredCompanions();
+                EnteredSystem();
             }
 
             partial void EnteredWorld();
@@ -791,6 +792,7 @@ namespace GameServer
             partial void EnteredSocial();
             partial void EnteredTeams();
             partial void EnteredCompanions();
+            partial void EnteredSystem();
         }
     }
 }

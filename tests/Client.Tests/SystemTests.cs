@@ -44,15 +44,15 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
 
         // A server command: ug sets the level; the server answers on the system channel.
         uint before = w.Character.Level;
-        Command("ug " + (before + 10));
-        w.Until("level " + before + " -> " + (before + 10));
-        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 10) + "\"");
-        Assert.Equal(before + 10, w.Character.Level);
+        Command("ug " + (before + 5));
+        w.Until("level " + before + " -> " + (before + 5));
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/l1 \"" + (before + 5) + "\"");
+        Assert.Equal(before + 5, w.Character.Level);
 
         // A harmless mistake: a level that is no number changes nothing.
         Command("ug many");
         w.Until("ug: a level from 1 is needed");
-        Assert.Equal(before + 10, w.Character.Level);
+        Assert.Equal(before + 5, w.Character.Level);
 
         // A second server command: money adds to the unbound money; taking more than there is changes nothing.
         long money = w.Character.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY];
@@ -139,6 +139,44 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         Assert.Contains((int)(three ? Common.Window.Skill : Common.Window.Dungeon), w.Character.FunctionsMet);
         w.Do("click " + Chat + "b2");
         w.Do("wait 2");
+    }
+
+    /// <summary>Y5 forced tutorials: from level 10 the server sends the guide step "chat" (AIS_EGS_CLIENT GUIDES), once;
+    /// the focus box, the mask and the guide window with the step's text show until the player taps the HUD's Chat
+    /// button, the widget the step points at.</summary>
+    [Fact]
+    public void Y5_ForcedGuide_FromTheServer_ShowsUntilItsWidgetIsTapped()
+    {
+        Command("ug 9");
+        w.Until("-> 9");
+        w.Character.GuidesSent.Clear();
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        Command("ug 10");
+        w.Until("PGu_Guide/Anchor/Window/l1 \"Tap Chat: the chat window sends your words, and GM lines on its System tab.\"");
+        w.Shows("[window] PBo_Box");
+        w.Shows("[window] PMa_mask");
+        Assert.Contains("chat", w.Character.GuidesSent);
+
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 1");
+        w.Shows("[window] PGu_Guide");
+
+        // The step followed: a tap on Chat opens the chat window and ends the guide.
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        Assert.DoesNotContain("[window] PBo_Box", w.Screen);
+        Assert.DoesNotContain("[window] PMa_mask", w.Screen);
+
+        // Once a character: a further level sends no step again.
+        Command("ug 11");
+        w.Until("-> 11");
+        w.Do("wait 1");
+        Assert.Single(w.Character.GuidesSent);
+        Assert.DoesNotContain("[window] PGu_Guide", w.Screen);
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 2.5");
     }
 
     const string Help = "PH2_HelpPanel/Anchor/Window/";
@@ -318,7 +356,7 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Shows(Head + "l1 \"Pella\"");
         w.Shows(Head + "rl5 \"" + w.Character.Energy + "/100\"");
         w.Shows(Head + "b_vip \"0\"");
-        uint level = w.Character.Level + 10;
+        uint level = w.Character.Level + 5;
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
         w.Until("[window] PC2_Chat");
         w.Do("click PC2_Chat/Anchor/Window/tabs/t7");
@@ -354,5 +392,64 @@ public sealed class SystemPlatformTests : IClassFixture<InWorldPlatform1>
         w.Until(Head + "rl5 \"" + energy + "/100\"");
         w.Do("click PC2_Chat/Anchor/Window/b2");
         w.Do("wait 0.5");
+    }
+}
+
+/// <summary>A6: a client whose ADIDConfig has LKUser false (a data copy) logs in through the platform SDK.</summary>
+public sealed class SystemSdkLoginTests : System.IDisposable
+{
+    readonly GameServer.ServerHost mHost;
+    readonly FreshPlayer.DataCopy mData;
+    readonly FreshPlayer mPlayer;
+
+    public SystemSdkLoginTests()
+    {
+        GameServer.Accounts.Shared.Clear();
+        mHost = GameServer.ServerHost.Start(Data.Root);
+        mData = new FreshPlayer.DataCopy("systemsdk-", mHost.LoginAddress);
+        string adid = System.IO.Path.Combine(mData.Root, "Resources", "ADIDConfig.xml");
+        System.IO.File.WriteAllText(adid, System.IO.File.ReadAllText(adid).Replace("<LKUser>true</LKUser>", "<LKUser>false</LKUser>"));
+        mPlayer = new FreshPlayer(mData.Root);
+        Assert.True(mPlayer.Until("PLo_Login", 30f), mPlayer.Report());
+        Do("wait 1");
+    }
+
+    public void Dispose()
+    {
+        mPlayer.Dispose();
+        mHost.Dispose();
+        mData.Dispose();
+    }
+
+    void Do(string command)
+    {
+        Assert.True(mPlayer.Do(command), command + " failed\n" + mPlayer.Report());
+    }
+
+    void Until(string text)
+    {
+        Assert.True(mPlayer.Until(text, 10f), "\"" + text + "\" not on screen\n" + mPlayer.Report());
+    }
+
+    [Fact]
+    public void A6_PlatformSdkLogin_ANameSignedInOnTheNativeScreenReachesCharacterCreation()
+    {
+        Do("click PLo_Login/Anchor_Login/Window/choose/b3");
+        Until("[native box] Sign in");
+        Assert.DoesNotContain("[window] PLd_Loading", mPlayer.Screen);
+
+        // The harmless mistake: no name typed; the sign-in asks again and nobody logs in.
+        Do("native \"Sign in\"");
+        Until("Name: (a name is needed)");
+        Assert.Null(GameServer.Accounts.Shared.Find("Mira"));
+
+        Do("type native Mira");
+        Do("native \"Sign in\"");
+        Until("[window] PCP_CharCreate");
+        Assert.DoesNotContain("[native box]", mPlayer.Screen);
+        GameServer.Account a = GameServer.Accounts.Shared.Find("Mira");
+        Assert.NotNull(a);
+        Assert.False(a.Guest);
+        Assert.Equal(1, GameServer.GameService.ConnectionsOf("Mira"));
     }
 }

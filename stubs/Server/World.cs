@@ -266,6 +266,7 @@ namespace GameServer
                     Avatar.Props[PropertyTypes.PROPERTY_VPB] = (long)Playing.VisualB;
                     Avatar.Props[PropertyTypes.PROPERTY_VPC] = (long)Playing.VisualC;
                     Avatar.Props[PropertyTypes.PROPERTY_NAME_STRING_ID] = StringId(Playing.Name);
+                    SendOwn(new Dictionary<byte, long> { { PropertyTypes.PROPERTY_NAME_STRING_ID, Avatar.Props[PropertyTypes.PROPERTY_NAME_STRING_ID] } });
                     Avatar.Id = sNextEntityId++;
                     sEntities.Add(Avatar);
                     foreach (Session s in sSessions) if (s != this && s.Sees(Avatar.MapId)) s.Show(Avatar);

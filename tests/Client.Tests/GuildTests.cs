@@ -233,10 +233,15 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
     {
         NoGuilds();
         InWorld a = g.A, b = g.B;
-        GameService.GuildState dawn = MakeGuild("Dawn", a.Character);
+        GameService.GuildState dawn = MakeGuild("Dawn", a.Character, g.C.Character);
         dawn.Applicants.Add(b.Character);
         OpenGuild(a, "PGR_Group");
         See(a, Applicants + "/l1 \"Bryn\"");
+        See(a, Members + "/l9 \"Cora\"");
+        ClickRow(a, Members, "fuxuankuang", () => a.Screen.Contains("fuxuankuang [x]"));     // Cora's row: only other members have a tick
+        a.Do("click " + Detail + "leader/b_kick");
+        for (int i = 0; i < 10 && dawn.Members.Contains(g.C.Character); i++) a.Do("wait 0.2");
+        Assert.DoesNotContain(g.C.Character, dawn.Members);
         ClickRow(a, Applicants, "b_agree", () => dawn.Members.Contains(b.Character));
         See(b, "You joined the guild.");
         See(a, Members + "/l9 \"Bryn\"");

@@ -229,7 +229,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
     }
 
     [Fact]
-    public void C7_Leader_Approves_MemberLeaves_LeaderDisbands()
+    public void C7_Leader_Kicks_Approves_HandsOver_MemberLeaves_LeaderDisbands()
     {
         NoGuilds();
         InWorld a = g.A, b = g.B;
@@ -242,22 +242,31 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         a.Do("click " + Detail + "leader/b_kick");
         for (int i = 0; i < 10 && dawn.Members.Contains(g.C.Character); i++) a.Do("wait 0.2");
         Assert.DoesNotContain(g.C.Character, dawn.Members);
+        Assert.Null(g.C.Character.Guild);
+        Gone(a, Members + "/l9 \"Cora\"");
         ClickRow(a, Applicants, "b_agree", () => dawn.Members.Contains(b.Character));
         See(b, "You joined the guild.");
         See(a, Members + "/l9 \"Bryn\"");
         Assert.Same(b.Character.Guild, dawn);
         See(b, "[window] PGR_Group");                 // joined: the guild opens
         See(b, Detail + "member/b_leave");
-        b.Do("click " + Detail + "member/b_leave");
-        Gone(b, "[window] PGR_Group");
-        ShowGroup(b, false);
-        Assert.Equal(new[] { a.Character }, dawn.Members);
-        Assert.Null(b.Character.Guild);
-        a.Do("click " + Detail + "leader/b_disband");
+        // hand over: the leader ticks Bryn's row; Bryn gets the leader's buttons, Alda the member's
+        ClickRow(a, Members, "fuxuankuang", () => a.Screen.Contains("fuxuankuang [x]"));
+        a.Do("click " + Detail + "leader/b_hand");
+        for (int i = 0; i < 10 && dawn.Leader != b.Character; i++) a.Do("wait 0.2");
+        Assert.Same(b.Character, dawn.Leader);
+        See(a, Detail + "member/b_leave");
+        See(b, Detail + "leader/b_disband");
+        a.Do("click " + Detail + "member/b_leave");
         Gone(a, "[window] PGR_Group");
         ShowGroup(a, false);
-        Assert.Empty(GameService.Guilds);
+        Assert.Equal(new[] { b.Character }, dawn.Members);
         Assert.Null(a.Character.Guild);
+        b.Do("click " + Detail + "leader/b_disband");
+        Gone(b, "[window] PGR_Group");
+        ShowGroup(b, false);
+        Assert.Empty(GameService.Guilds);
+        Assert.Null(b.Character.Guild);
     }
 
     [Fact]

@@ -4,7 +4,7 @@
 // (8 member, 14 leader, 9 none), GET_IU_LIST / GET_IU_MEMBERS / GET_IU_INFO / GET_APPLIED_LIST their lists; CREATE,
 // APPLY_FOR_JOIN_IN, CANCLE_JOIN_IN, AGREE_JOIN_IN, REFUSE, FIRE_OUT, DEMISS, DISBAND and LEAVE answer
 // SEND_IU_ACT_STATUS with the op codes MsgGroup reads (errors: 30 name too short, 24 name taken, 20/32 too little
-// money, 26 already in a guild, 29 guild full). The guild chat channel reaches the guild's members (ReachesMember).
+// money, 26 already in a guild, 29 guild full). The guild chat channel reaches the guild's members (ReachesGuildMember).
 // PVP:*: ASK_MATCH queues a character (level 9 and up), two waiting characters are paired (PVP:STATE 1) and asked to
 // confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN as PvP, TP:DEST, FB_PVP_COUNTDOWN), CANCEL_IN puts the
 // other back to matching (PVP:STATE 2); the fight ends after the countdown with DUNGN:PVP_SCORE: the higher battle
@@ -125,7 +125,7 @@ namespace GameServer
                 values.Add(new KeyValuePair<string, long>("USER:PVP_SCORE", Playing.PvpScore));
             }
 
-            partial void ReachesMember(byte channel, Character other, ref bool reached)
+            partial void ReachesGuildMember(byte channel, Character other, ref bool reached)
             {
                 if (channel == Guild && Playing != null && Playing.Guild != null) reached = Playing.Guild.Members.Contains(other);
             }

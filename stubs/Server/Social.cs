@@ -419,6 +419,7 @@ namespace GameServer
 
             // The team and guild parts tell whether a character is in the sender's team / guild (channel 2 / 6).
             partial void ReachesMember(byte channel, Character other, ref bool reached);
+            partial void ReachesGuildMember(byte channel, Character other, ref bool reached);
 
             internal bool Reaches(Character from, byte channel)
             {
@@ -435,6 +436,7 @@ namespace GameServer
                         // team and guild: the members the team / guild parts name (none known: only the sender).
                         reached = Playing == from;
                         SessionOf(from)?.ReachesMember(channel, Playing, ref reached);
+                        SessionOf(from)?.ReachesGuildMember(channel, Playing, ref reached);
                         return reached;
                 }
             }

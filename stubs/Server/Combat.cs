@@ -488,6 +488,9 @@ namespace GameServer
                 return true;
             }
 
+            /// <summary>A monster this character fought died (the dungeons part counts its dungeon's monsters).</summary>
+            partial void MonsterKilled(WorldEntity e);
+
             void MonsterDies(Character c, WorldEntity e, MonsterState m)
             {
                 lock (sMonsters) sMonsters.Remove(e.Id);
@@ -497,6 +500,7 @@ namespace GameServer
                 SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 QuestKill(e.SheetId);
+                MonsterKilled(e);
                 Accounts.Shared.Changed();
                 // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
                 // meanwhile).

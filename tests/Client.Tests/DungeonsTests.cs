@@ -1,30 +1,165 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
+// Dungeons (issue 18): the map of chapters from the HUD's Dungeons button, a stage's details, entering, the statistics,
+// the clear with its score and reward box (PC), leaving from the HUD, the fastest clears, the sweep, and the failure of
+// a resource dungeon whose time runs out.
 public sealed class DungeonsTests : IClassFixture<InWorld>
 {
+    const string Map = "PDS_DungeonSelect/Anchor/Window/";
+    const string Info = "PDI_DungeonInformation/Anchor/Window/";
     readonly InWorld w;
     public DungeonsTests(InWorld w) { this.w = w; }
 
-    void Dump(string name) { w.Player.Do("tree PDS_DungeonSelect/Anchor/Window/sv"); File.WriteAllText("/tmp/dun/" + name + ".txt", w.Player.Report()); }
+    void See(string text) { w.Until(text); w.Do("wait 0.3"); }
 
-    [Fact]
-    public void Explore()
+    /// <summary>Opens the map (HUD Dungeons) and the details of a stage by its button text.</summary>
+    void Details(string stage, bool elite = false)
     {
-        try
+        See("MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        // The head's avatar switches the HUD between the chat group's buttons and the menu.
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        See("PMe_menu/Anchor/Window/it4/b1");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        See("[window] PDS_DungeonSelect");
+        w.Do("click " + Map + (elite ? "type/t6" : "type/t5"));
+        See(stage);
+        w.Do("click " + stage);
+        See("[window] PDI_DungeonInformation");
+    }
+
+    void CloseMap()
+    {
+        if (w.Screen.Contains("[window] PDI_DungeonInformation")) w.Do("click " + Info + "lv1/b_close");
+        if (w.Screen.Contains("[window] PDS_DungeonSelect")) w.Do("click " + Map + "b_close");
+        w.Do("wait 0.3");
+    }
+
+    /// <summary>Strikes each monster on the screen until none is left or the dungeon ended.</summary>
+    void KillAll(Func<bool> over)
+    {
+        for (int i = 0; i < 40 && !over(); i++)
         {
-            w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
-            w.Do("wait 2");
-            Dump("1map");
-            w.Do("click Boar Hollow[Lv.1]");
-            w.Do("wait 1");
-            Dump("2detail");
-            w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_enter");
-            w.Do("wait 4");
-            Dump("3inside");
+            Match m = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 1[12]\.");
+            if (!m.Success) { w.Do("wait 0.5"); continue; }
+            w.Do("touch " + m.Groups[1].Value);
+            w.Do("wait 1.1");
         }
-        finally { Dump("z"); }
+    }
+
+    /// <summary>S.E1, S.E2, S.E3, S.E6, S.E9, K7, S.E12, S.E13: the map shows the chapter's two stages; Boar Hollow's
+    /// details; entering takes 5 energy and puts the character on the dungeon map with the statistics and the HUD's
+    /// dungeon group; killing its boar ends it with the score and the reward boxes (PC); a box gives the reward; the HUD's
+    /// leave button takes the character back; the details list the clear among the fastest; two sweeps run with their
+    /// cost and loot.</summary>
+    [Fact]
+    public void S_E1_E13_ClearAStageLeaveAndSweepIt()
+    {
+        Character c = w.Character;
+        uint energy = c.Energy;
+        ushort from = c.MapId;
+        Details("Boar Hollow[Lv.1]");
+        w.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
+        w.Shows("Boar Den[Lv.1]");
+        w.Shows(Info + "lv2/l1 \"Boar Hollow\"");
+        w.Shows(Info + "lv2/l5 \"5Energy\"");
+        w.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics");
+        Assert.Equal(11, c.MapId);
+        Assert.Equal(energy - 5, c.Energy);
+        w.Shows("MainWindow/PSB_SkillBar/Anchor/Window/dungeon/it0 \"Attack\"");
+        w.Shows("MainWindow/PMC_Medicinal/");
+        KillAll(() => w.Screen.Contains("[window] PRW_Reward"));
+        See("[window] PRW_Reward");
+        DungeonRecord r = c.DungeonRecords.Single(x => x.Sheet == 11001);
+        Assert.Equal(1, r.Clears);
+        Assert.Equal(3, r.BestStar);
+        // The reward of a first clear is the first candidate, the Small Heal Potion.
+        uint reward = GameService.ItemRowByName("small_heal_potion").Id;
+        int items = GameService.CountItem(c, reward);
+        w.Do("click PRW_Reward/Anchor/Window/lv1/it1/b1");
+        for (int i = 0; i < 10 && GameService.CountItem(c, reward) == items; i++) w.Do("wait 0.3");
+        Assert.Equal(items + 1, GameService.CountItem(c, reward));
+        // Leave from the HUD (K7): the help panel's leave button, then OK.
+        if (w.Screen.Contains("[window] PRW_Reward")) w.Do("click PRW_Reward/Anchor/Window/lv2/b1");
+        w.Do("wait 0.5");
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Do("wait 0.5");
+        w.Shows("[window] PMB_MessageBox");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+        // S.E12: the fastest clears.
+        Details("Boar Hollow[Lv.1]");
+        w.Do("click " + Info + "lv1/b_paihang");
+        See("[window] PCR_CaliculateRecord");
+        w.Shows(c.Name);
+        w.Do("click PCR_CaliculateRecord/Anchor/Window/lv0/b1");
+        // S.E13: two sweeps.
+        long money = c.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY];
+        w.Do("click " + Info + "lv1/b_saodang");
+        See("[window] PSe_Sweep");
+        w.Do("click PSe_Sweep/Anchor/Window/kaishi/lv3/b+");
+        w.Do("wait 0.5");
+        w.Do("click PSe_Sweep/Anchor/Window/kaishi/lv3/b+");
+        w.Do("wait 0.5");
+        w.Do("click PSe_Sweep/Anchor/Window/kaishi/lv3/b1");
+        w.Until("PSe_Sweep/Anchor/Window/jinxing/rl3/rich_text \"60\"", 10f);
+        w.Shows("PSe_Sweep/Anchor/Window/jinxing/l1 \"2\"");
+        // Two runs: 2 x 5 silver paid, 2 x 30 silver won, two loot items, 2 x 5 energy.
+        Assert.Equal(money + 50, c.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY]);
+        Assert.Equal(energy - 15, c.Energy);
+        w.Do("click PSe_Sweep/Anchor/Window/bquit");
+        CloseMap();
+    }
+
+    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
+    /// Enter asks for the pets to borrow; none is offered, so after its wait the client enters without one; the time runs
+    /// out: the failure screen, whose Leave button takes the character back.</summary>
+    [Fact]
+    public void S_E10_TimeRunsOutInTheResourceDungeon()
+    {
+        Character c = w.Character;
+        ushort from = c.MapId;
+        Details("Silver Vault[Lv.1]", elite: true);
+        w.Do("click " + Info + "lv1/b_enter");
+        w.Until("[window] PFT_FubenStatistics", 10f);
+        Assert.Equal(11, c.MapId);
+        w.Until("[window] PCF_CalculateFail", 20f);
+        w.Do("wait 0.3");
+        Assert.Null(c.DungeonRecords.Find(x => x.Sheet == 11003));
+        w.Do("click PCF_CalculateFail/Anchor/Window/b1");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+        Assert.DoesNotContain("[window] PCF_CalculateFail", w.Screen);
+    }
+
+    /// <summary>The harmless mistake: the elite chapter's Boar Throne needs level 30; its stage button is locked (a click
+    /// does nothing) and the server refuses an entry a level 1 character asks for, taking no energy.</summary>
+    [Fact]
+    public void AStageAboveTheLevelStaysShut()
+    {
+        Character c = w.Character;
+        uint energy = c.Energy;
+        See("MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        See("PMe_menu/Anchor/Window/it4/b1");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        See("[window] PDS_DungeonSelect");
+        w.Do("click " + Map + "type/t6");
+        See("Boar Throne[Lv.30]");
+        w.Do("click Boar Throne[Lv.30]");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PDI_DungeonInformation", w.Screen);
+        CloseMap();
+        Assert.Equal(1u, c.Level);
+        Assert.Equal(energy, c.Energy);
+        Assert.Equal(30, GameService.Dungeons[11005].Level);
     }
 }

@@ -5,7 +5,8 @@
 // experience; DUNGN:REWARD for the PC reward box) or when its time runs out (DUNGN:ERROR), the picked reward
 // (DUNGN:SEL_RWD), leaving (DUNGN:LEAVE: back to the map it came from), the fastest clears (DUNGN:DUN_RANK ->
 // DUN_RANK_INFO) and the sweep of a cleared dungeon (DUNGN:DUNGEON_RUSH -> DUNGEON_RUSH_INFO), and the pets lent for an
-// elite dungeon (MAGIC_WEAPON:REQUIRE_FAKEMWLIST -> FAKEMWLIST: none kept yet, so the client enters without one).
+// elite dungeon (MAGIC_WEAPON:REQUIRE_FAKEMWLIST -> FAKEMWLIST: the other characters' fighting pets from Character.Pets;
+// MAGIC_WEAPON:REQUIRINFO -> SENDINFO: a lent pet's properties, GameService.PetProperties).
 // The rules the client reads come from the same sheet sources (data/src/sheets: class "dungeon" and "dglist"); the
 // server's own part (maps, monsters, money, star times, sweep) from data/src/dungeons.json.
 using System;
@@ -30,6 +31,8 @@ namespace GameServer
     public partial class Character
     {
         public List<DungeonRecord> DungeonRecords { get; set; } = new List<DungeonRecord>();
+        /// <summary>The pet lent for the dungeon the character is in (null outside one or without a lent pet).</summary>
+        public Pet LentPet { get; set; }
     }
 
     public static partial class GameService
@@ -64,7 +67,8 @@ namespace GameServer
             Messages.SetDelegate("DUNGN:SEL_RWD", (ref BitMemStream m) => Current.OnSelectReward());
             Messages.SetDelegate("DUNGN:DUN_RANK", (ref BitMemStream m) => Current.OnDungeonRank(ref m));
             Messages.SetDelegate("DUNGN:DUNGEON_RUSH", (ref BitMemStream m) => Current.OnDungeonRush(ref m));
-            Messages.SetDelegate("MAGIC_WEAPON:REQUIRE_FAKEMWLIST", (ref BitMemStream m) => Current.Note("MAGIC_WEAPON:REQUIRE_FAKEMWLIST (no pets kept: the client enters after its wait)"));
+            Messages.SetDelegate("MAGIC_WEAPON:REQUIRE_FAKEMWLIST", (ref BitMemStream m) => Current.OnRequireLentPets());
+            Messages.SetDelegate("MAGIC_WEAPON:REQUIRINFO", (ref BitMemStream m) => Current.OnRequireLentPetInfo(ref m));
         }
 
         static void LoadDungeons(string dataRoot)
@@ -149,6 +153,8 @@ namespace GameServer
             public bool Over;
             public uint Reward;
             public Timer Timer;
+            /// <summary>The pet lent for the run (the owner's fighting pet), or null.</summary>
+            public Pet Lent;
         }
 
         /// <summary>A sweep: the dungeon, the runs ordered and done, the timer of the running one.</summary>
@@ -238,6 +244,67 @@ namespace GameServer
 
             /// <summary>DUNGN:ENTER sheet, difficulty, lent pet: checks the level and energy of the sheet, takes the
             /// energy, runs the dungeon and puts the character on its map.</summary>
+            /// <summary>The pets other characters lend: each other character's fighting pet (or its first pet).</summary>
+            internal void OnRequireLentPets()
+            {
+                Character me = Playing;
+                if (me == null) return;
+                List<KeyValuePair<Character, Pet>> lent = new List<KeyValuePair<Character, Pet>>();
+                lock (Accounts.Shared.Sync)
+                {
+                    foreach (Account a in Accounts.Shared.All())
+                        foreach (Character c in a.Characters)
+                        {
+                            if (c == me || c.Pets == null || c.Pets.Count == 0) continue;
+                            Pet p = c.Pets.Find(x => x.Id == c.ActivePetId) ?? c.Pets.Find(x => x.State != 1);
+                            if (p != null) lent.Add(new KeyValuePair<Character, Pet>(c, p));
+                        }
+                }
+                BitMemStream o = Body("MAGIC_WEAPON:FAKEMWLIST");
+                int count = lent.Count;
+                o.Serial(ref count);
+                foreach (KeyValuePair<Character, Pet> e in lent)
+                {
+                    ulong id = e.Key.FullId;
+                    string name = e.Key.Name;
+                    byte role = (byte)(e.Key.VisualB & 0xff);
+                    int level = (int)e.Key.Level;
+                    uint sheet = e.Value.Sheet, main = e.Value.MainSkill, vice = e.Value.ViceSkill;
+                    byte petLevel = e.Value.Level;
+                    o.SerialUInt64(ref id);
+                    o.Serial(ref name);
+                    o.Serial(ref role);
+                    o.Serial(ref level);
+                    o.Serial(ref sheet);
+                    o.Serial(ref petLevel);
+                    o.Serial(ref main);
+                    o.Serial(ref vice);
+                }
+                Log("#" + Id + " MAGIC_WEAPON:REQUIRE_FAKEMWLIST -> " + count + " pet(s)");
+                Send(o);
+            }
+
+            /// <summary>A lent pet's properties, from its owner's pet of that sheet.</summary>
+            internal void OnRequireLentPetInfo(ref BitMemStream m)
+            {
+                uint sheet = 0;
+                byte level = 0;
+                ulong owner = 0;
+                m.Serial(ref sheet);
+                m.Serial(ref level);
+                m.SerialUInt64(ref owner);
+                Character c = FindCharacter(owner);
+                Pet p = c == null || c.Pets == null ? null : c.Pets.Find(x => x.Sheet == sheet);
+                if (p == null) { Log("#" + Id + " MAGIC_WEAPON:REQUIRINFO " + sheet + " of " + owner + ": no such pet"); return; }
+                int[] props = PetProperties(p.Sheet, p.Level);
+                BitMemStream o = Body("MAGIC_WEAPON:SENDINFO");
+                int count = props.Length;
+                o.Serial(ref count);
+                for (int i = 0; i < props.Length; i++) o.Serial(ref props[i]);
+                o.Serial(ref sheet);
+                Send(o);
+            }
+
             internal void OnEnterDungeon(ref BitMemStream m)
             {
                 uint sheet = 0;
@@ -263,8 +330,12 @@ namespace GameServer
                 c.Energy -= (uint)d.Energy;
                 SendPlayerUpdate(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ENERGY", c.Energy) });
                 DungeonRun run = new DungeonRun { Row = d, Started = Now, FromMap = c.MapId, FromX = c.X, FromY = c.Y, FromZ = c.Z };
+                Character owner = pet == 0 ? null : FindCharacter(pet);
+                if (owner != null && owner != c && owner.Pets != null)
+                    run.Lent = owner.Pets.Find(x => x.Id == owner.ActivePetId) ?? owner.Pets.Find(x => x.State != 1);
                 Dungeon = run;
-                Log("#" + Id + " DUNGN:ENTER " + d.Path + " (" + d.Name + ", " + d.TimeLimit + " s, energy " + d.Energy + ", pet " + pet + ")");
+                c.LentPet = run.Lent;
+                Log("#" + Id + " DUNGN:ENTER " + d.Path + " (" + d.Name + ", " + d.TimeLimit + " s, energy " + d.Energy + ", pet " + (run.Lent == null ? "none" : run.Lent.Sheet + " of " + pet) + ")");
                 Send(RunBody(sheet, true, (uint)d.TimeLimit));
                 TeleportTo(d.Map, d.X, d.Z);
                 foreach (int[] mo in d.Monsters)
@@ -378,6 +449,7 @@ namespace GameServer
                 DungeonRun run = Dungeon;
                 if (run == null) { Log("#" + Id + " DUNGN:LEAVE: not in a dungeon"); return; }
                 Dungeon = null;
+                if (Playing != null) Playing.LentPet = null;
                 run.Over = true;
                 if (run.Timer != null) run.Timer.Dispose();
                 foreach (WorldEntity e in run.Monsters) Despawn(e);

@@ -4,7 +4,8 @@
 // (STRING_MANAGER:STRING_RESP + PHRASE_SEND, id = the text's id), and the MISSION messages: ACCEPT, ABANDON (branch
 // quests only), COMMIT (a finished quest: its exp reward) and TALK_TO (a talk goal at its NPC). A kill goal counts the
 // kills that the combat service reports through Session.QuestKill(monster sheet id). MISSION:START_CHOOSE at an NPC (the
-// one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU; a quest's story is told on
+// one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU (welcome, programmes, travel
+// destinations TELEPORT_TEXT{i}); a goal reached sends the goal-done banner (QUEST_GOAL_DONE); a quest's story is told on
 // accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it.
 using System;
 using System.Collections.Generic;
@@ -48,6 +49,8 @@ namespace GameServer
         internal class QuestNpc
         {
             public uint Alias, Welcome, Programmes;
+            /// <summary>The travel destinations by menu index: the item row paths whose descriptions name them.</summary>
+            public List<string> Tp = new List<string>();
         }
 
         internal static readonly List<QuestRow> QuestRows = new List<QuestRow>();
@@ -110,12 +113,17 @@ namespace GameServer
                         QuestRows.Add(q);
                     }
                     foreach (JsonElement e in doc.RootElement.GetProperty("npcs").EnumerateArray())
-                        QuestNpcs.Add(new QuestNpc
+                    {
+                        QuestNpc npc = new QuestNpc
                         {
                             Alias = e.GetProperty("alias").GetUInt32(),
                             Welcome = Text(e.GetProperty("welcome")),
                             Programmes = e.GetProperty("programmes").GetUInt32(),
-                        });
+                        };
+                        JsonElement tp;
+                        if (e.TryGetProperty("tp", out tp)) foreach (JsonElement t in tp.EnumerateArray()) npc.Tp.Add(t.GetString());
+                        QuestNpcs.Add(npc);
+                    }
                 }
             }
             Messages.SetDelegate("MISSION:ACCEPT", (ref BitMemStream m) => sCurrent.OnMissionAccept(ref m));
@@ -345,7 +353,11 @@ namespace GameServer
                 foreach (uint id in c.QuestSlots)
                 {
                     QuestRow q = id == 0 ? null : FindQuest(id);
-                    if (q != null && !q.Kill && q.GoalNpc == npc.Alias && !QuestFinished(q)) c.QuestProgress[id] = q.Count;
+                    if (q != null && !q.Kill && q.GoalNpc == npc.Alias && !QuestFinished(q))
+                    {
+                        c.QuestProgress[id] = q.Count;
+                        GoalDone(q);
+                    }
                 }
                 List<KeyValuePair<uint, int>> offer = new List<KeyValuePair<uint, int>>();
                 foreach (uint id in c.QuestSlots)
@@ -378,6 +390,8 @@ namespace GameServer
                 }
                 fill.Add(new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:WELCOME_PHRASE", row == null ? 0 : row.Welcome));
                 fill.Add(new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:PROGRAMMES", row == null ? 0 : row.Programmes));
+                for (int i = 0; i < 8; i++)
+                    fill.Add(new KeyValuePair<string, long>("TARGET:CONTEXT_MENU:TELEPORT_TEXT" + i + ":GOAL_TEXT", row != null && i < row.Tp.Count ? ShopSheetId(row.Tp[i]) : 0));
                 Log("#" + Id + " MISSION:START_CHOOSE at " + npc.Name + " (" + npc.Alias + "): " + offer.Count + " quest(s), programmes " + (row == null ? 0 : row.Programmes));
                 BitMemStream first = Body("DB_UPD_PLR");
                 Database.WriteDelta(first, ServerTick, clear);
@@ -400,7 +414,15 @@ namespace GameServer
                 }
                 Playing.QuestProgress[q.Id] = q.Count;
                 Log("#" + Id + " MISSION:TALK_TO " + talkSlot + ": " + q.Id + " done");
+                GoalDone(q);
                 SendQuests();
+            }
+
+            /// <summary>A quest's goal is reached: the goal-done banner (message key QUEST_GOAL_DONE, a QUESTMSG text).</summary>
+            void GoalDone(QuestRow q)
+            {
+                Log("#" + Id + " quest " + q.Id + ": goal done");
+                SendMessageKey("QUEST_GOAL_DONE");
             }
 
             /// <summary>Tells the story of a quest (AIS_EGS_CLIENT, flag TASKDIALOG, one parameter: the story key).</summary>
@@ -436,6 +458,7 @@ namespace GameServer
                     if (q == null || !q.Kill || q.Monster != monsterSheet || QuestFinished(q)) continue;
                     Playing.QuestProgress[id] = Playing.QuestProgress.TryGetValue(id, out int n) ? n + 1 : 1;
                     changed = true;
+                    if (QuestFinished(q)) GoalDone(q);
                 }
                 if (changed) SendQuests();
             }

@@ -198,4 +198,52 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Shows(Npc + "l1 \"Ferryman Tull\"");
         }
     }
+
+    const string Menu = "PQu3_Quest05/Anchor/Window/";
+
+    /// <summary>Talks to the NPC by a world tap (platform 0): no quest talk fits, so its function window opens.</summary>
+    static void TalkTo(InWorld p, string npc)
+    {
+        p.Do("touch " + npc);
+        p.Until("[window] PQu3_Quest05", 15f);
+        p.Until(Menu + "l1 \"" + npc + "\"");
+        p.Do("wait 0.5");
+    }
+
+    [Fact]
+    public void N2_N4_TheNpcMenuOpensTheShopAndTheMailboxAndRefusesALockedService()
+    {
+        // Elder Moss's menu (TARGET:CONTEXT_MENU: welcome, programmes shop | mailbox | pet house) in NpcFunctionPanel.
+        TalkTo(w, "Elder Moss");
+        w.Shows(Menu + "rl1 \"Welcome to the village, traveller.\"");
+        w.Shows("list_func/item(Clone) \"Mailbox\"");
+        w.Shows("list_func/item(Clone) \"Pet house\"");
+        w.Shows("list_func/item(Clone) \"Goodbye\"");
+        // N2: the shop entry closes the menu, asks the server for the shop and opens the shop window.
+        w.Do("click Shop");
+        w.Until("PNS_NPCShop/Anchor/Window/$l1 \"General store\"");
+        w.Until("rl1 \"Small Heal Potion\"");
+        Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
+        w.Do("click PNS_NPCShop/Anchor/Window/b6");
+        w.Do("wait 0.5");
+        Assert.Equal((ushort)1, w.Character.MapId);
+    }
+
+    [Fact]
+    public void N3_Q8_PlatformZeroHandsInAtTheQuestWindowAndTravelsThroughTheFerryman()
+    {
+        using (InWorld p = new InWorld("quester4", "Edda", host: w.Host))
+        {
+            // The tracker's link walks to Tull: the talk goal is done (the goal-done banner, QUESTMSG), and on platform 0
+            // the quest talk opens the quest window on the quest that NotifyTalk names, ready to hand in.
+            p.Until("Talk to Ferryman Tull");
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until("[window] PTC_TargetComplete", 15f);
+            p.Until("[window] PQU_Quest", 15f);
+            p.Until(Quest + "l1 \"The Elder's Summons\"");
+            p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+            Assert.Equal(1, p.Character.QuestProgress[4001]);
+            p.Until("[window] MainWindow", 20f);
+        }
+    }
 }

@@ -82,6 +82,20 @@ class LoginMissionManager : FenteDex.Singleton<LoginMissionManager>
         mLoaded = true;
     }
 
+    public int GetMissionCount()
+    {
+        return mMissionList == null ? 0 : mMissionList.Length;
+    }
+
+    public MissionBase GetMissionByIndex(int index)
+    {
+        if (mMissionList == null || index < 0 || index >= mMissionList.Length)
+        {
+            return null;
+        }
+        return mMissionList[index];
+    }
+
     /// <summary>
     /// 是否有可领取的登录奖励
     /// </summary>

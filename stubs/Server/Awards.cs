@@ -3,7 +3,9 @@
 // combat's), the VIP level and experience (kept on the account;
 // set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY; Session.AddEnergy for energy from elsewhere), the VIP and grow-up reward missions
 // (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner; the recharge missions, out of
-// reach since nothing is ever recharged), the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET). The rules come from
+// reach since nothing is ever recharged), the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET), the login missions, daily tasks
+// and achievements (branches LOGINMISSION, DAILY, ACHIEVEMENT; MISSION:COMMIT_LOGIN, COMMIT_DAILY, COMMIT_ACHIEVEMENT;
+// their titles and goals as string ids of the server's string table). The rules come from
 // data/src/awards.json and the VIP sheets the client reads (data/src/sheets/other_vip_limit_table.json, other_xp_table.json).
 using System;
 using System.Collections.Generic;
@@ -31,12 +33,21 @@ namespace GameServer
         public int EnergyBought { get; set; }
         /// <summary>Ids of the reward missions and gifts already claimed.</summary>
         public HashSet<uint> AwardsTaken { get; set; } = new HashSet<uint>();
+        /// <summary>The days (UTC) on which the character entered the world, for the login missions.</summary>
+        public HashSet<DateTime> LoginDays { get; set; } = new HashSet<DateTime>();
+        /// <summary>The day (UTC) each daily task was last taken.</summary>
+        public Dictionary<uint, DateTime> DailyTaken { get; set; } = new Dictionary<uint, DateTime>();
     }
 
     public static partial class GameService
     {
         internal class Reward { public string Sheet; public uint Quantity; }
-        internal class AwardRow { public uint Id; public uint Need; public List<Reward> Rewards = new List<Reward>(); }
+        internal class AwardRow
+        {
+            public uint Id; public uint Need; public List<Reward> Rewards = new List<Reward>();
+            /// <summary>Daily tasks and achievements: the title, the goal and the daily task's kind.</summary>
+            public string Title, Goal, Kind;
+        }
 
         internal static class AwardRules
         {
@@ -47,6 +58,9 @@ namespace GameServer
             public static List<AwardRow> GrowUpMissions = new List<AwardRow>();
             public static List<AwardRow> RechargeMissions = new List<AwardRow>();
             public static List<AwardRow> Gifts = new List<AwardRow>();
+            public static List<AwardRow> LoginMissions = new List<AwardRow>();
+            public static List<AwardRow> DailyTasks = new List<AwardRow>();
+            public static List<AwardRow> Achievements = new List<AwardRow>();
             /// <summary>Extra energy purchases a day by VIP level (entry i: VIP level i + 1), from vip_limit_table.</summary>
             public static List<uint> VipPurchases = new List<uint>();
             /// <summary>VIP experience needed for each level (entry i: level i + 1), from the VIP xp_table.</summary>
@@ -76,6 +90,9 @@ namespace GameServer
             Messages.SetDelegate("MISSION:COMMIT_GROWUP", (ref BitMemStream m) => sCurrent.OnCommitMission(ref m, AwardRules.GrowUpMissions, "GROWUPMISSION"));
             Messages.SetDelegate("PRESENT:REQUIRE_LIST", (ref BitMemStream m) => sCurrent.SendPresentList());
             Messages.SetDelegate("PRESENT:GET", (ref BitMemStream m) => sCurrent.OnGetPresent(ref m));
+            Messages.SetDelegate("MISSION:COMMIT_LOGIN", (ref BitMemStream m) => sCurrent.OnCommitMission(ref m, AwardRules.LoginMissions, "LOGINMISSION"));
+            Messages.SetDelegate("MISSION:COMMIT_DAILY", (ref BitMemStream m) => sCurrent.OnCommitDaily(ref m));
+            Messages.SetDelegate("MISSION:COMMIT_ACHIEVEMENT", (ref BitMemStream m) => sCurrent.OnCommitAchievement(ref m));
         }
 
         static void LoadAwardRules(string dataRoot)
@@ -90,6 +107,9 @@ namespace GameServer
             AwardRules.GrowUpMissions = Rows(rules["growup_missions"], "level");
             AwardRules.RechargeMissions = Rows(rules["recharge_missions"], "recharged");
             AwardRules.Gifts = Rows(rules["gifts"], null);
+            AwardRules.LoginMissions = Rows(rules["login_missions"], "days");
+            AwardRules.DailyTasks = Rows(rules["daily_tasks"], "need");
+            AwardRules.Achievements = Rows(rules["achievements"], "level");
 
             AwardRules.VipPurchases.Clear();
             JsonNode limit = JsonNode.Parse(File.ReadAllText(Path.Combine(src, "sheets", "other_vip_limit_table.json")));
@@ -109,7 +129,8 @@ namespace GameServer
             List<AwardRow> rows = new List<AwardRow>();
             foreach (JsonNode n in list.AsArray())
             {
-                AwardRow row = new AwardRow { Id = (uint)n["id"], Need = need == null ? 0 : (uint)n[need] };
+                AwardRow row = new AwardRow { Id = (uint)n["id"], Need = need == null ? 0 : (uint)n[need],
+                    Title = (string)n["title"], Goal = (string)n["goal"], Kind = (string)n["kind"] };
                 foreach (JsonNode r in n["rewards"].AsArray())
                     row.Rewards.Add(new Reward { Sheet = (string)r["sheet"], Quantity = (uint)r["quantity"] });
                 rows.Add(row);
@@ -160,6 +181,10 @@ namespace GameServer
                 AddMissionValues(values, AwardRules.GrowUpMissions, "GROWUPMISSION", c.Level);
                 // Nothing is ever recharged (payment stays unpaid): the recharge missions stay out of reach.
                 AddMissionValues(values, AwardRules.RechargeMissions, "RECHARGEMISSION", 0);
+                c.LoginDays.Add(DateTime.UtcNow.Date);
+                AddMissionValues(values, AwardRules.LoginMissions, "LOGINMISSION", (uint)c.LoginDays.Count);
+                AddDailyValues(values);
+                AddAchievementValues(values);
             }
 
             static long StartValue(string leaf)
@@ -180,8 +205,8 @@ namespace GameServer
                 AddMissionValues(values, AwardRules.VipMissions, "VIPREWAEDMISSION", Account.VipLevel);
             }
 
-            /// <summary>The mission rows on branch db: CanCommit once reached is at least the row's need, Commited once
-            /// taken.</summary>
+            /// <summary>The mission rows on branch db with their rewards (sheet id, quantity): CanCommit once reached is at
+            /// least the row's need, Commited once taken.</summary>
             void AddMissionValues(List<KeyValuePair<string, long>> values, List<AwardRow> rows, string db, uint reached)
             {
                 for (int i = 0; i < rows.Count; i++)
@@ -192,8 +217,103 @@ namespace GameServer
                     values.Add(new KeyValuePair<string, long>(b + "MISSIONID", row.Id));
                     values.Add(new KeyValuePair<string, long>(b + "State", state));
                     for (int r = 0; r < row.Rewards.Count && r < 6; r++)
+                    {
+                        values.Add(new KeyValuePair<string, long>(b + "REWARDS" + r + ":SHEET", ShopSheetId(row.Rewards[r].Sheet)));
                         values.Add(new KeyValuePair<string, long>(b + "REWARDS" + r + ":QUANTITY", row.Rewards[r].Quantity));
+                    }
                 }
+            }
+
+            /// <summary>A daily task's or achievement's row on branch db, slot i: id, state, title (DESC) and goal
+            /// (GOALS:0:TEXT) as string ids, and its rewards (sheet id, quantity).</summary>
+            static void AddGoalValues(List<KeyValuePair<string, long>> values, string db, int i, AwardRow row, long state, int rewards)
+            {
+                string b = db + ":" + i + ":";
+                values.Add(new KeyValuePair<string, long>(b + "MISSIONID", row.Id));
+                values.Add(new KeyValuePair<string, long>(b + "State", state));
+                values.Add(new KeyValuePair<string, long>(b + "DESC", StringId(row.Title)));
+                values.Add(new KeyValuePair<string, long>(b + "GOALS:0:TEXT", StringId(row.Goal)));
+                for (int r = 0; r < row.Rewards.Count && r < rewards; r++)
+                {
+                    values.Add(new KeyValuePair<string, long>(b + "REWARDS" + r + ":SHEET", ShopSheetId(row.Rewards[r].Sheet)));
+                    values.Add(new KeyValuePair<string, long>(b + "REWARDS" + r + ":QUANTITY", row.Rewards[r].Quantity));
+                }
+            }
+
+            /// <summary>How far a daily task's kind is today: login 1 once entered, energy the purchases made.</summary>
+            uint DailyProgress(AwardRow row)
+            {
+                if (row.Kind == "login") return Playing.LoginDays.Contains(DateTime.UtcNow.Date) ? 1u : 0u;
+                if (row.Kind == "energy") return (uint)Playing.EnergyBought;
+                return 0;
+            }
+
+            bool DailyTakenToday(AwardRow row)
+            {
+                DateTime day;
+                return Playing.DailyTaken.TryGetValue(row.Id, out day) && day == DateTime.UtcNow.Date;
+            }
+
+            /// <summary>The daily tasks (DailyState: 1 under way, 2 claimable, 3 done today).</summary>
+            void AddDailyValues(List<KeyValuePair<string, long>> values)
+            {
+                for (int i = 0; i < AwardRules.DailyTasks.Count; i++)
+                {
+                    AwardRow row = AwardRules.DailyTasks[i];
+                    long state = DailyTakenToday(row) ? 3 : (DailyProgress(row) >= row.Need ? 2 : 1);
+                    AddGoalValues(values, "DAILY", i, row, state, 2);
+                }
+            }
+
+            /// <summary>The achievements (AchieveState: 0 under way, 1 achieved, 2 reward taken).</summary>
+            void AddAchievementValues(List<KeyValuePair<string, long>> values)
+            {
+                for (int i = 0; i < AwardRules.Achievements.Count; i++)
+                {
+                    AwardRow row = AwardRules.Achievements[i];
+                    long state = Playing.AwardsTaken.Contains(row.Id) ? 2 : (Playing.Level >= row.Need ? 1 : 0);
+                    AddGoalValues(values, "ACHIEVEMENT", i, row, state, 1);
+                }
+            }
+
+            /// <summary>MISSION:COMMIT_DAILY: pays a daily task claimable today.</summary>
+            public void OnCommitDaily(ref BitMemStream m)
+            {
+                uint id = 0;
+                m.Serial(ref id);
+                if (Playing == null) return;
+                AwardRow row = AwardRules.DailyTasks.Find(r => r.Id == id);
+                if (row == null || DailyTakenToday(row) || DailyProgress(row) < row.Need)
+                {
+                    Log("#" + Id + " commit DAILY " + id + " refused (unknown, taken today or not reached)");
+                    return;
+                }
+                Playing.DailyTaken[id] = DateTime.UtcNow.Date;
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                Pay(row.Rewards, values);
+                AddDailyValues(values);
+                Log("#" + Id + " commit DAILY " + id);
+                SendPlayerUpdate(values);
+            }
+
+            /// <summary>MISSION:COMMIT_ACHIEVEMENT: pays an achieved achievement once.</summary>
+            public void OnCommitAchievement(ref BitMemStream m)
+            {
+                uint id = 0;
+                m.Serial(ref id);
+                if (Playing == null) return;
+                AwardRow row = AwardRules.Achievements.Find(r => r.Id == id);
+                if (row == null || Playing.AwardsTaken.Contains(id) || Playing.Level < row.Need)
+                {
+                    Log("#" + Id + " commit ACHIEVEMENT " + id + " refused (unknown, taken or not achieved)");
+                    return;
+                }
+                Playing.AwardsTaken.Add(id);
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                Pay(row.Rewards, values);
+                AddAchievementValues(values);
+                Log("#" + Id + " commit ACHIEVEMENT " + id);
+                SendPlayerUpdate(values);
             }
 
             int EnergyPurchasesLeft()
@@ -246,6 +366,7 @@ namespace GameServer
                     new KeyValuePair<string, long>("USER:BUY_ENERGY_TIMES", EnergyPurchasesLeft()),
                     new KeyValuePair<string, long>("USER:BUY_ENERGY_PRICE", EnergyPrice()),
                 };
+                AddDailyValues(values);
                 SendPlayerUpdate(values);
             }
 
@@ -257,7 +378,7 @@ namespace GameServer
                 Character c = Playing;
                 if (c == null) return;
                 int index = rows.FindIndex(r => r.Id == id);
-                uint reached = db == "VIPREWAEDMISSION" ? Account.VipLevel : c.Level;
+                uint reached = db == "VIPREWAEDMISSION" ? Account.VipLevel : db == "LOGINMISSION" ? (uint)c.LoginDays.Count : c.Level;
                 if (index < 0 || c.AwardsTaken.Contains(id) || reached < rows[index].Need)
                 {
                     Log("#" + Id + " commit " + db + " " + id + " refused (unknown, taken or not reached)");

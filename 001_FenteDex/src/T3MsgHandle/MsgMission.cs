@@ -1,5 +1,5 @@
 /*
- * Mission requests: accept, hand in or abandon a quest, hand in growth and VIP missions, join an
+ * Mission requests: accept, hand in or abandon a quest, hand in growth, VIP, login, daily and achievement missions, join an
  * activity, the NPC talk choice, the start of the mission choice, and the lottery state.
  */
 using System;
@@ -71,6 +71,24 @@ namespace T3MsgHandle
         public static void SendCommitVipMission(uint missionId)
         {
             SendMissionId("MISSION:COMMIT_VIP", missionId);
+        }
+
+        // 登录奖励领奖
+        public static void SendCommitLoginMission(uint missionId)
+        {
+            SendMissionId("MISSION:COMMIT_LOGIN", missionId);
+        }
+
+        // 每日任务领奖
+        public static void SendCommitDaily(uint missionId)
+        {
+            SendMissionId("MISSION:COMMIT_DAILY", missionId);
+        }
+
+        // 成就领奖
+        public static void SendCommitAchievement(uint missionId)
+        {
+            SendMissionId("MISSION:COMMIT_ACHIEVEMENT", missionId);
         }
 
         // 参加活动: activity sheet id

@@ -294,4 +294,126 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
         c.Money[(int)T3MoneyType.UNBOUND_MONEY] -= 10;
     }
+
+    const string Activity = "PAT_Activity/Anchor/Window/";
+    const string DailyRow = Activity + "activity/sv/ExUIGrid/ExUIDragPanelContents/daily/item(Clone)";
+
+    // S.F1: the menu's activity button opens the activity hub on its daily tasks; the one done today (entered the world)
+    // is claimed, the energy one (no purchase today) stays off; the team PvE tab shows its page.
+    [Fact]
+    public void ActivityHubDailyTaskClaimed()
+    {
+        Character c = w.Character;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        long honour = c.Riches["USER:PVP_HONOR"];
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it5/b1");
+        w.Until(Label(DailyRow + "/l1", "Daily greeting"));
+        w.Until(Label(DailyRow + "/rl1", "Buy energy once today"));
+        w.Do("wait 0.5");
+        w.Do("click " + DailyRow + "/b_ok");
+        w.Until(Label(Money + "rl2", money + 150));
+        w.Until(Label(DailyRow + "/s1", "Done"));
+        Assert.Equal(honour + 5, c.Riches["USER:PVP_HONOR"]);
+        Assert.True(c.DailyTaken.ContainsKey(8401));
+
+        // The energy task is not reached: its claim is off and nothing is paid.
+        w.Do("click " + DailyRow + "#1/b_ok");
+        w.Do("wait 1");
+        Assert.False(c.DailyTaken.ContainsKey(8402));
+        Assert.Equal(money + 150, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+
+        w.Do("click " + Activity + "lv1/t_pve");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain(DailyRow, w.Screen);
+        w.Do("click " + Activity + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAT_Activity", w.Screen);
+    }
+
+    // S.F1 rule: the energy task follows today's energy purchases; the energy window's daily button opens the hub,
+    // where it is now claimable.
+    [Fact]
+    public void EnergyDailyTaskAfterAPurchase()
+    {
+        using (InWorld m = Mobile("daily1", "Dawn"))
+        {
+            GameService.SetEnergy(Accounts.Shared.Find("daily1"), 40);
+            m.Until(Label(Head + "rl5", "40/100"));
+            m.Do("click " + Head + "b_jiahao");
+            m.Do("wait 0.5");
+            m.Until(Label(Energy + "lv1/l3", "1purchases left"));
+            m.Do("click Buy energy");
+            m.Until("[window] PAF_Affirm");
+            m.Do("wait 0.5");
+            m.Do("click PAF_Affirm/Anchor/Window/b2");
+            m.Until(Label(Energy + "lv1/l3", "0purchases left"));
+            m.Do("click " + Energy + "lv2/sv/ExUIGrid/it2/b1");
+            m.Until(Label(DailyRow + "/rl1", "Buy energy once today"));
+            long bound = m.Character.Money[(int)T3MoneyType.BOUND_YUANBAO];
+            m.Do("wait 0.5");
+            m.Do("click " + DailyRow + "#1/b_ok");
+            m.Until(Label(DailyRow + "/s1", "Done"));
+            Assert.True(m.Character.DailyTaken.ContainsKey(8402));
+            Assert.Equal(bound + 3, m.Character.Money[(int)T3MoneyType.BOUND_YUANBAO]);
+            m.Do("click " + Activity + "lv1/b_quit");
+        }
+    }
+
+    // S.F3: the award hub's login tab: the first day's reward claimed, the second day's not reached.
+    [Fact]
+    public void LoginMissionClaimed()
+    {
+        const string Row = Award + "dailyaward/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)";
+        Character c = w.Character;
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_daily");
+        w.Until(Label(Row + "/item/o_ic_1/l1", 400));
+        w.Shows(Label(Row + "/item/o_ic_1/l1", 200));
+        w.Do("wait 0.5");
+        w.Do("click " + Row + "/item/b_ok");
+        w.Until(Label(Money + "rl2", money + 200));
+        Assert.Contains(8601u, c.AwardsTaken);
+        w.Do("wait 0.5");
+        Assert.DoesNotContain(Label(Row + "/item/o_ic_1/l1", 200), w.Screen);
+
+        // Day two is not reached (one day of entering): its claim is off.
+        w.Do("click Claim");
+        w.Do("wait 1");
+        Assert.DoesNotContain(8602u, c.AwardsTaken);
+        Assert.Equal(money + 200, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
+
+    // S.F4: the award hub's achievements: the level 1 one claimed (honour), the level 10 one unfinished.
+    [Fact]
+    public void AchievementClaimed()
+    {
+        const string Row = Award + "target/lv1/sv/ExUIGrid/ExUIDragPanelContents/goal/item(Clone)";
+        Character c = w.Character;
+        long honour = c.Riches["USER:PVP_HONOR"];
+        long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_target");
+        w.Until(Label(Row + "/l1", "First steps"));
+        w.Shows(Label(Row + "/rl1", "Reach level 10"));
+        w.Do("wait 0.5");
+        w.Do("click " + Row + "/item/b_ok");
+        w.Until(Label(Row + "/s1", "Done"));
+        Assert.Equal(honour + 10, c.Riches["USER:PVP_HONOR"]);
+        Assert.Contains(8501u, c.AwardsTaken);
+
+        // The unfinished achievement: its claim is off and nothing is paid.
+        w.Do("click " + Row + "#1/item/b_ok");
+        w.Do("wait 1");
+        Assert.DoesNotContain(8502u, c.AwardsTaken);
+        Assert.Equal(money, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        w.Do("click " + Award + "lv1/b_quit");
+        w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+    }
 }

@@ -126,10 +126,10 @@ namespace GameServer
             host.HttpPort = FreePort();
             Program.Port = host.HttpPort;
             if (!Program.Routes.Contains(LoginService.Route)) Program.Routes.Add(LoginService.Route);
-            GameService.Start(Program.DataRoot, 0);
             host.mListener = new HttpListener();
             host.mListener.Prefixes.Add("http://127.0.0.1:" + host.HttpPort + "/");
             host.mListener.Start();
+            GameService.Start(Program.DataRoot, 0);     // after the HTTP port is held: its free game port can't take it
             host.mThread = new Thread(host.Serve) { IsBackground = true, Name = "server http" };
             host.mThread.Start();
             return host;

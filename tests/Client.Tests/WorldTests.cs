@@ -86,7 +86,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
         w.Until("[window] PAF_Affirm");
         w.Do("wait 0.5");
         w.Do("click OK");
-        w.Until("[entity] 0 user \"\" at 12.0,");
+        w.Until("[entity] 0 user \"" + w.Character.Name + "\" at 12.0,");
         float[] at = EntityAt(w.Screen, "0 user");
         Assert.Equal(12f, at[1], 0);
         float x, y, z;
@@ -124,7 +124,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
         int before = GameService.CountItem(w.Character, 5103);
         w.Until("item \"Spring Water\"");
         w.Do("touch \"Spring Water\"");
-        w.Until("[entity] 0 user \"\" at 13.0,0.1,9.0", 10f);
+        w.Until("[entity] 0 user \"" + w.Character.Name + "\" at 13.0,0.1,9.0", 10f);
         w.Do("wait 1");
         Assert.DoesNotContain("\"Spring Water\"", w.Screen);
         Assert.Equal(before + 1, GameService.CountItem(w.Character, 5103));
@@ -191,7 +191,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
         // W7: a double tap on the hill (x, z 52, 6 m high) flies there; the server keeps the place.
         w.Do("dblclick " + Map + "Scene_map at 765 235");
         w.Until(Map + "l2 \"Position : 52 , 52\"", 5f);
-        w.Shows("[entity] 0 user \"\" at 52.0,6.1,52.0");
+        w.Shows("[entity] 0 user \"" + w.Character.Name + "\" at 52.0,6.1,52.0");
         GameService.ToClient(w.Character.X, w.Character.Y, w.Character.Z, w.Character.MapId, out x, out y, out z);
         Assert.Equal(52f, x, 0);
         Assert.Equal(52f, z, 0);

@@ -477,25 +477,32 @@ namespace GameServer
                 }
             }
 
+            /// <summary>The leaves whose values differ from those last written (kept in sent); a leaf that is gone goes back to 0.</summary>
+            static List<KeyValuePair<string, long>> Changed(Dictionary<string, long> sent, IEnumerable<KeyValuePair<string, long>> now)
+            {
+                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
+                HashSet<string> seen = new HashSet<string>();
+                foreach (KeyValuePair<string, long> kv in now)
+                {
+                    seen.Add(kv.Key);
+                    long old;
+                    if (!sent.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
+                    sent[kv.Key] = kv.Value;
+                }
+                foreach (string key in new List<string>(sent.Keys))
+                {
+                    if (seen.Contains(key)) continue;
+                    if (sent[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
+                    sent.Remove(key);
+                }
+                return changed;
+            }
+
             /// <summary>Writes the item, money and attribute leaves that changed since the last write (DB_UPD_PLR).</summary>
             public void SyncItems()
             {
                 if (Playing == null) return;
-                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
-                HashSet<string> seen = new HashSet<string>();
-                foreach (KeyValuePair<string, long> kv in ItemLeaves(Playing))
-                {
-                    seen.Add(kv.Key);
-                    long old;
-                    if (!mItemLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
-                    mItemLeaves[kv.Key] = kv.Value;
-                }
-                foreach (string key in new List<string>(mItemLeaves.Keys))
-                {
-                    if (seen.Contains(key)) continue;
-                    if (mItemLeaves[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
-                    mItemLeaves.Remove(key);
-                }
+                List<KeyValuePair<string, long>> changed = Changed(mItemLeaves, ItemLeaves(Playing));
                 if (changed.Count == 0) return;
                 // An item's sheet goes last, so that the client's item reads its other leaves when it sees it change.
                 changed.Sort((a, b) => (a.Key.EndsWith(":SHEET") ? 1 : 0).CompareTo(b.Key.EndsWith(":SHEET") ? 1 : 0));

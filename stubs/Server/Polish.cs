@@ -215,22 +215,8 @@ namespace GameServer
             /// <summary>Writes the polish leaves that changed since the last write.</summary>
             void SyncPolish()
             {
-                List<KeyValuePair<string, long>> changed = new List<KeyValuePair<string, long>>();
-                HashSet<string> seen = new HashSet<string>();
-                foreach (KeyValuePair<string, long> kv in PolishLeaves())
-                {
-                    long old;
-                    seen.Add(kv.Key);
-                    if (!mPolishLeaves.TryGetValue(kv.Key, out old) || old != kv.Value) changed.Add(kv);
-                    mPolishLeaves[kv.Key] = kv.Value;
-                }
                 // A level that is gone (moved, or its item destroyed) goes back to 0.
-                foreach (string key in new List<string>(mPolishLeaves.Keys))
-                {
-                    if (seen.Contains(key)) continue;
-                    if (mPolishLeaves[key] != 0) changed.Add(new KeyValuePair<string, long>(key, 0));
-                    mPolishLeaves.Remove(key);
-                }
+                List<KeyValuePair<string, long>> changed = Changed(mPolishLeaves, PolishLeaves());
                 if (changed.Count == 0) return;
                 BitMemStream db = Body("DB_UPD_PLR");
                 Database.WriteDelta(db, ServerTick, changed);

@@ -7,7 +7,7 @@ using UnityEngine;
 using Common;
 using FenteDex;
 
-public class TeamHeadPanel : GameUIPanelBase
+public class TeamHeadPanel : GameUIPanelBase, GalsaTix.IStringWaitCallback
 {
     private GameObject[] mHeads = new GameObject[3];
     private int[] mHeadMate = new int[3];
@@ -46,7 +46,7 @@ public class TeamHeadPanel : GameUIPanelBase
             mHeadMate[head] = i;
             ObjectCommon.SetObjActive(obj, true);
             ExUIRichLabel name = ObjectCommon.GetChildComponent<ExUIRichLabel>(obj, "rl1");
-            if (name != null) name.SetText(mate.NameId);
+            if (name != null) name.text = TeamPanel.NameText(mate.NameId, this);
             SetLabel(obj, "l1", "Lv" + mate.Level);
             SetLabel(obj, "l2", "HP " + mate.curHp + "/" + mate.maxHp);
             SetLabel(obj, "l3", "MP " + mate.curMp + "/" + mate.maxMp);
@@ -59,6 +59,15 @@ public class TeamHeadPanel : GameUIPanelBase
         {
             ObjectCommon.SetObjActive(mHeads[head], false);
         }
+    }
+
+    public void onStringAvailable(uint stringId, ref string str)
+    {
+        if (gameObject.activeInHierarchy) Refresh();
+    }
+
+    public void onDynStringAvailable(uint stringId, ref string str)
+    {
     }
 
     private static void SetLabel(GameObject obj, string name, string text)

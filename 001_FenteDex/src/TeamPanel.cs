@@ -9,7 +9,7 @@ using Common;
 using FenteDex;
 using T3MsgHandle;
 
-public class TeamPanel : GameUIPanelBase
+public class TeamPanel : GameUIPanelBase, GalsaTix.IStringWaitCallback
 {
     private GameObject[] mMemberRows = new GameObject[4];
     private GameObject[] mApplyRows = new GameObject[4];
@@ -88,12 +88,31 @@ public class TeamPanel : GameUIPanelBase
         ObjectCommon.SetObjActive(mInvite, leader);
     }
 
-    private static void FillRow(GameObject row, TeamElement element)
+    private void FillRow(GameObject row, TeamElement element)
     {
         ExUIRichLabel name = ObjectCommon.GetChildComponent<ExUIRichLabel>(row, "rl1");
-        if (name != null) name.SetText(element.NameId);
+        if (name != null) name.text = NameText(element.NameId, this);
         UILabel level = ObjectCommon.GetChildComponent<UILabel>(row, "l1");
         if (level != null) level.text = "Lv" + element.Level;
+    }
+
+    /// <summary>The text of a player's name string id; while it is asked of the server, empty, and waiter is called
+    /// back when it comes.</summary>
+    public static string NameText(int nameId, GalsaTix.IStringWaitCallback waiter)
+    {
+        string name = string.Empty;
+        if (GalsaTix.StringManagerClient.instance().getString((uint)nameId, ref name)) return name;
+        GalsaTix.StringManagerClient.instance().waitString((uint)nameId, ref waiter);
+        return string.Empty;
+    }
+
+    public void onStringAvailable(uint stringId, ref string str)
+    {
+        if (gameObject.activeInHierarchy) Refresh();
+    }
+
+    public void onDynStringAvailable(uint stringId, ref string str)
+    {
     }
 
     private void OnMemberMenuClick(int index)

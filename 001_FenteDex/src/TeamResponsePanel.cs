@@ -1,5 +1,5 @@
 /*
- * Team invitation window (PAT_AgreeTeam). NameId is the string id of the inviter's text, stored
+ * Team invitation window (PAT_AgreeTeam). NameId is the string id of the inviter's name, stored
  * by the invitation message; the window shows it and answers with join ("b1") or decline ("b2").
  */
 using UnityEngine;
@@ -25,13 +25,14 @@ public class TeamResponsePanel : GameUIPanelBase
 
     void Update()
     {
-        // NameId is written after the window is shown.
-        if (mShownId != NameId)
+        // NameId is written after the window is shown; the name's text may have to be asked of the server.
+        string name = string.Empty;
+        if (mShownId != NameId && GalsaTix.StringManagerClient.instance().getString(NameId, ref name))
         {
             mShownId = NameId;
             if (mTextLabel != null)
             {
-                mTextLabel.SetText(mShownId);
+                mTextLabel.text = name;
             }
         }
     }

@@ -125,7 +125,7 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
             GameService.TeamInvite(w.Character, other.Character);
         }
         other.Until("[window] PAT_AgreeTeam");
-        other.Until("Arden");
+        other.Until(Agree + "rl1 \"Arden\"");
         other.Do("wait 0.2");
     }
 
@@ -167,6 +167,8 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         b.Until("[window] PTH_TeamHead");
         b.Until(Heads + "h0/l2 \"HP 200/200\"");
         w.Until(Team + "m1/b1 \"Member menu\"");
+        w.Until(Team + "m1/rl1 \"Bram\"");
+        b.Until(Heads + "h0/rl1 \"Arden\"");
         Dismiss();
         b.Do("wait 0.5");
         Assert.DoesNotContain("[window] PTH_TeamHead", b.Screen);

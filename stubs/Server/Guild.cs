@@ -554,6 +554,9 @@ namespace GameServer
             {
                 Session s = SessionOf(c);
                 if (s == null) continue;
+                // slot 0's EntityUID: the client's own entity learns its data set index, by which the result
+                // window finds each side's entity (and its name)
+                if (s.Avatar != null) s.SendOwn(new Dictionary<byte, long> { { (byte)NEPropertyType.EntityUID, ((long)s.Avatar.Id << 32) | s.Avatar.SheetId } });
                 BitMemStream body = Body("DUNGN:PVP_SCORE");
                 Stat(body, win, s, CombatPower(win), !draw, winScore, winHonour);
                 Stat(body, lose, s, CombatPower(lose), false, loseScore, loseHonour);

@@ -165,6 +165,10 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l9 \"20\"");     // the winner's honour
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l3 \"1200\"");   // battle scores
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l4 \"1000\"");
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");       // the winner's and the loser's names
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
+        See(b, "PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");
+        b.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
         Assert.Equal(GameService.PvpMap, a.Character.MapId);
         Assert.Equal(GameService.PvpWinScore, a.Character.PvpScore);
         Assert.Equal(0, b.Character.PvpScore);

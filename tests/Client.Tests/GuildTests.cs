@@ -297,6 +297,28 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         NoGuilds();
     }
 
+    /// <summary>Issue 16 (guild channel): Alda's line on the guild tab reaches Bryn, of her guild, and not Cora.</summary>
+    [Fact]
+    public void GuildChatReachesTheMemberAndNoOutsider()
+    {
+        NoGuilds();
+        InWorld a = g.A, b = g.B, c = g.C;
+        MakeGuild("Dawn", a.Character, b.Character);
+        TeamsTests.Say(a, 6, "Guild hall at dusk");
+        See(a, "Guild hall at dusk");
+        TeamsTests.Say(b, 6);
+        See(b, "Guild hall at dusk");
+        TeamsTests.Say(c, 6);
+        c.Do("wait 1");
+        Assert.DoesNotContain("Guild hall at dusk", c.Screen);
+        foreach (InWorld p in new[] { a, b, c })
+        {
+            p.Do("click PC2_Chat/Anchor/Window/b2");
+            Gone(p, "[window] PC2_Chat");
+        }
+        NoGuilds();
+    }
+
     [Fact]
     public void C4_OtherGameId_GuildServiceNotOpen()
     {

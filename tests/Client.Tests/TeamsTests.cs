@@ -256,6 +256,37 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         Assert.False(Active(w, "MainWindow/PPH_PlayerHead/Anchor/Window", "s2"));
     }
 
+    /// <summary>The chat window on a channel's tab (tabs/t&lt;channel&gt;) and, when given, a line sent there.</summary>
+    internal static void Say(InWorld p, int channel, string line = null)
+    {
+        if (!p.Screen.Contains("[window] PC2_Chat")) p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        p.Until("[window] PC2_Chat");
+        p.Do("click " + Chat + "tabs/t" + channel);
+        if (line == null) return;
+        p.Do("type " + Chat + "input/ss1 " + line);
+        p.Do("click " + Chat + "b1");
+        p.Do("wait 0.5");
+    }
+
+    /// <summary>Issue 16 (team channel): Arden's line on the team tab reaches his mate Bram and not Cora.</summary>
+    [Fact]
+    public void TeamChatReachesTheMateAndNoOutsider()
+    {
+        InWorld b = B, c = C;
+        Build();
+        Join(b, "Bram");
+        CloseTeam(w);
+        Say(w, 2, "Meet at the well");
+        w.Until("Meet at the well");
+        Say(b, 2);
+        b.Until("Meet at the well");
+        Say(c, 2);
+        c.Do("wait 1");
+        Assert.DoesNotContain("Meet at the well", c.Screen);
+        foreach (InWorld p in new[] { w, b, c }) if (p.Screen.Contains("[window] PC2_Chat")) p.Do("click " + Chat + "b2");
+        Dismiss();
+    }
+
     /// <summary>Rules: only a leader invites (a member's invitation is refused), and an invitee already in a team is
     /// refused.</summary>
     [Fact]

@@ -222,7 +222,7 @@ public class UITeamPvE : GameUIPanelBase
             return;
         }
 
-        for (uint i = 0; i < ZenraLix.DBNodeCount.Activity__COUNT; i++)
+        for (uint i = 0; i < ZenraLix.DBNodeCount.MULTIPVE__COUNT; i++)
         {
             if (TeamPvEManager.Instance.mPves[i].GetSheetId() == 0)
             {

@@ -6,8 +6,15 @@
 // (members, applicants for the leader, leader index, own index, the mates' HP/MP and positions) with USER:TEAM_MEMBER
 // and USER:TEAM_LEADER; positions and HP/MP are sent again every two seconds while they change.
 // Chat on the team channel (2) reaches the sender's team (Social.cs's ReachesMember).
+// Team PvE (the activity hub's team PvE page): the MultiPvE branch lists the activities of the activity sheet
+// (data/src/sheets/other_activity.teams.json: open level, energy, times a day) with the times joined today;
+// MISSION:JOIN_ACTIVITY puts the player's team (or the player alone) in the activity's queue and answers
+// PVE:ASK_MATCH_SUCCESS to each of them; once the queue holds the players a match takes (data/src/teams.json), they
+// enter the activity's dungeon (the dungeon part's DUNGN:ENTER) and their times go up. PVE:CANCLE_MATCH leaves the queue.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using System.Threading;
 using FenteDex;
 using ZenraLix;
@@ -27,6 +34,19 @@ namespace GameServer
         [System.Text.Json.Serialization.JsonIgnore] public Team Team;
         /// <summary>The team whose invitation this character has not answered yet.</summary>
         [System.Text.Json.Serialization.JsonIgnore] public Team InvitedTo;
+        /// <summary>Team PvE activities joined on PveDay (activity sheet id -> times).</summary>
+        public Dictionary<uint, int> PveTimes { get; set; } = new Dictionary<uint, int>();
+        public DateTime PveDay { get; set; }
+    }
+
+    /// <summary>A team PvE activity: its sheet's rules and the server's (its dungeon, the players a match takes).</summary>
+    public class PveActivity
+    {
+        public uint Sheet, Dungeon;
+        public string Name = "";
+        public int OpenLevel, Energy, Times, Players;
+        /// <summary>The waiting teams (or single players), first come first.</summary>
+        public readonly List<List<Character>> Queue = new List<List<Character>>();
     }
 
     public static partial class GameService
@@ -49,6 +69,112 @@ namespace GameServer
             Messages.SetDelegate("TEAM:KICK", (ref BitMemStream m) => Current.OnTeamKick(ReadIndex(ref m)));
             Messages.SetDelegate("TEAM:SET_LEADER", (ref BitMemStream m) => Current.OnTeamSetLeader(ReadIndex(ref m)));
             if (sTeamTimer == null) sTeamTimer = new Timer(_ => RefreshTeamMates(), null, 2000, 2000);
+            Messages.SetDelegate("MISSION:JOIN_ACTIVITY", (ref BitMemStream m) => Current.OnJoinActivity(ReadIndex(ref m)));
+            Messages.SetDelegate("PVE:CANCLE_MATCH", (ref BitMemStream m) => Current.OnCancelPveMatch(ReadIndex(ref m)));
+            LoadTeamPvE(dataRoot);
+        }
+
+        public static readonly List<PveActivity> PveActivities = new List<PveActivity>();
+
+        static void LoadTeamPvE(string dataRoot)
+        {
+            PveActivities.Clear();
+            string src = Path.Combine(dataRoot, "src");
+            string sheet = Path.Combine(src, "sheets", "other_activity.teams.json"), rules = Path.Combine(src, "teams.json");
+            if (!File.Exists(sheet) || !File.Exists(rules)) return;
+            Dictionary<uint, JsonElement> fields = new Dictionary<uint, JsonElement>();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(sheet)))
+                foreach (JsonElement r in doc.RootElement.GetProperty("records").EnumerateArray())
+                    fields[r.GetProperty("id").GetUInt32()] = r.GetProperty("fields").Clone();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(rules)))
+                foreach (JsonElement r in doc.RootElement.GetProperty("team_pve").EnumerateArray())
+                {
+                    PveActivity a = new PveActivity { Sheet = r.GetProperty("activity").GetUInt32(), Dungeon = r.GetProperty("dungeon").GetUInt32(), Players = r.GetProperty("players").GetInt32() };
+                    JsonElement f;
+                    if (!fields.TryGetValue(a.Sheet, out f)) continue;
+                    a.Name = FieldOf(f[0]).GetString();
+                    a.OpenLevel = FieldOf(f[4]).GetInt32();
+                    a.Energy = FieldOf(f[5]).GetInt32();
+                    a.Times = FieldOf(FieldOf(f[8])[0]).GetInt32();
+                    PveActivities.Add(a);
+                }
+        }
+
+        /// <summary>The value of a sheet source's one-key field object.</summary>
+        static JsonElement FieldOf(JsonElement field)
+        {
+            foreach (JsonProperty p in field.EnumerateObject()) return p.Value;
+            return field;
+        }
+
+        static int PveTimesToday(Character c, uint sheet)
+        {
+            int times;
+            return c.PveDay == DateTime.UtcNow.Date && c.PveTimes.TryGetValue(sheet, out times) ? times : 0;
+        }
+
+        /// <summary>The queued team (or player) that holds c, null: none.</summary>
+        static List<Character> PveUnitOf(Character c, out PveActivity activity)
+        {
+            foreach (PveActivity a in PveActivities)
+                foreach (List<Character> unit in a.Queue)
+                    if (unit.Contains(c)) { activity = a; return unit; }
+            activity = null;
+            return null;
+        }
+
+        /// <summary>The characters waiting for an activity (for tests).</summary>
+        public static List<Character> PveWaiting(uint sheet)
+        {
+            List<Character> all = new List<Character>();
+            lock (sTeamLock)
+                foreach (PveActivity a in PveActivities)
+                    if (a.Sheet == sheet) foreach (List<Character> unit in a.Queue) all.AddRange(unit);
+            return all;
+        }
+
+        /// <summary>Takes waiting teams from the front of the queue whose members make up exactly the players a match
+        /// takes (null: not enough yet).</summary>
+        static List<Character> TakePveMatch(PveActivity a)
+        {
+            List<List<Character>> taken = new List<List<Character>>();
+            int count = 0;
+            foreach (List<Character> unit in a.Queue)
+            {
+                if (count + unit.Count > a.Players) continue;
+                taken.Add(unit);
+                count += unit.Count;
+                if (count == a.Players) break;
+            }
+            if (count < a.Players) return null;
+            List<Character> match = new List<Character>();
+            foreach (List<Character> unit in taken) { a.Queue.Remove(unit); match.AddRange(unit); }
+            return match;
+        }
+
+        /// <summary>A match: each player's times go up and the player enters the activity's dungeon.</summary>
+        static void StartTeamPvE(PveActivity a, List<Character> match)
+        {
+            Log("team PvE " + a.Name + ": matched " + string.Join(", ", match.ConvertAll(c => c.Name)) + " -> dungeon " + a.Dungeon);
+            foreach (Character c in match)
+            {
+                Session s = SessionOf(c);
+                if (s == null) continue;
+                if (c.PveDay != DateTime.UtcNow.Date) { c.PveDay = DateTime.UtcNow.Date; c.PveTimes.Clear(); }
+                c.PveTimes[a.Sheet] = PveTimesToday(c, a.Sheet) + 1;
+                Accounts.Shared.Changed();
+                s.SendPlayerUpdate(s.PveValues());
+                // the dungeon part's DUNGN:ENTER as the client sends it: sheet, difficulty, no lent pet
+                BitMemStream enter = new BitMemStream(false);
+                uint dungeon = a.Dungeon;
+                byte difficulty = 0;
+                ulong pet = 0;
+                enter.Serial(ref dungeon);
+                enter.Serial(ref difficulty);
+                enter.SerialUInt64(ref pet);
+                enter.Invert();
+                s.OnEnterDungeon(ref enter);
+            }
         }
 
         static uint ReadIndex(ref BitMemStream m)
@@ -131,6 +257,83 @@ namespace GameServer
             partial void EnterTeams(List<KeyValuePair<string, long>> values)
             {
                 lock (sTeamLock) values.AddRange(TeamValues(false));
+                values.AddRange(PveValues());
+            }
+
+            /// <summary>The MultiPvE branch: each team PvE activity's sheet and the times joined today.</summary>
+            internal List<KeyValuePair<string, long>> PveValues()
+            {
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                for (int i = 0; i < PveActivities.Count; i++)
+                {
+                    v.Add(new KeyValuePair<string, long>("MultiPvE:" + i + ":SHEET", PveActivities[i].Sheet));
+                    v.Add(new KeyValuePair<string, long>("MultiPvE:" + i + ":CURTIMES", PveTimesToday(Playing, PveActivities[i].Sheet)));
+                }
+                return v;
+            }
+
+            /// <summary>MISSION:JOIN_ACTIVITY for a team PvE activity: the player's team (or the player) waits for a
+            /// match.</summary>
+            public void OnJoinActivity(uint sheet)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                PveActivity a = PveActivities.Find(x => x.Sheet == sheet);
+                if (a == null) { Log("#" + Id + " MISSION:JOIN_ACTIVITY " + sheet + ": not answered (no team PvE activity)"); return; }
+                string refused = null, key = null;
+                if (c.Level < a.OpenLevel) { refused = "level " + c.Level + " < " + a.OpenLevel; key = "FUNCTION_ISOPEN"; }
+                else if (PveTimesToday(c, sheet) >= a.Times) { refused = "joined " + a.Times + " times today"; key = "PVE_TIMES_USED"; }
+                else if (c.Energy < a.Energy) { refused = "energy " + c.Energy + " < " + a.Energy; key = "PVE_NO_ENERGY"; }
+                List<Character> unit = null, match = null;
+                if (refused == null)
+                {
+                    lock (sTeamLock)
+                    {
+                        PveActivity waiting;
+                        if (PveUnitOf(c, out waiting) != null) refused = "already matching for " + waiting.Name;
+                        else
+                        {
+                            unit = c.Team != null ? new List<Character>(c.Team.Members) : new List<Character> { c };
+                            unit.RemoveAll(x => PveUnitOf(x, out waiting) != null);
+                            if (unit.Count > a.Players) refused = "a team of " + unit.Count + " for " + a.Players + " players";
+                            else
+                            {
+                                a.Queue.Add(unit);
+                                match = TakePveMatch(a);
+                            }
+                        }
+                    }
+                }
+                if (refused != null)
+                {
+                    Refuse("team PvE " + a.Name + ": " + refused);
+                    if (key != null) SendMessageKey(key);
+                    return;
+                }
+                Log("#" + Id + " " + c.Name + " joins the matching of " + a.Name + " (" + string.Join(", ", unit.ConvertAll(x => x.Name)) + ")");
+                foreach (Character m in unit)
+                {
+                    Session s = SessionOf(m);
+                    if (s == null) continue;
+                    BitMemStream ok = Body("PVE:ASK_MATCH_SUCCESS");
+                    ok.Serial(ref sheet);
+                    s.Send(ok);
+                }
+                if (match != null) StartTeamPvE(a, match);
+            }
+
+            /// <summary>PVE:CANCLE_MATCH: the player's team (or the player) leaves the activity's queue.</summary>
+            public void OnCancelPveMatch(uint sheet)
+            {
+                if (Playing == null) return;
+                PveActivity a;
+                lock (sTeamLock)
+                {
+                    List<Character> unit = PveUnitOf(Playing, out a);
+                    if (unit == null || a.Sheet != sheet) { Refuse("team PvE " + sheet + ": not matching"); return; }
+                    a.Queue.Remove(unit);
+                }
+                Log("#" + Id + " " + Playing.Name + " cancels the matching of " + a.Name);
             }
 
             partial void LeftTeams()
@@ -143,6 +346,9 @@ namespace GameServer
                     foreach (Session s in InWorld())
                         if (s.Playing.Team != null) s.Playing.Team.Applicants.Remove(c);
                     c.InvitedTo = null;
+                    PveActivity waiting;
+                    List<Character> queued = PveUnitOf(c, out waiting);
+                    if (queued != null) waiting.Queue.Remove(queued);
                     if (c.Team != null)
                     {
                         Team t = c.Team;

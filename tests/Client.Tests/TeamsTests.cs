@@ -287,6 +287,93 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         Dismiss();
     }
 
+    const string Activity = "PAT_Activity/Anchor/Window/";
+    const string PveRow = Activity + "pve/sv/ExUIGrid/ExUIDragPanelContents/activity/item(Clone)";
+    const string Affirm = "PAF_Affirm/Anchor/Window/";
+
+    /// <summary>The activity hub (the HUD menu's activity button) on its team PvE page.</summary>
+    static void OpenTeamPvE(InWorld p)
+    {
+        p.Until("MainWindow/PMe_menu/Anchor/Window/it5/b1");
+        p.Do("click MainWindow/PMe_menu/Anchor/Window/it5/b1");
+        p.Until("[window] PAT_Activity");
+        p.Do("click " + Activity + "lv1/t_pve");
+        p.Until(PveRow + "/l1 \"Boar Hunt\"");
+        p.Do("wait 0.3");
+    }
+
+    static void CloseActivity(InWorld p)
+    {
+        if (p.Screen.Contains("[window] PAT_Activity")) p.Do("click " + Activity + "lv1/b_quit");
+        p.Do("wait 0.5");
+    }
+
+    /// <summary>The Boar Hunt row's join (or cancel) button, then OK on the confirmation.</summary>
+    static void JoinOrCancel(InWorld p, string question)
+    {
+        p.Do("click " + PveRow + "#0/b2");
+        p.Until(question);
+        p.Do("wait 0.2");
+        p.Do("click " + Affirm + "b2");
+        p.Do("wait 0.5");
+    }
+
+    /// <summary>S.C8: the team PvE page lists Boar Hunt (level 1, joined n/3 today) and Den Raid (level 20, its join off
+    /// for a level 1 player); Arden joins Boar Hunt's matching (the row's button and the HUD say so), then cancels.</summary>
+    [Fact]
+    public void C8_JoinAndCancelTeamPvEMatching()
+    {
+        OpenTeamPvE(w);
+        int times;
+        w.Character.PveTimes.TryGetValue(13001, out times);
+        w.Shows(PveRow + "/l4 \"Joined " + times + "/3\"");
+        w.Shows(PveRow + "/l2 \"Open 18:00-22:30\"");
+        w.Shows(PveRow + "/l1 \"Den Raid\"");
+        JoinOrCancel(w, "Join the matching of this team activity?");
+        Wait(() => GameService.PveWaiting(13001).Contains(w.Character), "Arden not waiting");
+        w.Until(PveRow + "/b2 \"Cancel matching\"");
+        w.Until("Matching...");
+        JoinOrCancel(w, "Cancel the matching?");
+        Wait(() => GameService.PveWaiting(13001).Count == 0, "Arden still waiting");
+        w.Until(PveRow + "/b2 \"Join\"");
+        // Den Raid opens at level 20: its button is off, and the server refuses the join as well
+        w.Do("click " + PveRow + "#1/b2");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+        CloseActivity(w);
+    }
+
+    /// <summary>S.C8 match: Arden waits alone; Bram joins and fills the two places: both enter Boar Hunt's dungeon
+    /// (Boar Hollow on map 11) and their times today go up.</summary>
+    [Fact]
+    public void C8_TwoPlayersMatchedIntoTheDungeon()
+    {
+        InWorld b = B;
+        ushort from = w.Character.MapId;
+        foreach (InWorld p in new[] { w, b }) OpenTeamPvE(p);
+        JoinOrCancel(w, "Join the matching of this team activity?");
+        Wait(() => GameService.PveWaiting(13001).Contains(w.Character), "Arden not waiting");
+        Assert.Equal(from, w.Character.MapId);
+        JoinOrCancel(b, "Join the matching of this team activity?");
+        Wait(() => w.Character.MapId == 11 && b.Character.MapId == 11, "not moved to the dungeon");
+        Assert.Empty(GameService.PveWaiting(13001));
+        Assert.Equal(1, w.Character.PveTimes[13001]);
+        Assert.Equal(1, b.Character.PveTimes[13001]);
+        foreach (InWorld p in new[] { w, b })
+        {
+            p.Until("[window] PFT_FubenStatistics", 10f);
+            CloseActivity(p);
+            p.Do("wait 0.5");
+            // leave from the HUD: the help panel's leave button, then OK
+            p.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+            p.Until("[window] PMB_MessageBox");
+            p.Do("wait 0.5");
+            p.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        }
+        Wait(() => w.Character.MapId == from && b.Character.MapId == from, "not back from the dungeon");
+        foreach (InWorld p in new[] { w, b }) p.Until("\"Start Village\"", 15f);
+    }
+
     /// <summary>Rules: only a leader invites (a member's invitation is refused), and an invitee already in a team is
     /// refused.</summary>
     [Fact]

@@ -343,23 +343,23 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         CloseActivity(w);
     }
 
-    /// <summary>S.C8 match: Arden waits alone; Bram joins and fills the two places: both enter Boar Hunt's dungeon
+    /// <summary>S.C8 match: Cora waits alone; Bram joins and fills the two places: both enter Boar Hunt's dungeon
     /// (Boar Hollow on map 11) and their times today go up.</summary>
     [Fact]
     public void C8_TwoPlayersMatchedIntoTheDungeon()
     {
-        InWorld b = B;
-        ushort from = w.Character.MapId;
-        foreach (InWorld p in new[] { w, b }) OpenTeamPvE(p);
-        JoinOrCancel(w, "Join the matching of this team activity?");
-        Wait(() => GameService.PveWaiting(13001).Contains(w.Character), "Arden not waiting");
-        Assert.Equal(from, w.Character.MapId);
+        InWorld b = B, c = C;
+        ushort from = c.Character.MapId;
+        foreach (InWorld p in new[] { c, b }) OpenTeamPvE(p);
+        JoinOrCancel(c, "Join the matching of this team activity?");
+        Wait(() => GameService.PveWaiting(13001).Contains(c.Character), "Cora not waiting");
+        Assert.Equal(from, c.Character.MapId);
         JoinOrCancel(b, "Join the matching of this team activity?");
-        Wait(() => w.Character.MapId == 11 && b.Character.MapId == 11, "not moved to the dungeon");
+        Wait(() => c.Character.MapId == 11 && b.Character.MapId == 11, "not moved to the dungeon");
         Assert.Empty(GameService.PveWaiting(13001));
-        Assert.Equal(1, w.Character.PveTimes[13001]);
+        Assert.Equal(1, c.Character.PveTimes[13001]);
         Assert.Equal(1, b.Character.PveTimes[13001]);
-        foreach (InWorld p in new[] { w, b })
+        foreach (InWorld p in new[] { c, b })
         {
             p.Until("[window] PFT_FubenStatistics", 10f);
             CloseActivity(p);
@@ -370,8 +370,10 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
             p.Do("wait 0.5");
             p.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
         }
-        Wait(() => w.Character.MapId == from && b.Character.MapId == from, "not back from the dungeon");
-        foreach (InWorld p in new[] { w, b }) p.Until("\"Start Village\"", 15f);
+        Wait(() => c.Character.MapId == from && b.Character.MapId == from, "not back from the dungeon");
+        foreach (InWorld p in new[] { c, b }) p.Until("\"Start Village\"", 15f);
+        // back on the village map: Arden sees them again once their clients loaded it
+        Wait(() => w.Screen.Contains(" player \"Bram\"") && w.Screen.Contains(" player \"Cora\""), "Arden does not see them back");
     }
 
     /// <summary>Rules: only a leader invites (a member's invitation is refused), and an invitee already in a team is

@@ -32,8 +32,8 @@ public sealed class TeamPlayers : IDisposable
     }
 }
 
-// Teams (issue 17, S.C1-S.C3): the shared client (Arden) leads; Bram and Cora are clients on the same server. Nothing on
-// the screen opens the team window: the GM command shwin does.
+// Teams (issue 17, S.C1-S.C3, S.C8; the team chat of issue 16): the shared client (Arden) leads; Bram and Cora are
+// clients on the same server. Nothing on the screen opens the team window: the GM command shwin does.
 public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlayers>
 {
     const string Chat = "PC2_Chat/Anchor/Window/";

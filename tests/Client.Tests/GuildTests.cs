@@ -165,6 +165,10 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l9 \"20\"");     // the winner's honour
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l3 \"1200\"");   // battle scores
         a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l4 \"1000\"");
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");       // the winner's and the loser's names
+        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
+        See(b, "PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");
+        b.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
         Assert.Equal(GameService.PvpMap, a.Character.MapId);
         Assert.Equal(GameService.PvpWinScore, a.Character.PvpScore);
         Assert.Equal(0, b.Character.PvpScore);
@@ -290,6 +294,28 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         See(c, "Your application was refused.");
         Close(c, List + "bquit", "PGL_GroupList");
         Close(a, Detail + "bquit", "PGR_Group");
+        NoGuilds();
+    }
+
+    /// <summary>Issue 16 (guild channel): Alda's line on the guild tab reaches Bryn, of her guild, and not Cora.</summary>
+    [Fact]
+    public void GuildChatReachesTheMemberAndNoOutsider()
+    {
+        NoGuilds();
+        InWorld a = g.A, b = g.B, c = g.C;
+        MakeGuild("Dawn", a.Character, b.Character);
+        TeamsTests.Say(a, 6, "Guild hall at dusk");
+        See(a, "Guild hall at dusk");
+        TeamsTests.Say(b, 6);
+        See(b, "Guild hall at dusk");
+        TeamsTests.Say(c, 6);
+        c.Do("wait 1");
+        Assert.DoesNotContain("Guild hall at dusk", c.Screen);
+        foreach (InWorld p in new[] { a, b, c })
+        {
+            p.Do("click PC2_Chat/Anchor/Window/b2");
+            Gone(p, "[window] PC2_Chat");
+        }
         NoGuilds();
     }
 

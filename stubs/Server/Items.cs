@@ -2,7 +2,7 @@
 // data/src/sheets/sitem_*.json, the rows the client reads), each character's bag, equipment, hands and money, kept on
 // the Character and written to the player database branches the client views read (INVENTORY:BAG:n:*, BAG_INDEX,
 // EQUIP, HAND :INDEX_IN_BAG, the money leaves INVENTORY:BOUND_MONEY..., CHARACTER_INFO:CHARACTERISTICSn and
-// BATTLE_PROPERTYn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
+// BATTLE_PROPERTYn, SPECIALPROPERTY:FORCEn/FENDFORCEn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
 // unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
 // asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET; the character id is the role
 // id), ITEM:PICK is the world's.
@@ -145,6 +145,23 @@ namespace GameServer
             battle[12] = level; battle[13] = level;       // break, parry
             battle[14] = 0;
             score = 10 * level + weaponWeight + armourWeight;
+        }
+
+        /// <summary>The special properties (CHARACTER_INFO:SPECIALPROPERTY, Common.SpecialPropertyType): the force of
+        /// each of the 18 states grows with the level, each state at its own rate (1 to 4 a level), plus a tenth of the
+        /// worn weapons' battle score; the resistance (FendForce) likewise (1 to 3 a level) with the worn armour's.</summary>
+        public static void SpecialProperties(Character c, out int[] force, out int[] fendForce)
+        {
+            int level = (int)c.Level, weaponWeight = 0, armourWeight = 0;
+            foreach (int slot in c.Hand) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) weaponWeight += r.Weight; }
+            foreach (int slot in c.Equip) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) armourWeight += r.Weight; }
+            force = new int[18];
+            fendForce = new int[18];
+            for (int s = 0; s < 18; s++)
+            {
+                force[s] = level * (1 + s % 4) + weaponWeight / 10;
+                fendForce[s] = level * (1 + s % 3) + armourWeight / 10;
+            }
         }
 
         static ItemRow RowOfStack(ItemStack s)
@@ -546,6 +563,10 @@ namespace GameServer
                 for (int i = 0; i < characteristics.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:CHARACTERISTICS" + i + ":VALUE", characteristics[i]));
                 for (int i = 0; i < battle.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:BATTLE_PROPERTY" + i + ":VALUE", battle[i]));
                 v.Add(new KeyValuePair<string, long>("USER:BATTLE_SCORE", score));
+                int[] force, fendForce;
+                SpecialProperties(c, out force, out fendForce);
+                for (int i = 0; i < 16; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:SPECIALPROPERTY:FORCE" + i + ":VALUE", force[i]));
+                for (int i = 0; i < 18; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:SPECIALPROPERTY:FENDFORCE" + i + ":VALUE", fendForce[i]));
                 return v;
             }
 
@@ -876,8 +897,11 @@ namespace GameServer
                 for (int i = 0; i < (int)Common.TLargePropertyIndex.NB_LARGE_PROPERTY; i++) { uint v = i < ch.Length ? (uint)ch[i] : 0; b.Serial(ref v); }
                 for (int i = 0; i < (int)Common.TLargePropertyScoreIndex.NB_LARGE_PROPERTY_SCORE; i++) { uint v = 0; b.Serial(ref v); }
                 for (int i = 0; i < (int)Common.TDetailPropertyIndex.NB_DETAIL_PROPERTY; i++) { uint v = i < bp.Length ? (uint)bp[i] : 0; b.Serial(ref v); }
+                int[] force, fendForce;
+                SpecialProperties(c, out force, out fendForce);
                 int special = (int)Common.TSpecialPropertyIndex.NB_SPECIAL_PROPERTY - (int)Common.TSpecialPropertyIndex.Min;
-                for (int i = 0; i < 2 * special; i++) { uint v = 0; b.Serial(ref v); }
+                for (int i = 0; i < special; i++) { uint v = (uint)force[i]; b.Serial(ref v); }
+                for (int i = 0; i < special; i++) { uint v = (uint)fendForce[i]; b.Serial(ref v); }
                 Log("#" + Id + " ITEM_INFO:CH_GET " + c.Name + " -> CH_SET (" + worn.Count + " worn)");
                 Send(b);
             }

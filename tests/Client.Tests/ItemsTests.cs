@@ -18,7 +18,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     /// <summary>After a failed test: closes what it left open, so that the next one finds the screen as it was.</summary>
     public void Dispose()
     {
-        foreach (string close in new[] { "PIN_InputNum/Anchor/Window/lv1/b2", "PTi_Tips/Anchor/Window/Equip/lv1/b1",
+        foreach (string close in new[] { "PIN_InputNum/Anchor/Window/lv1/b2", "PEm_Element/Anchor/Window/lv0/bquit", "PTi_Tips/Anchor/Window/Equip/lv1/b1",
             "PTi_Tips/Anchor/Window/Object/lv1/b1", "PES_EquipSuggestion/Anchor/Window/b1", "PAT_attribute/Anchor/Window/lv0/bquit",
             "PEQ_Equip/Anchor/Window/lv0/bquit" })
         {
@@ -303,7 +303,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     }
 
     /// <summary>J15: the character sheet shows the characteristics and battle properties the server computes from the
-    /// level and the worn items.</summary>
+    /// level and the worn items; its b2 opens the special properties.</summary>
     [Fact]
     public void J15_Attributes()
     {
@@ -314,6 +314,18 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l3 \"" + ch[0] + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/equip/t2/rl1 \"" + score + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/at2/l1 \"" + bp[2] + "-" + bp[0] + "\"");
+        // b2: the special properties the server computes (l2 shows the force of state 8, l9 the resistance of state 11).
+        int[] force, fend;
+        GameService.SpecialProperties(Me, out force, out fend);
+        Assert.NotEqual(force[8], force[9]);
+        w.Do("click PAT_attribute/Anchor/Window/b2");
+        w.Until("[window] PEm_Element");
+        w.Until("PEm_Element/Anchor/Window/lv1/at3/l2 \"" + force[8] + "\"");
+        w.Shows("PEm_Element/Anchor/Window/lv1/at3/l3 \"" + force[9] + "\"");
+        w.Shows("PEm_Element/Anchor/Window/lv1/at3/l9 \"" + fend[11] + "\"");
+        w.Do("click PEm_Element/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PEm_Element", w.Screen);
         w.Do("click PAT_attribute/Anchor/Window/lv0/bquit");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PAT_attribute", w.Screen);

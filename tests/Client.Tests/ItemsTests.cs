@@ -24,6 +24,8 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         {
             if (w.Screen.Contains("button " + close + " ")) w.Player.Do("click " + close);
         }
+        if (w.Screen.Contains("[window] PTo_Tooltips")) w.Player.Do("touch 5 5");
+        if (w.Screen.Contains("button PQU_Quest/Anchor/Window/lv0/bquit ")) w.Player.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
         w.Player.Do("wait 0.3");
     }
 
@@ -398,5 +400,31 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Do("click PC2_Chat/Anchor/Window/b2");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    /// <summary>PTo_Tooltips: a sheet's tooltip, as the quest window shows it for a reward item (quest log, the quest's
+    /// details, its first reward); a touch outside closes it.</summary>
+    [Fact]
+    public void SheetTooltip()
+    {
+        const string Task = "PTa_Task/Anchor/Window/", Quest = "PQU_Quest/Anchor/Window/";
+        OpenFromHud("t_quest", "PTa_Task");
+        Match row = Regex.Match(w.Screen, @"(PTa_Task/\S+/item\(Clone\))/l1 ""The Elder's Summons""");
+        Assert.True(row.Success, w.Screen);
+        w.Do("click " + row.Groups[1].Value + "/it1/b1");
+        w.Until("[window] PQU_Quest");
+        w.Do("wait 0.5");
+        w.Do("click " + Quest + "lv1/q_content/it1/b1");
+        w.Until("[window] PTo_Tooltips");
+        w.Do("wait 0.3");
+        w.Shows("PTo_Tooltips/Anchor/Window/ob(Clone)/rl1/rich_text \"Wooden Sword\"");
+        w.Shows("PTo_Tooltips/Anchor/Window/ob(Clone)/rl1/rich_text \"A practice blade.\"");
+        w.Do("touch 5 5");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PTo_Tooltips", w.Screen);
+        w.Do("click " + Quest + "lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PQU_Quest", w.Screen);
+        if (w.Screen.Contains("[window] PTa_Task")) w.Do("click " + Task + "pack/b_quxiao");
     }
 }

@@ -2,10 +2,11 @@
 // data/src/sheets/sitem_*.json, the rows the client reads), each character's bag, equipment, hands and money, kept on
 // the Character and written to the player database branches the client views read (INVENTORY:BAG:n:*, BAG_INDEX,
 // EQUIP, HAND :INDEX_IN_BAG, the money leaves INVENTORY:BOUND_MONEY..., CHARACTER_INFO:CHARACTERISTICSn and
-// BATTLE_PROPERTYn, SPECIALPROPERTY:FORCEn/FENDFORCEn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
-// unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
-// asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET; the character id is the role
-// id), ITEM:PICK is the world's.
+// BATTLE_PROPERTYn, SPECIALPROPERTY:FORCEn/FENDFORCEn, USER:BATTLE_SCORE). A new character gets a starting bag of
+// rows. Answers ITEM:SWAP (move, equip, unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row),
+// ITEM_INFO:GET (another player's item into the asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character
+// sheet, CH_SET; the character id is the role id), GEM:OBOTHER (another character's gem holes, SENDGEM); ITEM:PICK is
+// the world's.
 // Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag (GiveItem). The client
 // tells the player of a gained item itself (GEADDITEM when a bag slot's sheet appears and is not flagged loaded).
 // After a write, the polish work bags follow (Polish.cs SyncPolish).
@@ -194,6 +195,7 @@ namespace GameServer
             Messages.SetDelegate("BOTCHAT:SELL", (ref BitMemStream m) => Current.OnSellItem(ref m));
             Messages.SetDelegate("ITEM_INFO:GET", (ref BitMemStream m) => Current.OnItemInfoGet(ref m));
             Messages.SetDelegate("ITEM_INFO:CH_GET", (ref BitMemStream m) => Current.OnCharInfoGet(ref m));
+            Messages.SetDelegate("GEM:OBOTHER", (ref BitMemStream m) => Current.OnGemsOfOther(ref m));
         }
 
         static void LoadItemRows(string dataRoot)
@@ -903,6 +905,57 @@ namespace GameServer
                 for (int i = 0; i < special; i++) { uint v = (uint)force[i]; b.Serial(ref v); }
                 for (int i = 0; i < special; i++) { uint v = (uint)fendForce[i]; b.Serial(ref v); }
                 Log("#" + Id + " ITEM_INFO:CH_GET " + c.Name + " -> CH_SET (" + worn.Count + " worn)");
+                Send(b);
+            }
+
+            /// <summary>The equipment place of each gem slot type (Common.TGemSlotType order): hand or equipment, index;
+            /// the places UIOtherGemEquip looks the worn item up by.</summary>
+            static readonly int[][] GemPlaces =
+            {
+                new[] { InvHand, 0 }, new[] { InvEquip, 1 }, new[] { InvHand, 1 }, new[] { InvEquip, 5 }, new[] { InvEquip, 6 },
+                new[] { InvEquip, 7 }, new[] { InvEquip, 8 }, new[] { InvEquip, 9 }, new[] { InvEquip, 13 }, new[] { InvEquip, 14 },
+                new[] { InvEquip, 15 }, new[] { InvEquip, 18 },
+            };
+
+            /// <summary>The gems set in a character's holes: the gem domain fills each hole's enabled flag and gem sheet
+            /// (hole = { slot type, index, enabled 0/1, sheet }).</summary>
+            static partial void GemHolesOf(Character c, List<uint[]> holes);
+
+            /// <summary>GEM:OBOTHER (u64 character, as CH_SET gave it): the holes of another character's gear as GEM:SENDGEM
+            /// (uint count, then each hole: uint slot type, uint index, bool enabled, uint gem sheet), four a slot type;
+            /// a worn piece has its first hole open.</summary>
+            public void OnGemsOfOther(ref BitMemStream m)
+            {
+                ulong charId = 0;
+                m.SerialUInt64(ref charId);
+                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
+                if (c == null)
+                {
+                    Log("#" + Id + " GEM:OBOTHER " + charId + ": no such character");
+                    return;
+                }
+                EnsureItems(c);
+                List<uint[]> holes = new List<uint[]>();
+                for (int type = 0; type < GemPlaces.Length; type++)
+                {
+                    bool worn = Place(c, GemPlaces[type][0])[GemPlaces[type][1]] < Character.BagSlots;
+                    for (int index = 0; index < 4; index++) holes.Add(new uint[] { (uint)type, (uint)index, worn && index == 0 ? 1u : 0u, 0 });
+                }
+                GemHolesOf(c, holes);
+                BitMemStream b = Body("GEM:SENDGEM");
+                uint count = (uint)holes.Count;
+                b.Serial(ref count);
+                int open = 0;
+                foreach (uint[] h in holes)
+                {
+                    bool enabled = h[2] != 0;
+                    if (enabled) open++;
+                    b.Serial(ref h[0]);
+                    b.Serial(ref h[1]);
+                    b.Serial(ref enabled);
+                    b.Serial(ref h[3]);
+                }
+                Log("#" + Id + " GEM:OBOTHER " + c.Name + " -> SENDGEM (" + open + " holes open)");
                 Send(b);
             }
 

@@ -427,4 +427,51 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         Assert.DoesNotContain("[window] PQU_Quest", w.Screen);
         if (w.Screen.Contains("[window] PTa_Task")) w.Do("click " + Task + "pack/b_quxiao");
     }
+
+    /// <summary>J16: another player's sheet. The request (MsgEntity.SendCharInfoGet) has no caller on screen, so the test
+    /// sends it as that code would; the answer opens PCI_CharacterInformation, whose b2 shows the special properties and
+    /// b3 asks for the gems (GEM:OBOTHER): the worn pieces' first holes open.</summary>
+    [Fact]
+    public void J16_OtherPlayer()
+    {
+        const string Pci = "PCI_CharacterInformation/Anchor/Window/", Pei = "PEI_ElementInformation/Anchor/Window/lv1/at3/",
+            Gems = "PGe_GemOthers/Anchor/Window/";
+        Account a = Accounts.Shared.Find("items-other") ?? Accounts.Shared.Register("items-other", Accounts.HashPassword("items-other", "secret1"), false);
+        Character other = a.Characters.Count > 0 ? a.Characters[0] : Accounts.Shared.AddCharacter(a, GameService.NewCharacter("Cora", 1, 1));
+        other.Level = 4;
+
+        Type msg = null;
+        foreach (System.Reflection.Assembly asm in ((System.Runtime.Loader.AssemblyLoadContext)typeof(FreshPlayer).GetField("mContext",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w.Player)).Assemblies)
+            msg = msg ?? asm.GetType("T3MsgHandle.MsgEntity", false);
+        msg.GetMethod("SendCharInfoGet").Invoke(null, new object[] { (ulong)other.RoleId });
+        w.Until("[window] PCI_CharacterInformation");
+        w.Until(Pci + "lv1/at1/l1 \"Cora\"");
+        int[] force, fend;
+        GameService.SpecialProperties(other, out force, out fend);
+
+        w.Do("click " + Pci + "b2");
+        w.Until("[window] PEI_ElementInformation");
+        // The labels take the values in the order of their states (l2, l3, l5, l1... for force; l10, l11, l13, l9... resistance).
+        w.Until(Pei + "l2 \"" + force[0] + "\"");
+        w.Shows(Pei + "l3 \"" + force[1] + "\"");
+        w.Shows(Pei + "l9 \"" + fend[3] + "\"");
+        w.Do("click PEI_ElementInformation/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PEI_ElementInformation", w.Screen);
+
+        w.Do("click " + Pci + "b3");
+        w.Until("[window] PGe_GemOthers");
+        w.Do("wait 1");
+        // Cora wears a sword and a robe: those slots show the piece, the others their name; no gems, no sums.
+        w.Shows(Gems + "sv/ExUIGrid/it_1/TweenObj/it1/l1 \"Head\"");
+        Assert.DoesNotContain(Gems + "sv/ExUIGrid/it_0/TweenObj/it1/l1 \"Weapon\"", w.Screen);
+        w.Shows(Gems + "lv1/shuxing/l1 \"0\"");
+        w.Do("click " + Gems + "lv0/b1");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PGe_GemOthers", w.Screen);
+        w.Do("click " + Pci + "lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PCI_CharacterInformation", w.Screen);
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using FenteDex;
 using GameServer;
 using Xunit;
 
@@ -473,5 +474,61 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Do("click " + Pci + "lv0/bquit");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PCI_CharacterInformation", w.Screen);
+    }
+
+    /// <summary>Opens Elder Moss's shop from his menu (a world tap on him, then the menu's Shop row) and selects the
+    /// first goods (Small Heal Potion, 10 silver), then Buy.</summary>
+    void OpenBuy()
+    {
+        const string Shop = "PNS_NPCShop/Anchor/Window/";
+        w.Do("wait 1");
+        w.Do("touch Elder Moss");
+        w.Until("[window] PQu3_Quest05", 15f);
+        w.Do("wait 0.5");
+        w.Do("click Shop");
+        w.Until(Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1 \"Small Heal Potion\"");
+        w.Do("wait 0.3");
+        w.Do("click " + Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
+        w.Do("click " + Shop + "b5");
+        w.Until("[window] PBu_Buy");
+        w.Do("wait 0.3");
+    }
+
+    /// <summary>PBu_Buy from Elder Moss's shop: 25 silver (GM money) buy at most two potions at 10: Max gives 2, +
+    /// beyond it is refused, - and + step the quantity, OK buys two at the goods' price.</summary>
+    [Fact]
+    public void ShopBuyTwo()
+    {
+        const string Buy = "PBu_Buy/Anchor/Window/", Chat = "PC2_Chat/Anchor/Window/";
+        long silver = Me.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 money " + (25 - silver));
+        w.Do("click " + Chat + "b1");
+        w.Do("wait 0.5");
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 0.3");
+        Assert.Equal(25, Me.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        int potions = BagCount("small_heal_potion");
+
+        OpenBuy();
+        w.Do("click " + Buy + "lv1/b3");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"2\"");
+        w.Do("wait 1.2");
+        w.Do("click " + Buy + "lv2/b+");
+        w.Until("That is as many as you can take.");
+        w.Do("click " + Buy + "lv2/b-");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"1\"");
+        w.Do("click " + Buy + "lv2/b+");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"2\"");
+        w.Do("click " + Buy + "lv1/b1");
+        for (int i = 0; i < 20 && BagCount("small_heal_potion") == potions; i++) w.Do("wait 0.1");
+        Assert.Equal(potions + 2, BagCount("small_heal_potion"));
+        Assert.Equal(5, Me.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        Assert.DoesNotContain("[window] PBu_Buy", w.Screen);
+        w.Do("click PNS_NPCShop/Anchor/Window/b6");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PNS_NPCShop", w.Screen);
     }
 }

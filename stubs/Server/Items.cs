@@ -2,10 +2,11 @@
 // data/src/sheets/sitem_*.json, the rows the client reads), each character's bag, equipment, hands and money, kept on
 // the Character and written to the player database branches the client views read (INVENTORY:BAG:n:*, BAG_INDEX,
 // EQUIP, HAND :INDEX_IN_BAG, the money leaves INVENTORY:BOUND_MONEY..., CHARACTER_INFO:CHARACTERISTICSn and
-// BATTLE_PROPERTYn, USER:BATTLE_SCORE). A new character gets a starting bag of rows. Answers ITEM:SWAP (move, equip,
-// unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row), ITEM_INFO:GET (another player's item into the
-// asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character sheet, CH_SET; the character id is the role
-// id), ITEM:PICK is the world's.
+// BATTLE_PROPERTYn, SPECIALPROPERTY:FORCEn/FENDFORCEn, USER:BATTLE_SCORE). A new character gets a starting bag of
+// rows. Answers ITEM:SWAP (move, equip, unequip), ITEM:USE_ITEM, ITEM:TIDY, BOTCHAT:SELL (price from the row),
+// ITEM_INFO:GET (another player's item into the asker's INVENTORY:TEMP), ITEM_INFO:CH_GET (another player's character
+// sheet, CH_SET; the character id is the role id), GEM:OBOTHER (another character's gem holes, SENDGEM); ITEM:PICK is
+// the world's.
 // Sends EQUIP_SUGGEST:ADD_EQUIP when a better item than the equipped one arrives in the bag (GiveItem). The client
 // tells the player of a gained item itself (GEADDITEM when a bag slot's sheet appears and is not flagged loaded).
 // After a write, the polish work bags follow (Polish.cs SyncPolish).
@@ -147,6 +148,23 @@ namespace GameServer
             score = 10 * level + weaponWeight + armourWeight;
         }
 
+        /// <summary>The special properties (CHARACTER_INFO:SPECIALPROPERTY, Common.SpecialPropertyType): the force of
+        /// each of the 18 states grows with the level, each state at its own rate (1 to 4 a level), plus a tenth of the
+        /// worn weapons' battle score; the resistance (FendForce) likewise (1 to 3 a level) with the worn armour's.</summary>
+        public static void SpecialProperties(Character c, out int[] force, out int[] fendForce)
+        {
+            int level = (int)c.Level, weaponWeight = 0, armourWeight = 0;
+            foreach (int slot in c.Hand) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) weaponWeight += r.Weight; }
+            foreach (int slot in c.Equip) { ItemRow r = slot < Character.BagSlots ? RowOfStack(c.Items[slot]) : null; if (r != null) armourWeight += r.Weight; }
+            force = new int[18];
+            fendForce = new int[18];
+            for (int s = 0; s < 18; s++)
+            {
+                force[s] = level * (1 + s % 4) + weaponWeight / 10;
+                fendForce[s] = level * (1 + s % 3) + armourWeight / 10;
+            }
+        }
+
         static ItemRow RowOfStack(ItemStack s)
         {
             ItemRow row;
@@ -177,6 +195,7 @@ namespace GameServer
             Messages.SetDelegate("BOTCHAT:SELL", (ref BitMemStream m) => Current.OnSellItem(ref m));
             Messages.SetDelegate("ITEM_INFO:GET", (ref BitMemStream m) => Current.OnItemInfoGet(ref m));
             Messages.SetDelegate("ITEM_INFO:CH_GET", (ref BitMemStream m) => Current.OnCharInfoGet(ref m));
+            Messages.SetDelegate("GEM:OBOTHER", (ref BitMemStream m) => Current.OnGemsOfOther(ref m));
         }
 
         static void LoadItemRows(string dataRoot)
@@ -546,6 +565,10 @@ namespace GameServer
                 for (int i = 0; i < characteristics.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:CHARACTERISTICS" + i + ":VALUE", characteristics[i]));
                 for (int i = 0; i < battle.Length; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:BATTLE_PROPERTY" + i + ":VALUE", battle[i]));
                 v.Add(new KeyValuePair<string, long>("USER:BATTLE_SCORE", score));
+                int[] force, fendForce;
+                SpecialProperties(c, out force, out fendForce);
+                for (int i = 0; i < 16; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:SPECIALPROPERTY:FORCE" + i + ":VALUE", force[i]));
+                for (int i = 0; i < 18; i++) v.Add(new KeyValuePair<string, long>("CHARACTER_INFO:SPECIALPROPERTY:FENDFORCE" + i + ":VALUE", fendForce[i]));
                 return v;
             }
 
@@ -876,9 +899,63 @@ namespace GameServer
                 for (int i = 0; i < (int)Common.TLargePropertyIndex.NB_LARGE_PROPERTY; i++) { uint v = i < ch.Length ? (uint)ch[i] : 0; b.Serial(ref v); }
                 for (int i = 0; i < (int)Common.TLargePropertyScoreIndex.NB_LARGE_PROPERTY_SCORE; i++) { uint v = 0; b.Serial(ref v); }
                 for (int i = 0; i < (int)Common.TDetailPropertyIndex.NB_DETAIL_PROPERTY; i++) { uint v = i < bp.Length ? (uint)bp[i] : 0; b.Serial(ref v); }
+                int[] force, fendForce;
+                SpecialProperties(c, out force, out fendForce);
                 int special = (int)Common.TSpecialPropertyIndex.NB_SPECIAL_PROPERTY - (int)Common.TSpecialPropertyIndex.Min;
-                for (int i = 0; i < 2 * special; i++) { uint v = 0; b.Serial(ref v); }
+                for (int i = 0; i < special; i++) { uint v = (uint)force[i]; b.Serial(ref v); }
+                for (int i = 0; i < special; i++) { uint v = (uint)fendForce[i]; b.Serial(ref v); }
                 Log("#" + Id + " ITEM_INFO:CH_GET " + c.Name + " -> CH_SET (" + worn.Count + " worn)");
+                Send(b);
+            }
+
+            /// <summary>The equipment place of each gem slot type (Common.TGemSlotType order): hand or equipment, index;
+            /// the places UIOtherGemEquip looks the worn item up by.</summary>
+            static readonly int[][] GemPlaces =
+            {
+                new[] { InvHand, 0 }, new[] { InvEquip, 1 }, new[] { InvHand, 1 }, new[] { InvEquip, 5 }, new[] { InvEquip, 6 },
+                new[] { InvEquip, 7 }, new[] { InvEquip, 8 }, new[] { InvEquip, 9 }, new[] { InvEquip, 13 }, new[] { InvEquip, 14 },
+                new[] { InvEquip, 15 }, new[] { InvEquip, 18 },
+            };
+
+            /// <summary>The gems set in a character's holes: the gem domain fills each hole's enabled flag and gem sheet
+            /// (hole = { slot type, index, enabled 0/1, sheet }).</summary>
+            static partial void GemHolesOf(Character c, List<uint[]> holes);
+
+            /// <summary>GEM:OBOTHER (u64 character, as CH_SET gave it): the holes of another character's gear as GEM:SENDGEM
+            /// (uint count, then each hole: uint slot type, uint index, bool enabled, uint gem sheet), four a slot type;
+            /// a worn piece has its first hole open.</summary>
+            public void OnGemsOfOther(ref BitMemStream m)
+            {
+                ulong charId = 0;
+                m.SerialUInt64(ref charId);
+                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
+                if (c == null)
+                {
+                    Log("#" + Id + " GEM:OBOTHER " + charId + ": no such character");
+                    return;
+                }
+                EnsureItems(c);
+                List<uint[]> holes = new List<uint[]>();
+                for (int type = 0; type < GemPlaces.Length; type++)
+                {
+                    bool worn = Place(c, GemPlaces[type][0])[GemPlaces[type][1]] < Character.BagSlots;
+                    for (int index = 0; index < 4; index++) holes.Add(new uint[] { (uint)type, (uint)index, worn && index == 0 ? 1u : 0u, 0 });
+                }
+                GemHolesOf(c, holes);
+                BitMemStream b = Body("GEM:SENDGEM");
+                uint count = (uint)holes.Count;
+                b.Serial(ref count);
+                int open = 0;
+                foreach (uint[] h in holes)
+                {
+                    bool enabled = h[2] != 0;
+                    if (enabled) open++;
+                    b.Serial(ref h[0]);
+                    b.Serial(ref h[1]);
+                    b.Serial(ref enabled);
+                    b.Serial(ref h[3]);
+                }
+                Log("#" + Id + " GEM:OBOTHER " + c.Name + " -> SENDGEM (" + open + " holes open)");
                 Send(b);
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using FenteDex;
 using GameServer;
 using Xunit;
 
@@ -18,12 +19,14 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     /// <summary>After a failed test: closes what it left open, so that the next one finds the screen as it was.</summary>
     public void Dispose()
     {
-        foreach (string close in new[] { "PIN_InputNum/Anchor/Window/lv1/b2", "PTi_Tips/Anchor/Window/Equip/lv1/b1",
+        foreach (string close in new[] { "PIN_InputNum/Anchor/Window/lv1/b2", "PEm_Element/Anchor/Window/lv0/bquit", "PTi_Tips/Anchor/Window/Equip/lv1/b1",
             "PTi_Tips/Anchor/Window/Object/lv1/b1", "PES_EquipSuggestion/Anchor/Window/b1", "PAT_attribute/Anchor/Window/lv0/bquit",
             "PEQ_Equip/Anchor/Window/lv0/bquit" })
         {
             if (w.Screen.Contains("button " + close + " ")) w.Player.Do("click " + close);
         }
+        if (w.Screen.Contains("[window] PTo_Tooltips")) w.Player.Do("touch 5 5");
+        if (w.Screen.Contains("button PQU_Quest/Anchor/Window/lv0/bquit ")) w.Player.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
         w.Player.Do("wait 0.3");
     }
 
@@ -303,7 +306,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     }
 
     /// <summary>J15: the character sheet shows the characteristics and battle properties the server computes from the
-    /// level and the worn items.</summary>
+    /// level and the worn items; its b2 opens the special properties.</summary>
     [Fact]
     public void J15_Attributes()
     {
@@ -314,6 +317,18 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l3 \"" + ch[0] + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/equip/t2/rl1 \"" + score + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/at2/l1 \"" + bp[2] + "-" + bp[0] + "\"");
+        // b2: the special properties the server computes (l2 shows the force of state 8, l9 the resistance of state 11).
+        int[] force, fend;
+        GameService.SpecialProperties(Me, out force, out fend);
+        Assert.NotEqual(force[8], force[9]);
+        w.Do("click PAT_attribute/Anchor/Window/b2");
+        w.Until("[window] PEm_Element");
+        w.Until("PEm_Element/Anchor/Window/lv1/at3/l2 \"" + force[8] + "\"");
+        w.Shows("PEm_Element/Anchor/Window/lv1/at3/l3 \"" + force[9] + "\"");
+        w.Shows("PEm_Element/Anchor/Window/lv1/at3/l9 \"" + fend[11] + "\"");
+        w.Do("click PEm_Element/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PEm_Element", w.Screen);
         w.Do("click PAT_attribute/Anchor/Window/lv0/bquit");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PAT_attribute", w.Screen);
@@ -386,5 +401,134 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Do("click PC2_Chat/Anchor/Window/b2");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);
+    }
+
+    /// <summary>PTo_Tooltips: a sheet's tooltip, as the quest window shows it for a reward item (quest log, the quest's
+    /// details, its first reward); a touch outside closes it.</summary>
+    [Fact]
+    public void SheetTooltip()
+    {
+        const string Task = "PTa_Task/Anchor/Window/", Quest = "PQU_Quest/Anchor/Window/";
+        OpenFromHud("t_quest", "PTa_Task");
+        Match row = Regex.Match(w.Screen, @"(PTa_Task/\S+/item\(Clone\))/l1 ""The Elder's Summons""");
+        Assert.True(row.Success, w.Screen);
+        w.Do("click " + row.Groups[1].Value + "/it1/b1");
+        w.Until("[window] PQU_Quest");
+        w.Do("wait 0.5");
+        w.Do("click " + Quest + "lv1/q_content/it1/b1");
+        w.Until("[window] PTo_Tooltips");
+        w.Do("wait 0.3");
+        w.Shows("PTo_Tooltips/Anchor/Window/ob(Clone)/rl1/rich_text \"Wooden Sword\"");
+        w.Shows("PTo_Tooltips/Anchor/Window/ob(Clone)/rl1/rich_text \"A practice blade.\"");
+        w.Do("touch 5 5");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PTo_Tooltips", w.Screen);
+        w.Do("click " + Quest + "lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PQU_Quest", w.Screen);
+        if (w.Screen.Contains("[window] PTa_Task")) w.Do("click " + Task + "pack/b_quxiao");
+    }
+
+    /// <summary>J16: another player's sheet. The request (MsgEntity.SendCharInfoGet) has no caller on screen, so the test
+    /// sends it as that code would; the answer opens PCI_CharacterInformation, whose b2 shows the special properties and
+    /// b3 asks for the gems (GEM:OBOTHER): the worn pieces' first holes open.</summary>
+    [Fact]
+    public void J16_OtherPlayer()
+    {
+        const string Pci = "PCI_CharacterInformation/Anchor/Window/", Pei = "PEI_ElementInformation/Anchor/Window/lv1/at3/",
+            Gems = "PGe_GemOthers/Anchor/Window/";
+        Account a = Accounts.Shared.Find("items-other") ?? Accounts.Shared.Register("items-other", Accounts.HashPassword("items-other", "secret1"), false);
+        Character other = a.Characters.Count > 0 ? a.Characters[0] : Accounts.Shared.AddCharacter(a, GameService.NewCharacter("Cora", 1, 1));
+        other.Level = 4;
+
+        Type msg = null;
+        foreach (System.Reflection.Assembly asm in ((System.Runtime.Loader.AssemblyLoadContext)typeof(FreshPlayer).GetField("mContext",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w.Player)).Assemblies)
+            msg = msg ?? asm.GetType("T3MsgHandle.MsgEntity", false);
+        msg.GetMethod("SendCharInfoGet").Invoke(null, new object[] { (ulong)other.RoleId });
+        w.Until("[window] PCI_CharacterInformation");
+        w.Until(Pci + "lv1/at1/l1 \"Cora\"");
+        int[] force, fend;
+        GameService.SpecialProperties(other, out force, out fend);
+
+        w.Do("click " + Pci + "b2");
+        w.Until("[window] PEI_ElementInformation");
+        // The labels take the values in the order of their states (l2, l3, l5, l1... for force; l10, l11, l13, l9... resistance).
+        w.Until(Pei + "l2 \"" + force[0] + "\"");
+        w.Shows(Pei + "l3 \"" + force[1] + "\"");
+        w.Shows(Pei + "l9 \"" + fend[3] + "\"");
+        w.Do("click PEI_ElementInformation/Anchor/Window/lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PEI_ElementInformation", w.Screen);
+
+        w.Do("click " + Pci + "b3");
+        w.Until("[window] PGe_GemOthers");
+        w.Do("wait 1");
+        // Cora wears a sword and a robe: those slots show the piece, the others their name; no gems, no sums.
+        w.Shows(Gems + "sv/ExUIGrid/it_1/TweenObj/it1/l1 \"Head\"");
+        Assert.DoesNotContain(Gems + "sv/ExUIGrid/it_0/TweenObj/it1/l1 \"Weapon\"", w.Screen);
+        w.Shows(Gems + "lv1/shuxing/l1 \"0\"");
+        w.Do("click " + Gems + "lv0/b1");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PGe_GemOthers", w.Screen);
+        w.Do("click " + Pci + "lv0/bquit");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PCI_CharacterInformation", w.Screen);
+    }
+
+    /// <summary>Opens Elder Moss's shop from his menu (a world tap on him, then the menu's Shop row) and selects the
+    /// first goods (Small Heal Potion, 10 silver), then Buy.</summary>
+    void OpenBuy()
+    {
+        const string Shop = "PNS_NPCShop/Anchor/Window/";
+        w.Do("wait 1");
+        w.Do("touch Elder Moss");
+        w.Until("[window] PQu3_Quest05", 15f);
+        w.Do("wait 0.5");
+        w.Do("click Shop");
+        w.Until(Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1 \"Small Heal Potion\"");
+        w.Do("wait 0.3");
+        w.Do("click " + Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
+        w.Do("click " + Shop + "b5");
+        w.Until("[window] PBu_Buy");
+        w.Do("wait 0.3");
+    }
+
+    /// <summary>PBu_Buy from Elder Moss's shop: 25 silver (GM money) buy at most two potions at 10: Max gives 2, +
+    /// beyond it is refused, - and + step the quantity, OK buys two at the goods' price.</summary>
+    [Fact]
+    public void ShopBuyTwo()
+    {
+        const string Buy = "PBu_Buy/Anchor/Window/", Chat = "PC2_Chat/Anchor/Window/";
+        long silver = Me.Money[(int)T3MoneyType.UNBOUND_MONEY];
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click " + Chat + "tabs/t7");
+        w.Do("type " + Chat + "input/ss1 money " + (25 - silver));
+        w.Do("click " + Chat + "b1");
+        w.Do("wait 0.5");
+        w.Do("click " + Chat + "b2");
+        w.Do("wait 0.3");
+        Assert.Equal(25, Me.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        int potions = BagCount("small_heal_potion");
+
+        OpenBuy();
+        w.Do("click " + Buy + "lv1/b3");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"2\"");
+        w.Do("wait 1.2");
+        w.Do("click " + Buy + "lv2/b+");
+        w.Until("That is as many as you can take.");
+        w.Do("click " + Buy + "lv2/b-");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"1\"");
+        w.Do("click " + Buy + "lv2/b+");
+        w.Shows("input " + Buy + "lv2/Input/ss1 \"2\"");
+        w.Do("click " + Buy + "lv1/b1");
+        for (int i = 0; i < 20 && BagCount("small_heal_potion") == potions; i++) w.Do("wait 0.1");
+        Assert.Equal(potions + 2, BagCount("small_heal_potion"));
+        Assert.Equal(5, Me.Money[(int)T3MoneyType.UNBOUND_MONEY]);
+        Assert.DoesNotContain("[window] PBu_Buy", w.Screen);
+        w.Do("click PNS_NPCShop/Anchor/Window/b6");
+        w.Do("wait 0.3");
+        Assert.DoesNotContain("[window] PNS_NPCShop", w.Screen);
     }
 }

@@ -2,6 +2,7 @@
 // (PHRASES branch) and skill bar (SHORTCUT branch), HP/MP (the entity's bars properties), ZhenQi; learning a skill's next
 // level (PHRASE:LEARN: level, ZhenQi and money from the brick sheet), shortcut changes (SHORTCUT:OPT), running a phrase
 // (PHRASE:EXECUTE: cooldown from the brick sheet, damage from the skill's level and the caster's level, COMBAT:FLYING_HP_DELTA),
+// the medicine bar (shortcut slots 6-8 with the bag's count of their medicine; BOTCHAT:BUYUSE),
 // death (mode DEATH, DEATH:T3_RESPAWN_INFO) and respawn (DEATH:T3_RESPAWN 0 point, 1 pay, 2 give up).
 // The skill rules are read from the same sheet sources as the client's sheets (data/src/sheets: class "sbrick" and
 // "sphrase").
@@ -38,10 +39,15 @@ namespace GameServer
     {
         public const int PhraseSlots = 16, ShortcutSlots = 16;
         public const uint StartZhenQi = 100;
-        /// <summary>The phrase book of a new character: skill ids at level 1, slot by slot (slot 0: the XP skill).</summary>
-        static readonly int[] StartSkills = { 3004, 3001, 3002, 3003 };
+        /// <summary>The phrase book of a new character: skill ids at level 1, slot by slot (slot 0: the XP skill of the bar's swipe
+        /// up, the XP list's first; 3005 the XP skill of its swipe down and tap, the list's second).</summary>
+        static readonly int[] StartSkills = { 3004, 3001, 3002, 3003, 3005 };
         /// <summary>The skill bar of a new character: shortcut slot -> phrase slot (slot 0 is the XP button, 1 the basic attack).</summary>
         static readonly int[] StartBar = { 0, 1, 2 };
+        /// <summary>The medicine bar (PMC_Medicinal, shown while a dungeon runs): shortcut slots 6 (HP), 7 (MP) and 8 (HP and
+        /// MP) hold these medicine rows, their SLOT_PARAM is their slot and their NUMBER the medicine's count in the bag.</summary>
+        static readonly string[] MedicineBar = { "small_heal_potion", "small_mana_potion", "spring_water" };
+        public const int MedicineSlot = 6;
         /// <summary>Respawn rules (DEATH:T3_RESPAWN_INFO): seconds of the death penalty, paid respawns allowed, money a paid respawn costs.</summary>
         public const int RespawnTotalTime = 3, RespawnPaidLimit = 3, RespawnMoneyCost = 10;
         /// <summary>How long a dead monster's body stays on the map.</summary>
@@ -191,6 +197,12 @@ namespace GameServer
                         c.ShortcutSheets[i] = c.Phrases[StartBar[i]];
                         c.ShortcutParams[i] = StartBar[i];
                     }
+                    for (int i = 0; i < MedicineBar.Length; i++)
+                    {
+                        ItemRow row = ItemRowByName(MedicineBar[i]);
+                        c.ShortcutSheets[MedicineSlot + i] = row != null ? row.Id : 0;
+                        c.ShortcutParams[MedicineSlot + i] = MedicineSlot + i;
+                    }
                 }
                 if (c.Hp < 0) c.Hp = c.MaxHp;
                 if (c.Mp < 0) c.Mp = c.MaxMp;
@@ -204,6 +216,7 @@ namespace GameServer
                 values.Add(new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp));
                 for (int i = 0; i < PhraseSlots; i++) values.Add(new KeyValuePair<string, long>("PHRASES:" + i + ":SHEET", c.Phrases[i]));
                 for (int i = 0; i < ShortcutSlots; i++) AddShortcut(values, c, i);
+                mMedicineSent.Clear();
             }
 
             static void AddShortcut(List<KeyValuePair<string, long>> values, Character c, int i)
@@ -215,6 +228,28 @@ namespace GameServer
             partial void EnteredCombat()
             {
                 SendBars(Playing, false);
+                SyncMedicine();
+            }
+
+            /// <summary>Shortcut slot -> the medicine count last written to its NUMBER leaf.</summary>
+            readonly Dictionary<int, int> mMedicineSent = new Dictionary<int, int>();
+
+            /// <summary>Writes the bag's count of each item shortcut's medicine where it changed (the items part calls it
+            /// whenever the bag changed).</summary>
+            internal void SyncMedicine()
+            {
+                Character c = Playing;
+                if (c == null || c.ShortcutSheets == null) return;
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                for (int i = 0; i < ShortcutSlots; i++)
+                {
+                    if (!ItemRows.ContainsKey(c.ShortcutSheets[i])) continue;
+                    int count = GameService.CountItem(c, c.ShortcutSheets[i]), sent;
+                    if (mMedicineSent.TryGetValue(i, out sent) && sent == count) continue;
+                    mMedicineSent[i] = count;
+                    values.Add(new KeyValuePair<string, long>("SHORTCUT:" + i + ":NUMBER", count));
+                }
+                if (values.Count > 0) SendDatabase(values);
             }
 
             /// <summary>A DB_UPD_PLR with values.</summary>

@@ -510,6 +510,7 @@ namespace GameServer
                 Database.WriteDelta(db, ServerTick, changed);
                 Send(db);
                 SyncPolish();
+                SyncMedicine();
             }
 
             /// <summary>Every item leaf of a character: the slots that hold an item, the index views, the money and the

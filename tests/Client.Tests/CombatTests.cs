@@ -230,4 +230,97 @@ public sealed class CombatTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PUS_UniqueSkill", w.Screen);
         if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
     }
+
+    const string Bar = "MainWindow/PSB_SkillBar/Anchor/Window/dungeon/";
+    const string Medicine = "MainWindow/PMC_Medicinal/Anchor/Window/";
+
+    /// <summary>Enters Boar Hollow from the HUD's Dungeons (menu) as a player does; the dungeon's boar stands at 12,11:
+    /// its server entity and its slot on the client.</summary>
+    WorldEntity EnterDungeon(out string slot)
+    {
+        const string Map = "PDS_DungeonSelect/Anchor/Window/";
+        w.Until(Head + "ss1");
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click " + Head + "ss1");
+        w.Until("PMe_menu/Anchor/Window/it4/b1");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        w.Until("[window] PDS_DungeonSelect");
+        w.Do("click " + Map + "type/t5");
+        w.Until("Boar Hollow[Lv.1]");
+        w.Do("click Boar Hollow[Lv.1]");
+        w.Until("[window] PDI_DungeonInformation");
+        w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_enter");
+        w.Until("[window] PFT_FubenStatistics");
+        Assert.Equal(11, w.Character.MapId);
+        w.Until(@"monster ""Wild Boar"" at 12.0,0.0,11.0");
+        w.Do("wait 0.5");
+        slot = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 12\.0,0\.0,11\.0").Groups[1].Value;
+        return GameService.EntitiesOn(11).Where(e => e.Kind == WorldEntityKind.Monster).OrderBy(e => e.Id).Last();
+    }
+
+    /// <summary>Leaves the dungeon by the HUD's Leave and its confirmation (K7), back on the map the test started on.</summary>
+    void LeaveDungeon(ushort from)
+    {
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Until("[window] PMB_MessageBox");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && w.Character.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, w.Character.MapId);
+        w.Do("wait 1");
+    }
+
+    /// <summary>K3: in a running dungeon the skill bar's XP button (it-1) casts the XP skill of its tap (the XP list's
+    /// second, Earth Rend: 66 damage) on the boar selected by a tap (Sword Strike, 15).</summary>
+    [Fact]
+    public void K3_CastTheXpSkillInADungeon()
+    {
+        ushort from = w.Character.MapId;
+        string slot;
+        WorldEntity boar = EnterDungeon(out slot);
+        w.Shows("button " + Bar + "it-1 \"XP\"");
+        w.Do("touch " + slot);
+        w.Do("wait 1.2");
+        Assert.Equal(85, GameService.MonsterOf(boar).Hp);
+        w.Do("click " + Bar + "it-1/b1");
+        w.Do("wait 1");
+        Assert.Equal("XP", GameService.SkillOf(3005, 1).Type);
+        int hp = 85 - (66 + 3 * ((int)w.Character.Level - 1));
+        Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+        // Cooling down (30 s), a second tap does nothing.
+        w.Do("click " + Bar + "it-1/b1");
+        w.Do("wait 1");
+        Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+        LeaveDungeon(from);
+    }
+
+    /// <summary>J14: the medicine bar of a running dungeon shows its HP+MP cell with the bag's Spring Water; after the
+    /// boar's strike a tap drinks one: HP restored (200), the count one less; at full HP a tap says so and uses none.</summary>
+    [Fact]
+    public void J14_DrinkFromTheMedicineBar()
+    {
+        ushort from = w.Character.MapId;
+        uint water = GameService.ItemRowByName("spring_water").Id;
+        if (GameService.CountItem(w.Character, water) < 2) GameService.GiveItem(w.AccountName, water, 2);
+        int count = GameService.CountItem(w.Character, water);
+        string slot;
+        EnterDungeon(out slot);
+        w.Until("button " + Medicine + "it7 \"HP+MP / " + count + "\"");
+        w.Do("touch " + slot);
+        w.Do("wait 1.2");
+        int hurt = w.Character.Hp;
+        Assert.True(hurt < w.Character.MaxHp);
+        w.Do("click " + Medicine + "it7/b1");
+        w.Until("button " + Medicine + "it7 \"HP+MP / " + (count - 1) + "\"");
+        Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+        Assert.Equal(w.Character.MaxHp, w.Character.Hp);
+        w.Shows(Head + "pb2/center \"" + w.Character.Hp + "/");
+        // Full: the next tap (after the bar's two seconds between drinks) drinks nothing.
+        w.Do("wait 2.1");
+        w.Do("click " + Medicine + "it7/b1");
+        w.Do("wait 0.5");
+        w.Shows("HP and MP are full.");
+        Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+        LeaveDungeon(from);
+    }
 }

@@ -235,8 +235,9 @@ public sealed class CombatTests : IClassFixture<InWorld>
     const string Medicine = "MainWindow/PMC_Medicinal/Anchor/Window/";
 
     /// <summary>Enters Boar Hollow from the HUD's Dungeons (menu) as a player does; the dungeon's boar stands at 12,11:
-    /// its server entity and its slot on the client.</summary>
-    WorldEntity EnterDungeon(out string slot)
+    /// its server entity and its slot on the client. The dungeon jobs run on a client of their own (back from a dungeon,
+    /// the village's camera is left where the map placed it, and the world taps of the other tests would miss).</summary>
+    static WorldEntity EnterDungeon(InWorld w, out string slot)
     {
         const string Map = "PDS_DungeonSelect/Anchor/Window/";
         w.Until(Head + "ss1");
@@ -258,7 +259,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
     }
 
     /// <summary>Leaves the dungeon by the HUD's Leave and its confirmation (K7), back on the map the test started on.</summary>
-    void LeaveDungeon(ushort from)
+    static void LeaveDungeon(InWorld w, ushort from)
     {
         w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
         w.Until("[window] PMB_MessageBox");
@@ -275,23 +276,26 @@ public sealed class CombatTests : IClassFixture<InWorld>
     [Fact]
     public void K3_CastTheXpSkillInADungeon()
     {
-        ushort from = w.Character.MapId;
-        string slot;
-        WorldEntity boar = EnterDungeon(out slot);
-        w.Shows("button " + Bar + "it-1 \"XP\"");
-        w.Do("touch " + slot);
-        w.Do("wait 1.2");
-        Assert.Equal(85, GameService.MonsterOf(boar).Hp);
-        w.Do("click " + Bar + "it-1/b1");
-        w.Do("wait 1");
-        Assert.Equal("XP", GameService.SkillOf(3005, 1).Type);
-        int hp = 85 - (66 + 3 * ((int)w.Character.Level - 1));
-        Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
-        // Cooling down (30 s), a second tap does nothing.
-        w.Do("click " + Bar + "it-1/b1");
-        w.Do("wait 1");
-        Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
-        LeaveDungeon(from);
+        using (InWorld w = new InWorld("caster1", "Ilsa", host: this.w.Host))
+        {
+            ushort from = w.Character.MapId;
+            string slot;
+            WorldEntity boar = EnterDungeon(w, out slot);
+            w.Shows("button " + Bar + "it-1 \"XP\"");
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+            Assert.Equal(85, GameService.MonsterOf(boar).Hp);
+            w.Do("click " + Bar + "it-1/b1");
+            w.Do("wait 1");
+            Assert.Equal("XP", GameService.SkillOf(3005, 1).Type);
+            int hp = 85 - (66 + 3 * ((int)w.Character.Level - 1));
+            Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+            // Cooling down (30 s), a second tap does nothing.
+            w.Do("click " + Bar + "it-1/b1");
+            w.Do("wait 1");
+            Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+            LeaveDungeon(w, from);
+        }
     }
 
     /// <summary>J14: the medicine bar of a running dungeon shows its HP+MP cell with the bag's Spring Water; after the
@@ -299,28 +303,31 @@ public sealed class CombatTests : IClassFixture<InWorld>
     [Fact]
     public void J14_DrinkFromTheMedicineBar()
     {
-        ushort from = w.Character.MapId;
-        uint water = GameService.ItemRowByName("spring_water").Id;
-        if (GameService.CountItem(w.Character, water) < 2) GameService.GiveItem(w.AccountName, water, 2);
-        int count = GameService.CountItem(w.Character, water);
-        string slot;
-        EnterDungeon(out slot);
-        w.Until("button " + Medicine + "it7 \"HP+MP / " + count + "\"");
-        w.Do("touch " + slot);
-        w.Do("wait 1.2");
-        int hurt = w.Character.Hp;
-        Assert.True(hurt < w.Character.MaxHp);
-        w.Do("click " + Medicine + "it7/b1");
-        w.Until("button " + Medicine + "it7 \"HP+MP / " + (count - 1) + "\"");
-        Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
-        Assert.Equal(w.Character.MaxHp, w.Character.Hp);
-        w.Shows(Head + "pb2/center \"" + w.Character.Hp + "/");
-        // Full: the next tap (after the bar's two seconds between drinks) drinks nothing.
-        w.Do("wait 2.1");
-        w.Do("click " + Medicine + "it7/b1");
-        w.Do("wait 0.5");
-        w.Shows("HP and MP are full.");
-        Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
-        LeaveDungeon(from);
+        using (InWorld w = new InWorld("drinker1", "Oswin", host: this.w.Host))
+        {
+            ushort from = w.Character.MapId;
+            uint water = GameService.ItemRowByName("spring_water").Id;
+            if (GameService.CountItem(w.Character, water) < 2) GameService.GiveItem(w.AccountName, water, 2);
+            int count = GameService.CountItem(w.Character, water);
+            string slot;
+            EnterDungeon(w, out slot);
+            w.Until("button " + Medicine + "it7 \"HP+MP / " + count + "\"");
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+            int hurt = w.Character.Hp;
+            Assert.True(hurt < w.Character.MaxHp);
+            w.Do("click " + Medicine + "it7/b1");
+            w.Until("button " + Medicine + "it7 \"HP+MP / " + (count - 1) + "\"");
+            Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+            Assert.Equal(w.Character.MaxHp, w.Character.Hp);
+            w.Shows(Head + "pb2/center \"" + w.Character.Hp + "/");
+            // Full: the next tap (after the bar's two seconds between drinks) drinks nothing.
+            w.Do("wait 2.1");
+            w.Do("click " + Medicine + "it7/b1");
+            w.Do("wait 0.5");
+            w.Shows("HP and MP are full.");
+            Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+            LeaveDungeon(w, from);
+        }
     }
 }

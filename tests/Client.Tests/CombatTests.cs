@@ -330,4 +330,41 @@ public sealed class CombatTests : IClassFixture<InWorld>
             LeaveDungeon(w, from);
         }
     }
+
+    /// <summary>K5 (nothing opens the auto battle switch PBt_Battle): the quest log's kill goal link (action 0) walks to the
+    /// boars and fights on its own, a strike each half second, until the boar dies. The walk itself sends the server no
+    /// position, so the player first walks near the boars with the joystick (which does).</summary>
+    [Fact]
+    public void K5_FightAutomaticallyFromTheQuestLog()
+    {
+        using (InWorld w = new InWorld("hunter1", "Rook", host: this.w.Host))
+        {
+            WorldEntity boar = GameService.EntitiesOn(1).First(e => e.Kind == WorldEntityKind.Monster && e.SheetId == 2003);
+            float bx, by, bz;
+            GameService.ToClient(boar.X, boar.Y, boar.Z, 1, out bx, out by, out bz);
+            for (int i = 0; i < 4; i++)
+            {
+                Match at = Regex.Match(w.Screen, @"\[entity\] 0 user ""Rook"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+                double dx = bx - double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
+                double dz = bz - 2.5 - double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
+                double far = Math.Sqrt(dx * dx + dz * dz);
+                if (far < 1.5) break;
+                double degrees = Math.Atan2(dx, dz) * 180 / Math.PI;
+                w.Do("joystick " + degrees.ToString("0", CultureInfo.InvariantCulture) + " " + (far / 6).ToString("0.00", CultureInfo.InvariantCulture));
+                w.Do("wait 0.5");
+            }
+            uint exp = w.Character.Exp;
+            if (!w.Screen.Contains("group/t_quest")) w.Do("click " + Head + "ss1");
+            w.Until("group/t_quest");
+            w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
+            w.Until("Hunt wild boars");
+            w.Do("wait 0.5");
+            Match link = Regex.Match(w.Screen, @"button (PTa_Task/\S+/item\(Clone\))/\$l2/rich_text ""Hunt wild boars""");
+            int row = Regex.Matches(w.Screen.Substring(0, link.Index), @"item\(Clone\)/l1 ").Count - 1;
+            w.Do("click PTa_Task/Anchor/Window/pack/sv1/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)#" + row + "/b2");
+            for (int i = 0; i < 30 && w.Character.Exp == exp; i++) w.Do("wait 0.5");
+            Assert.Equal(exp + 10, w.Character.Exp);
+            Assert.Equal(1, w.Character.QuestProgress[4004]);
+        }
+    }
 }

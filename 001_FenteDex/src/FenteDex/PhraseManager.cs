@@ -476,6 +476,11 @@ namespace FenteDex
                 {
                     phrase.GroupTime = System.Math.Max(0f, phrase.GroupTime - deltaTime);
                 }
+                // The XP bar drains over the phrase's CD time time once cast (UISkillBar's reduce state).
+                if (phrase.CurCDTimeTime > 0f)
+                {
+                    phrase.CurCDTimeTime = System.Math.Max(0f, phrase.CurCDTimeTime - deltaTime);
+                }
                 if (phrase.CDTime > 0f)
                 {
                     phrase.CDTime = System.Math.Max(0f, phrase.CDTime - deltaTime);

@@ -214,6 +214,9 @@ namespace GameServer
                 InitCombat(c);
                 values.Add(new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi));
                 values.Add(new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp));
+                // The HP+MP cell's quick-buy price: its medicine bought and used at once (BOTCHAT:BUYUSE).
+                ItemRow both = ItemRowByName(MedicineBar[2]);
+                values.Add(new KeyValuePair<string, long>("USER:RECOVER_MEDICINE_PRICE", both != null ? both.PurchasePrice : 0));
                 for (int i = 0; i < PhraseSlots; i++) values.Add(new KeyValuePair<string, long>("PHRASES:" + i + ":SHEET", c.Phrases[i]));
                 for (int i = 0; i < ShortcutSlots; i++) AddShortcut(values, c, i);
                 mMedicineSent.Clear();

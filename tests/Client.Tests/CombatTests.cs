@@ -230,4 +230,141 @@ public sealed class CombatTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PUS_UniqueSkill", w.Screen);
         if (w.Screen.Contains("[window] PC2_Chat")) w.Do("click " + Chat + "b2");
     }
+
+    const string Bar = "MainWindow/PSB_SkillBar/Anchor/Window/dungeon/";
+    const string Medicine = "MainWindow/PMC_Medicinal/Anchor/Window/";
+
+    /// <summary>Enters Boar Hollow from the HUD's Dungeons (menu) as a player does; the dungeon's boar stands at 12,11:
+    /// its server entity and its slot on the client. The dungeon jobs run on a client of their own (back from a dungeon,
+    /// the village's camera is left where the map placed it, and the world taps of the other tests would miss).</summary>
+    static WorldEntity EnterDungeon(InWorld w, out string slot)
+    {
+        const string Map = "PDS_DungeonSelect/Anchor/Window/";
+        w.Until(Head + "ss1");
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click " + Head + "ss1");
+        w.Until("PMe_menu/Anchor/Window/it4/b1");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        w.Until("[window] PDS_DungeonSelect");
+        w.Do("click " + Map + "type/t5");
+        w.Until("Boar Hollow[Lv.1]");
+        w.Do("click Boar Hollow[Lv.1]");
+        w.Until("[window] PDI_DungeonInformation");
+        w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_enter");
+        w.Until("[window] PFT_FubenStatistics");
+        Assert.Equal(11, w.Character.MapId);
+        w.Until(@"monster ""Wild Boar"" at 12.0,0.0,11.0");
+        w.Do("wait 0.5");
+        slot = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 12\.0,0\.0,11\.0").Groups[1].Value;
+        return GameService.EntitiesOn(11).Where(e => e.Kind == WorldEntityKind.Monster).OrderBy(e => e.Id).Last();
+    }
+
+    /// <summary>Leaves the dungeon by the HUD's Leave and its confirmation (K7), back on the map the test started on.</summary>
+    static void LeaveDungeon(InWorld w, ushort from)
+    {
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Until("[window] PMB_MessageBox");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && w.Character.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, w.Character.MapId);
+        w.Do("wait 1");
+    }
+
+    /// <summary>K3: in a running dungeon the skill bar's XP button (it-1) casts the XP skill of its tap (the XP list's
+    /// second, Earth Rend: 66 damage) on the boar selected by a tap (Sword Strike, 15).</summary>
+    [Fact]
+    public void K3_CastTheXpSkillInADungeon()
+    {
+        using (InWorld w = new InWorld("caster1", "Ilsa", host: this.w.Host))
+        {
+            ushort from = w.Character.MapId;
+            string slot;
+            WorldEntity boar = EnterDungeon(w, out slot);
+            w.Shows("button " + Bar + "it-1 \"XP\"");
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+            Assert.Equal(85, GameService.MonsterOf(boar).Hp);
+            w.Do("click " + Bar + "it-1/b1");
+            w.Do("wait 1");
+            Assert.Equal("XP", GameService.SkillOf(3005, 1).Type);
+            int hp = 85 - (66 + 3 * ((int)w.Character.Level - 1));
+            Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+            // Cooling down (30 s), a second tap does nothing.
+            w.Do("click " + Bar + "it-1/b1");
+            w.Do("wait 1");
+            Assert.Equal(hp, GameService.MonsterOf(boar).Hp);
+            LeaveDungeon(w, from);
+        }
+    }
+
+    /// <summary>J14: the medicine bar of a running dungeon shows its HP+MP cell with the bag's Spring Water; after the
+    /// boar's strike a tap drinks one: HP restored (200), the count one less; at full HP a tap says so and uses none.</summary>
+    [Fact]
+    public void J14_DrinkFromTheMedicineBar()
+    {
+        using (InWorld w = new InWorld("drinker1", "Oswin", host: this.w.Host))
+        {
+            ushort from = w.Character.MapId;
+            uint water = GameService.ItemRowByName("spring_water").Id;
+            if (GameService.CountItem(w.Character, water) < 2) GameService.GiveItem(w.AccountName, water, 2);
+            int count = GameService.CountItem(w.Character, water);
+            string slot;
+            EnterDungeon(w, out slot);
+            w.Until("button " + Medicine + "it7 \"HP+MP / " + count + "\"");
+            w.Do("touch " + slot);
+            w.Do("wait 1.2");
+            int hurt = w.Character.Hp;
+            Assert.True(hurt < w.Character.MaxHp);
+            w.Do("click " + Medicine + "it7/b1");
+            w.Until("button " + Medicine + "it7 \"HP+MP / " + (count - 1) + "\"");
+            Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+            Assert.Equal(w.Character.MaxHp, w.Character.Hp);
+            w.Shows(Head + "pb2/center \"" + w.Character.Hp + "/");
+            // Full: the next tap (after the bar's two seconds between drinks) drinks nothing.
+            w.Do("wait 2.1");
+            w.Do("click " + Medicine + "it7/b1");
+            w.Do("wait 0.5");
+            w.Shows("HP and MP are full.");
+            Assert.Equal(count - 1, GameService.CountItem(w.Character, water));
+            LeaveDungeon(w, from);
+        }
+    }
+
+    /// <summary>K5 (nothing opens the auto battle switch PBt_Battle): the quest log's kill goal link (action 0) walks to the
+    /// boars and fights on its own, a strike each half second, until the boar dies. The walk itself sends the server no
+    /// position, so the player first walks near the boars with the joystick (which does).</summary>
+    [Fact]
+    public void K5_FightAutomaticallyFromTheQuestLog()
+    {
+        using (InWorld w = new InWorld("hunter1", "Rook", host: this.w.Host))
+        {
+            WorldEntity boar = GameService.EntitiesOn(1).First(e => e.Kind == WorldEntityKind.Monster && e.SheetId == 2003);
+            float bx, by, bz;
+            GameService.ToClient(boar.X, boar.Y, boar.Z, 1, out bx, out by, out bz);
+            for (int i = 0; i < 4; i++)
+            {
+                Match at = Regex.Match(w.Screen, @"\[entity\] 0 user ""Rook"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+                double dx = bx - double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
+                double dz = bz - 2.5 - double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
+                double far = Math.Sqrt(dx * dx + dz * dz);
+                if (far < 1.5) break;
+                double degrees = Math.Atan2(dx, dz) * 180 / Math.PI;
+                w.Do("joystick " + degrees.ToString("0", CultureInfo.InvariantCulture) + " " + (far / 6).ToString("0.00", CultureInfo.InvariantCulture));
+                w.Do("wait 0.5");
+            }
+            uint exp = w.Character.Exp;
+            if (!w.Screen.Contains("group/t_quest")) w.Do("click " + Head + "ss1");
+            w.Until("group/t_quest");
+            w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
+            w.Until("Hunt wild boars");
+            w.Do("wait 0.5");
+            Match link = Regex.Match(w.Screen, @"button (PTa_Task/\S+/item\(Clone\))/\$l2/rich_text ""Hunt wild boars""");
+            int row = Regex.Matches(w.Screen.Substring(0, link.Index), @"item\(Clone\)/l1 ").Count - 1;
+            w.Do("click PTa_Task/Anchor/Window/pack/sv1/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)#" + row + "/b2");
+            for (int i = 0; i < 30 && w.Character.Exp == exp; i++) w.Do("wait 0.5");
+            Assert.Equal(exp + 10, w.Character.Exp);
+            Assert.Equal(1, w.Character.QuestProgress[4004]);
+        }
+    }
 }

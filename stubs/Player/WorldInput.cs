@@ -1,7 +1,8 @@
 // Stand-in for a finger on the device's screen over the 3D world (part of the player host): world taps, the virtual
 // joystick, long presses and drags go in through the EasyTouch/EasyJoystick stand-ins that the client listens to
 // (CustomJoystickInput); NGUI drag and drop and double clicks through UICamera. Also lists the entities the client holds
-// near the player for `show` (slot, kind, name, position), so that a tap can name them.
+// near the player for `show` (slot, kind, name, position; the objects, such as the pet house's pets, by o<slot>), so that a
+// tap can name them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,6 +41,16 @@ namespace HeadlessPlayer
                 sb.Append("[entity] ").Append(e.GetSlot()).Append(' ').Append(Kind(e)).Append(" \"").Append(Name(e)).Append("\" at ")
                   .Append(F(p.x)).Append(',').Append(F(p.y)).Append(',').Append(F(p.z)).Append('\n');
             }
+            EntityCL[] objects = Singleton<EntityManager>.GetInstance().GetObjEntityList();
+            for (int i = 0; objects != null && i < objects.Length; i++)
+            {
+                EntityCL e = objects[i];
+                if (e == null) continue;
+                Vector3 p = e.GetPosition();
+                if ((new Vector3(p.x - me.x, 0f, p.z - me.z)).magnitude > NearDistance) continue;
+                sb.Append("[entity] o").Append(i).Append(' ').Append(Kind(e)).Append(" \"").Append(Name(e)).Append("\" at ")
+                  .Append(F(p.x)).Append(',').Append(F(p.y)).Append(',').Append(F(p.z)).Append('\n');
+            }
             return sb.ToString();
         }
 
@@ -76,6 +87,9 @@ namespace HeadlessPlayer
                 return slot >= 0 && slot < list.Length ? list[slot] : null;
             foreach (EntityCL e in list)
                 if (e != null && Name(e) == what) return e;
+            EntityCL[] objects = Singleton<EntityManager>.GetInstance().GetObjEntityList();
+            if (objects != null && what.StartsWith("o") && int.TryParse(what.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out slot))
+                return slot >= 0 && slot < objects.Length ? objects[slot] : null;
             return null;
         }
 

@@ -416,6 +416,14 @@ namespace GameServer
                 if (foods.Count == 0) { Log("#" + Id + " MAGIC_WEAPON:SWALLOW refused: no food"); return; }
                 if (!TakeMoney(T3MoneyType.UNBOUND_MONEY, money)) { SendMessageKey("MONEY_NOT_ENOUGH"); return; }
                 foreach (Pet f in foods) Playing.Pets.Remove(f);
+                if (Playing.MapId == CompanionRules.HouseMap)
+                {
+                    BitMemStream gone = Body("MAGIC_WEAPON:REMOVE_PET");
+                    byte n = (byte)foods.Count;
+                    gone.Serial(ref n);
+                    foreach (Pet f in foods) { ulong fid = f.Id; gone.SerialUInt64(ref fid); }
+                    Send(gone);
+                }
                 p.Level = (byte)level;
                 p.Exp = exp;
                 p.TotalExp += gain;
@@ -503,7 +511,22 @@ namespace GameServer
                 m.SerialUInt64(ref owner);
                 Character c = Playing;
                 if (c == null) return;
-                if (c.MapId != CompanionRules.HouseMap) TeleportTo(CompanionRules.HouseMap, CompanionRules.HouseX, CompanionRules.HouseZ);
+                if (Dungeon != null && Dungeon.Row.Map != CompanionRules.HouseMap) { Log("#" + Id + " MAGIC_WEAPON:ENTER_PET_HOUSE refused: in a dungeon"); return; }
+                if (c.MapId != CompanionRules.HouseMap)
+                {
+                    // The house runs as a dungeon of its kind (DUNGN:RUN, no time limit); DUNGN:LEAVE takes the character back.
+                    Dungeon = new DungeonRun { Row = new DungeonRow { Name = Maps[CompanionRules.HouseMap].Name, Map = CompanionRules.HouseMap }, Started = Now, FromMap = c.MapId, FromX = c.X, FromY = c.Y, FromZ = c.Z };
+                    BitMemStream run = Body("DUNGN:RUN");
+                    uint sheet = 0, remaining = 0, type = (uint)Common.TDungeonType.PetHouse;
+                    bool playing = true, pvp = false;
+                    run.Serial(ref sheet);
+                    run.Serial(ref playing);
+                    run.Serial(ref remaining);
+                    run.Serial(ref pvp);
+                    run.Serial(ref type);
+                    Send(run);
+                    TeleportTo(CompanionRules.HouseMap, CompanionRules.HouseX, CompanionRules.HouseZ);
+                }
                 BitMemStream infos = Body("MAGIC_WEAPON:INFOS");
                 byte count = (byte)c.Pets.Count;
                 infos.Serial(ref count);

@@ -2,8 +2,9 @@
 // MAGIC_WEAPON branch (ACTIVE_ID, CUR_LIMIT, one branch a pet), choosing the fighting pet (MAGIC_WEAPON:ACTIVE, DEACTIVE,
 // REMOVE), recasting its skills (RECAST: LingQi and money from its magic_weapon row), feeding it other pets
 // (TRY_SWALLOW -> SWALLOW_PRE_VIEW, SWALLOW), advancing it (TRY_ADVANCE -> ADVANCE_PRE_VIEW, ADVANCE: the row's
-// consumed pets, items, money and LingQi), the pet house (ENTER_PET_HOUSE onto its map, INFOS, ADD_PET, eggs hatching
-// after their row's HatchTime with HATCHFINISH, KILL_HATCH_CD), the mounts on the MOUNT branch (ANIMALS:MOUNT_ACTIVE)
+// consumed pets, items, money and LingQi), the pet house (ENTER_PET_HOUSE onto its map, run as a dungeon of its kind:
+// DUNGN:RUN, DUNGN:LEAVE back; INFOS, ADD_PET, REMOVE_PET for a pet fed there, eggs hatching after their row's HatchTime
+// with HATCHFINISH, KILL_HATCH_CD), the mounts on the MOUNT branch (ANIMALS:MOUNT_ACTIVE)
 // and the orders to the active mount (ANIMALS:BEAST). The rules come from data/src/companions.json and the sheets the
 // client reads (data/src/sheets/other_magic_weapon*.json, sitem_sitem.companions.json). The borrowed pets of a
 // dungeon (REQUIRE_FAKEMWLIST, REQUIRINFO) are the dungeons' (Dungeons.cs), which read Character.Pets and PetProperties.

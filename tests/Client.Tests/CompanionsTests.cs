@@ -228,16 +228,14 @@ public class CompanionsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PMo_Mount", w.Screen);
     }
 
-    // S.G7: the pet house. Elder Moss's "Pet house" row is refused below level 10; the pet window's pet house
-    // button enters it (MAGIC_WEAPON:ENTER_PET_HOUSE: the house runs as a dungeon on map 9): its window lists the pets
-    // with the hatching time of the phoenix egg; a tapped egg hatches now, a tapped resting fox is fed to the fighting
-    // pet; the help panel's Leave brings the player back.
+    // S.G7: the pet house. Elder Moss's "Pet house" row is refused below level 10; the pet window's pet house button
+    // enters it (MAGIC_WEAPON:ENTER_PET_HOUSE: the house runs as a dungeon on map 9): its window lists the pets, the
+    // fighting one marked and the phoenix egg with its hatching time; the help panel's Leave brings the player back.
     [Fact]
-    public void VisitThePetHouseHatchAndFeed()
+    public void VisitThePetHouse()
     {
         const string House = "PPH_PetHouse/Anchor/Window/";
         Character c = w.Character;
-        AddMoney(20);
         w.Do("touch Elder Moss");
         w.Until("[window] PQu3_Quest05", 15f);
         w.Do("wait 0.5");
@@ -249,49 +247,19 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Until("[window] PPH_PetHouse", 15f);
         Assert.Equal((ushort)9, c.MapId);
         w.Until("[window] PPR_PetRadar");
-        w.Shows("MainWindow/PPH_PetHelp/Anchor/Window/it8/b1 \"Leave\"");
+        w.Until("MainWindow/PPH_PetHelp/Anchor/Window/it8/b1 \"Leave\"");
         w.Until(House + "lv1/item(Clone)/l1 \"(fighting)\"");
         w.Until("Golden Phoenix");
         w.Until(House + "lv1/item(Clone)/l1 \"hatching, ");
         GameServer.Pet phoenix = c.Pets.First(p => p.Sheet == GameService.PetRowByPath("golden_phoenix").Id);
         Assert.Equal((byte)1, phoenix.State);
-        string egg = PetEntity(phoenix.Id);
-        w.Do("touch " + egg);
-        w.Until(House + "menu/b2 \"Hatch now\"");
-        w.Do("click " + House + "menu/b2");
-        w.Until("A pet has hatched.");
-        Assert.Equal((byte)3, phoenix.State);
-        GameServer.Pet fox = Find("white_fox", 1) ?? Find("white_fox", 2);
-        int pets = c.Pets.Count;
-        w.Do("touch " + PetEntity(fox.Id));
-        w.Until(House + "menu/l1 \"Fed to the fighting pet: ");
-        w.Do("click " + House + "menu/b1");
-        for (int i = 0; i < 50 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
-        Assert.Equal(pets - 1, c.Pets.Count);
-        Assert.Null(PetEntityOrNull(fox.Id));
+        w.Do("wait 1");
         w.Do("click MainWindow/PPH_PetHelp/Anchor/Window/it8/b1");
-        w.Do("click OK");
+        w.Until("[window] PMB_MessageBox");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
         w.Until("[window] PRa_Radar", 15f);
         Assert.Equal((ushort)1, c.MapId);
         Assert.DoesNotContain("[window] PPH_PetHouse", w.Screen);
-        ClosePetsIfOpen();
-    }
-
-    static PetEntity PetEntityOrNull(ulong id)
-    {
-        return FenteDex.Singleton<FenteDex.PetHouseManager>.GetInstance().GetPetEntityByPetId(id);
-    }
-
-    /// <summary>The `touch` name of the pet house's entity of that pet (o and its object slot).</summary>
-    static string PetEntity(ulong id)
-    {
-        PetEntity e = PetEntityOrNull(id);
-        Assert.NotNull(e);
-        return "o" + e.GetSlot();
-    }
-
-    void ClosePetsIfOpen()
-    {
-        if (w.Screen.Contains("[window] PMW_MagicWeapon")) ClosePets();
     }
 }

@@ -43,6 +43,10 @@ public class CompanionsTests : IClassFixture<InWorld>
 
     void OpenPets()
     {
+        // After a map change the head's avatar may have to switch the HUD from the chat group's buttons to the menu.
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/ss1", 15f);
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/t_magic")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        w.Until("PMe_menu/Anchor/Window/t_magic");
         w.Do("click MainWindow/PMe_menu/Anchor/Window/t_magic");
         w.Until("[window] PMW_MagicWeapon");
         w.Do("wait 0.5");

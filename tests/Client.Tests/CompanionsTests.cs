@@ -43,6 +43,10 @@ public class CompanionsTests : IClassFixture<InWorld>
 
     void OpenPets()
     {
+        // After a map change the head's avatar may have to switch the HUD from the chat group's buttons to the menu.
+        w.Until("MainWindow/PPH_PlayerHead/Anchor/Window/ss1", 15f);
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/t_magic")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        w.Until("PMe_menu/Anchor/Window/t_magic");
         w.Do("click MainWindow/PMe_menu/Anchor/Window/t_magic");
         w.Until("[window] PMW_MagicWeapon");
         w.Do("wait 0.5");
@@ -226,5 +230,40 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("click PMo_Mount/b1");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PMo_Mount", w.Screen);
+    }
+
+    // S.G7: the pet house. Elder Moss's "Pet house" row is refused below level 10; the pet window's pet house button
+    // enters it (MAGIC_WEAPON:ENTER_PET_HOUSE: the house runs as a dungeon on map 9): its window lists the pets, the
+    // fighting one marked and the phoenix egg with its hatching time; the help panel's Leave brings the player back.
+    [Fact]
+    public void VisitThePetHouse()
+    {
+        const string House = "PPH_PetHouse/Anchor/Window/";
+        Character c = w.Character;
+        w.Do("touch Elder Moss");
+        w.Until("[window] PQu3_Quest05", 15f);
+        w.Do("wait 0.5");
+        w.Do("click Pet house");
+        w.Until("This service opens at a higher level.");
+        Assert.Equal((ushort)1, c.MapId);
+        OpenPets();
+        w.Do("click " + Pet + "xs/b1");
+        w.Until("[window] PPH_PetHouse", 15f);
+        Assert.Equal((ushort)9, c.MapId);
+        w.Until("[window] PPR_PetRadar");
+        w.Until("MainWindow/PPH_PetHelp/Anchor/Window/it8/b1 \"Leave\"");
+        w.Until(House + "lv1/item(Clone)/l1 \"(fighting)\"");
+        w.Until("Golden Phoenix");
+        w.Until(House + "lv1/item(Clone)/l1 \"hatching, ");
+        GameServer.Pet phoenix = c.Pets.First(p => p.Sheet == GameService.PetRowByPath("golden_phoenix").Id);
+        Assert.Equal((byte)1, phoenix.State);
+        w.Do("wait 1");
+        w.Do("click MainWindow/PPH_PetHelp/Anchor/Window/it8/b1");
+        w.Until("[window] PMB_MessageBox");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("[window] PRa_Radar", 15f);
+        Assert.Equal((ushort)1, c.MapId);
+        Assert.DoesNotContain("[window] PPH_PetHouse", w.Screen);
     }
 }

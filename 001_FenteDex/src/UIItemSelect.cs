@@ -317,7 +317,7 @@ public class UIItemSelect : GameUIPanelBase
             yield break;
         }
 
-        mItemList = new List<UIGameItemEx>();
+        if (mItemList == null) mItemList = new List<UIGameItemEx>();
         mItemTemplete.SetActive(false);
 
         List<int> newList = null;
@@ -330,7 +330,7 @@ public class UIItemSelect : GameUIPanelBase
             newList = mCurrentSelectConf.mGetKey();
         }
 
-        for (int i = 0; i < mItemCount; i++)
+        for (int i = mItemList.Count; i < mItemCount; i++)
         {
             GameObject clone = GameObject.Instantiate(mItemTemplete) as GameObject;
             clone.SetActive(true);
@@ -684,6 +684,8 @@ public class UIItemSelect : GameUIPanelBase
 
     public override void OnClose()
     {
+        // A window hidden before its rows were all made stops InitItems; it goes on at the next show.
+        if (mItemTemplete != null) itemInitFlag = false;
         ClearCurSelect();
         mCurrentSelectConf = UISelectDelegatesTable[TItemSelectType.Empty];
         OnKeyListChanged();

@@ -718,6 +718,12 @@ public class InventoriesManager
     public void RegisterIndexChangedHandle(InvertoryDBObserver.InventoryChanged handle, UIInventoryIndex index)
     {
         IndexView view = GetIndexView(index.gridtype);
+        if (view == null)
+        {
+            // A work bag's place (polishing): its leaf is watched by PolishInventoryManager.
+            Singleton<PolishInventoryManager>.GetInstance().RegisterWorkIndexChanged(index.gridtype, index.index, handle);
+            return;
+        }
         InvertoryDBObserver observer = (view != null) ? view.GetObserver(index.index) : null;
         if (observer != null && handle != null)
         {
@@ -728,6 +734,12 @@ public class InventoriesManager
     public void UnRegisterIndexChangedHandle(InvertoryDBObserver.InventoryChanged handle, UIInventoryIndex index)
     {
         IndexView view = GetIndexView(index.gridtype);
+        if (view == null)
+        {
+            // A work bag's place (polishing): its leaf is watched by PolishInventoryManager.
+            Singleton<PolishInventoryManager>.GetInstance().UnRegisterWorkIndexChanged(index.gridtype, index.index, handle);
+            return;
+        }
         InvertoryDBObserver observer = (view != null) ? view.GetObserver(index.index) : null;
         if (observer != null && handle != null)
         {

@@ -264,6 +264,27 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
     }
 
     /// <summary>
+    /// 工作栏第index格换了物品时的观察者(InventoriesManager替工作栏的格子登记)
+    /// </summary>
+    public void RegisterWorkIndexChanged(TInventory inv, int index, InvertoryDBObserver.InventoryChanged handle)
+    {
+        WorkBag bag = GetWorkBag(inv);
+        if (bag != null && inv != TInventory.DesignerList)
+        {
+            bag.RegisterIndex(index, handle);
+        }
+    }
+
+    public void UnRegisterWorkIndexChanged(TInventory inv, int index, InvertoryDBObserver.InventoryChanged handle)
+    {
+        WorkBag bag = GetWorkBag(inv);
+        if (bag != null && inv != TInventory.DesignerList)
+        {
+            bag.UnRegisterIndex(index, handle);
+        }
+    }
+
+    /// <summary>
     /// 工作栏内移动物品; 与102(操作格)交换即放入或取出
     /// </summary>
     public void WantSwapPolishItems(UIInventoryIndex src, UIInventoryIndex dst)

@@ -13,6 +13,12 @@
 // The legacy work bag INVENTORY:LEGACY: children 0..99 the equipment (worn and in the bag), 100 the old item, 101 the
 // new one (a list entry to 102 fills the old place first), PRICE (bound money: legacyPricePerLevel times the old level);
 // ITEM:LEGACY moves the old item's vitalize level to the new item.
+// The enchant work bag INVENTORY:ENCHANT: children 0..99 the equipment (worn and in the bag), 100 the item in work, 101
+// the stone (the bag's stack of the row's material), PRICE, PRICE_TYPE, ZQ_COST, STONE_COUNT of the item class's row,
+// and the rolled properties kept pending in NEXT:ADDITIONAL_PROPERTYi:BIN_VALUE with READY_REPLACE and NEXT_SCORE;
+// ITEM:ENCHANT rolls them for the row's money, ZhenQi and stones (too little money answers MONEY_NOT_ENOUGH),
+// ITEM:ENCHANT_REPLACE makes them the item's own (INVENTORY:BAG:n:ADDITIONAL_PROPERTYi:BIN_VALUE); taking the item out
+// drops what is pending.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +32,8 @@ namespace GameServer
     {
         /// <summary>Vitalize level of the item in each bag slot (Items index).</summary>
         public Dictionary<int, int> VitalizeLevels { get; set; } = new Dictionary<int, int>();
+        /// <summary>Additional properties (the client's binary form) of the item in each bag slot.</summary>
+        public Dictionary<int, List<long>> AddProps { get; set; } = new Dictionary<int, List<long>>();
     }
 
     public static partial class GameService
@@ -53,6 +61,30 @@ namespace GameServer
             DisintegrateRow found = null;
             foreach (KeyValuePair<int, DisintegrateRow> kv in DisintegrateRows) if (kv.Key <= itemClass) found = kv.Value;
             return found;
+        }
+
+        /// <summary>One enchant row of data/src/polish.json (by item class).</summary>
+        internal class EnchantRow
+        {
+            public int Class, Price, MoneyType, ZhenQi, StoneCount, Props, MaxValue;
+            public string Stone;
+        }
+
+        internal static readonly SortedDictionary<int, EnchantRow> EnchantRows = new SortedDictionary<int, EnchantRow>();
+        internal static readonly List<int> AddPropIds = new List<int>();
+        internal const int InvEnchant = 7, AddPropCount = 10;
+
+        internal static EnchantRow EnchantRowOf(int itemClass)
+        {
+            EnchantRow found = null;
+            foreach (KeyValuePair<int, EnchantRow> kv in EnchantRows) if (kv.Key <= itemClass) found = kv.Value;
+            return found;
+        }
+
+        /// <summary>An additional property in the client's binary form: id, value, added (bit 32), quality.</summary>
+        internal static long AddPropBin(int id, int value, int quality)
+        {
+            return (long)id | ((long)value << 16) | (1L << 32) | ((long)quality << 33);
         }
 
         // Common.TInventory.Vitalize_Bag; the work slot and the operate slot of a work bag.
@@ -87,6 +119,23 @@ namespace GameServer
                             Material = (string)r["material"], Count = (int)r["count"],
                         };
             }
+            EnchantRows.Clear();
+            AddPropIds.Clear();
+            if (File.Exists(file))
+            {
+                JsonNode root = JsonNode.Parse(File.ReadAllText(file));
+                if (root["enchant"] is JsonArray rows)
+                    foreach (JsonNode r in rows)
+                        EnchantRows[(int)r["class"]] = new EnchantRow
+                        {
+                            Class = (int)r["class"], Price = (int)r["price"], MoneyType = (int)r["moneyType"], ZhenQi = (int)r["zhenQi"],
+                            Stone = (string)r["stone"], StoneCount = (int)r["stoneCount"], Props = (int)r["props"], MaxValue = (int)r["maxValue"],
+                        };
+                if (root["addProps"] is JsonArray ids)
+                    foreach (JsonNode id in ids) AddPropIds.Add((int)id);
+            }
+            Messages.SetDelegate("ITEM:ENCHANT", (ref BitMemStream m) => Current.OnEnchant(ref m));
+            Messages.SetDelegate("ITEM:ENCHANT_REPLACE", (ref BitMemStream m) => Current.OnEnchantReplace(ref m));
             LegacyPricePerLevel = File.Exists(file) ? (int)(JsonNode.Parse(File.ReadAllText(file))["legacyPricePerLevel"] ?? 0) : 0;
             Messages.SetDelegate("ITEM:LEGACY", (ref BitMemStream m) => Current.OnLegacy(ref m));
             Messages.SetDelegate("ITEM:DISINTEGRATE", (ref BitMemStream m) => Current.OnDisintegrate(ref m));
@@ -105,6 +154,10 @@ namespace GameServer
             // Bag slots of the old and the new item of a transfer.
             readonly int[] mLegacySlots = { Character.BagSlots, Character.BagSlots };
             readonly int[] mDisintegrateSlots = { Character.BagSlots, Character.BagSlots, Character.BagSlots, Character.BagSlots };
+            // Bag slot of the item in the enchant work slot, the rolled properties waiting for a replace (null: none).
+            int mEnchantSlot = Character.BagSlots;
+            List<long> mNextAddProps;
+            readonly Random mRoll = new Random(13);
 
             partial void EnterPolish(List<KeyValuePair<string, long>> values)
             {
@@ -112,6 +165,8 @@ namespace GameServer
                 mSelectedSoul = 0;
                 for (int i = 0; i < Places; i++) mDisintegrateSlots[i] = Character.BagSlots;
                 mLegacySlots[0] = mLegacySlots[1] = Character.BagSlots;
+                mEnchantSlot = Character.BagSlots;
+                mNextAddProps = null;
                 mPolishLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
@@ -144,6 +199,37 @@ namespace GameServer
                         && RowOf(c.Items[slot]).IsEquipment && list.Count < WorkListCount)
                         list.Add(Array.IndexOf(mDisintegrateSlots, slot) >= 0 ? Character.BagSlots : slot);
                 return list;
+            }
+
+            /// <summary>The equipment that may be enchanted: worn, then in the bag, but the one in work.</summary>
+            List<int> EnchantList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
+                    foreach (int slot in place)
+                        if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                            && RowOf(c.Items[slot]).IsEquipment && slot != mEnchantSlot && list.Count < WorkListCount)
+                            list.Add(slot);
+                return list;
+            }
+
+            /// <summary>The enchant row of the item in work, null when there is none.</summary>
+            EnchantRow EnchantWork()
+            {
+                Character c = Playing;
+                return mEnchantSlot < Character.BagSlots && c.Items[mEnchantSlot] != null ? EnchantRowOf(RowOf(c.Items[mEnchantSlot]).Class) : null;
+            }
+
+            /// <summary>The first bag slot holding the stone of a row (Character.BagSlots: none).</summary>
+            int StoneSlot(EnchantRow row)
+            {
+                Character c = Playing;
+                ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
+                if (stone != null)
+                    foreach (int slot in c.BagIndex)
+                        if (slot < Character.BagSlots && c.Items[slot] != null && c.Items[slot].Sheet == stone.Id) return slot;
+                return Character.BagSlots;
             }
 
             int VitalizeLevel(int slot)
@@ -201,6 +287,33 @@ namespace GameServer
                         mLegacySlots[i] < Character.BagSlots && c.Items[mLegacySlots[i]] != null ? mLegacySlots[i] : Character.BagSlots));
                 v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE", oldSlot < Character.BagSlots ? VitalizeLevel(oldSlot) * LegacyPricePerLevel : 0));
                 v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE_TYPE", 0));
+                List<int> enchantList = EnchantList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + i + ":INDEX_IN_BAG", i < enchantList.Count ? enchantList[i] : Character.BagSlots));
+                EnchantRow enchant = EnchantWork();
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + WorkIndex + ":INDEX_IN_BAG", enchant != null ? mEnchantSlot : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + (WorkIndex + 1) + ":INDEX_IN_BAG", StoneSlot(enchant)));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:PRICE", enchant != null ? enchant.Price : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:PRICE_TYPE", enchant != null ? enchant.MoneyType : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:ZQ_COST", enchant != null ? enchant.ZhenQi : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:STONE_COUNT", enchant != null ? enchant.StoneCount : 0));
+                bool pending = enchant != null && mNextAddProps != null;
+                long score = 0;
+                for (int i = 0; i < AddPropCount; i++)
+                {
+                    long bin = pending && i < mNextAddProps.Count ? mNextAddProps[i] : 0;
+                    score += (bin >> 16) & 0xFFFF;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:NEXT:ADDITIONAL_PROPERTY" + i + ":BIN_VALUE", bin));
+                }
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:READY_REPLACE", pending ? 1 : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:NEXT_SCORE", pending ? RowOf(c.Items[mEnchantSlot]).Weight + score : 0));
+                // Each item's additional properties on its bag slot.
+                foreach (KeyValuePair<int, List<long>> kv in c.AddProps)
+                {
+                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
+                    for (int i = 0; i < AddPropCount && i < kv.Value.Count; i++)
+                        v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":ADDITIONAL_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
+                }
                 // Each vitalized item's level and total increase on its bag slot.
                 foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
                 {
@@ -231,6 +344,7 @@ namespace GameServer
                 if (srcInv != dstInv || Playing == null) return false;
                 if (srcInv == InvDisintegrate) return OnDisintegrateSwap(srcIdx, dstIdx);
                 if (srcInv == InvLegacy) return OnLegacySwap(srcIdx, dstIdx);
+                if (srcInv == InvEnchant) return OnEnchantSwap(srcIdx, dstIdx);
                 if (srcInv != InvVitalize) return false;
                 EnsureItems(Playing);
                 if (srcIdx == WorkIndex && dstIdx == OperateIndex)
@@ -301,6 +415,89 @@ namespace GameServer
                 else Log("#" + Id + " legacy: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
                 SyncPolish();
                 return true;
+            }
+
+            /// <summary>A move in the enchant bag: a list entry to the operate slot puts that item in work, the work slot to
+            /// the operate slot takes it out; either drops the pending roll.</summary>
+            bool OnEnchantSwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if (srcIdx == WorkIndex && dstIdx == OperateIndex) mEnchantSlot = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = EnchantList();
+                    if (srcIdx >= list.Count)
+                    {
+                        Log("#" + Id + " enchant: list index " + srcIdx + " is empty");
+                        return true;
+                    }
+                    mEnchantSlot = list[srcIdx];
+                    Log("#" + Id + " enchant: " + RowOf(Playing.Items[mEnchantSlot]).Name + " into the work slot");
+                }
+                else if (srcIdx == WorkIndex + 1 && dstIdx == OperateIndex) return true; // the stone comes from the bag
+                else Log("#" + Id + " enchant: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                mNextAddProps = null;
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:ENCHANT: rolls the work item's additional properties for its row's money, ZhenQi and stones;
+            /// they wait in NEXT until a replace.</summary>
+            public void OnEnchant(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                EnchantRow row = EnchantWork();
+                ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
+                string refused = null;
+                if (row == null) refused = "no item in the work slot";
+                else if (Money((T3MoneyType)row.MoneyType) < row.Price)
+                {
+                    refused = "money " + Money((T3MoneyType)row.MoneyType) + " < " + row.Price;
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                }
+                else if (c.ZhenQi < row.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + row.ZhenQi;
+                else if (stone == null || CountItem(stone.Id) < row.StoneCount) refused = "stones " + (stone != null ? CountItem(stone.Id) : 0) + " < " + row.StoneCount;
+                if (refused != null)
+                {
+                    Log("#" + Id + " ITEM:ENCHANT: refused (" + refused + ")");
+                    return;
+                }
+                TakeMoney((T3MoneyType)row.MoneyType, row.Price);
+                c.ZhenQi -= (uint)row.ZhenQi;
+                TakeItem(stone.Id, row.StoneCount);
+                int itemClass = RowOf(c.Items[mEnchantSlot]).Class;
+                List<int> ids = new List<int>(AddPropIds);
+                mNextAddProps = new List<long>();
+                for (int i = 0; i < row.Props && ids.Count > 0; i++)
+                {
+                    int id = ids[mRoll.Next(ids.Count)];
+                    ids.Remove(id);
+                    int top = row.MaxValue + 5 * itemClass, value = 1 + mRoll.Next(top);
+                    mNextAddProps.Add(AddPropBin(id, value, value * 100 / (top + 1)));
+                }
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:ENCHANT: " + RowOf(c.Items[mEnchantSlot]).Name + " rolled " + mNextAddProps.Count + " properties for " + row.Price + " and " + row.ZhenQi + " ZhenQi");
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:ENCHANT_REPLACE: the pending roll becomes the work item's additional properties.</summary>
+            public void OnEnchantReplace(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                if (EnchantWork() == null || mNextAddProps == null)
+                {
+                    Log("#" + Id + " ITEM:ENCHANT_REPLACE: refused (nothing rolled)");
+                    return;
+                }
+                c.AddProps[mEnchantSlot] = mNextAddProps;
+                mNextAddProps = null;
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:ENCHANT_REPLACE: " + RowOf(c.Items[mEnchantSlot]).Name + " keeps " + c.AddProps[mEnchantSlot].Count + " properties");
+                SyncPolish();
             }
 
             /// <summary>ITEM:LEGACY: the old item's vitalize level goes to the new item (which keeps the higher of the
@@ -375,6 +572,7 @@ namespace GameServer
                     if (slot >= Character.BagSlots || index < 0) continue;
                     RemoveFromBag(c, index);
                     c.VitalizeLevels.Remove(slot);
+                    c.AddProps.Remove(slot);
                 }
                 c.ZhenQi += (uint)zhenQi;
                 TakeMoney(T3MoneyType.BOUND_MONEY, price);

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -75,6 +76,99 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PEP_EquipPolish", w.Screen);
         Assert.DoesNotContain("[window] PES_EquipStrengthen", w.Screen);
+    }
+
+    const string Sel = "PSl_Select/Anchor/Window/pack/";
+    const string Xl = "PEB_EquipBaptize/Anchor/Window/xl/";
+
+    /// <summary>Picks the row of the choice window that shows the item name and confirms it.</summary>
+    void Choose(string name)
+    {
+        w.Until(Sel + "sv/ExUIGrid/it000/l1");
+        Match m = Regex.Match(w.Screen, "label " + Regex.Escape(Sel) + @"sv/ExUIGrid/(it\d+)/l1 """ + Regex.Escape(name) + "\"");
+        Assert.True(m.Success, name + " not in the choice window\n" + w.Screen);
+        w.Do("click " + Sel + "sv/ExUIGrid/" + m.Groups[1].Value + "/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Do("wait 1");
+    }
+
+    /// <summary>J19: the choice window confirmed at once on its first show (its rows are made one a frame) shows all the
+    /// other equipment when it opens again, the worn sword among it.</summary>
+    [Fact]
+    public void J19_TheReopenedChoiceWindowShowsEveryItem()
+    {
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_equippolish");
+        w.Until("[window] PES_EquipStrengthen");
+        w.Do("click " + Vit + "it1/b1");
+        w.Until("[window] PSl_Select");
+        w.Do("click " + Sel + "sv/ExUIGrid/it000/Background");
+        w.Do("click " + Sel + "b_sell");
+        w.Do("wait 1");
+        w.Do("click " + Vit + "it1/b1");
+        w.Until("[window] PSl_Select");
+        w.Do("wait 1");
+        Match count = Regex.Match(w.Screen, "label " + Regex.Escape(Sel) + @"\$l1 ""0/(\d+)""");
+        Assert.True(count.Success, w.Screen);
+        int n = int.Parse(count.Groups[1].Value);
+        Assert.True(n >= 3, w.Screen);
+        Assert.Equal(n, Regex.Matches(w.Screen, "label " + Regex.Escape(Sel) + @"sv/ExUIGrid/it\d+/l1 ").Count);
+        w.Shows("/l1 \"Wooden Sword\"");
+        w.Do("click " + Sel + "b_quxiao");
+        w.Do("wait 0.5");
+    }
+
+    /// <summary>J21: the worn wooden sword enchanted (class 0 row: 20 silver, 5 ZhenQi, 1 iron ore a roll); the rolled
+    /// properties wait beside the item's own until Replace; then a roll with 10 silver left is refused
+    /// ("Not enough silver.") and changes nothing.</summary>
+    [Fact]
+    public void J21_EnchantAndReplace()
+    {
+        Character c = w.Character;
+        uint ore = GameService.ItemRowByName("iron_ore").Id;
+        int blade = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("wooden_sword").Id);
+        c.AddProps.Remove(blade);
+        long silver = c.Money[0];
+        c.Money[0] = 30;
+        if (GameService.CountItem(c, ore) < 2) Assert.True(GameService.GiveItem(w.AccountName, ore, 2));
+        uint zhenQi = c.ZhenQi;
+        int ores = GameService.CountItem(c, ore);
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_xilian");
+        w.Until("[window] PEB_EquipBaptize");
+        w.Do("click " + Xl + "xl/in/it1/b1");
+        Choose("Wooden Sword");
+        w.Until("label " + Xl + "l1 \"20\"");
+        w.Shows("label " + Xl + "l3/rich_text \"5\"");
+        w.Shows("Wooden Sword</S>");
+        w.Do("click " + Xl + "xl/in/b_xilian");
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("label " + Xl + "xl/in/shuxing/l21 \"~");
+        Assert.DoesNotContain(Xl + "xl/in/shuxing/l11 ", w.Screen);
+        Assert.False(c.AddProps.ContainsKey(blade));
+        Assert.Equal(10, c.Money[0]);
+        Assert.Equal(zhenQi - 5, c.ZhenQi);
+        Assert.Equal(ores - 1, GameService.CountItem(c, ore));
+        string rolled = Regex.Match(w.Screen, "shuxing/l21 \"~([^(]*) \\(").Groups[1].Value;
+        w.Do("click " + Xl + "xl/in/b_tihuan");
+        w.Until("label " + Xl + "xl/in/shuxing/l11 \"" + rolled + "\"");
+        Assert.Equal(2, c.AddProps[blade].Count);
+        Assert.DoesNotContain(Xl + "xl/in/shuxing/l21 \"~", w.Screen);
+        // The mistake: 10 silver for a 20 silver roll.
+        w.Do("wait 0.6");
+        w.Do("click " + Xl + "xl/in/b_xilian");
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("Not enough silver.");
+        Assert.Equal(10, c.Money[0]);
+        Assert.Equal(zhenQi - 5, c.ZhenQi);
+        Assert.Equal(ores - 1, GameService.CountItem(c, ore));
+        w.Shows("label " + Xl + "xl/in/shuxing/l11 \"" + rolled + "\"");
+        w.Do("click " + Hub + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PEB_EquipBaptize", w.Screen);
+        c.Money[0] = silver;
     }
 
     /// <summary>J23: two pieces of green equipment given to the bag, placed by the window's "Green" button and

@@ -18,7 +18,8 @@
 // and the rolled properties kept pending in NEXT:ADDITIONAL_PROPERTYi:BIN_VALUE with READY_REPLACE and NEXT_SCORE;
 // ITEM:ENCHANT rolls them for the row's money, ZhenQi and stones (too little money answers MONEY_NOT_ENOUGH),
 // ITEM:ENCHANT_REPLACE makes them the item's own (INVENTORY:BAG:n:ADDITIONAL_PROPERTYi:BIN_VALUE); taking the item out
-// drops what is pending.
+// drops what is pending. The evaluate work bag INVENTORY:EVALUATE is the same for the static properties (NEXT:STATIC_PROPERTYi,
+// INVENTORY:BAG:n:STATIC_PROPERTYi: a characteristic and its added value): ITEM:EVALUATE and ITEM:EVALUATE_REPLACE.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +35,8 @@ namespace GameServer
         public Dictionary<int, int> VitalizeLevels { get; set; } = new Dictionary<int, int>();
         /// <summary>Additional properties (the client's binary form) of the item in each bag slot.</summary>
         public Dictionary<int, List<long>> AddProps { get; set; } = new Dictionary<int, List<long>>();
+        /// <summary>Static properties (the client's binary form) of the item in each bag slot, once evaluated.</summary>
+        public Dictionary<int, List<long>> StaticProps { get; set; } = new Dictionary<int, List<long>>();
     }
 
     public static partial class GameService
@@ -72,7 +75,21 @@ namespace GameServer
 
         internal static readonly SortedDictionary<int, EnchantRow> EnchantRows = new SortedDictionary<int, EnchantRow>();
         internal static readonly List<int> AddPropIds = new List<int>();
-        internal const int InvEnchant = 7, AddPropCount = 10;
+        internal const int InvEnchant = 7, AddPropCount = 10, InvEvaluate = 8, StaticPropCount = 4, CharacteristicCount = 5;
+        internal static readonly SortedDictionary<int, EnchantRow> EvaluateRows = new SortedDictionary<int, EnchantRow>();
+
+        /// <summary>A static property in the client's binary form: a characteristic (type 0), its index, an added value.</summary>
+        internal static long StaticPropBin(int index, int value)
+        {
+            return ((long)index << 4) | ((long)value << 10) | (1L << 26);
+        }
+
+        internal static EnchantRow EvaluateRowOf(int itemClass)
+        {
+            EnchantRow found = null;
+            foreach (KeyValuePair<int, EnchantRow> kv in EvaluateRows) if (kv.Key <= itemClass) found = kv.Value;
+            return found;
+        }
 
         internal static EnchantRow EnchantRowOf(int itemClass)
         {
@@ -120,6 +137,7 @@ namespace GameServer
                         };
             }
             EnchantRows.Clear();
+            EvaluateRows.Clear();
             AddPropIds.Clear();
             if (File.Exists(file))
             {
@@ -131,11 +149,20 @@ namespace GameServer
                             Class = (int)r["class"], Price = (int)r["price"], MoneyType = (int)r["moneyType"], ZhenQi = (int)r["zhenQi"],
                             Stone = (string)r["stone"], StoneCount = (int)r["stoneCount"], Props = (int)r["props"], MaxValue = (int)r["maxValue"],
                         };
+                if (root["evaluate"] is JsonArray evaluate)
+                    foreach (JsonNode r in evaluate)
+                        EvaluateRows[(int)r["class"]] = new EnchantRow
+                        {
+                            Class = (int)r["class"], Price = (int)r["price"], MoneyType = (int)r["moneyType"], ZhenQi = (int)r["zhenQi"],
+                            Stone = (string)r["stone"], StoneCount = (int)r["stoneCount"], Props = (int)r["props"], MaxValue = (int)r["maxValue"],
+                        };
                 if (root["addProps"] is JsonArray ids)
                     foreach (JsonNode id in ids) AddPropIds.Add((int)id);
             }
             Messages.SetDelegate("ITEM:ENCHANT", (ref BitMemStream m) => Current.OnEnchant(ref m));
             Messages.SetDelegate("ITEM:ENCHANT_REPLACE", (ref BitMemStream m) => Current.OnEnchantReplace(ref m));
+            Messages.SetDelegate("ITEM:EVALUATE", (ref BitMemStream m) => Current.OnEvaluate(ref m));
+            Messages.SetDelegate("ITEM:EVALUATE_REPLACE", (ref BitMemStream m) => Current.OnEvaluateReplace(ref m));
             LegacyPricePerLevel = File.Exists(file) ? (int)(JsonNode.Parse(File.ReadAllText(file))["legacyPricePerLevel"] ?? 0) : 0;
             Messages.SetDelegate("ITEM:LEGACY", (ref BitMemStream m) => Current.OnLegacy(ref m));
             Messages.SetDelegate("ITEM:DISINTEGRATE", (ref BitMemStream m) => Current.OnDisintegrate(ref m));
@@ -158,6 +185,9 @@ namespace GameServer
             int mEnchantSlot = Character.BagSlots;
             List<long> mNextAddProps;
             readonly Random mRoll = new Random(13);
+            // The same for evaluate.
+            int mEvaluateSlot = Character.BagSlots;
+            List<long> mNextStaticProps;
 
             partial void EnterPolish(List<KeyValuePair<string, long>> values)
             {
@@ -167,6 +197,8 @@ namespace GameServer
                 mLegacySlots[0] = mLegacySlots[1] = Character.BagSlots;
                 mEnchantSlot = Character.BagSlots;
                 mNextAddProps = null;
+                mEvaluateSlot = Character.BagSlots;
+                mNextStaticProps = null;
                 mPolishLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
@@ -219,6 +251,26 @@ namespace GameServer
             {
                 Character c = Playing;
                 return mEnchantSlot < Character.BagSlots && c.Items[mEnchantSlot] != null ? EnchantRowOf(RowOf(c.Items[mEnchantSlot]).Class) : null;
+            }
+
+            /// <summary>The equipment that may be evaluated: worn, then in the bag, but the one in work.</summary>
+            List<int> EvaluateList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
+                    foreach (int slot in place)
+                        if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
+                            && RowOf(c.Items[slot]).IsEquipment && slot != mEvaluateSlot && list.Count < WorkListCount)
+                            list.Add(slot);
+                return list;
+            }
+
+            /// <summary>The evaluate row of the item in work, null when there is none.</summary>
+            EnchantRow EvaluateWork()
+            {
+                Character c = Playing;
+                return mEvaluateSlot < Character.BagSlots && c.Items[mEvaluateSlot] != null ? EvaluateRowOf(RowOf(c.Items[mEvaluateSlot]).Class) : null;
             }
 
             /// <summary>The first bag slot holding the stone of a row (Character.BagSlots: none).</summary>
@@ -314,6 +366,33 @@ namespace GameServer
                     for (int i = 0; i < AddPropCount && i < kv.Value.Count; i++)
                         v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":ADDITIONAL_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
                 }
+                List<int> evaluateList = EvaluateList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + i + ":INDEX_IN_BAG", i < evaluateList.Count ? evaluateList[i] : Character.BagSlots));
+                EnchantRow evaluate = EvaluateWork();
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + WorkIndex + ":INDEX_IN_BAG", evaluate != null ? mEvaluateSlot : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + (WorkIndex + 1) + ":INDEX_IN_BAG", StoneSlot(evaluate)));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:PRICE", evaluate != null ? evaluate.Price : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:PRICE_TYPE", evaluate != null ? evaluate.MoneyType : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:ZQ_COST", evaluate != null ? evaluate.ZhenQi : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:STONE_COUNT", evaluate != null ? evaluate.StoneCount : 0));
+                bool evaluating = evaluate != null && mNextStaticProps != null;
+                long staticScore = 0;
+                for (int i = 0; i < StaticPropCount; i++)
+                {
+                    long sbin = evaluating && i < mNextStaticProps.Count ? mNextStaticProps[i] : 0;
+                    staticScore += (sbin >> 10) & 0xFFFF;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:NEXT:STATIC_PROPERTY" + i + ":BIN_VALUE", sbin));
+                }
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:READY_REPLACE", evaluating ? 1 : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:NEXT_SCORE", evaluating ? RowOf(c.Items[mEvaluateSlot]).Weight + staticScore : 0));
+                // Each item's static properties on its bag slot.
+                foreach (KeyValuePair<int, List<long>> kv in c.StaticProps)
+                {
+                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
+                    for (int i = 0; i < StaticPropCount && i < kv.Value.Count; i++)
+                        v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":STATIC_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
+                }
                 // Each vitalized item's level and total increase on its bag slot.
                 foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
                 {
@@ -345,6 +424,7 @@ namespace GameServer
                 if (srcInv == InvDisintegrate) return OnDisintegrateSwap(srcIdx, dstIdx);
                 if (srcInv == InvLegacy) return OnLegacySwap(srcIdx, dstIdx);
                 if (srcInv == InvEnchant) return OnEnchantSwap(srcIdx, dstIdx);
+                if (srcInv == InvEvaluate) return OnEvaluateSwap(srcIdx, dstIdx);
                 if (srcInv != InvVitalize) return false;
                 EnsureItems(Playing);
                 if (srcIdx == WorkIndex && dstIdx == OperateIndex)
@@ -500,6 +580,89 @@ namespace GameServer
                 SyncPolish();
             }
 
+            /// <summary>A move in the evaluate bag: a list entry to the operate slot puts that item in work, the work slot to
+            /// the operate slot takes it out; either drops the pending roll.</summary>
+            bool OnEvaluateSwap(int srcIdx, int dstIdx)
+            {
+                EnsureItems(Playing);
+                if (srcIdx == WorkIndex && dstIdx == OperateIndex) mEvaluateSlot = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    List<int> list = EvaluateList();
+                    if (srcIdx >= list.Count)
+                    {
+                        Log("#" + Id + " evaluate: list index " + srcIdx + " is empty");
+                        return true;
+                    }
+                    mEvaluateSlot = list[srcIdx];
+                    Log("#" + Id + " evaluate: " + RowOf(Playing.Items[mEvaluateSlot]).Name + " into the work slot");
+                }
+                else if (srcIdx == WorkIndex + 1 && dstIdx == OperateIndex) return true; // the stone comes from the bag
+                else Log("#" + Id + " evaluate: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                mNextStaticProps = null;
+                SyncPolish();
+                return true;
+            }
+
+            /// <summary>ITEM:EVALUATE: rolls the work item's static properties for its row's money, ZhenQi and stones;
+            /// they wait in NEXT until a replace.</summary>
+            public void OnEvaluate(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                EnchantRow row = EvaluateWork();
+                ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
+                string refused = null;
+                if (row == null) refused = "no item in the work slot";
+                else if (Money((T3MoneyType)row.MoneyType) < row.Price)
+                {
+                    refused = "money " + Money((T3MoneyType)row.MoneyType) + " < " + row.Price;
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                }
+                else if (c.ZhenQi < row.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + row.ZhenQi;
+                else if (stone == null || CountItem(stone.Id) < row.StoneCount) refused = "stones " + (stone != null ? CountItem(stone.Id) : 0) + " < " + row.StoneCount;
+                if (refused != null)
+                {
+                    Log("#" + Id + " ITEM:EVALUATE: refused (" + refused + ")");
+                    return;
+                }
+                TakeMoney((T3MoneyType)row.MoneyType, row.Price);
+                c.ZhenQi -= (uint)row.ZhenQi;
+                TakeItem(stone.Id, row.StoneCount);
+                int itemClass = RowOf(c.Items[mEvaluateSlot]).Class;
+                List<int> ids = new List<int>();
+                for (int i = 0; i < CharacteristicCount; i++) ids.Add(i);
+                mNextStaticProps = new List<long>();
+                for (int i = 0; i < row.Props && i < StaticPropCount && ids.Count > 0; i++)
+                {
+                    int index = ids[mRoll.Next(ids.Count)];
+                    ids.Remove(index);
+                    mNextStaticProps.Add(StaticPropBin(index, 1 + mRoll.Next(row.MaxValue + 5 * itemClass)));
+                }
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:EVALUATE: " + RowOf(c.Items[mEvaluateSlot]).Name + " rolled " + mNextStaticProps.Count + " properties for " + row.Price + " and " + row.ZhenQi + " ZhenQi");
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:ZHENQI", c.ZhenQi) });
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:EVALUATE_REPLACE: the pending roll becomes the work item's static properties.</summary>
+            public void OnEvaluateReplace(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                if (EvaluateWork() == null || mNextStaticProps == null)
+                {
+                    Log("#" + Id + " ITEM:EVALUATE_REPLACE: refused (nothing rolled)");
+                    return;
+                }
+                c.StaticProps[mEvaluateSlot] = mNextStaticProps;
+                mNextStaticProps = null;
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:EVALUATE_REPLACE: " + RowOf(c.Items[mEvaluateSlot]).Name + " keeps " + c.StaticProps[mEvaluateSlot].Count + " properties");
+                SyncPolish();
+            }
+
             /// <summary>ITEM:LEGACY: the old item's vitalize level goes to the new item (which keeps the higher of the
             /// two) for the price; the old item is back at level 0.</summary>
             public void OnLegacy(ref BitMemStream m)
@@ -573,6 +736,7 @@ namespace GameServer
                     RemoveFromBag(c, index);
                     c.VitalizeLevels.Remove(slot);
                     c.AddProps.Remove(slot);
+                    c.StaticProps.Remove(slot);
                 }
                 c.ZhenQi += (uint)zhenQi;
                 TakeMoney(T3MoneyType.BOUND_MONEY, price);

@@ -171,6 +171,61 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         c.Money[0] = silver;
     }
 
+    /// <summary>J22: the cloth robe evaluated (class 0 row: 15 silver, 5 ZhenQi, 1 spirit herb a roll); the rolled static
+    /// properties wait until Replace; then a roll without a spirit herb left (the herb stacks emptied) is refused and changes
+    /// nothing.</summary>
+    [Fact]
+    public void J22_EvaluateAndReplace()
+    {
+        const string Jd = "PEA_EquipAppraisal/Anchor/Window/jd/";
+        Character c = w.Character;
+        uint herb = GameService.ItemRowByName("spirit_herb").Id;
+        int robe = c.Items.FindIndex(it => it != null && it.Sheet == GameService.ItemRowByName("cloth_robe").Id);
+        c.StaticProps.Remove(robe);
+        if (GameService.CountItem(c, herb) < 1) Assert.True(GameService.GiveItem(w.AccountName, herb, 1));
+        long silver = c.Money[0];
+        c.Money[0] = Math.Max(silver, 100);
+        long money = c.Money[0];
+        uint zhenQi = c.ZhenQi;
+        int herbs = GameService.CountItem(c, herb);
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_jianding");
+        w.Until("[window] PEA_EquipAppraisal");
+        w.Do("click " + Jd + "jd/in/it1/b1");
+        Choose("Cloth Robe");
+        w.Until("label " + Jd + "l6 \"15\"");
+        w.Shows("Cloth Robe</S>");
+        w.Do("click " + Jd + "jd/in/b_jianding");
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("label " + Jd + "jd/in/shuxing/l21 \"");
+        Assert.False(c.StaticProps.ContainsKey(robe));
+        Assert.Equal(money - 15, c.Money[0]);
+        Assert.Equal(zhenQi - 5, c.ZhenQi);
+        Assert.Equal(herbs - 1, GameService.CountItem(c, herb));
+        string rolled = Regex.Match(w.Screen, "shuxing/l21 \"([^\"]*)\"").Groups[1].Value;
+        w.Do("click " + Jd + "jd/in/b_tihuan");
+        w.Until("label " + Jd + "jd/in/shuxing/l11 \"" + rolled + "\"");
+        Assert.Equal(2, c.StaticProps[robe].Count);
+        // The mistake: no spirit herb left.
+        var kept = new System.Collections.Generic.Dictionary<ItemStack, int>();
+        foreach (ItemStack it in c.Items) if (it != null && it.Sheet == herb && it.Quantity > 0) { kept[it] = it.Quantity; it.Quantity = 0; }
+        w.Do("wait 0.6");
+        w.Do("click " + Jd + "jd/in/b_jianding");
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 1");
+        Assert.Equal(money - 15, c.Money[0]);
+        Assert.Equal(zhenQi - 5, c.ZhenQi);
+        Assert.DoesNotContain(Jd + "jd/in/shuxing/l21 \"", w.Screen.Replace("l21 \"\"", ""));
+        w.Shows("label " + Jd + "jd/in/shuxing/l11 \"" + rolled + "\"");
+        w.Do("click " + Hub + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PEA_EquipAppraisal", w.Screen);
+        foreach (var kv in kept) kv.Key.Quantity = kv.Value;
+        c.Money[0] = silver;
+    }
+
     /// <summary>J23: two pieces of green equipment given to the bag, placed by the window's "Green" button and
     /// disintegrated: they leave the bag for 10 silver each, 30 ZhenQi and 2 iron ore each come in (class 1 rows).</summary>
     [Fact]

@@ -232,6 +232,7 @@ namespace GameServer
             RegisterGuild(dataRoot);
             RegisterDungeons(dataRoot);
             RegisterCompanions(dataRoot);
+            RegisterGems(dataRoot);
         }
 
         static partial void RegisterSystem(string dataRoot);

@@ -34,6 +34,8 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
 
     void OpenGems()
     {
+        // The tests share one character: silver enough for each (the server's own money, as a loot would give it).
+        if (Me.Money[0] < 100) Me.Money[0] = 100;
         if (!w.Screen.Contains(Group + "t_player")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
         w.Until(Group + "t_player");
         w.Do("click " + Group + "t_player");
@@ -78,6 +80,7 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
         for (int i = 0; i <= index; i++)
         {
             if (Me.GemSlots != null && Me.GemSlots[place * 4 + i].Enable) continue;
+            if (BagCount("iron_ore") < 6) GameService.GiveItem(w.AccountName, Id("iron_ore"), 6);
             w.Do("click " + Slot(place, i) + "b1");
             if (i > 0) Confirm("Open this gem slot with");
             w.Until("label " + Slot(place, i) + "ss5/Label \"Open\"");

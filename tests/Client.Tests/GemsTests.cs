@@ -34,7 +34,7 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
 
     void OpenGems()
     {
-        // The tests share one character: silver enough for each (the server's own money, as a loot would give it).
+        // The tests share one character: each starts with 100 silver on the server (set there, as GiveItem fills the bag).
         if (Me.Money[0] < 100) Me.Money[0] = 100;
         if (!w.Screen.Contains(Group + "t_player")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
         w.Until(Group + "t_player");

@@ -232,6 +232,7 @@ namespace GameServer
             RegisterGuild(dataRoot);
             RegisterDungeons(dataRoot);
             RegisterCompanions(dataRoot);
+            RegisterGems(dataRoot);
         }
 
         static partial void RegisterSystem(string dataRoot);
@@ -738,6 +739,7 @@ namespace GameServer
                 EnterGuild(values);
                 EnterDungeons(values);
                 EnterCompanions(values);
+                EnterGems(values);
                 Database.WriteDelta(db, ServerTick, values);
 
                 Character c = Playing;
@@ -769,6 +771,7 @@ namespace GameServer
             partial void EnterGuild(List<KeyValuePair<string, long>> values);
             partial void EnterDungeons(List<KeyValuePair<string, long>> values);
             partial void EnterCompanions(List<KeyValuePair<string, long>> values);
+            partial void EnterGems(List<KeyValuePair<string, long>> values);
 
             /// <summary>After the player database and entity went out: each domain may push more (entities, mail...).</summary>
             void Entered()

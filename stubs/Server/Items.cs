@@ -911,7 +911,7 @@ namespace GameServer
 
             /// <summary>The equipment place of each gem slot type (Common.TGemSlotType order): hand or equipment, index;
             /// the places UIOtherGemEquip looks the worn item up by.</summary>
-            static readonly int[][] GemPlaces =
+            static readonly int[][] GemWornPlaces =
             {
                 new[] { InvHand, 0 }, new[] { InvEquip, 1 }, new[] { InvHand, 1 }, new[] { InvEquip, 5 }, new[] { InvEquip, 6 },
                 new[] { InvEquip, 7 }, new[] { InvEquip, 8 }, new[] { InvEquip, 9 }, new[] { InvEquip, 13 }, new[] { InvEquip, 14 },
@@ -937,9 +937,9 @@ namespace GameServer
                 }
                 EnsureItems(c);
                 List<uint[]> holes = new List<uint[]>();
-                for (int type = 0; type < GemPlaces.Length; type++)
+                for (int type = 0; type < GemWornPlaces.Length; type++)
                 {
-                    bool worn = Place(c, GemPlaces[type][0])[GemPlaces[type][1]] < Character.BagSlots;
+                    bool worn = Place(c, GemWornPlaces[type][0])[GemWornPlaces[type][1]] < Character.BagSlots;
                     for (int index = 0; index < 4; index++) holes.Add(new uint[] { (uint)type, (uint)index, worn && index == 0 ? 1u : 0u, 0 });
                 }
                 GemHolesOf(c, holes);

@@ -440,6 +440,9 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         Account a = Accounts.Shared.Find("items-other") ?? Accounts.Shared.Register("items-other", Accounts.HashPassword("items-other", "secret1"), false);
         Character other = a.Characters.Count > 0 ? a.Characters[0] : Accounts.Shared.AddCharacter(a, GameService.NewCharacter("Cora", 1, 1));
         other.Level = 4;
+        // Her weapon's and head's first gem holes are open, no gem in them.
+        other.GemSlots = new System.Collections.Generic.List<GemSlotState>();
+        for (int k = 0; k < 12 * 4; k++) other.GemSlots.Add(new GemSlotState { Enable = k == 0 || k == 4 });
 
         Type msg = null;
         foreach (System.Reflection.Assembly asm in ((System.Runtime.Loader.AssemblyLoadContext)typeof(FreshPlayer).GetField("mContext",
@@ -464,8 +467,8 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         w.Do("click " + Pci + "b3");
         w.Until("[window] PGe_GemOthers");
         w.Do("wait 1");
-        // Cora wears a sword and a robe: those slots show the piece, the others their name; no gems, no sums.
-        w.Shows(Gems + "sv/ExUIGrid/it_1/TweenObj/it1/l1 \"Head\"");
+        // Cora wears a sword: its slot shows the piece, the helmet its name; no gems, no sums.
+        w.Shows(Gems + "sv/ExUIGrid/it_1/TweenObj/it1/l1 \"Helmet\"");
         Assert.DoesNotContain(Gems + "sv/ExUIGrid/it_0/TweenObj/it1/l1 \"Weapon\"", w.Screen);
         w.Shows(Gems + "lv1/shuxing/l1 \"0\"");
         w.Do("click " + Gems + "lv0/b1");

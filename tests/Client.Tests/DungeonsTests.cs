@@ -117,18 +117,57 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         CloseMap();
     }
 
-    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
-    /// Enter asks for the pets to borrow; none is offered, so after its wait the client enters without one; the time runs
-    /// out: the failure screen, whose Leave button takes the character back.</summary>
-    [Fact]
-    public void S_E10_TimeRunsOutInTheResourceDungeon()
+    /// <summary>A lender: another account's character with one fighting pet of the given sheet and level.</summary>
+    static Character Lender(string name, string pet, byte level)
     {
+        Account a = Accounts.Shared.Find(name) ?? Accounts.Shared.Register(name, Accounts.HashPassword(name, "secret1"), false);
+        if (a.Characters.Count > 0) return a.Characters[0];
+        Character c = Accounts.Shared.AddCharacter(a, GameService.NewCharacter(name, 1, 0));
+        c.Level = 12;
+        Pet p = new Pet { Id = 9000u + c.RoleId, Sheet = GameService.PetRowByPath(pet).Id, Level = level, State = 2, MainSkill = 3511 };
+        c.Pets = new System.Collections.Generic.List<Pet> { p };
+        c.ActivePetId = p.Id;
+        return c;
+    }
+
+    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
+    /// Enter lists the pets two other characters lend (owner, levels, skill); a row's Info shows the pet's tips; Borrow
+    /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen, whose
+    /// Leave button takes the character back.</summary>
+    [Fact]
+    public void S_E4_E10_BorrowAPetThenTheTimeRunsOut()
+    {
+        const string Row = "PBP_BorrowPet/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/lv1/item(Clone)";
         Character c = w.Character;
         ushort from = c.MapId;
+        Lender("Bryn", "green_crane", 5);
+        Character cora = Lender("Cora", "white_fox", 3);
         Details("Silver Vault[Lv.1]", elite: true);
         w.Do("click " + Info + "lv1/b_enter");
+        w.Until("[window] PBP_BorrowPet", 10f);
+        w.Do("wait 0.3");
+        w.Shows(Row + "/l4 \"Bryn\"");
+        w.Shows(Row + "/it1/l1 \"Lv.5\"");
+        w.Shows(Row + "/l4 \"Cora\"");
+        w.Shows(Row + "/l5 \"Stranger\"");
+        w.Shows(Row + "/rl1 \"Sword Strike\"");
+        w.Do("click " + Row + "/it1/b1");
+        w.Until("[window] PPT_PetTips");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"5\"");
+        w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
+        w.Do("click " + Row + "/t1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Bryn (Lv.5) for this dungeon?\"");
+        w.Do("click PAF_Affirm/Anchor/Window/b1");
+        w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+        w.Shows("[window] PBP_BorrowPet");
+        w.Do("click " + Row + "#1/t1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Cora (Lv.3) for this dungeon?\"");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Until("[window] PFT_FubenStatistics", 10f);
         Assert.Equal(11, c.MapId);
+        Assert.Same(cora.Pets[0], c.LentPet);
+        Assert.DoesNotContain("[window] PBP_BorrowPet", w.Screen);
         w.Until("[window] PCF_CalculateFail", 20f);
         w.Do("wait 0.3");
         Assert.Null(c.DungeonRecords.Find(x => x.Sheet == 11003));
@@ -136,6 +175,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Until("\"Start Village\"", 10f);
         for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
         Assert.Equal(from, c.MapId);
+        Assert.Null(c.LentPet);
         Assert.DoesNotContain("[window] PCF_CalculateFail", w.Screen);
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game server's dungeon service (part of the stand-in server): the records of each character
 // (DUNGN:GET_LIST -> LIST_INFO), entering a dungeon (DUNGN:ENTER: level and energy from the dungeon sheet; DUNGN:RUN,
-// TP:DEST onto the dungeon's map, its monsters, DUNGN:STAT, the phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
+// TP:DEST onto the dungeon's map, its monsters; DUNGN:REQUESTSTART once its map is loaded: the clock, DUNGN:STAT, the
+// phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
 // monsters are killed (DUNGN:SCORE: stars from the time used, the reward candidates from the sheet, money and
 // experience; DUNGN:REWARD for the PC reward box) or when its time runs out (DUNGN:ERROR), the picked reward
 // (DUNGN:SEL_RWD), leaving (DUNGN:LEAVE: back to the map it came from), the fastest clears (DUNGN:DUN_RANK ->
@@ -63,6 +64,7 @@ namespace GameServer
             LoadDungeons(dataRoot);
             Messages.SetDelegate("DUNGN:GET_LIST", (ref BitMemStream m) => Current.OnDungeonList());
             Messages.SetDelegate("DUNGN:ENTER", (ref BitMemStream m) => Current.OnEnterDungeon(ref m));
+            Messages.SetDelegate("DUNGN:REQUESTSTART", (ref BitMemStream m) => Current.OnRequestDungeonStart());
             Messages.SetDelegate("DUNGN:LEAVE", (ref BitMemStream m) => Current.OnLeaveDungeon());
             Messages.SetDelegate("DUNGN:SEL_RWD", (ref BitMemStream m) => Current.OnSelectReward());
             Messages.SetDelegate("DUNGN:DUN_RANK", (ref BitMemStream m) => Current.OnDungeonRank(ref m));
@@ -242,8 +244,6 @@ namespace GameServer
                 b.Serial(ref max);
             }
 
-            /// <summary>DUNGN:ENTER sheet, difficulty, lent pet: checks the level and energy of the sheet, takes the
-            /// energy, runs the dungeon and puts the character on its map.</summary>
             /// <summary>The pets other characters lend: each other character's fighting pet (or its first pet).</summary>
             internal void OnRequireLentPets()
             {
@@ -305,6 +305,8 @@ namespace GameServer
                 Send(o);
             }
 
+            /// <summary>DUNGN:ENTER sheet, difficulty, lent pet: checks the level and energy of the sheet, takes the
+            /// energy, puts the character on the dungeon's map with its monsters; the clock starts at DUNGN:REQUESTSTART.</summary>
             internal void OnEnterDungeon(ref BitMemStream m)
             {
                 uint sheet = 0;
@@ -346,15 +348,32 @@ namespace GameServer
                     SetMonsterLevel(e, mo[1]);
                     run.Monsters.Add(e);
                 }
+            }
+
+            /// <summary>DUNGN:REQUESTSTART, sent by the client once a map is loaded: a dungeon entered runs from now on
+            /// (its clock, DUNGN:STAT and the phase timer FB_TIME_DS); one already running sends its statistics again.
+            /// (DUNGN:RUN went with the entry: a second one would start a second countdown on the client.)</summary>
+            internal void OnRequestDungeonStart()
+            {
+                DungeonRun run = Dungeon;
+                if (run == null || run.Over) { Log("#" + Id + " DUNGN:REQUESTSTART: no dungeon to start"); return; }
+                if (run.Timer != null)
+                {
+                    Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " runs, " + (int)(Now - run.Started) + " s since its start");
+                    Send(StatBody(run));
+                    return;
+                }
+                run.Started = Now;
                 BitMemStream phase = Body("AIS_EGS_CLIENT");
                 uint flag = FbTimeDsFlag, count = 1;
                 string seconds = PhaseSeconds.ToString();
                 phase.Serial(ref flag);
                 phase.Serial(ref count);
                 phase.Serial(ref seconds);
+                Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " starts (" + run.Row.TimeLimit + " s)");
                 Send(StatBody(run), phase);
                 Session self = this;
-                run.Timer = new Timer(_ => { lock (sLock) self.DungeonTimeUp(run); }, null, d.TimeLimit * 1000, Timeout.Infinite);
+                run.Timer = new Timer(_ => { lock (sLock) self.DungeonTimeUp(run); }, null, run.Row.TimeLimit * 1000, Timeout.Infinite);
             }
 
             void DungeonTimeUp(DungeonRun run)

@@ -117,6 +117,28 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         CloseMap();
     }
 
+    /// <summary>DUNGN:REQUESTSTART: once the dungeon's map is loaded the client asks the dungeon to start; the answer
+    /// starts its clock and brings the time left, the statistics and the phase timer; leaving from the HUD.</summary>
+    [Fact]
+    public void RequestStart_TheDungeonStartsOnceItsMapIsLoaded()
+    {
+        Character c = w.Character;
+        ushort from = c.MapId;
+        Details("Boar Hollow[Lv.1]");
+        w.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics");
+        // The phase timer (FB_TIME_DS, 30 s) comes only with the answer to DUNGN:REQUESTSTART.
+        w.Until("PFT_FubenStatistics/Anchor/Window/l8test \"00:", 5f);
+        Assert.Matches(@"l8test ""00:(2\d|30)""", w.Screen);
+        Assert.Matches(@"Window/l8 ""0[45]:\d\d""", w.Screen);
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+    }
+
     /// <summary>A lender: another account's character with one fighting pet of the given sheet and level.</summary>
     static Character Lender(string name, string pet, byte level)
     {

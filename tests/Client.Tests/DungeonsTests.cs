@@ -165,6 +165,36 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("monster \"Wild Boar\" at 12.0", w.Screen);
     }
 
+    /// <summary>A second client on the same server whose data copy sets client_config's Platform to 1 (mobile).</summary>
+    InWorld Mobile(string account, string name)
+    {
+        return new InWorld(account, name, host: w.Host, editData: root =>
+        {
+            string config = System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+        });
+    }
+
+    /// <summary>S.E5, as far as it is reached (a mobile client: its NPC window accepts quests): Elder Moss gives "The
+    /// Boar Den" (quest 4900), whose goal text links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's
+    /// GEENTERDUNGDON, which opens the dungeon map on that stage). The mobile HUD has no quest log to click the link in,
+    /// and the PC's NPC talk accepts no quest: the link's click is not run.</summary>
+    [Fact]
+    public void S_E5_TheBoarDenQuestWithItsDungeonLinkIsAccepted()
+    {
+        const string Npc = "PNP_NPC/Anchor/Window/";
+        using (InWorld p = Mobile("dungeoneer2", "Dunmore"))
+        {
+            Character c = p.Character;
+            p.Do("touch Elder Moss");
+            p.Until(Npc + "qi/rl1 \"The boars come from their den. Clear it for the village.\"", 15f);
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            for (int i = 0; i < 20 && Array.IndexOf(c.QuestSlots, 4900u) < 0; i++) p.Do("wait 0.3");
+            Assert.Contains(4900u, c.QuestSlots);
+        }
+    }
+
     /// <summary>A lender: another account's character with one fighting pet of the given sheet and level.</summary>
     static Character Lender(string name, string pet, byte level)
     {

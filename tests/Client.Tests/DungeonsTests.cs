@@ -65,7 +65,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
         w.Shows("Boar Den[Lv.1]");
         w.Shows(Info + "lv2/l1 \"Boar Hollow\"");
-        w.Shows(Info + "lv2/l5 \"5Energy\"");
+        w.Shows(Info + "lv2/l5 \"5energy\"");
         w.Do("click " + Info + "lv1/b_enter");
         See("[window] PFT_FubenStatistics");
         Assert.Equal(11, c.MapId);
@@ -208,6 +208,19 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         return c;
     }
 
+    /// <summary>The path of the borrow list's row of this owner ("item(Clone)#k").</summary>
+    string LenderRow(string owner)
+    {
+        int k = 0;
+        foreach (string line in w.Screen.Split('\n'))
+        {
+            if (!line.Contains("item(Clone)/l4 \"")) continue;
+            if (line.Contains("/l4 \"" + owner + "\"")) return line.Trim().Split(' ')[1].Replace("item(Clone)/l4", "item(Clone)#" + k);
+            k++;
+        }
+        throw new Xunit.Sdk.XunitException(owner + " not in the borrow list\n" + w.Screen);
+    }
+
     /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
     /// Enter lists the pets two other characters lend (owner, levels, skill); a row's Info shows the pet's tips; Borrow
     /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen, whose
@@ -229,17 +242,18 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Shows(Row + "/l4 \"Cora\"");
         w.Shows(Row + "/l5 \"Stranger\"");
         w.Shows(Row + "/rl1 \"Sword Strike\"");
-        w.Do("click " + Row + "/it1/b1");
+        string brynRow = LenderRow("Bryn"), coraRow = LenderRow("Cora");
+        w.Do("click " + brynRow + "/it1/b1");
         w.Until("[window] PPT_PetTips");
         w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"5\"");
         w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
-        w.Do("click " + Row + "/t1");
+        w.Do("click " + brynRow + "/t1");
         w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Bryn (Lv.5) for this dungeon?\"");
         w.Do("click PAF_Affirm/Anchor/Window/b1");
         w.Do("wait 0.5");
         Assert.Equal(from, c.MapId);
         w.Shows("[window] PBP_BorrowPet");
-        w.Do("click " + Row + "#1/t1");
+        w.Do("click " + coraRow + "/t1");
         w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Cora (Lv.3) for this dungeon?\"");
         w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Until("[window] PFT_FubenStatistics", 10f);

@@ -195,6 +195,50 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         }
     }
 
+    /// <summary>S.E8 (a mobile client, Platform 1 in its data copy): clearing Boar Hollow shows the score (PCC_Calculate:
+    /// name, time, stars) instead of the PC reward boxes; a card's flip picks the reward (DUNGN:SEL_RWD), which goes to
+    /// the bag.</summary>
+    [Fact]
+    public void S_E8_MobileScoreAndARewardCard()
+    {
+        const string Score = "PCC_Calculate/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/js/";
+        using (InWorld p = Mobile("dungeoneer3", "Dunstan"))
+        {
+            Character c = p.Character;
+            for (int i = 0; i < 3 && !p.Screen.Contains("PMe_menu/Anchor/Window/it4/b1"); i++)
+            {
+                p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+                p.Do("wait 0.5");
+            }
+            p.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+            p.Until("Boar Hollow[Lv.1]");
+            p.Do("wait 0.3");
+            p.Do("click Boar Hollow[Lv.1]");
+            p.Until("[window] PDI_DungeonInformation");
+            p.Do("wait 0.3");
+            p.Do("click " + Info + "lv1/b_enter");
+            p.Until("monster \"Wild Boar\" at 12.0", 15f);
+            for (int i = 0; i < 30 && !p.Screen.Contains("[window] PCC_Calculate"); i++)
+            {
+                Match m = Regex.Match(p.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 12\.");
+                if (m.Success) p.Do("touch " + m.Groups[1].Value);
+                p.Do("wait 1");
+            }
+            p.Until("[window] PCC_Calculate", 10f);
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PRW_Reward", p.Screen);
+            p.Shows(Score + "jiesuan1/lv1/le0/$l0 \"Boar Hollow");
+            Assert.Matches(@"le5/rl5 ""00:\d\d""", p.Screen);
+            p.Shows(Score + "jiesuan3/lv3/rl3/rich_text \"3\"");
+            uint reward = GameService.ItemRowByName("small_heal_potion").Id;
+            int items = GameService.CountItem(c, reward);
+            p.Do("click " + Score + "jiesuan3/lv3/it2/b2");
+            for (int i = 0; i < 10 && GameService.CountItem(c, reward) == items; i++) p.Do("wait 0.3");
+            Assert.Equal(items + 1, GameService.CountItem(c, reward));
+            Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11001).Clears);
+        }
+    }
+
     /// <summary>A lender: another account's character with one fighting pet of the given sheet and level.</summary>
     static Character Lender(string name, string pet, byte level)
     {

@@ -175,12 +175,11 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         });
     }
 
-    /// <summary>S.E5, as far as it is reached (a mobile client: its NPC window accepts quests): Elder Moss gives "The
-    /// Boar Den" (quest 4900), whose goal text links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's
-    /// GEENTERDUNGDON, which opens the dungeon map on that stage). The mobile HUD has no quest log to click the link in,
-    /// and the PC's NPC talk accepts no quest: the link's click is not run.</summary>
+    /// <summary>S.E5 (a mobile client: its NPC window accepts quests): Elder Moss gives "The Boar Den" (quest 4900), whose
+    /// goal links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's GEENTERDUNGDON); the goal link in the quest
+    /// log opens the dungeon map on that stage's chapter.</summary>
     [Fact]
-    public void S_E5_TheBoarDenQuestWithItsDungeonLinkIsAccepted()
+    public void S_E5_AQuestGoalLinksToItsDungeon()
     {
         const string Npc = "PNP_NPC/Anchor/Window/";
         using (InWorld p = Mobile("dungeoneer2", "Dunmore"))
@@ -192,6 +191,31 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
             p.Do("click " + Npc + "qi/b_accept");
             for (int i = 0; i < 20 && Array.IndexOf(c.QuestSlots, 4900u) < 0; i++) p.Do("wait 0.3");
             Assert.Contains(4900u, c.QuestSlots);
+            // The mobile head's Menu button shows the HUD group with Quests: the log lists the quest with its goal link.
+            p.Do("wait 1");
+            p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/b1");
+            p.Until("group/t_quest");
+            p.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
+            p.Until("Clear the Boar Den");
+            p.Do("wait 0.5");
+            string row = null;
+            int k = 0;
+            foreach (string line in p.Screen.Split('\n'))
+            {
+                if (!line.Contains("item(Clone)/l1 \"")) continue;
+                if (line.Contains("/l1 \"The Boar Den\"")) { row = line.Trim().Split(' ')[1].Replace("item(Clone)/l1", "item(Clone)#" + k); break; }
+                k++;
+            }
+            Assert.NotNull(row);
+            p.Shows("list_acc/item(Clone)/$l2/rich_text \"Clear the Boar Den\"");
+            // The goal link: the log closes and the dungeon map opens on the chapter of the Boar Den.
+            p.Do("click " + row + "/b2");
+            p.Until("[window] PDS_DungeonSelect", 10f);
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PTa_Task", p.Screen);
+            p.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
+            p.Shows("dun(Clone) \"Boar Den[Lv.1]\"");
+            p.Do("click " + Map + "b_close");
         }
     }
 

@@ -175,9 +175,9 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         });
     }
 
-    /// <summary>S.E5 (a mobile client: its NPC window accepts quests): Elder Moss gives "The Boar Den" (quest 4900), whose
-    /// goal links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's GEENTERDUNGDON); the goal link in the quest
-    /// log opens the dungeon map on that stage's chapter.</summary>
+    /// <summary>S.E5 (a mobile client: its NPC window accepts quests): after the first quest, Elder Moss gives "The Boar
+    /// Den" (quest 4900), whose goal links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's GEENTERDUNGDON); the
+    /// goal link in the quest log opens the dungeon map on that stage's chapter.</summary>
     [Fact]
     public void S_E5_AQuestGoalLinksToItsDungeon()
     {
@@ -185,6 +185,16 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         using (InWorld p = Mobile("dungeoneer2", "Dunmore"))
         {
             Character c = p.Character;
+            // The quest opens once the first one is handed in: the tracker's link walks to Ferryman Tull, who takes it.
+            p.Until("Talk to Ferryman Tull");
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until(Npc + "qi/b_accept \"Hand in\"", 15f);
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            for (int i = 0; i < 20 && !c.QuestsDone.Contains(4001u); i++) p.Do("wait 0.3");
+            Assert.Contains(4001u, c.QuestsDone);
+            p.Do("wait 1");
+            if (p.Screen.Contains("[window] PNP_NPC")) p.Do("click " + Npc + "b1");
             p.Do("touch Elder Moss");
             p.Until(Npc + "qi/rl1 \"The boars come from their den. Clear it for the village.\"", 15f);
             p.Do("wait 0.5");

@@ -65,7 +65,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
         w.Shows("Boar Den[Lv.1]");
         w.Shows(Info + "lv2/l1 \"Boar Hollow\"");
-        w.Shows(Info + "lv2/l5 \"5Energy\"");
+        w.Shows(Info + "lv2/l5 \"5energy\"");
         w.Do("click " + Info + "lv1/b_enter");
         See("[window] PFT_FubenStatistics");
         Assert.Equal(11, c.MapId);
@@ -117,18 +117,230 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         CloseMap();
     }
 
-    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
-    /// Enter asks for the pets to borrow; none is offered, so after its wait the client enters without one; the time runs
-    /// out: the failure screen, whose Leave button takes the character back.</summary>
+    /// <summary>DUNGN:REQUESTSTART: once the dungeon's map is loaded the client asks the dungeon to start; the answer
+    /// starts its clock and brings the time left, the statistics and the phase timer; leaving from the HUD.</summary>
     [Fact]
-    public void S_E10_TimeRunsOutInTheResourceDungeon()
+    public void RequestStart_TheDungeonStartsOnceItsMapIsLoaded()
     {
         Character c = w.Character;
         ushort from = c.MapId;
+        Details("Boar Hollow[Lv.1]");
+        w.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics");
+        // The phase timer (FB_TIME_DS, 30 s) comes only with the answer to DUNGN:REQUESTSTART.
+        w.Until("PFT_FubenStatistics/Anchor/Window/l8test \"00:", 5f);
+        Assert.Matches(@"l8test ""00:(2\d|30)""", w.Screen);
+        Assert.Matches(@"Window/l8 ""0[45]:\d\d""", w.Screen);
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
+        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+    }
+
+    /// <summary>A map change: on entering the dungeon the start map's NPCs, monsters and ground items leave the screen
+    /// (the server takes them away on leaving the map), and on leaving it the dungeon's boar goes and the village's
+    /// entities come back.</summary>
+    [Fact]
+    public void MapChange_TheOldMapsEntitiesGo()
+    {
+        Character c = w.Character;
+        ushort from = c.MapId;
+        w.Shows("npc \"Ferryman Tull\"");
+        Details("Boar Hollow[Lv.1]");
+        w.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics");
+        w.Until("monster \"Wild Boar\" at 12.0", 5f);
+        Assert.DoesNotContain("Ferryman Tull", w.Screen);
+        Assert.DoesNotContain("Sagebrush", w.Screen);
+        Assert.DoesNotContain("Small Heal Potion\" at", w.Screen);
+        Assert.Single(Regex.Matches(w.Screen, @"\[entity\] \d+ monster"));
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("npc \"Ferryman Tull\"", 10f);
+        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+        Assert.DoesNotContain("monster \"Wild Boar\" at 12.0", w.Screen);
+    }
+
+    /// <summary>A second client on the same server whose data copy sets client_config's Platform to 1 (mobile).</summary>
+    InWorld Mobile(string account, string name)
+    {
+        return new InWorld(account, name, host: w.Host, editData: root =>
+        {
+            string config = System.IO.Path.Combine(root, "Raw", "DataIOS", "config.ab", "config", "client_config.xml");
+            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("<Platform>0</Platform>", "<Platform>1</Platform>"));
+        });
+    }
+
+    /// <summary>S.E5 (a mobile client: its NPC window accepts quests): after the first quest, Elder Moss gives "The Boar
+    /// Den" (quest 4900), whose goal links to its dungeon (&lt;E=186,m101_2.dungeon&gt;, the client's GEENTERDUNGDON); the
+    /// goal link in the quest log opens the dungeon map on that stage's chapter.</summary>
+    [Fact]
+    public void S_E5_AQuestGoalLinksToItsDungeon()
+    {
+        const string Npc = "PNP_NPC/Anchor/Window/";
+        using (InWorld p = Mobile("dungeoneer2", "Dunmore"))
+        {
+            Character c = p.Character;
+            // The quest opens once the first one is handed in: the tracker's link walks to Ferryman Tull, who takes it.
+            p.Until("Talk to Ferryman Tull");
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until(Npc + "qi/b_accept \"Hand in\"", 15f);
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            for (int i = 0; i < 20 && !c.QuestsDone.Contains(4001u); i++) p.Do("wait 0.3");
+            Assert.Contains(4001u, c.QuestsDone);
+            p.Do("wait 1");
+            if (p.Screen.Contains("[window] PNP_NPC")) p.Do("click " + Npc + "b1");
+            p.Do("touch Elder Moss");
+            p.Until(Npc + "qi/rl1 \"The boars come from their den. Clear it for the village.\"", 15f);
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            for (int i = 0; i < 20 && Array.IndexOf(c.QuestSlots, 4900u) < 0; i++) p.Do("wait 0.3");
+            Assert.Contains(4900u, c.QuestSlots);
+            // The mobile head's Menu button shows the HUD group with Quests: the log lists the quest with its goal link.
+            p.Do("wait 1");
+            p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/b1");
+            p.Until("group/t_quest");
+            p.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_quest");
+            p.Until("Clear the Boar Den");
+            p.Do("wait 0.5");
+            string row = null;
+            int k = 0;
+            foreach (string line in p.Screen.Split('\n'))
+            {
+                if (!line.Contains("item(Clone)/l1 \"")) continue;
+                if (line.Contains("/l1 \"The Boar Den\"")) { row = line.Trim().Split(' ')[1].Replace("item(Clone)/l1", "item(Clone)#" + k); break; }
+                k++;
+            }
+            Assert.NotNull(row);
+            p.Shows("list_acc/item(Clone)/$l2/rich_text \"Clear the Boar Den\"");
+            // The goal link: the log closes and the dungeon map opens on the chapter of the Boar Den.
+            p.Do("click " + row + "/b2");
+            p.Until("[window] PDS_DungeonSelect", 10f);
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PTa_Task", p.Screen);
+            p.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
+            p.Shows("dun(Clone) \"Boar Den[Lv.1]\"");
+            p.Do("click " + Map + "b_close");
+        }
+    }
+
+    /// <summary>S.E8 (a mobile client, Platform 1 in its data copy): clearing Boar Hollow shows the score (PCC_Calculate:
+    /// name, time, stars) instead of the PC reward boxes; a card's flip picks the reward (DUNGN:SEL_RWD), which goes to
+    /// the bag.</summary>
+    [Fact]
+    public void S_E8_MobileScoreAndARewardCard()
+    {
+        const string Score = "PCC_Calculate/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/js/";
+        using (InWorld p = Mobile("dungeoneer3", "Dunstan"))
+        {
+            Character c = p.Character;
+            for (int i = 0; i < 3 && !p.Screen.Contains("PMe_menu/Anchor/Window/it4/b1"); i++)
+            {
+                p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+                p.Do("wait 0.5");
+            }
+            p.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+            p.Until("Boar Hollow[Lv.1]");
+            p.Do("wait 0.3");
+            p.Do("click Boar Hollow[Lv.1]");
+            p.Until("[window] PDI_DungeonInformation");
+            p.Do("wait 0.3");
+            p.Do("click " + Info + "lv1/b_enter");
+            p.Until("monster \"Wild Boar\" at 12.0", 15f);
+            for (int i = 0; i < 30 && !p.Screen.Contains("[window] PCC_Calculate"); i++)
+            {
+                Match m = Regex.Match(p.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 12\.");
+                if (m.Success) p.Do("touch " + m.Groups[1].Value);
+                p.Do("wait 1");
+            }
+            p.Until("[window] PCC_Calculate", 10f);
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PRW_Reward", p.Screen);
+            p.Shows(Score + "jiesuan1/lv1/le0/$l0 \"Boar Hollow");
+            Assert.Matches(@"le5/rl5 ""00:\d\d""", p.Screen);
+            p.Shows(Score + "jiesuan3/lv3/rl3/rich_text \"3\"");
+            uint reward = GameService.ItemRowByName("small_heal_potion").Id;
+            int items = GameService.CountItem(c, reward);
+            p.Do("click " + Score + "jiesuan3/lv3/it2/b2");
+            for (int i = 0; i < 10 && GameService.CountItem(c, reward) == items; i++) p.Do("wait 0.3");
+            Assert.Equal(items + 1, GameService.CountItem(c, reward));
+            Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11001).Clears);
+        }
+    }
+
+    /// <summary>A lender: another account's character with one fighting pet of the given sheet and level.</summary>
+    static Character Lender(string name, string pet, byte level)
+    {
+        Account a = Accounts.Shared.Find(name) ?? Accounts.Shared.Register(name, Accounts.HashPassword(name, "secret1"), false);
+        if (a.Characters.Count > 0) return a.Characters[0];
+        Character c = Accounts.Shared.AddCharacter(a, GameService.NewCharacter(name, 1, 0));
+        c.Level = 12;
+        Pet p = new Pet { Id = 9000u + c.RoleId, Sheet = GameService.PetRowByPath(pet).Id, Level = level, State = 2, MainSkill = 3511 };
+        c.Pets = new System.Collections.Generic.List<Pet> { p };
+        c.ActivePetId = p.Id;
+        return c;
+    }
+
+    /// <summary>The path of the borrow list's row of this owner ("item(Clone)#k").</summary>
+    string LenderRow(string owner)
+    {
+        int k = 0;
+        foreach (string line in w.Screen.Split('\n'))
+        {
+            if (!line.Contains("item(Clone)/l4 \"")) continue;
+            if (line.Contains("/l4 \"" + owner + "\"")) return line.Trim().Split(' ')[1].Replace("item(Clone)/l4", "item(Clone)#" + k);
+            k++;
+        }
+        throw new Xunit.Sdk.XunitException(owner + " not in the borrow list\n" + w.Screen);
+    }
+
+    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
+    /// Enter lists the pets two other characters lend (owner, levels, skill); a row's Info shows the pet's tips; Borrow
+    /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen, whose
+    /// Leave button takes the character back.</summary>
+    [Fact]
+    public void S_E4_E10_BorrowAPetThenTheTimeRunsOut()
+    {
+        const string Row = "PBP_BorrowPet/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/lv1/item(Clone)";
+        Character c = w.Character;
+        ushort from = c.MapId;
+        Lender("Bryn", "green_crane", 5);
+        Character cora = Lender("Cora", "white_fox", 3);
         Details("Silver Vault[Lv.1]", elite: true);
         w.Do("click " + Info + "lv1/b_enter");
+        w.Until("[window] PBP_BorrowPet", 10f);
+        w.Do("wait 0.3");
+        w.Shows(Row + "/l4 \"Bryn\"");
+        w.Shows(Row + "/it1/l1 \"Lv.5\"");
+        w.Shows(Row + "/l4 \"Cora\"");
+        w.Shows(Row + "/l5 \"Stranger\"");
+        w.Shows(Row + "/rl1 \"Sword Strike\"");
+        string brynRow = LenderRow("Bryn"), coraRow = LenderRow("Cora");
+        w.Do("click " + brynRow + "/it1/b1");
+        w.Until("[window] PPT_PetTips");
+        w.Do("wait 0.3");
+        w.Shows("PPT_PetTips/Anchor/Window/ob/l4 \"5\"");
+        w.Do("click PPT_PetTips/Anchor/Window/ob/b1");
+        w.Do("click " + brynRow + "/t1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Bryn (Lv.5) for this dungeon?\"");
+        w.Do("wait 0.3");
+        w.Do("click PAF_Affirm/Anchor/Window/b1");
+        w.Do("wait 0.5");
+        Assert.Equal(from, c.MapId);
+        w.Shows("[window] PBP_BorrowPet");
+        w.Do("click " + coraRow + "/t1");
+        w.Until("PAF_Affirm/Anchor/Window/rl1 \"Borrow the pet of Cora (Lv.3) for this dungeon?\"");
+        w.Do("wait 0.3");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Until("[window] PFT_FubenStatistics", 10f);
         Assert.Equal(11, c.MapId);
+        Assert.Same(cora.Pets[0], c.LentPet);
+        Assert.DoesNotContain("[window] PBP_BorrowPet", w.Screen);
         w.Until("[window] PCF_CalculateFail", 20f);
         w.Do("wait 0.3");
         Assert.Null(c.DungeonRecords.Find(x => x.Sheet == 11003));
@@ -136,6 +348,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Until("\"Start Village\"", 10f);
         for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
         Assert.Equal(from, c.MapId);
+        Assert.Null(c.LentPet);
         Assert.DoesNotContain("[window] PCF_CalculateFail", w.Screen);
     }
 

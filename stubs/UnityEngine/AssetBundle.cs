@@ -148,7 +148,10 @@ namespace UnityEngine
             if (!m_Loaded.TryGetValue(key, out asset) || asset.m_Destroyed)
             {
                 asset = AssetFiles.Build(Path.GetFileName(e.path), e.read, type);
-                if (holder) asset = TextHolder(asset.name, ((TextAsset)asset).text);
+                TextAsset ta = asset as TextAsset;
+                if ((object)ta != null && (type == null || type == typeof(Object)) && ta.text.StartsWith(ScriptableAssetText.Mark))
+                    asset = ScriptableAssetText.Build(ta.text, asset.name, this) ?? asset;
+                else if (holder) asset = TextHolder(asset.name, ((TextAsset)asset).text);
                 m_Loaded[key] = asset;
             }
             return AssetFiles.Narrow(asset, type);

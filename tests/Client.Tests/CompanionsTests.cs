@@ -266,4 +266,33 @@ public class CompanionsTests : IClassFixture<InWorld>
         Assert.Equal((ushort)1, c.MapId);
         Assert.DoesNotContain("[window] PPH_PetHouse", w.Screen);
     }
+
+    // N6: another player in the world, whose model (no art) is the placeholder bone asset with a box: a long press on
+    // him asks FRIEND:SHOW_MENU and his function menu opens with his name; a tap selects him (the target shows).
+    [Fact]
+    public void LongPressOnAnotherPlayerOpensHisMenu()
+    {
+        using (InWorld b = new InWorld("player5", "Enno", host: w.Host))
+        {
+            w.Do("joystick right 1");  // a step off Enno (both came in at one spot), whose box the tap would share
+            w.Do("wait 1.5");
+            w.Do("longpress Enno");
+            w.Until("FM_FunctionMenu/Anchor/Window/l1 \"Enno\"", 10f);
+            w.Do("wait 0.2");
+            w.Shows("Add friend");
+            w.Do("click FM_FunctionMenu/Anchor/Window/bquit");
+            w.Do("wait 0.5");
+            w.Do("touch Enno");
+            w.Do("wait 0.5");
+            // The selection (outside a dungeon no target window shows): the user's selected slot is Enno's.
+            var context = (System.Runtime.Loader.AssemblyLoadContext)typeof(FreshPlayer).GetField("mContext",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w.Player);
+            Type controller = context.Assemblies.First(a => a.GetName().Name == "Client").GetType("FenteDex.UserController", true);
+            object user = controller.GetField("mUser").GetValue(controller.GetMethod("GetInstance",
+                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy, null, Type.EmptyTypes, null).Invoke(null, null));
+            byte selection = (byte)user.GetType().GetProperty("Selection").GetValue(user);
+            Assert.Contains("[entity] " + selection + " player \"Enno\"", w.Screen);
+            w.Do("joystick left 1");
+        }
+    }
 }

@@ -48,9 +48,10 @@ public class NpcFunctionPanel : GameUIPanelBase
         RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEUINpcFillMenu, OnFillMenu);
     }
 
+    /// <summary>Closes by removing the window: QuestManager.OnShowTalk opens it again only when it does not exist.</summary>
     void Close()
     {
-        GameUIManager.instance.ShowWindow("PQu3_Quest05", false);
+        GameUIManager.instance.RemoveWindow("PQu3_Quest05");
     }
 
     /// <summary>GEUINpcFillMenu: the selected NPC's name, welcome and menu; no NPC selected closes the window.</summary>

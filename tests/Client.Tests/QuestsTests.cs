@@ -211,21 +211,43 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     [Fact]
-    public void N2_N4_TheNpcMenuOpensTheShopAndTheMailboxAndRefusesALockedService()
+    public void N2_TheNpcMenuOpensTheShop()
     {
         // Elder Moss's menu (TARGET:CONTEXT_MENU: welcome, programmes shop | mailbox | pet house) in NpcFunctionPanel.
         TalkTo(w, "Elder Moss");
         w.Shows(Menu + "rl1 \"Welcome to the village, traveller.\"");
-        w.Shows("list_func/item(Clone) \"Mailbox\"");
-        w.Shows("list_func/item(Clone) \"Pet house\"");
         w.Shows("list_func/item(Clone) \"Goodbye\"");
-        // N2: the shop entry closes the menu, asks the server for the shop and opens the shop window.
+        // The shop entry closes the menu, asks the server for the shop and opens the shop window.
         w.Do("click Shop");
         w.Until("PNS_NPCShop/Anchor/Window/$l1 \"General store\"");
         w.Until("rl1 \"Small Heal Potion\"");
         Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
         w.Do("click PNS_NPCShop/Anchor/Window/b6");
         w.Do("wait 0.5");
+        Assert.Equal((ushort)1, w.Character.MapId);
+    }
+
+    [Fact]
+    public void N4_TheNpcMenuOpensAgainOpensTheMailboxAndRefusesTheLockedPetHouse()
+    {
+        // A menu closed with its X opens again at the next talk (the window is removed, not only hidden).
+        TalkTo(w, "Elder Moss");
+        w.Do("click " + Menu + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
+        TalkTo(w, "Elder Moss");
+        // Mailbox (npc_function.xml MailBox, level 1: event 90 GEShowWindow PMa_Mail): the mail window with the
+        // welcome mail the server keeps.
+        w.Do("click Mailbox");
+        w.Until("[window] PMa_Mail");
+        w.Until("mission/item(Clone)/r_title \"Welcome\"");
+        Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
+        w.Do("click PMa_Mail/Anchor/Window/lv0/b1");
+        w.Do("wait 0.5");
+        // Pet house (level 10) at level 1: "Function_IsOpen", and the character stays in the village.
+        TalkTo(w, "Elder Moss");
+        w.Do("click Pet house");
+        w.Until("This service opens at a higher level.");
         Assert.Equal((ushort)1, w.Character.MapId);
     }
 

@@ -252,20 +252,44 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     [Fact]
-    public void N3_Q8_PlatformZeroHandsInAtTheQuestWindowAndTravelsThroughTheFerryman()
+    public void Q8_PlatformZeroQuestWindowOffersToHandIn()
     {
         using (InWorld p = new InWorld("quester4", "Edda", host: w.Host))
         {
             // The tracker's link walks to Tull: the talk goal is done (the goal-done banner, QUESTMSG), and on platform 0
-            // the quest talk opens the quest window on the quest that NotifyTalk names, ready to hand in.
+            // the quest talk opens the quest window on the quest that NotifyTalk names, from the accepted list: Hand in.
             p.Until("Talk to Ferryman Tull");
             p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
             p.Until("[window] PTC_TargetComplete", 15f);
             p.Until("[window] PQU_Quest", 15f);
             p.Until(Quest + "l1 \"The Elder's Summons\"");
+            p.Shows(Quest + "b_track \"Hand in\"");
             p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
             Assert.Equal(1, p.Character.QuestProgress[4001]);
             p.Until("[window] MainWindow", 20f);
+        }
+    }
+
+    [Fact]
+    public void N3_TravelThroughTheFerryman()
+    {
+        using (InWorld p = new InWorld("quester5", "Fenn", host: w.Host))
+        {
+            // Tull's quests are done (else his quest talk comes first on platform 0): his menu offers Travel.
+            Character c = p.Character;
+            Array.Clear(c.QuestSlots, 0, c.QuestSlots.Length);
+            c.QuestsDone.UnionWith(new uint[] { 4001, 4002, 4003 });
+            TalkTo(p, "Ferryman Tull");
+            p.Shows(Menu + "rl1 \"The ferry runs all day.\"");
+            // Travel lists the destinations (TELEPORT_TEXT0: the item row whose description names the place).
+            p.Do("click Travel");
+            p.Until("list_func/item(Clone) \"Riverside\"");
+            p.Do("wait 0.5");
+            // A destination sends BOTCHAT:SERVICE 13 0: the server moves the character to Riverside (TP:DEST).
+            p.Do("click Riverside");
+            for (int i = 0; i < 40 && c.MapId != 2; i++) p.Do("wait 0.5");
+            Assert.Equal((ushort)2, c.MapId);
+            p.Until("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Riverside\"", 30f);
         }
     }
 }

@@ -6,7 +6,8 @@
 // kills that the combat service reports through Session.QuestKill(monster sheet id). MISSION:START_CHOOSE at an NPC (the
 // one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU (welcome, programmes, travel
 // destinations TELEPORT_TEXT{i}); a goal reached sends the goal-done banner (QUEST_GOAL_DONE); a quest's story is told on
-// accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it.
+// accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it; a quest's shout (an NPC's words, AIS_EGS_CLIENT
+// BOSS_SAY_ALL_MAP) goes to every player on the map when it is accepted.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +45,8 @@ namespace GameServer
             public List<uint[]> Items = new List<uint[]>();
             public List<uint> Talks = new List<uint>();
             public string Story = "";
+            /// <summary>A shout said on the quest's map when it is accepted: the NPC sheet path and the static string key.</summary>
+            public string[] Shout;
         }
 
         internal class QuestNpc
@@ -110,6 +113,8 @@ namespace GameServer
                         foreach (JsonElement t in e.GetProperty("talks").EnumerateArray()) q.Talks.Add(Text(t));
                         JsonElement story;
                         if (e.TryGetProperty("story", out story)) q.Story = story.GetString();
+                        JsonElement shout;
+                        if (e.TryGetProperty("shout", out shout)) q.Shout = new string[] { shout[0].GetString(), shout[1].GetString() };
                         QuestRows.Add(q);
                     }
                     foreach (JsonElement e in doc.RootElement.GetProperty("npcs").EnumerateArray())
@@ -277,6 +282,28 @@ namespace GameServer
                 Log("#" + Id + " MISSION:ACCEPT " + q.Id + " -> slot " + free);
                 SendQuests();
                 if (q.Story.Length > 0 && !Playing.StoriesSeen.Contains(q.Story)) TellStory(q.Story);
+                if (q.Shout != null) ShoutOnMap(q.Shout[0], q.Shout[1]);
+            }
+
+            /// <summary>An NPC's shout to every player on the character's map (AIS_EGS_CLIENT, flag BOSS_SAY_ALL_MAP, two
+            /// parameters: the NPC sheet path and the static string key of its words).</summary>
+            void ShoutOnMap(string npcSheet, string key)
+            {
+                ushort map = Playing.MapId;
+                List<Session> on = new List<Session>();
+                lock (sLock) foreach (Session s in sSessions) if (s.Playing != null && s.Playing.MapId == map) on.Add(s);
+                foreach (Session s in on)
+                {
+                    uint flag = (uint)T3MsgHandle.MsgFlag.BOSS_SAY_ALL_MAP, count = 2;
+                    string sheet = npcSheet, words = key;
+                    BitMemStream say = Body("AIS_EGS_CLIENT");
+                    say.Serial(ref flag);
+                    say.Serial(ref count);
+                    say.Serial(ref sheet);
+                    say.Serial(ref words);
+                    s.Send(say);
+                }
+                Log("#" + Id + " shout " + npcSheet + " " + key + " to " + on.Count + " player(s) on map " + map);
             }
 
             internal void OnMissionAbandon(ref BitMemStream m)

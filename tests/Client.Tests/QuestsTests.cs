@@ -292,4 +292,24 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Until("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Riverside\"", 30f);
         }
     }
+
+    [Fact]
+    public void N5_AnAcceptedQuestMakesTheBoarShoutToTheMap()
+    {
+        using (InWorld p = OtherPlatform("quester6", "Gale"))
+        {
+            // The Elder's Summons and the letter handed in already: Tull offers Boars at the Ferry, whose acceptance makes the boar shout
+            // to everyone on the map (AIS_EGS_CLIENT BOSS_SAY_ALL_MAP: creature row, string key) in PNT_NpcTalk.
+            Character c = p.Character;
+            c.QuestSlots[Array.IndexOf(c.QuestSlots, 4001u)] = 0;
+            c.QuestsDone.UnionWith(new uint[] { 4001, 4003 });
+            p.Do("touch Ferryman Tull");
+            p.Until(Npc + "qi/b_accept \"Accept\"", 15f);
+            p.Shows("Boars block the road. Kill three.");
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            p.Until("PNT_NpcTalk/Anchor/Window/lv1/r_talk \"The boars of the ferry road squeal: who dares hunt us?\"", 10f);
+            Assert.Contains(4002u, c.QuestSlots);
+        }
+    }
 }

@@ -6,7 +6,7 @@
 // kills that the combat service reports through Session.QuestKill(monster sheet id). MISSION:START_CHOOSE at an NPC (the
 // one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU (welcome, programmes, travel
 // destinations TELEPORT_TEXT{i}); a goal reached sends the goal-done banner (QUEST_GOAL_DONE); a quest's story is told on
-// accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it; a quest's shout (an NPC's words, AIS_EGS_CLIENT
+// accepting it (AIS_EGS_CLIENT TASKDIALOG) and BOTCHAT:STORY_END records it and sends its closing subtitle (STORY_END_<key>); a quest's shout (an NPC's words, AIS_EGS_CLIENT
 // BOSS_SAY_ALL_MAP) goes to every player on the map when it is accepted.
 using System;
 using System.Collections.Generic;
@@ -470,6 +470,8 @@ namespace GameServer
                 string key = Playing.StoryTold;
                 if (key.Length > 0 && !Playing.StoriesSeen.Contains(key)) Playing.StoriesSeen.Add(key);
                 Playing.StoryTold = "";
+                // The story's closing subtitle (message key STORY_END_<key>, a MIDSTORY text).
+                if (key.Length > 0) SendMessageKey("STORY_END_" + key);
                 Log("#" + Id + " BOTCHAT:STORY_END" + (key.Length > 0 ? " (story " + key + ")" : " (no story told)"));
             }
 

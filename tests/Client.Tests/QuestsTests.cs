@@ -179,6 +179,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Do("click PSt_Story/Anchor/Window/next");
             p.Until("PSt_Story/Anchor/Window/text \"Elder Moss must read it before dusk.\"");
             p.Do("click PSt_Story/Anchor/Window/next");
+            // S.A7: the story's end tells the server, whose closing subtitle (MIDSTORY) fades in and out in PGM_GuideMessage.
+            p.Until("PGM_GuideMessage/Anchor_down/Window/rl1/rich_text \"The river keeps its secrets a little longer.\"", 5f);
             p.Until("[window] MainWindow");
             p.Do("wait 0.5");
             Assert.DoesNotContain("[window] PSt_Story", p.Screen);

@@ -206,6 +206,9 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     /// <summary>Talks to the NPC by a world tap (platform 0): no quest talk fits, so its function window opens.</summary>
     static void TalkTo(InWorld p, string npc)
     {
+        // Boar Hunt open again (abandoned by Q4) would make Elder Moss's quest talk come first: it counts as done.
+        Character c = p.Character;
+        if (npc == "Elder Moss" && Array.IndexOf(c.QuestSlots, 4004u) < 0) c.QuestsDone.Add(4004);
         p.Do("touch " + npc);
         p.Until("[window] PQu3_Quest05", 15f);
         p.Until(Menu + "l1 \"" + npc + "\"");

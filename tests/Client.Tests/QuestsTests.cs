@@ -179,6 +179,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Do("click PSt_Story/Anchor/Window/next");
             p.Until("PSt_Story/Anchor/Window/text \"Elder Moss must read it before dusk.\"");
             p.Do("click PSt_Story/Anchor/Window/next");
+            // S.A7: the story's end tells the server, whose closing subtitle (MIDSTORY) fades in and out in PGM_GuideMessage.
+            p.Until("PGM_GuideMessage/Anchor_down/Window/rl1/rich_text \"The river keeps its secrets a little longer.\"", 5f);
             p.Until("[window] MainWindow");
             p.Do("wait 0.5");
             Assert.DoesNotContain("[window] PSt_Story", p.Screen);
@@ -204,6 +206,9 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     /// <summary>Talks to the NPC by a world tap (platform 0): no quest talk fits, so its function window opens.</summary>
     static void TalkTo(InWorld p, string npc)
     {
+        // Boar Hunt open again (abandoned by Q4) would make Elder Moss's quest talk come first: it counts as done.
+        Character c = p.Character;
+        if (npc == "Elder Moss" && Array.IndexOf(c.QuestSlots, 4004u) < 0) c.QuestsDone.Add(4004);
         p.Do("touch " + npc);
         p.Until("[window] PQu3_Quest05", 15f);
         p.Until(Menu + "l1 \"" + npc + "\"");
@@ -211,15 +216,13 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     [Fact]
-    public void N2_N4_TheNpcMenuOpensTheShopAndTheMailboxAndRefusesALockedService()
+    public void N2_TheNpcMenuOpensTheShop()
     {
         // Elder Moss's menu (TARGET:CONTEXT_MENU: welcome, programmes shop | mailbox | pet house) in NpcFunctionPanel.
         TalkTo(w, "Elder Moss");
         w.Shows(Menu + "rl1 \"Welcome to the village, traveller.\"");
-        w.Shows("list_func/item(Clone) \"Mailbox\"");
-        w.Shows("list_func/item(Clone) \"Pet house\"");
         w.Shows("list_func/item(Clone) \"Goodbye\"");
-        // N2: the shop entry closes the menu, asks the server for the shop and opens the shop window.
+        // The shop entry closes the menu, asks the server for the shop and opens the shop window.
         w.Do("click Shop");
         w.Until("PNS_NPCShop/Anchor/Window/$l1 \"General store\"");
         w.Until("rl1 \"Small Heal Potion\"");
@@ -230,20 +233,88 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     [Fact]
-    public void N3_Q8_PlatformZeroHandsInAtTheQuestWindowAndTravelsThroughTheFerryman()
+    public void N4_TheNpcMenuOpensAgainOpensTheMailboxAndRefusesTheLockedPetHouse()
+    {
+        // A menu closed with its X opens again at the next talk (the window is removed, not only hidden).
+        TalkTo(w, "Elder Moss");
+        w.Do("click " + Menu + "b1");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
+        TalkTo(w, "Elder Moss");
+        // Mailbox (npc_function.xml MailBox, level 1: event 90 GEShowWindow PMa_Mail): the mail window with the
+        // welcome mail the server keeps.
+        w.Do("click Mailbox");
+        w.Until("[window] PMa_Mail");
+        w.Until("mission/item(Clone)/r_title \"Welcome\"");
+        Assert.DoesNotContain("[window] PQu3_Quest05", w.Screen);
+        w.Do("click PMa_Mail/Anchor/Window/lv0/b1");
+        w.Do("wait 0.5");
+        // Pet house (level 10) at level 1: "Function_IsOpen", and the character stays in the village.
+        TalkTo(w, "Elder Moss");
+        w.Do("click Pet house");
+        w.Until("This service opens at a higher level.");
+        Assert.Equal((ushort)1, w.Character.MapId);
+    }
+
+    [Fact]
+    public void Q8_PlatformZeroQuestWindowOffersToHandIn()
     {
         using (InWorld p = new InWorld("quester4", "Edda", host: w.Host))
         {
             // The tracker's link walks to Tull: the talk goal is done (the goal-done banner, QUESTMSG), and on platform 0
-            // the quest talk opens the quest window on the quest that NotifyTalk names, ready to hand in.
+            // the quest talk opens the quest window on the quest that NotifyTalk names, from the accepted list: Hand in.
             p.Until("Talk to Ferryman Tull");
             p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
             p.Until("[window] PTC_TargetComplete", 15f);
             p.Until("[window] PQU_Quest", 15f);
             p.Until(Quest + "l1 \"The Elder's Summons\"");
+            p.Shows(Quest + "b_track \"Hand in\"");
             p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
             Assert.Equal(1, p.Character.QuestProgress[4001]);
             p.Until("[window] MainWindow", 20f);
+        }
+    }
+
+    [Fact]
+    public void N3_TravelThroughTheFerryman()
+    {
+        using (InWorld p = new InWorld("quester5", "Fenn", host: w.Host))
+        {
+            // Tull's quests are done (else his quest talk comes first on platform 0): his menu offers Travel.
+            Character c = p.Character;
+            Array.Clear(c.QuestSlots, 0, c.QuestSlots.Length);
+            c.QuestsDone.UnionWith(new uint[] { 4001, 4002, 4003 });
+            TalkTo(p, "Ferryman Tull");
+            p.Shows(Menu + "rl1 \"The ferry runs all day.\"");
+            // Travel lists the destinations (TELEPORT_TEXT0: the item row whose description names the place).
+            p.Do("click Travel");
+            p.Until("list_func/item(Clone) \"Riverside\"");
+            p.Do("wait 0.5");
+            // A destination sends BOTCHAT:SERVICE 13 0: the server moves the character to Riverside (TP:DEST).
+            p.Do("click Riverside");
+            for (int i = 0; i < 40 && c.MapId != 2; i++) p.Do("wait 0.5");
+            Assert.Equal((ushort)2, c.MapId);
+            p.Until("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Riverside\"", 30f);
+        }
+    }
+
+    [Fact]
+    public void N5_AnAcceptedQuestMakesTheBoarShoutToTheMap()
+    {
+        using (InWorld p = OtherPlatform("quester6", "Gale"))
+        {
+            // The Elder's Summons and the letter handed in already: Tull offers Boars at the Ferry, whose acceptance makes the boar shout
+            // to everyone on the map (AIS_EGS_CLIENT BOSS_SAY_ALL_MAP: creature row, string key) in PNT_NpcTalk.
+            Character c = p.Character;
+            c.QuestSlots[Array.IndexOf(c.QuestSlots, 4001u)] = 0;
+            c.QuestsDone.UnionWith(new uint[] { 4001, 4003 });
+            p.Do("touch Ferryman Tull");
+            p.Until(Npc + "qi/b_accept \"Accept\"", 15f);
+            p.Shows("Boars block the road. Kill three.");
+            p.Do("wait 0.5");
+            p.Do("click " + Npc + "qi/b_accept");
+            p.Until("PNT_NpcTalk/Anchor/Window/lv1/r_talk \"The boars of the ferry road squeal: who dares hunt us?\"", 10f);
+            Assert.Contains(4002u, c.QuestSlots);
         }
     }
 }

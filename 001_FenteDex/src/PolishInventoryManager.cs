@@ -196,6 +196,8 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
     private WorkBag mDisintegrate = new WorkBag("INVENTORY:DISINTEGRATE");
     private WorkBag mLegacy = new WorkBag("INVENTORY:LEGACY");
     private WorkBag mCombine = new WorkBag("INVENTORY:COMBINE:EQUIP_COMBINE");
+    // 图纸列表 DESIGNER_LIST{i}:SLOT (InvDesignerView 读同一分支)
+    private WorkBag mDesigners = new WorkBag("INVENTORY:COMBINE");
 
     // 洗练/鉴定的待替换属性
     private ItemAdditonalProperty mNextAddProps = null;
@@ -221,6 +223,7 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
         mDisintegrate.Clear();
         mLegacy.Clear();
         mCombine.Clear();
+        mDesigners.Clear();
         mNextAddProps = null;
         mNextStaticProps = null;
         mImpulseEnchantType = -1;
@@ -853,7 +856,7 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
         slot = DBNodeCount.INVENTORY_BAG__COUNT;
         mStrBuilder.Length = 0;
         mStrBuilder.AppendFormat("DESIGNER_LIST{0}", index);
-        int designer = mCombine.GetChild(mStrBuilder.ToString());
+        int designer = mDesigners.GetChild(mStrBuilder.ToString());
         if (!DBRoot.CheckBranchNode(designer))
         {
             return false;
@@ -976,14 +979,14 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
     {
         mStrBuilder.Length = 0;
         mStrBuilder.AppendFormat("DESIGNER_LIST{0}", index);
-        mCombine.RegisterBranch(mStrBuilder.ToString(), handle);
+        mDesigners.RegisterBranch(mStrBuilder.ToString(), handle);
     }
 
     public void UnRegisterCombineDesignerListChange(InvertoryDBObserver.InventoryChanged handle, uint index)
     {
         mStrBuilder.Length = 0;
         mStrBuilder.AppendFormat("DESIGNER_LIST{0}", index);
-        mCombine.UnRegisterBranch(mStrBuilder.ToString(), handle);
+        mDesigners.UnRegisterBranch(mStrBuilder.ToString(), handle);
     }
 
     public void RegisterMaterialIndex(InvertoryDBObserver.InventoryChanged handle, int index)

@@ -20,6 +20,11 @@
 // ITEM:ENCHANT_REPLACE makes them the item's own (INVENTORY:BAG:n:ADDITIONAL_PROPERTYi:BIN_VALUE); taking the item out
 // drops what is pending. The evaluate work bag INVENTORY:EVALUATE is the same for the static properties (NEXT:STATIC_PROPERTYi,
 // INVENTORY:BAG:n:STATIC_PROPERTYi: a characteristic and its added value): ITEM:EVALUATE and ITEM:EVALUATE_REPLACE.
+// Compose: INVENTORY:COMBINE:DESIGNER_LISTi:SLOT lists the bag slots of the designers (items of a combine recipe of
+// data/src/polish.json); INVENTORY:COMBINE:EQUIP_COMBINE holds the selected designer's DESIGNER_INDEX, its recipe's
+// TARGET_SHEET, PRICE, PRICE_TYPE and MATERIALi:SHEET/COUNT (no base item: children 0..101 stay empty, LEGACY_SHEET 0).
+// ITEM:SELECT_DESIGNER (int list index) selects one; ITEM:COMPOSE takes the money, the materials and the designer and
+// puts the target item in the bag (too little money answers MONEY_NOT_ENOUGH; too few materials are refused).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,6 +114,28 @@ namespace GameServer
         internal const int InvLegacy = 10;
         internal const int InvVitalize = 6, InvDisintegrate = 9, Places = 4, WorkIndex = 100, OperateIndex = 102, WorkListCount = 100;
 
+        /// <summary>One combine recipe of data/src/polish.json: a designer row name, its price, materials and target.</summary>
+        internal class CombineRow
+        {
+            public string Designer, Target;
+            public int Price, MoneyType;
+            public List<KeyValuePair<string, int>> Materials = new List<KeyValuePair<string, int>>();
+        }
+
+        internal static readonly List<CombineRow> CombineRows = new List<CombineRow>();
+        internal const int MaterialCount = 6;
+
+        /// <summary>The recipe of a designer item row, null when it has none.</summary>
+        internal static CombineRow CombineRowOf(uint sheet)
+        {
+            foreach (CombineRow r in CombineRows)
+            {
+                ItemRow d = ItemRowByName(r.Designer);
+                if (d != null && d.Id == sheet) return r;
+            }
+            return null;
+        }
+
         static partial void RegisterPolish(string dataRoot)
         {
             VitalizeRows.Clear();
@@ -159,6 +186,20 @@ namespace GameServer
                 if (root["addProps"] is JsonArray ids)
                     foreach (JsonNode id in ids) AddPropIds.Add((int)id);
             }
+            CombineRows.Clear();
+            if (File.Exists(file) && JsonNode.Parse(File.ReadAllText(file))["combine"] is JsonArray combine)
+                foreach (JsonNode r in combine)
+                {
+                    CombineRow row = new CombineRow
+                    {
+                        Designer = (string)r["designer"], Target = (string)r["target"], Price = (int)r["price"], MoneyType = (int)r["moneyType"],
+                    };
+                    foreach (JsonNode mat in (JsonArray)r["materials"])
+                        row.Materials.Add(new KeyValuePair<string, int>((string)mat["item"], (int)mat["count"]));
+                    CombineRows.Add(row);
+                }
+            Messages.SetDelegate("ITEM:SELECT_DESIGNER", (ref BitMemStream m) => Current.OnSelectDesigner(ref m));
+            Messages.SetDelegate("ITEM:COMPOSE", (ref BitMemStream m) => Current.OnCompose(ref m));
             Messages.SetDelegate("ITEM:ENCHANT", (ref BitMemStream m) => Current.OnEnchant(ref m));
             Messages.SetDelegate("ITEM:ENCHANT_REPLACE", (ref BitMemStream m) => Current.OnEnchantReplace(ref m));
             Messages.SetDelegate("ITEM:EVALUATE", (ref BitMemStream m) => Current.OnEvaluate(ref m));
@@ -188,6 +229,8 @@ namespace GameServer
             // The same for evaluate.
             int mEvaluateSlot = Character.BagSlots;
             List<long> mNextStaticProps;
+            // The selected designer's index in the designer list.
+            int mDesignerIndex;
 
             partial void EnterPolish(List<KeyValuePair<string, long>> values)
             {
@@ -199,6 +242,7 @@ namespace GameServer
                 mNextAddProps = null;
                 mEvaluateSlot = Character.BagSlots;
                 mNextStaticProps = null;
+                mDesignerIndex = 0;
                 mPolishLeaves.Clear();
                 foreach (KeyValuePair<string, long> kv in PolishLeaves())
                 {
@@ -282,6 +326,24 @@ namespace GameServer
                     foreach (int slot in c.BagIndex)
                         if (slot < Character.BagSlots && c.Items[slot] != null && c.Items[slot].Sheet == stone.Id) return slot;
                 return Character.BagSlots;
+            }
+
+            /// <summary>The bag slots of the designers (items with a combine recipe), in bag order.</summary>
+            List<int> DesignerList()
+            {
+                Character c = Playing;
+                List<int> list = new List<int>();
+                foreach (int slot in c.BagIndex)
+                    if (slot < Character.BagSlots && c.Items[slot] != null && CombineRowOf(c.Items[slot].Sheet) != null && list.Count < WorkListCount)
+                        list.Add(slot);
+                return list;
+            }
+
+            /// <summary>The recipe of the selected designer, null when there is none.</summary>
+            CombineRow CombineWork()
+            {
+                List<int> list = DesignerList();
+                return mDesignerIndex < list.Count ? CombineRowOf(Playing.Items[list[mDesignerIndex]].Sheet) : null;
             }
 
             int VitalizeLevel(int slot)
@@ -392,6 +454,24 @@ namespace GameServer
                     if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
                     for (int i = 0; i < StaticPropCount && i < kv.Value.Count; i++)
                         v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":STATIC_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
+                }
+                List<int> designers = DesignerList();
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:DESIGNER_LIST" + i + ":SLOT", i < designers.Count ? designers[i] : Character.BagSlots));
+                for (int i = 0; i < OperateIndex; i++)
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:" + i + ":INDEX_IN_BAG", Character.BagSlots));
+                CombineRow recipe = CombineWork();
+                ItemRow target = recipe != null ? ItemRowByName(recipe.Target) : null;
+                v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:DESIGNER_INDEX", mDesignerIndex));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:LEGACY_SHEET", 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:TARGET_SHEET", target != null ? target.Id : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:PRICE", recipe != null ? recipe.Price : 0));
+                v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:PRICE_TYPE", recipe != null ? recipe.MoneyType : 0));
+                for (int i = 0; i < MaterialCount; i++)
+                {
+                    ItemRow mat = recipe != null && i < recipe.Materials.Count ? ItemRowByName(recipe.Materials[i].Key) : null;
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:MATERIAL" + i + ":SHEET", mat != null ? mat.Id : 0));
+                    v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:EQUIP_COMBINE:MATERIAL" + i + ":COUNT", mat != null ? recipe.Materials[i].Value : 0));
                 }
                 // Each vitalized item's level and total increase on its bag slot.
                 foreach (KeyValuePair<int, int> kv in c.VitalizeLevels)
@@ -756,6 +836,65 @@ namespace GameServer
                 info.Serial(ref count);
                 info.Serial(ref zhenQi);
                 Send(info);
+            }
+
+            /// <summary>ITEM:SELECT_DESIGNER (int designer list index): the designer to compose from.</summary>
+            public void OnSelectDesigner(ref BitMemStream m)
+            {
+                int index = 0;
+                m.Serial(ref index);
+                if (Playing == null) return;
+                EnsureItems(Playing);
+                if (index < 0 || index >= DesignerList().Count)
+                {
+                    Log("#" + Id + " ITEM:SELECT_DESIGNER " + index + ": refused (no such designer)");
+                    return;
+                }
+                mDesignerIndex = index;
+                Log("#" + Id + " ITEM:SELECT_DESIGNER " + index + ": " + CombineWork().Designer);
+                SyncPolish();
+            }
+
+            /// <summary>ITEM:COMPOSE: the selected designer, its recipe's money and materials go; its target comes into the bag.</summary>
+            public void OnCompose(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                CombineRow row = CombineWork();
+                ItemRow target = row != null ? ItemRowByName(row.Target) : null;
+                string refused = null;
+                if (row == null || target == null) refused = "no designer selected";
+                else if (Money((T3MoneyType)row.MoneyType) < row.Price)
+                {
+                    refused = "money " + Money((T3MoneyType)row.MoneyType) + " < " + row.Price;
+                    SendMessageKey("MONEY_NOT_ENOUGH");
+                }
+                else
+                    foreach (KeyValuePair<string, int> mat in row.Materials)
+                    {
+                        ItemRow r = ItemRowByName(mat.Key);
+                        if (r == null || CountItem(r.Id) < mat.Value) refused = mat.Key + " " + (r != null ? CountItem(r.Id) : 0) + " < " + mat.Value;
+                    }
+                if (refused != null)
+                {
+                    Log("#" + Id + " ITEM:COMPOSE: refused (" + refused + ")");
+                    return;
+                }
+                ItemRow designer = ItemRowByName(row.Designer);
+                if (!GiveItem(target.Id, 1))
+                {
+                    Log("#" + Id + " ITEM:COMPOSE: refused (no room in the bag)");
+                    return;
+                }
+                TakeMoney((T3MoneyType)row.MoneyType, row.Price);
+                foreach (KeyValuePair<string, int> mat in row.Materials) TakeItem(ItemRowByName(mat.Key).Id, mat.Value);
+                TakeItem(designer.Id, 1);
+                mDesignerIndex = 0;
+                Accounts.Shared.Changed();
+                Log("#" + Id + " ITEM:COMPOSE: " + row.Designer + " -> " + row.Target + " for " + row.Price);
+                SyncItems();
+                SyncPolish();
             }
 
             /// <summary>ITEM:VITALIZE_SELECT (int soul index): the soul to vitalize.</summary>

@@ -320,4 +320,58 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         if (bladeBefore > 0) c.VitalizeLevels[blade] = bladeBefore;
         c.Money[0] += 30;
     }
+
+    /// <summary>J24: two designers given to the bag; the second one chosen in the designer cell's choice window shows its
+    /// chain mail, its materials (2 iron ore, 2 spirit herb) and 60 silver; compose takes them and the designer and puts
+    /// a chain mail in the bag. The mistake: the bronze sword designer without enough iron ore is refused.</summary>
+    [Fact]
+    public void J24_ComposeFromADesigner()
+    {
+        const string Hc = "PEC_EquipCompose/Anchor/Window/hc/";
+        const string Cl = Hc + "lv1/hecheng/cailiao/";
+        Character c = w.Character;
+        uint ore = GameService.ItemRowByName("iron_ore").Id, herb = GameService.ItemRowByName("spirit_herb").Id;
+        uint swordDesign = GameService.ItemRowByName("bronze_sword_design").Id, mailDesign = GameService.ItemRowByName("chain_mail_design").Id;
+        uint mail = GameService.ItemRowByName("chain_mail").Id;
+        Assert.True(GameService.GiveItem(w.AccountName, swordDesign, 1));
+        Assert.True(GameService.GiveItem(w.AccountName, mailDesign, 1));
+        if (GameService.CountItem(c, ore) < 2) Assert.True(GameService.GiveItem(w.AccountName, ore, 2));
+        if (GameService.CountItem(c, herb) < 2) Assert.True(GameService.GiveItem(w.AccountName, herb, 2));
+        long silver = c.Money[0];
+        c.Money[0] = Math.Max(silver, 100);
+        long money = c.Money[0];
+        int ores = GameService.CountItem(c, ore), herbs = GameService.CountItem(c, herb), mails = GameService.CountItem(c, mail);
+        OpenWorkshop();
+        w.Do("click " + Hub + "process/t_compose");
+        w.Until("[window] PEC_EquipCompose");
+        w.Do("click " + Hc + "it0/b1");
+        w.Until(Sel + "sv/ExUIGrid/it001/l1");
+        Choose("Chain Mail Design");
+        w.Until("label " + Cl + "l9 \"Chain Mail");
+        w.Shows("label " + Hc + "it0/l3 \"Chain Mail Design\"");
+        w.Shows("label " + Cl + "l1 \"Iron Ore\"");
+        w.Shows("label " + Cl + "l2 \"" + ores + "/2\"");
+        w.Shows("label " + Cl + "l3 \"Spirit Herb\"");
+        w.Shows("60<I=1,30,30>");
+        w.Do("click " + Hc + "lv2/b_Compose");
+        w.Do("wait 1");
+        Assert.Equal(mails + 1, GameService.CountItem(c, mail));
+        Assert.Equal(0, GameService.CountItem(c, mailDesign));
+        Assert.Equal(ores - 2, GameService.CountItem(c, ore));
+        Assert.Equal(herbs - 2, GameService.CountItem(c, herb));
+        Assert.Equal(money - 60, c.Money[0]);
+        // The mistake: the sword designer (now the only one, selected) needs 3 iron ore; one is left.
+        var kept = new System.Collections.Generic.Dictionary<ItemStack, int>();
+        foreach (ItemStack it in c.Items) if (it != null && it.Sheet == ore && it.Quantity > 0) { kept[it] = it.Quantity; it.Quantity = 0; }
+        Assert.True(GameService.GiveItem(w.AccountName, ore, 1));
+        w.Until("label " + Hc + "it0/l3 \"Bronze Sword Design\"");
+        w.Until("label " + Cl + "l2 \"1/3\"");
+        w.Do("click " + Hc + "lv2/b_Compose");
+        w.Do("wait 1");
+        Assert.Equal(1, GameService.CountItem(c, swordDesign));
+        Assert.Equal(1, GameService.CountItem(c, ore));
+        Assert.Equal(money - 60, c.Money[0]);
+        foreach (var kv in kept) kv.Key.Quantity += kv.Value;
+        c.Money[0] = silver;
+    }
 }

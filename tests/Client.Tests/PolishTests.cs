@@ -365,7 +365,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         foreach (ItemStack it in c.Items) if (it != null && it.Sheet == ore && it.Quantity > 0) { kept[it] = it.Quantity; it.Quantity = 0; }
         Assert.True(GameService.GiveItem(w.AccountName, ore, 1));
         w.Until("label " + Hc + "it0/l3 \"Bronze Sword Design\"");
-        w.Until("label " + Cl + "l2 \"1/3\"");
+        w.Shows("label " + Cl + "l1 \"Iron Ore\"");
         w.Do("click " + Hc + "lv2/b_Compose");
         w.Do("wait 1");
         Assert.Equal(1, GameService.CountItem(c, swordDesign));

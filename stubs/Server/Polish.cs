@@ -577,38 +577,41 @@ namespace GameServer
                 return true;
             }
 
-            /// <summary>A move in the enchant bag: a list entry to the operate slot puts that item in work, the work slot to
-            /// the operate slot takes it out; either drops the pending roll.</summary>
+            /// <summary>A move in the enchant or evaluate bag: a list entry to the operate slot puts that item in work, the
+            /// work slot to the operate slot takes it out; false when nothing moved.</summary>
+            bool RollSwap(string what, int srcIdx, int dstIdx, List<int> list, ref int slot)
+            {
+                if (srcIdx == WorkIndex && dstIdx == OperateIndex) slot = Character.BagSlots;
+                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
+                {
+                    if (srcIdx >= list.Count)
+                    {
+                        Log("#" + Id + " " + what + ": list index " + srcIdx + " is empty");
+                        return false;
+                    }
+                    slot = list[srcIdx];
+                    Log("#" + Id + " " + what + ": " + RowOf(Playing.Items[slot]).Name + " into the work slot");
+                }
+                else if (srcIdx == WorkIndex + 1 && dstIdx == OperateIndex) return false; // the stone comes from the bag
+                else Log("#" + Id + " " + what + ": swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                return true;
+            }
+
+            /// <summary>A move in the enchant bag; a move drops the pending roll.</summary>
             bool OnEnchantSwap(int srcIdx, int dstIdx)
             {
                 EnsureItems(Playing);
-                if (srcIdx == WorkIndex && dstIdx == OperateIndex) mEnchantSlot = Character.BagSlots;
-                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
-                {
-                    List<int> list = EnchantList();
-                    if (srcIdx >= list.Count)
-                    {
-                        Log("#" + Id + " enchant: list index " + srcIdx + " is empty");
-                        return true;
-                    }
-                    mEnchantSlot = list[srcIdx];
-                    Log("#" + Id + " enchant: " + RowOf(Playing.Items[mEnchantSlot]).Name + " into the work slot");
-                }
-                else if (srcIdx == WorkIndex + 1 && dstIdx == OperateIndex) return true; // the stone comes from the bag
-                else Log("#" + Id + " enchant: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                if (!RollSwap("enchant", srcIdx, dstIdx, EnchantList(), ref mEnchantSlot)) return true;
                 mNextAddProps = null;
                 SyncPolish();
                 return true;
             }
 
-            /// <summary>ITEM:ENCHANT: rolls the work item's additional properties for its row's money, ZhenQi and stones;
-            /// they wait in NEXT until a replace.</summary>
-            public void OnEnchant(ref BitMemStream m)
+            /// <summary>Checks and takes a roll's money, ZhenQi and stones (enchant and evaluate rows); false, logged, when
+            /// they are short or there is no work item.</summary>
+            bool PayRoll(string what, EnchantRow row)
             {
                 Character c = Playing;
-                if (c == null) return;
-                EnsureItems(c);
-                EnchantRow row = EnchantWork();
                 ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
                 string refused = null;
                 if (row == null) refused = "no item in the work slot";
@@ -621,12 +624,24 @@ namespace GameServer
                 else if (stone == null || CountItem(stone.Id) < row.StoneCount) refused = "stones " + (stone != null ? CountItem(stone.Id) : 0) + " < " + row.StoneCount;
                 if (refused != null)
                 {
-                    Log("#" + Id + " ITEM:ENCHANT: refused (" + refused + ")");
-                    return;
+                    Log("#" + Id + " " + what + ": refused (" + refused + ")");
+                    return false;
                 }
                 TakeMoney((T3MoneyType)row.MoneyType, row.Price);
                 c.ZhenQi -= (uint)row.ZhenQi;
                 TakeItem(stone.Id, row.StoneCount);
+                return true;
+            }
+
+            /// <summary>ITEM:ENCHANT: rolls the work item's additional properties for its row's money, ZhenQi and stones;
+            /// they wait in NEXT until a replace.</summary>
+            public void OnEnchant(ref BitMemStream m)
+            {
+                Character c = Playing;
+                if (c == null) return;
+                EnsureItems(c);
+                EnchantRow row = EnchantWork();
+                if (!PayRoll("ITEM:ENCHANT", row)) return;
                 int itemClass = RowOf(c.Items[mEnchantSlot]).Class;
                 List<int> ids = new List<int>(AddPropIds);
                 mNextAddProps = new List<long>();
@@ -660,25 +675,11 @@ namespace GameServer
                 SyncPolish();
             }
 
-            /// <summary>A move in the evaluate bag: a list entry to the operate slot puts that item in work, the work slot to
-            /// the operate slot takes it out; either drops the pending roll.</summary>
+            /// <summary>A move in the evaluate bag; a move drops the pending roll.</summary>
             bool OnEvaluateSwap(int srcIdx, int dstIdx)
             {
                 EnsureItems(Playing);
-                if (srcIdx == WorkIndex && dstIdx == OperateIndex) mEvaluateSlot = Character.BagSlots;
-                else if (srcIdx < WorkListCount && dstIdx == OperateIndex)
-                {
-                    List<int> list = EvaluateList();
-                    if (srcIdx >= list.Count)
-                    {
-                        Log("#" + Id + " evaluate: list index " + srcIdx + " is empty");
-                        return true;
-                    }
-                    mEvaluateSlot = list[srcIdx];
-                    Log("#" + Id + " evaluate: " + RowOf(Playing.Items[mEvaluateSlot]).Name + " into the work slot");
-                }
-                else if (srcIdx == WorkIndex + 1 && dstIdx == OperateIndex) return true; // the stone comes from the bag
-                else Log("#" + Id + " evaluate: swap " + srcIdx + " -> " + dstIdx + " (not answered)");
+                if (!RollSwap("evaluate", srcIdx, dstIdx, EvaluateList(), ref mEvaluateSlot)) return true;
                 mNextStaticProps = null;
                 SyncPolish();
                 return true;
@@ -692,24 +693,7 @@ namespace GameServer
                 if (c == null) return;
                 EnsureItems(c);
                 EnchantRow row = EvaluateWork();
-                ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
-                string refused = null;
-                if (row == null) refused = "no item in the work slot";
-                else if (Money((T3MoneyType)row.MoneyType) < row.Price)
-                {
-                    refused = "money " + Money((T3MoneyType)row.MoneyType) + " < " + row.Price;
-                    SendMessageKey("MONEY_NOT_ENOUGH");
-                }
-                else if (c.ZhenQi < row.ZhenQi) refused = "ZhenQi " + c.ZhenQi + " < " + row.ZhenQi;
-                else if (stone == null || CountItem(stone.Id) < row.StoneCount) refused = "stones " + (stone != null ? CountItem(stone.Id) : 0) + " < " + row.StoneCount;
-                if (refused != null)
-                {
-                    Log("#" + Id + " ITEM:EVALUATE: refused (" + refused + ")");
-                    return;
-                }
-                TakeMoney((T3MoneyType)row.MoneyType, row.Price);
-                c.ZhenQi -= (uint)row.ZhenQi;
-                TakeItem(stone.Id, row.StoneCount);
+                if (!PayRoll("ITEM:EVALUATE", row)) return;
                 int itemClass = RowOf(c.Items[mEvaluateSlot]).Class;
                 List<int> ids = new List<int>();
                 for (int i = 0; i < CharacteristicCount; i++) ids.Add(i);

@@ -351,12 +351,14 @@ namespace GameServer
             }
 
             /// <summary>DUNGN:REQUESTSTART, sent by the client once a map is loaded: a dungeon entered runs from now on
-            /// (its clock, DUNGN:STAT and the phase timer FB_TIME_DS); one already running sends its statistics again.
+            /// (its clock, DUNGN:STAT and the phase timer FB_TIME_DS); one already running sends its statistics again; a run
+            /// with no time limit (the pet house) has no clock.
             /// (DUNGN:RUN went with the entry: a second one would start a second countdown on the client.)</summary>
             internal void OnRequestDungeonStart()
             {
                 DungeonRun run = Dungeon;
                 if (run == null || run.Over) { Log("#" + Id + " DUNGN:REQUESTSTART: no dungeon to start"); return; }
+                if (run.Row.TimeLimit <= 0) { Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " has no clock"); return; }
                 if (run.Timer != null)
                 {
                     Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " runs, " + (int)(Now - run.Started) + " s since its start");

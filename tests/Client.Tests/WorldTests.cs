@@ -204,4 +204,34 @@ public sealed class WorldTests : IClassFixture<InWorld>
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PSM_SceneMap", w.Screen);
     }
+
+    /// <summary>A map change (Travel with Ferryman Tull to Riverside, as QuestsTests.N3): the new map's camera follows the
+    /// player, so a world tap on the ferryman there walks to him and opens his menu.</summary>
+    [Fact]
+    public void AfterAMapChangeAWorldTapOnTheNewMapsNpcWorks()
+    {
+        const string Menu = "PQu3_Quest05/Anchor/Window/";
+        using (InWorld p = new InWorld("traveller5", "Wend", host: w.Host))
+        {
+            Character c = p.Character;
+            Array.Clear(c.QuestSlots, 0, c.QuestSlots.Length);
+            c.QuestsDone.UnionWith(new uint[] { 4001, 4002, 4003 });
+            p.Do("touch Ferryman Tull");
+            p.Until(Menu + "l1 \"Ferryman Tull\"", 15f);
+            p.Do("wait 0.5");
+            p.Do("click Travel");
+            p.Until("list_func/item(Clone) \"Riverside\"");
+            p.Do("wait 0.5");
+            p.Do("click Riverside");
+            p.Until("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Riverside\"", 30f);
+            // Taps count again 0.5 s after the load ends (SceneManager.EnableEasyTouch).
+            p.Until("npc \"Ferryman Tull\" at 8.0", 10f);
+            p.Do("wait 1");
+            p.Do("touch Ferryman Tull");
+            p.Until(Menu + "l1 \"Ferryman Tull\"", 15f);
+            Assert.Equal((ushort)2, c.MapId);
+            // The talk reached him (MISSION:START_CHOOSE answered by his Riverside welcome).
+            p.Until(Menu + "rl1 \"Back to the village?\"");
+        }
+    }
 }

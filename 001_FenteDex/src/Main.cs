@@ -56,6 +56,8 @@ public class Main : MonoBehaviour
             mLoginConfigLoaded = true;
             ScriptsLoader.LoadLoginConfig(ScriptsLoader.getGameURL("config", "config"));
         }
+        // The client clock's per-frame heartbeat (ClientTime: OnUpdateTime must run each frame).
+        Common.ClientTime.GetInstance().OnUpdateTime();
         mClient.OnUpdate(Time.deltaTime);
     }
 

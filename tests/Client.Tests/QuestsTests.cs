@@ -315,6 +315,9 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Do("click " + Npc + "qi/b_accept");
             p.Until("PNT_NpcTalk/Anchor/Window/lv1/r_talk \"The boars of the ferry road squeal: who dares hunt us?\"", 10f);
             Assert.Contains(4002u, c.QuestSlots);
+            // The shout hides after its 5 s (mDisplayDeltaTime on the client clock).
+            p.Do("wait 6");
+            Assert.DoesNotContain("[window] PNT_NpcTalk", p.Screen);
         }
     }
 }

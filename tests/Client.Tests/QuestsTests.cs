@@ -192,6 +192,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     [Fact]
     public void N1_TapAnNpcInTheWorldOpensItsTalk()
     {
+        // Arden steps aside: his body (the placeholder model's box) would stand between Dara and Tull.
+        w.Do("joystick down 4");
         using (InWorld p = OtherPlatform("quester3", "Dara"))
         {
             // A tap on the NPC walks there and asks for its talk (MISSION:START_CHOOSE): the NPC window opens.

@@ -357,6 +357,7 @@ namespace GameServer
             {
                 DungeonRun run = Dungeon;
                 if (run == null || run.Over) { Log("#" + Id + " DUNGN:REQUESTSTART: no dungeon to start"); return; }
+                if (run.Row.TimeLimit <= 0) { Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " has no clock"); return; }
                 if (run.Timer != null)
                 {
                     Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " runs, " + (int)(Now - run.Started) + " s since its start");

@@ -257,24 +257,23 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Until(House + "lv1/item(Clone)/l1 \"hatching, ");
         GameServer.Pet phoenix = c.Pets.First(p => p.Sheet == GameService.PetRowByPath("golden_phoenix").Id);
         Assert.Equal((byte)1, phoenix.State);
-        // The pets stand on their nests (placeholder models with a box): a tap on the hatching qilin (o4) opens its
-        // menu; Hatch now hatches it (KILL_HATCH_CD).
+        // The pets stand on their nests (placeholder models with a box): a tap on the egg on nest 4 (the qilin, or the
+        // phoenix once the qilin has hatched) opens its menu; Hatch now hatches it (KILL_HATCH_CD).
         w.Until("[entity] o4 pet \"\" at 13.0,0.0,14.0");
-        GameServer.Pet qilin = c.Pets.First(p => p.Sheet == GameService.PetRowByPath("purple_qilin").Id);
         w.Do("wait 1");
+        int eggs = c.Pets.Count(p => p.State == 1);
         w.Do("touch o4");
-        w.Until(House + "menu/rl1/rich_text \"  Purple Qilin");
-        w.Shows(House + "menu/b2 \"Hatch now\"");
-        Assert.Equal((byte)1, qilin.State);
+        w.Until(House + "menu/b2 \"Hatch now\"");
+        w.Do("wait 0.5");
         w.Do("click " + House + "menu/b2");
-        for (int i = 0; i < 30 && qilin.State == 1; i++) w.Do("wait 0.1");
-        Assert.NotEqual((byte)1, qilin.State);
-        // Feed: a tap on a resting white fox (o2), Feed, and the fighting pet eats it (SWALLOW, for money).
+        for (int i = 0; i < 30 && c.Pets.Count(p => p.State == 1) == eggs; i++) w.Do("wait 0.1");
+        Assert.Equal(eggs - 1, c.Pets.Count(p => p.State == 1));
+        // Feed: a tap on a resting pet (nest 2), Feed, and the fighting pet eats it (SWALLOW, for money).
         AddMoney(100);
         int pets = c.Pets.Count;
         w.Do("touch o2");
-        w.Until(House + "menu/rl1/rich_text \"  White Fox");
         w.Until(House + "menu/b1 \"Feed\"");
+        w.Do("wait 0.5");
         w.Do("click " + House + "menu/b1");
         for (int i = 0; i < 30 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
         Assert.Equal(pets - 1, c.Pets.Count);

@@ -221,10 +221,10 @@ namespace GameServer
                 Send(null, outmsg => EntityProperties.Write(outmsg, 0, association, null, props));
             }
 
-            /// <summary>Empties every slot on this client (leaving a map: the client drops only what the server takes away).</summary>
+            /// <summary>Empties every slot (the client clears its entities when it loads another map).</summary>
             internal void ForgetEntities()
             {
-                foreach (WorldEntity e in new List<WorldEntity>(mSlots.Values)) Hide(e);
+                mSlots.Clear();
             }
 
             /// <summary>Sends the entities of the character's map.</summary>

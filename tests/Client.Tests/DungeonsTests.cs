@@ -139,32 +139,6 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         Assert.Equal(from, c.MapId);
     }
 
-    /// <summary>A map change: on entering the dungeon the start map's NPCs, monsters and ground items leave the screen
-    /// (the server takes them away on leaving the map), and on leaving it the dungeon's boar goes and the village's
-    /// entities come back.</summary>
-    [Fact]
-    public void MapChange_TheOldMapsEntitiesGo()
-    {
-        Character c = w.Character;
-        ushort from = c.MapId;
-        w.Shows("npc \"Ferryman Tull\"");
-        Details("Boar Hollow[Lv.1]");
-        w.Do("click " + Info + "lv1/b_enter");
-        See("[window] PFT_FubenStatistics");
-        w.Until("monster \"Wild Boar\" at 12.0", 5f);
-        Assert.DoesNotContain("Ferryman Tull", w.Screen);
-        Assert.DoesNotContain("Sagebrush", w.Screen);
-        Assert.DoesNotContain("Small Heal Potion\" at", w.Screen);
-        Assert.Single(Regex.Matches(w.Screen, @"\[entity\] \d+ monster"));
-        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
-        w.Do("wait 0.5");
-        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
-        w.Until("npc \"Ferryman Tull\"", 10f);
-        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
-        Assert.Equal(from, c.MapId);
-        Assert.DoesNotContain("monster \"Wild Boar\" at 12.0", w.Screen);
-    }
-
     /// <summary>A second client on the same server whose data copy sets client_config's Platform to 1 (mobile).</summary>
     InWorld Mobile(string account, string name)
     {

@@ -855,15 +855,8 @@ namespace GameServer
             /// characteristics, scores, battle properties and special properties.</summary>
             public void OnCharInfoGet(ref BitMemStream m)
             {
-                ulong charId = 0;
-                m.SerialUInt64(ref charId);
-                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
-                if (c == null)
-                {
-                    Log("#" + Id + " ITEM_INFO:CH_GET " + charId + ": no such character");
-                    return;
-                }
-                EnsureItems(c);
+                Character c = OtherCharacter(ref m, "ITEM_INFO:CH_GET");
+                if (c == null) return;
                 BitMemStream b = Body("ITEM_INFO:CH_SET");
                 ulong vpa = c.VisualA, vpb = c.VisualB, vpc = c.VisualC;
                 b.SerialUInt64(ref vpa);
@@ -909,39 +902,31 @@ namespace GameServer
                 Send(b);
             }
 
-            /// <summary>The equipment place of each gem slot type (Common.TGemSlotType order): hand or equipment, index;
-            /// the places UIOtherGemEquip looks the worn item up by.</summary>
-            static readonly int[][] GemWornPlaces =
+            /// <summary>The character a request names (u64, as CH_SET gave it), its items loaded; null (logged) when none.</summary>
+            Character OtherCharacter(ref BitMemStream m, string what)
             {
-                new[] { InvHand, 0 }, new[] { InvEquip, 1 }, new[] { InvHand, 1 }, new[] { InvEquip, 5 }, new[] { InvEquip, 6 },
-                new[] { InvEquip, 7 }, new[] { InvEquip, 8 }, new[] { InvEquip, 9 }, new[] { InvEquip, 13 }, new[] { InvEquip, 14 },
-                new[] { InvEquip, 15 }, new[] { InvEquip, 18 },
-            };
+                ulong charId = 0;
+                m.SerialUInt64(ref charId);
+                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
+                if (c == null) Log("#" + Id + " " + what + " " + charId + ": no such character");
+                else EnsureItems(c);
+                return c;
+            }
 
             /// <summary>The gems set in a character's holes: the gem domain fills each hole's enabled flag and gem sheet
             /// (hole = { slot type, index, enabled 0/1, sheet }).</summary>
             static partial void GemHolesOf(Character c, List<uint[]> holes);
 
             /// <summary>GEM:OBOTHER (u64 character, as CH_SET gave it): the holes of another character's gear as GEM:SENDGEM
-            /// (uint count, then each hole: uint slot type, uint index, bool enabled, uint gem sheet), four a slot type;
-            /// a worn piece has its first hole open.</summary>
+            /// (uint count, then each hole: uint slot type, uint index, bool enabled, uint gem sheet), four a slot type,
+            /// from the character's gem slots.</summary>
             public void OnGemsOfOther(ref BitMemStream m)
             {
-                ulong charId = 0;
-                m.SerialUInt64(ref charId);
-                Character c = ByRoleId(charId) ?? ByRoleId(charId >> 24);
-                if (c == null)
-                {
-                    Log("#" + Id + " GEM:OBOTHER " + charId + ": no such character");
-                    return;
-                }
-                EnsureItems(c);
+                Character c = OtherCharacter(ref m, "GEM:OBOTHER");
+                if (c == null) return;
                 List<uint[]> holes = new List<uint[]>();
-                for (int type = 0; type < GemWornPlaces.Length; type++)
-                {
-                    bool worn = Place(c, GemWornPlaces[type][0])[GemWornPlaces[type][1]] < Character.BagSlots;
-                    for (int index = 0; index < 4; index++) holes.Add(new uint[] { (uint)type, (uint)index, worn && index == 0 ? 1u : 0u, 0 });
-                }
+                for (int type = 0; type < GemPlaces; type++)
+                    for (int index = 0; index < GemSlotsPerPlace; index++) holes.Add(new uint[] { (uint)type, (uint)index, 0, 0 });
                 GemHolesOf(c, holes);
                 BitMemStream b = Body("GEM:SENDGEM");
                 uint count = (uint)holes.Count;

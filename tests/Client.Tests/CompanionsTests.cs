@@ -315,4 +315,25 @@ public class CompanionsTests : IClassFixture<InWorld>
             w.Do("joystick left 1");
         }
     }
+
+    // The pet window's help button (b_help) opens the pet's story guide (PSG_StoryGuide, key xian_chong of
+    // storyGuide_zh-CN.xml): next shows its lines one by one, and after the last one the guide closes.
+    [Fact]
+    public void PetHelpShowsTheStoryGuideLineByLine()
+    {
+        const string Guide = "PSG_StoryGuide/Anchor/Window/";
+        OpenPets();
+        w.Do("click " + Pet + "b_help");
+        w.Until(Guide + "text \"Your fighting pet fights at your side and grows with you.\"");
+        w.Do("wait 0.5");
+        w.Do("click Next");
+        w.Until(Guide + "text \"Choose pet picks the one that fights;");
+        w.Do("click " + Guide + "next");
+        w.Until(Guide + "text \"Feed it a pet you can spare");
+        w.Do("click " + Guide + "next");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PSG_StoryGuide", w.Screen);
+        Assert.Contains("[window] PMW_MagicWeapon", w.Screen);
+        ClosePets();
+    }
 }

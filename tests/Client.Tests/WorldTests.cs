@@ -232,6 +232,14 @@ public sealed class WorldTests : IClassFixture<InWorld>
             Assert.Equal((ushort)2, c.MapId);
             // The talk reached him (MISSION:START_CHOOSE answered by his Riverside welcome).
             p.Until(Menu + "rl1 \"Back to the village?\"");
+            // His Travel takes the character back (BOTCHAT:SERVICE 13 0: the village's teleport).
+            p.Do("wait 0.5");
+            p.Do("click Travel");
+            p.Until("list_func/item(Clone) \"Village\"");
+            p.Do("wait 0.5");
+            p.Do("click Village");
+            p.Until("PRa_Radar/Anchor_Bottom/Window/o/l1 \"Start Village\"", 30f);
+            Assert.Equal((ushort)1, c.MapId);
         }
     }
 }

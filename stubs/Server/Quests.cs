@@ -43,7 +43,8 @@ namespace GameServer
             public bool Start, Kill;
             public uint Title, Detail, GoalText, Accept;
             public List<uint[]> Items = new List<uint[]>();
-            public List<uint> Talks = new List<uint>();
+            /// <summary>Per talk, its steps: the NPC's line, the answer, the next line... (one line: a talk of one step).</summary>
+            public List<List<uint>> Talks = new List<List<uint>>();
             public string Story = "";
             /// <summary>A shout said on the quest's map when it is accepted: the NPC sheet path and the static string key.</summary>
             public string[] Shout;
@@ -110,7 +111,13 @@ namespace GameServer
                         else q.GoalNpc = goal.GetProperty("npc").GetUInt32();
                         foreach (JsonElement it in e.GetProperty("reward").GetProperty("items").EnumerateArray())
                             q.Items.Add(new uint[] { it[0].GetUInt32(), it[1].GetUInt32() });
-                        foreach (JsonElement t in e.GetProperty("talks").EnumerateArray()) q.Talks.Add(Text(t));
+                        foreach (JsonElement t in e.GetProperty("talks").EnumerateArray())
+                        {
+                            List<uint> steps = new List<uint>();
+                            if (t[0].ValueKind == JsonValueKind.Array) foreach (JsonElement step in t.EnumerateArray()) steps.Add(Text(step));
+                            else steps.Add(Text(t));
+                            q.Talks.Add(steps);
+                        }
                         JsonElement story;
                         if (e.TryGetProperty("story", out story)) q.Story = story.GetString();
                         JsonElement shout;
@@ -193,10 +200,17 @@ namespace GameServer
                 }
                 for (int i = 0; i < 3; i++)
                 {
-                    uint text = q != null && i < q.Talks.Count ? q.Talks[i] : 0;
-                    put("TALK" + i + ":HAS_DIALOG", text != 0 ? 1 : 0);
+                    List<uint> steps = q != null && i < q.Talks.Count ? q.Talks[i] : new List<uint>();
+                    put("TALK" + i + ":HAS_DIALOG", steps.Count > 0 ? 1 : 0);
                     put("TALK" + i + ":TALK_NPC_ALIAS", q == null ? 0 : (i == 0 ? q.Giver : q.Receiver));
-                    put("TALK" + i + ":DIALOG0:NPC_TALK_TEXT", text);
+                    // Dialog j: the NPC's line (step 2j) and its answer (step 2j + 1), which leads to dialog j + 1.
+                    for (int j = 0; j < 3; j++)
+                    {
+                        uint answer = 2 * j + 1 < steps.Count ? steps[2 * j + 1] : 0;
+                        put("TALK" + i + ":DIALOG" + j + ":NPC_TALK_TEXT", 2 * j < steps.Count ? steps[2 * j] : 0);
+                        put("TALK" + i + ":DIALOG" + j + ":ANSWERS0:ANSWER_TEXT", answer);
+                        put("TALK" + i + ":DIALOG" + j + ":ANSWERS0:NEXT_INDEX", answer != 0 ? j + 1 : 0);
+                    }
                 }
             }
 

@@ -277,6 +277,49 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         }
     }
 
+    /// <summary>Q6 (platform 0): the quest talk that the NPC's talk names (GEUINpcTalkOpen) reads in PQu7_Quest07, which
+    /// nothing on the screen opens (the GM command shwin does, after the talk): b1 goes through the NPC's lines and the
+    /// answer, and the talk's end shows the quest in PQu2_Quest02.</summary>
+    [Fact]
+    public void Q6_QuestTalkClickThroughShowsTheQuest()
+    {
+        const string Chat = "PC2_Chat/Anchor/Window/";
+        const string Talk = "PQu7_Quest07/";
+        const string Info = "PQu2_Quest02/Anchor/Window/";
+        using (InWorld p = new InWorld("quester7", "Hale", host: w.Host))
+        {
+            // The tracker's link walks to Tull: his hand-in talk (talk 2) is named, and the quest window offers Hand in.
+            p.Until("Talk to Ferryman Tull");
+            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            p.Until(Quest + "b_track \"Hand in\"", 15f);
+            p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+            p.Until("[window] MainWindow", 20f);
+            p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+            p.Until("[window] PC2_Chat");
+            p.Do("click " + Chat + "tabs/t7");
+            p.Do("type " + Chat + "input/ss1 shwin PQu7_Quest07 on");
+            p.Do("click " + Chat + "b1");
+            p.Until(Talk + "rl3 \"The elder sent you? Good. Here is your reward.\"");
+            if (p.Screen.Contains("[window] PC2_Chat")) p.Do("click " + Chat + "b2");
+            // The NPC's line, the answer, the next line, then the quest.
+            p.Do("click " + Talk + "b1");
+            p.Until(Talk + "rl3 \"Any news for the elder?\"");
+            p.Do("click " + Talk + "b1");
+            p.Until(Talk + "rl3 \"Tell him the ferry road is quiet, for now.\"");
+            p.Do("click " + Talk + "b1");
+            p.Until(Info + "l1 \"The Elder's Summons\"");
+            p.Shows(Info + "l3 \"Elder Moss wants news from the ferry.\"");
+            Assert.DoesNotContain("[window] PQu7_Quest07", p.Screen);
+            // A hand-in talk (index 2, below 3) sends no MISSION:TALK_TO: the quest waits to be handed in.
+            Assert.Equal(1, p.Character.QuestProgress[4001]);
+            Assert.Contains(4001u, p.Character.QuestSlots);
+            p.Do("wait 0.5");
+            p.Do("click " + Info + "b1");
+            p.Do("wait 0.5");
+            Assert.DoesNotContain("[window] PQu2_Quest02", p.Screen);
+        }
+    }
+
     [Fact]
     public void N3_TravelThroughTheFerryman()
     {

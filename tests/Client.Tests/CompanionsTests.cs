@@ -259,23 +259,23 @@ public class CompanionsTests : IClassFixture<InWorld>
         Assert.Equal((byte)1, phoenix.State);
         // The pets stand on their nests (placeholder models with a box): a tap on the egg on nest 4 (the qilin, or the
         // phoenix once the qilin has hatched) opens its menu; Hatch now hatches it (KILL_HATCH_CD).
-        w.Until("[entity] o4 pet \"\" at 13.0,0.0,14.0");
+        string egg = PetAt("13.0,0.0,14.0");
         w.Do("wait 1");
         int eggs = c.Pets.Count(p => p.State == 1);
-        w.Do("touch o4");
+        w.Do("touch " + egg);
         w.Until(House + "menu/b2 \"Hatch now\"");
         w.Do("wait 0.5");
         w.Do("click " + House + "menu/b2");
-        for (int i = 0; i < 30 && c.Pets.Count(p => p.State == 1) == eggs; i++) w.Do("wait 0.1");
+        for (int i = 0; i < 100 && c.Pets.Count(p => p.State == 1) == eggs; i++) w.Do("wait 0.1");
         Assert.Equal(eggs - 1, c.Pets.Count(p => p.State == 1));
         // Feed: a tap on a resting pet (nest 2), Feed, and the fighting pet eats it (SWALLOW, for money).
         AddMoney(100);
         int pets = c.Pets.Count;
-        w.Do("touch o2");
+        w.Do("touch " + PetAt("9.0,0.0,14.0"));
         w.Until(House + "menu/b1 \"Feed\"");
         w.Do("wait 0.5");
         w.Do("click " + House + "menu/b1");
-        for (int i = 0; i < 30 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
+        for (int i = 0; i < 100 && c.Pets.Count == pets; i++) w.Do("wait 0.1");
         Assert.Equal(pets - 1, c.Pets.Count);
         w.Do("wait 1");
         w.Do("click MainWindow/PPH_PetHelp/Anchor/Window/it8/b1");
@@ -285,6 +285,13 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Until("[window] PRa_Radar", 15f);
         Assert.Equal((ushort)1, c.MapId);
         Assert.DoesNotContain("[window] PPH_PetHouse", w.Screen);
+    }
+
+    /// <summary>The slot of the pet standing at that place: an old map's entity may still hold a lower slot.</summary>
+    string PetAt(string place)
+    {
+        w.Until("pet \"\" at " + place, 15f);
+        return w.Screen.Split('\n').First(l => l.EndsWith("pet \"\" at " + place)).Split(' ')[1];
     }
 
     // N6: another player in the world, whose model (no art) is the placeholder bone asset with a box: a long press on

@@ -221,7 +221,7 @@ namespace GameServer
                 Send(null, outmsg => EntityProperties.Write(outmsg, 0, association, null, props));
             }
 
-            /// <summary>Empties every slot (the client clears its entities when it loads another map).</summary>
+            /// <summary>Empties every slot (entering the world).</summary>
             internal void ForgetEntities()
             {
                 mSlots.Clear();

@@ -140,7 +140,7 @@ namespace GameServer
         internal partial class Session
         {
             /// <summary>Sends TP:DEST: the client moves the character there, or loads the map first when it is another
-            /// one (then it answers TP:ACK and the map's entities follow).</summary>
+            /// one (the old map's entities leave its screen first; then it answers TP:ACK and the map's entities follow).</summary>
             public void TeleportTo(ushort map, int x, int y, int z, float heading)
             {
                 Character c = Playing;
@@ -150,7 +150,7 @@ namespace GameServer
                 {
                     if (Avatar != null) Despawn(Avatar);
                     MapReady = false;
-                    ForgetEntities();
+                    foreach (WorldEntity e in new List<WorldEntity>(mSlots.Values)) if (e.MapId != map) Hide(e);
                 }
                 c.MapId = map;
                 c.X = x; c.Y = y; c.Z = z;

@@ -159,6 +159,12 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
             p.Do("click PSM_AthleticsMessage/Anchor/Window/b1");
             p.Do("wait 0.5");
         }
+        // Both clients load the PvP map, where each sees the other (the result window names them by their entities).
+        for (int i = 0; i < 40 && !(a.Screen.Contains("player \"Bryn\"") && b.Screen.Contains("player \"Alda\"")); i++)
+        {
+            a.Do("wait 0.1");
+            b.Do("wait 0.1");
+        }
         a.Until("[window] PAE_AthleticsEnd", 20f);
         See(b, "[window] PAE_AthleticsEnd");
         See(a, "PAE_AthleticsEnd/Anchor/Window/lv2/l7 \"10\"");   // the winner's PvP score change

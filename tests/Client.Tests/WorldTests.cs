@@ -227,6 +227,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
             // Taps count again 0.5 s after the load ends (SceneManager.EnableEasyTouch).
             p.Until("npc \"Ferryman Tull\" at 8.0", 10f);
             p.Do("wait 1");
+            Assert.DoesNotContain("npc \"Sagebrush\"", p.Screen);   // the village's entities left with the map change
             p.Do("touch Ferryman Tull");
             p.Until(Menu + "l1 \"Ferryman Tull\"", 15f);
             Assert.Equal((ushort)2, c.MapId);

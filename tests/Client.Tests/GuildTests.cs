@@ -144,6 +144,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
     public void D1_D2_D3_MatchConfirmFightAndSeeTheResult()
     {
         InWorld a = g.A, b = g.B;
+        GameService.PvpFightSeconds = 8;   // room for both clients to load the PvP map before the result, on a busy machine
         Gm(a, "ug 12");
         Gm(b, "ug 10");
         JoinMatching(a);

@@ -287,7 +287,7 @@ public class CompanionsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PPH_PetHouse", w.Screen);
     }
 
-    /// <summary>The slot of the pet standing at that place: an old map's entity may still hold a lower slot.</summary>
+    /// <summary>The slot of the pet standing at that place: another object (one at the player's feet) may hold a lower slot.</summary>
     string PetAt(string place)
     {
         w.Until("pet \"\" at " + place, 15f);

@@ -277,15 +277,15 @@ namespace GameServer
                 return list;
             }
 
-            /// <summary>The equipment that may be enchanted: worn, then in the bag, but the one in work.</summary>
-            List<int> EnchantList()
+            /// <summary>The equipment that may be enchanted or evaluated: worn, then in the bag, but the one in work.</summary>
+            List<int> RollList(int inWork)
             {
                 Character c = Playing;
                 List<int> list = new List<int>();
                 foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
                     foreach (int slot in place)
                         if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
-                            && RowOf(c.Items[slot]).IsEquipment && slot != mEnchantSlot && list.Count < WorkListCount)
+                            && RowOf(c.Items[slot]).IsEquipment && slot != inWork && list.Count < WorkListCount)
                             list.Add(slot);
                 return list;
             }
@@ -295,19 +295,6 @@ namespace GameServer
             {
                 Character c = Playing;
                 return mEnchantSlot < Character.BagSlots && c.Items[mEnchantSlot] != null ? EnchantRowOf(RowOf(c.Items[mEnchantSlot]).Class) : null;
-            }
-
-            /// <summary>The equipment that may be evaluated: worn, then in the bag, but the one in work.</summary>
-            List<int> EvaluateList()
-            {
-                Character c = Playing;
-                List<int> list = new List<int>();
-                foreach (List<int> place in new[] { c.Hand, c.Equip, c.BagIndex })
-                    foreach (int slot in place)
-                        if (slot < Character.BagSlots && c.Items[slot] != null && RowOf(c.Items[slot]) != null
-                            && RowOf(c.Items[slot]).IsEquipment && slot != mEvaluateSlot && list.Count < WorkListCount)
-                            list.Add(slot);
-                return list;
             }
 
             /// <summary>The evaluate row of the item in work, null when there is none.</summary>
@@ -401,60 +388,8 @@ namespace GameServer
                         mLegacySlots[i] < Character.BagSlots && c.Items[mLegacySlots[i]] != null ? mLegacySlots[i] : Character.BagSlots));
                 v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE", oldSlot < Character.BagSlots ? VitalizeLevel(oldSlot) * LegacyPricePerLevel : 0));
                 v.Add(new KeyValuePair<string, long>("INVENTORY:LEGACY:PRICE_TYPE", 0));
-                List<int> enchantList = EnchantList();
-                for (int i = 0; i < WorkListCount; i++)
-                    v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + i + ":INDEX_IN_BAG", i < enchantList.Count ? enchantList[i] : Character.BagSlots));
-                EnchantRow enchant = EnchantWork();
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + WorkIndex + ":INDEX_IN_BAG", enchant != null ? mEnchantSlot : Character.BagSlots));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:" + (WorkIndex + 1) + ":INDEX_IN_BAG", StoneSlot(enchant)));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:PRICE", enchant != null ? enchant.Price : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:PRICE_TYPE", enchant != null ? enchant.MoneyType : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:ZQ_COST", enchant != null ? enchant.ZhenQi : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:STONE_COUNT", enchant != null ? enchant.StoneCount : 0));
-                bool pending = enchant != null && mNextAddProps != null;
-                long score = 0;
-                for (int i = 0; i < AddPropCount; i++)
-                {
-                    long bin = pending && i < mNextAddProps.Count ? mNextAddProps[i] : 0;
-                    score += (bin >> 16) & 0xFFFF;
-                    v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:NEXT:ADDITIONAL_PROPERTY" + i + ":BIN_VALUE", bin));
-                }
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:READY_REPLACE", pending ? 1 : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:ENCHANT:NEXT_SCORE", pending ? RowOf(c.Items[mEnchantSlot]).Weight + score : 0));
-                // Each item's additional properties on its bag slot.
-                foreach (KeyValuePair<int, List<long>> kv in c.AddProps)
-                {
-                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
-                    for (int i = 0; i < AddPropCount && i < kv.Value.Count; i++)
-                        v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":ADDITIONAL_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
-                }
-                List<int> evaluateList = EvaluateList();
-                for (int i = 0; i < WorkListCount; i++)
-                    v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + i + ":INDEX_IN_BAG", i < evaluateList.Count ? evaluateList[i] : Character.BagSlots));
-                EnchantRow evaluate = EvaluateWork();
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + WorkIndex + ":INDEX_IN_BAG", evaluate != null ? mEvaluateSlot : Character.BagSlots));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:" + (WorkIndex + 1) + ":INDEX_IN_BAG", StoneSlot(evaluate)));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:PRICE", evaluate != null ? evaluate.Price : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:PRICE_TYPE", evaluate != null ? evaluate.MoneyType : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:ZQ_COST", evaluate != null ? evaluate.ZhenQi : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:STONE_COUNT", evaluate != null ? evaluate.StoneCount : 0));
-                bool evaluating = evaluate != null && mNextStaticProps != null;
-                long staticScore = 0;
-                for (int i = 0; i < StaticPropCount; i++)
-                {
-                    long sbin = evaluating && i < mNextStaticProps.Count ? mNextStaticProps[i] : 0;
-                    staticScore += (sbin >> 10) & 0xFFFF;
-                    v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:NEXT:STATIC_PROPERTY" + i + ":BIN_VALUE", sbin));
-                }
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:READY_REPLACE", evaluating ? 1 : 0));
-                v.Add(new KeyValuePair<string, long>("INVENTORY:EVALUATE:NEXT_SCORE", evaluating ? RowOf(c.Items[mEvaluateSlot]).Weight + staticScore : 0));
-                // Each item's static properties on its bag slot.
-                foreach (KeyValuePair<int, List<long>> kv in c.StaticProps)
-                {
-                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
-                    for (int i = 0; i < StaticPropCount && i < kv.Value.Count; i++)
-                        v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":STATIC_PROPERTY" + i + ":BIN_VALUE", kv.Value[i]));
-                }
+                RollLeaves(v, "ENCHANT", mEnchantSlot, EnchantWork(), mNextAddProps, "ADDITIONAL_PROPERTY", AddPropCount, 16, c.AddProps);
+                RollLeaves(v, "EVALUATE", mEvaluateSlot, EvaluateWork(), mNextStaticProps, "STATIC_PROPERTY", StaticPropCount, 10, c.StaticProps);
                 List<int> designers = DesignerList();
                 for (int i = 0; i < WorkListCount; i++)
                     v.Add(new KeyValuePair<string, long>("INVENTORY:COMBINE:DESIGNER_LIST" + i + ":SLOT", i < designers.Count ? designers[i] : Character.BagSlots));
@@ -485,6 +420,41 @@ namespace GameServer
             }
 
             /// <summary>Writes the polish leaves that changed since the last write.</summary>
+            /// <summary>The enchant or evaluate work bag's leaves: its list, the item in work and its stone, the row's costs, the
+            /// rolled properties waiting for keep/replace with their score (each property's score at bit shift), and every
+            /// bag item's properties of that kind.</summary>
+            void RollLeaves(List<KeyValuePair<string, long>> v, string branch, int inWork, EnchantRow row, List<long> next,
+                string prop, int count, int shift, Dictionary<int, List<long>> props)
+            {
+                Character c = Playing;
+                string b = "INVENTORY:" + branch + ":";
+                List<int> list = RollList(inWork);
+                for (int i = 0; i < WorkListCount; i++)
+                    v.Add(new KeyValuePair<string, long>(b + i + ":INDEX_IN_BAG", i < list.Count ? list[i] : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>(b + WorkIndex + ":INDEX_IN_BAG", row != null ? inWork : Character.BagSlots));
+                v.Add(new KeyValuePair<string, long>(b + (WorkIndex + 1) + ":INDEX_IN_BAG", StoneSlot(row)));
+                v.Add(new KeyValuePair<string, long>(b + "PRICE", row != null ? row.Price : 0));
+                v.Add(new KeyValuePair<string, long>(b + "PRICE_TYPE", row != null ? row.MoneyType : 0));
+                v.Add(new KeyValuePair<string, long>(b + "ZQ_COST", row != null ? row.ZhenQi : 0));
+                v.Add(new KeyValuePair<string, long>(b + "STONE_COUNT", row != null ? row.StoneCount : 0));
+                bool pending = row != null && next != null;
+                long score = 0;
+                for (int i = 0; i < count; i++)
+                {
+                    long bin = pending && i < next.Count ? next[i] : 0;
+                    score += (bin >> shift) & 0xFFFF;
+                    v.Add(new KeyValuePair<string, long>(b + "NEXT:" + prop + i + ":BIN_VALUE", bin));
+                }
+                v.Add(new KeyValuePair<string, long>(b + "READY_REPLACE", pending ? 1 : 0));
+                v.Add(new KeyValuePair<string, long>(b + "NEXT_SCORE", pending ? RowOf(c.Items[inWork]).Weight + score : 0));
+                foreach (KeyValuePair<int, List<long>> kv in props)
+                {
+                    if (kv.Key >= Character.BagSlots || c.Items[kv.Key] == null) continue;
+                    for (int i = 0; i < count && i < kv.Value.Count; i++)
+                        v.Add(new KeyValuePair<string, long>("INVENTORY:BAG:" + kv.Key + ":" + prop + i + ":BIN_VALUE", kv.Value[i]));
+                }
+            }
+
             void SyncPolish()
             {
                 // A level that is gone (moved, or its item destroyed) goes back to 0.
@@ -601,7 +571,7 @@ namespace GameServer
             bool OnEnchantSwap(int srcIdx, int dstIdx)
             {
                 EnsureItems(Playing);
-                if (!RollSwap("enchant", srcIdx, dstIdx, EnchantList(), ref mEnchantSlot)) return true;
+                if (!RollSwap("enchant", srcIdx, dstIdx, RollList(mEnchantSlot), ref mEnchantSlot)) return true;
                 mNextAddProps = null;
                 SyncPolish();
                 return true;
@@ -679,7 +649,7 @@ namespace GameServer
             bool OnEvaluateSwap(int srcIdx, int dstIdx)
             {
                 EnsureItems(Playing);
-                if (!RollSwap("evaluate", srcIdx, dstIdx, EvaluateList(), ref mEvaluateSlot)) return true;
+                if (!RollSwap("evaluate", srcIdx, dstIdx, RollList(mEvaluateSlot), ref mEvaluateSlot)) return true;
                 mNextStaticProps = null;
                 SyncPolish();
                 return true;

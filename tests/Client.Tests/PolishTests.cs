@@ -31,6 +31,14 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Do("wait 0.5");
     }
 
+    /// <summary>A roll's button and Yes on its confirmation.</summary>
+    void Affirm(string button)
+    {
+        w.Do("click " + button);
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
+    }
+
     /// <summary>Vitalize with the consumption gate's own confirmation (no price row: "go on anyway?").</summary>
     void Vitalize()
     {
@@ -141,9 +149,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Until("label " + Xl + "l1 \"20\"");
         w.Shows("label " + Xl + "l3/rich_text \"5\"");
         w.Shows("Wooden Sword</S>");
-        w.Do("click " + Xl + "xl/in/b_xilian");
-        w.Until("[window] PAF_Affirm");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Affirm(Xl + "xl/in/b_xilian");
         w.Until("label " + Xl + "xl/in/shuxing/l21 \"~");
         Assert.DoesNotContain(Xl + "xl/in/shuxing/l11 ", w.Screen);
         Assert.False(c.AddProps.ContainsKey(blade));
@@ -157,9 +163,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         Assert.DoesNotContain(Xl + "xl/in/shuxing/l21 \"~", w.Screen);
         // The mistake: 10 silver for a 20 silver roll.
         w.Do("wait 0.6");
-        w.Do("click " + Xl + "xl/in/b_xilian");
-        w.Until("[window] PAF_Affirm");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Affirm(Xl + "xl/in/b_xilian");
         w.Until("Not enough silver.");
         Assert.Equal(10, c.Money[0]);
         Assert.Equal(zhenQi - 5, c.ZhenQi);
@@ -195,9 +199,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         Choose("Cloth Robe");
         w.Until("label " + Jd + "l6 \"15\"");
         w.Shows("Cloth Robe</S>");
-        w.Do("click " + Jd + "jd/in/b_jianding");
-        w.Until("[window] PAF_Affirm");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Affirm(Jd + "jd/in/b_jianding");
         w.Until("label " + Jd + "jd/in/shuxing/l21 \"");
         Assert.False(c.StaticProps.ContainsKey(robe));
         Assert.Equal(money - 15, c.Money[0]);
@@ -211,9 +213,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         var kept = new System.Collections.Generic.Dictionary<ItemStack, int>();
         foreach (ItemStack it in c.Items) if (it != null && it.Sheet == herb && it.Quantity > 0) { kept[it] = it.Quantity; it.Quantity = 0; }
         w.Do("wait 0.6");
-        w.Do("click " + Jd + "jd/in/b_jianding");
-        w.Until("[window] PAF_Affirm");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        Affirm(Jd + "jd/in/b_jianding");
         w.Do("wait 1");
         Assert.Equal(money - 15, c.Money[0]);
         Assert.Equal(zhenQi - 5, c.ZhenQi);

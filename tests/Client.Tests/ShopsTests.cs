@@ -415,11 +415,11 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Shows(Lottery + "lv2/l3/rich_text \"A draw costs10\"");
         w.Do("click " + Lottery + "b1");
         w.Do("click " + Lottery + "b1");
-        for (int i = 0; i < 20 && Money(w.Character, T3MoneyType.UNBOUND_YUANBAO) > blue - 20; i++) w.Do("wait 0.1");
+        // The server takes the price before it adds the spoils: wait for both.
+        Func<int> spoils = () => w.Character.Spoils.Sum(s => s.Value);
+        for (int i = 0; i < 20 && (Money(w.Character, T3MoneyType.UNBOUND_YUANBAO) > blue - 20 || spoils() < bag + 2); i++) w.Do("wait 0.1");
         Assert.Equal(blue - 20, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
-        int spoils = 0;
-        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) spoils += s.Value;
-        Assert.Equal(bag + 2, spoils);
+        Assert.Equal(bag + 2, spoils());
         string[] rows = { "Lucky stone", "Jade", "Iron Ore", "Small Heal Potion" };
         KeyValuePair<uint, int> first = w.Character.Spoils[0];
         string name = GameService.ItemRows[first.Key].UIName;

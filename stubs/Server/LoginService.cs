@@ -6,7 +6,7 @@
 //       its message code of that number (MessageCodeMgr.ShowMessage(ret_code)).
 //       With an empty pwd and &gid=&tk=&sv= (the platform SDK's login): the sign-in service's token (GameService.SdkLogin).
 //   GET /register?cmd=register&account=&passwd=   the text "1", or a message code the client shows; a guest account of the
-//       quick registration, sent with its own password, becomes a registered one
+//       quick registration still a guest becomes a registered one with the password sent
 //   GET /quickregister?cmd=generatePassport&account=   CGeneratePassportResult JSON of a new guest account
 //   GET /admin/drop[?account=NAME]   closes the game connections (of one account), as a server would drop them
 using System;
@@ -94,10 +94,13 @@ namespace GameServer
             Account guest = string.IsNullOrEmpty(account) ? null : Accounts.Shared.Find(account);
             if (context.Request.QueryString["cmd"] != "register" || string.IsNullOrEmpty(account) || string.IsNullOrEmpty(passwd))
                 answer = "Err_RegisterAccountFaild";
-            else if (guest != null && guest.Guest && guest.PasswordHash == passwd.ToLowerInvariant())
+            else if (guest != null && guest.Guest)
             {
-                // The passport that the quick registration handed out, registered with its own password.
+                // The passport that the quick registration handed out, registered with the password sent (the
+                // suggested one or the user's own).
+                guest.PasswordHash = passwd.ToLowerInvariant();
                 guest.Guest = false;
+                Accounts.Shared.Changed();
                 answer = "1";
             }
             else if (Accounts.Shared.Register(account, passwd, false) == null)

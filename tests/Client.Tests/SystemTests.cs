@@ -199,6 +199,44 @@ public sealed class SystemTests : IClassFixture<InWorldSystem>
         Assert.DoesNotContain("[window] PH2_HelpPanel", w.Screen);
     }
 
+    /// <summary>Y4/Y9: Help -> Announcements: the Notice tab lists the server's announcements this client received,
+    /// Activity the activity sheet's rows, Help the help text (main_help); a level-4 character entering sees it.</summary>
+    [Fact]
+    public void Y4_Announcements_TabsShowNoticesActivitiesAndHelp_AndALevel4EntryOpensIt()
+    {
+        const string Ann = "PAN_Announcement/Anchor/Window/";
+        Assert.True(GameServer.GameService.Broadcast("Boar hunt tonight at eight") >= 1);
+        w.Until("PGI_GMInformation/Anchor/Window/rl1 \"Boar hunt tonight at eight\"");
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b5");
+        w.Until("[window] PAN_Announcement");
+        w.Shows(Ann + "notice/text \"Boar hunt tonight at eight\"");
+        w.Do("click " + Ann + "Activity");
+        w.Shows(Ann + "activity/text \"Boar Hunt: Two heroes clear the boars out of the hollow together.\\nDen Raid:");
+        Assert.DoesNotContain(Ann + "notice/text", w.Screen);
+        w.Do("click " + Ann + "Help");
+        w.Shows(Ann + "help/text \"Move with the joystick or tap the ground;");
+        w.Do("click " + Ann + "bquit");
+        Assert.DoesNotContain("[window] PAN_Announcement", w.Screen);
+
+        // At level 4, back to the login screen and into the world again: the window opens on entering.
+        w.Do("click " + Help + "lv0/bquit");
+        Command("ug 4");
+        w.Until("-> 4");
+        w.Do("click " + Chat + "b2");
+        OpenHelp();
+        w.Do("click " + Help + "b_help/b8");
+        w.Until("PCP_CharSelect/Anchor/Window/lv3/$b_ok", 20f);
+        w.Do("wait 1");
+        w.Do("click PCP_CharSelect/Anchor/Window/lv3/$b_ok");
+        w.Until("[window] PAN_Announcement", 20f);
+        w.Shows(Ann + "notice/text \"Boar hunt tonight at eight\"");
+        w.Until("MainWindow/PMe_menu/Anchor1/Window/it9/b1", 20f);   // the map loaded (it builds the user again)
+        w.Do("wait 1");
+        w.Do("click " + Ann + "bquit");
+        Assert.DoesNotContain("[window] PAN_Announcement", w.Screen);
+    }
+
     [Fact]
     public void Y1_Settings_ChangedSettingsAreKept()
     {
@@ -230,9 +268,10 @@ public sealed class SystemLoginTests : System.IDisposable
     const string Login = "PLo_Login/Anchor_Login/Window/";
     const string Create = "PCP_CharCreate/Anchor/Window/";
     const string Select = "PCP_CharSelect/Anchor/Window/";
+    const string Erase = "\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b\b";
     readonly GameServer.ServerHost mHost;
     readonly FreshPlayer.DataCopy mData;
-    readonly FreshPlayer mPlayer;
+    FreshPlayer mPlayer;
 
     public SystemLoginTests()
     {
@@ -283,19 +322,35 @@ public sealed class SystemLoginTests : System.IDisposable
     }
 
     [Fact]
-    public void A4_QuickStartRegisterEnter_ReachesCharacterCreation()
+    public void A4_QuickStartRegisterWithOwnPassword_EntersAfterARestart()
     {
         Do("click Quick start");
         Until(Login + "zhuce/b1");
         var m = System.Text.RegularExpressions.Regex.Match(mPlayer.Screen, "zhuce/AccountInput/ss2 \"([^\"]+)\"");
         Assert.True(m.Success, mPlayer.Report());
         string guest = m.Groups[1].Value;
+        // The user's own password instead of the suggested one: a mistyped second one is refused first.
+        Do("type " + Login + "zhuce/PasswdInput/ss2 " + Erase + "lantern77");
+        Do("type " + Login + "zhuce/PasswdInput1/ss2 " + Erase + "lantern78");
+        Do("click Register");
+        Until("The two passwords differ.");
+        Assert.True(GameServer.Accounts.Shared.Find(guest).Guest);
+        Do("wait 0.5");
+        Do("click PPR_Prompt/Anchor/Window/b1");
+        Do("type " + Login + "zhuce/PasswdInput1/ss2 " + Erase + "lantern77");
         Do("click Register");
         Until("The account is registered.");
         Assert.False(GameServer.Accounts.Shared.Find(guest).Guest);
         Assert.Contains(Login + "denglu/AccountInput/ss2 \"" + guest + "\"", mPlayer.Screen);
-        Do("wait 0.5");
-        Do("click PPR_Prompt/Anchor/Window/b1");
+
+        // After a restart of the client, the account logs in with that password.
+        mPlayer.Dispose();
+        mPlayer = new FreshPlayer(mData.Root);
+        Until("PLo_Login", 30f);
+        Do("wait 1");
+        Do("click " + Login + "choose/b3");
+        Do("type " + Login + "denglu/AccountInput/ss2 " + Erase + guest);
+        Do("type " + Login + "denglu/PasswdInput/ss2 " + Erase + "lantern77");
         Do("click Enter");
         Until("[window] PCP_CharCreate");
         Assert.Equal(1, GameServer.GameService.ConnectionsOf(guest));

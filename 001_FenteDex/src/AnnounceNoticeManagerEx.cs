@@ -1,5 +1,6 @@
 /*
- * GM announcements shown across the top of the screen. PushNotice queues a text and shows the PGI_GMInformation window, which takes the texts out one by one.
+ * GM announcements shown across the top of the screen. PushNotice queues a text and shows the PGI_GMInformation window, which takes the texts out one by one;
+ * the texts received stay listed for the announcement window (PAN_Announcement).
  * The queue itself is NoticeQueueManager, shared with PlayerMsgNoticeManager.
  */
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ public class NoticeQueueManager<T> : Singleton<T> where T : class, new()
 {
     private readonly string mWindowName;
     private Queue<string> mNotices = new Queue<string>();
+    private List<string> mReceived = new List<string>();
 
     protected NoticeQueueManager(string windowName)
     {
@@ -41,6 +43,7 @@ public class NoticeQueueManager<T> : Singleton<T> where T : class, new()
         }
 
         mNotices.Enqueue(text);
+        mReceived.Add(text);
         GameUIManager.instance.ShowWindow(mWindowName, true);
     }
 
@@ -50,6 +53,14 @@ public class NoticeQueueManager<T> : Singleton<T> where T : class, new()
     public string PopNotice()
     {
         return mNotices.Count > 0 ? mNotices.Dequeue() : null;
+    }
+
+    /// <summary>
+    /// Every text pushed so far, the oldest first (the announcement window's Notice tab).
+    /// </summary>
+    public List<string> GetReceived()
+    {
+        return mReceived;
     }
 
     public int GetNoticeCount()

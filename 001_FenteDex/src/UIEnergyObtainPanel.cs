@@ -78,7 +78,7 @@ class UIEnergyObtainPanel : GameUIPanelBase
                 mEnergyValueLabel.text = string.Format("{0}/{1}", player.GetEnergy(), player.GetMaxEnergy());
 
             if (mBuyEnergyTimesLabel != null)
-                mBuyEnergyTimesLabel.text = player.GetBuyEnergyTimes() + StringManagerParser.instance().GetStaticStringVal("Times");
+                mBuyEnergyTimesLabel.text = player.GetBuyEnergyTimes() + " " + StringManagerParser.instance().GetStaticStringVal("Times");
 
             if (mBuyEnergyPriceLabel != null)
                 mBuyEnergyPriceLabel.text = player.GetBuyEnergyPrice() + "<I=1,30,30>#item_1:red</I>";
@@ -223,7 +223,7 @@ class UIEnergyObtainPanel : GameUIPanelBase
         if (player != null)
         {
             if (mBuyEnergyTimesLabel != null)
-                mBuyEnergyTimesLabel.text = player.GetBuyEnergyTimes() + StringManagerParser.instance().GetStaticStringVal("Times");
+                mBuyEnergyTimesLabel.text = player.GetBuyEnergyTimes() + " " + StringManagerParser.instance().GetStaticStringVal("Times");
 
             if (player.GetBuyEnergyTimes() <= 0)
             {

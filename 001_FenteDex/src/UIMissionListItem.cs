@@ -1,6 +1,6 @@
 /*
- * One reward mission in a mission list: its description, up to mMaxRewards reward icons
- * ("item/o_ic_1" ...), the commit button "item/b_ok" and the done mark "s1". The item follows its
+ * One reward mission in a mission list: its goal ("rl1", the static text MissionGoal_<mission id>),
+ * up to mMaxRewards reward icons ("item/o_ic_1" ...), the commit button "item/b_ok" and the done mark "s1". The item follows its
  * mission: the button is greyed while the mission cannot be committed and hidden once it is
  * committed. Clicking the button calls OnButtonClicked, which each kind of mission overrides to
  * send its commit.
@@ -51,14 +51,6 @@ public class UIMissionListItem : EXUIListItemTest
         Flush();
     }
 
-    public void SetDescription(string text)
-    {
-        if (mDescriptionLabel != null)
-        {
-            mDescriptionLabel.text = text;
-        }
-    }
-
     public virtual void Flush()
     {
         if (mMission == null)
@@ -66,6 +58,10 @@ public class UIMissionListItem : EXUIListItemTest
             return;
         }
 
+        if (mDescriptionLabel != null)
+        {
+            mDescriptionLabel.text = GalsaTix.StringManagerParser.instance().GetStaticStringVal("MissionGoal_" + mMission.GetMissionId());
+        }
         TMissionState state = mMission.GetState();
         if (mDoneObj != null)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
-// USER:POINTS0/1 (friend points, LingQi; the money is the item stand-in's, Items.cs, PvP honour the shops', ZhenQi
+// USER:POINTS0/1/2 (friend points, LingQi, friend points earned offline; the money is the item stand-in's, Items.cs, PvP honour the shops', ZhenQi
 // combat's), the VIP level and experience (kept on the account;
 // set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY; Session.AddEnergy for energy from elsewhere), the VIP and grow-up reward missions
 // (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner; the recharge missions, out of
@@ -77,10 +77,10 @@ namespace GameServer
         // glory.sitem pays PvP honour (the riches leaf USER:PVP_HONOR the shops spend).
         const string HonourSheet = "glory.sitem";
 
-        static readonly string[] RichesLeaves = { "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE", "USER:PVP_HONOR" };
+        static readonly string[] RichesLeaves = { "USER:POINTS0:POINTVALUE", "USER:POINTS1:POINTVALUE", "USER:POINTS2:POINTVALUE", "USER:PVP_HONOR" };
 
-        /// <summary>Energy is bought with this money.</summary>
-        const T3MoneyType EnergyMoney = T3MoneyType.BOUND_MONEY;
+        /// <summary>Energy is bought with this money: bound yuanbao, the currency the energy window prices in.</summary>
+        const T3MoneyType EnergyMoney = T3MoneyType.BOUND_YUANBAO;
 
         static partial void RegisterAwards(string dataRoot)
         {
@@ -172,9 +172,10 @@ namespace GameServer
                 if (c.Riches == null)
                 {
                     c.Riches = new Dictionary<string, long>();
-                    foreach (string leaf in RichesLeaves) c.Riches[leaf] = StartValue(leaf);
                     c.Energy = (uint)StartValue("ENERGY");
                 }
+                // A character kept from before a leaf was added gets its start value.
+                foreach (string leaf in RichesLeaves) c.Riches.TryAdd(leaf, StartValue(leaf));
                 foreach (string leaf in RichesLeaves) values.Add(new KeyValuePair<string, long>(leaf, c.Riches[leaf]));
                 values.Add(new KeyValuePair<string, long>("USER:ENERGY", c.Energy));
                 AddVipValues(values);
@@ -192,6 +193,7 @@ namespace GameServer
                 string key = leaf.Substring(leaf.IndexOf(':') + 1);
                 if (key == "POINTS0:POINTVALUE") key = "FRIEND_POINT";
                 else if (key == "POINTS1:POINTVALUE") key = "LINGQI";
+                else if (key == "POINTS2:POINTVALUE") key = "OFFLINE_FRIEND_POINT";
                 JsonNode v = AwardRules.Start[key];
                 return v == null ? 0 : (long)v;
             }
@@ -345,7 +347,8 @@ namespace GameServer
                 Send(body);
             }
 
-            /// <summary>Energy bought with bound money: refills to the maximum while purchases are left today.</summary>
+            /// <summary>Energy bought with bound yuanbao: refills to the maximum while purchases are left today; full energy
+            /// or too little bound yuanbao is refused with its message.</summary>
             public void OnFillEnergy()
             {
                 Character c = Playing;
@@ -354,12 +357,13 @@ namespace GameServer
                 uint price = EnergyPrice();
                 if (left <= 0 || c.Energy >= 100 || !TakeMoney(EnergyMoney, price))
                 {
-                    Log("#" + Id + " FILL_ENERGY refused (" + left + " purchases left, price " + price + ", " + Money(EnergyMoney) + " bound money, energy " + c.Energy + ")");
+                    Log("#" + Id + " FILL_ENERGY refused (" + left + " purchases left, price " + price + ", " + Money(EnergyMoney) + " bound yuanbao, energy " + c.Energy + ")");
+                    if (left > 0) SendMessageKey(c.Energy >= 100 ? "ENERGY_FULL" : "BOUND_YUANBAO_NOT_ENOUGH");
                     return;
                 }
                 c.Energy = 100;
                 c.EnergyBought++;
-                Log("#" + Id + " FILL_ENERGY for " + price + " bound money (" + EnergyPurchasesLeft() + " purchases left)");
+                Log("#" + Id + " FILL_ENERGY for " + price + " bound yuanbao (" + EnergyPurchasesLeft() + " purchases left)");
                 List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>
                 {
                     new KeyValuePair<string, long>("USER:ENERGY", c.Energy),
@@ -425,7 +429,7 @@ namespace GameServer
                     body.Serial(ref items);
                     foreach (Reward r in g.Rewards)
                     {
-                        uint sheet = 0, quantity = r.Quantity;
+                        uint sheet = ShopSheetId(r.Sheet), quantity = r.Quantity;
                         body.Serial(ref sheet);
                         body.Serial(ref quantity);
                     }

@@ -52,38 +52,76 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Shows(Label(Money + "rl4", r["USER:POINTS1:POINTVALUE"]));
     }
 
-    // J40: the player head's energy button, one purchase for bound yuanbao, then no purchase left.
+    // J40, S.F1 rule: energy bought for the bound yuanbao the window prices in (VIP 2 by the GM: three purchases; its two
+    // VIP rewards pay 60); full energy is refused on screen; the energy daily task is claimable after a purchase; a
+    // third purchase with too little bound yuanbao is refused on screen.
     [Fact]
-    public void BuyEnergyUntilNoPurchaseIsLeft()
+    public void BuyEnergyWithBoundYuanbao()
     {
         using (InWorld m = Mobile("energy1", "Vigor"))
         {
-            m.Until(Label(Head + "rl5", "100/100"));
-            GameService.SetEnergy(Accounts.Shared.Find("energy1"), 40);
+            GuildTests.Gm(m, "vip 2");
+            GuildTests.Gm(m, "energy 40");
             m.Until(Label(Head + "rl5", "40/100"));
-            m.Do("click " + Head + "b_jiahao");
+            m.Do("click " + Head + "b_vip");
+            m.Until("\"Claim\"");
             m.Do("wait 0.5");
-            m.Until(Label(Energy + "lv1/l3", "1purchases left"));
-            m.Shows(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "20<I=1,30,30>#item_1:red</I>"));
-            m.Do("click Buy energy");
-            m.Until("[window] PAF_Affirm");
-            m.Do("wait 0.5");
-            m.Do("click PAF_Affirm/Anchor/Window/b2");
-            m.Until(Label(Energy + "lv1/pb2/l1", "100/100"));
-            m.Until(Label(Energy + "lv1/l3", "0purchases left"));
+            m.Do("click Claim");
+            m.Until("\"Claimed\"");
+            m.Do("click Claim");
+            m.Until(Label(Money + "rl3", 10 + 50));
+            m.Do("click " + Vip + "lv1/b_quit");
             Character c = m.Character;
-            Assert.Equal(100u, c.Energy);
-            Assert.Equal(100 - 20, c.Money[(int)T3MoneyType.BOUND_MONEY]);
+            m.Do("click " + Head + "b_jiahao");
+            m.Until(Label(Energy + "lv1/l3", "3 purchases left"));
+            m.Shows(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "20<I=1,30,30>#item_1:red</I>"));
+            BuyEnergy(m);
+            m.Until(Label(Energy + "lv1/pb2/l1", "100/100"));
+            m.Until(Label(Money + "rl3", 60 - 20));
 
-            // No purchase left: the buy button is off and nothing more is bought.
-            m.Do("wait 1");
-            m.Do("click Buy energy");
-            m.Do("wait 1");
-            Assert.DoesNotContain("[window] PAF_Affirm", m.Screen);
-            Assert.Equal(1, c.EnergyBought);
-            Assert.Equal(100 - 20, c.Money[(int)T3MoneyType.BOUND_MONEY]);
+            // Full energy: refused with its message, nothing taken.
+            BuyEnergy(m);
+            m.Until("Your energy is full.");
+            m.Do("click PPR_Prompt/Anchor/Window/b1");
+            Assert.Equal(60 - 20, c.Money[(int)T3MoneyType.BOUND_YUANBAO]);
+            m.Do("click " + Energy + "lv1/bquit");
+            GuildTests.Gm(m, "energy 40");
+            m.Do("click " + Head + "b_jiahao");
+            m.Until(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "40<I=1,30,30>#item_1:red</I>"));
+            BuyEnergy(m);
+            m.Until(Label(Money + "rl3", 0));
+            m.Until(Label(Energy + "lv1/l3", "1 purchases left"));
+
+            // The window's daily button: the energy task is claimable now (3 bound yuanbao).
+            m.Do("click " + Energy + "lv2/sv/ExUIGrid/it2/b1");
+            m.Until(Label(DailyRow + "/rl1", "Buy energy once today"));
+            m.Do("wait 0.5");
+            m.Do("click " + DailyRow + "#1/b_ok");
+            m.Until(Label(Money + "rl3", 3));
+            m.Do("click " + Activity + "lv1/b_quit");
+
+            // The third purchase costs 80: too little bound yuanbao, refused with its message.
+            GuildTests.Gm(m, "energy 40");
+            m.Do("click " + Head + "b_jiahao");
+            m.Until(Label(Energy + "lv2/sv/ExUIGrid/it0/rl1", "80<I=1,30,30>#item_1:red</I>"));
+            BuyEnergy(m);
+            m.Until("Not enough bound yuanbao.");
+            m.Do("click PPR_Prompt/Anchor/Window/b1");
+            Assert.Equal(3, c.Money[(int)T3MoneyType.BOUND_YUANBAO]);
+            Assert.Equal(2, c.EnergyBought);
+            Assert.Equal(40u, c.Energy);
             m.Do("click " + Energy + "lv1/bquit");
         }
+    }
+
+    /// <summary>The energy window's buy button and its price confirmation.</summary>
+    static void BuyEnergy(InWorld m)
+    {
+        m.Do("wait 0.5");
+        m.Do("click Buy energy");
+        m.Until("[window] PAF_Affirm");
+        m.Do("wait 0.5");
+        m.Do("click PAF_Affirm/Anchor/Window/b2");
     }
 
     // J38, S.F8: a VIP level set by the GM (no payment), the VIP window's rows, two rewards claimed, the third not
@@ -104,10 +142,10 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Until("\"Claimed\"");
             m.Do("click Claim");
             m.Until(Label(Money + "rl2", 500 + 1000));
-            m.Shows(Label(Money + "rl3", 10 + 20));
+            m.Shows(Label(Money + "rl3", 10 + 50));
             Character c = m.Character;
             Assert.Equal(new uint[] { 8101, 8102 }, c.AwardsTaken.OrderBy(x => x));
-            Assert.Equal(10 + 20, c.Money[(int)T3MoneyType.BOUND_YUANBAO]);
+            Assert.Equal(10 + 50, c.Money[(int)T3MoneyType.BOUND_YUANBAO]);
 
             // VIP 3 is not reached: its claim button is off.
             m.Do("click Claim");
@@ -147,7 +185,7 @@ public class AwardsTests : IClassFixture<InWorld>
         }
     }
 
-    // S.F2, J42, S.F5: the menu's award hub, its gifts tab: two gifts listed, one taken into the riches.
+    // S.F2, J42, S.F5: the menu's award hub, its gifts tab: two gifts listed with their rewards, one taken into the riches.
     [Fact]
     public void AwardHubGiftTaken()
     {
@@ -158,6 +196,7 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("click " + Award + "lv1/t_compensate");
         w.Until("\"Maintenance compensation\"");
         w.Shows("\"Server opening gift\"");
+        w.Shows(Label(Award + "compensate/lv1/sv/ExUIGrid/ExUIDragPanelContents/present/item(Clone)/item/o_ic_1/l1", 800));
         w.Do("wait 0.5");
         w.Do("click Take");
         w.Until(Label(Money + "rl2", money + 800));
@@ -233,24 +272,33 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAs_Assistant", w.Screen);
     }
 
-    // S.F7: the hub's recharge tab lists the recharge milestones; nothing was ever recharged (payment stays unpaid),
-    // so their claim is off.
+    // S.F2, S.F7: each tab of the award hub shows its own pane only: the recharge milestones with their goals (nothing was
+    // ever recharged, payment stays unpaid, so their claim is off), the offline gift page with the friend points earned
+    // offline, then the login rows.
     [Fact]
-    public void RechargeMissionsOutOfReach()
+    public void AwardHubTabsShowTheirOwnPanes()
     {
+        const string Recharge = Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)";
         Character c = w.Character;
         w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
         w.Until("[window] PAw_Award");
         w.Do("wait 0.5");
         w.Do("click " + Award + "lv1/t_recharge");
-        string row = Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok \"Claim\"";
-        w.Until(row);
+        w.Until(Label(Recharge + "/rl1", "Recharge 60 blue diamonds"));
+        w.Shows(Label(Recharge + "/rl1", "Recharge 300 blue diamonds"));
         w.Do("wait 0.5");
-        Assert.Equal(2, w.Screen.Split(row).Length - 1);
-        w.Do("click " + Award + "recharge/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/item/b_ok");
+        w.Do("click " + Recharge + "/item/b_ok");
         w.Do("wait 1");
         Assert.DoesNotContain(8301u, c.AwardsTaken);
         Assert.DoesNotContain(8302u, c.AwardsTaken);
+
+        w.Do("click " + Award + "lv1/t_offine");
+        w.Until(Label(Award + "offlineaward/l2", c.Riches["USER:POINTS2:POINTVALUE"]));
+        Assert.DoesNotContain(Recharge, w.Screen);
+        w.Do("click " + Award + "lv1/t_daily");
+        w.Until(Label(Award + "dailyaward/lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/rl1", "Enter the world on 2 days"));
+        Assert.DoesNotContain(Award + "offlineaward/l2", w.Screen);
+        Assert.DoesNotContain(Recharge, w.Screen);
         w.Do("click " + Award + "lv1/b_quit");
         w.Do("wait 1");
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
@@ -330,35 +378,6 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAT_Activity", w.Screen);
     }
 
-    // S.F1 rule: the energy task follows today's energy purchases; the energy window's daily button opens the hub,
-    // where it is now claimable.
-    [Fact]
-    public void EnergyDailyTaskAfterAPurchase()
-    {
-        using (InWorld m = Mobile("daily1", "Dawn"))
-        {
-            GameService.SetEnergy(Accounts.Shared.Find("daily1"), 40);
-            m.Until(Label(Head + "rl5", "40/100"));
-            m.Do("click " + Head + "b_jiahao");
-            m.Do("wait 0.5");
-            m.Until(Label(Energy + "lv1/l3", "1purchases left"));
-            m.Do("click Buy energy");
-            m.Until("[window] PAF_Affirm");
-            m.Do("wait 0.5");
-            m.Do("click PAF_Affirm/Anchor/Window/b2");
-            m.Until(Label(Energy + "lv1/l3", "0purchases left"));
-            m.Do("click " + Energy + "lv2/sv/ExUIGrid/it2/b1");
-            m.Until(Label(DailyRow + "/rl1", "Buy energy once today"));
-            long bound = m.Character.Money[(int)T3MoneyType.BOUND_YUANBAO];
-            m.Do("wait 0.5");
-            m.Do("click " + DailyRow + "#1/b_ok");
-            m.Until(Label(DailyRow + "/s1", "Done"));
-            Assert.True(m.Character.DailyTaken.ContainsKey(8402));
-            Assert.Equal(bound + 3, m.Character.Money[(int)T3MoneyType.BOUND_YUANBAO]);
-            m.Do("click " + Activity + "lv1/b_quit");
-        }
-    }
-
     // S.F3: the award hub's login tab: the first day's reward claimed, the second day's not reached.
     [Fact]
     public void LoginMissionClaimed()
@@ -400,7 +419,7 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Until("[window] PAw_Award");
         w.Do("click " + Award + "lv1/t_target");
         w.Until(Label(Row + "/l1", "First steps"));
-        w.Shows(Label(Row + "/rl1", "Reach level 10"));
+        w.Until(Label(Row + "/rl1", "Reach level 10"));
         w.Do("wait 0.5");
         w.Do("click " + Row + "/item/b_ok");
         w.Until(Label(Row + "/s1", "Done"));

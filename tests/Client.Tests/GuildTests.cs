@@ -117,7 +117,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         NoGuilds();
     }
     /// <summary>A GM line on the chat window's System tab (ug LEVEL sets the level).</summary>
-    static void Gm(InWorld p, string line)
+    internal static void Gm(InWorld p, string line)
     {
         const string Chat = "PC2_Chat/Anchor/Window/";
         if (!p.Screen.Contains("[window] PC2_Chat")) p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");

@@ -114,14 +114,14 @@ public class AwardsTests : IClassFixture<InWorld>
         }
     }
 
-    /// <summary>The energy window's buy button and its price confirmation.</summary>
+    /// <summary>The energy window's buy button and its price confirmation: "Spend ...?" (PMB_MessageBox) once the price
+    /// sheet has an energy row, else the client's "no price is set" (PAF_Affirm).</summary>
     static void BuyEnergy(InWorld m)
     {
         m.Do("wait 0.5");
         m.Do("click Buy energy");
-        m.Until("[window] PAF_Affirm");
         m.Do("wait 0.5");
-        m.Do("click PAF_Affirm/Anchor/Window/b2");
+        m.Do(m.Screen.Contains("[window] PMB_MessageBox") ? "click Yes" : "click PAF_Affirm/Anchor/Window/b2");
     }
 
     // J38, S.F8: a VIP level set by the GM (no payment), the VIP window's rows, two rewards claimed, the third not

@@ -1,6 +1,6 @@
 // Stand-in for the game server's riches, VIP, energy and award services (part of the stand-in server): the riches leaves
-// USER:POINTS0/1/2 (friend points, LingQi, friend points earned offline; the money is the item stand-in's, Items.cs, PvP honour the shops', ZhenQi
-// combat's), the VIP level and experience (kept on the account;
+// USER:POINTS0/1/2 (friend points, LingQi, friend points earned offline; the money is the item stand-in's, Items.cs,
+// PvP honour the shops', ZhenQi combat's), the VIP level and experience (kept on the account;
 // set by SetVip, never by a payment), energy and its purchases (ENERGY:FILL_ENERGY; Session.AddEnergy for energy from elsewhere), the VIP and grow-up reward missions
 // (MISSION:COMMIT_VIP, MISSION:COMMIT_GROWUP, whose commit shows the goal-completed banner; the recharge missions, out of
 // reach since nothing is ever recharged), the gifts (PRESENT:REQUIRE_LIST, PRESENT:GET), the login missions, daily tasks

@@ -18,6 +18,9 @@ public class GameItem
     private int mSheet;
     private int mQuality;
     private int mQuantity;
+    // The slot's sheet and count the loot notice last saw.
+    private uint mShownSheet;
+    private int mShownQuantity;
     private int mLocked;
     private int mUserColor;
     private int mPrice;
@@ -1267,6 +1270,8 @@ public class GameItem
         mEnchant = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":ENCHANT");
         mLoadedFromDB = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":USER_COLOR");
         mResealFlag = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":RESALE_FLAG");
+        mShownSheet = GetSheetID();
+        mShownQuantity = mShownSheet == 0 ? 0 : GetQuantity();
 
         staticProperties = new ItemStaticProperty(branch, null, false);
         additionalProperties = new ItemAdditonalProperty(branch, null, false);
@@ -1449,16 +1454,23 @@ public class GameItem
         {
             staticProperties.ForceUpdateAllData();
         }
-        if (GetSheetID() != 0 && GetOldSheetID() == 0 && !GetLoadFromDB() && baseItem != null && mSlot >= 0)
+        // The loot notice: the slot gained items (a new sheet, or a larger count), not a stack loaded at login.
+        uint sheet = GetSheetID();
+        int quantity = sheet == 0 ? 0 : GetQuantity();
+        int gained = sheet == mShownSheet ? quantity - mShownQuantity : quantity;
+        if (sheet != 0 && gained > 0 && (sheet == mShownSheet || !GetLoadFromDB()) && baseItem != null && mSlot >= 0)
         {
             ClientEvent eve = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
             if (eve != null)
             {
                 eve.SetID(GameEventID.GEADDITEM);
-                eve.AddParameter(GetSheetID());
+                eve.AddParameter(sheet);
+                eve.AddParameter(gained);
                 RealSingleton<ClientEventManager>.GetInstance().PushEvent(eve);
             }
         }
+        mShownSheet = sheet;
+        mShownQuantity = quantity;
         if (GetSheetID() != 0 && GetOldSheetID() == 0 && !GetLoadFromDB() && baseItem != null && (int)(baseItem.ItemClass) >= (int)Common.ItemClass.IC_One)
         {
             isNewItem = true;

@@ -210,7 +210,9 @@ namespace GameServer
             {
                 BitMemStream run = Body("DUNGN:RUN");
                 bool pvp = false;
-                uint type = (uint)Common.TDungeonType.Unknown;
+                // The lottery's run opens its window (UIHUDMenuPanel.OnDungeonRunChanged).
+                DungeonRow d;
+                uint type = (uint)(Dungeons.TryGetValue(sheet, out d) && d.Path == LotteryDungeon ? Common.TDungeonType.SingleGameble : Common.TDungeonType.Unknown);
                 run.Serial(ref sheet);
                 run.Serial(ref playing);
                 run.Serial(ref remaining);

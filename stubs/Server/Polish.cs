@@ -225,7 +225,7 @@ namespace GameServer
             // Bag slot of the item in the enchant work slot, the rolled properties waiting for a replace (null: none).
             int mEnchantSlot = Character.BagSlots;
             List<long> mNextAddProps;
-            readonly Random mRoll = new Random(13);
+            readonly Random mRoll = new Random();
             // The same for evaluate.
             int mEvaluateSlot = Character.BagSlots;
             List<long> mNextStaticProps;
@@ -584,7 +584,11 @@ namespace GameServer
                 Character c = Playing;
                 ItemRow stone = row != null ? ItemRowByName(row.Stone) : null;
                 string refused = null;
-                if (row == null) refused = "no item in the work slot";
+                if (row == null)
+                {
+                    refused = "no item in the work slot";
+                    SendMessageKey("POLISH_NO_ITEM");
+                }
                 else if (Money((T3MoneyType)row.MoneyType) < row.Price)
                 {
                     refused = "money " + Money((T3MoneyType)row.MoneyType) + " < " + row.Price;
@@ -715,6 +719,7 @@ namespace GameServer
                 if (level == 0)
                 {
                     Log("#" + Id + " ITEM:LEGACY: refused (the old item has no vitalize level)");
+                    SendMessageKey("LEGACY_NO_LEVEL");
                     return;
                 }
                 if (Money(T3MoneyType.BOUND_MONEY) < price)

@@ -4,7 +4,7 @@
 // on the server (BOTCHAT:REQUIR_CONSIGNEX, ADD_CONSIGN, BUY_CONSIGN, CANCEL_CONSIGN, INSTAND; 10 listings a character),
 // the mail a character keeps (MAIL:REQUIRE_LIST, GET_ACCESSORIES, DELETE; a welcome mail at creation, a mail with the
 // proceeds when a market sale is collected), the XianYun lottery (DUNGN:DUN_GAMBLE answered by DUNGN:GETSPOILS: a draw
-// among the lottery dungeon's reward rows, paid in the chosen currency at the cost of its gamble rows; the dungeon sheet
+// among the lottery dungeon's reward rows, paid in the chosen currency or friend points at the cost of its gamble rows; the dungeon sheet
 // m007_1_cj.dungeon of data/src/sheets). Goods and prices name item sheets by path; their ids and binding come from
 // the item rows the items part reads (Items.cs), whose bag and money this file changes through its API (GiveItem,
 // TakeItem, AddMoney, TakeMoney); PvP honour is the awards part's riches leaf USER:PVP_HONOR (Awards.cs).
@@ -73,7 +73,7 @@ namespace GameServer
     public static partial class GameService
     {
         public const int MaxConsignments = 10;
-        const string HonourLeaf = "USER:PVP_HONOR";
+        const string HonourLeaf = "USER:PVP_HONOR", FriendPointLeaf = "USER:POINTS0:POINTVALUE";
         // ShopType / TShopType values on the wire.
         const byte NpcShop = 0;
         const int BlueDiamondShop = 0, RedDiamondShop = 1, HonourShop = 2;
@@ -117,7 +117,9 @@ namespace GameServer
             .Add(4, "shop_jade.sitem", 5, "bangdingyuanbao.sitem");
         static readonly Dictionary<int, Shop> sSuperShops = new Dictionary<int, Shop>
         {
-            { BlueDiamondShop, new Shop { Name = "Blue diamond mall" }.Add(1, "shop_lucky_stone.sitem", 5, "yuanbao.sitem").Add(2, "shop_jade.sitem", 2, "yuanbao.sitem") },
+            { BlueDiamondShop, new Shop { Name = "Blue diamond mall" }.Add(1, "shop_lucky_stone.sitem", 5, "yuanbao.sitem").Add(2, "shop_jade.sitem", 2, "yuanbao.sitem")
+                .Add(3, "ruby_1.sitem", 2, "yuanbao.sitem").Add(4, "jade_1.sitem", 2, "yuanbao.sitem")
+                .Add(5, "bronze_sword_design.sitem", 5, "yuanbao.sitem").Add(6, "chain_mail_design.sitem", 5, "yuanbao.sitem") },
             { RedDiamondShop, new Shop { Name = "Red diamond mall" }.Add(1, "small_heal_potion.sitem", 1, "bangdingyuanbao.sitem").Add(2, "iron_ore.sitem", 1, "bangdingyuanbao.sitem") },
             { HonourShop, new Shop { Name = "Honour shop" }.Add(1, "shop_honour_charm.sitem", 30, "glory.sitem").Add(2, "shop_lucky_stone.sitem", 50, "glory.sitem") },
         };
@@ -307,12 +309,14 @@ namespace GameServer
                 if (!ShopsPay(g.PriceSheet, cost))
                 {
                     Log("#" + Id + " " + what + " " + quantity + " x " + g.Sheet + ": cannot pay " + cost + " " + g.PriceSheet);
+                    SendMessageKey(g.PriceSheet == "money.sitem" ? "MONEY_NOT_ENOUGH" : g.PriceSheet == "glory.sitem" ? "HONOR_NOT_ENOUGH" : "YUANBAO_NOT_ENOUGH");
                     return;
                 }
                 if (!ShopsGive(g.Sheet, quantity))
                 {
                     ShopsGive(g.PriceSheet, (uint)cost);
                     Log("#" + Id + " " + what + " " + quantity + " x " + g.Sheet + ": no room in the bag (price given back)");
+                    SendMessageKey("ITEM_BAG_FULL");
                     return;
                 }
                 Log("#" + Id + " " + what + " " + quantity + " x " + g.Sheet + " for " + cost + " " + g.PriceSheet);
@@ -437,6 +441,7 @@ namespace GameServer
                 if (!ShopsPay("yuanbao.sitem", l.Price))
                 {
                     Log("#" + Id + " BUY_CONSIGN " + id + ": cannot pay " + l.Price);
+                    SendMessageKey("YUANBAO_NOT_ENOUGH");
                     return;
                 }
                 string path = SheetPath(l.Sheet);
@@ -444,6 +449,7 @@ namespace GameServer
                 {
                     ShopsGive("yuanbao.sitem", (uint)l.Price);
                     Log("#" + Id + " BUY_CONSIGN " + id + ": no room in the bag");
+                    SendMessageKey("ITEM_BAG_FULL");
                     return;
                 }
                 l.OnSale = false;
@@ -483,6 +489,7 @@ namespace GameServer
                 if (!ShopsGive(SheetPath(l.Sheet), l.Quantity))
                 {
                     Log("#" + Id + " CANCEL_CONSIGN " + id + ": no room in the bag");
+                    SendMessageKey("ITEM_BAG_FULL");
                     return;
                 }
                 sMarket.Remove(l);
@@ -560,6 +567,7 @@ namespace GameServer
                     if (!ShopsGive(a.Key, a.Value))
                     {
                         Log("#" + Id + " MAIL:GET_ACCESSORIES " + id + ": no room for " + a.Value + " x " + a.Key);
+                        SendMessageKey("ITEM_BAG_FULL");
                         return;
                     }
                     mail.Attachments.RemoveAt(0);
@@ -600,26 +608,28 @@ namespace GameServer
                 // 0 red (bound diamonds, else unbound ones), 1 blue (unbound diamonds), 2 friend points, 3 the spoils so far.
                 if (costType != 3)
                 {
-                    string[] money = { "BoundYuanbao", "UnBoundYuanbao" };
+                    string[] money = { "BoundYuanbao", "UnBoundYuanbao", "FriendPoints" };
                     int cost;
-                    if (costType < 0 || costType > 1 || !sLotteryCosts.TryGetValue(money[costType], out cost) || sLotterySpoils.Count == 0)
+                    if (costType < 0 || costType > 2 || !sLotteryCosts.TryGetValue(money[costType], out cost) || sLotterySpoils.Count == 0)
                     {
                         Log("#" + Id + " DUN_GAMBLE " + costType + " (not answered: no such cost here)");
                         return;
                     }
-                    bool paid = costType == 0
-                        ? TakeMoney(T3MoneyType.BOUND_YUANBAO, cost) || TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost)
-                        : TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost);
+                    bool paid = costType == 0 ? TakeMoney(T3MoneyType.BOUND_YUANBAO, cost) || TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost)
+                        : costType == 1 ? TakeMoney(T3MoneyType.UNBOUND_YUANBAO, cost) : PayRiches(FriendPointLeaf, cost);
                     if (!paid)
                     {
                         Log("#" + Id + " DUN_GAMBLE " + costType + ": cannot pay " + cost);
+                        SendMessageKey(costType == 2 ? "FRIENDPOINT_NOT_ENOUGH" : "YUANBAO_NOT_ENOUGH");
                         return;
                     }
                     uint sheet = ShopSheetId(sLotterySpoils[sLotteryDraw.Next(sLotterySpoils.Count)] + ".sitem");
                     if (!GiveItem(sheet, 1))
                     {
-                        ItemsGive(costType == 0 ? "bangdingyuanbao.sitem" : "yuanbao.sitem", 0, (uint)cost);
+                        if (costType == 2) GiveRiches(FriendPointLeaf, cost);
+                        else ItemsGive(costType == 0 ? "bangdingyuanbao.sitem" : "yuanbao.sitem", 0, (uint)cost);
                         Log("#" + Id + " DUN_GAMBLE " + costType + ": no room in the bag (cost given back)");
+                        SendMessageKey("ITEM_BAG_FULL");
                         return;
                     }
                     int at = Playing.Spoils.FindIndex(x => x.Key == sheet);
@@ -646,30 +656,32 @@ namespace GameServer
             /// character has less.</summary>
             bool ShopsPay(string currency, long amount)
             {
-                if (currency == "glory.sitem")
-                {
-                    // PvP honour is one of the awards part's riches (Awards.cs).
-                    long honour;
-                    if (Playing.Riches == null || !Playing.Riches.TryGetValue(HonourLeaf, out honour) || honour < amount) return false;
-                    Playing.Riches[HonourLeaf] = honour - amount;
-                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>(HonourLeaf, Playing.Riches[HonourLeaf]) });
-                    return true;
-                }
-                return ItemsPay(currency, amount);
+                // PvP honour is one of the awards part's riches (Awards.cs).
+                return currency == "glory.sitem" ? PayRiches(HonourLeaf, amount) : ItemsPay(currency, amount);
+            }
+
+            /// <summary>Takes amount of the riches leaf (honour, friend points); false when the character has less.</summary>
+            bool PayRiches(string leaf, long amount)
+            {
+                long riches;
+                if (Playing.Riches == null || !Playing.Riches.TryGetValue(leaf, out riches) || riches < amount) return false;
+                return GiveRiches(leaf, -amount);
+            }
+
+            /// <summary>Adds amount to the riches leaf and sends it; false when the character has no such leaf.</summary>
+            bool GiveRiches(string leaf, long amount)
+            {
+                if (Playing.Riches == null || !Playing.Riches.ContainsKey(leaf)) return false;
+                Playing.Riches[leaf] += amount;
+                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>(leaf, Playing.Riches[leaf]) });
+                return true;
             }
 
             /// <summary>Gives quantity of the item sheet at path (a currency sheet adds to that money); false when the bag
             /// has no room.</summary>
             bool ShopsGive(string path, uint quantity)
             {
-                if (path == "glory.sitem")
-                {
-                    if (Playing.Riches == null || !Playing.Riches.ContainsKey(HonourLeaf)) return false;
-                    Playing.Riches[HonourLeaf] += quantity;
-                    SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>(HonourLeaf, Playing.Riches[HonourLeaf]) });
-                    return true;
-                }
-                return ItemsGive(path, ShopSheetId(path), quantity);
+                return path == "glory.sitem" ? GiveRiches(HonourLeaf, quantity) : ItemsGive(path, ShopSheetId(path), quantity);
             }
 
             /// <summary>Takes quantity items of the unbound item in bag slot (INVENTORY:BAG:n, the client's slot); the

@@ -615,7 +615,7 @@ namespace GameServer
             public void OnFriendApply(ref BitMemStream m)
             {
                 Character c = Target(ref m, "FRIEND:APPLY");
-                if (c != null && Apply(Playing, c)) SendMessageKey("FRIEND_APPLY_SENT");
+                if (c != null) SendMessageKey(Apply(Playing, c) ? "FRIEND_APPLY_SENT" : "FRIEND_APPLY_AGAIN");
             }
 
             public void OnFriendAnswer(ref BitMemStream m, bool approve)

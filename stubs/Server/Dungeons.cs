@@ -360,7 +360,13 @@ namespace GameServer
             {
                 DungeonRun run = Dungeon;
                 if (run == null || run.Over) { Log("#" + Id + " DUNGN:REQUESTSTART: no dungeon to start"); return; }
-                if (run.Row.TimeLimit <= 0) { Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " has no clock"); return; }
+                if (run.Row.TimeLimit <= 0)
+                {
+                    Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " has no clock");
+                    // The map change hid the lottery's window: its run again, on the loaded map, opens it.
+                    if (run.Row.Path == LotteryDungeon) Send(RunBody(run.Row.Id, true, 0));
+                    return;
+                }
                 if (run.Timer != null)
                 {
                     Log("#" + Id + " DUNGN:REQUESTSTART: " + run.Row.Name + " runs, " + (int)(Now - run.Started) + " s since its start");

@@ -124,12 +124,12 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
         Assert.Equal(ore - 2, BagCount("iron_ore"));
     }
 
-    /// <summary>J28: a Jade Lv1 chosen for the helmet's open slot goes in for 5 silver; the panel shows its level and
+    /// <summary>J28: a Jade Lv1 bought in the mall and chosen for the helmet's open slot goes in for 5 silver; the panel shows its level and
     /// the HP total 50.</summary>
     [Fact]
     public void J28_InlayAGem()
     {
-        GameService.GiveItem(w.AccountName, Id("jade_1"), 1);
+        ShopsTests.BuyInMall(w, "Jade Lv1", 1);
         OpenGems();
         EnsureOpen(1, 0);
         Assert.Equal(0u, Me.GemSlots[1 * 4].Sheet);
@@ -149,7 +149,7 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
     [Fact]
     public void J29_RemoveAGem()
     {
-        GameService.GiveItem(w.AccountName, Id("jade_1"), 1);
+        ShopsTests.BuyInMall(w, "Jade Lv1", 1);
         OpenGems();
         EnsureOpen(6, 0);
         if (Me.GemSlots[6 * 4].Sheet == 0)
@@ -171,12 +171,12 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
         Assert.Equal(money - 2, Me.Money[0]);
     }
 
-    /// <summary>J30: three Ruby Lv1 chosen in the compose cell ("3/3") make one Ruby Lv2 for 20 silver.</summary>
+    /// <summary>J30: three Ruby Lv1 (bought in the mall) chosen in the compose cell ("3/3") make one Ruby Lv2 for 20 silver.</summary>
     [Fact]
     public void J30_ComposeGems()
     {
         int have = BagCount("ruby_1");
-        if (have < 3) GameService.GiveItem(w.AccountName, Id("ruby_1"), 3 - have);
+        if (have < 3) ShopsTests.BuyInMall(w, "Ruby Lv1", 3 - have);
         OpenGems();
         long money = Me.Money[0];
         int rubies = BagCount("ruby_1"), higher = BagCount("ruby_2");
@@ -196,7 +196,7 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
     [Fact]
     public void Refusals_FrontLockWrongKindAndTooLittleMoney()
     {
-        if (BagCount("ruby_1") < 1) GameService.GiveItem(w.AccountName, Id("ruby_1"), 1);
+        if (BagCount("ruby_1") < 1) ShopsTests.BuyInMall(w, "Ruby Lv1", 1);
         OpenGems();
         w.Do("click " + Slot(10, 2) + "b1");
         w.Until("Open the slots before this one first.");

@@ -292,15 +292,17 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         CloseBag();
     }
 
-    /// <summary>J13: an item given by the server shows as a loot notice.</summary>
+    /// <summary>J13: the Small Heal Potion on the ground, tapped and picked up, joins the stack the bag holds since the
+    /// login: the stack grew, and its loot notice shows for a while.</summary>
     [Fact]
     public void J13_LootNotice()
     {
-        Assert.True(GameService.GiveItem(w.AccountName, Id("small_mana_potion"), 25));
-        w.Until("[window] PEM_EquipMessage");
-        w.Until("/rl1/rich_text \"Small Mana Potion\"", 2f);
-        w.Until("Small Mana Potion", 1f);
-        Assert.True(w.Player.Until("! [window] PEM_EquipMessage", 0.1f) || true);
+        int potions = BagCount("small_heal_potion");
+        w.Until("item \"Small Heal Potion\"");
+        w.Do("touch \"Small Heal Potion\"");
+        w.Until("[window] PEM_EquipMessage", 10f);
+        w.Until("/rl1/rich_text \"Small Heal Potion\"", 2f);
+        Assert.Equal(potions + 1, BagCount("small_heal_potion"));
         w.Do("wait 3.5");
         Assert.DoesNotContain("[window] PEM_EquipMessage", w.Screen);
     }

@@ -176,7 +176,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
     }
 
     /// <summary>J22: the cloth robe evaluated (class 0 row: 15 silver, 5 ZhenQi, 1 spirit herb a roll); the rolled static
-    /// properties wait until Replace; then a roll without a spirit herb left (the herb stacks emptied) is refused and changes
+    /// properties wait until Replace (a roll before the robe is placed is refused on screen); then a roll without a spirit herb left (the herb stacks emptied) is refused and changes
     /// nothing.</summary>
     [Fact]
     public void J22_EvaluateAndReplace()
@@ -195,6 +195,11 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         OpenWorkshop();
         w.Do("click " + Hub + "process/t_jianding");
         w.Until("[window] PEA_EquipAppraisal");
+        // The first mistake: a roll with the work slot empty.
+        w.Do("wait 0.5");
+        Affirm(Jd + "jd/in/b_jianding");
+        w.Until("Put an item in the work slot first.");
+        Assert.Equal(money, c.Money[0]);
         w.Do("click " + Jd + "jd/in/it1/b1");
         Choose("Cloth Robe");
         w.Until("label " + Jd + "l6 \"15\"");
@@ -253,8 +258,9 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Shows("\"Bronze Sword\"");
         w.Shows("\"Leather Cap\"");
         w.Do("click " + Split + "b_fenjie");
-        w.Do("wait 0.5");
-        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("Disintegrate these items? They cannot be brought back.");
+        w.Do("wait 0.3");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Do("wait 1");
         Assert.DoesNotContain("label " + Split + "zb/equip0/rl1 \"", w.Screen.Replace("rl1 \"\"", ""));
         Assert.Equal(0, GameService.CountItem(c, sword));
@@ -268,7 +274,8 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
     }
 
     /// <summary>J25 (opened by the GM command shwin: nothing on the screen opens it): the robe's vitalize level 2 moves
-    /// to the wooden sword, both picked through the choice window "Legacy", for 2 x 15 silver; the robe is back at 0.</summary>
+    /// to the wooden sword, both picked through the choice window "Legacy", for 2 x 15 silver; the robe is back at 0, and a
+    /// second transfer from it is refused on screen.</summary>
     [Fact]
     public void J25_TransferTheVitalizeLevel()
     {
@@ -310,6 +317,13 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         Assert.False(c.VitalizeLevels.ContainsKey(robe));
         Assert.Equal(2, c.VitalizeLevels[blade]);
         Assert.Equal(money - 30, c.Money[0]);
+        // The mistake: the robe, now +0, has no level to pass on.
+        w.Do("wait 0.6");
+        w.Do("click " + Jc + "b_jicheng");
+        w.Do("wait 0.5");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("The old item has no vitalize level to pass on.");
+        Assert.Equal(money - 30, c.Money[0]);
         w.Do("click PEI_EquipInherit/Anchor/Window/lv0/b1");
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PEI_EquipInherit", w.Screen);
@@ -321,7 +335,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         c.Money[0] += 30;
     }
 
-    /// <summary>J24: two designers given to the bag; the second one chosen in the designer cell's choice window shows its
+    /// <summary>J24: two designers bought in the mall; the second one chosen in the designer cell's choice window shows its
     /// chain mail, its materials (2 iron ore, 2 spirit herb) and 60 silver; compose takes them and the designer and puts
     /// a chain mail in the bag. The mistake: the bronze sword designer without enough iron ore is refused.</summary>
     [Fact]
@@ -333,8 +347,8 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         uint ore = GameService.ItemRowByName("iron_ore").Id, herb = GameService.ItemRowByName("spirit_herb").Id;
         uint swordDesign = GameService.ItemRowByName("bronze_sword_design").Id, mailDesign = GameService.ItemRowByName("chain_mail_design").Id;
         uint mail = GameService.ItemRowByName("chain_mail").Id;
-        Assert.True(GameService.GiveItem(w.AccountName, swordDesign, 1));
-        Assert.True(GameService.GiveItem(w.AccountName, mailDesign, 1));
+        ShopsTests.BuyInMall(w, "Bronze Sword Design", 1);
+        ShopsTests.BuyInMall(w, "Chain Mail Design", 1);
         if (GameService.CountItem(c, ore) < 2) Assert.True(GameService.GiveItem(w.AccountName, ore, 2));
         if (GameService.CountItem(c, herb) < 2) Assert.True(GameService.GiveItem(w.AccountName, herb, 2));
         long silver = c.Money[0];

@@ -123,13 +123,54 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         return n;
     }
 
+    /// <summary>Opens the mail window from Elder Moss's menu (a world tap on him, then its Mailbox row).</summary>
+    static void OpenMail(InWorld p)
+    {
+        p.Do("touch Elder Moss");
+        p.Until("[window] PQu3_Quest05", 15f);
+        p.Do("wait 0.5");
+        p.Do("click Mailbox");
+        p.Until(Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/r_title \"Welcome\"");
+        p.Do("wait 0.2");
+    }
+
+    /// <summary>Takes the welcome mail's attachments (its diamonds) and closes the mail window.</summary>
+    static void TakeWelcomeMail(InWorld p)
+    {
+        OpenMail(p);
+        p.Do("click " + Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/tab");
+        p.Do("click " + Mail + "lv0/content/b_attachment");
+        p.Do("click " + Mail + "lv0/b1");
+        for (int i = 0; i < 20 && p.Character.Mails[0].Attachments.Count > 0; i++) p.Do("wait 0.1");
+    }
+
+    /// <summary>Buys count of the blue diamond mall's goods shown as name, from the HUD's Mall button (the diamonds:
+    /// the welcome mail, taken first while it holds them).</summary>
+    internal static void BuyInMall(InWorld p, string name, int count)
+    {
+        const string Rows = Mall + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/";
+        if (p.Character.Mails.Count > 0 && p.Character.Mails[0].Attachments.Count > 0) TakeWelcomeMail(p);
+        p.Do("click MainWindow/PCh_Chat/Anchor1/Window/it8/t_mall");
+        p.Until(Rows + "item(Clone)/rl1/rich_text \"" + name + "\"");
+        p.Do("wait 0.2");
+        string[] rows = p.Screen.Split('\n').Where(l => l.Contains(Rows + "item(Clone)/rl1/rich_text ")).ToArray();
+        int row = Array.FindIndex(rows, l => l.EndsWith("\"" + name + "\""));
+        uint sheet = GameService.ItemRows.Values.First(r => r.UIName == name).Id;
+        int have = GameService.CountItem(p.Character, sheet);
+        p.Do("click " + Rows + "item(Clone)#" + row + "/b1");
+        p.Do("click " + Mall + "b5");
+        p.Until("[window] PMB_MallBuy");
+        p.Do("type " + MallBuy + "lv2/Input/ss1 " + Erase + count);
+        p.Do("click " + MallBuy + "lv1/b1");
+        for (int i = 0; i < 30 && GameService.CountItem(p.Character, sheet) < have + count; i++) p.Do("wait 0.1");
+        Assert.Equal(have + count, GameService.CountItem(p.Character, sheet));
+        p.Do("click " + Mall + "b6");
+    }
+
     [Fact]
     public void T1_Mail_WelcomeMailAttachmentsGoToTheBagThenDelete()
     {
-        // Nothing on the screen opens the mail window (the help panel's mail button logs out): as the code would.
-        ShowWindow(w.Player, "PMa_Mail");
-        w.Until(Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/r_title \"Welcome\"");
-        w.Do("wait 0.2");
+        OpenMail(w);
         int potions = Count(w.Character, "small_heal_potion");
         w.Do("click " + Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/tab");
         w.Until(Mail + "lv0/content/l1 \"Steward\"");
@@ -319,14 +360,18 @@ public sealed class ShopsTests : IClassFixture<InWorld>
 
         using (InWorld buyer = new InWorld("acc2", "Bram", host: w.Host))
         {
-            // The buyer's diamonds: its welcome mail.
-            ShowWindow(buyer.Player, "PMa_Mail");
-            buyer.Until(Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/r_title \"Welcome\"");
+            // Without diamonds the server refuses the purchase on screen; then the buyer's diamonds: its welcome mail.
+            OpenMarket(buyer);
+            buyer.Until(OnSale + "item(Clone)/rl1 \"9<I=1,30,30>#item_1:bule</I>\"");
+            buyer.Do("click " + OnSale + "item(Clone)/b2");
+            buyer.Until("[window] PAF_Affirm");
             buyer.Do("wait 0.2");
-            buyer.Do("click " + Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/tab");
-            buyer.Do("click " + Mail + "lv0/content/b_attachment");
-            buyer.Do("click " + Mail + "lv0/b1");
-            for (int i = 0; i < 20 && buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO] == 0; i++) buyer.Do("wait 0.1");
+            buyer.Do("click PAF_Affirm/Anchor/Window/b2");
+            buyer.Until("Not enough diamonds.");
+            buyer.Shows(Market + "market/l_count \"2/2\"");
+            Assert.Equal(0, buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);
+            buyer.Do("click " + Market + "b_close");
+            TakeWelcomeMail(buyer);
             long blue = buyer.Character.Money[(int)T3MoneyType.UNBOUND_YUANBAO];
 
             OpenMarket(buyer);
@@ -391,16 +436,14 @@ public sealed class ShopsTests : IClassFixture<InWorld>
     public void T8_Lottery_DrawInTheChosenCurrency()
     {
         const string Lottery = "PXY_XianYun/Anchor/Window/";
+        // Menu -> Gamble -> Enter: DUNGN:ENTER for the lottery dungeon, whose run (type SingleGameble) opens the window.
         w.Do("click MainWindow/PMe_menu/Anchor/Window/Anchor/it11/b1");
         w.Until("[window] PXN_XianyunNotice");
         w.Do("wait 0.2");
-        // Enter sends DUNGN:ENTER for the lottery dungeon (the dungeons' part); its running state opens the lottery
-        // window (UIHUDMenuPanel.OnDungeonRunChanged), as here.
         w.Do("click PXN_XianyunNotice/Anchor/Window/b1");
-        w.Do("click PXN_XianyunNotice/Anchor/Window/b2");
-        ShowWindow(w.Player, "PXY_XianYun");
-        w.Until(Lottery + "lv2/l3/rich_text \"A draw costs5\"");
-        w.Do("wait 0.2");
+        w.Until(Lottery + "lv2/l3/rich_text \"A draw costs5\"", 20f);
+        w.Do("wait 0.5");
+        Assert.Equal((ushort)11, w.Character.MapId);
 
         // Nothing chosen to pay with.
         w.Do("click " + Lottery + "lv2/ro1");
@@ -408,22 +451,34 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("click " + Lottery + "b1");
         w.Until("Choose what to pay with first.");
 
-        long blue = Money(w.Character, T3MoneyType.UNBOUND_YUANBAO);
-        int bag = 0;
-        foreach (KeyValuePair<uint, int> s in w.Character.Spoils) bag += s.Value;
+        // Red ticked, then Blue: one choice, and the draw takes blue.
+        w.Do("click " + Lottery + "lv2/ro1");
+        long blue = Money(w.Character, T3MoneyType.UNBOUND_YUANBAO), red = Money(w.Character, T3MoneyType.BOUND_YUANBAO);
+        Func<int> spoils = () => w.Character.Spoils.Sum(s => s.Value);
+        int bag = spoils();
         w.Do("click " + Lottery + "lv2/ro2");
+        w.Shows(Lottery + "lv2/ro1 [ ]");
         w.Shows(Lottery + "lv2/l3/rich_text \"A draw costs10\"");
         w.Do("click " + Lottery + "b1");
         w.Do("click " + Lottery + "b1");
         // The server takes the price before it adds the spoils: wait for both.
-        Func<int> spoils = () => w.Character.Spoils.Sum(s => s.Value);
         for (int i = 0; i < 20 && (Money(w.Character, T3MoneyType.UNBOUND_YUANBAO) > blue - 20 || spoils() < bag + 2); i++) w.Do("wait 0.1");
         Assert.Equal(blue - 20, Money(w.Character, T3MoneyType.UNBOUND_YUANBAO));
+        Assert.Equal(red, Money(w.Character, T3MoneyType.BOUND_YUANBAO));
         Assert.Equal(bag + 2, spoils());
         string[] rows = { "Lucky stone", "Jade", "Iron Ore", "Small Heal Potion" };
         KeyValuePair<uint, int> first = w.Character.Spoils[0];
         string name = GameService.ItemRows[first.Key].UIName;
         Assert.Contains(name, rows);
+
+        // Friend points: 12 at the start, 10 a draw.
+        long points = w.Character.Riches["USER:POINTS0:POINTVALUE"];
+        w.Do("click " + Lottery + "lv2/ro3");
+        w.Shows(Lottery + "lv2/ro2 [ ]");
+        w.Do("click " + Lottery + "b1");
+        for (int i = 0; i < 20 && spoils() < bag + 3; i++) w.Do("wait 0.1");
+        Assert.Equal(points - 10, w.Character.Riches["USER:POINTS0:POINTVALUE"]);
+        Assert.Equal(bag + 3, spoils());
 
         w.Do("click " + Lottery + "b2");
         w.Until("PCt_Capture/Anchor/Window/pack/sv/ExUIGrid/it0(Clone)/l1 \"" + name + "\"");
@@ -435,5 +490,7 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         w.Do("wait 0.2");
         w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
         Gone("[window] PXY_XianYun");
+        for (int i = 0; i < 50 && w.Character.MapId != 1; i++) w.Do("wait 0.1");
+        Assert.Equal((ushort)1, w.Character.MapId);
     }
 }

@@ -231,6 +231,10 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         b.Do("click " + Fr + "seek/it0/b_power");
         Prompt(b, "Friend request sent.");
         Assert.Contains(b.Character, w.Character.Applicants);
+        // A second request to the same player is refused on screen.
+        b.Do("click " + Fr + "seek/it0/b_power");
+        Prompt(b, "You are friends already or have asked before.");
+        Assert.Single(w.Character.Applicants);
         See(w, Hud + "group/t_friend");
         OpenFriends(w);
         See(w, Fr + "examin/sv2/ExUIGrid/it0(Clone)/l1 \"Bram\"");

@@ -487,10 +487,7 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
     {
         const string Shop = "PNS_NPCShop/Anchor/Window/";
         w.Do("wait 1");
-        w.Do("touch Elder Moss");
-        w.Until("[window] PQu3_Quest05", 15f);
-        w.Do("wait 0.5");
-        w.Do("click Shop");
+        ShopsTests.ElderMossMenu(w, "Shop");
         w.Until(Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1 \"Small Heal Potion\"");
         w.Do("wait 0.3");
         w.Do("click " + Shop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");

@@ -123,13 +123,19 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         return n;
     }
 
-    /// <summary>Opens the mail window from Elder Moss's menu (a world tap on him, then its Mailbox row).</summary>
-    static void OpenMail(InWorld p)
+    /// <summary>A row of Elder Moss's menu (a world tap on him, then the row).</summary>
+    internal static void ElderMossMenu(InWorld p, string row)
     {
         p.Do("touch Elder Moss");
         p.Until("[window] PQu3_Quest05", 15f);
         p.Do("wait 0.5");
-        p.Do("click Mailbox");
+        p.Do("click " + row);
+    }
+
+    /// <summary>Opens the mail window from Elder Moss's menu row Mailbox.</summary>
+    static void OpenMail(InWorld p)
+    {
+        ElderMossMenu(p, "Mailbox");
         p.Until(Mail + "lv1/sv/ExUIGrid/ExUIDragPanelContents/mission/item(Clone)/r_title \"Welcome\"");
         p.Do("wait 0.2");
     }

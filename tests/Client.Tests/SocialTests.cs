@@ -232,6 +232,8 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
         Prompt(b, "Friend request sent.");
         Assert.Contains(b.Character, w.Character.Applicants);
         // A second request to the same player is refused on screen.
+        b.Do("click " + Fr + "seek/b_make");
+        See(b, Fr + "seek/it0/l1 \"Arden\"");
         b.Do("click " + Fr + "seek/it0/b_power");
         Prompt(b, "You are friends already or have asked before.");
         Assert.Single(w.Character.Applicants);

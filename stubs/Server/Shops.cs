@@ -4,10 +4,11 @@
 // on the server (BOTCHAT:REQUIR_CONSIGNEX, ADD_CONSIGN, BUY_CONSIGN, CANCEL_CONSIGN, INSTAND; 10 listings a character),
 // the mail a character keeps (MAIL:REQUIRE_LIST, GET_ACCESSORIES, DELETE; a welcome mail at creation, a mail with the
 // proceeds when a market sale is collected), the XianYun lottery (DUNGN:DUN_GAMBLE answered by DUNGN:GETSPOILS: a draw
-// among the lottery dungeon's reward rows, paid in the chosen currency or friend points at the cost of its gamble rows; the dungeon sheet
-// m007_1_cj.dungeon of data/src/sheets). Goods and prices name item sheets by path; their ids and binding come from
-// the item rows the items part reads (Items.cs), whose bag and money this file changes through its API (GiveItem,
-// TakeItem, AddMoney, TakeMoney); PvP honour is the awards part's riches leaf USER:PVP_HONOR (Awards.cs).
+// among the lottery dungeon's reward rows, paid in the chosen currency or friend points at the cost of its gamble rows;
+// the dungeon sheet m007_1_cj.dungeon of data/src/sheets). Refusals send the client's message for them (STRING:MSG_KEY).
+// Goods and prices name item sheets by path; their ids and binding come from the item rows the items part reads
+// (Items.cs), whose bag and money this file changes through its API (GiveItem, TakeItem, AddMoney, TakeMoney); PvP
+// honour and friend points are the awards part's riches leaves USER:PVP_HONOR, USER:POINTS0:POINTVALUE (Awards.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;

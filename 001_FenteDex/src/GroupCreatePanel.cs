@@ -31,7 +31,8 @@ public class GroupCreatePanel : GameUIPanelBase
     private void SetMoneyType(GroupCreateMoneyType type)
     {
         mMoneyType = type;
-        if (mMoneyLabel != null) mMoneyLabel.text = type.ToString();
+        T3MoneyType unit = type == GroupCreateMoneyType.Gold ? T3MoneyType.BOUND_MONEY : T3MoneyType.BOUND_YUANBAO;
+        if (mMoneyLabel != null) mMoneyLabel.text = Singleton<MoneyManger>.GetInstance().GetUnitText(unit);
     }
 
     private void OnCreateClicked()

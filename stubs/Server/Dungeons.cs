@@ -468,7 +468,7 @@ namespace GameServer
             internal void OnLeaveDungeon()
             {
                 DungeonRun run = Dungeon;
-                if (run == null) { Log("#" + Id + " DUNGN:LEAVE: not in a dungeon"); return; }
+                if (run == null) { if (!LeavePvp()) Log("#" + Id + " DUNGN:LEAVE: not in a dungeon"); return; }
                 Dungeon = null;
                 if (Playing != null) Playing.LentPet = null;
                 run.Over = true;

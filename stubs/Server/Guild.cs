@@ -6,9 +6,10 @@
 // SEND_IU_ACT_STATUS with the op codes MsgGroup reads (errors: 30 name too short, 24 name taken, 20/32 too little
 // money, 26 already in a guild, 29 guild full). The guild chat channel reaches the guild's members (ReachesGuildMember).
 // PVP:*: ASK_MATCH queues a character (level 9 and up), two waiting characters are paired (PVP:STATE 1) and asked to
-// confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN as PvP, TP:DEST, FB_PVP_COUNTDOWN), CANCEL_IN puts the
-// other back to matching (PVP:STATE 2); the fight ends after the countdown with DUNGN:PVP_SCORE: the higher battle
-// score wins, the PvP score (USER:PVP_SCORE) and honour (the awards riches leaf USER:PVP_HONOR) change by the result.
+// confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN as PvP, TP:DEST, FB_PVP_COUNTDOWN), CANCEL_IN puts
+// both back to matching (the other gets PVP:STATE 2), where the waiting are paired again; the fight ends after the countdown with DUNGN:PVP_SCORE: the higher battle
+// score wins, the PvP score (USER:PVP_SCORE) and honour (the awards riches leaf USER:PVP_HONOR) change by the result;
+// DUNGN:LEAVE after the result (Dungeons.cs hands it to LeavePvp) takes each fighter back where he came from.
 // RANK:REQUIRE: the four leaderboards (level, combat power, PvP score, LingQi) computed from the characters held,
 // RANK:RANKCHANGED (the top) and RANK:CHARRANK (the asker's rank and neighbourhood) for each.
 using System;
@@ -432,26 +433,13 @@ namespace GameServer
                 Character me = Playing;
                 if (me == null) return;
                 if (me.Level < PvpMinLevel) { Log("#" + Id + " PVP:ASK_MATCH below level " + PvpMinLevel + " refused"); SendMessageKey("PVP_ONLINE_NOT_OPEN"); return; }
-                Character other = null;
                 lock (sLock)
                 {
                     if (sPvpWaiting.Contains(me) || sPvpPairs.ContainsKey(me)) return;
-                    other = sPvpWaiting.FirstOrDefault(c => c != me && SessionOf(c) != null);
-                    if (other == null) sPvpWaiting.Add(me);
-                    else
-                    {
-                        sPvpWaiting.Remove(other);
-                        sPvpPairs[me] = other;
-                        sPvpPairs[other] = me;
-                    }
+                    sPvpWaiting.Add(me);
                 }
                 SendPvpState(0);
-                if (other != null)
-                {
-                    Log("PvP match: " + me.Name + " and " + other.Name);
-                    SendPvpState(1);
-                    SessionOf(other)?.SendPvpState(1);
-                }
+                PairPvpWaiting();
             }
 
             public void OnPvpCancelMatch()
@@ -475,7 +463,7 @@ namespace GameServer
                         sPvpPairs.Remove(other);
                         sPvpConfirmed.Remove(me);
                         sPvpConfirmed.Remove(other);
-                        // the one who declined goes back to matching (its client says so), the other too
+                        // the one who declined goes back to matching (its client says so), the other too: paired again below
                         sPvpWaiting.Add(me);
                         sPvpWaiting.Add(other);
                     }
@@ -490,7 +478,7 @@ namespace GameServer
                     }
                 }
                 Log("#" + Id + " PVP:" + (ok ? "OK_IN " : "CANCEL_IN ") + me.Name);
-                if (!ok) { SessionOf(other)?.SendPvpState(2); return; }
+                if (!ok) { SessionOf(other)?.SendPvpState(2); PairPvpWaiting(); return; }
                 if (both) StartPvpFight(other, me);
             }
 
@@ -508,8 +496,13 @@ namespace GameServer
                 return run;
             }
 
+            /// <summary>Where the fighter stood before the fight, kept until he leaves the PvP map after its result.</summary>
+            internal PvpHome FromBeforePvp;
+
             internal void EnterPvpMap(float x, float z)
             {
+                Character c = Playing;
+                FromBeforePvp = new PvpHome { Map = c.MapId, X = c.X, Y = c.Y, Z = c.Z, Heading = c.Heading };
                 Send(PvpRun(true));
                 TeleportTo(PvpMap, x, z);
                 BitMemStream count = Body("AIS_EGS_CLIENT");
@@ -520,6 +513,47 @@ namespace GameServer
                 count.Serial(ref seconds);
                 Send(count);
             }
+
+            /// <summary>DUNGN:LEAVE after a fight's result (the result window's OK): the fighter goes back to the map and
+            /// place he came from. False when he is no fighter whose fight is over.</summary>
+            internal bool LeavePvp()
+            {
+                PvpHome home = FromBeforePvp;
+                if (home == null || !home.Over || Playing == null) return false;
+                FromBeforePvp = null;
+                Log("#" + Id + " DUNGN:LEAVE the PvP map -> map " + home.Map);
+                TeleportTo(home.Map, home.X, home.Y, home.Z, home.Heading);
+                return true;
+            }
+        }
+
+        internal class PvpHome
+        {
+            public ushort Map;
+            public int X, Y, Z;
+            public float Heading;
+            /// <summary>The fight's result is in.</summary>
+            public bool Over;
+        }
+
+        /// <summary>Pairs the first two waiting characters that are online and asks both to confirm (PVP:STATE 1).</summary>
+        static void PairPvpWaiting()
+        {
+            Character a, b;
+            lock (sLock)
+            {
+                List<Character> online = sPvpWaiting.Where(c => SessionOf(c) != null).Take(2).ToList();
+                if (online.Count < 2) return;
+                a = online[0];
+                b = online[1];
+                sPvpWaiting.Remove(a);
+                sPvpWaiting.Remove(b);
+                sPvpPairs[a] = b;
+                sPvpPairs[b] = a;
+            }
+            Log("PvP match: " + a.Name + " and " + b.Name);
+            SessionOf(a)?.SendPvpState(1);
+            SessionOf(b)?.SendPvpState(1);
         }
 
         static void StartPvpFight(Character a, Character b)
@@ -554,6 +588,7 @@ namespace GameServer
             {
                 Session s = SessionOf(c);
                 if (s == null) continue;
+                if (s.FromBeforePvp != null) s.FromBeforePvp.Over = true;
                 // slot 0's EntityUID: the client's own entity learns its data set index, by which the result
                 // window finds each side's entity (and its name)
                 if (s.Avatar != null) s.SendOwn(new Dictionary<byte, long> { { (byte)NEPropertyType.EntityUID, ((long)s.Avatar.Id << 32) | s.Avatar.SheetId } });

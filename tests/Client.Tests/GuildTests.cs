@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -93,6 +95,10 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         OpenGuild(a, "PGL_GroupList");
         a.Do("click " + List + "b_create");
         See(a, "[window] PCG_CreatGroup");
+        See(a, Create + "l2 \"Bound silver\"");        // the money it is paid with, by the currency's name
+        a.Do("click " + Create + "b_ubyb");
+        See(a, Create + "l2 \"Bound yuanbao\"");
+        a.Do("click " + Create + "b_gold");
         a.Do("type " + Create + "Nameinput " + Erase + "D");
         a.Do("click " + Create + "b_create");
         See(a, "The guild name is too short.");
@@ -140,26 +146,48 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         See(p, "You joined PvP matching.");
     }
 
-    [Fact]
-    public void D1_D2_D3_MatchConfirmFightAndSeeTheResult()
+    /// <summary>The player's own place on the screen: x, z of its entity line.</summary>
+    static float[] Place(InWorld p)
     {
-        InWorld a = g.A, b = g.B;
-        GameService.PvpFightSeconds = 8;   // room for both clients to load the PvP map before the result, on a busy machine
-        Gm(a, "ug 12");
-        Gm(b, "ug 10");
-        JoinMatching(a);
-        Gone(a, "[window] PAl_Athletics");
-        See(a, "Matching...");
-        Assert.Contains(a.Character, GameService.PvpWaiting);
-        JoinMatching(b);
+        Match m = Regex.Match(p.Screen, @"\[entity\] \d+ user ""[^""]*"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+        Assert.True(m.Success, p.Screen);
+        return new[] { float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) };
+    }
+
+    /// <summary>Both see the match (the HUD's matching tip goes) and answer it on the arena button's window: b1 confirms,
+    /// b3 declines.</summary>
+    static void Answer(InWorld a, InWorld b, string button)
+    {
         foreach (InWorld p in new[] { a, b })
         {
             Gone(p, "Matching...");                 // matched: the HUD's arena button now asks to confirm
             p.Do("click MainWindow/PMe_menu/Anchor/Window/it3/b1");
             See(p, "[window] PSM_AthleticsMessage");
-            p.Do("click PSM_AthleticsMessage/Anchor/Window/b1");
-            p.Do("wait 0.5");
         }
+        a.Do("click PSM_AthleticsMessage/Anchor/Window/b1");
+        b.Do("click PSM_AthleticsMessage/Anchor/Window/" + button);
+        b.Do("wait 0.5");
+    }
+
+    [Fact]
+    public void D1_D2_D3_MatchDeclineMatchAgainFightAndGoHome()
+    {
+        InWorld a = g.A, b = g.B;
+        GameService.PvpFightSeconds = 8;   // room for both clients to load the PvP map before the result, on a busy machine
+        Gm(a, "ug 12");
+        Gm(b, "ug 10");
+        b.Do("joystick right 0.5");
+        b.Do("wait 1");
+        float[][] places = { Place(a), Place(b) };
+        int[] from = { a.Character.X, a.Character.Z, b.Character.X, b.Character.Z };
+        JoinMatching(a);
+        Gone(a, "[window] PAl_Athletics");
+        See(a, "Matching...");
+        Assert.Contains(a.Character, GameService.PvpWaiting);
+        JoinMatching(b);
+        Answer(a, b, "b3");                        // Bryn declines: both are matched again, without joining anew
+        See(a, "The opponent declined the match.");
+        Answer(a, b, "b1");
         // Both clients load the PvP map, where each sees the other (the result window names them by their entities).
         for (int i = 0; i < 40 && !(a.Screen.Contains("player \"Bryn\"") && b.Screen.Contains("player \"Alda\"")); i++)
         {
@@ -179,14 +207,20 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         Assert.Equal(GameService.PvpMap, a.Character.MapId);
         Assert.Equal(GameService.PvpWinScore, a.Character.PvpScore);
         Assert.Equal(0, b.Character.PvpScore);
+        // OK on the result: each goes back to the map and place he came from
         a.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
         b.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
-        Gone(a, "[window] PAE_AthleticsEnd");
-        Gone(b, "[window] PAE_AthleticsEnd");
-        GameService.SendToMap(a.Character, 1, 10, 10);
-        GameService.SendToMap(b.Character, 1, 12, 10);
-        a.Until("Start Village");
-        b.Until("Start Village");
+        for (int k = 0; k < 2; k++)
+        {
+            InWorld p = k == 0 ? a : b;
+            p.Until("Start Village", 15f);
+            p.Do("wait 1");
+            Assert.Equal(1, p.Character.MapId);
+            Assert.Equal(new[] { from[2 * k], from[2 * k + 1] }, new[] { p.Character.X, p.Character.Z });
+            Assert.InRange(Place(p)[0], places[k][0] - 0.15f, places[k][0] + 0.15f);
+            Assert.InRange(Place(p)[1], places[k][1] - 0.15f, places[k][1] + 0.15f);
+        }
+        Assert.DoesNotContain("[window] PAE_AthleticsEnd", a.Screen + b.Screen);
     }
     const string Rows = "sv/ExUIGrid/ExUIDragPanelContents/list/item(Clone)";
     const string Members = Detail + "members/" + Rows;

@@ -198,14 +198,6 @@ namespace GameServer
             lock (sTeamLock) return c.Team;
         }
 
-        /// <summary>TEAM:APPLY as the applicant's client would send it (no screen sends it): applies to the team of
-        /// member.</summary>
-        public static void TeamApply(Character applicant, Character member)
-        {
-            Session s = SessionOf(applicant), m = SessionOf(member);
-            if (s != null && m != null && m.Avatar != null) s.OnTeamApply(m.Avatar.Id);
-        }
-
         /// <summary>TEAM:JOIN_PROPOSAL as the leader's team menu sends it for the player selected in the world.</summary>
         public static void TeamInvite(Character leader, Character other)
         {

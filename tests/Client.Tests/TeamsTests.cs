@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
@@ -8,16 +9,23 @@ public sealed class TeamPlayers : IDisposable
 {
     InWorld mB, mC;
 
+    /// <summary>Bram and Cora step aside from the start place (the joystick), where Arden stands: a tap finds each.</summary>
     public InWorld B(InWorld w)
     {
-        if (mB == null) mB = new InWorld("teamb", "Bram", host: w.Host);
+        if (mB == null) Aside(mB = new InWorld("teamb", "Bram", host: w.Host), "right");
         return mB;
     }
 
     public InWorld C(InWorld w)
     {
-        if (mC == null) mC = new InWorld("teamc", "Cora", host: w.Host);
+        if (mC == null) Aside(mC = new InWorld("teamc", "Cora", host: w.Host), "left");
         return mC;
+    }
+
+    static void Aside(InWorld p, string direction)
+    {
+        p.Do("joystick " + direction + " 0.5");
+        p.Do("wait 1");
     }
 
     public bool Started(int i)
@@ -93,37 +101,37 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         Assert.True(done(), what);
     }
 
-    /// <summary>The slot in which p's screen shows the named player.</summary>
-    static string SlotOf(InWorld p, string name)
+    /// <summary>x, z of the screen's entity line of who (user "Name" or player "Name"), or null.</summary>
+    static float[] At(string screen, string who)
     {
-        for (int i = 0; i < 50; i++)
+        Match m = Regex.Match(screen, Regex.Escape(who) + @" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+        return m.Success ? new[] { float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) } : null;
+    }
+
+    /// <summary>Waits until p's screen shows the named player where his own screen puts him (his walk there seen).</summary>
+    static void SeesWhereHeStands(InWorld p, InWorld other, string name)
+    {
+        float[] own = At(other.Screen, "user \"" + name + "\"");
+        Func<bool> seen = () =>
         {
-            Match m = Regex.Match(p.Screen, @"\[entity\] (\d+) \w+ """ + name + @"""");
-            if (m.Success) return m.Groups[1].Value;
-            p.Do("wait 0.2");
-        }
-        Assert.Fail(name + " not seen\n" + p.Screen);
-        return null;
+            float[] at = At(p.Screen, "player \"" + name + "\"");
+            return at != null && Math.Abs(at[0] - own[0]) < 0.2f && Math.Abs(at[1] - own[1]) < 0.2f;
+        };
+        for (int i = 0; i < 50 && !seen(); i++) p.Do("wait 0.2");
+        Assert.True(seen(), name + " not seen where he stands\n" + p.Screen);
     }
 
     /// <summary>The leader (w, its team window open) selects other and invites them with the team menu.</summary>
     void Invite(InWorld other, string name)
     {
+        SeesWhereHeStands(w, other, name);
         w.Do("touch " + name);
         w.Do("wait 0.3");
         w.Do("click " + Team + "b_invite");
+        w.Until("[window] PME_Menu");
+        w.Do("wait 0.2");
+        w.Do("click " + Menu + "b3");
         w.Do("wait 0.3");
-        if (w.Screen.Contains("[window] PME_Menu"))
-        {
-            w.Do("wait 0.2");
-            w.Do("click " + Menu + "b3");
-        }
-        else
-        {
-            // The world tap selects no player (players have no collider in the headless engine): the server gets the
-            // menu's TEAM:JOIN_PROPOSAL for the player's entity.
-            GameService.TeamInvite(w.Character, other.Character);
-        }
         other.Until("[window] PAT_AgreeTeam");
         other.Until(Agree + "rl1 \"Arden\"");
         other.Do("wait 0.2");
@@ -191,19 +199,15 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         Wait(() => GameService.TeamOf(other.Character) != null, name + " did not join");
     }
 
-    /// <summary>S.C2 with three: Cora applies and Arden accepts her; Arden makes Bram leader; Bram kicks Cora; Arden
-    /// leaves; Bram dismisses the team.</summary>
+    /// <summary>S.C2 with three: Arden invites Bram and Cora; Arden makes Bram leader; Bram kicks Cora; Arden leaves;
+    /// Bram dismisses the team.</summary>
     [Fact]
     public void C2_ManageATeamOfThree()
     {
         InWorld b = B, c = C;
         Build();
         Join(b, "Bram");
-        GameService.TeamApply(c.Character, b.Character);
-        w.Until(Team + "a0/b1 \"Accept\"");
-        w.Do("wait 0.2");
-        w.Do("click " + Team + "a0/b1");
-        Wait(() => GameService.TeamOf(c.Character) != null, "Cora not accepted");
+        Join(c, "Cora");
         Assert.Equal(3, GameService.TeamOf(w.Character).Members.Count);
         w.Until(Team + "m2/b1");
 

@@ -7,8 +7,9 @@
 // money, 26 already in a guild, 29 guild full). The guild chat channel reaches the guild's members (ReachesGuildMember).
 // PVP:*: ASK_MATCH queues a character (level 9 and up), two waiting characters are paired (PVP:STATE 1) and asked to
 // confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN as PvP, TP:DEST, FB_PVP_COUNTDOWN), CANCEL_IN puts
-// both back to matching (the other gets PVP:STATE 2), where the waiting are paired again; the fight ends after the countdown with DUNGN:PVP_SCORE: the higher battle
-// score wins, the PvP score (USER:PVP_SCORE) and honour (the awards riches leaf USER:PVP_HONOR) change by the result;
+// both back to matching (the other gets PVP:STATE 2), where the waiting are paired again; the fight ends after the
+// countdown with DUNGN:PVP_SCORE: the higher battle score wins, the PvP score (USER:PVP_SCORE) and honour (the awards
+// riches leaf USER:PVP_HONOR) change by the result;
 // DUNGN:LEAVE after the result (Dungeons.cs hands it to LeavePvp) takes each fighter back where he came from.
 // RANK:REQUIRE: the four leaderboards (level, combat power, PvP score, LingQi) computed from the characters held,
 // RANK:RANKCHANGED (the top) and RANK:CHARRANK (the asker's rank and neighbourhood) for each.

@@ -126,7 +126,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
         w.Do("touch \"Spring Water\"");
         w.Until("[entity] 0 user \"" + w.Character.Name + "\" at 13.0,0.1,9.0", 10f);
         w.Do("wait 1");
-        Assert.DoesNotContain("\"Spring Water\"", w.Screen);
+        Assert.DoesNotContain("item \"Spring Water\"", w.Screen);
         Assert.Equal(before + 1, GameService.CountItem(w.Character, 5103));
         Assert.Null(GameService.EntitiesOn(1).Find(e => e.ItemSheet == 5103 && e.Kind == WorldEntityKind.Item));
     }

@@ -576,7 +576,7 @@ namespace GameServer
                 foreach (Pet p in c.Pets) if (p.State == 1) next = Math.Min(next, HatchLeft(p));
                 if (next == double.MaxValue) return;
                 if (mHatchTimer != null) mHatchTimer.Dispose();
-                mHatchTimer = new System.Threading.Timer(_ => FinishHatches(), null, (int)(next * 1000) + 100, System.Threading.Timeout.Infinite);
+                mHatchTimer = new System.Threading.Timer(_ => { lock (sLock) if (!mClosed) FinishHatches(); }, null, (int)(next * 1000) + 100, System.Threading.Timeout.Infinite);
             }
 
             /// <summary>Eggs whose time is up are born (HATCHFINISH each).</summary>

@@ -214,21 +214,25 @@ namespace GameServer
             }
         }
 
-        // Positions and HP/MP of the mates, sent again while they change.
+        // Positions and HP/MP of the mates, sent again while they change. The sessions' lock comes first, as in a
+        // handler (sLock, then sTeamLock).
         static void RefreshTeamMates()
         {
-            List<Team> teams = new List<Team>();
-            lock (sTeamLock)
+            lock (sLock)
             {
-                foreach (Session s in InWorld())
-                    if (s.Playing.Team != null && !teams.Contains(s.Playing.Team)) teams.Add(s.Playing.Team);
-            }
-            foreach (Team t in teams)
-            {
-                foreach (Character c in new List<Character>(t.Members))
+                List<Team> teams = new List<Team>();
+                lock (sTeamLock)
                 {
-                    Session s = SessionOf(c);
-                    if (s != null) s.SendTeam(true);
+                    foreach (Session s in InWorld())
+                        if (s.Playing.Team != null && !teams.Contains(s.Playing.Team)) teams.Add(s.Playing.Team);
+                }
+                foreach (Team t in teams)
+                {
+                    foreach (Character c in new List<Character>(t.Members))
+                    {
+                        Session s = SessionOf(c);
+                        if (s != null) s.SendTeam(true);
+                    }
                 }
             }
         }

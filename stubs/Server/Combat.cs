@@ -496,7 +496,7 @@ namespace GameServer
             bool HitTarget(Character c, SkillRow skill, uint datasetId, int damage)
             {
                 WorldEntity e = FindEntity(datasetId);
-                if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId) return false;
+                if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId || (e.Run != null && e.Run != Dungeon)) return false;
                 MonsterState m = MonsterOf(e);
                 if (m.Hp <= 0) return false;
                 double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;

@@ -346,7 +346,7 @@ namespace GameServer
                 {
                     int x, y, z;
                     ToServer(mo[2], 0f, mo[3], d.Map, out x, out y, out z);
-                    WorldEntity e = Spawn(d.Map, (uint)mo[0], x, y, z, null, WorldEntityKind.Monster);
+                    WorldEntity e = Spawn(new WorldEntity { Kind = WorldEntityKind.Monster, MapId = d.Map, SheetId = (uint)mo[0], X = x, Y = y, Z = z, Run = run });
                     SetMonsterLevel(e, mo[1]);
                     run.Monsters.Add(e);
                 }
@@ -477,14 +477,34 @@ namespace GameServer
             {
                 DungeonRun run = Dungeon;
                 if (run == null) { if (!LeavePvp()) Log("#" + Id + " DUNGN:LEAVE: not in a dungeon"); return; }
+                EndRun(run);
+                Log("#" + Id + " DUNGN:LEAVE " + run.Row.Name + " -> map " + run.FromMap);
+                Send(RunBody(run.Row.Id, false, 0));
+                TeleportTo(run.FromMap, run.FromX, run.FromY, run.FromZ, Playing.Heading);
+            }
+
+            /// <summary>The run ends: its clock stops and its monsters go.</summary>
+            void EndRun(DungeonRun run)
+            {
                 Dungeon = null;
                 if (Playing != null) Playing.LentPet = null;
                 run.Over = true;
                 if (run.Timer != null) run.Timer.Dispose();
                 foreach (WorldEntity e in run.Monsters) Despawn(e);
-                Log("#" + Id + " DUNGN:LEAVE " + run.Row.Name + " -> map " + run.FromMap);
-                Send(RunBody(run.Row.Id, false, 0));
-                TeleportTo(run.FromMap, run.FromX, run.FromY, run.FromZ, Playing.Heading);
+            }
+
+            /// <summary>The connection closed inside a dungeon: the run ends and the character is back where it came from.</summary>
+            partial void LeftDungeons()
+            {
+                DungeonRun run = Dungeon;
+                if (run == null) return;
+                EndRun(run);
+                Log("#" + Id + " " + run.Row.Name + " ends: the player left");
+                if (Playing == null) return;
+                Playing.MapId = run.FromMap;
+                Playing.X = run.FromX;
+                Playing.Y = run.FromY;
+                Playing.Z = run.FromZ;
             }
 
             /// <summary>DUNGN:DUN_RANK sheet: the three fastest clears recorded.</summary>

@@ -328,6 +328,7 @@ namespace GameServer
                 Log("#" + Id + " closed (" + why + ")" + (Account != null ? " account " + Account.Name : ""));
                 lock (sLock)
                 {
+                    LeftDungeons();
                     LeftWorld();
                     LeftSocial();
                     LeftTeams();
@@ -335,6 +336,7 @@ namespace GameServer
             }
 
             // After the connection closed: each domain lets go of what it held for this session.
+            partial void LeftDungeons();
             partial void LeftWorld();
             partial void LeftSocial();
             partial void LeftTeams();

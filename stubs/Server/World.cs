@@ -38,6 +38,8 @@ namespace GameServer
         public string Name = "";
         /// <summary>The NPC alias that links and paths name it (0: none), sent with its sheet.</summary>
         public uint Alias;
+        /// <summary>The dungeon run whose monster this is (null: the map's): only the session of that run sees it.</summary>
+        internal GameService.DungeonRun Run;
     }
 
     public static partial class GameService
@@ -66,13 +68,19 @@ namespace GameServer
         {
             WorldEntity e = new WorldEntity { Kind = kind, MapId = map, SheetId = sheetId, X = x, Y = y, Z = z };
             if (props != null) foreach (KeyValuePair<byte, long> p in props) e.Props[p.Key] = p.Value;
+            return Spawn(e);
+        }
+
+        /// <summary>Puts an entity made by the caller on its map (a dungeon run's monster comes with its Run).</summary>
+        internal static WorldEntity Spawn(WorldEntity e)
+        {
             lock (sLock)
             {
                 e.Id = sNextEntityId++;
                 sEntities.Add(e);
                 foreach (Session s in sSessions) if (s.Sees(e.MapId)) s.Show(e);
             }
-            Log("spawned " + kind + " " + e.Id + " (sheet " + sheetId + ") on map " + map + " at " + x + "," + y + "," + z);
+            Log("spawned " + e.Kind + " " + e.Id + " (sheet " + e.SheetId + ") on map " + e.MapId + " at " + e.X + "," + e.Y + "," + e.Z);
             return e;
         }
 
@@ -179,7 +187,7 @@ namespace GameServer
             /// <summary>Gives the entity a free slot on this client and sends it whole.</summary>
             internal void Show(WorldEntity e)
             {
-                if (e.Owner == this || SlotOf(e) != 0) return;
+                if (e.Owner == this || SlotOf(e) != 0 || (e.Run != null && e.Run != Dungeon)) return;
                 byte slot = 0;
                 for (int i = 1; i < 255; i++) if (!mSlots.ContainsKey((byte)i)) { slot = (byte)i; break; }
                 if (slot == 0) { Log("#" + Id + ": no free slot for entity " + e.Id); return; }

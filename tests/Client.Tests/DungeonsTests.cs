@@ -14,22 +14,35 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
     readonly InWorld w;
     public DungeonsTests(InWorld w) { this.w = w; }
 
-    void See(string text) { w.Until(text); w.Do("wait 0.3"); }
+    void See(string text, InWorld on = null) { (on ?? w).Until(text); (on ?? w).Do("wait 0.3"); }
 
-    /// <summary>Opens the map (HUD Dungeons) and the details of a stage by its button text.</summary>
-    void Details(string stage, bool elite = false)
+    /// <summary>Opens the map (HUD Dungeons) and the details of a stage by its button text (on w's client, else on's).</summary>
+    void Details(string stage, bool elite = false, InWorld on = null)
     {
-        See("MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        InWorld p = on ?? w;
+        See("MainWindow/PPH_PlayerHead/Anchor/Window/ss1", p);
         // The head's avatar switches the HUD between the chat group's buttons and the menu.
-        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
-        See("PMe_menu/Anchor/Window/it4/b1");
-        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
-        See("[window] PDS_DungeonSelect");
-        w.Do("click " + Map + (elite ? "type/t6" : "type/t5"));
-        See(stage);
-        w.Do("click " + stage);
-        See("[window] PDI_DungeonInformation");
+        if (!p.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) p.Do("click MainWindow/PPH_PlayerHead/Anchor/Window/ss1");
+        See("PMe_menu/Anchor/Window/it4/b1", p);
+        p.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        See("[window] PDS_DungeonSelect", p);
+        p.Do("click " + Map + (elite ? "type/t6" : "type/t5"));
+        See(stage, p);
+        p.Do("click " + stage);
+        See("[window] PDI_DungeonInformation", p);
     }
+
+    /// <summary>Enters a stage from its details on a client and waits for its boars.</summary>
+    void Enter(string stage, InWorld on)
+    {
+        Details(stage, on: on);
+        on.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics", on);
+        on.Until("monster \"Wild Boar\"", 10f);
+        on.Do("wait 1");
+    }
+
+    static int Boars(InWorld on) { return Regex.Matches(on.Screen, @"\[entity\] \d+ monster ""Wild Boar""").Count; }
 
     void CloseMap()
     {
@@ -115,6 +128,41 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         Assert.Equal(energy - 15, c.Energy);
         w.Do("click PSe_Sweep/Anchor/Window/bquit");
         CloseMap();
+    }
+
+    /// <summary>Each run has its own monsters and a quit ends it: Dunwin enters Boar Hollow (its boar) and quits inside;
+    /// Arden enters it too; Dunric logs in, enters it and sees only its own boar (Arden still his), strikes it and clears
+    /// the stage.</summary>
+    [Fact]
+    public void EachRunHasItsOwnBoarsAndAQuitInsideEndsIt()
+    {
+        using (InWorld p = new InWorld("dungeoneer4", "Dunwin", host: w.Host))
+        {
+            Enter("Boar Hollow[Lv.1]", p);
+            Assert.Equal(1, Boars(p));
+        }
+        Enter("Boar Hollow[Lv.1]", w);
+        using (InWorld q = new InWorld("dungeoneer5", "Dunric", host: w.Host))
+        {
+            Enter("Boar Hollow[Lv.1]", q);
+            Assert.Equal(1, Boars(q));
+            w.Do("wait 0.5");
+            Assert.Equal(1, Boars(w));
+            for (int i = 0; i < 40 && !q.Screen.Contains("[window] PRW_Reward"); i++)
+            {
+                Match m = Regex.Match(q.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 1[12]\.");
+                if (m.Success) q.Do("touch " + m.Groups[1].Value);
+                q.Do("wait 1.1");
+            }
+            q.Until("[window] PRW_Reward", 10f);
+            Assert.Equal(1, q.Character.DungeonRecords.Single(x => x.Sheet == 11001).Clears);
+        }
+        w.Do("wait 0.5");
+        Assert.Equal(1, Boars(w));
+        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+        w.Do("wait 0.5");
+        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+        w.Until("\"Start Village\"", 10f);
     }
 
     /// <summary>DUNGN:REQUESTSTART: once the dungeon's map is loaded the client asks the dungeon to start; the answer

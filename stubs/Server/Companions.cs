@@ -359,7 +359,7 @@ namespace GameServer
                 if (row.Quality == "White") { Log("#" + Id + " MAGIC_WEAPON:RECAST refused: white pet"); return; }
                 if (LingQi() < row.WashLingQi || Money(T3MoneyType.UNBOUND_MONEY) < row.WashMoney)
                 {
-                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    SendMessageKey(LingQi() < row.WashLingQi ? "LINGQI_NOT_ENOUGH" : "MONEY_NOT_ENOUGH");
                     return;
                 }
                 TakeMoney(T3MoneyType.UNBOUND_MONEY, row.WashMoney);

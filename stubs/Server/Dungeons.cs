@@ -1,7 +1,7 @@
 // Stand-in for the game server's dungeon service (part of the stand-in server): the records of each character
 // (DUNGN:GET_LIST -> LIST_INFO), entering a dungeon (DUNGN:ENTER: level and energy from the dungeon sheet; DUNGN:RUN,
-// TP:DEST onto the dungeon's map, its monsters; DUNGN:REQUESTSTART once its map is loaded: the clock, DUNGN:STAT, the
-// phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
+// TP:DEST onto the dungeon's map, its monsters, seen and struck by that run alone; DUNGN:REQUESTSTART once its map is
+// loaded: the clock, DUNGN:STAT, the phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
 // monsters are killed (DUNGN:SCORE: stars from the time used, the reward candidates from the sheet, money and
 // experience; DUNGN:REWARD for the PC reward box) or when its time runs out (DUNGN:ERROR), the picked reward
 // (DUNGN:SEL_RWD), leaving (DUNGN:LEAVE: back to the map it came from), the fastest clears (DUNGN:DUN_RANK ->
@@ -329,6 +329,7 @@ namespace GameServer
                 {
                     Log("#" + Id + " DUNGN:ENTER " + sheet + ": refused (" + refused + ")");
                     if (d != null && c.Level < d.Level) SendMessageKey("DUNGEON_LEVEL_LIMIT");
+                    else if (d != null && c.Energy < d.Energy) SendMessageKey("PVE_NO_ENERGY");
                     return;
                 }
                 c.Energy -= (uint)d.Energy;
@@ -579,6 +580,7 @@ namespace GameServer
                         if (!Dungeons.TryGetValue(sheet, out d) || r == null || r.Clears == 0)
                         {
                             Log("#" + Id + " DUNGN:DUNGEON_RUSH info " + sheet + ": refused (not cleared)");
+                            SendMessageKey("DUNGEON_RUSH_NOT_CLEARED");
                             return;
                         }
                         if (Sweep == null || !Sweep.Running) Sweep = new DungeonSweep { Sheet = sheet };

@@ -118,8 +118,8 @@ public class CompanionsTests : IClassFixture<InWorld>
         ClosePets();
     }
 
-    // S.G3: a green pet's skills are recast for its row's LingQi and money; a white pet's recast button stays disabled
-    // (the server refuses one too).
+    // S.G3: a green pet's skills are recast for its row's LingQi and money (too little LingQi is refused on the screen);
+    // a white pet's recast button stays disabled (the server refuses one too).
     [Fact]
     public void RecastTakesTheRowsLingQiAndMoney()
     {
@@ -136,6 +136,15 @@ public class CompanionsTests : IClassFixture<InWorld>
         Crane(out name, out level, out quality);
         Choose(name, level);
         w.Shows(Pet + "gjcz/rl1 \"5<I=");
+        // Enough silver and no LingQi: refused with the LingQi message.
+        long had = c.Riches[LingQi];
+        c.Riches[LingQi] = 0;
+        w.Do("click " + Pet + "gjcz/sx/b1");
+        w.Do("wait 0.3");
+        if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Until("Not enough LingQi.");
+        c.Riches[LingQi] = had;
+        w.Do("wait 0.6");
         long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY], lingQi = c.Riches[LingQi];
         w.Do("click " + Pet + "gjcz/sx/b1");
         if (w.Screen.Contains("[window] PAF_Affirm")) w.Do("click PAF_Affirm/Anchor/Window/b2");

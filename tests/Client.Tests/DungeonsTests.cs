@@ -374,6 +374,31 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PCF_CalculateFail", w.Screen);
     }
 
+    /// <summary>Refusals on screen: the sweep of Silver Vault, never cleared, says so; with 2 energy, entering Boar
+    /// Hollow (5) says there is too little energy and takes none.</summary>
+    [Fact]
+    public void AnUnclearedSweepAndTooLittleEnergyAreRefusedOnScreen()
+    {
+        Character c = w.Character;
+        ushort from = c.MapId;
+        uint energy = c.Energy;
+        Details("Silver Vault[Lv.1]", elite: true);
+        w.Do("click " + Info + "lv1/b_saodang");
+        w.Until("Clear this dungeon once before sweeping it.");
+        w.Do("click PPR_Prompt/Anchor/Window/b1");
+        Assert.DoesNotContain("[window] PSe_Sweep", w.Screen);
+        CloseMap();
+        GuildTests.Gm(w, "energy 2");
+        Details("Boar Hollow[Lv.1]");
+        w.Do("click " + Info + "lv1/b_enter");
+        w.Until("Not enough energy for this activity.");
+        w.Do("click PPR_Prompt/Anchor/Window/b1");
+        Assert.Equal(2u, c.Energy);
+        Assert.Equal(from, c.MapId);
+        CloseMap();
+        GuildTests.Gm(w, "energy " + energy);
+    }
+
     /// <summary>The harmless mistake: the elite chapter's Boar Throne needs level 30; its stage button is locked (a click
     /// does nothing) and the server refuses an entry a level 1 character asks for, taking no energy.</summary>
     [Fact]

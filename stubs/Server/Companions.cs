@@ -231,6 +231,8 @@ namespace GameServer
         internal partial class Session
         {
             System.Threading.Timer mHatchTimer;
+            /// <summary>The fighting pet the client was last told of (MAGIC_WEAPON:ACTIVE_ID).</summary>
+            ulong mSentActivePet;
 
             partial void EnterCompanions(List<KeyValuePair<string, long>> values)
             {
@@ -238,6 +240,7 @@ namespace GameServer
                 EnsurePets(c);
                 values.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:CUR_LIMIT", CompanionRules.Capacity));
                 values.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId));
+                mSentActivePet = c.ActivePetId;
                 for (int i = 0; i < PetBranches; i++) values.AddRange(PetLeaves(c, i));
                 values.Add(new KeyValuePair<string, long>("MOUNT:MAX_COUNT", CompanionRules.MountMax));
                 for (int i = 0; i < c.Mounts.Count; i++) values.AddRange(MountLeaves(c, i));
@@ -280,14 +283,14 @@ namespace GameServer
                 };
             }
 
-            /// <summary>Sends the pet branches again (all of them: a removed pet moves the others up).</summary>
+            /// <summary>Sends the pet branches again (all of them: a removed pet moves the others up), and the fighting pet
+            /// when it changed.</summary>
             void SyncPets()
             {
                 Character c = Playing;
-                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>
-                {
-                    new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId),
-                };
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                if (c.ActivePetId != mSentActivePet) v.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId));
+                mSentActivePet = c.ActivePetId;
                 for (int i = 0; i < PetBranches; i++) v.AddRange(PetLeaves(c, i));
                 SendDatabase(v);
             }

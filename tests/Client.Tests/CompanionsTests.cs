@@ -243,7 +243,8 @@ public class CompanionsTests : IClassFixture<InWorld>
 
     // S.G7: the pet house. Elder Moss's "Pet house" row is refused below level 10; the pet window's pet house button
     // enters it (MAGIC_WEAPON:ENTER_PET_HOUSE: the house runs as a dungeon on map 9): its window lists the pets, the
-    // fighting one marked and the phoenix egg with its hatching time; the help panel's Leave brings the player back.
+    // fighting one marked (still after a hatch) and the phoenix egg with its hatching time; the help panel's Leave brings
+    // the player back.
     [Fact]
     public void VisitThePetHouse()
     {
@@ -277,6 +278,10 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("click " + House + "menu/b2");
         for (int i = 0; i < 100 && c.Pets.Count(p => p.State == 1) == eggs; i++) w.Do("wait 0.1");
         Assert.Equal(eggs - 1, c.Pets.Count(p => p.State == 1));
+        // The fighting mark stays on the fox (the server sends the fighting pet only when it changes).
+        w.Do("wait 1");
+        Assert.Equal(c.Pets.First(p => p.Sheet == GameService.PetRowByPath("white_fox").Id && p.Level == 4).Id, c.ActivePetId);
+        Assert.Matches(@"White Fox1\\nLv\.4</S>""\n(.*rich_text.*\n){2}.*item\(Clone\)/l1 ""\(fighting\)""", w.Screen);
         // Feed: a tap on a resting pet (nest 2), Feed, and the fighting pet eats it (SWALLOW, for money).
         AddMoney(100);
         int pets = c.Pets.Count;

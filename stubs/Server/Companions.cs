@@ -231,6 +231,8 @@ namespace GameServer
         internal partial class Session
         {
             System.Threading.Timer mHatchTimer;
+            /// <summary>The fighting pet the client was last told of (MAGIC_WEAPON:ACTIVE_ID).</summary>
+            ulong mSentActivePet;
 
             partial void EnterCompanions(List<KeyValuePair<string, long>> values)
             {
@@ -238,6 +240,7 @@ namespace GameServer
                 EnsurePets(c);
                 values.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:CUR_LIMIT", CompanionRules.Capacity));
                 values.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId));
+                mSentActivePet = c.ActivePetId;
                 for (int i = 0; i < PetBranches; i++) values.AddRange(PetLeaves(c, i));
                 values.Add(new KeyValuePair<string, long>("MOUNT:MAX_COUNT", CompanionRules.MountMax));
                 for (int i = 0; i < c.Mounts.Count; i++) values.AddRange(MountLeaves(c, i));
@@ -280,14 +283,14 @@ namespace GameServer
                 };
             }
 
-            /// <summary>Sends the pet branches again (all of them: a removed pet moves the others up).</summary>
+            /// <summary>Sends the pet branches again (all of them: a removed pet moves the others up), and the fighting pet
+            /// when it changed.</summary>
             void SyncPets()
             {
                 Character c = Playing;
-                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>
-                {
-                    new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId),
-                };
+                List<KeyValuePair<string, long>> v = new List<KeyValuePair<string, long>>();
+                if (c.ActivePetId != mSentActivePet) v.Add(new KeyValuePair<string, long>("MAGIC_WEAPON:ACTIVE_ID", (long)c.ActivePetId));
+                mSentActivePet = c.ActivePetId;
                 for (int i = 0; i < PetBranches; i++) v.AddRange(PetLeaves(c, i));
                 SendDatabase(v);
             }
@@ -359,7 +362,7 @@ namespace GameServer
                 if (row.Quality == "White") { Log("#" + Id + " MAGIC_WEAPON:RECAST refused: white pet"); return; }
                 if (LingQi() < row.WashLingQi || Money(T3MoneyType.UNBOUND_MONEY) < row.WashMoney)
                 {
-                    SendMessageKey("MONEY_NOT_ENOUGH");
+                    SendMessageKey(LingQi() < row.WashLingQi ? "LINGQI_NOT_ENOUGH" : "MONEY_NOT_ENOUGH");
                     return;
                 }
                 TakeMoney(T3MoneyType.UNBOUND_MONEY, row.WashMoney);
@@ -576,7 +579,7 @@ namespace GameServer
                 foreach (Pet p in c.Pets) if (p.State == 1) next = Math.Min(next, HatchLeft(p));
                 if (next == double.MaxValue) return;
                 if (mHatchTimer != null) mHatchTimer.Dispose();
-                mHatchTimer = new System.Threading.Timer(_ => FinishHatches(), null, (int)(next * 1000) + 100, System.Threading.Timeout.Infinite);
+                mHatchTimer = new System.Threading.Timer(_ => { lock (sLock) if (!mClosed) FinishHatches(); }, null, (int)(next * 1000) + 100, System.Threading.Timeout.Infinite);
             }
 
             /// <summary>Eggs whose time is up are born (HATCHFINISH each).</summary>

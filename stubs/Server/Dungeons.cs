@@ -1,7 +1,7 @@
 // Stand-in for the game server's dungeon service (part of the stand-in server): the records of each character
 // (DUNGN:GET_LIST -> LIST_INFO), entering a dungeon (DUNGN:ENTER: level and energy from the dungeon sheet; DUNGN:RUN,
-// TP:DEST onto the dungeon's map, its monsters; DUNGN:REQUESTSTART once its map is loaded: the clock, DUNGN:STAT, the
-// phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
+// TP:DEST onto the dungeon's map, its monsters, seen and struck by that run alone; DUNGN:REQUESTSTART once its map is
+// loaded: the clock, DUNGN:STAT, the phase timer AIS_EGS_CLIENT FB_TIME_DS), the end when its
 // monsters are killed (DUNGN:SCORE: stars from the time used, the reward candidates from the sheet, money and
 // experience; DUNGN:REWARD for the PC reward box) or when its time runs out (DUNGN:ERROR), the picked reward
 // (DUNGN:SEL_RWD), leaving (DUNGN:LEAVE: back to the map it came from), the fastest clears (DUNGN:DUN_RANK ->
@@ -329,6 +329,7 @@ namespace GameServer
                 {
                     Log("#" + Id + " DUNGN:ENTER " + sheet + ": refused (" + refused + ")");
                     if (d != null && c.Level < d.Level) SendMessageKey("DUNGEON_LEVEL_LIMIT");
+                    else if (d != null && c.Energy < d.Energy) SendMessageKey("PVE_NO_ENERGY");
                     return;
                 }
                 c.Energy -= (uint)d.Energy;
@@ -346,7 +347,7 @@ namespace GameServer
                 {
                     int x, y, z;
                     ToServer(mo[2], 0f, mo[3], d.Map, out x, out y, out z);
-                    WorldEntity e = Spawn(d.Map, (uint)mo[0], x, y, z, null, WorldEntityKind.Monster);
+                    WorldEntity e = Spawn(new WorldEntity { Kind = WorldEntityKind.Monster, MapId = d.Map, SheetId = (uint)mo[0], X = x, Y = y, Z = z, Run = run });
                     SetMonsterLevel(e, mo[1]);
                     run.Monsters.Add(e);
                 }
@@ -477,14 +478,34 @@ namespace GameServer
             {
                 DungeonRun run = Dungeon;
                 if (run == null) { if (!LeavePvp()) Log("#" + Id + " DUNGN:LEAVE: not in a dungeon"); return; }
+                EndRun(run);
+                Log("#" + Id + " DUNGN:LEAVE " + run.Row.Name + " -> map " + run.FromMap);
+                Send(RunBody(run.Row.Id, false, 0));
+                TeleportTo(run.FromMap, run.FromX, run.FromY, run.FromZ, Playing.Heading);
+            }
+
+            /// <summary>The run ends: its clock stops and its monsters go.</summary>
+            void EndRun(DungeonRun run)
+            {
                 Dungeon = null;
                 if (Playing != null) Playing.LentPet = null;
                 run.Over = true;
                 if (run.Timer != null) run.Timer.Dispose();
                 foreach (WorldEntity e in run.Monsters) Despawn(e);
-                Log("#" + Id + " DUNGN:LEAVE " + run.Row.Name + " -> map " + run.FromMap);
-                Send(RunBody(run.Row.Id, false, 0));
-                TeleportTo(run.FromMap, run.FromX, run.FromY, run.FromZ, Playing.Heading);
+            }
+
+            /// <summary>The connection closed inside a dungeon: the run ends and the character is back where it came from.</summary>
+            partial void LeftDungeons()
+            {
+                DungeonRun run = Dungeon;
+                if (run == null) return;
+                EndRun(run);
+                Log("#" + Id + " " + run.Row.Name + " ends: the player left");
+                if (Playing == null) return;
+                Playing.MapId = run.FromMap;
+                Playing.X = run.FromX;
+                Playing.Y = run.FromY;
+                Playing.Z = run.FromZ;
             }
 
             /// <summary>DUNGN:DUN_RANK sheet: the three fastest clears recorded.</summary>
@@ -559,6 +580,7 @@ namespace GameServer
                         if (!Dungeons.TryGetValue(sheet, out d) || r == null || r.Clears == 0)
                         {
                             Log("#" + Id + " DUNGN:DUNGEON_RUSH info " + sheet + ": refused (not cleared)");
+                            SendMessageKey("DUNGEON_RUSH_NOT_CLEARED");
                             return;
                         }
                         if (Sweep == null || !Sweep.Running) Sweep = new DungeonSweep { Sheet = sheet };

@@ -1,16 +1,20 @@
 /*
  * Quest window of the NPC quest talk (PQu2_Quest02, Platform 0): NpcTalkPanel.ShowQuestDetail opens it at the end of a
  * quest talk and names the quest with GEUpdateQuestInfo (parameter 0 the list type, 1 the slot); it shows that quest's
- * title l1 and details l3 as UIQuestInfoPanel does. Close b1.
+ * title l1 and details l3 as UIQuestInfoPanel does; b_accept accepts the quest when it is available, else hands it in, as
+ * UINPCPanel.OnButtonOkClicked does. Close b1.
  */
 using UnityEngine;
 using FenteDex;
 using Common;
+using GalsaTix;
 
 public class QuestInfoPanel : GameUIPanelBase
 {
     private ExUIRichLabel mTitleLabel;
     private ExUIRichLabel mDetailLabel;
+    private ExUIButton mButtonOk;
+    private QuestInfo mQuest;
 
     void Awake()
     {
@@ -22,6 +26,11 @@ public class QuestInfoPanel : GameUIPanelBase
         if (close != null)
         {
             close.OnButtonClick = Close;
+        }
+        mButtonOk = ObjectCommon.GetChildComponent<ExUIButton>(window, "b_accept");
+        if (mButtonOk != null)
+        {
+            mButtonOk.OnButtonClick = OnButtonOkClicked;
         }
         RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GEUpdateQuestInfo, OnUpdateQuestInfo);
     }
@@ -47,6 +56,23 @@ public class QuestInfoPanel : GameUIPanelBase
         GameUIManager.instance.ShowWindow("PQu2_Quest02", false);
     }
 
+    void OnButtonOkClicked()
+    {
+        if (mQuest == null)
+        {
+            return;
+        }
+        if (mQuest.GetStateValue32() == (byte)QuestState.QuestStatus_Available)
+        {
+            T3MsgHandle.MsgMission.SendAcceptMission((uint)mQuest.GetIDValue32());
+        }
+        else
+        {
+            T3MsgHandle.MsgMission.SendCommitMission((uint)mQuest.GetIDValue32());
+        }
+        Close();
+    }
+
     /// <summary>GEUpdateQuestInfo: the quest in that list's slot.</summary>
     void OnUpdateQuestInfo(ClientEvent eve)
     {
@@ -63,6 +89,12 @@ public class QuestInfoPanel : GameUIPanelBase
         if (quest == null)
         {
             return;
+        }
+        mQuest = quest;
+        if (mButtonOk != null)
+        {
+            bool accept = quest.GetStateValue32() == (byte)QuestState.QuestStatus_Available;
+            mButtonOk.text = StringManagerParser.instance().GetStaticStringVal(accept ? "quest_accept" : "quest_commit");
         }
         if (mTitleLabel != null)
         {

@@ -541,8 +541,8 @@ namespace GameServer
                 MonsterKilled(e);
                 Accounts.Shared.Changed();
                 // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
-                // meanwhile).
-                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => Despawn(e));
+                // meanwhile); a world monster then comes back.
+                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => { Despawn(e); ComeBack(e); });
             }
 
             // ---- K6: death and respawn ----

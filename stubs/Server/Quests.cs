@@ -2,7 +2,8 @@
 // each character's quests (accepted with their progress, handed in), sent as the player database branches MISSIONS
 // (accepted) and UNACCEPTED_MISSIONS (open to accept) that QuestManager's observers read, their texts as dynamic strings
 // (STRING_MANAGER:STRING_RESP + PHRASE_SEND, id = the text's id), and the MISSION messages: ACCEPT, ABANDON (branch
-// quests only), COMMIT (a finished quest: its exp reward) and TALK_TO (a talk goal at its NPC). A kill goal counts the
+// quests only), COMMIT (a finished quest: its exp and items, refused when the bag has no room) and TALK_TO (a talk
+// goal at its NPC). A kill goal counts the
 // kills that the combat service reports through Session.QuestKill(monster sheet id). MISSION:START_CHOOSE at an NPC (the
 // one the client selected: ACTION_TARGET_SLOT) fills CHOOSE_MISSIONS and TARGET:CONTEXT_MENU (welcome, programmes, travel
 // destinations TELEPORT_TEXT{i}); a goal reached sends the goal-done banner (QUEST_GOAL_DONE); a quest's story is told on
@@ -346,11 +347,19 @@ namespace GameServer
                     Log("#" + Id + " MISSION:COMMIT " + q.Id + ": refused (" + (slot < 0 ? "not accepted" : "not finished") + ")");
                     return;
                 }
+                // The reward items go into the bag first (each quest gives one item row): no room refuses the hand-in
+                // (ITEM_BAG_FULL).
+                foreach (uint[] item in q.Items)
+                {
+                    if (GiveItem(item[0], (int)item[1])) continue;
+                    Log("#" + Id + " MISSION:COMMIT " + q.Id + ": refused (no room for " + item[1] + " x " + item[0] + ")");
+                    return;
+                }
                 Playing.QuestSlots[slot] = 0;
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
                 Playing.Exp += q.Exp;
-                Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp");
+                Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp, " + q.Items.Count + " reward item row(s)");
                 SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
             }
 

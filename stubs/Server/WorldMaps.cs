@@ -2,7 +2,7 @@
 // from the creature and item rows of the sheets), teleports (TP:DEST, the client's TP:ACK after loading), a reset of a
 // stuck character (DEATH:T3_RESPAWN 3), the developer's fly (TP:FLY_PLAYER), the path between maps (TP:FIND_PATH ->
 // TP:PATH_RESULT) and a teleporter's service (BOTCHAT:SERVICE 13), picking an item up (ITEM:PICK) and harvesting a
-// resource node (PHRASE:COLLECT).
+// resource node (PHRASE:COLLECT); a world monster that died comes back at its place.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,6 +82,7 @@ namespace GameServer
         static void LoadMaps(string file)
         {
             Maps.Clear();
+            lock (sWorldMonsters) sWorldMonsters.Clear();
             if (!File.Exists(file)) return;
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
             {
@@ -121,9 +122,34 @@ namespace GameServer
                         if (sCreatureNames.TryGetValue(sheet, out name)) e.Name = name;
                         if (s.TryGetProperty("item", out JsonElement item)) e.ItemSheet = item.GetUInt32();
                         if (kind == WorldEntityKind.Item) e.ItemSheet = sheet;
+                        if (kind == WorldEntityKind.Monster) lock (sWorldMonsters) sWorldMonsters.Add(e);
                     }
                 }
             }
+        }
+
+        /// <summary>The monsters that world.json places (a dungeon's are not among them).</summary>
+        static readonly HashSet<WorldEntity> sWorldMonsters = new HashSet<WorldEntity>();
+        /// <summary>How long (ms) a world monster stays away after its body left the map.</summary>
+        public const int ComeBackMs = 2000;
+
+        /// <summary>A world monster whose body left the map comes back at its place after ComeBackMs, a new entity alive
+        /// with the full HP of level 1 (MonsterOf's level): a client keeps the last values of a slot, here its death.</summary>
+        static void ComeBack(WorldEntity e)
+        {
+            lock (sWorldMonsters) if (!sWorldMonsters.Remove(e)) return;
+            System.Threading.Tasks.Task.Delay(ComeBackMs).ContinueWith(_ =>
+            {
+                Dictionary<byte, long> alive = new Dictionary<byte, long>
+                {
+                    { PropertyTypes.PROPERTY_MODE, (long)MBEHAV.EMode.NORMAL },
+                    { PropertyTypes.PROPERTY_BARS_HP, Session.Bars(100, 100) },
+                };
+                WorldEntity back = Spawn(e.MapId, e.SheetId, e.X, e.Y, e.Z, alive, e.Kind);
+                back.Name = e.Name;
+                back.ItemSheet = e.ItemSheet;
+                lock (sWorldMonsters) sWorldMonsters.Add(back);
+            });
         }
 
         /// <summary>The entity of a data set index (what the client names in picks and harvests) on the character's map.</summary>

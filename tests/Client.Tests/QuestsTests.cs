@@ -1,5 +1,8 @@
 // Quests, NPCs and story (jobs Q1-Q9, N1-N5): one client in the world for the class.
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -8,6 +11,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     const string Task = "PTa_Task/Anchor/Window/";
     const string Quest = "PQU_Quest/Anchor/Window/lv1/q_content/";
     const string Npc = "PNP_NPC/Anchor/Window/";
+    const string Talk = "PQu7_Quest07/";
+    const string Info = "PQu2_Quest02/Anchor/Window/";
     readonly InWorld w;
 
     public QuestsTests(InWorld world)
@@ -129,6 +134,10 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         Assert.Equal(1, w.Character.QuestProgress[4001]);
         w.Do("wait 1");
         if (w.Screen.Contains("[window] PQU_Quest")) w.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+        // Tull's talk (platform 0) read to its end; its quest window closed.
+        w.Until("[window] PQu7_Quest07");
+        ReadThrough(w);
+        w.Do("click " + Info + "b1");
     }
 
     /// <summary>A second client on the same server whose data copy sets client_config's Platform (0 is the PC layout).</summary>
@@ -277,31 +286,46 @@ public sealed class QuestsTests : IClassFixture<InWorld>
         }
     }
 
-    /// <summary>Q6 (platform 0): the quest talk that the NPC's talk names (GEUINpcTalkOpen) reads in PQu7_Quest07, which
-    /// nothing on the screen opens (the GM command shwin does, after the talk): b1 goes through the NPC's lines and the
-    /// answer, and the talk's end shows the quest in PQu2_Quest02.</summary>
-    [Fact]
-    public void Q6_QuestTalkClickThroughShowsTheQuest()
+    /// <summary>Clicks the talk window's Next (PQu7_Quest07, platform 0) through the NPC's lines and answers to the quest
+    /// window (PQu2_Quest02) that its end opens.</summary>
+    static void ReadThrough(InWorld p)
     {
-        const string Chat = "PC2_Chat/Anchor/Window/";
-        const string Talk = "PQu7_Quest07/";
-        const string Info = "PQu2_Quest02/Anchor/Window/";
+        for (int i = 0; i < 6 && p.Screen.Contains("[window] PQu7_Quest07"); i++)
+        {
+            p.Do("click " + Talk + "b1");
+            p.Do("wait 0.3");
+        }
+        p.Until("[window] PQu2_Quest02");
+    }
+
+    /// <summary>Platform 0: a world tap on the NPC (after a step aside: the player's body would stand between the camera
+    /// and the NPC he stands at) opens his quest talk at this line; read through, the quest window's button (accept or
+    /// hand in) is clicked.</summary>
+    static void Answer(InWorld p, string npc, string line, string button)
+    {
+        p.Do("joystick right 0.4");
+        p.Do("touch " + npc);
+        p.Until(Talk + "rl3 \"" + line + "\"", 15f);
+        ReadThrough(p);
+        p.Until(Info + "b_accept \"" + button + "\"");
+        p.Do("click " + Info + "b_accept");
+        p.Do("wait 1");
+        Assert.DoesNotContain("[window] PQu2_Quest02", p.Screen);
+        if (p.Screen.Contains("[window] PQU_Quest")) p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+    }
+
+    /// <summary>Q5 and Q6 (platform 0): a world tap on Tull opens his hand-in talk in PQu7_Quest07; b1 goes through his
+    /// line, the answer and the next line, and the talk's end shows the quest in PQu2_Quest02, whose button hands it in:
+    /// the experience and the two Wooden Swords. His next talk offers Boars at the Ferry, accepted the same way.</summary>
+    [Fact]
+    public void Q5_Q6_TapTheNpcReadHisTalkHandInAndAccept()
+    {
         using (InWorld p = new InWorld("quester7", "Hale", host: w.Host))
         {
-            // The tracker's link walks to Tull: his hand-in talk (talk 2) is named, and the quest window offers Hand in.
-            p.Until("Talk to Ferryman Tull");
-            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
-            p.Until(Quest + "b_track \"Hand in\"", 15f);
-            p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
-            p.Until("[window] MainWindow", 20f);
-            p.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
-            p.Until("[window] PC2_Chat");
-            p.Do("click " + Chat + "tabs/t7");
-            p.Do("type " + Chat + "input/ss1 shwin PQu7_Quest07 on");
-            p.Do("click " + Chat + "b1");
-            p.Until(Talk + "rl3 \"The elder sent you? Good. Here is your reward.\"");
-            if (p.Screen.Contains("[window] PC2_Chat")) p.Do("click " + Chat + "b2");
-            // The NPC's line, the answer, the next line, then the quest.
+            Character c = p.Character;
+            int swords = GameService.CountItem(c, 5001);
+            p.Do("touch Ferryman Tull");
+            p.Until(Talk + "rl3 \"The elder sent you? Good. Here is your reward.\"", 15f);
             p.Do("click " + Talk + "b1");
             p.Until(Talk + "rl3 \"Any news for the elder?\"");
             p.Do("click " + Talk + "b1");
@@ -310,25 +334,83 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             p.Until(Info + "l1 \"The Elder's Summons\"");
             p.Shows(Info + "l3 \"Elder Moss wants news from the ferry.\"");
             Assert.DoesNotContain("[window] PQu7_Quest07", p.Screen);
-            // A hand-in talk (index 2, below 3) sends no MISSION:TALK_TO: the quest waits to be handed in.
-            Assert.Equal(1, p.Character.QuestProgress[4001]);
-            Assert.Contains(4001u, p.Character.QuestSlots);
+            p.Shows(Info + "b_accept \"Hand in\"");
             p.Do("wait 0.5");
-            p.Do("click " + Info + "b1");
-            p.Do("wait 0.5");
+            p.Do("click " + Info + "b_accept");
+            for (int i = 0; i < 20 && !c.QuestsDone.Contains(4001u); i++) p.Do("wait 0.3");
+            Assert.DoesNotContain(4001u, c.QuestSlots);
+            Assert.Equal(60u, c.Exp);
+            Assert.Equal(swords + 2, GameService.CountItem(c, 5001));
             Assert.DoesNotContain("[window] PQu2_Quest02", p.Screen);
+            p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+            Answer(p, "Ferryman Tull", "Boars block the road. Kill three.", "Accept");
+            Assert.Contains(4002u, c.QuestSlots);
         }
     }
 
+    /// <summary>Q5 with a full bag: the hand-in is refused (ITEM_BAG_FULL on screen), the quest stays.</summary>
+    [Fact]
+    public void Q5_AHandInWithAFullBagIsRefused()
+    {
+        using (InWorld p = new InWorld("quester8", "Ivo", host: w.Host))
+        {
+            Character c = p.Character;
+            Assert.True(GameService.GiveItem(p.AccountName, 5001, c.BagIndex.Count(slot => slot >= Character.BagSlots)));
+            Answer(p, "Ferryman Tull", "The elder sent you? Good. Here is your reward.", "Hand in");
+            p.Until("Your bag is full.");
+            Assert.Contains(4001u, c.QuestSlots);
+            Assert.Equal(0u, c.Exp);
+        }
+    }
+
+    /// <summary>Walks with the joystick to a place (client metres) on the map.</summary>
+    static void WalkTo(InWorld p, double x, double z)
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            Match at = Regex.Match(p.Screen, @"\[entity\] 0 user ""[^""]*"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+            double dx = x - double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
+            double dz = z - double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
+            double far = Math.Sqrt(dx * dx + dz * dz);
+            if (far < 1) return;
+            p.Do(string.Format(CultureInfo.InvariantCulture, "joystick {0:0} {1:0.00}", Math.Atan2(dx, dz) * 180 / Math.PI, far / 6));
+            p.Do("wait 0.3");
+        }
+    }
+
+    /// <summary>N3 (platform 0): Tull's quest talks come before his menu: the first quest handed in, Boars at the Ferry
+    /// accepted, the village's one boar killed three times (it comes back at its place a while after each death) and the
+    /// quest handed in, the letter accepted; then his menu offers Travel.</summary>
     [Fact]
     public void N3_TravelThroughTheFerryman()
     {
         using (InWorld p = new InWorld("quester5", "Fenn", host: w.Host))
         {
-            // Tull's quests are done (else his quest talk comes first on platform 0): his menu offers Travel.
             Character c = p.Character;
-            Array.Clear(c.QuestSlots, 0, c.QuestSlots.Length);
-            c.QuestsDone.UnionWith(new uint[] { 4001, 4002, 4003 });
+            Answer(p, "Ferryman Tull", "The elder sent you? Good. Here is your reward.", "Hand in");
+            Answer(p, "Ferryman Tull", "Boars block the road. Kill three.", "Accept");
+            WalkTo(p, 28.5, 28.5);
+            int kills;
+            for (int i = 0; i < 60 && (!c.QuestProgress.TryGetValue(4002, out kills) || kills < 3); i++)
+            {
+                // The boar strikes back: a fall is got over at the point, here.
+                if (p.Screen.Contains("Respawn at the point")) p.Do("click Respawn at the point");
+                p.Player.Do("touch Wild Boar");
+                p.Do("wait 1.2");
+            }
+            Assert.Equal(3, c.QuestProgress[4002]);
+            WalkTo(p, 19.5, 19);
+            Answer(p, "Ferryman Tull", "The road is safe again.", "Hand in");
+            Assert.Contains(4002u, c.QuestsDone);
+            Answer(p, "Ferryman Tull", "Would you carry this letter to Elder Moss?", "Accept");
+            p.Until("[window] PSt_Story");
+            for (int i = 0; i < 4 && p.Screen.Contains("[window] PSt_Story"); i++)
+            {
+                p.Do("wait 0.5");
+                p.Do("click PSt_Story/Anchor/Window/next");
+            }
+            p.Until("[window] MainWindow");
+            p.Do("joystick right 0.4");
             TalkTo(p, "Ferryman Tull");
             p.Shows(Menu + "rl1 \"The ferry runs all day.\"");
             // Travel lists the destinations (TELEPORT_TEXT0: the item row whose description names the place).

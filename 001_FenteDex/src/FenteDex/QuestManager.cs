@@ -450,7 +450,7 @@ namespace FenteDex
 
         /// <summary>
         /// Names the quest for PQU_Quest (mCurShowQuestId; mState: the accepted list for a quest talked about as accepted or
-        /// completable, else the temporary list), opens the quest window, then pushes GEUINpcTalkOpen with the trail flag as 0 or 1, the
+        /// completable, else the temporary list), opens the quest window and the talk window PQu7_Quest07, then pushes GEUINpcTalkOpen with the trail flag as 0 or 1, the
         /// quest ID, the talk index and the slot; RegistTalkIndex, registered for the same event,
         /// reads parameters 1 to 3 back.
         /// </summary>
@@ -459,6 +459,8 @@ namespace FenteDex
             mCurShowQuestId = (uint)questId;
             mState = bTalkInTemp ? EQuestListState.TempQuests : EQuestListState.AcceptedQuests;
             GameUIManager.instance.ShowWindow("PQU_Quest", true, null);
+
+            GameUIManager.instance.ShowWindow("PQu7_Quest07", true, null);
 
             ClientEvent clientEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
             if (clientEvent != null)

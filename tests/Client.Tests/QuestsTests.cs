@@ -393,7 +393,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             int kills;
             for (int i = 0; i < 60 && (!c.QuestProgress.TryGetValue(4002, out kills) || kills < 3); i++)
             {
-                // The boar strikes back: a fall is got over at the point, here.
+                // The boar strikes back: after a fall, "Respawn at the point" brings the player back where he fell.
                 if (p.Screen.Contains("Respawn at the point")) p.Do("click Respawn at the point");
                 p.Player.Do("touch Wild Boar");
                 p.Do("wait 1.2");

@@ -450,16 +450,15 @@ namespace FenteDex
 
         /// <summary>
         /// Names the quest for PQU_Quest (mCurShowQuestId; mState: the accepted list for a quest talked about as accepted or
-        /// completable, else the temporary list), opens the quest window and the talk window PQu7_Quest07, then pushes GEUINpcTalkOpen with the trail flag as 0 or 1, the
-        /// quest ID, the talk index and the slot; RegistTalkIndex, registered for the same event,
-        /// reads parameters 1 to 3 back.
+        /// completable, else the temporary list), opens the quest window and the talk window PQu7_Quest07, then pushes
+        /// GEUINpcTalkOpen with the trail flag as 0 or 1, the quest ID, the talk index and the slot; RegistTalkIndex,
+        /// registered for the same event, reads parameters 1 to 3 back.
         /// </summary>
         void NotifyTalk(bool bTalkInTemp, int questId, int nCurrentTalkIndex, int tempSlot)
         {
             mCurShowQuestId = (uint)questId;
             mState = bTalkInTemp ? EQuestListState.TempQuests : EQuestListState.AcceptedQuests;
             GameUIManager.instance.ShowWindow("PQU_Quest", true, null);
-
             GameUIManager.instance.ShowWindow("PQu7_Quest07", true, null);
 
             ClientEvent clientEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();

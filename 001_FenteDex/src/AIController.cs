@@ -539,9 +539,20 @@ public class AIController
             eve.GetParameter<string>(ref targetYStr, 2);
             targetY = Convert.ToInt32(targetYStr);
 
-            string actinTypeStr = string.Empty;
-            eve.GetParameter<string>(ref actinTypeStr, 4);
-            actionType = (TMoveToWorkType)Convert.ToInt32(actinTypeStr);
+            if (eve.GetParametersCout() == 4)
+            {
+                // The world map's NPC link <E=28,map,x,y,alias>: a talk to that NPC.
+                string aliasStr = string.Empty;
+                eve.GetParameter<string>(ref aliasStr, 3);
+                npcID = Convert.ToUInt32(aliasStr);
+                actionType = TMoveToWorkType.Talk;
+            }
+            else
+            {
+                string actinTypeStr = string.Empty;
+                eve.GetParameter<string>(ref actinTypeStr, 4);
+                actionType = (TMoveToWorkType)Convert.ToInt32(actinTypeStr);
+            }
 
             if (eve.GetParametersCout() > 5)
             {

@@ -604,14 +604,20 @@ namespace GameServer
                 }
                 switch (kind)
                 {
-                    case 0: // at the respawn point, full HP
-                    case 2: // give up (leave the dungeon): also at the respawn point
+                    case 0: // at the map's reset place, full HP
+                    case 2: // give up: leaves the dungeon run as its Leave does
                         c.PaidRespawns = 0;
                         break;
                     case 1: // on the spot, paid
-                        if (c.PaidRespawns >= RespawnPaidLimit || !PayForSkill(c, RespawnMoneyCost))
+                        if (c.PaidRespawns >= RespawnPaidLimit)
+                        {
+                            Log("#" + Id + " DEATH:T3_RESPAWN 1: refused (paid respawns used up)");
+                            return;
+                        }
+                        if (!PayForSkill(c, RespawnMoneyCost))
                         {
                             Log("#" + Id + " DEATH:T3_RESPAWN 1: refused (cannot pay)");
+                            SendMessageKey("MONEY_NOT_ENOUGH");
                             return;
                         }
                         c.PaidRespawns++;
@@ -626,6 +632,8 @@ namespace GameServer
                 Accounts.Shared.Changed();
                 Log("#" + Id + " DEATH:T3_RESPAWN " + kind + ": " + c.Name + " lives again");
                 SendBars(c, true);
+                if (kind == 0) ResetPosition();
+                else if (kind == 2) OnLeaveDungeon();
             }
         }
     }

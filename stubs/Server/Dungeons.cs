@@ -128,7 +128,10 @@ namespace GameServer
                     d.SweepSeconds = e.GetProperty("sweep_seconds").GetInt32();
                     d.SweepCost = e.GetProperty("sweep_cost").GetInt32();
                     foreach (JsonElement mo in e.GetProperty("monsters").EnumerateArray())
-                        d.Monsters.Add(new int[] { mo.GetProperty("sheet").GetInt32(), mo.GetProperty("level").GetInt32(), (int)mo.GetProperty("x").GetSingle(), (int)mo.GetProperty("z").GetSingle() });
+                    {
+                        JsonElement hp;
+                        d.Monsters.Add(new int[] { mo.GetProperty("sheet").GetInt32(), mo.GetProperty("level").GetInt32(), (int)mo.GetProperty("x").GetSingle(), (int)mo.GetProperty("z").GetSingle(), mo.TryGetProperty("hp", out hp) ? hp.GetInt32() : 0 });
+                    }
                 }
             }
         }
@@ -346,7 +349,8 @@ namespace GameServer
                 {
                     int x, y, z;
                     ToServer(mo[2], 0f, mo[3], d.Map, out x, out y, out z);
-                    WorldEntity e = Spawn(d.Map, (uint)mo[0], x, y, z, null, WorldEntityKind.Monster);
+                    Dictionary<byte, long> hpBars = mo[4] > 0 ? new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(mo[4], mo[4]) } } : null;
+                    WorldEntity e = Spawn(d.Map, (uint)mo[0], x, y, z, hpBars, WorldEntityKind.Monster);
                     SetMonsterLevel(e, mo[1]);
                     run.Monsters.Add(e);
                 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using UnityEngine;
 using Common;
 using T3Sheets;
 using ZenraLix;
@@ -426,11 +427,21 @@ namespace FenteDex
                 {
                     return false;
                 }
+                // Out of the skill's reach, the player walks to it and fights there (the quest log's walk-then-strike).
+                Vector3 apart = target.GetPosition() - Singleton<EntityManager>.GetInstance().GetUserEntity().GetPosition();
+                apart.y = 0f;
+                if (apart.magnitude > phrase.GetPraseRange())
+                {
+                    AIController.GetInstance().MoveToAutoAttack(Singleton<GameClient>.GetInstance().MapID, target.GetPosition());
+                    return false;
+                }
                 mTargets.Add((byte)targetSlot);
                 mTargetIds.Add(target.GetDatasetId());
             }
 
             mCounter++;
+            // A strike at the end of a walk tells the server first where the player stands.
+            Singleton<EntityManager>.GetInstance().GetUserEntity().SendPhrasePos();
             T3MsgHandle.MsgPhrase.SendExecuteToServer(0, slot, mCounter, ref mTargetIds, false);
             ClientCDTime = ExecuteCDTime;
             if (phrase.IsAutoSkill())

@@ -107,65 +107,140 @@ public sealed class CombatTests : IClassFixture<InWorld>
         return int.Parse(Regex.Match(w.Screen, Head + @"pb2/center ""(\d+)/").Groups[1].Value);
     }
 
-    /// <summary>K1 and K2: a tap on a monster selects it and strikes it with the auto skill (Sword Strike, 15 damage);
-    /// it strikes back (the head's HP bar drops); struck until it dies, it leaves the map and gives its experience and
-    /// its drop. A second monster out of the skill's range is not hit.</summary>
+    /// <summary>The village's boar where the world data places it (30, 30); one stands there again if a fight of another
+    /// test killed it.</summary>
+    static WorldEntity WorldBoar()
+    {
+        WorldEntity boar = GameService.EntitiesOn(1).FirstOrDefault(e => e.Kind == WorldEntityKind.Monster && e.SheetId == 2003 && GameService.MonsterOf(e).Hp > 0);
+        if (boar != null) return boar;
+        int x, y, z;
+        GameService.ToServer(30f, 0f, 30f, 1, out x, out y, out z);
+        return GameService.Spawn(1, 2003, x, y, z, null, WorldEntityKind.Monster);
+    }
+
+    /// <summary>K1 and K2: a tap on the village's boar, far out of the auto skill's reach (3 m), selects it, walks the
+    /// player to it and strikes it with the auto skill (Sword Strike, 15 damage); it strikes back (the head's HP bar
+    /// drops); the fight goes on until it dies, leaves the map and gives its experience and its drop. The joystick ends the
+    /// fight.</summary>
     [Fact]
     public void K1_K2_TapAMonsterToAttackIt()
     {
-        string near, far;
-        WorldEntity boar = Boar(2f, 0f, 1, out near);
+        WorldEntity boar = WorldBoar();
         boar.ItemSheet = 5101;
-        WorldEntity other = Boar(0f, 8f, 1, out far);
+        w.Until("monster \"Wild Boar\" at 30.0,0.0,30.0");
+        string slot = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 30\.0,0\.0,30\.0").Groups[1].Value;
         int hp = ShownHp();
         uint exp = w.Character.Exp;
         int potions = w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity);
-        // Out of range (8 m, the skill reaches 3): the tap selects it, the server does not hit it.
-        w.Do("touch " + far);
-        w.Do("wait 1.2");
-        Assert.Equal(100, GameService.MonsterOf(other).Hp);
-        GameService.Despawn(other);
-        w.Do("touch " + near);
-        w.Do("wait 1.2");
-        Assert.Equal(85, GameService.MonsterOf(boar).Hp);
+        w.Do("touch " + slot);
+        for (int i = 0; i < 20 && GameService.MonsterOf(boar).Hp == GameService.MonsterOf(boar).MaxHp; i++) w.Do("wait 0.5");
+        float x, y, z;
+        GameService.ToClient(w.Character.X, w.Character.Y, w.Character.Z, 1, out x, out y, out z);
+        Assert.True(Math.Abs(x - 30f) < 3f && Math.Abs(z - 30f) < 3f, "the player stands at " + x + "," + z);
+        Assert.True(GameService.MonsterOf(boar).Hp < GameService.MonsterOf(boar).MaxHp, "not struck");
+        w.Do("wait 1");
         Assert.True(ShownHp() < hp, "no strike back on the head's HP bar");
-        for (int i = 0; i < 10 && w.Character.Exp == exp; i++)
-        {
-            w.Do("touch " + near);
-            w.Do("wait 1.2");
-        }
+        for (int i = 0; i < 20 && w.Character.Exp == exp; i++) w.Do("wait 0.5");
         Assert.Equal(exp + 10, w.Character.Exp);
         w.Do("wait 3.5");
         Assert.Null(GameService.FindEntity(boar.Id));
-        Assert.DoesNotContain("monster \"Wild Boar\" at 12.0", w.Screen);
+        Assert.DoesNotContain("monster \"Wild Boar\" at 30.0", w.Screen);
         Assert.Equal(potions + 1, w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity));
+        w.Do("joystick down 0.3");
         // The body leaves the client too (its death played) before the next test taps the world.
         w.Do("wait 2.5");
     }
 
-    /// <summary>K6: a strong monster kills the player; the respawn window offers the point, the paid respawn (10 silver)
-    /// and giving up; respawning at the point fills the HP and closes the window.</summary>
-    [Fact]
-    public void K6_DieAndRespawn()
+    /// <summary>Enters Silver Vault from the HUD's Dungeons (menu), Elite: its level-30 boar (45 HP) stands 8 m away at 18,10;
+    /// its slot on the client.</summary>
+    static string EnterSilverVault(InWorld w)
     {
-        string slot;
-        WorldEntity boar = Boar(0f, -2f, 40, out slot);
-        for (int i = 0; i < 4 && !w.Character.Dead; i++)
-        {
-            w.Do("touch " + slot);
-            w.Do("wait 1.2");
-        }
-        Assert.True(w.Character.Dead, "not dead: HP " + w.Character.Hp + ", monster " + GameService.MonsterOf(boar).Hp + "\n" + w.Player.Report());
-        w.Until("[window] PRI_Resurrection");
-        w.Shows(Head + "pb2/center \"0/");
-        w.Shows("PRI_Resurrection/Window/lv1/respawn1/it1/l3 \"10\"");
-        w.Do("click Respawn at the point");
+        w.Until(Head + "ss1");
+        if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click " + Head + "ss1");
+        w.Until("PMe_menu/Anchor/Window/it4/b1");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+        w.Until("[window] PDS_DungeonSelect");
+        w.Do("click PDS_DungeonSelect/Anchor/Window/type/t6");
+        w.Until("Silver Vault[Lv.1]");
+        w.Do("wait 0.3");
+        w.Do("click Silver Vault[Lv.1]");
+        w.Until("[window] PDI_DungeonInformation");
+        w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_enter");
         w.Do("wait 1");
-        Assert.False(w.Character.Dead);
-        Assert.Equal(w.Character.MaxHp, w.Character.Hp);
-        Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
-        w.Shows(Head + "pb2/center \"" + w.Character.MaxHp + "/");
-        GameService.Despawn(boar);
+        if (w.Screen.Contains("[window] PBP_BorrowPet"))
+        {
+            // An elite stage enters with a pet another character lends, when one does.
+            w.Do("click PBP_BorrowPet/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/lv1/item(Clone)/t1");
+            w.Until("[window] PAF_Affirm");
+            w.Do("wait 0.3");
+            w.Do("click PAF_Affirm/Anchor/Window/b2");
+        }
+        w.Until(@"monster ""Wild Boar"" at 18.0,0.0,10.0", 10f);
+        w.Do("wait 1");
+        return Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 18\.0").Groups[1].Value;
+    }
+
+    /// <summary>K6 in Silver Vault, whose boar kills a level-1 character in two strikes: a tap on it walks there and the
+    /// fight ends in death; the respawn window offers the point, the paid respawn (10 silver) and giving up. "Respawn here"
+    /// with 5 silver says there is not enough; with 15 it costs 10, asks nothing and stands the character up where it fell;
+    /// the fight goes on and clears the vault, which opens Boar King. Dead again in a second run, "Respawn at the point"
+    /// stands it at the dungeon map's reset place (10, 10) with full HP.</summary>
+    [Fact]
+    public void K6_DieInSilverVaultAndRespawn()
+    {
+        using (InWorld w = new InWorld("diver1", "Dara", host: this.w.Host))
+        {
+            Character c = w.Character;
+            const int Silver = (int)FenteDex.T3MoneyType.UNBOUND_MONEY;
+            c.Money[Silver] = 5;
+            w.Do("touch " + EnterSilverVault(w));
+            w.Until("[window] PRI_Resurrection");
+            w.Do("wait 0.5");
+            Assert.True(c.Dead);
+            w.Shows(Head + "pb2/center \"0/");
+            w.Shows("PRI_Resurrection/Window/lv1/respawn1/it1/l3 \"10\"");
+            w.Do("click Respawn here");
+            w.Until("Not enough silver.", 3f);
+            Assert.True(c.Dead);
+            c.Money[Silver] = 15;
+            w.Do("wait 0.5");
+            w.Do("click Respawn here");
+            w.Do("wait 0.5");
+            Assert.False(c.Dead);
+            Assert.Equal(5, c.Money[Silver]);
+            Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
+            Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
+            w.Until("[window] PRW_Reward", 8f);
+            Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11003).Clears);
+            w.Do("click PRW_Reward/Anchor/Window/lv2/b1");
+            w.Do("wait 0.3");
+            w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
+            w.Until("[window] PMB_MessageBox");
+            w.Do("wait 0.5");
+            w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
+            w.Until("\"Start Village\"", 10f);
+            w.Do("wait 2");
+            // Boar King opens (its stage button shows its details); a second run of the vault ends in death again.
+            if (!w.Screen.Contains("PMe_menu/Anchor/Window/it4/b1")) w.Do("click " + Head + "ss1");
+            w.Until("PMe_menu/Anchor/Window/it4/b1");
+            w.Do("click MainWindow/PMe_menu/Anchor/Window/it4/b1");
+            w.Until("Boar King[Lv.1]");
+            w.Do("wait 0.3");
+            w.Do("click Boar King[Lv.1]");
+            w.Until("PDI_DungeonInformation/Anchor/Window/lv2/l1 \"Boar King\"");
+            w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_close");
+            w.Do("click PDS_DungeonSelect/Anchor/Window/b_close");
+            w.Do("wait 0.3");
+            w.Do("touch " + EnterSilverVault(w));
+            w.Until("[window] PRI_Resurrection");
+            w.Do("wait 0.5");
+            w.Do("click Respawn at the point");
+            w.Until("[entity] 0 user \"Dara\" at 10.0,0.1,10.0", 2f);
+            Assert.False(c.Dead);
+            Assert.Equal(11, c.MapId);
+            w.Shows(Head + "pb2/center \"" + c.MaxHp + "/");
+            Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
+        }
     }
 
     /// <summary>K4 (the bag's Use; the skill bar's and the medicine bar's potion slots show only in a dungeon): after a
@@ -339,7 +414,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
     {
         using (InWorld w = new InWorld("hunter1", "Rook", host: this.w.Host))
         {
-            WorldEntity boar = GameService.EntitiesOn(1).First(e => e.Kind == WorldEntityKind.Monster && e.SheetId == 2003);
+            WorldEntity boar = WorldBoar();
             float bx, by, bz;
             GameService.ToClient(boar.X, boar.Y, boar.Z, 1, out bx, out by, out bz);
             for (int i = 0; i < 4; i++)

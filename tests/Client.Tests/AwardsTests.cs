@@ -114,14 +114,15 @@ public class AwardsTests : IClassFixture<InWorld>
         }
     }
 
-    /// <summary>The energy window's buy button and its price confirmation: "Spend ...?" (PMB_MessageBox) once the price
-    /// sheet has an energy row, else the client's "no price is set" (PAF_Affirm).</summary>
+    /// <summary>The energy window's buy button and its price confirmation "Spend ...?" (PMB_MessageBox: the price sheet's
+    /// energy row always asks).</summary>
     static void BuyEnergy(InWorld m)
     {
         m.Do("wait 0.5");
         m.Do("click Buy energy");
-        m.Do("wait 0.5");
-        m.Do(m.Screen.Contains("[window] PMB_MessageBox") ? "click Yes" : "click PAF_Affirm/Anchor/Window/b2");
+        m.Until("[window] PMB_MessageBox");
+        m.Do("wait 0.3");
+        m.Do("click Yes");
     }
 
     // J38, S.F8: a VIP level set by the GM (no payment), the VIP window's rows, two rewards claimed, the third not
@@ -331,11 +332,10 @@ public class AwardsTests : IClassFixture<InWorld>
         GameService.Despawn(boar);
         Assert.True(c.Dead);
         w.Until("[window] PRI_Resurrection");
-        w.Do("click Respawn here");
-        w.Until("[window] PAF_Affirm");
         w.Do("wait 0.5");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("click Respawn here");
         w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
         Assert.False(c.Dead, w.Player.Report());
         Assert.Equal(silver - 10, c.Money[(int)T3MoneyType.UNBOUND_MONEY]);
         Assert.Equal(yuanbao, c.Money[(int)T3MoneyType.UNBOUND_YUANBAO]);

@@ -273,7 +273,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         throw new Xunit.Sdk.XunitException(owner + " not in the borrow list\n" + w.Screen);
     }
 
-    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar out of reach):
+    /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar left alone 8 m away):
     /// Enter lists the pets two other characters lend (owner, levels, skill); a row's Info shows the pet's tips; Borrow
     /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen, whose
     /// Leave button takes the character back.</summary>

@@ -171,7 +171,8 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
         Assert.Equal(money - 2, Me.Money[0]);
     }
 
-    /// <summary>J30: three Ruby Lv1 (bought in the mall) chosen in the compose cell ("3/3") make one Ruby Lv2 for 20 silver.</summary>
+    /// <summary>J30: three Ruby Lv1 (bought in the mall) chosen in the compose cell ("3/3") make one Ruby Lv2 for 20 silver and 1 LingQi,
+    /// asking nothing (the price sheet's compose row).</summary>
     [Fact]
     public void J30_ComposeGems()
     {
@@ -184,7 +185,8 @@ public class GemsTests : IClassFixture<InWorld>, IDisposable
         Choose("Ruby Lv1");
         w.Until("label " + Panel + "lv1/shuxing/it1/l1 \"" + rubies + "/3\"");
         w.Do("click " + Panel + "lv1/b1");
-        Confirm("");
+        w.Do("wait 0.5");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
         w.Until("label " + Panel + "lv1/shuxing/it1/l1 \"" + (rubies - 3) + "/3\"");
         Assert.Equal(rubies - 3, BagCount("ruby_1"));
         Assert.Equal(higher + 1, BagCount("ruby_2"));

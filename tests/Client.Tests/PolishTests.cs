@@ -31,22 +31,20 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Do("wait 0.5");
     }
 
-    /// <summary>A roll's button and Yes on its confirmation.</summary>
-    void Affirm(string button)
+    /// <summary>A roll's button: the price sheet's row asks nothing.</summary>
+    void Roll(string button)
     {
         w.Do("click " + button);
-        w.Until("[window] PAF_Affirm");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
+        w.Do("wait 0.6");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
     }
 
-    /// <summary>Vitalize with the consumption gate's own confirmation (no price row: "go on anyway?").</summary>
+    /// <summary>Vitalize: the price sheet's row asks nothing.</summary>
     void Vitalize()
     {
         w.Do("click " + Vit + "b_zhuling");
-        w.Until("[window] PAF_Affirm");
-        w.Do("wait 0.5");
-        w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Do("wait 1");
+        Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
     }
 
     /// <summary>J18 (workshop from the HUD on its vitalize page), J19 (an item into the work slot through the choice
@@ -149,7 +147,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         w.Until("label " + Xl + "l1 \"20\"");
         w.Shows("label " + Xl + "l3/rich_text \"5\"");
         w.Shows("Wooden Sword</S>");
-        Affirm(Xl + "xl/in/b_xilian");
+        Roll(Xl + "xl/in/b_xilian");
         w.Until("label " + Xl + "xl/in/shuxing/l21 \"~");
         Assert.DoesNotContain(Xl + "xl/in/shuxing/l11 ", w.Screen);
         Assert.False(c.AddProps.ContainsKey(blade));
@@ -163,7 +161,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         Assert.DoesNotContain(Xl + "xl/in/shuxing/l21 \"~", w.Screen);
         // The mistake: 10 silver for a 20 silver roll.
         w.Do("wait 0.6");
-        Affirm(Xl + "xl/in/b_xilian");
+        Roll(Xl + "xl/in/b_xilian");
         w.Until("Not enough silver.");
         Assert.Equal(10, c.Money[0]);
         Assert.Equal(zhenQi - 5, c.ZhenQi);
@@ -195,16 +193,18 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         OpenWorkshop();
         w.Do("click " + Hub + "process/t_jianding");
         w.Until("[window] PEA_EquipAppraisal");
-        // The first mistake: a roll with the work slot empty.
+        // The first mistake: a roll with the work slot empty (no cost yet, so the gate asks "go on anyway?").
         w.Do("wait 0.5");
-        Affirm(Jd + "jd/in/b_jianding");
+        w.Do("click " + Jd + "jd/in/b_jianding");
+        w.Until("[window] PAF_Affirm");
+        w.Do("click PAF_Affirm/Anchor/Window/b2");
         w.Until("Put an item in the work slot first.");
         Assert.Equal(money, c.Money[0]);
         w.Do("click " + Jd + "jd/in/it1/b1");
         Choose("Cloth Robe");
         w.Until("label " + Jd + "l6 \"15\"");
         w.Shows("Cloth Robe</S>");
-        Affirm(Jd + "jd/in/b_jianding");
+        Roll(Jd + "jd/in/b_jianding");
         w.Until("label " + Jd + "jd/in/shuxing/l21 \"");
         Assert.False(c.StaticProps.ContainsKey(robe));
         Assert.Equal(money - 15, c.Money[0]);
@@ -218,7 +218,7 @@ public class PolishTests : IClassFixture<InWorld>, IDisposable
         var kept = new System.Collections.Generic.Dictionary<ItemStack, int>();
         foreach (ItemStack it in c.Items) if (it != null && it.Sheet == herb && it.Quantity > 0) { kept[it] = it.Quantity; it.Quantity = 0; }
         w.Do("wait 0.6");
-        Affirm(Jd + "jd/in/b_jianding");
+        Roll(Jd + "jd/in/b_jianding");
         w.Do("wait 1");
         Assert.Equal(money - 15, c.Money[0]);
         Assert.Equal(zhenQi - 5, c.ZhenQi);

@@ -154,7 +154,8 @@ public sealed class WorldTests : IClassFixture<InWorld>
 
     /// <summary>W2, W7: nothing opens the world map but the GM command shwin. Its map (400 x 400 at the screen's middle
     /// for the village's 64 x 64 m) names the NPCs the server lists (TP:RESETNAME); a tap walks to the place under the
-    /// finger, a double tap flies there (TP:FLY_PLAYER -> TP:DEST), but not onto ground lower than 5 m ("So low").</summary>
+    /// finger, a double tap flies there (TP:FLY_PLAYER -> TP:DEST), but not onto ground lower than 5 m ("So low"); W4: a
+    /// click on an NPC's name walks to the NPC and talks to him.</summary>
     [Fact]
     public void W2_W7_TheWorldMapWalksToATappedPlaceAndFliesOntoHighGroundOnly()
     {
@@ -197,9 +198,16 @@ public sealed class WorldTests : IClassFixture<InWorld>
         Assert.Equal(52f, z, 0);
         Assert.True(y > 5f, "the server keeps the height " + y);
 
-        // Back to the middle of the village, then the map closes.
+        // Back to the middle of the village.
         w.Do("click " + Map + "Scene_map at 540 400");
         w.Until(Map + "l2 \"Position : 16 , 25\"", 15f);
+
+        // W4: Elder Moss's name on the map (its link <E=28,map,x,y,alias>, the fifth child label) walks to him and talks.
+        w.Do("click " + Map + "Scene_map/New Game Object#4/rich_text");
+        w.Until("PQu3_Quest05/Anchor/Window/l1 \"Elder Moss\"", 10f);
+        float[] at = EntityAt(w.Screen, "0 user");
+        Assert.True(Math.Abs(at[0] - 14f) < 2f && Math.Abs(at[1] - 12f) < 2f, "the player stands at " + at[0] + "," + at[1]);
+        w.Do("click PQu3_Quest05/Anchor/Window/b1");
         w.Do("click " + Map + "b1");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PSM_SceneMap", w.Screen);

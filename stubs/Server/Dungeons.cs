@@ -128,7 +128,10 @@ namespace GameServer
                     d.SweepSeconds = e.GetProperty("sweep_seconds").GetInt32();
                     d.SweepCost = e.GetProperty("sweep_cost").GetInt32();
                     foreach (JsonElement mo in e.GetProperty("monsters").EnumerateArray())
-                        d.Monsters.Add(new int[] { mo.GetProperty("sheet").GetInt32(), mo.GetProperty("level").GetInt32(), (int)mo.GetProperty("x").GetSingle(), (int)mo.GetProperty("z").GetSingle() });
+                    {
+                        JsonElement hp;
+                        d.Monsters.Add(new int[] { mo.GetProperty("sheet").GetInt32(), mo.GetProperty("level").GetInt32(), (int)mo.GetProperty("x").GetSingle(), (int)mo.GetProperty("z").GetSingle(), mo.TryGetProperty("hp", out hp) ? hp.GetInt32() : 0 });
+                    }
                 }
             }
         }
@@ -347,7 +350,9 @@ namespace GameServer
                 {
                     int x, y, z;
                     ToServer(mo[2], 0f, mo[3], d.Map, out x, out y, out z);
-                    WorldEntity e = Spawn(new WorldEntity { Kind = WorldEntityKind.Monster, MapId = d.Map, SheetId = (uint)mo[0], X = x, Y = y, Z = z, Run = run });
+                    WorldEntity e = new WorldEntity { Kind = WorldEntityKind.Monster, MapId = d.Map, SheetId = (uint)mo[0], X = x, Y = y, Z = z, Run = run };
+                    if (mo[4] > 0) e.Props[PropertyTypes.PROPERTY_BARS_HP] = Bars(mo[4], mo[4]);
+                    Spawn(e);
                     SetMonsterLevel(e, mo[1]);
                     run.Monsters.Add(e);
                 }

@@ -133,9 +133,11 @@ namespace ZenraLix { public class DecodeProperties
 
 
 				// When these 2 bits differ from the stored ones, any entity held in the slot is
-				// removed and queued as change code 129 before the new data is applied.
+				// removed and queued as change code 129, and the slot's properties are cleared,
+				// before the new data is applied.
 				if( AssociationBitsHaveChanged(slot,associationBits) )
 				{
+					FenteDex.RSingleton<DBRoot>.GetInstance().ClearBranch(FenteDex.RSingleton<DBRoot>.GetInstance().GetEntityNode(slot));
 					if (_PropertyDecoder.IsUsed(slot))
 					{
 						_PropertyDecoder.RemoveEntity(slot);

@@ -17,7 +17,8 @@
 //               by reflection. "GameObject.layer=5" (or a layer name: GameObject.layer=UI) / "GameObject.tag=MainCamera" set
 //               the object itself; "Transform.localPosition=(0,10,0)" its transform. Values: strings in double quotes ("Account", escapes \" \\ \n \t) or bare words;
 //               int/float/bool; enums by name (A|B for flags); Vector2/3/4, Quaternion (x,y,z,w), Rect (x,y,w,h), Color
-//               as (r,g,b[,a]) or #RRGGBB[AA]; a GameObject or Component member takes a path below the template's root
+//               as (r,g,b[,a]) or #RRGGBB[AA]; a List as [a,b] (strings, or elements with those names); a GameObject
+//               or Component member takes a path below the template's root
 //               ("Anchor/Window/ok"; "." is the root itself; empty or null clears it).
 //
 //   Example:
@@ -330,6 +331,20 @@ namespace UnityEngine
                 else { float[] a = Floats(s); c = new Color(At(a, 0, 0), At(a, 1, 0), At(a, 2, 0), At(a, 3, 1)); }
                 if (t == typeof(Color32)) return (Color32)c;
                 return c;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                // A list of named entries as [a,b] (an atlas's sprites): a new element for each name.
+                Type et = t.GetGenericArguments()[0];
+                System.Collections.IList l = (System.Collections.IList)Activator.CreateInstance(t);
+                foreach (string part in s.Trim().TrimStart('[').TrimEnd(']').Split(','))
+                {
+                    if (part.Trim().Length == 0) continue;
+                    object e = et == typeof(string) ? part.Trim() : Activator.CreateInstance(et);
+                    if (et != typeof(string)) et.GetField("name").SetValue(e, part.Trim());
+                    l.Add(e);
+                }
+                return l;
             }
             return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }

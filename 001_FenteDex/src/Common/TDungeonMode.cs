@@ -1,11 +1,13 @@
 /*
- * Dungeon mode of a dungeon sheet (an int); the member's name is the key of its display string.
+ * Dungeon mode of a dungeon sheet (an int, 1-3 as DungeonPageSelectPanel reads it); the member's name is the key of
+ * its display string.
  */
 namespace Common
 {
     public enum TDungeonMode
     {
-        Normal = 0,
-        Elite,
+        Hunt = 1,
+        Treasure = 2,
+        Crusade = 3,
     }
 }

@@ -259,7 +259,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
     }
 
     /// <summary>Leaves the dungeon by the HUD's Leave and its confirmation (K7), back on the map the test started on.</summary>
-    static void LeaveDungeon(InWorld w, ushort from)
+    internal static void LeaveDungeon(InWorld w, ushort from)
     {
         w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
         w.Until("[window] PMB_MessageBox");

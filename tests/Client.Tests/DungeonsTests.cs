@@ -5,8 +5,8 @@ using GameServer;
 using Xunit;
 
 // Dungeons (issue 18): the map of chapters from the HUD's Dungeons button, a stage's details, entering, the statistics,
-// the clear with its score and reward box (PC), leaving from the HUD, the fastest clears, the sweep, and the failure of
-// a resource dungeon whose time runs out.
+// the clear with its reward box (PC) and score screen, leaving from the HUD, a second run, the fastest clears, the
+// sweep, and the failure of a resource dungeon whose time runs out.
 public sealed class DungeonsTests : IClassFixture<InWorld>
 {
     const string Map = "PDS_DungeonSelect/Anchor/Window/";
@@ -38,6 +38,21 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Do("wait 0.3");
     }
 
+    /// <summary>The score screen (PCC_Calculate; on PC after the reward boxes): the card taken flips and shows the
+    /// reward, Continue shows once the cards turned and brings the HUD back.</summary>
+    static void TurnACard(InWorld p, string reward)
+    {
+        const string Cards = "PCC_Calculate/Anchor/Window/sv/ExUIGrid/ExUIDragPanelContents/js/jiesuan3/lv3/";
+        p.Until("[window] PCC_Calculate", 10f);
+        p.Do("wait 0.5");
+        p.Do("click " + Cards + "it2/b2");
+        p.Until(Cards + "b1 \"Continue\"", 10f);
+        p.Shows(Cards + "it2/rl1 \"<S=TipNameLv1>" + reward + "</S>\"");
+        p.Do("click " + Cards + "b1");
+        p.Until("MainWindow/PHP_help/Anchor/Window/it8/b1 \"Leave\"", 5f);
+        Assert.DoesNotContain("[window] PCC_Calculate", p.Screen);
+    }
+
     /// <summary>Strikes each monster on the screen until none is left or the dungeon ended.</summary>
     void KillAll(Func<bool> over)
     {
@@ -50,11 +65,12 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         }
     }
 
-    /// <summary>S.E1, S.E2, S.E3, S.E6, S.E9, K7, S.E12, S.E13: the map shows the chapter's two stages; Boar Hollow's
-    /// details; entering takes 5 energy and puts the character on the dungeon map with the statistics and the HUD's
-    /// dungeon group; killing its boar ends it with the score and the reward boxes (PC); a box gives the reward; the HUD's
-    /// leave button takes the character back; the details list the clear among the fastest; two sweeps run with their
-    /// cost and loot.</summary>
+    /// <summary>S.E1, S.E2, S.E3, S.E6, S.E9, S.E8, S.E7, S.E12, S.E13: the map shows the chapter's two stages; Boar
+    /// Hollow's details (a hunt); entering takes 5 energy and puts the character on the dungeon map with the statistics
+    /// (no leave button there on PC) and the HUD's dungeon group; killing its boar ends it with the reward boxes (PC); a
+    /// box gives the reward; the score screen turns a card and Continue; the HUD's leave button takes the character back;
+    /// a second run, Boar Den, is fought and cleared; the details list the clear among the fastest; two sweeps run with
+    /// their cost and loot.</summary>
     [Fact]
     public void S_E1_E13_ClearAStageLeaveAndSweepIt()
     {
@@ -65,6 +81,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Shows(Map + "sv/ExUIGrid/group1/lv2/$l1 \"Chapter 1: Boar Hill\"");
         w.Shows("Boar Den[Lv.1]");
         w.Shows(Info + "lv2/l1 \"Boar Hollow\"");
+        w.Shows(Info + "lv2/l2 \"Hunt\"");
         w.Shows(Info + "lv2/l5 \"5energy\"");
         w.Do("click " + Info + "lv1/b_enter");
         See("[window] PFT_FubenStatistics");
@@ -72,6 +89,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         Assert.Equal(energy - 5, c.Energy);
         w.Shows("MainWindow/PSB_SkillBar/Anchor/Window/dungeon/it0 \"Attack\"");
         w.Shows("MainWindow/PMC_Medicinal/");
+        Assert.DoesNotContain("PFT_FubenStatistics/Anchor/Window/lv0", w.Screen);
         KillAll(() => w.Screen.Contains("[window] PRW_Reward"));
         See("[window] PRW_Reward");
         DungeonRecord r = c.DungeonRecords.Single(x => x.Sheet == 11001);
@@ -83,16 +101,19 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Do("click PRW_Reward/Anchor/Window/lv1/it1/b1");
         for (int i = 0; i < 10 && GameService.CountItem(c, reward) == items; i++) w.Do("wait 0.3");
         Assert.Equal(items + 1, GameService.CountItem(c, reward));
-        // Leave from the HUD (K7): the help panel's leave button, then OK.
-        if (w.Screen.Contains("[window] PRW_Reward")) w.Do("click PRW_Reward/Anchor/Window/lv2/b1");
-        w.Do("wait 0.5");
-        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
-        w.Do("wait 0.5");
-        w.Shows("[window] PMB_MessageBox");
-        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
-        w.Until("\"Start Village\"", 10f);
-        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
-        Assert.Equal(from, c.MapId);
+        TurnACard(w, "Small Heal Potion");
+        CombatTests.LeaveDungeon(w, from);
+        // S.E3 again: the second run's boars are fought (the spring water of the medicine bar heals first).
+        Details("Boar Den[Lv.1]");
+        w.Shows(Info + "lv2/l2 \"Crusade\"");
+        w.Do("click " + Info + "lv1/b_enter");
+        See("[window] PFT_FubenStatistics");
+        w.Do("click MainWindow/PMC_Medicinal/Anchor/Window/it7/b1");
+        KillAll(() => w.Screen.Contains("[window] PRW_Reward"));
+        w.Until("[window] PRW_Reward", 5f);
+        Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11002).Clears);
+        TurnACard(w, "Small Mana Potion");
+        CombatTests.LeaveDungeon(w, from);
         // S.E12: the fastest clears.
         Details("Boar Hollow[Lv.1]");
         w.Do("click " + Info + "lv1/b_paihang");
@@ -110,9 +131,9 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Do("click PSe_Sweep/Anchor/Window/kaishi/lv3/b1");
         w.Until("PSe_Sweep/Anchor/Window/jinxing/rl3/rich_text \"60\"", 10f);
         w.Shows("PSe_Sweep/Anchor/Window/jinxing/l1 \"2\"");
-        // Two runs: 2 x 5 silver paid, 2 x 30 silver won, two loot items, 2 x 5 energy.
+        // Two runs: 2 x 5 silver paid, 2 x 30 silver won, two loot items, 2 x 5 energy (after 5 and 6 for the two runs).
         Assert.Equal(money + 50, c.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY]);
-        Assert.Equal(energy - 15, c.Energy);
+        Assert.Equal(energy - 21, c.Energy);
         w.Do("click PSe_Sweep/Anchor/Window/bquit");
         CloseMap();
     }
@@ -131,12 +152,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Until("PFT_FubenStatistics/Anchor/Window/l8test \"00:", 5f);
         Assert.Matches(@"l8test ""00:(2\d|30)""", w.Screen);
         Assert.Matches(@"Window/l8 ""0[45]:\d\d""", w.Screen);
-        w.Do("click MainWindow/PHP_help/Anchor/Window/it8/b1");
-        w.Do("wait 0.5");
-        w.Do("click PMB_MessageBox/Anchor/Window/lv1/b2");
-        w.Until("\"Start Village\"", 10f);
-        for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");
-        Assert.Equal(from, c.MapId);
+        CombatTests.LeaveDungeon(w, from);
     }
 
     /// <summary>A second client on the same server whose data copy sets client_config's Platform to 1 (mobile).</summary>
@@ -204,8 +220,8 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
     }
 
     /// <summary>S.E8 (a mobile client, Platform 1 in its data copy): clearing Boar Hollow shows the score (PCC_Calculate:
-    /// name, time, stars) instead of the PC reward boxes; a card's flip picks the reward (DUNGN:SEL_RWD), which goes to
-    /// the bag.</summary>
+    /// name and mode, time, stars) instead of the PC reward boxes; a card's flip picks the reward (DUNGN:SEL_RWD), which
+    /// goes to the bag; Continue.</summary>
     [Fact]
     public void S_E8_MobileScoreAndARewardCard()
     {
@@ -235,13 +251,12 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
             p.Until("[window] PCC_Calculate", 10f);
             p.Do("wait 0.5");
             Assert.DoesNotContain("[window] PRW_Reward", p.Screen);
-            p.Shows(Score + "jiesuan1/lv1/le0/$l0 \"Boar Hollow");
+            p.Shows(Score + "jiesuan1/lv1/le0/$l0 \"Boar Hollow-Hunt\"");
             Assert.Matches(@"le5/rl5 ""00:\d\d""", p.Screen);
             p.Shows(Score + "jiesuan3/lv3/rl3/rich_text \"3\"");
             uint reward = GameService.ItemRowByName("small_heal_potion").Id;
             int items = GameService.CountItem(c, reward);
-            p.Do("click " + Score + "jiesuan3/lv3/it2/b2");
-            for (int i = 0; i < 10 && GameService.CountItem(c, reward) == items; i++) p.Do("wait 0.3");
+            TurnACard(p, "Small Heal Potion");
             Assert.Equal(items + 1, GameService.CountItem(c, reward));
             Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11001).Clears);
         }

@@ -17,7 +17,7 @@
 //               by reflection. "GameObject.layer=5" (or a layer name: GameObject.layer=UI) / "GameObject.tag=MainCamera" set
 //               the object itself; "Transform.localPosition=(0,10,0)" its transform. Values: strings in double quotes ("Account", escapes \" \\ \n \t) or bare words;
 //               int/float/bool; enums by name (A|B for flags); Vector2/3/4, Quaternion (x,y,z,w), Rect (x,y,w,h), Color
-//               as (r,g,b[,a]) or #RRGGBB[AA]; a List as [a,b] (strings, or elements with those names); a GameObject
+//               as (r,g,b[,a]) or #RRGGBB[AA]; a List of named elements as [a,b] (their names); a GameObject
 //               or Component member takes a path below the template's root
 //               ("Anchor/Window/ok"; "." is the root itself; empty or null clears it).
 //
@@ -337,11 +337,10 @@ namespace UnityEngine
                 // A list of named entries as [a,b] (an atlas's sprites): a new element for each name.
                 Type et = t.GetGenericArguments()[0];
                 System.Collections.IList l = (System.Collections.IList)Activator.CreateInstance(t);
-                foreach (string part in s.Trim().TrimStart('[').TrimEnd(']').Split(','))
+                foreach (string name in s.Trim('[', ']').Split(','))
                 {
-                    if (part.Trim().Length == 0) continue;
-                    object e = et == typeof(string) ? part.Trim() : Activator.CreateInstance(et);
-                    if (et != typeof(string)) et.GetField("name").SetValue(e, part.Trim());
+                    object e = Activator.CreateInstance(et);
+                    et.GetField("name").SetValue(e, name.Trim());
                     l.Add(e);
                 }
                 return l;

@@ -531,7 +531,6 @@ namespace GameServer
 
             void MonsterDies(Character c, WorldEntity e, MonsterState m)
             {
-                lock (sMonsters) sMonsters.Remove(e.Id);
                 c.InCombat = false;
                 c.Exp += (uint)m.Exp;
                 Log("#" + Id + " " + e.Name + " " + e.Id + " dies: " + m.Exp + " experience, drop " + e.ItemSheet + " x" + e.ItemCount);
@@ -539,6 +538,7 @@ namespace GameServer
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 QuestKill(e.SheetId);
                 MonsterKilled(e);
+                lock (sMonsters) sMonsters.Remove(e.Id);
                 Accounts.Shared.Changed();
                 // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
                 // meanwhile); a world monster then comes back.

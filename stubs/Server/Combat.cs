@@ -67,6 +67,8 @@ namespace GameServer
         static partial void RegisterCombat(string dataRoot)
         {
             LoadSkills(Path.Combine(dataRoot, "src", "sheets"));
+            // A new world numbers its entities from 1 again: no monster keeps the values of an earlier world's entity.
+            lock (sMonsters) sMonsters.Clear();
             Messages.SetDelegate("PHRASE:LEARN", (ref BitMemStream m) => Current.OnLearnSkill(ref m));
             Messages.SetDelegate("SHORTCUT:OPT", (ref BitMemStream m) => Current.OnShortcutOpt(ref m));
             Messages.SetDelegate("PHRASE:EXECUTE", (ref BitMemStream m) => Current.OnExecutePhrase(ref m));

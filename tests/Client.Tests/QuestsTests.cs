@@ -398,7 +398,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
                 p.Player.Do("touch Wild Boar");
                 p.Do("wait 1.2");
             }
-            Assert.Equal(3, c.QuestProgress[4002]);
+            Assert.True(c.QuestProgress.TryGetValue(4002, out kills) && kills == 3, "kills " + kills + "\n" + p.Player.Report());
             WalkTo(p, 19.5, 19);
             Answer(p, "Ferryman Tull", "The road is safe again.", "Hand in");
             Assert.Contains(4002u, c.QuestsDone);

@@ -540,11 +540,10 @@ namespace GameServer
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 QuestKill(e.SheetId);
                 MonsterKilled(e);
-                lock (sMonsters) sMonsters.Remove(e.Id);
                 Accounts.Shared.Changed();
-                // The body lies there a while before it leaves the map (the client plays its death and keeps the slot
-                // meanwhile); a world monster then comes back.
-                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => { Despawn(e); ComeBack(e); });
+                // The body lies there a while, dead to strikes, before it leaves the map with its values (the client plays
+                // its death and keeps the slot meanwhile); a world monster then comes back.
+                System.Threading.Tasks.Task.Delay(CorpseMs).ContinueWith(_ => { Despawn(e); lock (sMonsters) sMonsters.Remove(e.Id); ComeBack(e); });
             }
 
             // ---- K6: death and respawn ----

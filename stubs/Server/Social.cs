@@ -409,6 +409,9 @@ namespace GameServer
                 m.SerialUnicodeString(ref text);
                 if (Playing == null) return;
                 if (!CheckChat(text)) return;
+                // An item link ($ and a bag slot, UIBagTooltipPanel.OnSendBtnClick): the name of the sender's item there.
+                text = System.Text.RegularExpressions.Regex.Replace(text, @"\$(\d{3})", t => { int slot = int.Parse(t.Groups[1].Value);
+                    return slot < Character.BagSlots && Playing.Items[slot] != null ? ItemName(Playing.Items[slot].Sheet) : t.Value; });
                 if (channel == Shout)
                 {
                     Horn(Playing, text);

@@ -18,9 +18,9 @@ public class GameItem
     private int mSheet;
     private int mQuality;
     private int mQuantity;
-    // The slot's sheet and count the loot notice last saw.
+    // The slot's sheet, and the bag's count of each item, the loot notice last saw.
     private uint mShownSheet;
-    private int mShownQuantity;
+    internal static readonly Dictionary<uint, int> sShownCounts = new Dictionary<uint, int>();
     private int mLocked;
     private int mUserColor;
     private int mPrice;
@@ -1271,7 +1271,7 @@ public class GameItem
         mLoadedFromDB = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":USER_COLOR");
         mResealFlag = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":RESALE_FLAG");
         mShownSheet = GetSheetID();
-        mShownQuantity = mShownSheet == 0 ? 0 : GetQuantity();
+        if (mShownSheet != 0 && slot >= 0) sShownCounts[mShownSheet] = ShownCount(mShownSheet) + GetQuantity();
 
         staticProperties = new ItemStaticProperty(branch, null, false);
         additionalProperties = new ItemAdditonalProperty(branch, null, false);
@@ -1443,6 +1443,24 @@ public class GameItem
             UpdateItemBindView -= handle;
     }
 
+    static int ShownCount(uint sheet)
+    {
+        int count;
+        return sShownCounts.TryGetValue(sheet, out count) ? count : 0;
+    }
+
+    // The count of an item in all slots of the bag (worn ones too: wearing an item gains nothing).
+    static int BagCount(uint sheet)
+    {
+        int count = 0;
+        for (int slot = 0; slot < ZenraLix.DBNodeCount.INVENTORY_BAG__COUNT; slot++)
+        {
+            GameItem item = InventoriesManager.instance.GetItem(slot);
+            if (item != null && item.GetSheetID() == sheet) count += item.GetQuantity();
+        }
+        return count;
+    }
+
     private void OnItemPropertyChanged()
     {
         if (additionalProperties != null)
@@ -1454,10 +1472,10 @@ public class GameItem
         {
             staticProperties.ForceUpdateAllData();
         }
-        // The loot notice: the slot gained items (a new sheet, or a larger count), not a stack loaded at login.
+        // The loot notice: the bag holds more of the slot's item than before (a merge of stacks adds none), not a
+        // stack loaded at login.
         uint sheet = GetSheetID();
-        int quantity = sheet == 0 ? 0 : GetQuantity();
-        int gained = sheet == mShownSheet ? quantity - mShownQuantity : quantity;
+        int gained = BagCount(sheet) - ShownCount(sheet);
         if (sheet != 0 && gained > 0 && (sheet == mShownSheet || !GetLoadFromDB()) && baseItem != null && mSlot >= 0)
         {
             ClientEvent eve = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
@@ -1469,8 +1487,9 @@ public class GameItem
                 RealSingleton<ClientEventManager>.GetInstance().PushEvent(eve);
             }
         }
+        sShownCounts[mShownSheet] = BagCount(mShownSheet);
+        sShownCounts[sheet] = BagCount(sheet);
         mShownSheet = sheet;
-        mShownQuantity = quantity;
         if (GetSheetID() != 0 && GetOldSheetID() == 0 && !GetLoadFromDB() && baseItem != null && (int)(baseItem.ItemClass) >= (int)Common.ItemClass.IC_One)
         {
             isNewItem = true;

@@ -323,6 +323,7 @@ public class InventoriesManager
             }
         }
         mItems = null;
+        GameItem.sShownCounts.Clear();
         if (mMissionItems != null)
         {
             for (int i = 0; i < mMissionItems.Length; ++i)

@@ -231,7 +231,7 @@ namespace GameServer
             /// <summary>The role (1..4) of a character from its sheet id's last digit.</summary>
             static uint JobOf(Character c)
             {
-                return c.SheetId % 4 + 1;
+                return c.SheetId % 10;
             }
 
             public void SendApplicants()

@@ -137,7 +137,7 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Do("click " + Head + "b_vip");
             m.Until(Label(Vip + "lv2/l1", 2));
             m.Shows("\"VIP 3: three more energy purchases a day\"");
-            m.Shows(Label(Vip + "lv2/pb2/l1", "100/300"));
+            m.Shows(Label(Vip + "lv2/pb2/l1", "100/1000"));
             m.Do("wait 0.5");
             m.Do("click Claim");
             m.Until("\"Claimed\"");
@@ -160,8 +160,8 @@ public class AwardsTests : IClassFixture<InWorld>
         }
     }
 
-    // J39: with a data copy that opens pay and the charge window, the charges are listed and the store answers "not
-    // paid"; no yuanbao arrive.
+    // J39: with a data copy that opens pay and the charge window (at VIP 0: VIP 1's points), the charges are listed and
+    // the store answers "not paid"; no yuanbao arrive.
     [Fact]
     public void RechargeStaysUnpaid()
     {
@@ -170,6 +170,9 @@ public class AwardsTests : IClassFixture<InWorld>
             m.Do("click " + Head + "b_vip");
             m.Until("[window] PVP_Vip");
             m.Do("wait 0.5");
+            // At VIP 0: the points of VIP 1.
+            m.Until(Label(Vip + "lv2/pb2/l1", "0/60"));
+            m.Shows("\"60 more VIP points reach VIP 1\"");
             m.Do("click Recharge");
             m.Until("\"300 blue diamonds\"");
             m.Shows("\"60 blue diamonds\"");

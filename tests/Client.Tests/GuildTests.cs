@@ -422,9 +422,15 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         InWorld a = g.C, b = g.B;
         a.Character.PvpScore = 0;
         b.Character.PvpScore = 30;
+        // An offline Demon (ogre, race 3) beside the Warriors.
+        Accounts.Shared.AddCharacter(Accounts.Shared.Register("guild9", Accounts.HashPassword("guild9", "secret1"), false), GameService.NewCharacter("Dagna", 1, 3));
         a.Do("click MainWindow/PMe_menu/Anchor/Window/it7/b1");
         See(a, "[window] PCh_charts");
         const string Lv = "PCh_charts/Anchor/Window/lv1/";
+        // The level tab first: each row's class from the character's sheet id.
+        See(a, Lv + "sv_dengji/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl_occupation/rich_text \"Demon\"");
+        a.Shows("rl_occupation/rich_text \"Warrior\"");
+        Assert.DoesNotContain("\"Immortal\"", a.Screen);
         a.Do("click PCh_charts/Anchor/Window/lv0/t3");
         See(a, Lv + "sv_jingji/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl_name");
         a.Shows("Bryn");

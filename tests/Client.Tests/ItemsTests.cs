@@ -6,15 +6,16 @@ using Xunit;
 
 /// <summary>Bag, items and character (issue 12, J1-J17) through the screen of one client in the world. Each test opens
 /// what it needs from the HUD (player head, then the chat panel's buttons) and closes it again.</summary>
-public class ItemsTests : IClassFixture<InWorld>, IDisposable
+public class ItemsTests : IClassFixture<InWorld>, IClassFixture<SecondPlayer>, IDisposable
 {
     const string Group = "MainWindow/PCh_Chat/Anchor/Window/group/";
     const string Bag = "PEQ_Equip/Anchor/Window/lv1/";
     const string Tips = "PTi_Tips/Anchor/Window/";
 
     readonly InWorld w;
+    readonly SecondPlayer mSecond;
 
-    public ItemsTests(InWorld world) { w = world; }
+    public ItemsTests(InWorld world, SecondPlayer second) { w = world; mSecond = second; }
 
     /// <summary>After a failed test: closes what it left open, so that the next one finds the screen as it was.</summary>
     public void Dispose()
@@ -143,6 +144,8 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         int herbs = BagCount("spirit_herb");
         w.Do("click " + Bag + "pack/b_tidy");
         w.Do("wait 1");
+        // The herb's two stacks joined: nothing gained, no loot notice (J13: a pick-up shows one).
+        Assert.DoesNotContain("rich_text \"Spirit Herb\"", w.Screen);
         System.Collections.Generic.List<string> server = new System.Collections.Generic.List<string>();
         bool gap = false;
         int lastType = -1;
@@ -384,10 +387,12 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         CloseBag();
     }
 
-    /// <summary>J11: Send in the tooltip opens the chat window with the item's link ($ and its bag slot) in the input.</summary>
+    /// <summary>J11: Send in the tooltip opens the chat window with the item's link ($ and its bag slot) in the input;
+    /// sent to World, both players read the item's name (an empty slot's link stays as typed).</summary>
     [Fact]
     public void J11_ShareLink()
     {
+        InWorld b = mSecond.Get(w);
         OpenBag();
         Tip("Iron Sword");
         int slot = -1;
@@ -400,6 +405,13 @@ public class ItemsTests : IClassFixture<InWorld>, IDisposable
         // The chat window takes the place of the bag (one of the exclusive windows).
         Assert.DoesNotContain("[window] PTi_Tips", w.Screen);
         Assert.DoesNotContain("[window] PEQ_Equip", w.Screen);
+        w.Do("click PC2_Chat/Anchor/Window/tabs/t5");
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until("Arden: Iron Sword\"");
+        b.Until("[World]Arden: Iron Sword");
+        w.Do("type PC2_Chat/Anchor/Window/input/ss1 \b\b\b\b\b\b\b\b$119");
+        w.Do("click PC2_Chat/Anchor/Window/b1");
+        w.Until("Arden: $119\"");
         w.Do("click PC2_Chat/Anchor/Window/b2");
         w.Do("wait 0.3");
         Assert.DoesNotContain("[window] PC2_Chat", w.Screen);

@@ -298,8 +298,12 @@ public sealed class ShopsTests : IClassFixture<InWorld>
         ShowWindow(w.Player, "PHS_HorShop");
         w.Until(HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/rl1/rich_text \"Honour charm\"");
         w.Do("wait 0.2");
+        w.Do("click " + HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)#1/b1");
+        // Each item's kind line in words: the static string of its item type.
+        w.Until("<S=TipNameLvUnKnown>Lucky stone</S>");
         long honour = w.Character.Riches["USER:PVP_HONOR"];
         w.Do("click " + HonourShop + "sv/ExUIGrid/ExUIDragPanelContents/list_acc/item(Clone)/b1");
+        w.Until("<S=TipNameLvUnKnown>Gift pack</S>");
         w.Do("click " + HonourShop + "b5");
         w.Until("[window] PMB_MallBuy");
         // 40 honour at 30 a charm: typing 5 stops at 1.

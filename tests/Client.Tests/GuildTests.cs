@@ -423,7 +423,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         a.Character.PvpScore = 0;
         b.Character.PvpScore = 30;
         // An offline Demon (ogre, race 3) beside the Warriors.
-        Accounts.Shared.AddCharacter(Accounts.Shared.Register("guild9", Accounts.HashPassword("guild9", "secret1"), false), GameService.NewCharacter("Dagna", 1, 3));
+        Accounts.Shared.AddCharacter(Accounts.Shared.Register("demon1", Accounts.HashPassword("demon1", "secret1"), false), GameService.NewCharacter("Dagna", 1, 3));
         a.Do("click MainWindow/PMe_menu/Anchor/Window/it7/b1");
         See(a, "[window] PCh_charts");
         const string Lv = "PCh_charts/Anchor/Window/lv1/";

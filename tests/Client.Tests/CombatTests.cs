@@ -119,9 +119,9 @@ public sealed class CombatTests : IClassFixture<InWorld>
     }
 
     /// <summary>K1 and K2: a tap on the village's boar, far out of the auto skill's reach (3 m), selects it, walks the
-    /// player to it and strikes it with the auto skill (Sword Strike, 15 damage); it strikes back (the head's HP bar
-    /// drops); the fight goes on until it dies, leaves the map and gives its experience and its drop. The joystick ends the
-    /// fight.</summary>
+    /// player to it and strikes it once with the auto skill (Sword Strike, 15 damage); it strikes back (the head's HP bar
+    /// drops); a tap a strike until it dies, leaves the map and gives its experience and its drop. The player then stands
+    /// still, also when the boar comes back.</summary>
     [Fact]
     public void K1_K2_TapAMonsterToAttackIt()
     {
@@ -130,7 +130,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
         w.Until("monster \"Wild Boar\" at 30.0,0.0,30.0");
         string slot = Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 30\.0,0\.0,30\.0").Groups[1].Value;
         int hp = ShownHp();
-        uint exp = w.Character.Exp;
+        long exp = TotalExp(w.Character);
         int potions = w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity);
         w.Do("touch " + slot);
         for (int i = 0; i < 20 && GameService.MonsterOf(boar).Hp == GameService.MonsterOf(boar).MaxHp; i++) w.Do("wait 0.5");
@@ -140,15 +140,30 @@ public sealed class CombatTests : IClassFixture<InWorld>
         Assert.True(GameService.MonsterOf(boar).Hp < GameService.MonsterOf(boar).MaxHp, "not struck");
         w.Do("wait 1");
         Assert.True(ShownHp() < hp, "no strike back on the head's HP bar");
-        for (int i = 0; i < 20 && w.Character.Exp == exp; i++) w.Do("wait 0.5");
-        Assert.Equal(exp + 10, w.Character.Exp);
+        for (int i = 0; i < 30 && TotalExp(w.Character) == exp; i++)
+        {
+            w.Do("touch " + slot);
+            w.Do("wait 0.8");
+        }
+        Assert.Equal(exp + 10, TotalExp(w.Character));
         w.Do("wait 3.5");
         Assert.Null(GameService.FindEntity(boar.Id));
         Assert.DoesNotContain("monster \"Wild Boar\" at 30.0", w.Screen);
         Assert.Equal(potions + 1, w.Character.Items.Where(i => i != null && i.Sheet == 5101).Sum(i => i.Quantity));
-        w.Do("joystick down 0.3");
-        // The body leaves the client too (its death played) before the next test taps the world.
-        w.Do("wait 2.5");
+        // No fight goes on by itself: the player stands where the last strike left it when the boar comes back.
+        string at = Regex.Match(w.Screen, @"\[entity\] 0 user .*").Value;
+        w.Until("monster \"Wild Boar\" at 30.0,0.0,30.0");
+        w.Do("wait 2");
+        w.Shows(at);
+        Assert.Equal(GameService.MonsterOf(WorldBoar()).MaxHp, GameService.MonsterOf(WorldBoar()).Hp);
+    }
+
+    /// <summary>The experience a character gained in all (its levels' needs and its experience).</summary>
+    internal static long TotalExp(Character c)
+    {
+        long total = c.Exp;
+        for (uint l = 1; l < c.Level; l++) total += GameService.ExpNeed(l);
+        return total;
     }
 
     /// <summary>Enters Silver Vault from the HUD's Dungeons (menu), Elite: its level-30 boar (45 HP) stands 8 m away at 18,10;
@@ -180,10 +195,21 @@ public sealed class CombatTests : IClassFixture<InWorld>
         return Regex.Match(w.Screen, @"\[entity\] (\d+) monster ""Wild Boar"" at 18\.0").Groups[1].Value;
     }
 
+    /// <summary>Taps the monster in slot, a strike a tap, until the screen shows text.</summary>
+    static void TapUntil(InWorld w, string slot, string text)
+    {
+        for (int i = 0; i < 10 && !w.Screen.Contains(text); i++)
+        {
+            w.Do("touch " + slot);
+            w.Do("wait 0.8");
+        }
+        w.Until(text, 8f);
+    }
+
     /// <summary>K6 in Silver Vault, whose boar kills a level-1 character in two strikes: a tap on it walks there and the
     /// fight ends in death; the respawn window offers the point, the paid respawn (10 silver) and giving up. "Respawn here"
     /// with 5 silver says there is not enough; with 15 it costs 10, asks nothing and stands the character up where it fell;
-    /// the fight goes on and clears the vault, which opens Boar King. Dead again in a second run, "Respawn at the point"
+    /// taps fight on and clear the vault, which opens Boar King. Dead again in a second run, "Respawn at the point"
     /// stands it at the dungeon map's reset place (10, 10) with full HP.</summary>
     [Fact]
     public void K6_DieInSilverVaultAndRespawn()
@@ -193,8 +219,8 @@ public sealed class CombatTests : IClassFixture<InWorld>
             Character c = w.Character;
             const int Silver = (int)FenteDex.T3MoneyType.UNBOUND_MONEY;
             c.Money[Silver] = 5;
-            w.Do("touch " + EnterSilverVault(w));
-            w.Until("[window] PRI_Resurrection");
+            string boar = EnterSilverVault(w);
+            TapUntil(w, boar, "[window] PRI_Resurrection");
             w.Do("wait 0.5");
             Assert.True(c.Dead);
             w.Shows(Head + "pb2/center \"0/");
@@ -210,7 +236,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
             Assert.Equal(5, c.Money[Silver]);
             Assert.DoesNotContain("[window] PAF_Affirm", w.Screen);
             Assert.DoesNotContain("[window] PRI_Resurrection", w.Screen);
-            w.Until("[window] PRW_Reward", 8f);
+            TapUntil(w, boar, "[window] PRW_Reward");
             Assert.Equal(1, c.DungeonRecords.Single(x => x.Sheet == 11003).Clears);
             w.Do("click PRW_Reward/Anchor/Window/lv2/b1");
             w.Do("wait 0.3");
@@ -231,11 +257,12 @@ public sealed class CombatTests : IClassFixture<InWorld>
             w.Do("click PDI_DungeonInformation/Anchor/Window/lv1/b_close");
             w.Do("click PDS_DungeonSelect/Anchor/Window/b_close");
             w.Do("wait 0.3");
-            w.Do("touch " + EnterSilverVault(w));
-            w.Until("[window] PRI_Resurrection");
+            TapUntil(w, EnterSilverVault(w), "[window] PRI_Resurrection");
             w.Do("wait 0.5");
             w.Do("click Respawn at the point");
             w.Until("[entity] 0 user \"Dara\" at 10.0,0.1,10.0", 2f);
+            w.Do("wait 2");
+            w.Shows("[entity] 0 user \"Dara\" at 10.0,0.1,10.0");
             Assert.False(c.Dead);
             Assert.Equal(11, c.MapId);
             w.Shows(Head + "pb2/center \"" + c.MaxHp + "/");

@@ -427,12 +427,13 @@ namespace FenteDex
                 {
                     return false;
                 }
-                // Out of the skill's reach, the player walks to it and fights there (the quest log's walk-then-strike).
+                // Out of the skill's reach, the player walks to the selection and strikes once there (its range is
+                // compared with squared distances).
                 Vector3 apart = target.GetPosition() - Singleton<EntityManager>.GetInstance().GetUserEntity().GetPosition();
                 apart.y = 0f;
                 if (apart.magnitude > phrase.GetPraseRange())
                 {
-                    AIController.GetInstance().MoveToAutoAttack(Singleton<GameClient>.GetInstance().MapID, target.GetPosition());
+                    AIController.GetInstance().MoveToAttack(slot, phrase.GetPraseRange() * phrase.GetPraseRange());
                     return false;
                 }
                 mTargets.Add((byte)targetSlot);

@@ -188,6 +188,13 @@ namespace GameServer
                 AddAchievementValues(values);
             }
 
+            /// <summary>A level change: the grow-up missions and achievements as entering the world sends them.</summary>
+            partial void LevelAwards(List<KeyValuePair<string, long>> values)
+            {
+                AddMissionValues(values, AwardRules.GrowUpMissions, "GROWUPMISSION", Playing.Level);
+                AddAchievementValues(values);
+            }
+
             static long StartValue(string leaf)
             {
                 string key = leaf.Substring(leaf.IndexOf(':') + 1);

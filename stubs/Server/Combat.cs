@@ -534,9 +534,8 @@ namespace GameServer
             void MonsterDies(Character c, WorldEntity e, MonsterState m)
             {
                 c.InCombat = false;
-                c.Exp += (uint)m.Exp;
                 Log("#" + Id + " " + e.Name + " " + e.Id + " dies: " + m.Exp + " experience, drop " + e.ItemSheet + " x" + e.ItemCount);
-                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
+                GainExp((uint)m.Exp);
                 if (e.ItemSheet != 0) GiveItem(e.ItemSheet, (int)e.ItemCount);
                 QuestKill(e.SheetId);
                 MonsterKilled(e);

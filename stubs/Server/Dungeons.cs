@@ -428,8 +428,7 @@ namespace GameServer
                 run.Money = d.Money;
                 run.Exp += d.Exp;
                 AddMoney(T3MoneyType.UNBOUND_MONEY, d.Money);
-                c.Exp += (uint)d.Exp;
-                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) });
+                GainExp((uint)d.Exp);
                 DungeonRecord r = RecordOf(d.Id, true);
                 r.Clears++;
                 r.BestStar = Math.Max(r.BestStar, star);
@@ -682,8 +681,7 @@ namespace GameServer
                 uint loot = d.Rewards.Count > 0 ? d.Rewards[(sweep.Done - 1) % d.Rewards.Count] : 0;
                 if (loot != 0) GiveItem(loot, 1);
                 AddMoney(T3MoneyType.UNBOUND_MONEY, d.Money);
-                Playing.Exp += (uint)d.Exp;
-                SendDatabase(new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp) });
+                GainExp((uint)d.Exp);
                 Accounts.Shared.Changed();
                 BitMemStream b = RushBody(Common.TDungeonRushInfoType.RushFinish);
                 uint sheet = sweep.Sheet, count = loot != 0 ? 1u : 0u;

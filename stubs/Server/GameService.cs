@@ -721,7 +721,7 @@ namespace GameServer
                 {
                     new KeyValuePair<string, long>("USER:LEVEL", Playing.Level),
                     new KeyValuePair<string, long>("USER:EXP_VALUE", 0),
-                    new KeyValuePair<string, long>("USER:MAX_EXP", 100),
+                    new KeyValuePair<string, long>("USER:MAX_EXP", ExpNeed(Playing.Level)),
                     new KeyValuePair<string, long>("USER:ENERGY", 100),
                     new KeyValuePair<string, long>("USER:MAX_ENERGY", 100),
                     // Every window of the HUD open to the player (one bit a window).

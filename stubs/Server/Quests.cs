@@ -358,9 +358,9 @@ namespace GameServer
                 Playing.QuestSlots[slot] = 0;
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
-                Playing.Exp += q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp, " + q.Items.Count + " reward item row(s)");
-                SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
+                SendQuests();
+                GainExp(q.Exp);
             }
 
             /// <summary>The entity the client selected last (ACTION_TARGET_SLOT: 8 bits slot, 2 bits target type).</summary>

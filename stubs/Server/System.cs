@@ -1,6 +1,6 @@
 // Stand-in for the game server's system services (the system and HUD part of the stand-in server): the GM commands that
 // the client sends as DEBUG:CMD (bool addEntity, string destination, string command, string arguments). It carries out
-// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR USER:LEVEL), "money N" adds N
+// the ones it can on the sender's character - "ug LEVEL" sets the level (DB_UPD_PLR, a level change), "money N" adds N
 // (or takes -N of) the character's unbound money through the items part, "vip LEVEL" sets the account's VIP level (awards' SetVip),
 // "energy N" sets the character's energy (USER:ENERGY) - answers each
 // command with a line on the system chat channel (STRING:CHAT), and logs the rest as not answered.
@@ -12,6 +12,11 @@
 // The platform SDK's login (/login with an empty pwd and tk): the token the sign-in service stand-in (the native layer)
 // made, "<unix time>-<md5 hex of name:time:key>" (key: env GAME_SDK_KEY, default "standin-sdk-key"), at most 10 minutes
 // old; the platform's user gets an account of that name at its first login (no password: it logs in through the SDK).
+// Levels: the experience a level needs to go up is the player row of the xp_table sheet the client ships
+// (data/src/sheets/other_xp_table.json; entry i: level i, past its end the last); every experience gained (kills, quest
+// hand-ins, dungeon scores and sweep runs) goes through GainExp, which raises the level while the need is reached and
+// carries the rest over. A level change (by experience or ug) sends the level, the next need (USER:MAX_EXP), the award
+// states that entering the world sends (grow-up missions, achievements) and the forced tutorial it reaches.
 // Forced tutorials: data/src/guides.json gives each guide step of the client's guide list (lang guide_zh-CN.xml) the
 // level from which a character gets it; on entering the world and on each level change the first step not yet sent
 // whose level is reached goes out (AIS_EGS_CLIENT, flag GUIDES, one parameter: the step's id), once a character.
@@ -40,6 +45,15 @@ namespace GameServer
         /// <summary>Guide steps (ids of the client's guide list) and the level from which each is sent, in order.</summary>
         static readonly List<KeyValuePair<string, uint>> sGuides = new List<KeyValuePair<string, uint>>();
 
+        /// <summary>The experience each level needs to go up (entry i: level i), the player row of the xp_table sheet.</summary>
+        static readonly List<uint> sLevelExp = new List<uint>();
+
+        /// <summary>The experience level needs to go up (past the sheet's end, its last entry's).</summary>
+        public static uint ExpNeed(uint level)
+        {
+            lock (sLevelExp) return sLevelExp[(int)Math.Min(level, (uint)sLevelExp.Count - 1)];
+        }
+
         static partial void RegisterSystem(string dataRoot)
         {
             lock (sGuides)
@@ -50,6 +64,16 @@ namespace GameServer
                     using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
                         foreach (System.Text.Json.JsonElement g in doc.RootElement.GetProperty("guides").EnumerateArray())
                             sGuides.Add(new KeyValuePair<string, uint>(g.GetProperty("id").GetString(), g.GetProperty("level").GetUInt32()));
+            }
+            lock (sLevelExp)
+            {
+                sLevelExp.Clear();
+                string file = System.IO.Path.Combine(dataRoot, "src", "sheets", "other_xp_table.json");
+                using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
+                    foreach (System.Text.Json.JsonElement r in doc.RootElement.GetProperty("records").EnumerateArray())
+                        if (r.GetProperty("path").GetString() == "player.xp_table")
+                            foreach (System.Text.Json.JsonElement e in r.GetProperty("fields")[0].GetProperty("list:Exp").EnumerateArray())
+                                sLevelExp.Add(e.GetProperty("i32").GetUInt32());
             }
             Messages.SetDelegate("DEBUG:CMD", (ref BitMemStream m) => Current.OnDebugCommand(ref m));
             Messages.SetDelegate("COMMAND:OpenFunc", (ref BitMemStream m) => Current.OnOpenFunction(ref m));
@@ -206,14 +230,42 @@ namespace GameServer
                 }
                 uint old = Playing.Level;
                 Playing.Level = level;
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>>();
+                LevelValues(values);
                 BitMemStream db = Body("DB_UPD_PLR");
-                Database.WriteDelta(db, ServerTick, new List<KeyValuePair<string, long>>
-                {
-                    new KeyValuePair<string, long>("USER:LEVEL", level),
-                });
+                Database.WriteDelta(db, ServerTick, values);
                 Send(db, SystemLineBody("level " + old + " -> " + level));
                 SendGuide();
             }
+
+            /// <summary>Experience gained: while the level's need is reached the level goes up and the rest carries over.</summary>
+            internal void GainExp(uint exp)
+            {
+                Character c = Playing;
+                uint old = c.Level;
+                c.Exp += exp;
+                while (c.Exp >= ExpNeed(c.Level))
+                {
+                    c.Exp -= ExpNeed(c.Level);
+                    c.Level++;
+                }
+                List<KeyValuePair<string, long>> values = new List<KeyValuePair<string, long>> { new KeyValuePair<string, long>("USER:EXP_VALUE", c.Exp) };
+                if (c.Level != old) LevelValues(values);
+                SendPlayerUpdate(values);
+                if (c.Level == old) return;
+                Log("#" + Id + " " + c.Name + " levels up " + old + " -> " + c.Level + " (" + c.Exp + "/" + ExpNeed(c.Level) + ")");
+                SendGuide();
+            }
+
+            /// <summary>A level change's values: the level, its need and the award states it may reach.</summary>
+            void LevelValues(List<KeyValuePair<string, long>> values)
+            {
+                values.Add(new KeyValuePair<string, long>("USER:LEVEL", Playing.Level));
+                values.Add(new KeyValuePair<string, long>("USER:MAX_EXP", ExpNeed(Playing.Level)));
+                LevelAwards(values);
+            }
+
+            partial void LevelAwards(List<KeyValuePair<string, long>> values);
 
             partial void EnteredSystem()
             {

@@ -166,6 +166,62 @@ public sealed class CombatTests : IClassFixture<InWorld>
         return total;
     }
 
+    /// <summary>Experience raises the level: the village boar killed twice (a tap a strike, 10 each) for Elder Moss's Boar
+    /// Hunt, handed in to him (50) and Tull's first quest handed in (60) make 130, past level 1's need (100, the xp_table
+    /// sheet's player row): level 2 on the head and in the attribute window, with the rest 30 of level 2's need 300.</summary>
+    [Fact]
+    public void LevelUpByPlay()
+    {
+        this.w.Do("joystick down 2");   // Arden steps away from the boar, whose taps his body would catch
+        using (InWorld w = new InWorld("leveler1", "Ames", host: this.w.Host))
+        {
+            Character c = w.Character;
+            for (int i = 0; i < 40 && c.Exp < 20; i++)
+            {
+                w.Player.Do("touch Wild Boar");   // a tap fails while it is away
+                w.Do("wait 0.8");
+            }
+            foreach (string npc in new[] { "Elder Moss", "Ferryman Tull" })
+            {
+                Match at = Regex.Match(w.Screen, "npc \"" + npc + @""" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+                WalkTo(w, double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture) + 2, double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture) + 2);
+                w.Do("touch " + npc);
+                w.Until("[window] PQu7_Quest07", 15f);
+                for (int i = 0; i < 6 && w.Screen.Contains("[window] PQu7_Quest07"); i++)
+                {
+                    w.Do("click PQu7_Quest07/b1");
+                    w.Do("wait 0.3");
+                }
+                w.Until("PQu2_Quest02/Anchor/Window/b_accept \"Hand in\"");
+                w.Do("click PQu2_Quest02/Anchor/Window/b_accept");
+                w.Do("wait 1");
+                if (w.Screen.Contains("[window] PQU_Quest")) w.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
+            }
+            w.Until(Head + "l1 \"2\"");
+            Assert.Equal(2u, c.Level);
+            Assert.Equal(30u, c.Exp);
+            w.Do("click " + Head + "ss1");
+            w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_player");
+            w.Until("[window] PAT_attribute");
+            w.Shows("\"30/300\"");
+        }
+    }
+
+    /// <summary>Walks with the joystick to a place (client metres) on the map.</summary>
+    static void WalkTo(InWorld w, double x, double z)
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            Match at = Regex.Match(w.Screen, @"\[entity\] 0 user ""[^""]*"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
+            double dx = x - double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
+            double dz = z - double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
+            double far = Math.Sqrt(dx * dx + dz * dz);
+            if (far < 1) return;
+            w.Do(string.Format(CultureInfo.InvariantCulture, "joystick {0:0} {1:0.00}", Math.Atan2(dx, dz) * 180 / Math.PI, far / 6));
+            w.Do("wait 0.3");
+        }
+    }
+
     /// <summary>Enters Silver Vault from the HUD's Dungeons (menu), Elite: its level-30 boar (45 HP) stands 8 m away at 18,10;
     /// its slot on the client.</summary>
     static string EnterSilverVault(InWorld w)

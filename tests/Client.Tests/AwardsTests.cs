@@ -211,7 +211,8 @@ public class AwardsTests : IClassFixture<InWorld>
     }
 
     // S.F6, S.F9: the hub's grow-up tab: the two missions of level 1 committed (each shows the goal-completed banner,
-    // which closes itself), the level 10 one not reached.
+    // which closes itself), the level 10 one not reached; after ug 10 (and its forced tutorial) it is claimed without a
+    // new login; ug 1 sets the level back.
     [Fact]
     public void GrowUpMissionsCommitted()
     {
@@ -236,6 +237,23 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("click " + Award + "lv1/b_quit");
         w.Do("wait 1");
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
+
+        GuildTests.Gm(w, "ug 10");
+        w.Until("[window] PGu_Guide");
+        w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
+        w.Until("[window] PC2_Chat");
+        w.Do("click PC2_Chat/Anchor/Window/b2");
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_growup");
+        w.Until("\"Claim\"");
+        w.Do("wait 0.5");
+        w.Do("click Claim");
+        w.Until(Label(Money + "rl2", money + 300 + 3000));
+        Assert.Contains(8203u, c.AwardsTaken);
+        w.Do("click " + Award + "lv1/b_quit");
+        GuildTests.Gm(w, "ug 1");
+        w.Until(Label(Head + "l1", 1));
     }
 
     // S.F10: the help hub's assistant: its topics, a "go" link whose level is not reached, then one that opens the

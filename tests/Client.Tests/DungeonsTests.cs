@@ -415,7 +415,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
     }
 
     /// <summary>The harmless mistake: the elite chapter's Boar Throne needs level 30; its stage button is locked (a click
-    /// does nothing) and the server refuses an entry a level 1 character asks for, taking no energy.</summary>
+    /// does nothing) and the server refuses an entry a character under it asks for, taking no energy.</summary>
     [Fact]
     public void AStageAboveTheLevelStaysShut()
     {
@@ -432,7 +432,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Do("wait 0.5");
         Assert.DoesNotContain("[window] PDI_DungeonInformation", w.Screen);
         CloseMap();
-        Assert.Equal(1u, c.Level);
+        Assert.True(c.Level < 30);   // the fixture's runs have raised it by experience
         Assert.Equal(energy, c.Energy);
         Assert.Equal(30, GameService.Dungeons[11005].Level);
     }

@@ -427,8 +427,8 @@ namespace FenteDex
                 {
                     return false;
                 }
-                // Out of the skill's reach, the player walks to the selection and strikes once there (its range is
-                // compared with squared distances).
+                // Out of the skill's reach, the player walks to the selection and strikes once there (AIController
+                // takes the range squared, as it measures squared distances).
                 Vector3 apart = target.GetPosition() - Singleton<EntityManager>.GetInstance().GetUserEntity().GetPosition();
                 apart.y = 0f;
                 if (apart.magnitude > phrase.GetPraseRange())

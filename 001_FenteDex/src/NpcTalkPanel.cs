@@ -172,7 +172,6 @@ public class NpcTalkPanel : GameUIPanelBase
         {
             mUpWindow = ObjectCommon.GetChild(AnchorUp, "Window");
         }
-        RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GEUINpcTalkOpen, OnNpcTalkOpen);
     }
 
     public override void OnRemove()

@@ -215,11 +215,13 @@ public class UICamera : MonoBehaviour
 		EndTouch();
 	}
 
-	/// <summary>A tap on the object: OnPress(true), selection, OnPress(false), OnClick (and OnDoubleClick when tapped again
+	/// <summary>A tap on the object (read in a frame, as on the device: the scripts made since the last frame start
+	/// first, so a window shown in that frame has its buttons wired): OnPress(true), selection, OnPress(false), OnClick (and OnDoubleClick when tapped again
 	/// within a quarter second of game time), with currentTouch / hoveredObject pointing at it meanwhile.</summary>
 	public static void Click(GameObject go)
 	{
 		if (go == null) return;
+		HeadlessEngine.RunStarts();
 		MouseOrTouch t = BeginTouch(go);
 		t.pressStarted = true;
 		mPressed = go;

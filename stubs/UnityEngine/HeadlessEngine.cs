@@ -240,7 +240,7 @@ namespace UnityEngine
 
         // ================= internal: frame =================
 
-        static void RunStarts()
+        internal static void RunStarts()
         {
             for (int pass = 0; pass < 10; pass++)
             {

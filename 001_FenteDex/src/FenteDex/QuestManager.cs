@@ -450,16 +450,15 @@ namespace FenteDex
 
         /// <summary>
         /// Names the quest for PQU_Quest (mCurShowQuestId; mState: the accepted list for a quest talked about as accepted or
-        /// completable, else the temporary list), opens the quest window and the talk window PQu7_Quest07, then pushes
-        /// GEUINpcTalkOpen with the trail flag as 0 or 1, the quest ID, the talk index and the slot; RegistTalkIndex,
-        /// registered for the same event, reads parameters 1 to 3 back.
+        /// completable, else the temporary list), opens the quest window, then pushes GEUINpcTalkOpen with the trail flag
+        /// as 0 or 1, the quest ID, the talk index and the slot; RegistTalkIndex, registered for the same event, reads
+        /// parameters 1 to 3 back and opens the talk window PQu7_Quest07.
         /// </summary>
         void NotifyTalk(bool bTalkInTemp, int questId, int nCurrentTalkIndex, int tempSlot)
         {
             mCurShowQuestId = (uint)questId;
             mState = bTalkInTemp ? EQuestListState.TempQuests : EQuestListState.AcceptedQuests;
             GameUIManager.instance.ShowWindow("PQU_Quest", true, null);
-            GameUIManager.instance.ShowWindow("PQu7_Quest07", true, null);
 
             ClientEvent clientEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
             if (clientEvent != null)
@@ -483,14 +482,17 @@ namespace FenteDex
 
         /// <summary>
         /// Handles GEUINpcTalkOpen, so it also runs for talks pushed by NotifyTalk; parameter 0,
-        /// the trail flag, is not read.
+        /// the trail flag, is not read. The talk window opens when no talk is open (CurrentTalkIndex -1, as its OnClose
+        /// leaves it): its OnShow fills the talk once, though a tap's two quest updates push the event twice.
         /// </summary>
         public void RegistTalkIndex(ClientEvent eve)
         {
+            bool open = mCurrentTalkIndex == -1;
             mCurrentQuestListState = (int)EQuestListState.TempQuests;  // 可接任务
             eve.GetParameter<int>(ref mQuestId, 1);
             eve.GetParameter<int>(ref mCurrentTalkIndex, 2);
             eve.GetParameter<int>(ref mTempSlot, 3);	// 记录随机任务孔位，用于玩家交任务时自己进行检测
+            if (open) GameUIManager.instance.ShowWindow("PQu7_Quest07", true, null);
         }
 
         /// <summary>

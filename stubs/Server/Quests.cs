@@ -360,7 +360,9 @@ namespace GameServer
                 Playing.QuestsDone.Add(q.Id);
                 Playing.Exp += q.Exp;
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp, " + q.Items.Count + " reward item row(s)");
-                SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp));
+                // The slot keeps the quest's ID with its other leaves 0 (an empty quest): the client's slot observer
+                // reports only a slot with an ID, and its tracker and log drop the quest that ID names.
+                SendQuests(new KeyValuePair<string, long>("USER:EXP_VALUE", Playing.Exp), new KeyValuePair<string, long>("MISSIONS:" + slot + ":ID", q.Id));
             }
 
             /// <summary>The entity the client selected last (ACTION_TARGET_SLOT: 8 bits slot, 2 bits target type).</summary>

@@ -13,6 +13,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     const string Npc = "PNP_NPC/Anchor/Window/";
     const string Talk = "PQu7_Quest07/";
     const string Info = "PQu2_Quest02/Anchor/Window/";
+    const string Tracker = "PQT_QuestTracking/Anchor/Window/b1 ";
     readonly InWorld w;
 
     public QuestsTests(InWorld world)
@@ -171,8 +172,9 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             Assert.DoesNotContain(4001u, p.Character.QuestSlots);
             Assert.Equal(60u, p.Character.Exp);
 
-            // Talking to Tull again (the tracker still links to him): he offers the quests he gives, and one is accepted.
-            p.Do("click MainWindow/PQT_QuestTracking/Anchor/Window/b1");
+            // Talking to Tull again (a step aside, then a tap on him): he offers the quests he gives, and one is accepted.
+            p.Do("joystick right 0.4");
+            p.Do("touch Ferryman Tull");
             p.Until(Npc + "qi/b_accept \"Accept\"", 15f);
             p.Shows("Would you carry this letter to Elder Moss?");
             p.Do("wait 0.5");
@@ -217,9 +219,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     /// <summary>Talks to the NPC by a world tap (platform 0): no quest talk fits, so its function window opens.</summary>
     static void TalkTo(InWorld p, string npc)
     {
-        // Boar Hunt open again (abandoned by Q4) would make Elder Moss's quest talk come first: it counts as done.
-        Character c = p.Character;
-        if (npc == "Elder Moss" && Array.IndexOf(c.QuestSlots, 4004u) < 0) c.QuestsDone.Add(4004);
+        // Boar Hunt open again (abandoned by Q4) makes Elder Moss's quest talk come first: it is accepted there.
+        if (npc == "Elder Moss" && Array.IndexOf(p.Character.QuestSlots, 4004u) < 0) Answer(p, npc, "Hunt two boars for the village.", "Accept");
         p.Do("touch " + npc);
         p.Until("[window] PQu3_Quest05", 15f);
         p.Until(Menu + "l1 \"" + npc + "\"");
@@ -301,7 +302,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     /// <summary>Platform 0: a world tap on the NPC (after a step aside: the player's body would stand between the camera
     /// and the NPC he stands at) opens his quest talk at this line; read through, the quest window's button (accept or
     /// hand in) is clicked.</summary>
-    static void Answer(InWorld p, string npc, string line, string button)
+    internal static void Answer(InWorld p, string npc, string line, string button)
     {
         p.Do("joystick right 0.4");
         p.Do("touch " + npc);
@@ -316,7 +317,8 @@ public sealed class QuestsTests : IClassFixture<InWorld>
 
     /// <summary>Q5 and Q6 (platform 0): a world tap on Tull opens his hand-in talk in PQu7_Quest07; b1 goes through his
     /// line, the answer and the next line, and the talk's end shows the quest in PQu2_Quest02, whose button hands it in:
-    /// the experience and the two Wooden Swords. His next talk offers Boars at the Ferry, accepted the same way.</summary>
+    /// the experience and the two Wooden Swords, and the HUD tracker drops it. His next talk offers Boars at the Ferry, accepted the
+    /// same way: the tracker shows its goal.</summary>
     [Fact]
     public void Q5_Q6_TapTheNpcReadHisTalkHandInAndAccept()
     {
@@ -342,9 +344,12 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             Assert.Equal(60u, c.Exp);
             Assert.Equal(swords + 2, GameService.CountItem(c, 5001));
             Assert.DoesNotContain("[window] PQu2_Quest02", p.Screen);
+            // The tracker drops the handed-in quest: no goal names Tull; Boars at the Ferry accepted, it shows its goal.
+            p.Until(Tracker + "\"\"");
             p.Do("click PQU_Quest/Anchor/Window/lv0/bquit");
             Answer(p, "Ferryman Tull", "Boars block the road. Kill three.", "Accept");
             Assert.Contains(4002u, c.QuestSlots);
+            p.Until(Tracker + "\"\\n<S=TextYellow><E=28,1,1054000,-30000,0,0,0>Kill wild boars</E></S>\"");
         }
     }
 
@@ -361,6 +366,18 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             Assert.Contains(4001u, c.QuestSlots);
             Assert.Equal(0u, c.Exp);
         }
+    }
+
+    /// <summary>Clicks through the story that accepting the letter tells, back to the HUD.</summary>
+    internal static void ReadStory(InWorld p)
+    {
+        p.Until("[window] PSt_Story");
+        for (int i = 0; i < 4 && p.Screen.Contains("[window] PSt_Story"); i++)
+        {
+            p.Do("wait 0.5");
+            p.Do("click PSt_Story/Anchor/Window/next");
+        }
+        p.Until("[window] MainWindow");
     }
 
     /// <summary>Walks with the joystick to a place (client metres) on the map.</summary>
@@ -402,14 +419,9 @@ public sealed class QuestsTests : IClassFixture<InWorld>
             WalkTo(p, 19.5, 19);
             Answer(p, "Ferryman Tull", "The road is safe again.", "Hand in");
             Assert.Contains(4002u, c.QuestsDone);
+            p.Until(Tracker + "\"\"");   // its goal, Kill wild boars, leaves the tracker
             Answer(p, "Ferryman Tull", "Would you carry this letter to Elder Moss?", "Accept");
-            p.Until("[window] PSt_Story");
-            for (int i = 0; i < 4 && p.Screen.Contains("[window] PSt_Story"); i++)
-            {
-                p.Do("wait 0.5");
-                p.Do("click PSt_Story/Anchor/Window/next");
-            }
-            p.Until("[window] MainWindow");
+            ReadStory(p);
             p.Do("joystick right 0.4");
             TalkTo(p, "Ferryman Tull");
             p.Shows(Menu + "rl1 \"The ferry runs all day.\"");
@@ -430,16 +442,19 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     {
         using (InWorld p = OtherPlatform("quester6", "Gale"))
         {
-            // The Elder's Summons and the letter handed in already: Tull offers Boars at the Ferry, whose acceptance makes the boar shout
-            // to everyone on the map (AIS_EGS_CLIENT BOSS_SAY_ALL_MAP: creature row, string key) in PNT_NpcTalk.
+            // The Elder's Summons handed in and the letter accepted at Tull (NPC window, platform 1): he offers Boars at the Ferry,
+            // whose acceptance makes the boar shout to everyone on the map (AIS_EGS_CLIENT BOSS_SAY_ALL_MAP: creature row, string
+            // key) in PNT_NpcTalk.
             Character c = p.Character;
-            c.QuestSlots[Array.IndexOf(c.QuestSlots, 4001u)] = 0;
-            c.QuestsDone.UnionWith(new uint[] { 4001, 4003 });
-            p.Do("touch Ferryman Tull");
-            p.Until(Npc + "qi/b_accept \"Accept\"", 15f);
-            p.Shows("Boars block the road. Kill three.");
-            p.Do("wait 0.5");
-            p.Do("click " + Npc + "qi/b_accept");
+            foreach (string line in new[] { "The elder sent you? Good. Here is your reward.", "Would you carry this letter to Elder Moss?", "Boars block the road. Kill three." })
+            {
+                if (line.StartsWith("Boars")) ReadStory(p);
+                p.Do("joystick right 0.4");
+                p.Do("touch Ferryman Tull");
+                p.Until(Npc + "qi/rl1 \"" + line + "\"", 15f);
+                p.Do("wait 0.5");
+                p.Do("click " + Npc + "qi/b_accept");
+            }
             p.Until("PNT_NpcTalk/Anchor/Window/lv1/r_talk \"The boars of the ferry road squeal: who dares hunt us?\"", 10f);
             Assert.Contains(4002u, c.QuestSlots);
             // The shout hides after its 5 s (mDisplayDeltaTime on the client clock).

@@ -221,9 +221,13 @@ public sealed class WorldTests : IClassFixture<InWorld>
         const string Menu = "PQu3_Quest05/Anchor/Window/";
         using (InWorld p = new InWorld("traveller5", "Wend", host: w.Host))
         {
+            // Tull's quest talks come first (platform 0): the first quest handed in, Boars at the Ferry and the letter accepted.
             Character c = p.Character;
-            Array.Clear(c.QuestSlots, 0, c.QuestSlots.Length);
-            c.QuestsDone.UnionWith(new uint[] { 4001, 4002, 4003 });
+            QuestsTests.Answer(p, "Ferryman Tull", "The elder sent you? Good. Here is your reward.", "Hand in");
+            QuestsTests.Answer(p, "Ferryman Tull", "Boars block the road. Kill three.", "Accept");
+            QuestsTests.Answer(p, "Ferryman Tull", "Would you carry this letter to Elder Moss?", "Accept");
+            QuestsTests.ReadStory(p);
+            p.Do("joystick right 0.4");
             p.Do("touch Ferryman Tull");
             p.Until(Menu + "l1 \"Ferryman Tull\"", 15f);
             p.Do("wait 0.5");

@@ -359,7 +359,9 @@ namespace GameServer
                 Playing.QuestProgress.Remove(q.Id);
                 Playing.QuestsDone.Add(q.Id);
                 Log("#" + Id + " MISSION:COMMIT " + q.Id + ": +" + q.Exp + " exp, " + q.Items.Count + " reward item row(s)");
-                SendQuests();
+                // The slot keeps the quest's ID with its other leaves 0 (an empty quest): the client's slot observer
+                // reports only a slot with an ID, and its tracker and log drop the quest that ID names.
+                SendQuests(new KeyValuePair<string, long>("MISSIONS:" + slot + ":ID", q.Id));
                 GainExp(q.Exp);
             }
 

@@ -50,6 +50,8 @@ namespace GameServer
             public ushort Map;
             public float X, Z;
             public readonly List<int[]> Monsters = new List<int[]>();
+            /// <summary>The run's type when dungeons.json names one (the PvP fight's row: SinglePvP).</summary>
+            public Common.TDungeonType Type = Common.TDungeonType.Unknown;
         }
 
         public static readonly Dictionary<uint, DungeonRow> Dungeons = new Dictionary<uint, DungeonRow>();
@@ -127,6 +129,9 @@ namespace GameServer
                     d.StarSeconds[1] = e.GetProperty("stars")[1].GetInt32();
                     d.SweepSeconds = e.GetProperty("sweep_seconds").GetInt32();
                     d.SweepCost = e.GetProperty("sweep_cost").GetInt32();
+                    JsonElement type;
+                    if (e.TryGetProperty("type", out type)) d.Type = Enum.Parse<Common.TDungeonType>(type.GetString());
+                    if (d.Type == Common.TDungeonType.SinglePvP) PvpFightSeconds = d.TimeLimit;
                     foreach (JsonElement mo in e.GetProperty("monsters").EnumerateArray())
                     {
                         JsonElement hp;

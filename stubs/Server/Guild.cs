@@ -6,11 +6,14 @@
 // SEND_IU_ACT_STATUS with the op codes MsgGroup reads (errors: 30 name too short, 24 name taken, 20/32 too little
 // money, 26 already in a guild, 29 guild full). The guild chat channel reaches the guild's members (ReachesGuildMember).
 // PVP:*: ASK_MATCH queues a character (level 9 and up), two waiting characters are paired (PVP:STATE 1) and asked to
-// confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN as PvP, TP:DEST, FB_PVP_COUNTDOWN), CANCEL_IN puts
-// both back to matching (the other gets PVP:STATE 2), where the waiting are paired again; the fight ends after the
-// countdown with DUNGN:PVP_SCORE: the higher battle score wins, the PvP score (USER:PVP_SCORE) and honour (the awards
-// riches leaf USER:PVP_HONOR) change by the result;
-// DUNGN:LEAVE after the result (Dungeons.cs hands it to LeavePvp) takes each fighter back where he came from.
+// confirm; OK_IN from both puts them on the PvP map (DUNGN:RUN with the dungeon row of type SinglePvP, TP:DEST,
+// FB_PVP_COUNTDOWN), CANCEL_IN puts both back to matching (the other gets PVP:STATE 2), where the waiting are paired
+// again; a strike on the opponent (Combat.cs HitTarget -> StrikeFoe) takes his HP as a monster's, and when one falls the
+// fight ends at once with the other as victor; else it ends after the countdown and the row's time limit: the higher
+// battle score wins. DUNGN:PVP_SCORE gives the result; the PvP score (USER:PVP_SCORE) and honour (the awards riches
+// leaf USER:PVP_HONOR) change by it;
+// DUNGN:LEAVE after the result (Dungeons.cs hands it to LeavePvp) takes each fighter back where he came from, the
+// fallen one standing again with full HP.
 // RANK:REQUIRE: the four leaderboards (level, combat power, PvP score, LingQi) computed from the characters held,
 // RANK:RANKCHANGED (the top) and RANK:CHARRANK (the asker's rank and neighbourhood) for each.
 using System;
@@ -48,7 +51,8 @@ namespace GameServer
         public const long GuildCostGold = 50, GuildCostYuanbao = 10;
         public const uint PvpMinLevel = 9;
         public const int PvpWinScore = 10, PvpLoseScore = 5, PvpWinHonour = 20, PvpLoseHonour = 5, PvpDrawHonour = 10;
-        /// <summary>The PvP arena: map and the two starting places (client metres), the countdown and the fight's length.</summary>
+        /// <summary>The PvP arena: map and the two starting places (client metres), the countdown and the fight's length
+        /// (the PvP row's time limit, Dungeons.cs).</summary>
         public static ushort PvpMap = 2;
         public static int PvpCountDown = 3;
         public static double PvpFightSeconds = 2;
@@ -60,7 +64,6 @@ namespace GameServer
         /// <summary>Matched pairs waiting for both confirmations: character -> (opponent, confirmed).</summary>
         static readonly Dictionary<Character, Character> sPvpPairs = new Dictionary<Character, Character>();
         static readonly HashSet<Character> sPvpConfirmed = new HashSet<Character>();
-        static readonly List<Timer> sPvpTimers = new List<Timer>();
 
         static partial void RegisterGuild(string dataRoot)
         {
@@ -483,11 +486,12 @@ namespace GameServer
                 if (both) StartPvpFight(other, me);
             }
 
-            /// <summary>DUNGN:RUN for the PvP fight: running (a PvP dungeon) or over.</summary>
+            /// <summary>DUNGN:RUN for the PvP fight: running (a PvP dungeon, its row of type SinglePvP) or over.</summary>
             internal BitMemStream PvpRun(bool playing)
             {
                 BitMemStream run = Body("DUNGN:RUN");
-                uint sheet = 0, remain = playing ? (uint)(PvpCountDown + PvpFightSeconds) : 0, getter = 0;
+                DungeonRow row = Dungeons.Values.FirstOrDefault(d => d.Type == Common.TDungeonType.SinglePvP);
+                uint sheet = row != null ? row.Id : 0, remain = playing ? (uint)(PvpCountDown + PvpFightSeconds) : 0, getter = (uint)Common.TDungeonType.SinglePvP;
                 bool pvp = playing;
                 run.Serial(ref sheet);
                 run.Serial(ref playing);
@@ -500,10 +504,10 @@ namespace GameServer
             /// <summary>Where the fighter stood before the fight, kept until he leaves the PvP map after its result.</summary>
             internal PvpHome FromBeforePvp;
 
-            internal void EnterPvpMap(float x, float z)
+            internal void EnterPvpMap(float x, float z, PvpFight fight)
             {
                 Character c = Playing;
-                FromBeforePvp = new PvpHome { Map = c.MapId, X = c.X, Y = c.Y, Z = c.Z, Heading = c.Heading };
+                FromBeforePvp = new PvpHome { Map = c.MapId, X = c.X, Y = c.Y, Z = c.Z, Heading = c.Heading, Fight = fight };
                 Send(PvpRun(true));
                 TeleportTo(PvpMap, x, z);
                 BitMemStream count = Body("AIS_EGS_CLIENT");
@@ -523,9 +527,62 @@ namespace GameServer
                 if (home == null || !home.Over || Playing == null) return false;
                 FromBeforePvp = null;
                 Log("#" + Id + " DUNGN:LEAVE the PvP map -> map " + home.Map);
+                bool fell = Playing.Dead;
+                if (fell)
+                {
+                    Playing.Dead = false;
+                    Playing.Hp = Playing.MaxHp;
+                    if (Avatar != null) UpdateEntity(Avatar, new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(Playing.Hp, Playing.MaxHp) }, { PropertyTypes.PROPERTY_MODE, (long)MBEHAV.EMode.NORMAL } });
+                }
                 TeleportTo(home.Map, home.X, home.Y, home.Z, home.Heading);
+                // stood up after the teleport: his client sends its place as it stands up
+                if (fell) SendBars(Playing, true);
                 return true;
             }
+
+            /// <summary>A strike on a player (HitTarget): on his opponent of a running PvP fight, in the skill's reach (out
+            /// of it refused as for monsters), it takes his HP on both screens with a flying number; at 0 HP he falls and
+            /// the fight ends at once with the striker as victor. False on anyone else.</summary>
+            internal bool StrikeFoe(Character c, SkillRow skill, WorldEntity e, int damage)
+            {
+                PvpFight fight = FromBeforePvp != null ? FromBeforePvp.Fight : null;
+                Session foe = e.Owner;
+                Character f = foe != null ? foe.Playing : null;
+                if (fight == null || fight.Over || f == null || f == c || f.Dead || (f != fight.A && f != fight.B) || e.MapId != c.MapId) return false;
+                double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;
+                if (Math.Sqrt(dx * dx + dz * dz) > skill.Range + 1.0)
+                {
+                    Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
+                    return false;
+                }
+                f.Hp = Math.Max(0, f.Hp - damage);
+                f.Dead = f.Hp == 0;
+                uint to = e.Id, caster = 0, self = 0, striker = Avatar != null ? Avatar.Id : 0;
+                short hp = (short)-damage;
+                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA"), own = Body("COMBAT:FLYING_HP_DELTA");
+                delta.Serial(ref to);
+                delta.Serial(ref caster);
+                delta.Serial(ref hp);
+                own.Serial(ref self);
+                own.Serial(ref striker);
+                own.Serial(ref hp);
+                Send(delta);
+                Dictionary<byte, long> props = new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(f.Hp, f.MaxHp) } };
+                if (f.Dead) props[PropertyTypes.PROPERTY_MODE] = (long)MBEHAV.EMode.DEATH;
+                UpdateEntity(e, props);
+                foe.SendBars(f, f.Dead, own);
+                Log("#" + Id + " PvP: " + c.Name + " strikes " + f.Name + " for " + damage + ", HP " + f.Hp + "/" + f.MaxHp);
+                if (f.Dead) EndPvpFight(fight, c);
+                return true;
+            }
+        }
+
+        /// <summary>A fight on the PvP map: its two fighters, its clock and whether its result is in.</summary>
+        internal class PvpFight
+        {
+            public Character A, B;
+            public Timer Clock;
+            public bool Over;
         }
 
         internal class PvpHome
@@ -535,6 +592,7 @@ namespace GameServer
             public float Heading;
             /// <summary>The fight's result is in.</summary>
             public bool Over;
+            public PvpFight Fight;
         }
 
         /// <summary>Pairs the first two waiting characters that are online and asks both to confirm (PVP:STATE 1).</summary>
@@ -564,27 +622,33 @@ namespace GameServer
             WorldMap map;
             Maps.TryGetValue(PvpMap, out map);
             float cx = map != null ? map.Reset[0] : 10f, cz = map != null ? map.Reset[2] : 10f;
-            sa.EnterPvpMap(cx - 3f, cz);
-            sb.EnterPvpMap(cx + 3f, cz);
+            PvpFight fight = new PvpFight { A = a, B = b };
+            sa.EnterPvpMap(cx - 3f, cz, fight);
+            sb.EnterPvpMap(cx + 3f, cz, fight);
             Log("PvP fight: " + a.Name + " against " + b.Name + " on map " + PvpMap);
-            Timer t = null;
-            t = new Timer(_ => { EndPvpFight(a, b); lock (sPvpTimers) sPvpTimers.Remove(t); t.Dispose(); });
-            lock (sPvpTimers) sPvpTimers.Add(t);
-            t.Change(TimeSpan.FromSeconds(PvpCountDown + PvpFightSeconds), Timeout.InfiniteTimeSpan);
+            fight.Clock = new Timer(_ => EndPvpFight(fight, null));
+            fight.Clock.Change(TimeSpan.FromSeconds(PvpCountDown + PvpFightSeconds), Timeout.InfiniteTimeSpan);
         }
 
-        /// <summary>Ends a fight: the higher battle score wins (equal: a draw); the PvP score and honour change by the
-        /// result and both get DUNGN:PVP_SCORE, the winner's statistics first.</summary>
-        public static void EndPvpFight(Character a, Character b)
+        /// <summary>Ends a fight once: the victor when one fell, else the higher battle score wins (equal: a draw); the PvP
+        /// score and honour change by the result and both get DUNGN:PVP_SCORE, the winner's statistics first.</summary>
+        internal static void EndPvpFight(PvpFight fight, Character victor)
         {
+            lock (fight)
+            {
+                if (fight.Over) return;
+                fight.Over = true;
+            }
+            fight.Clock.Dispose();
+            Character a = fight.A, b = fight.B;
             int pa = CombatPower(a), pb = CombatPower(b);
-            bool draw = pa == pb;
-            Character win = pa >= pb ? a : b, lose = win == a ? b : a;
+            bool draw = victor == null && pa == pb;
+            Character win = victor ?? (pa >= pb ? a : b), lose = win == a ? b : a;
             int winScore = draw ? 0 : PvpWinScore, loseScore = draw ? 0 : -Math.Min(PvpLoseScore, lose.PvpScore);
             int winHonour = draw ? PvpDrawHonour : PvpWinHonour, loseHonour = draw ? PvpDrawHonour : PvpLoseHonour;
             Apply(win, winScore, winHonour);
             Apply(lose, loseScore, loseHonour);
-            Log("PvP result: " + (draw ? "draw " : "winner ") + win.Name + " (" + CombatPower(win) + ") against " + lose.Name + " (" + CombatPower(lose) + ")");
+            Log("PvP result: " + (draw ? "draw " : "winner ") + win.Name + " (" + CombatPower(win) + ") against " + lose.Name + " (" + CombatPower(lose) + ")" + (victor != null ? ", who fell" : ""));
             foreach (Character c in new[] { win, lose })
             {
                 Session s = SessionOf(c);

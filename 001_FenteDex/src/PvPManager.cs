@@ -45,6 +45,9 @@ public class PvPManager : Singleton<PvPManager>
         if (DungeonManager.GetInstance().GetPvP())
         {
             mState = EPVPState.EFree;
+            // both confirmed: the confirmation's wait notice leaves the bulletin, which keeps a line until it crossed the board
+            Singleton<MsgPanelManager>.GetInstance().Clear();
+            GameUIManager.instance.CloseWindow(MsgPanelManager.WindowName);
 
             ClientEvent cleareve = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
             if (cleareve != null)

@@ -126,6 +126,9 @@ public class UIOverAllRadar : GameUIPanelBase
         }
         SetSceneMap();
         SetBackGroundSize();
+        // the new map's place at once: the label kept the last map's until an update cycle had found the user again
+        mUserEntity = Singleton<EntityManager>.GetInstance().GetEntity(0) as UserEntity;
+        UpdateUserPosition(true);
     }
     //设置背景大小
     void SetBackGroundSize()

@@ -21,6 +21,14 @@ public class UIRenderTargetInfo : GameUIPanelBase
         mNameLabel = ObjectCommon.GetChildComponent<UILabel>(window, "l1");
         mHpBar = ObjectCommon.GetChildComponent<ExUIProgressBar>(window, "pb1");
         RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GEUIChangeRenderTarget, OnChangeRenderTarget);
+        // the first selection's event came while the window loaded: it shows the user's selection
+        UserEntity user = Singleton<EntityManager>.GetInstance().GetUserEntity();
+        EntityCL target = user != null ? Singleton<EntityManager>.GetInstance().GetEntity(user.Selection) : null;
+        if (target != null && mNameLabel != null)
+        {
+            mSlot = user.Selection;
+            mNameLabel.text = target.GetShortName();
+        }
     }
 
     private void OnChangeRenderTarget(ClientEvent eve)

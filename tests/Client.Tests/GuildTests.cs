@@ -169,17 +169,56 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         b.Do("wait 0.5");
     }
 
+    const string End = "PAE_AthleticsEnd/Anchor/Window/";
+    const string Hp = "MainWindow/PPH_PlayerHead/Anchor/Window/pb2/center \"";
+
+    /// <summary>Both load the PvP map: each sees the other, the combat bar and his own place on the radar, and no
+    /// longer the confirmation's wait notice.</summary>
+    static void Arrive(InWorld a, InWorld b)
+    {
+        for (int i = 0; i < 40 && !(a.Screen.Contains("player \"Bryn\"") && b.Screen.Contains("player \"Alda\"")); i++)
+        {
+            a.Do("wait 0.1");
+            b.Do("wait 0.1");
+        }
+        foreach (InWorld p in new[] { a, b })
+        {
+            See(p, "MainWindow/PSB_SkillBar/Anchor/Window/dungeon/it0 \"Attack\"");
+            See(p, "PRa_Radar/Anchor_Bottom/Window/o/l2 \"" + (int)Place(p)[0] + ", " + (int)Place(p)[1] + "\"");
+            Assert.DoesNotContain("Waiting for the opponent to confirm.", p.Screen);
+        }
+    }
+
+    /// <summary>p taps his opponent and strikes with the skill bar's Attack until the opponent's HP is below hp: his
+    /// HP shows on both screens.</summary>
+    static void Strike(InWorld p, InWorld foe, string name, int hp)
+    {
+        // in reach on p's screen too (else the tap walks there)
+        for (int i = 0; i < 25 && Math.Abs(Place(p)[0] - float.Parse(Regex.Match(p.Screen, name + @""" at ([-\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture)) > 2.5f; i++) p.Do("wait 0.2");
+        p.Do("touch " + Regex.Match(p.Screen, @"\[entity\] (\d+) player """ + name + @"""").Groups[1].Value);
+        See(p, "PTI_TargetInfo/Anchor/Window/l1 \"" + name + "\"");
+        for (int i = 0; i < 30 && foe.Character.Hp >= hp; i++)
+        {
+            p.Do("click MainWindow/PSB_SkillBar/Anchor/Window/dungeon/it0/b1");
+            p.Do("wait 0.5");
+        }
+        Character c = foe.Character;
+        See(p, "PTI_TargetInfo/Anchor/Window/pb1/center \"" + c.Hp + "/" + c.MaxHp + "\"");
+        See(foe, Hp + c.Hp + "/" + c.MaxHp + "\"");
+    }
+
     [Fact]
     public void D1_D2_D3_MatchDeclineMatchAgainFightAndGoHome()
     {
         InWorld a = g.A, b = g.B;
-        GameService.PvpFightSeconds = 8;   // room for both clients to load the PvP map before the result, on a busy machine
-        Gm(a, "ug 12");
-        Gm(b, "ug 10");
+        GameService.PvpFightSeconds = 60;   // the first fight ends by a fall
+        Gm(a, "ug 10");
+        Gm(b, "ug 12");
         b.Do("joystick right 0.5");
         b.Do("wait 1");
         float[][] places = { Place(a), Place(b) };
-        int[] from = { a.Character.X, a.Character.Z, b.Character.X, b.Character.Z };
+        int[] from = { a.Character.X, a.Character.Y, b.Character.X, b.Character.Y };
+        int[] score = { a.Character.PvpScore, b.Character.PvpScore };
         JoinMatching(a);
         Gone(a, "[window] PAl_Athletics");
         See(a, "Matching...");
@@ -188,37 +227,60 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         Answer(a, b, "b3");                        // Bryn declines: both are matched again, without joining anew
         See(a, "The opponent declined the match.");
         Answer(a, b, "b1");
-        // Both clients load the PvP map, where each sees the other (the result window names them by their entities).
-        for (int i = 0; i < 40 && !(a.Screen.Contains("player \"Bryn\"") && b.Screen.Contains("player \"Alda\"")); i++)
-        {
-            a.Do("wait 0.1");
-            b.Do("wait 0.1");
-        }
+        Arrive(a, b);
+        // Alda walks up to Bryn (6 m apart, the Attack's reach is 3 m), strikes him, Bryn strikes back, Alda strikes on
+        // until Bryn falls: she wins at once, though her battle score (level x 100) is the lower
+        a.Do("joystick " + (Place(a)[0] < 10f ? "right" : "left") + " 0.6");
+        Strike(a, b, "Bryn", b.Character.Hp);
+        Strike(b, a, "Alda", a.Character.Hp);
+        Strike(a, b, "Bryn", 1);
+        Assert.True(b.Character.Dead);
         a.Until("[window] PAE_AthleticsEnd", 20f);
         See(b, "[window] PAE_AthleticsEnd");
-        See(a, "PAE_AthleticsEnd/Anchor/Window/lv2/l7 \"10\"");   // the winner's PvP score change
-        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l9 \"20\"");     // the winner's honour
-        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l3 \"1200\"");   // battle scores
-        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l4 \"1000\"");
-        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");       // the winner's and the loser's names
-        a.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
-        See(b, "PAE_AthleticsEnd/Anchor/Window/lv2/l1 \"Alda\"");
-        b.Shows("PAE_AthleticsEnd/Anchor/Window/lv2/l2 \"Bryn\"");
+        See(a, End + "lv2/l7 \"10\"");   // the winner's PvP score change
+        a.Shows(End + "lv2/l9 \"20\"");     // the winner's honour
+        a.Shows(End + "lv2/l3 \"1000\"");   // battle scores
+        a.Shows(End + "lv2/l4 \"1200\"");
+        a.Shows(End + "lv2/l1 \"Alda\"");       // the winner's and the loser's names
+        a.Shows(End + "lv2/l2 \"Bryn\"");
+        See(b, End + "lv2/l1 \"Alda\"");
+        b.Shows(End + "lv2/l2 \"Bryn\"");
         Assert.Equal(GameService.PvpMap, a.Character.MapId);
-        Assert.Equal(GameService.PvpWinScore, a.Character.PvpScore);
-        Assert.Equal(0, b.Character.PvpScore);
-        // OK on the result: each goes back to the map and place he came from
-        a.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
-        b.Do("click PAE_AthleticsEnd/Anchor/Window/lv1/b_enter");
+        Assert.Equal(score[0] + GameService.PvpWinScore, a.Character.PvpScore);
+        Assert.Equal(Math.Max(0, score[1] - GameService.PvpLoseScore), b.Character.PvpScore);
+        // OK on the result: each goes back to the map and place he came from, Bryn standing with full HP
+        GoHome(a, b);
         for (int k = 0; k < 2; k++)
         {
             InWorld p = k == 0 ? a : b;
-            p.Until("Start Village", 15f);
-            p.Do("wait 1");
             Assert.Equal(1, p.Character.MapId);
-            Assert.Equal(new[] { from[2 * k], from[2 * k + 1] }, new[] { p.Character.X, p.Character.Z });
+            Assert.Equal(new[] { from[2 * k], from[2 * k + 1] }, new[] { p.Character.X, p.Character.Y });
             Assert.InRange(Place(p)[0], places[k][0] - 0.15f, places[k][0] + 0.15f);
             Assert.InRange(Place(p)[1], places[k][1] - 0.15f, places[k][1] + 0.15f);
+        }
+        Assert.False(b.Character.Dead);
+        See(b, Hp + b.Character.MaxHp + "/" + b.Character.MaxHp + "\"");
+        // a second match left to the clock: the higher battle score wins
+        GameService.PvpFightSeconds = 4;
+        JoinMatching(a);
+        JoinMatching(b);
+        Answer(a, b, "b1");
+        Arrive(a, b);
+        a.Until("[window] PAE_AthleticsEnd", 20f);
+        See(a, End + "lv2/l1 \"Bryn\"");
+        a.Shows(End + "lv2/l3 \"1200\"");
+        See(b, End + "lv2/l1 \"Bryn\"");
+        GoHome(a, b);
+    }
+
+    static void GoHome(InWorld a, InWorld b)
+    {
+        a.Do("click " + End + "lv1/b_enter");
+        b.Do("click " + End + "lv1/b_enter");
+        foreach (InWorld p in new[] { a, b })
+        {
+            p.Until("Start Village", 15f);
+            p.Do("wait 1");
         }
         Assert.DoesNotContain("[window] PAE_AthleticsEnd", a.Screen + b.Screen);
     }

@@ -261,7 +261,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         Assert.False(b.Character.Dead);
         See(b, Hp + b.Character.MaxHp + "/" + b.Character.MaxHp + "\"");
         // a second match left to the clock: the higher battle score wins
-        GameService.PvpFightSeconds = 4;
+        GameService.PvpFightSeconds = 8;   // room for both clients to load the PvP map before the result, on a busy machine
         JoinMatching(a);
         JoinMatching(b);
         Answer(a, b, "b1");

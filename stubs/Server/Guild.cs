@@ -509,6 +509,8 @@ namespace GameServer
                 Character c = Playing;
                 FromBeforePvp = new PvpHome { Map = c.MapId, X = c.X, Y = c.Y, Z = c.Z, Heading = c.Heading, Fight = fight };
                 Send(PvpRun(true));
+                // the opponent sees his HP from the start (the target window of a tap on him)
+                if (Avatar != null) Avatar.Props[PropertyTypes.PROPERTY_BARS_HP] = Bars(c.Hp, c.MaxHp);
                 TeleportTo(PvpMap, x, z);
                 BitMemStream count = Body("AIS_EGS_CLIENT");
                 uint flag = FbPvpCountDown, n = 1;

@@ -197,6 +197,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         for (int i = 0; i < 25 && Math.Abs(Place(p)[0] - float.Parse(Regex.Match(p.Screen, name + @""" at ([-\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture)) > 2.5f; i++) p.Do("wait 0.2");
         p.Do("touch " + Regex.Match(p.Screen, @"\[entity\] (\d+) player """ + name + @"""").Groups[1].Value);
         See(p, "PTI_TargetInfo/Anchor/Window/l1 \"" + name + "\"");
+        See(p, "PTI_TargetInfo/Anchor/Window/pb1/center \"" + foe.Character.Hp + "/");
         for (int i = 0; i < 30 && foe.Character.Hp >= hp; i++)
         {
             p.Do("click MainWindow/PSB_SkillBar/Anchor/Window/dungeon/it0/b1");

@@ -184,7 +184,7 @@ public sealed class CombatTests : IClassFixture<InWorld>
             foreach (string npc in new[] { "Elder Moss", "Ferryman Tull" })
             {
                 Match at = Regex.Match(w.Screen, "npc \"" + npc + @""" at ([-\d.]+),[-\d.]+,([-\d.]+)");
-                WalkTo(w, double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture) + 2, double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture) + 2);
+                QuestsTests.WalkTo(w, double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture) + 2, double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture) + 2);
                 w.Do("touch " + npc);
                 w.Until("[window] PQu7_Quest07", 15f);
                 for (int i = 0; i < 6 && w.Screen.Contains("[window] PQu7_Quest07"); i++)
@@ -204,21 +204,6 @@ public sealed class CombatTests : IClassFixture<InWorld>
             w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_player");
             w.Until("[window] PAT_attribute");
             w.Shows("\"30/300\"");
-        }
-    }
-
-    /// <summary>Walks with the joystick to a place (client metres) on the map.</summary>
-    static void WalkTo(InWorld w, double x, double z)
-    {
-        for (int i = 0; i < 4; i++)
-        {
-            Match at = Regex.Match(w.Screen, @"\[entity\] 0 user ""[^""]*"" at ([-\d.]+),[-\d.]+,([-\d.]+)");
-            double dx = x - double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
-            double dz = z - double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
-            double far = Math.Sqrt(dx * dx + dz * dz);
-            if (far < 1) return;
-            w.Do(string.Format(CultureInfo.InvariantCulture, "joystick {0:0} {1:0.00}", Math.Atan2(dx, dz) * 180 / Math.PI, far / 6));
-            w.Do("wait 0.3");
         }
     }
 

@@ -381,7 +381,7 @@ public sealed class QuestsTests : IClassFixture<InWorld>
     }
 
     /// <summary>Walks with the joystick to a place (client metres) on the map.</summary>
-    static void WalkTo(InWorld p, double x, double z)
+    internal static void WalkTo(InWorld p, double x, double z)
     {
         for (int i = 0; i < 4; i++)
         {

@@ -381,13 +381,28 @@ namespace GameServer
                 c.Hp = Math.Min(c.MaxHp, c.Hp + amount);
                 c.Mp = Math.Min(c.MaxMp, c.Mp + amount);
                 Log("#" + Id + " " + row.Name + " restores " + amount + ": HP " + c.Hp + "/" + c.MaxHp);
+                SendBars(c, false, FlyingDelta(0, 0, amount));
+            }
+
+            /// <summary>COMBAT:FLYING_HP_DELTA: the flying number of an HP change on an entity (0: the player's own) by a caster.</summary>
+            BitMemStream FlyingDelta(uint to, uint caster, int change)
+            {
                 BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
-                uint to = 0, caster = 0;
-                short hp = (short)amount;
+                short hp = (short)change;
                 delta.Serial(ref to);
                 delta.Serial(ref caster);
                 delta.Serial(ref hp);
-                SendBars(c, false, delta);
+                return delta;
+            }
+
+            /// <summary>Whether an entity stands in the skill's range (metres, with a metre of slack for the client's step);
+            /// out of it the strike is logged and refused.</summary>
+            bool InReach(Character c, WorldEntity e, SkillRow skill)
+            {
+                double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;
+                if (Math.Sqrt(dx * dx + dz * dz) <= skill.Range + 1.0) return true;
+                Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
+                return false;
             }
 
             // ---- S2: arrange the skill bar ----
@@ -501,22 +516,10 @@ namespace GameServer
                 if (e != null && e.Kind == WorldEntityKind.Player) return StrikeFoe(c, skill, e, damage);
                 if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId || (e.Run != null && e.Run != Dungeon)) return false;
                 MonsterState m = MonsterOf(e);
-                if (m.Hp <= 0) return false;
-                double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;
-                if (Math.Sqrt(dx * dx + dz * dz) > skill.Range + 1.0)
-                {
-                    Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
-                    return false;
-                }
+                if (m.Hp <= 0 || !InReach(c, e, skill)) return false;
                 c.InCombat = true;
                 m.Hp = Math.Max(0, m.Hp - damage);
-                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
-                uint to = e.Id, caster = 0;
-                short hp = (short)-damage;
-                delta.Serial(ref to);
-                delta.Serial(ref caster);
-                delta.Serial(ref hp);
-                Send(delta);
+                Send(FlyingDelta(e.Id, 0, -damage));
                 Dictionary<byte, long> props = new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(m.Hp, m.MaxHp) } };
                 if (m.Hp == 0) props[PropertyTypes.PROPERTY_MODE] = (long)MBEHAV.EMode.DEATH;
                 UpdateEntity(e, props);
@@ -555,12 +558,7 @@ namespace GameServer
                 if (c == null || c.Dead) return;
                 InitCombat(c);
                 c.Hp = Math.Max(0, c.Hp - damage);
-                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA");
-                uint to = 0;
-                short hp = (short)-damage;
-                delta.Serial(ref to);
-                delta.Serial(ref caster);
-                delta.Serial(ref hp);
+                BitMemStream delta = FlyingDelta(0, caster, -damage);
                 if (c.Hp > 0)
                 {
                     SendBars(c, false, delta);

@@ -551,28 +551,14 @@ namespace GameServer
                 Session foe = e.Owner;
                 Character f = foe != null ? foe.Playing : null;
                 if (fight == null || fight.Over || f == null || f == c || f.Dead || (f != fight.A && f != fight.B) || e.MapId != c.MapId) return false;
-                double dx = (e.X - c.X) / 1000.0, dz = (e.Y - c.Y) / 1000.0;
-                if (Math.Sqrt(dx * dx + dz * dz) > skill.Range + 1.0)
-                {
-                    Log("#" + Id + " " + e.Name + " " + e.Id + " is out of range of skill " + skill.SkillId);
-                    return false;
-                }
+                if (!InReach(c, e, skill)) return false;
                 f.Hp = Math.Max(0, f.Hp - damage);
                 f.Dead = f.Hp == 0;
-                uint to = e.Id, caster = 0, self = 0, striker = Avatar != null ? Avatar.Id : 0;
-                short hp = (short)-damage;
-                BitMemStream delta = Body("COMBAT:FLYING_HP_DELTA"), own = Body("COMBAT:FLYING_HP_DELTA");
-                delta.Serial(ref to);
-                delta.Serial(ref caster);
-                delta.Serial(ref hp);
-                own.Serial(ref self);
-                own.Serial(ref striker);
-                own.Serial(ref hp);
-                Send(delta);
+                Send(FlyingDelta(e.Id, 0, -damage));
                 Dictionary<byte, long> props = new Dictionary<byte, long> { { PropertyTypes.PROPERTY_BARS_HP, Bars(f.Hp, f.MaxHp) } };
                 if (f.Dead) props[PropertyTypes.PROPERTY_MODE] = (long)MBEHAV.EMode.DEATH;
                 UpdateEntity(e, props);
-                foe.SendBars(f, f.Dead, own);
+                foe.SendBars(f, f.Dead, foe.FlyingDelta(0, Avatar != null ? Avatar.Id : 0, -damage));
                 Log("#" + Id + " PvP: " + c.Name + " strikes " + f.Name + " for " + damage + ", HP " + f.Hp + "/" + f.MaxHp);
                 if (f.Dead) EndPvpFight(fight, c);
                 return true;

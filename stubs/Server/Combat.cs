@@ -508,13 +508,13 @@ namespace GameServer
             }
 
             /// <summary>Hits the monster of a dataset id (the world part's entities) in the skill's range (metres, with a
-            /// metre of slack for the client's step): its HP bars and a flying number; at 0 HP it dies, the player gets
+            /// metre of slack for the client's step; not another run's monsters, nor those of a run that is over): its HP bars and a flying number; at 0 HP it dies, the player gets
             /// its experience and its drop; else it strikes back. A player is struck as the PvP opponent (Guild.cs).</summary>
             bool HitTarget(Character c, SkillRow skill, uint datasetId, int damage)
             {
                 WorldEntity e = FindEntity(datasetId);
                 if (e != null && e.Kind == WorldEntityKind.Player) return StrikeFoe(c, skill, e, damage);
-                if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId || (e.Run != null && e.Run != Dungeon)) return false;
+                if (e == null || e.Kind != WorldEntityKind.Monster || e.MapId != c.MapId || (e.Run != null && (e.Run != Dungeon || e.Run.Over))) return false;
                 MonsterState m = MonsterOf(e);
                 if (m.Hp <= 0 || !InReach(c, e, skill)) return false;
                 c.InCombat = true;

@@ -15,8 +15,9 @@
 // Levels: the experience a level needs to go up is the player row of the xp_table sheet the client ships
 // (data/src/sheets/other_xp_table.json; entry i: level i, past its end the last); every experience gained (kills, quest
 // hand-ins, dungeon scores and sweep runs) goes through GainExp, which raises the level while the need is reached and
-// carries the rest over. A level change (by experience or ug) sends the level, the next need (USER:MAX_EXP), the award
-// states that entering the world sends (grow-up missions, achievements) and the forced tutorial it reaches.
+// carries the rest over. A level change (by experience or ug) sends the level, the next need (USER:MAX_EXP), the HP and
+// MP bars of the new maximum, the award states that entering the world sends (grow-up missions, achievements) and the
+// forced tutorial it reaches.
 // Forced tutorials: data/src/guides.json gives each guide step of the client's guide list (lang guide_zh-CN.xml) the
 // level from which a character gets it; on entering the world and on each level change the first step not yet sent
 // whose level is reached goes out (AIS_EGS_CLIENT, flag GUIDES, one parameter: the step's id), once a character.
@@ -235,6 +236,7 @@ namespace GameServer
                 BitMemStream db = Body("DB_UPD_PLR");
                 Database.WriteDelta(db, ServerTick, values);
                 Send(db, SystemLineBody("level " + old + " -> " + level));
+                SendBars(Playing, false);
                 SendGuide();
             }
 
@@ -254,6 +256,7 @@ namespace GameServer
                 SendPlayerUpdate(values);
                 if (c.Level == old) return;
                 Log("#" + Id + " " + c.Name + " levels up " + old + " -> " + c.Level + " (" + c.Exp + "/" + ExpNeed(c.Level) + ")");
+                SendBars(c, false);
                 SendGuide();
             }
 

@@ -64,23 +64,46 @@ public sealed class CombatTests : IClassFixture<InWorld>
         CloseSkills();
     }
 
-    /// <summary>S2: Thunder Wave put on the second bar slot of the skill list is written to the shortcut branch when
-    /// the list closes; the basic attack cannot be placed.</summary>
+    /// <summary>S2: Flame Slash put on the fourth bar slot and Thunder Wave on the third are written to the shortcut
+    /// branch when the list closes; in the next session Flame Slash is upgraded, then put on the second: its old button
+    /// is cleared; the basic attack cannot be placed. (Its own character: S1 spends the fixture's ZhenQi.)</summary>
     [Fact]
     public void S2_ArrangeSkillBar()
     {
+        using (InWorld w = new InWorld("arranger1", "Bryce", host: this.w.Host))
+        {
+            new CombatTests(w).ArrangeSkillBar();
+        }
+    }
+
+    void ArrangeSkillBar()
+    {
         OpenSkills();
+        w.Do("click Flame Slash");
+        w.Do("click " + Skills + "lv1/zd/it7/b1");
         w.Do("click Thunder Wave");
         w.Do("click " + Skills + "lv1/zd/it6/b1");
-        w.Do("click Sword Strike");
-        w.Do("click " + Skills + "lv1/zd/it7/b1");
         CloseSkills();
         w.Do("wait 0.5");
         Character c = w.Character;
+        Assert.Equal(PhraseOf(3002), c.ShortcutSheets[4]);
+        Assert.Equal(0u, c.ShortcutSheets[2]);
+        OpenSkills();
+        w.Do("click Flame Slash");
+        w.Do("wait 0.3");
+        w.Do("click " + Skills + "lv2/lv2/b1");
+        w.Until("Flame Slash</S> / 2Lv");
+        w.Do("click Flame Slash");
+        w.Do("click " + Skills + "lv1/zd/it5/b1");
+        w.Do("click Sword Strike");
+        w.Do("click " + Skills + "lv1/zd/it8/b1");
+        CloseSkills();
+        w.Do("wait 0.5");
+        Assert.Equal(GameService.SkillOf(3002, 2).PhraseId, c.ShortcutSheets[2]);
+        Assert.Equal(0u, c.ShortcutSheets[4]);
         Assert.Equal(PhraseOf(3003), c.ShortcutSheets[3]);
         Assert.Equal(Array.IndexOf(c.Phrases, PhraseOf(3003)), c.ShortcutParams[3]);
-        Assert.Equal(0u, c.ShortcutSheets[4]);
-        Assert.Equal(PhraseOf(3002), c.ShortcutSheets[2]);
+        Assert.Equal(0u, c.ShortcutSheets[5]);
     }
 
     /// <summary>A monster of the world's boar row placed dx metres east of the player (test setup: the map's own boar
@@ -168,7 +191,8 @@ public sealed class CombatTests : IClassFixture<InWorld>
 
     /// <summary>Experience raises the level: the village boar killed twice (a tap a strike, 10 each) for Elder Moss's Boar
     /// Hunt, handed in to him (50) and Tull's first quest handed in (60) make 130, past level 1's need (100, the xp_table
-    /// sheet's player row): level 2 on the head and in the attribute window, with the rest 30 of level 2's need 300.</summary>
+    /// sheet's player row): level 2 on the head and in the attribute window, with the rest 30 of level 2's need 300; the
+    /// head's HP bar reads level 2's maximum, and level 10's after ug 10.</summary>
     [Fact]
     public void LevelUpByPlay()
     {
@@ -200,10 +224,14 @@ public sealed class CombatTests : IClassFixture<InWorld>
             w.Until(Head + "l1 \"2\"");
             Assert.Equal(2u, c.Level);
             Assert.Equal(30u, c.Exp);
+            w.Until(Head + "pb2/center \"" + c.Hp + "/" + c.MaxHp + "\"");
             w.Do("click " + Head + "ss1");
             w.Do("click MainWindow/PCh_Chat/Anchor/Window/group/t_player");
             w.Until("[window] PAT_attribute");
             w.Shows("\"30/300\"");
+            w.Do("click PAT_attribute/Anchor/Window/lv0/bquit");
+            GuildTests.Gm(w, "ug 10");
+            w.Until(Head + "pb2/center \"" + c.Hp + "/" + c.MaxHp + "\"");
         }
     }
 

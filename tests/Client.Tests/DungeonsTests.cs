@@ -338,8 +338,8 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
 
     /// <summary>S.E4 and S.E10: the elite chapter's resource dungeon Silver Vault (12 s, a level 30 boar left alone 8 m away):
     /// Enter lists the pets two other characters lend (owner, levels, skill); a row's Info shows the pet's tips; Borrow
-    /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen, whose
-    /// Leave button takes the character back.</summary>
+    /// asks to confirm (Cancel keeps the list), OK enters with Cora's pet; the time runs out: the failure screen (taps on
+    /// the boar then strike nothing), whose Leave button takes the character back.</summary>
     [Fact]
     public void S_E4_E10_BorrowAPetThenTheTimeRunsOut()
     {
@@ -381,6 +381,15 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Until("[window] PCF_CalculateFail", 20f);
         w.Do("wait 0.3");
         Assert.Null(c.DungeonRecords.Find(x => x.Sheet == 11003));
+        // Taps on the boar after the time is up strike nothing and pay nothing.
+        long exp = CombatTests.TotalExp(c);
+        for (int i = 0; i < 6; i++)
+        {
+            w.Do("touch Wild Boar");
+            w.Do("wait 0.8");
+        }
+        w.Shows("PTI_TargetInfo/Anchor/Window/pb1/center \"45/45\"");
+        Assert.Equal(exp, CombatTests.TotalExp(c));
         w.Do("click PCF_CalculateFail/Anchor/Window/b1");
         w.Until("\"Start Village\"", 10f);
         for (int i = 0; i < 20 && c.MapId != from; i++) w.Do("wait 0.5");

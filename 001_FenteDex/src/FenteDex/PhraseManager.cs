@@ -116,7 +116,8 @@ namespace FenteDex
                 Phrase phrase = FindIn(old, (short)slot);
                 if (phrase == null || phrase.SheetID != sheetId)
                 {
-                    phrase = new Phrase();
+                    // An upgrade rebuilds the slot's Phrase, so the windows that hold it see the new sheet.
+                    phrase = phrase ?? new Phrase();
                     if (!phrase.BuildPhrase(sheetId))
                     {
                         continue;

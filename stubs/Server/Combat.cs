@@ -507,9 +507,9 @@ namespace GameServer
                 return baseDamage + 6 * (skill.Level - 1) + 3 * ((int)c.Level - 1) + skill.Range;
             }
 
-            /// <summary>Hits the monster of a dataset id (the world part's entities) in the skill's range (metres, with a
-            /// metre of slack for the client's step; not another run's monsters, nor those of a run that is over): its HP bars and a flying number; at 0 HP it dies, the player gets
-            /// its experience and its drop; else it strikes back. A player is struck as the PvP opponent (Guild.cs).</summary>
+            /// <summary>Hits the monster of a dataset id (the world part's entities) in the skill's reach (InReach), not another
+            /// run's monsters nor those of a run that is over: its HP bars and a flying number; at 0 HP it dies, the player
+            /// gets its experience and its drop; else it strikes back. A player is struck as the PvP opponent (Guild.cs).</summary>
             bool HitTarget(Character c, SkillRow skill, uint datasetId, int damage)
             {
                 WorldEntity e = FindEntity(datasetId);

@@ -213,6 +213,17 @@ public class AwardsTests : IClassFixture<InWorld>
         Assert.DoesNotContain("[window] PAw_Award", w.Screen);
     }
 
+    /// <summary>Opens the hub's grow-up tab and clicks its first Claim.</summary>
+    void ClaimGrowUp()
+    {
+        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
+        w.Until("[window] PAw_Award");
+        w.Do("click " + Award + "lv1/t_growup");
+        w.Until("\"Claim\"");
+        w.Do("wait 0.5");
+        w.Do("click Claim");
+    }
+
     // S.F6, S.F9: the hub's grow-up tab: the two missions of level 1 committed (each shows the goal-completed banner,
     // which closes itself), the level 10 one not reached; after ug 10 (and its forced tutorial) it is claimed without a
     // new login; ug 1 sets the level back.
@@ -221,12 +232,7 @@ public class AwardsTests : IClassFixture<InWorld>
     {
         Character c = w.Character;
         long money = c.Money[(int)T3MoneyType.UNBOUND_MONEY];
-        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
-        w.Until("[window] PAw_Award");
-        w.Do("click " + Award + "lv1/t_growup");
-        w.Until("\"Claim\"");
-        w.Do("wait 0.5");
-        w.Do("click Claim");
+        ClaimGrowUp();
         w.Until(Label(Money + "rl2", money + 300));
         w.Until("[window] PTC_TargetComplete");
         w.Do("wait 2");
@@ -246,12 +252,7 @@ public class AwardsTests : IClassFixture<InWorld>
         w.Do("click MainWindow/PCh_Chat/Anchor/Window/b2");
         w.Until("[window] PC2_Chat");
         w.Do("click PC2_Chat/Anchor/Window/b2");
-        w.Do("click MainWindow/PMe_menu/Anchor/Window/it6/b1");
-        w.Until("[window] PAw_Award");
-        w.Do("click " + Award + "lv1/t_growup");
-        w.Until("\"Claim\"");
-        w.Do("wait 0.5");
-        w.Do("click Claim");
+        ClaimGrowUp();
         w.Until(Label(Money + "rl2", money + 300 + 3000));
         Assert.Contains(8203u, c.AwardsTaken);
         w.Do("click " + Award + "lv1/b_quit");

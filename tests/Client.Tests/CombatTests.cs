@@ -76,13 +76,18 @@ public sealed class CombatTests : IClassFixture<InWorld>
         }
     }
 
+    /// <summary>Selects a skill of the list and clicks the bar button it{button} (shortcut slot button - 3).</summary>
+    void PutOnBar(string skill, int button)
+    {
+        w.Do("click " + skill);
+        w.Do("click " + Skills + "lv1/zd/it" + button + "/b1");
+    }
+
     void ArrangeSkillBar()
     {
         OpenSkills();
-        w.Do("click Flame Slash");
-        w.Do("click " + Skills + "lv1/zd/it7/b1");
-        w.Do("click Thunder Wave");
-        w.Do("click " + Skills + "lv1/zd/it6/b1");
+        PutOnBar("Flame Slash", 7);
+        PutOnBar("Thunder Wave", 6);
         CloseSkills();
         w.Do("wait 0.5");
         Character c = w.Character;
@@ -93,10 +98,8 @@ public sealed class CombatTests : IClassFixture<InWorld>
         w.Do("wait 0.3");
         w.Do("click " + Skills + "lv2/lv2/b1");
         w.Until("Flame Slash</S> / 2Lv");
-        w.Do("click Flame Slash");
-        w.Do("click " + Skills + "lv1/zd/it5/b1");
-        w.Do("click Sword Strike");
-        w.Do("click " + Skills + "lv1/zd/it8/b1");
+        PutOnBar("Flame Slash", 5);
+        PutOnBar("Sword Strike", 8);
         CloseSkills();
         w.Do("wait 0.5");
         Assert.Equal(GameService.SkillOf(3002, 2).PhraseId, c.ShortcutSheets[2]);

@@ -814,7 +814,7 @@ public class AIController
         for (int i = 0; i < FenteDex.Singleton<EntityManager>.GetInstance().entityList.Length; ++i)
         {
             EntityCL entity = FenteDex.Singleton<EntityManager>.GetInstance().GetEntity(i);
-            if (entity.GetEntityType() == EntityType.NPC)
+            if (entity != null && entity.GetEntityType() == EntityType.NPC)
             {
                 NPCEntity npcEntity = entity as NPCEntity;
                 if (npcEntity == null)
@@ -828,6 +828,7 @@ public class AIController
                     collect.Clear();
                     collect.Add(npcEntity.GetDatasetId());
                     T3MsgHandle.MsgPhrase.SendCollect(npcEntity.GetDatasetId());
+                    break;
                 }
             }
         }

@@ -128,10 +128,10 @@ class AchievementManager : FenteDex.Singleton<AchievementManager>
             }
             if ( mGoals[(int)i].GetMissionId() != 0)
             {
-                ret = i;
+                ret = i + 1;
             }
         }
-        return ret + 1;
+        return ret;
     }
 }
 
@@ -239,6 +239,7 @@ class Goal : IComparable
 			return null;
 		}
 
+        sStrBuilder.Length = 0;
         if (num != 0 && itemSheet != null)
         {
 			sStrBuilder.Length = 0;

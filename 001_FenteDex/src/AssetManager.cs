@@ -54,13 +54,13 @@ public class AssetManager : MonoBehaviour
 		for (int i = 0; i < mAssetExs.Count; ++i)
 		{
 			mAssetExs[i].UnLoad(true);
-			mAssetExs[i].Reset();
+			DestoryAsset(mAssetExs[i]);
 		}
 
 		for (int i = 0; i < mDownloadedAssetExs.Count; ++i)
 		{
 			mDownloadedAssetExs[i].UnLoad(true);
-			mDownloadedAssetExs[i].Reset();
+			DestoryAsset(mDownloadedAssetExs[i]);
 		}
 
 		mCurrentAsset = null;

@@ -35,6 +35,8 @@ public class AssistantContentItem : UIIconBase
     string[] mStarStr;
     string mGoText;
     string mLevelText;
+    static ClientEvent sLastNotOpenEvent;
+    static int sLastNotOpenFrame = -1;
    
     void Awake()
     {
@@ -79,6 +81,13 @@ public class AssistantContentItem : UIIconBase
 
     void OnNotOpenServer(ClientEvent eve)
     {
+        // all items share one event; show its message only once
+        if (eve == sLastNotOpenEvent && Time.frameCount == sLastNotOpenFrame)
+        {
+            return;
+        }
+        sLastNotOpenEvent = eve;
+        sLastNotOpenFrame = Time.frameCount;
         string content = string.Empty;
         eve.GetParameter(ref content, 0); 
         RSingleton<MessageCodeMgr>.GetInstance().ShowMessage(content);

@@ -94,6 +94,7 @@ public class AssistantManager : FenteDex.Singleton<AssistantManager>
         {
             return null;
         }
+        list = new List<mLinkInfo>();
         for (int i = 0; i < mAssistantInfo.Count; ++i)
         {
             if (mAssistantInfo[i].mId.Equals(type))
@@ -128,6 +129,7 @@ public class AssistantManager : FenteDex.Singleton<AssistantManager>
         {
             return null;
         }
+        Idlist.Clear();
         for (int i = 0; i < mAssistantInfo.Count; ++i)
         {
             if (mAssistantInfo[i].mId != null)

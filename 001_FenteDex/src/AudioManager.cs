@@ -679,6 +679,7 @@ public class AudioManager : Singleton<AudioManager>
                 else
                 {
                     AudioToRemoveList.RemoveAt(i); // remove to pool
+                    --i;
                     AudioInof inf = rm.Instance;
                     if (inf != null)
                     {
@@ -746,9 +747,9 @@ public class AudioManager : Singleton<AudioManager>
         AddWeightKey(name, audioWeight);
 
         AudioInof info = infoPool.RentObject() as AudioInof;
-        info.Name = name;
         if (info != null)
         {
+            info.Name = name;
             GameObject audioGo = audioCachePool.TryHitCache(name) as GameObject;
             if (audioGo == null)
             {

@@ -47,7 +47,10 @@ public class Avatar
             return false;
         }
 
-        InitCamera(layer);
+        if (!InitCamera(layer))
+        {
+            return false;
+        }
         ObjPos = characterObj.transform.position;
 
         SetFullCamera(characterObj);
@@ -88,7 +91,7 @@ public class Avatar
             return;
         }
         FullAvatarCam.transform.parent = characterObj.transform;
-        FullAvatarCam.transform.localPosition = characterObj.transform.forward * 2.0f;
+        FullAvatarCam.transform.localPosition = Vector3.forward * 2.0f;
         FullAvatarCam.orthographicSize = 0.5f;
         FullAvatarCam.transform.localEulerAngles = new Vector3(0.0f, 180.0f, 0.0f);
     }

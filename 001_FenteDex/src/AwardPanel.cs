@@ -483,6 +483,11 @@ internal class AwardPanel : GameUIPanelBase
 
     void OnTabDailyClicked()
     {
+        if (mRechargeObj != null)
+        {
+            mRechargeObj.SetActive(false);
+        }
+
         if (mAchieveObj != null)
         {
             mAchieveObj.SetActive(false);
@@ -517,6 +522,11 @@ internal class AwardPanel : GameUIPanelBase
 
     void OnTabTargetClicked()
     {
+        if (mRechargeObj != null)
+        {
+            mRechargeObj.SetActive(false);
+        }
+
         if (mDailyObj != null)
         {
             mDailyObj.SetActive(false);
@@ -544,6 +554,11 @@ internal class AwardPanel : GameUIPanelBase
 
     void OnTabPresentClicked()
     {
+        if (mRechargeObj != null)
+        {
+            mRechargeObj.SetActive(false);
+        }
+
         if (mAchieveObj != null)
         {
             mAchieveObj.SetActive(false);
@@ -578,6 +593,11 @@ internal class AwardPanel : GameUIPanelBase
 
     void OnTabGrowUpClicked()
     {
+        if (mRechargeObj != null)
+        {
+            mRechargeObj.SetActive(false);
+        }
+
         if (mAchieveObj != null)
         {
             mAchieveObj.SetActive(false);
@@ -615,6 +635,26 @@ internal class AwardPanel : GameUIPanelBase
         if (mRechargeObj == null)
         {
             return;
+        }
+
+        if (mDailyObj != null)
+        {
+            mDailyObj.SetActive(false);
+        }
+
+        if (mAchieveObj != null)
+        {
+            mAchieveObj.SetActive(false);
+        }
+
+        if (mPresentObj != null)
+        {
+            mPresentObj.SetActive(false);
+        }
+
+        if (mGrowUpObj != null)
+        {
+            mGrowUpObj.SetActive(false);
         }
 
         if (mUIRechargeMissionPanel == null)

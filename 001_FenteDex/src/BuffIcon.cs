@@ -93,6 +93,8 @@ public class BuffIcon : UIIconBase
 
   private void OnBuffIconClick(GameObject go)
   {
+    if (!ResponseClick)
+      return;
     if (Input.GetMouseButtonUp(1))
       OnSpring();
   }

@@ -81,8 +81,6 @@ public class BuffIconList : MonoBehaviour
   {
     for (int i = 0; i < buffList.Count; i++)
     {
-      if (mBounsCount >= ColumnNum) break;
-
       int ret = FindBuff(mBonusIcon, mBounsCount, buffList[i]);
       if (ret < ColumnNum)
       {
@@ -102,7 +100,7 @@ public class BuffIconList : MonoBehaviour
       }
       else
       {
-        if (0 != buffList[i].SheetID)
+        if (0 != buffList[i].SheetID && mBounsCount < ColumnNum)
         {
           mBonusIcon[mBounsCount].Reset(buffList[i]);
           mBounsCount++;

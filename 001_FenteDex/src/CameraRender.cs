@@ -103,10 +103,10 @@ public class CameraRender : MonoBehaviour
 		SetObjAllChildLayer(NewObj, LayerMask.NameToLayer("User"));
 
 		AssetPath = Application.dataPath;
-		// For example, a dataPath of C:/Proj/Assets gives C:/Proj/, cutting at the first
-		// occurrence of Assets.
-		int assetsIndex = AssetPath.IndexOf("Assets", 0);
-		AssetPath = AssetPath.Substring(0, assetsIndex);
+		// For example, a dataPath of C:/Proj/Assets gives C:/Proj/, cutting at the last
+		// occurrence of Assets; without one, the data folder itself is used.
+		int assetsIndex = AssetPath.LastIndexOf("Assets");
+		AssetPath = assetsIndex >= 0 ? AssetPath.Substring(0, assetsIndex) : AssetPath + "/";
 	}
 	
 	// Update is called once per frame
@@ -237,14 +237,14 @@ public class CameraRender : MonoBehaviour
 		{
 			Vector3 pos = new Vector3(Input.mousePosition.x - OldPos.x, OldPos.y - Input.mousePosition.y, 0);
 			// Horizontal motion orbits around the world up axis through the model and vertical
-			// motion around world left, one degree per pixel.
+			// motion around the camera's left axis, one degree per pixel.
 			if(Mathf.Abs(pos.x) > 0.01f)
 			{
 				gameObject.camera.transform.RotateAround(NewObj.transform.position, Vector3.up, pos.x);
 			}
 			if(Mathf.Abs(pos.y) > 0.01f)
 			{
-				gameObject.camera.transform.RotateAround(NewObj.transform.position, Vector3.left, pos.y);
+				gameObject.camera.transform.RotateAround(NewObj.transform.position, -gameObject.camera.transform.right, pos.y);
 			}
 			OldPos = Input.mousePosition;
 		}
@@ -256,11 +256,12 @@ public class CameraRender : MonoBehaviour
 		{
 			Vector3 pos = new Vector3(Input.mousePosition.x - OldPos.x, OldPos.y - Input.mousePosition.y, 0);
 			// Dragging down 100 pixels gives pos.y = 100 and shrinks the size by 0.1, zooming in;
-			// the size is clamped at 0.
+			// a step that would bring the size to 0 or below is ignored.
+			float oldSize = FullAvatarCam.orthographicSize;
 			FullAvatarCam.orthographicSize -= pos.y * 0.001f;
 			if(FullAvatarCam.orthographicSize <= 0)
 			{
-				FullAvatarCam.orthographicSize = 0;
+				FullAvatarCam.orthographicSize = oldSize;
 			}
 			OldPos = Input.mousePosition;
 		}
@@ -301,9 +302,9 @@ public class CameraRender : MonoBehaviour
 
 	/// <summary>
 	/// Reads only the framing selected by RenderTargetType. An identity rotation, the default in
-	/// CameraRenderProperty, counts as never saved and gives the default framing. Saved position,
-	/// rotation and projection go to this object's camera, which carries FullAvatarCam, while the
-	/// size goes to FullAvatarCam.
+	/// CameraRenderProperty, counts as never saved and gives the default framing. Saved position
+	/// and rotation go to this object's camera, which carries FullAvatarCam, while the size and
+	/// projection go to FullAvatarCam.
 	/// </summary>
 	private void LoadObjCameraProperty(CameraRenderProperty property)
 	{
@@ -319,7 +320,7 @@ public class CameraRender : MonoBehaviour
 				gameObject.camera.transform.position = property.FullCameraPos + NewObj.transform.position;
 				gameObject.camera.transform.rotation = property.FullCameraRot;
 				FullAvatarCam.orthographicSize = property.FullCameraOrthoGraphicSize;
-				gameObject.camera.isOrthoGraphic = !property.FullCameraIsProjection;
+				FullAvatarCam.isOrthoGraphic = !property.FullCameraIsProjection;
 			}
 		}
 		else if(RenderTargetType == ERenderTargetType.EHalfRenderTarget)
@@ -334,7 +335,7 @@ public class CameraRender : MonoBehaviour
 				gameObject.camera.transform.position = property.HalfCameraPos + NewObj.transform.position;
 				gameObject.camera.transform.rotation = property.HalfCameraRot;
 				FullAvatarCam.orthographicSize = property.HalfCameraOrthoGraphicSize;
-				gameObject.camera.isOrthoGraphic = !property.HalfCameraIsProjection;
+				FullAvatarCam.isOrthoGraphic = !property.HalfCameraIsProjection;
 			}
 		}
 		else if(RenderTargetType == ERenderTargetType.EHeadRenderTarget)
@@ -349,7 +350,7 @@ public class CameraRender : MonoBehaviour
 				gameObject.camera.transform.position = property.HeadCameraPos + NewObj.transform.position;
 				gameObject.camera.transform.rotation = property.HeadCameraRot;
 				FullAvatarCam.orthographicSize = property.HeadCameraOrthoGraphicSize;
-				gameObject.camera.isOrthoGraphic = !property.HeadCameraIsProjection;
+				FullAvatarCam.isOrthoGraphic = !property.HeadCameraIsProjection;
 			}
 		}
 	}
@@ -411,11 +412,19 @@ public class CameraRender : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// Only the root's own layer is set back to Default (0).
+		// The model and its active children are set back to Default (0).
 		if(NewObj)
 		{
-			NewObj.layer = 0;
+			SetObjAllChildLayer(NewObj, 0);
 		}
+		if(FullAvatarCam != null)
+		{
+			FullAvatarCam.targetTexture = null;
+		}
+		RenderTexture.active = null;
+		if(mFullRenderTexture != null) Destroy(mFullRenderTexture);
+		if(mHalfRenderTexture != null) Destroy(mHalfRenderTexture);
+		if(mHeadRenderTexture != null) Destroy(mHeadRenderTexture);
 	}
 
 	/// <summary>

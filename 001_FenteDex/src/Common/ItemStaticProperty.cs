@@ -186,6 +186,16 @@ namespace Common
         }
 
 
+        private bool IsCombinedAtk(ItemStaticPropertyModifierValue item, AtkValue phy, AtkValue mag)
+        {
+            if (item.ID == null || item.ID.characterPropertyType != CharacterPropertyType.BattleProperty)
+            {
+                return false;
+            }
+            int t = item.ID.typeIndex;
+            return ((t == 0 || t == 2) && phy != EmptyAtkValue) || ((t == 1 || t == 3) && mag != EmptyAtkValue);
+        }
+
         public static AtkValue EmptyAtkValue = new AtkValue(-1,-1);
         public struct AtkValue
         {
@@ -269,6 +279,10 @@ namespace Common
                         for (int i = 0; i < lists.Length; i++)
                         {
                             _builder.Length = 0;
+                            if (IsCombinedAtk(lists[i], phyAtkValue, magAtkValue))
+                            {
+                                continue;
+                            }
                             if (lists[i].HasModifierValue)
                             {
                                 _builder.AppendFormat(textMod, lists[i].TranslateIDToShowName(),
@@ -359,6 +373,10 @@ namespace Common
                         for (int i = 0; i < lists.Length; i++)
                         {
                             _builder.Length = 0;
+                            if (IsCombinedAtk(lists[i], phyAtkValue, magAtkValue))
+                            {
+                                continue;
+                            }
 
                             ItemStaticPropertyModifierValue maxItem = itemsheet.GetMaxPropertyModiferById(lists[i].ID);
                             if (maxItem == null)

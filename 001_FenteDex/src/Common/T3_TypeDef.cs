@@ -898,12 +898,12 @@ namespace MBEHAV
 		public ulong RawModeAndParam;	// 64 bit
 		[FieldOffset(0)]
 		public int Mode;		// 4 byte
-		[FieldOffset(0)]
+		[FieldOffset(4)]
 		public uint RawParam;	// 4 byte
 
-		[FieldOffset(0)]
+		[FieldOffset(4)]
 		public TModePosition Pos;	// x, y位置转移的模式下，为acp对
-		[FieldOffset(0)]
+		[FieldOffset(4)]
 		public float Theta;
 	};
 

@@ -191,12 +191,10 @@ class DungeonPageSelectPanel : GameUIPanelBase
         mSB.AppendFormat("{0}", detail.StaticSheet.Name);
 
         int level = 0;
-        if (int.TryParse(detail.StaticSheet.LevelDesc, out level) && item.mDunLevelLabel != null)
+        bool hasLevel = int.TryParse(detail.StaticSheet.LevelDesc, out level) && item.mDunLevelLabel != null;
+        if (item.mDunNameLabel != null)
         {
-            if (item.mDunNameLabel != null)
-            {
-                item.mDunNameLabel.text = mSB.ToString() + "[Lv." + detail.StaticSheet.LevelDesc + "]";
-            }
+            item.mDunNameLabel.text = hasLevel ? mSB.ToString() + "[Lv." + detail.StaticSheet.LevelDesc + "]" : mSB.ToString();
         }
 
         for (int i = 0; i < MAX_STAR_NUM; i++)
@@ -430,6 +428,8 @@ class DungeonPageSelectPanel : GameUIPanelBase
     IEnumerator CoroutineRefreshPage(ExUICenterOnChild.Page page, DungeonGroupDetail chapterDetail)
     {
         yield return 1;
+        mEffectShow = false;
+        ChangeCurrentItem(null);
         GameObject group = mUICenterPage.GetPage(page);
         if (group == null || chapterDetail == null || chapterDetail.StaticSheet == null)
         {
@@ -750,7 +750,7 @@ class DungeonPageSelectPanel : GameUIPanelBase
                 continue;
             }
 
-            if (pointList.Count <= 0 || pointList[0] == null || pointList[0].transform.parent.parent == group.transform)
+            if (mCloneItemList[i] != null && mCloneItemList[i].Count > 0 && mCloneItemList[i][0] != null && mCloneItemList[i][0].mButton.transform.parent.parent == group.transform)
             {
                 return pointList;
             }
@@ -926,7 +926,7 @@ class DungeonPageSelectPanel : GameUIPanelBase
     #region 画点
     void drawPoint(DungeonDetail preOne, DungeonDetail currentOne, GameObject parentObj, List<GameObject> pointList)
     {
-        if (pointList == null)
+        if (pointList == null || preOne == null || preOne.StaticSheet == null)
         {
             return;
         }

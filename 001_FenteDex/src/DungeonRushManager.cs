@@ -61,6 +61,7 @@ public class DungeonRushManager : Singleton<DungeonRushManager>
 			sheetId = 0u;
 			costMoneyType = T3MoneyType.NB_MoneyType;
 			costMoney = 0;
+			costTime = 0;
 			costEnergy = 0;
 			isRushing = false;
 			curTaskCount = 0;

@@ -199,7 +199,7 @@ class DungeonScorePanel : GameUIPanelBase
         for (int count = 1; count <= 30; count++)
         {
             tempSB.Length = 0;
-            tempSB.AppendFormat("Window/x1/ss{0}", count);
+            tempSB.AppendFormat("x1/ss{0}", count);
 
             childGo = ObjectCommon.GetChild(mWindow, tempSB.ToString(), true);
             if (null != childGo && childGo.activeSelf)
@@ -225,7 +225,7 @@ class DungeonScorePanel : GameUIPanelBase
             for (int j = 1; j <= i; j++)
             {
                 tempSB.Length = 0;
-                tempSB.AppendFormat("Window/xx{0}/ss{1}", i, j);
+                tempSB.AppendFormat("xx{0}/ss{1}", i, j);
 
                 childGo = ObjectCommon.GetChild(mWindow, tempSB.ToString(), true);
                 if (null != childGo && childGo.activeSelf)

@@ -236,15 +236,13 @@ public class EnchantInvPC : GameUIPanelBase
 			if (!Singleton<PolishInventoryManager>.GetInstance().GetEnchantPrice(ref t3MoneyType, ref num))
 			{
 				this.mRLPrice.text = string.Empty;
-				return;
+			}
+			else if (t3MoneyType >= T3MoneyType.NB_MoneyType || num <= 0)
+			{
+				this.mRLPrice.text = string.Empty;
 			}
 			else
 			{
-				if (t3MoneyType >= T3MoneyType.NB_MoneyType || num <= 0)
-				{
-					this.mRLPrice.text = string.Empty;
-					return;
-				}
 				this.mRLPrice.text = Singleton<MoneyManger>.GetInstance().GetPriceText(t3MoneyType, num);
 				int num2 = Singleton<MoneyManger>.GetInstance().GetMoneyValue(t3MoneyType);
 				if (num > num2)

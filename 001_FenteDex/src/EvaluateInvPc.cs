@@ -239,6 +239,14 @@ public class EvaluateInvPc : GameUIPanelBase
     }
     public override void OnRemove()
     {
+        if (null != this.effectCountDownInfo1)
+        {
+            Singleton<CountDownManager>.GetInstance().CancleCountDown(ref this.effectCountDownInfo1);
+        }
+        if (null != this.effectCountDownInfo2)
+        {
+            Singleton<CountDownManager>.GetInstance().CancleCountDown(ref this.effectCountDownInfo2);
+        }
         Singleton<PolishInventoryManager>.GetInstance().UnRegisterEvaluatePrice(OnPriceChanged);
         Singleton<PolishInventoryManager>.GetInstance().UnRegisterStaticPorpChanged(OnNextStaticPropChanged);
         Singleton<PolishInventoryManager>.GetInstance().UnRegisterEvaluateableChanged(this.OnEvaluateableChanged);
@@ -317,25 +325,23 @@ public class EvaluateInvPc : GameUIPanelBase
             if (!Singleton<PolishInventoryManager>.GetInstance().GetEvaluatePrice(ref moneyType, ref num))
             {
                 mRLPrice.text = string.Empty;
-                return;
             }
             else if (moneyType >= T3MoneyType.NB_MoneyType || num <= 0)
             {
                 mRLPrice.text = string.Empty;
-                return;
             }
             else
             {
                 mRLPrice.text = Singleton<MoneyManger>.GetInstance().GetPriceText(moneyType, num);
-            }
-            int has = Singleton<MoneyManger>.GetInstance().GetMoneyValue(moneyType);
-            if (num > has)
-            {
-                mRLPrice.color = Color.red;
-            }
-            else
-            {
-                mRLPrice.color = Color.white;
+                int has = Singleton<MoneyManger>.GetInstance().GetMoneyValue(moneyType);
+                if (num > has)
+                {
+                    mRLPrice.color = Color.red;
+                }
+                else
+                {
+                    mRLPrice.color = Color.white;
+                }
             }
         }
 
@@ -373,6 +379,10 @@ public class EvaluateInvPc : GameUIPanelBase
             {
                 this.PlayEffect();
                 HasRightToPlayFx = 0;
+            }
+            if (null == this.effectCountDownInfo2)
+            {
+                this.StopEffect2();
             }
             return;
         }

@@ -109,7 +109,8 @@ public class ExUIFrame : ExUIWidget
 		if(mLabel == null)
 		{
 			mLabel = gameObject.GetComponentInChildren<ExUIRichLabel>();
-            mLabel.pivot = UIWidget.Pivot.Center;
+            if (mLabel != null)
+                mLabel.pivot = UIWidget.Pivot.Center;
 		}
 		
 		Set();
@@ -145,7 +146,11 @@ public class ExUIFrame : ExUIWidget
 				break;
 
                 case TitlePos.Pivot_Left:
-                    if (mLabel.font.mbUseBMFont)
+                    if (mLabel == null)
+                    {
+                        posX = (int)(FrameBackTran.localPosition.x - backSize.x / 2);
+                    }
+                    else if (mLabel.font.mbUseBMFont)
                     {
                         // Left titles start one character width in from the frame's left edge. For
                         // example, a frame at x 0, 200 wide, with a font char size of 16 puts the

@@ -259,7 +259,7 @@ public class ExUIListViewTest : MonoBehaviour
 
             int row = index / RowCount;
             int column = index % RowCount;
-            mTempVector3.Set(column * -RowSize, row * -Size, -1);
+            mTempVector3.Set(column * RowSize, row * -Size, -1);
             mChildren[i].SetPosition(mTempVector3);
 
             index++;

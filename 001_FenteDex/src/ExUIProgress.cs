@@ -53,7 +53,7 @@ public class ExUIProgress : MonoBehaviour
         Vector3 vPos = new Vector3(xPos, mSprite.transform.localPosition.y, mSprite.transform.localPosition.z);
 
 
-        Vector3 vScale = new Vector3(fNewWidth, mSprite.transform.localScale.y, mSprite.transform.localScale.y);
+        Vector3 vScale = new Vector3(fNewWidth, mSprite.transform.localScale.y, mSprite.transform.localScale.z);
         
         mSprite.transform.localPosition = vPos;
         mSprite.transform.localScale = vScale;

@@ -171,6 +171,10 @@ public class ExUIRichParser
                 {
                     return ExUIRichType.ExUIRichTypeAlign;
                 }
+            case "<L=":
+                {
+                    return ExUIRichType.ExUIRichTypeLocation;
+                }
         }
 
         return ExUIRichType.ExUIRichTypeNull;
@@ -337,6 +341,7 @@ public class ExUIRichParser
         if (mCacheRawFlag)
         {
             mRawText = richText;
+            mRawTextLen = richText.Length;
 
             
             richRawInfo.mTagStart = 0;
@@ -461,17 +466,18 @@ public class ExUIRichParser
             textCount = bracketIndex - richIndex;
 
             curRichType = GetNextRichType(bracketIndex);
-            if (curRichType != ExUIRichType.ExUIRichTypeText)
+            if (curRichType != ExUIRichType.ExUIRichTypeNull)
             {
                 break;
             }
+            bracketIndex++;
         }
 
         if (curRichType == 0)
         {
             textCount = nTextLen;
         }
-        else if (bracketIndex == -1 || textCount <= 0)
+        else if (bracketIndex == -1 || textCount <= 0 || textCount > nTextLen)
         {
             textCount = nTextLen;
         }
@@ -568,7 +574,13 @@ public class ExUIRichParser
             return -1;
         }
 
-        richEvent.mEventID = System.Convert.ToInt32(args[0]);
+        bool convertError = false;
+        richEvent.mEventID = ConvertStringToInt(args[0], richEvent.mEventID, ref convertError);
+        if (convertError)
+        {
+            ParsePlainText(richRawInfo.mTagStart, richRawInfo.mTagLength, richParam);
+            return nInnerTagLen;
+        }
         for (int i = 1; i < args.Length; ++i)
         {
             if (args[i].Length > 0)
@@ -962,7 +974,8 @@ public class ExUIRichParser
         richFont.mFont = mFont;
         if (richParam.mRichFont != null)
         {
-            richFont = richParam.richFont;
+            richFont.mFont = richParam.richFont.mFont;
+            richFont.fontName = richParam.richFont.fontName;
         }
 
         richFont.mTagStart = nRichText;

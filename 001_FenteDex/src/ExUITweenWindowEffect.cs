@@ -145,7 +145,7 @@ public class ExUITweenWindowEffect : MonoBehaviour
 		for (int i = 0; i < mCloseEffectList.Count; ++i)
 		{
 			TweenWindow effect = mCloseEffectList[i];
-			if(effect == null)continue;
+			if(effect == null){OnCloseFinished(null);continue;}
 			switch(effect.effectType)
 			{
 				case TweenWindow.EffectType.Effect_Position:
@@ -174,6 +174,7 @@ public class ExUITweenWindowEffect : MonoBehaviour
 						break;
 					}
 				case TweenWindow.EffectType.Effect_Alpha:
+					OnCloseFinished(null);
 					break;
 			}
 		}

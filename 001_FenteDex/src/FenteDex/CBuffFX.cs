@@ -295,9 +295,11 @@ namespace FenteDex
 		}
 		public void RefreshAllFX(CharacterEntity entity)
 		{
-			for(int i = 0; i < mBuffIDList.Count; ++i)
+			List<int> pendingIDs = new List<int>(mBuffIDList);
+			mBuffIDList.Clear();
+			for(int i = 0; i < pendingIDs.Count; ++i)
 			{
-				AddBuffFx(entity, mBuffIDList[i]);
+				AddBuffFx(entity, pendingIDs[i]);
 			}
 		}
 	}

@@ -42,11 +42,14 @@ namespace FenteDex
                 if (mIsMount)
                 {
                     AttachSuccess = EquipmentAttachUtil.AttachObjectTo(entity.GetInstance(), "HP_root", objWeapon, "HP_chest", false);
-                    Vector3 pos = objWeapon.transform.localPosition;
-                    pos.z = objWeapon.transform.localPosition.z - mLocalZ;
-                    objWeapon.transform.localPosition = pos;
-                    mScale = objWeapon.transform.localScale;
-                    objWeapon.transform.localScale = mScale * mMaxScale;
+                    if (AttachSuccess)
+                    {
+                        Vector3 pos = objWeapon.transform.localPosition;
+                        pos.z = objWeapon.transform.localPosition.z - mLocalZ;
+                        objWeapon.transform.localPosition = pos;
+                        mScale = objWeapon.transform.localScale;
+                        objWeapon.transform.localScale = mScale * mMaxScale;
+                    }
                 }
                 else
                 {

@@ -470,7 +470,7 @@ namespace FenteDex
             CharacterElement ele;
             if (mCurrentConfiguration.TryGetValue(partName, out ele))
             {
-                ele.MeshBatch = mBatch;
+                ele.MeshBatch = batch;
                 return true;
             }
 			return false;

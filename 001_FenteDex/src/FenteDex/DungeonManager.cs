@@ -49,7 +49,11 @@ namespace FenteDex
             mIsLoad = false;
             mCurrentGroupDetail = null;
             mCurrentDetail = null;
+            if (null != mCountDownInfo)
+                Singleton<CountDownManager>.GetInstance().CancleCountDown(ref mCountDownInfo);
             mCountDownInfo = null;
+            if (null != mTimeDynCD)
+                Singleton<CountDownManager>.GetInstance().CancleCountDown(ref mTimeDynCD);
             mTimeDynCD = null;
             mGroupList.Clear();
             mEliteGroupList.Clear();

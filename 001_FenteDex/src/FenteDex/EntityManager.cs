@@ -288,6 +288,8 @@ namespace FenteDex
             if (!isCreateSuccess)
             {
                 mObjEntities[slot].SetMasterID(0);
+                SceneObjManager.GetInstance().DestroyEntity(mObjEntities[slot]);
+                mObjEntities[slot] = null;
                 return null;
             }
             return mObjEntities[slot];
@@ -710,6 +712,11 @@ namespace FenteDex
 
             if (mEntities[slot] != null)
             {
+                if (mEntities[slot].IsPlayer())
+                {
+                    mPlayerNum--;
+                    EntityVisibilityManager.GetInstance().OnRemoveEntity(mEntities[slot], true);
+                }
                 mEntities[slot].OnRemoveOldEntity();
                 SceneObjManager.GetInstance().DestroyEntity(mEntities[slot]);
                 mEntities[slot].SetSlot(0xff);
@@ -1014,7 +1021,7 @@ namespace FenteDex
             }
             else if (oldNum < newNum && mHidePlayerNum > 0)
             {
-                var showNum = Math.Min(newNum - oldNum - seen, mHidePlayerNum);
+                var showNum = Math.Min(newNum - seen, mHidePlayerNum);
                 for (var i = 0; i < showNum; i++)
                 {
                     int slot = HideOnePlayer(false);

@@ -423,15 +423,16 @@ namespace FenteDex
         private bool RegisterMessageHandler(MsgSuperFather handler)
         {
             handler.RegisterMessageImpulsions();
-            
+            bool allAdded = true;
             for (int i = 0; i < handler._HandlerList.Count; ++i)
             {
 			    if( !_NetMgr.AddActionGenericDelegate( handler._HandlerList[i].Name, handler._HandlerList[i].Callback ) )
 			    {
-				    return false; // error msg handler
+				    Debug.LogWarning("Failed to register message handler: " + handler._HandlerList[i].Name);
+				    allAdded = false; // error msg handler
 		    	}
             }
-            return true;
+            return allAdded;
         }
 
         public virtual void OnEnterService()

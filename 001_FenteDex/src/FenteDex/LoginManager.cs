@@ -250,6 +250,7 @@ namespace FenteDex
             }
             catch
             {
+                mLoginResponse = null;
                 return false;
             }
 

@@ -292,7 +292,7 @@ namespace FenteDex
             Int32 count = 0;
             stream.Serial(ref count);
             Int32 property = 0;
-            mProperty.Initialize();
+            Array.Clear(mProperty, 0, mProperty.Length);
             for (int i = 0; i < count; i++ )
             {
                 stream.Serial(ref property);

@@ -377,6 +377,7 @@ namespace FenteDex
             int foreverNode = wDBRoot.GetBranch(mount, "FOREVER_CHARACTERISTICS");
             if (!ZenraLix.DBRoot.CheckBranchNode(foreverNode))
             {
+                mIsLoad = true;
                 return;
             }
 
@@ -423,7 +424,7 @@ namespace FenteDex
 
         public MountItem GetMount(int index)
         {
-            if (index < 0 || index >= mMountList.Length)
+            if (mMountList == null || index < 0 || index >= mMountList.Length)
             {
                 return null;
             }
@@ -464,7 +465,11 @@ namespace FenteDex
                 return null;
             }
 
-            MountItem item = mMountList[index];
+            MountItem item = mMountList == null ? null : mMountList[index];
+            if (item == null)
+            {
+                return null;
+            }
             global::Avatar mountAvatar = item.GetAvatar();
 
             return mountAvatar;

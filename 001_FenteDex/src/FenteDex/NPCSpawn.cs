@@ -84,7 +84,7 @@ namespace FenteDex {
                 AssetCollectDepEx asset =  batch.collectDepAssets[i];
                 if (asset == null || asset.depParams == null || asset.depParams.Count < 3)
                 {
-                    return;
+                    continue;
                 }
                 AssetEx assetObject = asset.GetAsset();
                 string sAssetFileName = (string)asset.depParams[2];
@@ -424,15 +424,21 @@ namespace FenteDex {
             {
                 smRenderer.quality = UnityEngine.SkinQuality.Bone1;
             }
-            if (smRenderer.sharedMesh == null)
+            if (smRenderer.sharedMesh == null && meshRenderer == null)
             {
                 smRenderer.sharedMesh = new UnityEngine.Mesh();
             }
             
-            smRenderer.sharedMesh = meshRenderer.sharedMesh;
+            if (meshRenderer != null)
+            {
+                smRenderer.sharedMesh = meshRenderer.sharedMesh;
+            }
             smRenderer.bones = mTmpBones.ToArray();
             smRenderer.materials = mTmpMaterials.ToArray();
-            UnityEngine.Object.DestroyImmediate(meshRenderer.gameObject, true);
+            if (meshRenderer != null)
+            {
+                UnityEngine.Object.DestroyImmediate(meshRenderer.gameObject, true);
+            }
            
             return root;
         }

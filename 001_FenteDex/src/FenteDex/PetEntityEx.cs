@@ -231,7 +231,7 @@ namespace FenteDex
             if (mMasterEntity == null || mMasterEntity.GetInstance().InstanceObject == null)
                 return;
 
-            if (mPetOwner == TPetOwner.Unknown)
+            if (mPetOwner != TPetOwner.Borrowed)
             {
                 mWantPos = mMasterEntity.GetInstance().GetTransform().TransformPoint(mOwnerPetLoacalPos);
             }
@@ -339,6 +339,7 @@ namespace FenteDex
                 {
                     mTempVector3 = mMasterEntity.GetPosition();
                     mTempVector3.y += mHigh;
+                    UpdteCurPosition(mTempVector3);
                 }
                 else
                 {

@@ -267,9 +267,9 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Until(House + "lv1/item(Clone)/l1 \"hatching, ");
         GameServer.Pet phoenix = c.Pets.First(p => p.Sheet == GameService.PetRowByPath("golden_phoenix").Id);
         Assert.Equal((byte)1, phoenix.State);
-        // The pets stand on their nests (placeholder models with a box): a tap on the egg on nest 4 (the qilin, or the
-        // phoenix once the qilin has hatched) opens its menu; Hatch now hatches it (KILL_HATCH_CD).
-        string egg = PetAt("13.0,0.0,14.0");
+        // The pets stand on their nests (placeholder models with a box), the resting ones by quality, level and hatch
+        // time: a tap on the egg on nest 2 (the phoenix) opens its menu; Hatch now hatches it (KILL_HATCH_CD).
+        string egg = PetAt("9.0,0.0,14.0");
         w.Do("wait 1");
         int eggs = c.Pets.Count(p => p.State == 1);
         w.Do("touch " + egg);
@@ -282,7 +282,7 @@ public class CompanionsTests : IClassFixture<InWorld>
         w.Do("wait 1");
         Assert.Equal(c.Pets.First(p => p.Sheet == GameService.PetRowByPath("white_fox").Id && p.Level == 4).Id, c.ActivePetId);
         Assert.Matches(@"White Fox1\\nLv\.4</S>""\n(.*rich_text.*\n){2}.*item\(Clone\)/l1 ""\(fighting\)""", w.Screen);
-        // Feed: a tap on a resting pet (nest 2), Feed, and the fighting pet eats it (SWALLOW, for money).
+        // Feed: a tap on a resting pet (nest 2, the phoenix just hatched), Feed, and the fighting pet eats it (SWALLOW, for money).
         AddMoney(100);
         int pets = c.Pets.Count;
         w.Do("touch " + PetAt("9.0,0.0,14.0"));

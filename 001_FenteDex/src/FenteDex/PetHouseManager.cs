@@ -460,9 +460,9 @@ namespace FenteDex
             bool isHasActivePet = IsHasActivePet();
             int SortBeginIndex = isHasActivePet ? 1 : 0;
 
-            SortPetListByQuality(SortBeginIndex,ref petList);
-            SortPetListByLevel(SortBeginIndex, ref petList);
             SortPetListByHatchLeftTime(SortBeginIndex, ref petList);
+            SortPetListByLevel(SortBeginIndex, ref petList);
+            SortPetListByQuality(SortBeginIndex,ref petList);
         }
 
         public void SortPetListByQuality(int beg,ref List<PetInfo> petList)
@@ -718,6 +718,7 @@ namespace FenteDex
                     if (aSheet != null && aSheet.GetQuality() != Quality.Unknown && aSheet.GetQuality() > sheet.GetQuality())
                     {
                         highestPet = petList[i];
+                        sheet = aSheet;
                     }
                 }
             }
@@ -1492,6 +1493,7 @@ namespace FenteDex
 
             if (IsCanAdvance(id))
             {
+                DeleteAdvanceFxFromList(id);
 
                 AdvanceFX fx = new AdvanceFX(id);
                 if (fx != null)

@@ -75,7 +75,7 @@ namespace FenteDex
                             return audioSource[i];
                         }
                     }
-                    int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXSta, (int)TPlayerAudioSourceType.FxStaEnd);
+                    int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXSta, (int)TPlayerAudioSourceType.FxStaEnd + 1);
                     return audioSource[(int)rd];
                 }
                 else if (type == TPlayerAudioSourceType.FXHit)
@@ -87,7 +87,7 @@ namespace FenteDex
                             return audioSource[i];
                         }
                     }
-                    int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXHit, (int)TPlayerAudioSourceType.FxHitEnd);
+                    int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXHit, (int)TPlayerAudioSourceType.FxHitEnd + 1);
                     return audioSource[(int)rd];
                 }
                 return audioSource[(int)type];

@@ -75,6 +75,9 @@ namespace FenteDex
                 url = CharacterVersionManager.GetInstance().GetAssetPath(fileName);
                 if (string.IsNullOrEmpty(url))
                 {
+                    mBatch.mBatchCompleteEvent = null;
+                    CallLoadCompleteEvent();
+                    mBatch.FoundComplete();
                     return;
                 }
                
@@ -378,7 +381,7 @@ namespace FenteDex
 
                 if (!string.IsNullOrEmpty(url))
                 {
-                    AssetCollectDepEx depAnim = AssetManager.instance.AddAsset2Batch(batch, url, null, highPRI);
+                    AssetCollectDepEx depAnim = AssetManager.instance.AddAsset2Batch(batch, url, null, assetPRI);
                     depAnim.depParams.Add(AssetType.AnimationAsset);
                     depAnim.depParams.Add(dataseID);
                     depAnim.depParams.Add(mTmpStringBuffer.ToString());
@@ -417,7 +420,7 @@ namespace FenteDex
                 AssetCollectDepEx spawnGroup = batch.collectDepAssets[DepIndex];
                 if (spawnGroup == null || spawnGroup.depParams == null || spawnGroup.depParams.Count < 3 )
                 {
-                    return;
+                    continue;
                 }
 
                 AssetEx asset = spawnGroup.GetAsset();

@@ -72,6 +72,10 @@ namespace FenteDex
                     Object.DontDestroyOnLoad(go);
                     mProjectorShadowEffect.Add((string)depAsset.depParams[0], go);
                 }
+                else
+                {
+                    Object.Destroy(go);
+                }
 
                 for(int i = 0; i < mTempGameobjectSlot.Count;i++)
                 {

@@ -96,7 +96,7 @@ namespace FenteDex
                 mUpdateTime = 0f;
             }
             
-            return true;
+            return gap > 30f;
         }
 
         // 个人属性：whirlwind	旋风技能

@@ -211,6 +211,7 @@ namespace FenteDex
             // This prerequisite-state leaf is what GetStateValue32 reads; QuestManager compares
             // that value with EMissionState values to choose dialogue.
             mQuestState = root.GetLeaf(branch, ":PREREQ_STATE");
+            mLeafLevel = root.GetLeaf(branch, ":LEVEL");
             mLeafDifficulty = root.GetLeaf(branch, ":DIFFICULTY");
             mLeafSceneText = root.GetLeaf(branch, ":SCENE_TEXT");
             mQuestFinishState = root.GetLeaf(branch, ":FINISHED");

@@ -214,10 +214,10 @@ namespace FenteDex
                 int nMinIndex = -1;			// 6中任务的孔位 0,1,2,3,4,6	
                 int nCurTalkIndex = -1; // 6中任务的对话的值
                 // First slot holding an accepted quest with a talk for the selected NPC; unlike
-                // the other two picks, the scan goes on after it is set.
+                // the completable pick, the scan goes on after it is set.
                 int nNpcCanTalkIndex = -1;
-                // Slot of a quest whose opening talk 0 has dialogue; set just before the loop
-                // breaks.
+                // Slot of the first quest whose opening talk 0 has dialogue; the scan goes on
+                // after it is set.
                 int nCanAcceptIndex = -1;
                 for (int nTempSlot = 0; nTempSlot < DBNodeCount.CHOOSE_MISSIONS__COUNT; ++nTempSlot)
                 {
@@ -283,12 +283,12 @@ namespace FenteDex
                                 // talks 3 to 5 with a match on 4 set nCurTalkIndex to 4.
                                 if (tempquest.mBranchTalks[i].GetLeafTalkNpcAliasValue32() == (int)charEntity.GetNpcAlias())
                                 {
-                                    bTalkTrail = false;
                                     if (nNpcCanTalkIndex == -1)
                                     {
+                                        bTalkTrail = false;
                                         nNpcCanTalkIndex = nTempSlot;
+                                        nCurTalkIndex = i;
                                     }
-                                    nCurTalkIndex = i;
                                     break;
                                 }
                             }
@@ -300,12 +300,11 @@ namespace FenteDex
                         // A quest not yet available is offered when its talk 0 has dialogue;
                         // bTalkTrail stays true, so NotifyTalk sends flag 1.
                         bool bHasDialog = qi.mBranchTalks[0].GetLeafHasDialogBool();
-                        if (bHasDialog)
+                        if (bHasDialog && nNpcCanTalkIndex == -1 && nCanAcceptIndex == -1)
                         {
                             nCurTalkIndex = 0;
                             bTalkTrail = true;
                             nCanAcceptIndex = nTempSlot;
-                            break;
                         }
                         else
                         {
@@ -913,18 +912,24 @@ namespace FenteDex
                         }
                         break;
                     case EQuestListState.TempQuests:
+                        if (i >= TempQuests.Length)
+                            return null;
                         if (TempQuests[i].GetCategory() == category)
                         {
                             return TempQuests[i];
                         }
                         break;
                     case EQuestListState.UnacceptedQuests:
+                        if (i >= UnacceptedQuests.Length)
+                            return null;
                         if (UnacceptedQuests[i].GetCategory() == category)
                         {
                             return UnacceptedQuests[i];
                         }
                         break;
                     case EQuestListState.Campaigns:
+                        if (i >= Campaigns.Length)
+                            return null;
                         if (Campaigns[i].GetCategory() == category)
                         {
                             return Campaigns[i];

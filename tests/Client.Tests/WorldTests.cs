@@ -124,7 +124,7 @@ public sealed class WorldTests : IClassFixture<InWorld>
         int before = GameService.CountItem(w.Character, 5103);
         w.Until("item \"Spring Water\"");
         w.Do("touch \"Spring Water\"");
-        w.Until("[entity] 0 user \"" + w.Character.Name + "\" at 13.0,0.1,9.0", 10f);
+        w.Until("[entity] 0 user \"" + w.Character.Name + "\" at 13.0,0.0,9.0", 10f);
         w.Do("wait 1");
         Assert.DoesNotContain("item \"Spring Water\"", w.Screen);
         Assert.Equal(before + 1, GameService.CountItem(w.Character, 5103));

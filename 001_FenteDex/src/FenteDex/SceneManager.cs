@@ -535,7 +535,7 @@ namespace FenteDex
                 return ret;
             }
 
-            float maxHeight = 0;
+            float maxHeight = float.MinValue;
             for (int i = 0; i < hits.Length; i++)
             {
                 int layer = hits[i].collider.gameObject.layer;
@@ -545,6 +545,10 @@ namespace FenteDex
                     if (hits[i].point.y > maxHeight)
                         maxHeight = hits[i].point.y;
                 }
+            }
+            if (maxHeight == float.MinValue)
+            {
+                return ret;
             }
             return maxHeight + 0.1f;
         }

@@ -96,6 +96,8 @@ namespace FenteDex
 		{
 			mScoresInfo.Reset();
 			
+			OnScoresChanged						= null;
+			
 			mScoresDBObserver.Reset();	
 			
 			InitCommon();
@@ -180,7 +182,7 @@ namespace FenteDex
 
 		public Score 						GetScore(Common.ScoresType type)
 		{
-			if(mScoresList != null)
+			if(mScoresList != null && (int)type < mScoresList.Count)
 				return mScoresList[(int)type];
 			
 			return null;
@@ -188,7 +190,7 @@ namespace FenteDex
 		
 		public ScoresInfo					GetScoresInfo(Common.ScoresType type)
 		{
-			if(mScoresList != null)
+			if(mScoresList != null && (int)type < mScoresList.Count && mScoresList[(int)type] != null)
 				return mScoresList[(int)type].GetScoresInfo();
 			
 			return null;
@@ -205,8 +207,7 @@ namespace FenteDex
 				if(score == null)
 					continue;
 				
-				// Calling RegisterCallback twice with the same handler attaches it twice, so it
-				// then fires twice per change.
+				score.OnScoresChanged			-= OnScoreChanged;
 				score.OnScoresChanged			+= OnScoreChanged;
 			}
 			
@@ -260,6 +261,10 @@ namespace FenteDex
 					
 					mScoresList.Add(s);
 				}
+				else
+				{
+					mScoresList.Add(null);
+				}
 			}
 			
 			InitCommon();
@@ -271,7 +276,8 @@ namespace FenteDex
 			{
 				// Each Score loses its tree observer callback and its listeners, but Build is not
 				// rerun here.
-				mScoresList[i].Reset();
+				if(mScoresList[i] != null)
+					mScoresList[i].Reset();
 			}
 			
 			InitCommon();

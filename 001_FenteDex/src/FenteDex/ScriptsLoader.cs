@@ -133,6 +133,7 @@ public class ScriptsLoader
             if (mBrickStream == null)
             {
                 Debug.LogError("NULL OF :" + sheetType);
+                return;
             }
             LoadBrickSheet(); 
         }
@@ -143,6 +144,7 @@ public class ScriptsLoader
             if (mItemStream == null)
             {
                 Debug.LogError("NULL OF :"+sheetType);
+                return;
             }
             mItemSheetList = mItemStream.GetAlias();
             LoadItemSheet();
@@ -154,6 +156,7 @@ public class ScriptsLoader
 			if(mOtherStream == null)
 			{
 				Debug.LogError("NULL OF :"+sheetType);
+				return;
 			}
             mOtherSheetList = mOtherStream.GetAlias();
 			LoadOtherSheet();
@@ -233,6 +236,7 @@ public class ScriptsLoader
         if (stream == null)
         {
 			Debug.LogError("Load Sheet Id From File Faild!");
+			return;
         }
         System.IO.MemoryStream ms = new System.IO.MemoryStream(stream);
         SheetManager.GetInstance().LoadSheetId(ms);  
@@ -563,8 +567,9 @@ public class ScriptsLoader
 			var assetPrefab = Resources.Load("LoginScene") as TextAsset;
 			xyjClient.LoadLoginSceneConfig(assetPrefab.text);
 		}
-		catch
+		catch (System.Exception e)
 		{
+			Debug.LogWarning("LoadLoginSceneConfig: " + e.ToString());
 		}
 	}
 

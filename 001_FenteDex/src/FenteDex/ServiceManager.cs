@@ -228,7 +228,7 @@ namespace FenteDex
 				{
 					return false;
 				}
-				if(mShardsList.app_upgrade_addr.Length < 4)
+				if(null == mShardsList.app_upgrade_addr || mShardsList.app_upgrade_addr.Length < 4)
 				{
 					return false;
 				}
@@ -274,7 +274,7 @@ namespace FenteDex
 						{
 							addr += "/";
 						}
-						mDataPath = string.Format("{0}{1}/",addr,si.data_version);
+						mDataPath = string.Format("{0}{1}/",addr,GetVersionToInt32);
                         global::StreamingLoader.Instance().SetAssetbundlePath();
 						PlayerPrefs.SetInt("T3.SERVERID",mActiveServerID);
 						PlayerPrefs.Save();
@@ -319,6 +319,7 @@ namespace FenteDex
 			{
 				return;
 			}
+			Array.Clear(mRecommendSrv, 0, mRecommendSrv.Length);
 			int index = 0;
 			ShardInfo si = null;
 			for(int i = 0; i < mShardsList.shards.Count; ++i)

@@ -174,8 +174,6 @@ namespace FenteDex
             {
                 return;
             }
-            specialPropertyDBObserver = new SpecialPropertyDBObserver();
-            DBRoot.GetInstance().AddBranchObserver(specialPropertyRootBranch, specialPropertyDBObserver);
             specialPropertyDBObserver.OnUpdateChanges = OnSpecialPropertyChanged;
         }
     };

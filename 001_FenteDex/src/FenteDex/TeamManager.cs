@@ -336,7 +336,7 @@ namespace FenteDex
                 obj.transform.localScale = scale;
     
                 //角度
-                obj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                obj.transform.localRotation = Quaternion.identity;
                 obj.transform.Rotate(Vector3.up, 90);
                 
                 switch (mPersonType)

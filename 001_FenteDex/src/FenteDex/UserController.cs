@@ -43,11 +43,16 @@ namespace FenteDex
 
             mUser = user;
 
+            CustomManager.Instance.CustomJoystickInput.OnMoveDirectionEvent -= MoveDirectionImpl;
             CustomManager.Instance.CustomJoystickInput.OnMoveDirectionEvent += MoveDirectionImpl;
+            CustomManager.Instance.CustomJoystickInput.OnTouchDownEvent -= OnTouchDown;
             CustomManager.Instance.CustomJoystickInput.OnTouchDownEvent += OnTouchDown;
 
+            CustomManager.Instance.CustomJoystickInput.OnLongTapMoveEvent -= LongTapMove;
             CustomManager.Instance.CustomJoystickInput.OnLongTapMoveEvent += LongTapMove;
+            CustomManager.Instance.CustomJoystickInput.OnLongTapStartEvent -= LongTapStart;
             CustomManager.Instance.CustomJoystickInput.OnLongTapStartEvent += LongTapStart;
+            CustomManager.Instance.CustomJoystickInput.OnLongTapEndEvent -= LongTapEnd;
             CustomManager.Instance.CustomJoystickInput.OnLongTapEndEvent += LongTapEnd;
         }
 
@@ -118,7 +123,13 @@ namespace FenteDex
         private Vector3 GetMousePosition( ref float x,ref float y ,ref float z)
         {
             if( Camera.main == null )
-                return mUser.GetPosition();
+            {
+                Vector3 camUserPos = mUser.GetPosition();
+                x = camUserPos.x;
+                y = camUserPos.y;
+                z = camUserPos.z;
+                return camUserPos;
+            }
 
             Ray vRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 
@@ -142,7 +153,13 @@ namespace FenteDex
             }
 
             if (minIndex < 0)
-                return mUser.GetPosition();
+            {
+                Vector3 userPos = mUser.GetPosition();
+                x = userPos.x;
+                y = userPos.y;
+                z = userPos.z;
+                return userPos;
+            }
 
             x = vHits[minIndex].point.x;
             y = vHits[minIndex].point.y;
@@ -581,6 +598,7 @@ namespace FenteDex
             //推力工具长按过程中取消在此做处理
             if (mSelectEntity == null || mMoveBoneTran == null)
             {
+                mSelectEntity = null;
                 return;
             }
             mMoveBoneTran.localPosition = mSrcVector;

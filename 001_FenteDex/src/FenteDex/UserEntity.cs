@@ -177,6 +177,7 @@ namespace FenteDex
 			RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEESCEntity, new ClientEventManager.VoidDelegate(this.OnESCEntity));
 			RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEPickItem, new ClientEventManager.VoidDelegate(this.OnPickItem));
 			RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEUIHeadBarOk, new ClientEventManager.VoidDelegate(this.OnUpdateHeadInfo));
+			RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GERichesChanged, new ClientEventManager.VoidDelegate(this.OnRichesChanged));
 		}
 
 		public override void EngineRemove()
@@ -1033,7 +1034,7 @@ namespace FenteDex
 
 		public override void UpdateHP(int curHp, int maxHp)
 		{
-			ScoresInfo scoresInfo = this.GetScoresManager().GetScore(ScoresType.HP).GetScoresInfo();
+			ScoresInfo scoresInfo = this.GetScoresManager().GetScoresInfo(ScoresType.HP);
 			if (scoresInfo == null)
 			{
 				return;
@@ -1048,7 +1049,11 @@ namespace FenteDex
 
 		public override void UpdateMP(int curMp, int maxMp)
 		{
-			ScoresInfo scoresInfo = this.GetScoresManager().GetScore(ScoresType.MP).GetScoresInfo();
+			ScoresInfo scoresInfo = this.GetScoresManager().GetScoresInfo(ScoresType.MP);
+			if (scoresInfo == null)
+			{
+				return;
+			}
 			scoresInfo.Current = curMp;
 			scoresInfo.Max = maxMp;
 			if (this.GetScoresManager().RegisterIsReady)
@@ -1296,7 +1301,7 @@ namespace FenteDex
 			obj.transform.parent = target.GetInstance().InstanceObject.transform;
 			UnityEngine.Object.DontDestroyOnLoad(obj);
 			CharacterEntity characterEntity = target as CharacterEntity;
-			if (characterEntity != null)
+			if (characterEntity != null && characterEntity.BlackShadow != null)
 			{
 				characterEntity.BlackShadow.SetActive(false);
 			}

@@ -197,6 +197,17 @@ namespace FenteDex
                         }
                     }
                 }
+                else
+                {
+                    HelMet = null;
+                    HelMetColor = null;
+                    Head = Hair;
+                    HeadColor = HairColor;
+                    if (!create)
+                    {
+                        OnChangeEquipmentInfo("hair", Head, HeadColor);
+                    }
+                }
             }
         }
         public void UpdateVPB(EntityCL characterEntity, ulong newVPValue, ulong oldVPValue, bool create = false)

@@ -223,9 +223,6 @@ public class FxManager : Singleton<FxManager>
 
             if (tPSData == null)
             {
-                temp = RentFakeGameObject(pos);
-                fx.Cast(temp, true);
-                fx.IsUsingFakeObject = true;
                 return fx;
             }
             AssetCollectDepEx.AssetCollectDepComplete CreateFxCallbacks = new AssetCollectDepEx.AssetCollectDepComplete(DelegateAddTemplete);
@@ -532,6 +529,7 @@ public class FxManager : Singleton<FxManager>
             {
 
                 Fx2RemoveList.RemoveAt(i);
+                i--;
                 RemoveFX(tmpFx);
 
             }

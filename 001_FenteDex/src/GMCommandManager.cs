@@ -114,6 +114,11 @@ class GMCommandManager
         }
 
         int mask = LayerMask.NameToLayer(cmds[0]);
+        if (mask == -1)
+        {
+            Debug.Log("sorry, but we don't have such a layer " + cmds[0]);
+            return;
+        }
         if (cmds[1] == "true")
         {
             int bit = 1 << mask;

@@ -60,10 +60,25 @@ class GMSugPanel : GameUIPanelBase
 
         // 写请求流
         Stream stream = http.GetRequestStream();
-        stream.Write(byteMessage, 0, byteMessage.Length);
-        stream.Close();
+        try
+        {
+            stream.Write(byteMessage, 0, byteMessage.Length);
+        }
+        finally
+        {
+            stream.Close();
+        }
         // 获取响应结果
-        http.BeginGetResponse(null, null);
+        http.BeginGetResponse(ar =>
+        {
+            try
+            {
+                http.EndGetResponse(ar).Close();
+            }
+            catch (Exception)
+            {
+            }
+        }, null);
         GameUIManager.instance.ShowWindow("PCI_CommitInformation", false);
         FenteDex.RSingleton<Common.MessageCodeMgr>.GetInstance()
                 .ShowMessage("SUGGESTION_THANK");

@@ -23,7 +23,7 @@ namespace GalsaTix
         {
             int last = commentedString.Length;
             System.Text.StringBuilder result = new System.Text.StringBuilder(last);
-            for (int i = 0; i != last; ++i)
+            for (int i = 0; i < last; ++i)
             {
 
                 result.Append(commentedString[i]);
@@ -51,6 +51,7 @@ namespace GalsaTix
                         // Line comment
                         result.Length -= 1;
                         for (; i != last && commentedString[i] != '\n'; ++i) ;
+                        --i;
                     }
 
                     else if (i != last && commentedString[i] == '*')
@@ -64,7 +65,7 @@ namespace GalsaTix
                     else
                     {
                         // Just regular
-                        result.Append(commentedString[i]);
+                        if (i != last) result.Append(commentedString[i]);
                     }
                 }
             }

@@ -140,6 +140,7 @@ namespace GalsaTix
             ms.Serial(ref offset);
 
             _ReceivedStrings.Clear();
+            _ReceivedStrings.Add((uint)TEmptyId.EmptyStringId, string.Empty);
             _ReceivedDynStrings.Clear();
 
             uint Key = 0;
@@ -154,6 +155,7 @@ namespace GalsaTix
                 catch (System.Exception ex)
                 {
                     UnityEngine.Debug.LogError("string cache load error"+ex.Message);
+                    break;
                 }
 
                 if (_ReceivedStrings.Contains(Key))
@@ -237,6 +239,16 @@ namespace GalsaTix
                 result = dynInfo2.Str;
                 _ReceivedDynStrings.Add(dynStringId, dynInfo2);
                 _WaitingDynStrings.Remove(dynStringId);
+                List<IStringWaitCallback> cbWaitArray = _DynStringsCallbacks.Find(dynStringId);
+                if (cbWaitArray != null && cbWaitArray.Count > 0)
+                {
+                    foreach (IStringWaitCallback cb in cbWaitArray)
+                    {
+                        string str = result;
+                        cb.onDynStringAvailable(dynStringId, ref str);
+                    }
+                    _DynStringsCallbacks.Erase(dynStringId);
+                }
                 return true;
             }
             else
@@ -381,7 +393,9 @@ namespace GalsaTix
                     List<IStringWaitCallback> callbackArray = it.Current.Value;
                     if (callbackArray.Contains(callback))
                     {
-                        _StringsCallbacks.Erase(it.Current.Key);
+                        callbackArray.Remove(callback);
+                        if (callbackArray.Count == 0)
+                            _StringsCallbacks.Erase(it.Current.Key);
                         force = true;
                         break;
                     }
@@ -401,7 +415,9 @@ namespace GalsaTix
                     List<IStringWaitCallback> callbackArray = it.Current.Value;
                     if (callbackArray != null && callbackArray.Contains(callback))
                     {
-                        _DynStringsCallbacks.Erase(it.Current.Key);
+                        callbackArray.Remove(callback);
+                        if (callbackArray.Count == 0)
+                            _DynStringsCallbacks.Erase(it.Current.Key);
                         force = true;
                         break;
                     }

@@ -201,6 +201,8 @@ namespace GalsaTix
                         if (doc[it] == ']')
                             break;
                     }
+                    if (it == last)
+                        break;
                 }
             }
             if (it != last)

@@ -52,7 +52,7 @@ namespace GalsaTix
 
         public bool GetDynString()
         {
-            if (mStrId < 0)
+            if ((int)mStrId < 0)
                 return false;
             bool isValide = StringManagerClient.instance().getDynString(mStrId, ref mStrText);
             return isValide;
@@ -60,7 +60,7 @@ namespace GalsaTix
 
         public bool GetString()
         {
-            if (mStrId < 0)
+            if ((int)mStrId < 0)
                 return false;
             return StringManagerClient.instance().getString(mStrId, ref mStrText);
         }

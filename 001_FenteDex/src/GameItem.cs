@@ -709,7 +709,7 @@ public class GameItem
     /// <returns></returns>
     private bool AppendBKGDescriptionToolTip(ref StringBuilder strBuilder)
     {
-        if (mBaseItem != null && !string.IsNullOrEmpty(mBaseItem.itemDescription))
+        if (mBaseItem != null && !string.IsNullOrEmpty(mBaseItem.GetItemBackGroundDescription()))
         {
             string strDes = mBaseItem.GetItemBackGroundDescription();
             strBuilder.AppendFormat(tpStyleStrDes, strDes);
@@ -787,11 +787,11 @@ public class GameItem
         }
         return null;
     }
-    public List<string> GetStaticPropertyStrs(bool needCombineAtk = false)
+    public List<string> GetStaticPropertyStrs(bool needCombineAtk = true)
     {
         if (staticProperties != null)
         {
-            return staticProperties.GetStaticPropertyStrs(true);
+            return staticProperties.GetStaticPropertyStrs(needCombineAtk);
         }
         return null;
     }

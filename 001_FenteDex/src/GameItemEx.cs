@@ -139,6 +139,9 @@ public class GameItemEx
         RSingleton<DBRoot>.GetInstance().AddBranchObserver(branch, mPropObserver);
         mPropObserver.inventoryChanged += OnItemPropertyChanged;
 
+        mIsInBag = inBag;
+        mSlot = slot;
+
         return true;
     }
 
@@ -480,7 +483,7 @@ public class GameItemEx
     private bool AppendBKGDescriptionToolTip(ref System.Text.StringBuilder strBuilder)
     {
         // 物品描述
-        if (mBaseItem != null && !string.IsNullOrEmpty(mBaseItem.itemDescription))
+        if (mBaseItem != null && !string.IsNullOrEmpty(mBaseItem.GetItemBackGroundDescription()))
         {
             strBuilder.AppendFormat(tpStyleStrDes, mBaseItem.GetItemBackGroundDescription());
 
@@ -555,7 +558,7 @@ public class GameItemEx
     public List<string> GetStaticPropertyStrs(bool needCombineAtk = false)
     {
         if (staticProperties != null)
-            return staticProperties.GetStaticPropertyStrs(true);
+            return staticProperties.GetStaticPropertyStrs(needCombineAtk);
 
         return null;
     }

@@ -201,6 +201,8 @@ public class GameObjectSpawn
         if (batch.collectDepAssets == null || batch.collectDepAssets.Count < 1)
         {
             Debug.LogError(string.Format("Resource Found Error"));
+            if (LoadCompleteEvent != null)
+                LoadCompleteEvent();
             return;
         }
         mAssetIndex = 0;
@@ -214,6 +216,8 @@ public class GameObjectSpawn
                 if (!String.IsNullOrEmpty(meshAsset.error))
                 {
                     Debug.LogError(meshAsset.url);
+                    if (LoadCompleteEvent != null)
+                        LoadCompleteEvent();
                     return;
                 }
                 mMeshObj = CharacterSpawnManager.GetInstance().AddObjMesh(mObjectFileName, meshAsset.Instantiate());
@@ -230,6 +234,8 @@ public class GameObjectSpawn
                 if (!String.IsNullOrEmpty(materialAsset.error))
                 {
                     Debug.LogError(materialAsset.url);
+                    if (LoadCompleteEvent != null)
+                        LoadCompleteEvent();
                     return;
                 }
                 mMaterialObj = materialAsset.Instantiate() as Material;

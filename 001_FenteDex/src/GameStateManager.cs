@@ -92,9 +92,10 @@ public class GameStateManager : Singleton<GameStateManager>
                     if (m_CurrentState.TryLeaveState(newState)
                     && newState.TryEnterState(m_CurrentState))
                     {
+                        GameState preState = m_CurrentState;
                         m_CurrentState.LeaveState(newState);
                         m_CurrentState = newState;
-                        m_CurrentState.EnterState(m_CurrentState);
+                        m_CurrentState.EnterState(preState);
                         return true;
                     }
                 }

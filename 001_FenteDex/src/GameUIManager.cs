@@ -1437,10 +1437,12 @@ public class GameUIManager : MonoBehaviour
         }
         if (asset == null)
         {
+            mUILoading.Remove(windowName);
             return;
         }
         else if (!string.IsNullOrEmpty(asset.error))
         {
+            mUILoading.Remove(windowName);
             return;
         }
 
@@ -1457,7 +1459,10 @@ public class GameUIManager : MonoBehaviour
         }
 
         if (go == null)
+        {
+            mUILoading.Remove(windowName);
             return;
+        }
         go.SetActive(true);
 
         Transform tr = go.transform;
@@ -1500,7 +1505,10 @@ public class GameUIManager : MonoBehaviour
         }
         else
         {
-            mUIStaticWindows[go.name].OnTweenWindowShowEffect();
+            if (window != null)
+            {
+                window.OnTweenWindowShowEffect();
+            }
         }
 
         if (mUILoading.Contains(go.name))

@@ -187,6 +187,7 @@ public class GameUITooltip : GameUIPanelBase
 
         GameUIManager.instance.ShowWindow("PTo_Tooltips", true, null);
         ObjectCommon.SetObjActive(mMask, true);
+        EasyTouch.On_TouchDown -= On_TouchDown;
         EasyTouch.On_TouchDown += On_TouchDown;
     }
 
@@ -336,6 +337,7 @@ public class GameUITooltip : GameUIPanelBase
 
             mPos.x -= Screen.width * 0.5f;
             mPos.y -= Screen.height * 0.5f;
+            mTrans.localPosition = mPos;
         }
     }
 
@@ -440,6 +442,7 @@ public class GameUITooltip : GameUIPanelBase
     {
         if (mInstance != null)
         {
+            mInstance.HideTooltip();
             mInstance.SetText(tooltipText, maxWidth);
             if (!string.IsNullOrEmpty(tooltipText))
             {
@@ -559,6 +562,7 @@ public class GameUITooltip : GameUIPanelBase
                 mPos.x -= Screen.width * 0.5f;
                 mPos.y -= Screen.height * 0.5f;
                 mPos.z = PkgSetting.UIMaxZValue;
+                mTrans.localPosition = mPos;
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 internal class GuideExManager : FenteDex.Singleton<GuideExManager>
 {
     private float timeCount = 0f;
+    private int lastGuideHour = -1;
     public List<GuideExInfo> mGuideExInfos = new List<GuideExInfo>();
     public int mLinkIndex = 0;
     public static GuideExInfo currentInfo = null;
@@ -203,8 +204,9 @@ internal class GuideExManager : FenteDex.Singleton<GuideExManager>
             Common.Window window = (Common.Window)Enum.Parse(typeof(Common.Window), exitId);
             T3MsgHandle.MsgDebug.openFunc(window);
         }
-        catch
+        catch (Exception e)
         {
+            UnityEngine.Debug.LogError("OnNewFunctionOpen failed for id " + exitId + ": " + e);
         }
     }
 
@@ -333,8 +335,9 @@ internal class GuideExManager : FenteDex.Singleton<GuideExManager>
             int hour=time.Hour;
             int minute = time.Minute;
             int second = time.Second;
-            if (minute == 0 && second == 0)
+            if (minute == 0 && hour != lastGuideHour)
             {
+                lastGuideHour = hour;
                 List<GuideExInfo> infoList = getGuideExInfos("Hour");
                 if (infoList == null)
                 {

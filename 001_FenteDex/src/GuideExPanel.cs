@@ -140,7 +140,7 @@ class GuideExPanel : GameUIPanelBase
         {
             if (i > 0)
             {
-                FenteDex.Singleton<CountDownManager>.GetInstance().RegisterCountDown(1f, null, playEventList);
+                FenteDex.Singleton<CountDownManager>.GetInstance().RegisterCountDown(1f * i, null, playEventList);
             }
             else
             {

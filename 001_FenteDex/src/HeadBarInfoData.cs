@@ -167,17 +167,27 @@ public class HeadBarInfoDataManager
                 {
                     headScaleInfoData.mDuration =(float)System.Convert.ToDouble(scaleInfo.Attribute("Duration"));
                 }
-                catch { }
+                catch
+                {
+                    Debug.LogWarning("Error: scale Duration param");
+                }
                 try
                 {
                     headScaleInfoData.mXScale = (float)System.Convert.ToDouble(scaleInfo.Attribute("xScale"));
                 }
-                catch { }
+                catch
+                {
+                    Debug.LogWarning("Error: xScale param");
+                }
                 try
                 {
                     headScaleInfoData.mYScale = (float)System.Convert.ToDouble(scaleInfo.Attribute("yScale"));
                 }
-                catch { }
+                catch
+                {
+                    Debug.LogWarning("Error: yScale param");
+                }
+                if (scaleInfo.Attributes["Alpha"] != null)
                 try
                 {
                     headScaleInfoData.mAlpha = (float)System.Convert.ToDouble(scaleInfo.Attribute("Alpha"));

@@ -98,6 +98,10 @@ public class InventoryManagerEx : FenteDex.Singleton<InventoryManagerEx>
 
                 if ((curItem.GetSheetID() != 0U) && (curItem.GetStaticForm() == sheet))
                 {
+                    if (slotList != null)
+                    {
+                        slotList.Add(i);
+                    }
                     count += curItem.GetQuantity();
                 }
             }

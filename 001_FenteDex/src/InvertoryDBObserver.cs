@@ -36,7 +36,7 @@ public class InvertoryDBObserver : IPropertyObserver
 
     public void Clear()
     {
-        mSlotObject = 0;
+        mSlotObject = null;
         inventoryChanged = null;
         inventoryChanged2 = null;
         inventoryChanged3 = null;

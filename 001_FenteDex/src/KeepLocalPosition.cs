@@ -18,6 +18,8 @@ public class KeepLocalPosition : MonoBehaviour
     if (null == gameObject)
       return;
 
+    if (null == gameObject.transform.parent)
+      return;
     GameObject parentgo = gameObject.transform.parent.gameObject;
     if (null == parentgo)
       return;
@@ -44,6 +46,8 @@ public class KeepLocalPosition : MonoBehaviour
     if (null == gameObject)
       return;
 
+    if (null == gameObject.transform.parent)
+      return;
     GameObject parentgo = gameObject.transform.parent.gameObject;
     if (null == parentgo)
       return;

@@ -177,6 +177,10 @@ public class LegacyInvPc: GameUIPanelBase
         mNewItemName = null;
         mOldItemVitalize = null;
         mNewItemVitalize = null;
+        if (mOldItem != null)
+            mOldItem.UnRegisterItemPropertyChanged(OnOldItemPropChanged);
+        if (mNewItem != null)
+            mNewItem.UnRegisterItemPropertyChanged(OnNewItemPropChanged);
         mOldItem = null;
         mNewItem = null;
 	}

@@ -242,6 +242,10 @@ public class ListInventoryManager : FenteDex.Singleton<ListInventoryManager>
                 FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().PushEvent(eve);
             }
         }
+        if (mIndexLists == null || mNewItemCountList == null)
+        {
+            return;
+        }
         for (int i = 0; i < ListTypeCount; ++i)
         {
             if (mIndexLists[i] == null)

@@ -291,6 +291,7 @@ public class LoadGameControl : MonoBehaviour
             xyjClient.mLoginSceneSetting.LoginScene.SceneEnable == false)
         {
             mSceneLoaded = true;
+            OnLoginSceneEnd();
         }
         else
         {

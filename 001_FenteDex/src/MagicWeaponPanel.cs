@@ -71,6 +71,8 @@ class MagicWeaponPanel : GameUIPanelBase
 
     private ExUIButton buttonMWList = null;
 
+    private bool mIsShown = false;
+
     void Awake()
     {
         GameUIManager.SetUILayer(gameObject, UILayerLevel.Level_1);
@@ -209,6 +211,7 @@ class MagicWeaponPanel : GameUIPanelBase
 
     public override void OnShow()
     {
+        mIsShown = true;
         if (mOldPetSheet == null)
         {
             // 将对象制造降低到协程里面
@@ -226,6 +229,10 @@ class MagicWeaponPanel : GameUIPanelBase
             {
                 buttonMWList.disable = true;
             }
+        }
+        else if (buttonMWList != null)
+        {
+            buttonMWList.disable = false;
         }
     }
 
@@ -263,11 +270,15 @@ class MagicWeaponPanel : GameUIPanelBase
 
     public override void OnClose()
     {
-        if (mPetEntity != null && mPetEntity.GetInstance() != null &&
-            mPetEntity.GetInstance().InstanceObject != null)
+        mIsShown = false;
+        if (mPetEntity != null)
         {
-            // 还原旋转
-            mPetEntity.GetInstance().GetTransform().localEulerAngles = Vector3.zero;
+            mPetEntity.LoadCompleteEvent -= new PetEntity.LoadCompleteHandle(this.AssetLoadSuccess);
+            if (mPetEntity.GetInstance() != null && mPetEntity.GetInstance().InstanceObject != null)
+            {
+                // 还原旋转
+                mPetEntity.GetInstance().GetTransform().localEulerAngles = Vector3.zero;
+            }
             EntityManager.GetInstance().RemoveObjEntity(mPetEntity.GetSlot());
             mPetEntity = null;
         }
@@ -722,6 +733,11 @@ class MagicWeaponPanel : GameUIPanelBase
         }
 
         mOldPetSheet = petSheet;
+
+        if (!mIsShown)
+        {
+            return;
+        }
 
         CreatePetObject();
     }

@@ -233,6 +233,7 @@ class MountPanel : GameUIPanelBase
             if (remove)
             {
                 mMountList.Remove(id);
+                ChangeCarry(mMaxCount);
                 return;
             }
 

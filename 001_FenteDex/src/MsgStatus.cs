@@ -78,9 +78,9 @@ public static class MsgStatus
             }
             else if(msgStream == 0)
             {
-                // A first receive of zero bytes is stored with a count of 0, while every later
-                // receive adds 1, so sizes 0 then 40 leave times 1 and bytes 40.
-                MsgInfo msgInfo = new MsgInfo(0, msgStream);
+                // A first receive of zero bytes is stored with a count of 1, like every later
+                // receive, so sizes 0 then 40 leave times 2 and bytes 40.
+                MsgInfo msgInfo = new MsgInfo(1, msgStream);
                 mReceiveMemStream.Add(msgName, msgInfo);
             }
            
@@ -175,7 +175,7 @@ public static class MsgStatus
 
     }
     /// <summary>
-    /// Unlike ReceiveMsg, a new name always starts with a count of 1, even when msgStream is 0.
+    /// Like ReceiveMsg, a new name always starts with a count of 1, even when msgStream is 0.
     /// </summary>
     public static void SendMsg(string msgName, uint msgStream)
     {

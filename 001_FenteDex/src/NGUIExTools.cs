@@ -260,14 +260,15 @@ public static class NGUIExTools
                 }
                 else
                 {
+                    int nValueIndex = res.Length + node.mRichRawInfo.mValueStart - nTagStart;
                     res += text.Substring(nTagStart, nTagLength);
-                    res = res.Remove(node.mRichRawInfo.mValueStart, node.mRichRawInfo.mValueLength);
+                    res = res.Remove(nValueIndex, node.mRichRawInfo.mValueLength);
                     int charCount = resTxt.Length;
                     // prev restarts at 0 for each node, so kerning is never applied across a node
                     // boundary.
                     int prev = 0;
 
-                    int insertIndex = node.mRichRawInfo.mValueStart;
+                    int insertIndex = nValueIndex;
                     string addUp = string.Empty;
                     for (int i1 = 0; i1 < charCount; ++i1)
                     {

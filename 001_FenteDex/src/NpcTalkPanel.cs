@@ -178,6 +178,18 @@ public class NpcTalkPanel : GameUIPanelBase
     {
     }
 
+    void OnDestroy()
+    {
+        if (Avatar1 != null)
+        {
+            Destroy(Avatar1.gameObject);
+        }
+        if (Avatar2 != null)
+        {
+            Destroy(Avatar2.gameObject);
+        }
+    }
+
     public override void OnShow()
     {
         // Both windows play their position tweens forward on every show, and OnClose rewinds them
@@ -393,7 +405,7 @@ public class NpcTalkPanel : GameUIPanelBase
         if (mIsNpcTalk)
         {
             int index = QuestManager.Instance().CurrentTalkIndex;
-            if (index >= DBNodeCount.MISSIONS__TALK_COUNT)
+            if (index < 0 || index >= DBNodeCount.MISSIONS__TALK_COUNT)
             {
                 return;
             }

@@ -245,7 +245,7 @@ public class UIMoneyPanel : GameUIPanelBase
         {
             if (zq >= 100000)
             {
-                zq = (int)zq / 10000;
+                zq = zq / 10000;
                 mZhenQiLabel.text = string.Format("{0}{1}", zq.ToString(), moneytext);
             }
             else

@@ -90,7 +90,7 @@ class PathGuilder : Singleton<PathGuilder>
 
     public void OnUpdate()
     {
-        if (mEndPos.x != 0 && mEndPos.y != 0 && mEndPos.z != 0)
+        if (mEndPos.x != 0 || mEndPos.y != 0 || mEndPos.z != 0)
         {
             //提前执行高频率操作
             if (mGuildObject != null)

@@ -165,6 +165,12 @@ public class PeopleListItem : EXUIListItemTest
             if (mMemberInfo.iuTitle == 0)//族长
             {
                 mBackGroud.SetActive(true);
+                mRankLabel.color = Color.white;
+                mPopularityLabel.color = Color.white;
+                mNameLabel.color = Color.white;
+                mLevelLabel.color = Color.white;
+                mPositionLabel.color = Color.white;
+                mProfessionLabel.color = Color.white;
 
                 if (mRankLabel != null)
                 {
@@ -296,7 +302,7 @@ public class PeopleListItem : EXUIListItemTest
                                 mStrBuilder.AppendFormat("<S={0}>{1}</S>", "TextEmphasized", GalsaTix.StringManagerParser.instance().GetStaticStringVal("GroupMember"));
                                 break;
                             default:
-                                mStrBuilder.AppendFormat("<S={0}>{1}</S>", "TipNameLv5", GalsaTix.StringManagerParser.instance().GetStaticStringVal("GroupMember"));
+                                mStrBuilder.AppendFormat("<S={0}>{1}</S>", "TextEmphasized", GalsaTix.StringManagerParser.instance().GetStaticStringVal("GroupMember"));
                                 break;
                         }
 

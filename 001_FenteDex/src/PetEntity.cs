@@ -165,7 +165,7 @@ public class PetEntity : FenteDex.ObjectEntity
 
         RefreshHeadOffset();
 
-        if (mPetOwner == TPetOwner.Unknown)
+        if (mPetOwner != TPetOwner.Unknown)
         {
             T3Sheets.MagicWeaponSheet petSheet = mSheet as T3Sheets.MagicWeaponSheet;
 

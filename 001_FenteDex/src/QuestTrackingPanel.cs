@@ -155,9 +155,9 @@ public class QuestTrackingPanel : GameUIPanelBase
     {
         if (titleNeededUnac != null)
         {
-            for (byte i = 0; i < titleNeededUnac.Count; i++)
+            foreach (QuestInfo quest in titleNeededUnac.ToArray())
             {
-                AddTrackingUnac(titleNeededUnac[i]);
+                AddTrackingUnac(quest);
             }
         }
         if (titleNeededCam != null)

@@ -59,6 +59,10 @@ public class QuestUIItem : UIItemBase
             {
                 mQuantityLabel.text = quantity.ToString();
             }
+            else
+            {
+                mQuantityLabel.text = string.Empty;
+            }
         }
         else
         {

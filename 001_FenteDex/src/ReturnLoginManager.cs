@@ -153,7 +153,7 @@ public class ReturnLoginManager : MonoBehaviour
 		    || string.IsNullOrEmpty(xyjClient.mLoginSceneSetting.LoginScene.SceneName))
 		{
 			mLoginSceneLoaded = true;
-			StartCoroutine(ReturnLogin(OnReturn2LoginReturnLogin, true));
+			StartCoroutine(ReturnLogin(mReturnLoginDelegate, true));
 			return;
 		}
 		mLoginScene = SceneManager.Instance.LoadLoginScene(xyjClient.mLoginSceneSetting.LoginScene.SceneName, OnLoadLoginSceneComplete, false);

@@ -218,6 +218,7 @@ public class ReturnLoginManagerEx : MonoBehaviour
 		}
 		else
 		{
+			mReturnLoginDelegate = OnReturn2LoginState;
 			StartCoroutine(ReturnLogin(mReturnLoginDelegate, true));
 		}
 	}
@@ -238,6 +239,7 @@ public class ReturnLoginManagerEx : MonoBehaviour
 		    || false == mSceneSetting.SceneEnable
 		    || string.IsNullOrEmpty(mSceneSetting.SceneName))
 		{
+			StartCoroutine(ReturnLogin(mReturnLoginDelegate, true));
 			return;
 		}
 		mLoginScene = SceneManager.Instance.LoadLoginScene(mSceneSetting.SceneName, OnLoadLoginSceneComplete, false);

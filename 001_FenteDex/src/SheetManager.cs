@@ -331,7 +331,7 @@ public class SheetManager : MonoBehaviour
             var pathArray = pathOut.Split('.');
             if (pathArray != null && pathArray.Length >= 2)
             {
-                className = pathArray[1];
+                className = pathArray[pathArray.Length - 1];
             }
         }
 
@@ -447,8 +447,9 @@ public class SheetManager : MonoBehaviour
         {
             s.Serial(ref memStream);
         }
-        catch (System.Exception)
+        catch (System.Exception ex)
         {
+            Debug.LogError("LoadSheet " + pathOut + " error : " + ex.ToString());
             if (pathOut != null && pathOut.Length > 1 && pathOut[0] == '_')
             {
                 if (SheetList.ContainsKey(idOut))
@@ -470,7 +471,7 @@ public class SheetManager : MonoBehaviour
 
     public bool IsSheetInitialized(string className)
     {
-        if (InitializeFlag.ContainsKey(className))
+        if (InitializeFlag.ContainsKey(className) && InitializeFlag[className])
             return true;
         return false;
     }

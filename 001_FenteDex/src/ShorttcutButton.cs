@@ -123,6 +123,12 @@ public class ShorttcutButton : UIDragableIcon
         mIsGroupCD = false;
         mPhrase = null;
         mXpSprite = null;
+        if (mShortcut != null)
+        {
+            mShortcut.OnShortcutChanged = null;
+            mShortcut.OnCostValidate = null;
+            mShortcut.OnCDTimeChanged = null;
+        }
         mShortcut = null;
         mRunSpring = false;
         mPressed = false;

@@ -53,7 +53,10 @@ class SimpleIcon : MonoBehaviour
             ClearIcon();
             mAtlasName = atlas;
             mSpriteName = sprite;
-            OnEnable();
+            if (this.gameObject.activeInHierarchy)
+            {
+                OnEnable();
+            }
         }
     }
 

@@ -66,6 +66,10 @@ class SimpleIconWithToolTip
         {
             mIcon.ClearIcon();
         }
+        if (mQuality != null)
+        {
+            mQuality.ClearIcon();
+        }
     }
 
     /// <summary>

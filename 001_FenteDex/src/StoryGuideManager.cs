@@ -119,6 +119,6 @@ public class StoryGuideManager : Singleton<StoryGuideManager>
     /// </summary>
     public void StoryGuideEnd()
     {
-        GameUIManager.instance.ShowWindow(string.Empty, false);
+        GameUIManager.instance.ShowWindow("PSG_StoryGuide", false);
     }
 } // class StoryGuideManager

@@ -33,7 +33,7 @@ namespace T3ClientInventory
                     int insertPos = -1;
                     for (int index = 0; index < mGemItemList.Count; index++)
                     {
-                        GameItem it = InventoriesManager.instance.GetItem(TInventory.Bag, mGemItemList[index]);
+                        GameItem it = InventoriesManager.instance.GetItem(GetInvType(), mGemItemList[index]);
                         if (it == null)
                         {
                             continue;

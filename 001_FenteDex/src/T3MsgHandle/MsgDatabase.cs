@@ -82,8 +82,7 @@ namespace T3MsgHandle
 
                 string tableStr = InventoryCategoryForCharacter.GetDbStr((InventoryCategoryForCharacter.TInventoryId)inventoryId);
                 int dbBranchId = dbRoot.GetNodeBranch(tableStr);
-                if (!DBRoot.CheckBranchNode(dbBranchId))
-                    continue;
+                bool branchFound = DBRoot.CheckBranchNode(dbBranchId);
 
                 for (UInt32 itemIt = 0; itemIt != nbItemsToRead; itemIt++)
                 {
@@ -96,6 +95,15 @@ namespace T3MsgHandle
                         Int32 strKey = 0;
                         UInt32 slotIndex = 0;
                         impulse.Serial(ref slotIndex, 10, true);
+                        if (!branchFound)
+                        {
+                            if (InventoryCategoryForCharacter.NeedPlainInfoVersionTransfer())
+                            {
+                                UInt32 skippedVersion = 0;
+                                impulse.Serial(ref skippedVersion, 8, true);
+                            }
+                            continue;
+                        }
                         strKey = dbRoot.GetChildBranch(dbBranchId, (int)slotIndex);
                         strKey = dbRoot.FindLeaf(strKey, "INFO_VERSION");
                         if (InventoryCategoryForCharacter.NeedPlainInfoVersionTransfer())
@@ -119,6 +127,7 @@ namespace T3MsgHandle
                         // update the full inventory slot
                         mItemSlot.Reset();
                         mItemSlot.SerialAll(impulse, inventory);
+                        if (!branchFound) continue;
 
                         int slot = dbRoot.GetChildBranch(dbBranchId, (ushort)mItemSlot.GetSlotIndex());
                         int key = 0;
@@ -148,6 +157,7 @@ namespace T3MsgHandle
                         {
                             // update a particular property of an item slot
                             mItemSlot.serialOneProp(impulse, inventory);
+                            if (!branchFound) continue;
                             if ((int)mItemSlot.GetOneProp().ItemPropID < 14)
                             {
                                 int slot = dbRoot.GetChildBranch(dbBranchId, (ushort)mItemSlot.GetSlotIndex());
@@ -178,6 +188,7 @@ namespace T3MsgHandle
                         // destroy an inventory slot
                         UInt32 newCount = 0;
                         impulse.Serial(ref newCount, 10, true);
+                        if (!branchFound) continue;
                         int destroyedSlot = dbRoot.GetChildBranch(dbBranchId, (ushort)newCount);
                         for (int i = 0; i < 14; i++)
                         {

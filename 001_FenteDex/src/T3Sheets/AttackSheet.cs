@@ -92,11 +92,11 @@ namespace T3Sheets
 
             public static bool operator >(CSpellInfo lhs, CSpellInfo rhs)
             {
-                return lhs.ID > rhs.ID || lhs.Level > rhs.Level;
+                return lhs.ID > rhs.ID || (lhs.ID == rhs.ID && lhs.Level > rhs.Level);
             }
             public static bool operator <(CSpellInfo lhs, CSpellInfo rhs)
             {
-                return lhs.ID < rhs.ID || lhs.Level < rhs.Level;
+                return lhs.ID < rhs.ID || (lhs.ID == rhs.ID && lhs.Level < rhs.Level);
             }
         }
 

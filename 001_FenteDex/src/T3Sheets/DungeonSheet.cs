@@ -81,7 +81,11 @@ namespace T3Sheets
         {
             get
             {
-                return m2Dungeno.RewardConfig.ExpReward;
+                if (m2Dungeno.RewardConfig != null)
+                {
+                    return m2Dungeno.RewardConfig.ExpReward;
+                }
+                return 0;
             }
         }
         public string BackgroundPic

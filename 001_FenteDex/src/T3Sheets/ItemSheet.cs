@@ -232,6 +232,8 @@ namespace T3Sheets
                 _RoleReqList.Add(ERole.XianYi);
                 _RoleReqList.Add(ERole.WuLing);
             }
+            mRoleReqList.Clear();
+            mRoleReqList.AddRange(_RoleReqList);
 
         }
 
@@ -924,10 +926,10 @@ namespace T3Sheets
                     switch (value.ID.typeIndex)
                     {
                         case (int)Common.BattlePropertyType.Attack_Physics_Max:
-                            atk.Min = value.Modifier;
+                            atk.Max = value.Modifier;
                             break;
                         case (int)Common.BattlePropertyType.Attack_Physics_Min:
-                            atk.Max = value.Modifier;
+                            atk.Min = value.Modifier;
                             break;
                         default:
                             break;
@@ -949,10 +951,10 @@ namespace T3Sheets
                     switch (value.ID.typeIndex)
                     {
                         case (int)Common.BattlePropertyType.Attack_Magic_Max:
-                            atk.Min = value.Modifier;
+                            atk.Max = value.Modifier;
                             break;
                         case (int)Common.BattlePropertyType.Attack_Magic_Min:
-                            atk.Max = value.Modifier;
+                            atk.Min = value.Modifier;
                             break;
                         default:
                             break;

@@ -45,7 +45,7 @@ public class TempGameItemManager : FenteDex.Singleton<TempGameItemManager>
             return;
         }
 
-        mTypeLeaf = root.GetLeaf(mTypeLeaf, ":TYPE");
+        mTypeLeaf = root.GetLeaf(mRootBranch, ":TYPE");
         //获取物品列表
         int itemBranch = 0;
         for (int i = 0; i < TempItemCount; ++i)

@@ -560,6 +560,10 @@ public class UIAndroidCreatePlayer : GameUIPanelBase
     }
 	private void OnNextHairClicked()
 	{
+		if (mCurHairMeshes.Count == 0)
+		{
+			return;
+		}
 		mCurrentHair++;
 		mCurrentHair = (byte)(mCurrentHair % mCurHairMeshes.Count);
 		mCurHairName.text = mCurHairMeshes[mCurrentHair].ShowName;
@@ -569,6 +573,10 @@ public class UIAndroidCreatePlayer : GameUIPanelBase
 	
 	private void OnPreHairClicked()
 	{
+		if (mCurHairMeshes.Count == 0)
+		{
+			return;
+		}
 		if (mCurrentHair == 0)
 		{
 			mCurrentHair = (byte)(mCurHairMeshes.Count - 1);
@@ -891,8 +899,23 @@ public class UIAndroidCreatePlayer : GameUIPanelBase
 		
 		VisualPropertyInfo info = mCurrentPlayer.GetVpInfo();
 		
+		Common.ERace race = Common.ERace.NoRace;
+		switch (mCurrentRole)
+		{
+			case Common.ERole.WuSheng:
+				race = Common.ERace.Human;
+				break;
+			case Common.ERole.WuLing:
+				race = Common.ERace.Ogre;
+				break;
+			case Common.ERole.XianYi:
+				race = Common.ERace.Immortal;
+				break;
+			default:
+				break;
+		}
 		VisualPropertyInfo.UnionVPC b = new VisualPropertyInfo.UnionVPC();
-        b.Race = (byte)mCurrentRole;
+        b.Race = (byte)race;
         b.Sex = (byte)mCurrentSex;
         VisualPropertyInfo.UnionVPC c = b;		
 		c.Hair = mCurrentHair;
@@ -908,7 +931,7 @@ public class UIAndroidCreatePlayer : GameUIPanelBase
 			mLockTime = -1.0f;
 		}
 
-		if (mCurrentRole >= Common.ERole.NB_ROLES || mCurrentSex >= Common.ESex.NB_SEXS)
+		if (!IsFirst && (mCurrentRole >= Common.ERole.NB_ROLES || mCurrentSex >= Common.ESex.NB_SEXS))
 		{
 			return;
 		}

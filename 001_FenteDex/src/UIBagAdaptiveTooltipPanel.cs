@@ -458,6 +458,7 @@ public class UIBagAdaptiveTooltipPanel : GameUIPanelBase
 			
 			mPos.x -= Screen.width * 0.5f;
 			mPos.y -= Screen.height * 0.5f;
+			mTrans.localPosition = mPos;
 		}
 	}
 }

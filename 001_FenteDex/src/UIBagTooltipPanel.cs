@@ -870,6 +870,11 @@ public class UIBagTooltipPanel : GameUIPanelBase
 
             mPos.x -= Screen.width * 0.5f;
             mPos.y -= Screen.height * 0.5f;
+
+            if (null != mTrans)
+            {
+                mTrans.localPosition = mPos;
+            }
         }
     }
 

@@ -199,8 +199,8 @@ public class UIBuyPanel : GameUIPanelBase
 
     void OnButtonOkClicked()
     {
-        uint quantity = Convert.ToUInt32(mQuantityInput.text);
-        if (quantity != 0)
+        uint quantity;
+        if (uint.TryParse(mQuantityInput.text, out quantity) && quantity != 0)
         {
             T3MsgHandle.MsgTrade.SendTradeBuy(mGoodsId, quantity, (byte) mShopType);
         }
@@ -279,7 +279,7 @@ public class UIBuyPanel : GameUIPanelBase
         {
             try
             {
-                int num = Convert.ToInt32(mQuantityInput.text);
+                int num = Math.Max(1, Convert.ToInt32(mQuantityInput.text));
                 if (num > mItemSheet.GetMaxStackSize())
                 {
                     num = mItemSheet.GetMaxStackSize();

@@ -667,11 +667,8 @@ public class UICharacterAttributePanel : GameUIPanelBase
         RealSingleton<ClientEventManager>.Instance.RemoveProcessFunction(Common.GameEventID.GEBattleScoreChanged, OnBattleScoreChanged);
 
         UserEntity user = Singleton<EntityManager>.GetInstance().GetUserEntity();
-        if (user == null)
-        {
-            RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEUserCreated, OnUserReady);
-        }
-        else
+        RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEUserCreated, OnUserReady);
+        if (user != null)
         {
             user.UnRegisterUserScoresChanged(OnUpdateScores);
         }

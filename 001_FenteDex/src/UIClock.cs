@@ -67,7 +67,7 @@ class UIClock : GameUIPanelBase
 	{
 		Vector3 beforeScale = mWindowObj.gameObject.transform.localScale;
 		Vector3 newScale;
-		newScale = new Vector3();
+		newScale = beforeScale;
 		newScale.x = beforeScale.x * 0.5f;
 		newScale.y = beforeScale.y * 0.5f;
 		
@@ -83,7 +83,7 @@ class UIClock : GameUIPanelBase
 		SetCurrentSprite((int)Singleton<ClockManager>.GetInstance().mCounter);
 		Vector3 beforeScale = mWindowObj.gameObject.transform.localScale;
 		Vector3 newScale;
-		newScale = new Vector3();
+		newScale = beforeScale;
 		// Doubling here and halving in Scale leaves the final scale unchanged; for example, 1 goes
 		// to 2 and then back to 1.
 		newScale.x = beforeScale.x * 2;

@@ -29,6 +29,7 @@ public class UIComposeLegacyItem : UIIconBase
     public void ClearLegacyItem()
     {
 		state = TUILegacyItemState.Empty;
+		mSheet = null;
 		UpdateIcon();
     }
 

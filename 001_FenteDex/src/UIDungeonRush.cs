@@ -358,7 +358,9 @@ public class UIDungeonRush : GameUIPanelBase
     {
         if (null != mLabRushedTimes)
         {            
-            mLabRushedTimes.text = Singleton<DungeonRushManager>.GetInstance().GetRushedTimes().ToString();
+            int totalCount = Singleton<DungeonRushManager>.GetInstance().GetTotalTaskCount();
+            int nRushedTimes = Singleton<DungeonRushManager>.GetInstance().GetRushedTimes();
+            mLabRushedTimes.text = totalCount > 0 ? string.Format("{0}/{1}", nRushedTimes, totalCount) : nRushedTimes.ToString();
         }
         DungeonRushManager.SDunRushFinish rushFinish = Singleton<DungeonRushManager>.GetInstance().GetDunRushFinish();
         if (null != mLabRushLog)

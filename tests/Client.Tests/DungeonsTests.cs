@@ -143,7 +143,7 @@ public sealed class DungeonsTests : IClassFixture<InWorld>
         w.Do("wait 0.5");
         w.Do("click PSe_Sweep/Anchor/Window/kaishi/lv3/b1");
         w.Until("PSe_Sweep/Anchor/Window/jinxing/rl3/rich_text \"60\"", 10f);
-        w.Shows("PSe_Sweep/Anchor/Window/jinxing/l1 \"2\"");
+        w.Shows("PSe_Sweep/Anchor/Window/jinxing/l1 \"2/2\"");
         // Two runs: 2 x 5 silver paid, 2 x 30 silver won, two loot items, 2 x 5 energy (after 5 and 6 for the two runs).
         Assert.Equal(money + 50, c.Money[(int)FenteDex.T3MoneyType.UNBOUND_MONEY]);
         Assert.Equal(energy - 21, c.Energy);

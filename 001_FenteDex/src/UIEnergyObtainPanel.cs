@@ -113,7 +113,7 @@ class UIEnergyObtainPanel : GameUIPanelBase
         mTotalTime += Time.deltaTime;
         if (mTotalTime > 1)
         {
-            mTotalTime = 0.0f;
+            mTotalTime -= 1.0f;
             if (mAutoRepondLabel != null)
             {
                 UpdateAutoRepond();

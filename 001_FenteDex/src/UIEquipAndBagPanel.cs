@@ -360,8 +360,6 @@ public class UIEquipAndBagPanel : GameUIPanelBase
 
         RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEEquipItemChange, OnEquipItem);
 
-        NameUIEquip_Item_Handle = null;
-        NameUIEquip_Item_Equip = null;
         mWindow = null;
         mSB.Length = 0;
         mUserLevelLabel = null;

@@ -134,7 +134,11 @@ class UIEquip_GemSlot : MonoBehaviour
 		}
 		GameItem mItem = GetSlotEquip();
 		if(mItem == null)
+		{
+			mAtlasName = null;
+			mSpriteName = null;
 			return false;
+		}
 		
 		mAtlasName = mItem.baseItem.m_Atlas;
 		mSpriteName = mItem.baseItem.m_Icon;
@@ -143,12 +147,9 @@ class UIEquip_GemSlot : MonoBehaviour
 	
 	void UpdateTypeIcon()
 	{
-		if(string.IsNullOrEmpty(mAtlasName) || string.IsNullOrEmpty(mSpriteName))
-		{
-			if(!SetEquipIconName())
-				return;
-		}
-		UISlicedSprite reSprite = ObjectCommon.GetChildComponent<UISlicedSprite>(gameObject,"it1/ss5");
+		if(!SetEquipIconName())
+			return;
+		UISlicedSprite reSprite = ObjectCommon.GetChildComponent<UISlicedSprite>(gameObject,"TweenObj/it1/ss5");
 		if( reSprite != null)
 		{
 			reSprite.gameObject.SetActive(false);

@@ -36,6 +36,7 @@ public class UIExpBarPanel : GameUIPanelBase
     private void OnMaxExpChanged(ClientEvent eve)
     {
         eve.GetParameter<long>(ref mMaxExp,(short)ClientEvent.Parameter.idx0);
+        Flush();
     }
 
     private void Flush()

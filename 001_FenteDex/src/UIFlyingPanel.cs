@@ -85,11 +85,17 @@ public class UIFlyingPanel : GameUIPanelBase
             flyWin.mOffset.z = 0;
             if (Vector3.zero == flyWin.mOffset)
             {
+                GameObject.Destroy(go);
                 return null;
             }
             if (flyingTime > 0.0001f)
             {
                 flyWin.mPosPerSec = flyWin.mOffset / flyingTime;
+            }
+            else
+            {
+                GameObject.Destroy(go);
+                return null;
             }
 
             flyWin.mToPos = to;

@@ -236,7 +236,7 @@ public class UIHUDMenuPanel : GameUIPanelBase
                   }
             }
 
-            for (int i = (int)Buttons.Count - 1; i > 1; --i)
+            for (int i = (int)Buttons.Count - 1; i > 0; --i)
             {
                   for (int j = 0; j < i; ++j)
                   {

@@ -435,6 +435,7 @@ public class UIHeadDynamicInfo : MonoBehaviour
             mCurrentScaleTick = 0.0f;
             mCurrentScaleIndex = 0;
             HeadBarScaleInfoData info = mInfoData.mHeadScaleInfoList[mCurrentScaleIndex];
+            SetAlpha(info.mAlpha);
 
             if (v3.x != info.mXScale
                 || v3.y != info.mYScale)

@@ -323,6 +323,7 @@ public class UIHeadInfoPanelEx : GameUIPanelBase
             return;
         }
         headBar.SetDeleteFlag(true);
+        headBar.DeleteHeadFx();
     }
 
     public void RemovePetHeadBar(ClientEvent eve)

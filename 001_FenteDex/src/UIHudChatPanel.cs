@@ -227,7 +227,7 @@ internal class UIHudChatPanel : GameUIPanelBase
         }
 
         //排序
-        for (int idx1 = (byte)Buttons.Count - 1; idx1 > 1; --idx1)
+        for (int idx1 = (byte)Buttons.Count - 1; idx1 > 0; --idx1)
         {
             for (int idx = 0; idx < idx1; ++idx)
             {

@@ -215,6 +215,12 @@ public class UIItemBase : UIDragableIcon
         labelQhLevel                = null;
         labelEqLevel				= null;
 
+        InventoriesManager.instance.UnRegisterIndexChangedHandle(OnItemIndexChanged, mIndex);
+        if( mItem != null )
+        {
+            mItem.UnRegisterItemPropertyChanged(OnItemPropChanged);
+            mItem.UnRegisterItemBindViewChange(OnItemBindViewChanged);
+        }
         mItem = null;
 
         mImmuneLockList = 0;

@@ -349,9 +349,9 @@ public class UIItemSelect : GameUIPanelBase
             newItem.OnConfirmCliekEvent = OnItemTabClicked;
             clone.SetActive(false);
             mItemList.Add(newItem);
-            if (newList != null && newList.Count > i)
+            if (mCurKeyList != null && mCurKeyList.Count > i)
             {
-                newItem.ChangeIndex(mCurrentSelectConf.mInvType, newList[i]);
+                newItem.ChangeIndex(mCurrentSelectConf.mInvType, mCurKeyList[i]);
             }
 
             if (mUIGrid != null)

@@ -445,7 +445,7 @@ public class UILogin: GameUIPanelBase
         string user = PlayerPrefs.GetString("T3.USER");
         string encryptPW = PlayerPrefs.GetString("T3.PWD");
         string pwd = DES.DecryptDES(encryptPW);
-        if(!string.IsNullOrEmpty(pwd))
+        if(!string.IsNullOrEmpty(pwd) && (mSavePW == null || mSavePW.isChecked))
         {
             if (mPasswdInput.label != null)
             {

@@ -427,8 +427,6 @@ public class UIMedicinePanel : GameUIPanelBase
             mHpNumLbl.text = itemNum.ToString();
             if (null != mQuickHpBuyObj)
                 mQuickHpBuyObj.SetActive(itemNum == 0);
-            if (null != mHpPriceLabel)
-                mHpPriceLabel.gameObject.SetActive(itemNum == 0);
         }
         else if (position == 7 && mMpNumLbl != null)
         {

@@ -179,7 +179,7 @@ public class UINPCShop : GameUIPanelBase
     {
         if (null != mShopNameLabel)
         {
-            mShopNameLabel.text = null;
+            mShopNameLabel.text = name;
         }
     }
 	public int GetSelectedIndex()

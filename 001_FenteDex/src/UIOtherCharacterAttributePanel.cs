@@ -458,7 +458,7 @@ public class UIOtherCharacterAttributePanel : GameUIPanelBase
                     ItemSheet sheet = SheetManager.GetInstance().GetItemSheet(itemSheetId[i]);
                     if (sheet == null)
                     {
-                        return;
+                        continue;
                     }
 
                     //等级 + 强化
@@ -492,7 +492,7 @@ public class UIOtherCharacterAttributePanel : GameUIPanelBase
         for (int j = 0; j < NameUIEquip_Item_Equip.Length; ++j )
         {
             //调整(1,5,6,7,8,9,13,14,15,18)
-            if (j == 1 || j == 5 || j == 6 || j == 8 || j == 9 || j == 15 || j == 18 || j == 13 || j == 14 || j == 7)
+            if (j == 1 || j == 5 || j == 6 || j == 8 || j == 9 || j == 15 || j == 18 || j == 13 || j == 14 || j == 7 || (j >= 19 && j <= 22))
             {
                 itemEquipts[j].ClearItem();
                 itemEquipts[j].Clear();
@@ -506,7 +506,7 @@ public class UIOtherCharacterAttributePanel : GameUIPanelBase
                     ItemSheet sheet = SheetManager.GetInstance().GetItemSheet(itemSheetId[i]);
                     if (sheet == null)
                     {
-                        return;
+                        continue;
                     }
 
                     //等级 + 强化

@@ -32,6 +32,7 @@ internal class UIOtherGemEquip : MonoBehaviour
 
 	private void OnEnable()
 	{
+		this.InitList();
 		this.FlushIcon();
 	}
 

@@ -496,11 +496,11 @@ public class UIOverAllRadar : GameUIPanelBase
         mMapId = 0;
         mMapRotationAngle = 0f;
 
-        mRadarObjectsList.Initialize();
+        System.Array.Clear(mRadarObjectsList, 0, mRadarObjectsList.Length);
         mRadarNPCList.Clear();
         
         mPlayerIconLocalZ = 0f;
-        mPingObjArray.Initialize();
+        System.Array.Clear(mPingObjArray, 0, mPingObjArray.Length);
         mPingRateTime = 0f;
         mDisplaying = false;
 

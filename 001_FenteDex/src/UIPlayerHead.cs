@@ -77,7 +77,7 @@ public class UIPlayerHead : GameUIPanelBase
 	{
 		mWindow = ObjectCommon.GetChild(gameObject, "Anchor/Window");
 		Avatar = new GameObject().AddComponent<UIAtlas>();
-		// Keeps the runtime atlas alive across scene loads; OnRemove only drops this reference.
+		// Keeps the runtime atlas alive across scene loads; OnRemove destroys it.
 		GameObject.DontDestroyOnLoad(Avatar);
 		
 		RealSingleton<ClientEventManager>.GetInstance().AddProcessFunction(GameEventID.GELevelChanged, OnSetPlayerLevel);
@@ -323,6 +323,10 @@ public class UIPlayerHead : GameUIPanelBase
 		playerheadClickListener = null;
 		
 		mBuffes = null;
+		if (Avatar != null)
+		{
+			GameObject.Destroy(Avatar.gameObject);
+		}
 		Avatar = null;
 		mMaxExp = 0;
 		mCurExp = 0;
@@ -352,6 +356,17 @@ public class UIPlayerHead : GameUIPanelBase
 
 		RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GECHANGESHOWFPS, OnChangeShowFPS);
 		RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEVipLevelChanged,OnVipLevelChanged);
+		RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEUIDungeonRunChanged, OnDungeonRunChanged);
+
+		GameObject go = GameObject.Find("GUI");
+		if(go != null)
+		{
+			ShowFPS fps = go.GetComponent<ShowFPS>();
+			if (fps != null)
+			{
+				fps.onFPSRefresh -= this.OnFPSRefresh;
+			}
+		}
 	}
 
 

@@ -197,6 +197,7 @@ public class UIQuestInfoPanel : GameUIPanelBase
     {
         if (string.IsNullOrEmpty(goal))
         {
+            mTrackString = null;
             return;
         }
         mTrackString = goal;
@@ -297,9 +298,11 @@ public class UIQuestInfoPanel : GameUIPanelBase
 
     private void ClearInfo()
     {
+        mTrackString = null;
+
         if (null != mTitleLabel)
         {
-            mDetailLabel.SetText(0);
+            mTitleLabel.SetText(0);
             mTitleLabel.text = string.Empty;
         }
 
@@ -330,10 +333,20 @@ public class UIQuestInfoPanel : GameUIPanelBase
                 if(null == mQuestItemButtons[i])
                     return;
 
-                ItemSheet itemSheet = SheetManager.GetInstance().GetSheetByID(mInfo.GetQuestItem(i).getSheetId()) as ItemSheet;
-                if (null != itemSheet)
+                int slot = 0;
+                for (int j = 0; j != (int)DBNodeCount.MISSIONS__REWARDITEM_COUNT; j++)
                 {
-                    GameUITooltip.ShowTextEx(itemSheet.GetTooltip(FenteDex.Singleton<UIItemBase.ItemToolTipCSS>.GetInstance().GetBagTPCSS(), true), string.Empty, TItemClass.White, null);
+                    ItemSheet itemSheet = SheetManager.GetInstance().GetSheetByID(mInfo.GetQuestItem(j).getSheetId()) as ItemSheet;
+                    if (null == itemSheet)
+                    {
+                        continue;
+                    }
+                    if (slot == i)
+                    {
+                        GameUITooltip.ShowTextEx(itemSheet.GetTooltip(FenteDex.Singleton<UIItemBase.ItemToolTipCSS>.GetInstance().GetBagTPCSS(), true), string.Empty, TItemClass.White, null);
+                        break;
+                    }
+                    slot++;
                 }
 
                 break;

@@ -96,7 +96,8 @@ class UIRankItem : EXUIListItemTest
             }
         }
 
-        string style = GetStyle((byte)rank, rankType);
+        string style = rank <= byte.MaxValue ? GetStyle((byte)rank, rankType)
+            : (rank == (long)Singleton<RankManager>.GetInstance().mRanks[(int)rankType] ? "TextEmphasized" : string.Empty);
         if (mNameLabel != null)
         {
             if (string.IsNullOrEmpty(style))
@@ -164,7 +165,7 @@ class UIRankItem : EXUIListItemTest
     {
         string style = string.Empty;
 
-        byte mshowPoint = (byte)Singleton<RankManager>.GetInstance().mRanks[(int)rankType];
+        long mshowPoint = (long)Singleton<RankManager>.GetInstance().mRanks[(int)rankType];
 
         if (rank == 0)
         {

@@ -69,9 +69,10 @@ public class UIResourceManager : MonoBehaviour
 		PanelResources.mRefurbishMatHandler = RefurbishMat;
 		PanelResources.mGetAudioClipHandler = GetAudioClip;
         SetUsingLoadingPanelWindow();
+        mLastTickTime = Time.realtimeSinceStartup;
     }
 
-	void OnDestory()
+	void OnDestroy()
     {
         Clear();
     }
@@ -416,7 +417,7 @@ public class UIResourceManager : MonoBehaviour
         UnLoadResource(false);
     }
 
-    private float mLastTickTime = Time.realtimeSinceStartup;
+    private float mLastTickTime = 0f;
     public void TryUnloadUIResouceAndGC()
     {
         if (xyjClient.Setting.UnLoadUI != null && Time.realtimeSinceStartup - mLastTickTime > xyjClient.Setting.UnLoadUI.AtlasRemoveRepeatrate)
@@ -446,6 +447,11 @@ public class UIResourceManager : MonoBehaviour
                     removeList.Add(pair.Key);
                     RemoveAtlasData(pair.Key);
                 }
+            }
+
+            for (int i = 0, count = removeList.Count; i < count; ++i)
+            {
+                mRemoveAtlasInfoMap.Remove(removeList[i]);
             }
 
             if (mNeedUnloadResouce > xyjClient.Setting.UnLoadUI.UnLoadResouceThreshod)
@@ -777,6 +783,10 @@ public class UIResourceManager : MonoBehaviour
 
         if (null == assetDep || true == assetDep._error)
         {
+            if (null != assetDep)
+            {
+                GameUIManager.instance.InstantiateWindow(null, assetDep.depParams[0] as string);
+            }
             return;
         }
 
@@ -1035,7 +1045,7 @@ public class UIResourceManager : MonoBehaviour
         grayObj.transform.parent = this.gameObject.transform;
         grayObj.transform.localPosition = Vector3.zero;
         grayObj.transform.localScale = Vector3.one;
-        grayObj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        grayObj.transform.localRotation = Quaternion.identity;
         if (null != grayObj)
         {
             Material atlasMaterial = Instantiate(grayObj.spriteMaterial)as Material;

@@ -279,6 +279,7 @@ public class UIRespawn : GameUIPanelBase
 
                 if (mMoneyCost != null)
                 {
+                    mMoneyCost.gameObject.SetActive(true);
                     mMoneyCost.text = ri.moneyCount.ToString();
                 }
             }

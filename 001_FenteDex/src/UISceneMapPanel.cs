@@ -170,6 +170,10 @@ public class UISceneMapPanel : GameUIPanelBase
 			if(npcInfo.Value.alreadyGet){
 				continue;
 			}
+			string loadedText = string.Empty;
+			if(!StringManagerClient.instance().getString(npcInfo.Value.strId, ref loadedText)){
+				continue;
+			}
 			GameClient.ServerPosToClientPos((int)npcInfo.Value.pos.x,(int)npcInfo.Value.pos.y,0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 			ConvertCoordinate(ref mTempVec3);
 			
@@ -661,9 +665,9 @@ public class UISceneMapPanel : GameUIPanelBase
 				richLabel.text = mStrBuilder.ToString();
 			
 				richLabel.transform.localPosition = mTempVec3;
-				mNameObjList.Add(objNpcName);
 
 			}
+			mNameObjList.Add(objNpcName);
 
 	}
 

@@ -202,8 +202,8 @@ public sealed class WorldTests : IClassFixture<InWorld>
         w.Do("click " + Map + "Scene_map at 540 400");
         w.Until(Map + "l2 \"Position : 16 , 25\"", 15f);
 
-        // W4: Elder Moss's name on the map (its link <E=28,map,x,y,alias>, the fifth child label) walks to him and talks.
-        w.Do("click " + Map + "Scene_map/New Game Object#4/rich_text");
+        // W4: Elder Moss's name on the map (its link <E=28,map,x,y,alias>, the third child) walks to him and talks.
+        w.Do("click " + Map + "Scene_map/New Game Object#2/rich_text");
         w.Until("PQu3_Quest05/Anchor/Window/l1 \"Elder Moss\"", 10f);
         float[] at = EntityAt(w.Screen, "0 user");
         Assert.True(Math.Abs(at[0] - 14f) < 2f && Math.Abs(at[1] - 12f) < 2f, "the player stands at " + at[0] + "," + at[1]);

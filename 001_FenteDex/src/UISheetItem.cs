@@ -287,7 +287,7 @@ public class UISheetItem : UIDragableIcon
 
     private bool AppendBKGDescriptionToolTip(ref StringBuilder strBuilder)
     {
-        if (this.mItemSheet != null && (!string.IsNullOrEmpty(mItemSheet.itemDescription)))
+        if (this.mItemSheet != null && (!string.IsNullOrEmpty(mItemSheet.GetItemBackGroundDescription())))
         {
             strBuilder.AppendFormat(GameItem.tpStyleStrDes, mItemSheet.GetItemBackGroundDescription());
             return true;

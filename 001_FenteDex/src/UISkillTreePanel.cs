@@ -295,6 +295,9 @@ public class UISkillTreePanel : GameUIPanelBase {
 			mTabBtnSkillTypeMap.Clear();
 		}
 		mTabBtnSkillTypeMap = null;
+		if (mCloneArrows != null) {
+			UnityEngine.Object.Destroy(mCloneArrows);
+		}
 		mCloneArrows = null;
 		mWindow = null;
 		mCurSkillTree = null;
@@ -307,6 +310,7 @@ public class UISkillTreePanel : GameUIPanelBase {
 		mLvlupCondiObj = null;
 		FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GELevelChanged, new FenteDex.ClientEventManager.VoidDelegate(OnUserLevelChange));
 		FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEZhenQiChanged, new FenteDex.ClientEventManager.VoidDelegate(OnZhenQiChange));
+		FenteDex.Singleton<FenteDex.PhraseManager>.GetInstance().OnLearnedSkillReceive = null;
 	}
 	public override void OnShow() {
 		mOnShowCount++;
@@ -433,6 +437,10 @@ public class UISkillTreePanel : GameUIPanelBase {
 				}
 				mTypeLabelMap[UISkillTreePanel.LabelType.LvlupPreSkill].text = string.Empty;
 			} else {
+				UnityEngine.GameObject preSkillObj = ObjectCommon.GetChild(mWindow, "P/lv/$l5", true);
+				if (null != preSkillObj) {
+					preSkillObj.SetActive(true);
+				}
 				mTypeLabelMap[UISkillTreePanel.LabelType.LvlupPreSkill].text = preSkillName;
 			}
 			LevelupButtonDisable();
@@ -449,6 +457,10 @@ public class UISkillTreePanel : GameUIPanelBase {
 				}
 				mTypeLabelMap[UISkillTreePanel.LabelType.LearnPreSkill].text = string.Empty;
 			} else {
+				UnityEngine.GameObject preSkillObj = ObjectCommon.GetChild(mWindow, "P/s/$l4", true);
+				if (null != preSkillObj) {
+					preSkillObj.SetActive(true);
+				}
 				mTypeLabelMap[UISkillTreePanel.LabelType.LearnPreSkill].text = preSkillName;
 			}
 			LearnButtonDisable();
@@ -655,6 +667,10 @@ public class UISkillTreePanel : GameUIPanelBase {
 			int index = FenteDex.Singleton<FenteDex.PhraseManager>.GetInstance().PhraseID2Index(learned.GetSkillID());
 			if (mIndexSkillUIItemMap.ContainsKey(index)) {
 				SkillUIItem item = mIndexSkillUIItemMap[index];
+				item.mPhrase = learned;
+				if (item == mSelectedItem) {
+					mSelectedSkill = learned;
+				}
 				item.SetIconDisableCol(false);
 				item.ChangeIndex(Common.TInventory.SkillList, learned.Slot);
 				item.SetSkillIcon(learned);

@@ -73,7 +73,7 @@ public class UISpriteAnimationEx : MonoBehaviour
     }
 
     void Update() {
-        if (!mStopAnimation && mSpriteNames.Count > 1) {
+        if (!mStopAnimation && mSpriteNames.Count > 0) {
             mDelta += Time.deltaTime;
             // With 3 names, the first shows at start, the second and third follow after one
             // interval each, and the callback fires on the third expiry, about one loop time in

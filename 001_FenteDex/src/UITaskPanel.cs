@@ -423,13 +423,13 @@ public class UITaskPanel : GameUIPanelBase
             sh.onClick = null;
         }
 
-        mAcceptedQuestTab = ObjectCommon.GetChildComponent<ExUITab>(anchor, "lv0/t_already");
+        mAcceptedQuestTab = ObjectCommon.GetChildComponent<ExUITab>(anchor, "t_already");
         if (null != mAcceptedQuestTab)
         {
             mAcceptedQuestTab.OnClickHandler = null;
         }
 
-        ExUITab notExpiredQuestTab = ObjectCommon.GetChildComponent<ExUITab>(anchor, "lv0/t_not");
+        ExUITab notExpiredQuestTab = ObjectCommon.GetChildComponent<ExUITab>(anchor, "t_not");
         if (null != notExpiredQuestTab)
         {
             notExpiredQuestTab.OnClickHandler = null;

@@ -96,6 +96,16 @@ class UIZhuxianTrackingItem : EXUIListItemTest
     public void SetData(QuestInfo info)
     {
         Clear();
+        if (mQuestInfo != null)
+        {
+            ChatManager.GetInstance().RemoveStr((uint)mQuestInfo.GetTitleValue32(), OnTitleOK);
+            if (mQuestInfo.GetGoal(0) != null)
+            {
+                ChatManager.GetInstance().RemoveStr((uint)mQuestInfo.GetGoal(0).GetLeafTextValue32(), OnGoalOk);
+            }
+        }
+        mTitle = string.Empty;
+        mGoal = string.Empty;
         mQuestInfo = info;
         if (mQuestInfo == null)
         {
@@ -206,6 +216,10 @@ public class UIZhuxianTracking : GameUIPanelBase
         mEffect = null;
         mWinObj = null;
         mQuestInfo = null;
+        if (mZhuXian != null)
+        {
+            mZhuXian.Release();
+        }
         mZhuXian = null;
         RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEUIUpdateTraceGoal, UpdateTrace);
         RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(GameEventID.GEUIDungeonRunChanged, OnDungeonRunChanged);

@@ -236,6 +236,7 @@ public class UiRichParser
         {
             RichTextNode node = new RichTextNode();
             node.richText = pcRichText;
+            node.text = pcRichText;
             richedList.Add(node);
             return string.Empty;
         }

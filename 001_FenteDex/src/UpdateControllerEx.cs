@@ -311,11 +311,13 @@ public class UpdateControllerEx : MonoBehaviour
             {
                 UpdateFailed();
             }
+            fileListWWW.Dispose();
             yield break;
         }
 
         if (fileListWWW.assetBundle == null)
         {
+            fileListWWW.Dispose();
             UpdateFailed();
             yield break;
         }
@@ -326,6 +328,8 @@ public class UpdateControllerEx : MonoBehaviour
 
         if (config == null)
         {
+            fileListWWW.assetBundle.Unload(true);
+            fileListWWW.Dispose();
             UpdateFailed();
             yield break;
         }
@@ -397,8 +401,8 @@ public class UpdateControllerEx : MonoBehaviour
 
                 mLocalDataListInfo = new DataListInfo();
             }
-            DataListInfo.GetDiff(ref UpdateTool.instance.mDownData, ref mRemoveData, mLocalDataListInfo, mServerDataListInfo);
         }
+        DataListInfo.GetDiff(ref UpdateTool.instance.mDownData, ref mRemoveData, mLocalDataListInfo, mServerDataListInfo);
 
         Debug.Log("Begin Download Diff Resouce,  count " + UpdateTool.instance.mDownData.Count);
 

@@ -85,8 +85,8 @@ public class WebViewManager : FenteDex.Singleton<WebViewManager> {
 			//拿到话费充值页面的返回按钮
 			@"var btn = getEleByCls('dh_1',childWin.document, 'a')[0];" +
 			//绑定一个function到返回按钮，触发关闭webview
-			@"btn.onclick = function() {" + @"alert(1);" +
-			@"Unity.call('click');" + @"alert(2);" +
+			@"btn.onclick = function() {" +
+			@"Unity.call('exit');" +
 			@"};" +
 			@"}, false);");
 	}

@@ -319,12 +319,13 @@ public class CountDownManager : Singleton<CountDownManager>
     public void Update()
     {
         int i = 0;
-        // Waiting timers move once Unity time reaches their start time; OnUpdate then applies its
+        // Waiting timers move once their own clock reaches their start time; OnUpdate then applies its
         // own clock's check.
         while (i < waitingList.Count)
         {
             CountDonwRegisterInfo info = waitingList[i];
-            if (UnityEngine.Time.time >= info.startTime)
+            float now = info.timeType == TimeType.GameClientTime ? (float)Common.ClientTime.GetInstance().TickTime / 1000f : UnityEngine.Time.time;
+            if (now >= info.startTime)
             {
                 waitingList.Remove(info);
                 startedList.Add(info);

@@ -339,6 +339,7 @@ namespace ZenraLix
 			// that follows toggles the mode, and Get switches back to reading if needed.
 			byte[] buffer = _Message.BufferToFill(size);
 			from.SerialBuffer(ref buffer, 4, size);
+			_MessageLength = size;
             _Message.Invert();
         }
 

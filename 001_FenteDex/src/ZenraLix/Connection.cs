@@ -111,10 +111,11 @@ namespace ZenraLix
                     bool success = _AsynConnect.AsyncWaitHandle.WaitOne(DEFAULT_TIMEOUT, false);
 
                     System.Net.Sockets.Socket s = (System.Net.Sockets.Socket)(_AsynConnect.AsyncState);
-                    s.EndConnect(_AsynConnect);
+                    if (success)
+                        s.EndConnect(_AsynConnect);
 
                     // A result that completed at once may hand out a shared wait handle: only an own one is closed.
-                    if (!_AsynConnect.CompletedSynchronously) _AsynConnect.AsyncWaitHandle.Close();
+                    if (success && !_AsynConnect.CompletedSynchronously) _AsynConnect.AsyncWaitHandle.Close();
 
                     _AsynConnect = null;
                     s.Blocking = false;
@@ -198,8 +199,7 @@ namespace ZenraLix
         {
             if (null != _Socket)
             {
-                if (_Socket.Connected)
-                    _Socket.Close();
+                _Socket.Close();
                 _Socket = null;
             }
             _AsynRecv = null;
@@ -212,6 +212,12 @@ namespace ZenraLix
             if (_SendQueue.Push(msg))
             {
               queueEvent.Set();
+              lock (_SendQueue)
+              {
+                  BitMemStream pMsg = null;
+                  while (IsConnected() && _SendQueue.Pop(out pMsg))
+                      Send(pMsg);
+              }
               return true;
             }
 
@@ -238,7 +244,15 @@ namespace ZenraLix
                 int ret = 0;
                 do
                 {
-                    ret = _Socket.Send(pBuf, i, tmpLen - i, 0);
+                    SocketError err;
+                    ret = _Socket.Send(pBuf, i, tmpLen - i, 0, out err);
+                    if (err == SocketError.WouldBlock)
+                    {
+                        if (!_Socket.Poll(DEFAULT_TIMEOUT * 1000, SelectMode.SelectWrite))
+                            throw new SocketException((int)SocketError.TimedOut);
+                    }
+                    else if (err != SocketError.Success)
+                        throw new SocketException((int)err);
                     i += ret;
                 }
                 while (i < tmpLen);

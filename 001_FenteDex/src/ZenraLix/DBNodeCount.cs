@@ -243,6 +243,8 @@ namespace ZenraLix
 
             MULTIPVE__COUNT = GetNodeCount(rootBranch, "MultiPvE:-1");
 
+            LoginMission__COUNT = GetNodeCount(rootBranch, "LOGINMISSION:-1");
+
             MOUNT_CHARACTERISTICS_COUNT = GetNodeCount(rootBranch, "MOUNT:CHARACTERISTICS");
             MOUNT_FOREVER_CHARACTERISTICS__COUNT = GetNodeCount(rootBranch, "MOUNT:FOREVER_CHARACTERISTICS:-1");
             MOUNT_MOUNTLIST_COUNT = GetNodeCount(rootBranch, "MOUNT:MOUNTLIST");

@@ -25,7 +25,7 @@ namespace ZenraLix
         public void Clear()
         {
             RootBranch.Clear();
-            md5key.Initialize();
+            Array.Clear(md5key, 0, md5key.Length);
             mMaxNodeCount = 0;
         }
 

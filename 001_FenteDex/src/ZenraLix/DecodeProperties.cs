@@ -175,10 +175,10 @@ namespace ZenraLix { public class DecodeProperties
                     // The position goes to the property decoder with the receive number, and is
                     // then stored in DBRoot as an absolute 3D position.
                     _PropertyDecoder.Receive(_CurrentReceivedNumber, data);
-                    // A zero X or Y returns from the method, which ends decoding of the whole
-                    // message, so later slots in the same message are not read.
-                    if (data.Position[0] == 0 || data.Position[1] == 0) return;
-                    FenteDex.RSingleton<DBRoot>.GetInstance().SavePos3D(slot, data.Position[0], data.Position[1], data.Position[2]);
+                    // A zero X or Y is neither saved nor queued, but decoding of this slot and
+                    // later slots continues.
+                    bool validPos = data.Position[0] != 0 && data.Position[1] != 0;
+                    if (validPos) FenteDex.RSingleton<DBRoot>.GetInstance().SavePos3D(slot, data.Position[0], data.Position[1], data.Position[2]);
                     bool isInterior = data.Interior;
 
                     // Predict Position Info
@@ -190,7 +190,7 @@ namespace ZenraLix { public class DecodeProperties
                     // zero interval.
                     mTempChange.PositionInfo.PredictedInterval = predictedInterval;
                     mTempChange.PositionInfo.IsInterior = isInterior;
-                    _Changes.Add(mTempChange);  // Write Change to DB buffer via DBRoot
+                    if (validPos) _Changes.Add(mTempChange);  // Write Change to DB buffer via DBRoot
                 }
 
 				// The root's right child is the discrete-property group; inside it, a single bit

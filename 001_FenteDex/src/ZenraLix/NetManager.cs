@@ -529,7 +529,7 @@ namespace ZenraLix
                         OnFSDisconnect();
                     }
 
-                    if (xyjClient.Setting.NetConfig.ReportSendError)
+                    if (xyjClient.Setting.NetConfig != null && xyjClient.Setting.NetConfig.ReportSendError)
                     {
                         Analytics.OnEvent("net_ondiscon", state.ToString());
                     }
@@ -549,7 +549,7 @@ namespace ZenraLix
             // silence on the closed link.
             try
             {
-                if (xyjClient.Setting.NetConfig.ReportSendError)
+                if (xyjClient.Setting.NetConfig != null && xyjClient.Setting.NetConfig.ReportSendError)
                 {
                     Analytics.OnEvent("net_discon", DeviceInfo.netWork + "_@_" + DeviceInfo.netWork);
                 }

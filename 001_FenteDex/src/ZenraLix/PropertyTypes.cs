@@ -275,7 +275,7 @@ namespace ZenraLix
                     }
                 case 13:
                     {
-                        return "ENTITY_MOUNTED";
+                        return "MOUNT_SHEET";
                     }
                 case 14:
                     {
@@ -469,8 +469,8 @@ namespace ZenraLix
 
         /// <summary>
         /// With check true it returns before touching the table, so a null table is accepted then.
-        /// Otherwise the table must hold at least propIndex + 1 entries, or the indexer throws.
-        /// Only table[propIndex] is written, whatever nbPropIndices is.
+        /// Otherwise the table must hold at least propIndex + nbPropIndices entries, or the indexer throws.
+        /// Entries propIndex through propIndex + nbPropIndices - 1 are written.
         /// </summary>
         public void SetThreshold(List<int> table, byte propIndex, int dist, uint nbPropIndices, bool check)
         {
@@ -482,12 +482,16 @@ namespace ZenraLix
             propIndicesIdx += nbPropIndices;
             // -1 marks an unset entry, so the first distance written for an index stays. A later
             // call with a different distance leaves it in place.
-            if (table[(int)propIndex] == -1)
+            for (uint i = 0; i < propIndicesIdx; ++i)
             {
-                table[(int)propIndex] = dist;
-            }
-            else if (table[(int)propIndex] != dist)
-            {
+                int idx = (int)propIndex + (int)i;
+                if (table[idx] == -1)
+                {
+                    table[idx] = dist;
+                }
+                else if (table[idx] != dist)
+                {
+                }
             }
         }
         /// <summary>
@@ -500,7 +504,7 @@ namespace ZenraLix
         /// <summary>
         /// Expects a list of at least 59 entries preset to -1. Example: index 12 gets THRESHOLD_VPC
         /// (10000), and index 19 gets 141421 from THRESHOLD_TARGET_LIST. The call for index 0 with
-        /// count 3 writes only table[0].
+        /// count 3 writes table[0] through table[2].
         /// </summary>
         public void initThresholdTable(List<int> table)
         {

@@ -162,15 +162,16 @@ public class PeopleListItem : EXUIListItemTest
         }
         else
         {
+            mRankLabel.color = Color.white;
+            mPopularityLabel.color = Color.white;
+            mNameLabel.color = Color.white;
+            mLevelLabel.color = Color.white;
+            mPositionLabel.color = Color.white;
+            mProfessionLabel.color = Color.white;
+
             if (mMemberInfo.iuTitle == 0)//族长
             {
                 mBackGroud.SetActive(true);
-                mRankLabel.color = Color.white;
-                mPopularityLabel.color = Color.white;
-                mNameLabel.color = Color.white;
-                mLevelLabel.color = Color.white;
-                mPositionLabel.color = Color.white;
-                mProfessionLabel.color = Color.white;
 
                 if (mRankLabel != null)
                 {
@@ -250,12 +251,6 @@ public class PeopleListItem : EXUIListItemTest
             else
             {
                 mBackGroud.SetActive(false);
-                mRankLabel.color = Color.white;
-                mPopularityLabel.color = Color.white;
-                mNameLabel.color = Color.white;
-                mLevelLabel.color = Color.white;
-                mPositionLabel.color = Color.white;
-                mProfessionLabel.color = Color.white;
 
                 if (info.name.Equals(UserEntity.UserName))
                 {

@@ -26,7 +26,7 @@ namespace ZenraLix
         }
         public static string Map(string str)
         {
-            return _GlobalMapper.LocalMap(str);
+            return GetInstance().LocalMap(str);
         }
         public string LocalMap(string str) // base ops for map()
         {
@@ -45,7 +45,7 @@ namespace ZenraLix
         // r/w based on buffer mode
         public static void SerialString(BitMemStream mem, string id)
         {
-            _GlobalMapper.LocalSerialString(mem, id);
+            GetInstance().LocalSerialString(mem, id);
         }
         public static string EmptyId()
         {

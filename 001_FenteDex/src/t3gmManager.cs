@@ -147,7 +147,7 @@ public class T3GMManager : FenteDex.Singleton<T3GMManager>
         MD5String = accountMD5String;
         m_strBuilder.Length = 0;
         m_strBuilder.AppendFormat(GMQueryUrl,
-            string.IsNullOrEmpty(xyjClient.Setting.GMUrl) ? "http://192.168.41.82/mobile/service/insertQuestionFromClient.php" : xyjClient.Setting.GMUrl,
+            string.IsNullOrEmpty(xyjClient.Setting.GMUrl) ? "http://192.168.41.82/mobile/service" : xyjClient.Setting.GMUrl,
             questionTypeId,
             WWW.EscapeURL(questionType),
             typeOptionId,
@@ -168,7 +168,7 @@ public class T3GMManager : FenteDex.Singleton<T3GMManager>
         MD5String = playerIdMD5String;
         m_strBuilder.Length = 0;
         m_strBuilder.AppendFormat(GMListUrl,
-            string.IsNullOrEmpty(xyjClient.Setting.GMUrl) ? "http://192.168.41.82/mobile/service/listQuestionFromClient.php" : xyjClient.Setting.GMUrl,
+            string.IsNullOrEmpty(xyjClient.Setting.GMUrl) ? "http://192.168.41.82/mobile/service" : xyjClient.Setting.GMUrl,
             playerId,
             WWW.EscapeURL(gameRole),
             WWW.EscapeURL(gameId),

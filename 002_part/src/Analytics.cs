@@ -125,9 +125,9 @@ public sealed class Analytics
 
 		Channel = "AppStore";
 
-		// The app key is chosen by whether the device name contains the lowercase text iphone; any
-		// name without it takes the second key.
-		if(SystemInfo.deviceName.Contains("iphone"))
+		// The app key is chosen by whether the device name contains the text iphone in any letter
+		// case; any name without it takes the second key.
+		if(SystemInfo.deviceName.ToLowerInvariant().Contains("iphone"))
 		{
 			AppKey = "YOUR_IPHONE_APP_KEY";
 		}else{
@@ -136,7 +136,8 @@ public sealed class Analytics
 		// The session starts first with AppKey, ReportPolicy and Channel. ReportPolicy is never
 		// assigned in this class, so it goes out as 0, the REALTIME value. The crash and log
 		// settings follow through the guarded wrappers, which call native code only on iPhone.
-		startWithAppkey_sis(AppKey, ReportPolicy, Channel);
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
+			startWithAppkey_sis(AppKey, ReportPolicy, Channel);
 		SetCrashReport(CrashReport);
 		SetLogEnabled(DebugLog);
 

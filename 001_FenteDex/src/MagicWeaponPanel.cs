@@ -456,31 +456,31 @@ class MagicWeaponPanel : GameUIPanelBase
             return;
         }
 
-        MagicWeaponSheet waetpo = GetActiveMagicWeaponSheet();
-        if (waetpo == null)
+        MagicWeaponSheet magicWeaponSheet = GetActiveMagicWeaponSheet();
+        if (magicWeaponSheet == null)
         {
             return;
         }
 
         Int32 curLingQi = Riches.GetInstance().GetRiches(TRichesType.LingQi);
 
-        bool lingQiEnough = waetpo.GetWashSkillLingQi() <= curLingQi;
+        bool lingQiEnough = magicWeaponSheet.GetWashSkillLingQi() <= curLingQi;
 
         if (mLingQiSpendLabel != null)
         {
             mStrBuilder.Length = 0;
-            mStrBuilder.AppendFormat("{0}{1}", waetpo.GetWashSkillLingQi().ToString(), "<I=1,30,30>#item_1:zhenqi</I>");
+            mStrBuilder.AppendFormat("{0}{1}", magicWeaponSheet.GetWashSkillLingQi().ToString(), "<I=1,30,30>#item_1:zhenqi</I>");
 
             string str = mStrBuilder.ToString();
             ClientCommon.DrawStrWithEnable(ref str, lingQiEnough);
             mLingQiSpendLabel.text = str;
         }
 
-        bool moneyEnough = MoneyManger.GetInstance().CanAfford(T3MoneyType.UNBOUND_MONEY, waetpo.GetWashSkillMoney());
+        bool moneyEnough = MoneyManger.GetInstance().CanAfford(T3MoneyType.UNBOUND_MONEY, magicWeaponSheet.GetWashSkillMoney());
         if (mMoneySpendLabel != null)
         {
             mStrBuilder.Length = 0;
-            mStrBuilder.AppendFormat("{0}{1}", waetpo.GetWashSkillMoney().ToString(), "<I=1,30,30>#item_1:tongqian</I>");
+            mStrBuilder.AppendFormat("{0}{1}", magicWeaponSheet.GetWashSkillMoney().ToString(), "<I=1,30,30>#item_1:tongqian</I>");
 
             string str = mStrBuilder.ToString();
             ClientCommon.DrawStrWithEnable(ref str, moneyEnough);
@@ -490,7 +490,7 @@ class MagicWeaponPanel : GameUIPanelBase
         // 没有属性可洗时候 按钮置灰
         if (mButtonRecast != null)
         {
-            mButtonRecast.disable = waetpo.GetQuality() == Common.Quality.White;
+            mButtonRecast.disable = magicWeaponSheet.GetQuality() == Common.Quality.White;
         }
     }
 

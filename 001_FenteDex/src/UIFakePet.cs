@@ -100,14 +100,14 @@ class UIFakePet : EXUIListItemTest
             {
                 var phrase = new Phrase();
                 phrase.BuildPhrase(skillId);
-                var skanSheet = phrase.GetSkillInfo();
-                if (null == skanSheet)
+                var skillSheet = phrase.GetSkillInfo();
+                if (null == skillSheet)
                 {
                     mMainSkillLabel.text = string.Empty;
                 }
                 else
                 {
-                    mMainSkillLabel.text = skanSheet.SkillName;
+                    mMainSkillLabel.text = skillSheet.SkillName;
                 }
             }
         }

@@ -11,7 +11,7 @@ class UIQuestion : EXUIListItemTest
     static private ExUITab mCurrentSelectdTab = null;
     public delegate void OnChange(string name,string text);
     public static OnChange onChangeDelegate = null;
-    private ixlelia.question mAnswer;
+    private QuestionListResult.question mAnswer;
 
     public override void Init(GameObject obj)
     {
@@ -24,7 +24,7 @@ class UIQuestion : EXUIListItemTest
         textLable = ObjectCommon.GetChildComponent<UILabel>(obj, "l1");
     }
 
-    public void setData(ixlelia.question answer)
+    public void setData(QuestionListResult.question answer)
     {
         if (answer==null)
         {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class ixlelia
+public class QuestionListResult
 {
     public class question
     {

@@ -4,10 +4,11 @@ using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
-// Issue 4 from the client's side: log in, create and select a character, enter the world, and the ways back out. The
-// client runs as a plain start runs it (FreshPlayer: the headless player in a fresh load of the client, frames in pace
-// with the clock) against the stand-in server in this process, on a copy of the data folder whose server list is the
-// test server's. Each test is one job, driven through the player's commands as a person at the device would.
+// The account and character jobs from the client's side: log in, create and select a character, enter the world,
+// and the ways back out. The client runs as a plain start runs it (FreshPlayer: the headless player in a fresh load
+// of the client, frames in pace with the clock) against the stand-in server in this process, on a copy of the data
+// folder whose server list is the test server's. Each test is one job, driven through the player's commands as a
+// person at the device would.
 public sealed class ClientPathTests : IDisposable
 {
     const string Login = "PLo_Login/Anchor_Login/Window/";

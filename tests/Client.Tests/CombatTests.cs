@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
-/// <summary>Combat and skills (issue 10: K1-K6, S1-S4) through the screen of one client in the world.</summary>
+/// <summary>Combat and skills (K1-K6, S1-S4) through the screen of one client in the world.</summary>
 public sealed class CombatTests : IClassFixture<InWorld>
 {
     const string Head = "MainWindow/PPH_PlayerHead/Anchor/Window/";

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
-// Dungeons (issue 18): the map of chapters from the HUD's Dungeons button, a stage's details, entering, the statistics,
+// Dungeons: the map of chapters from the HUD's Dungeons button, a stage's details, entering, the statistics,
 // the clear with its reward box (PC) and score screen, leaving from the HUD, a second run, the fastest clears, the
 // sweep, and the failure of a resource dungeon whose time runs out.
 public sealed class DungeonsTests : IClassFixture<InWorld>

@@ -2,7 +2,7 @@ using System;
 using GameServer;
 using Xunit;
 
-/// <summary>Gems (issue 13, J26-J30) through the screen of one client in the world: the HUD chat panel's player button
+/// <summary>Gems (J26-J30) through the screen of one client in the world: the HUD chat panel's player button
 /// opens the attribute window, whose gem button opens the gem panel; each test closes what it opened.</summary>
 public class GemsTests : IClassFixture<InWorld>, IDisposable
 {

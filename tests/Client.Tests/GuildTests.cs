@@ -25,7 +25,7 @@ public sealed class GuildWorld : IDisposable
     }
 }
 
-// Guild, 1v1 PvP and leaderboards (issue 17, S.C4-S.C7, S.D1-S.D5) and the guild chat channel (issue 16).
+// Guild, 1v1 PvP and leaderboards (S.C4-S.C7, S.D1-S.D5) and the guild chat channel.
 public sealed class GuildTests : IClassFixture<GuildWorld>
 {
     const string Hud = "MainWindow/PCh_Chat/Anchor/Window/group/";
@@ -401,7 +401,7 @@ public sealed class GuildTests : IClassFixture<GuildWorld>
         NoGuilds();
     }
 
-    /// <summary>Issue 16 (guild channel): Alda's line on the guild tab reaches Bryn, of her guild, and not Cora.</summary>
+    /// <summary>The guild channel: Alda's line on the guild tab reaches Bryn, of her guild, and not Cora.</summary>
     [Fact]
     public void GuildChatReachesTheMemberAndNoOutsider()
     {

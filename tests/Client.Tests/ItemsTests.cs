@@ -4,7 +4,7 @@ using FenteDex;
 using GameServer;
 using Xunit;
 
-/// <summary>Bag, items and character (issue 12, J1-J17) through the screen of one client in the world. Each test opens
+/// <summary>Bag, items and character (J1-J17) through the screen of one client in the world. Each test opens
 /// what it needs from the HUD (player head, then the chat panel's buttons) and closes it again.</summary>
 public class ItemsTests : IClassFixture<InWorld>, IClassFixture<SecondPlayer>, IDisposable
 {

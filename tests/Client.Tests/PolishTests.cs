@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
-/// <summary>Polishing workshop (issue 13, J18-J30) through the screen of one client in the world: the HUD chat panel's
+/// <summary>Polishing workshop (J18-J30) through the screen of one client in the world: the HUD chat panel's
 /// process button opens the workshop; each test closes what it opened.</summary>
 public class PolishTests : IClassFixture<InWorld>, IDisposable
 {

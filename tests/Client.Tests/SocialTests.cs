@@ -19,7 +19,7 @@ public sealed class SecondPlayer : IDisposable
     }
 }
 
-// Chat, friends and invites (issue 16): the shared client (Arden) and, for the jobs between players, a second client
+// Chat, friends and invites: the shared client (Arden) and, for the jobs between players, a second client
 // (Bram) on the same server; characters that only need to exist (offline friends, requests) are made on the server.
 public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPlayer>
 {

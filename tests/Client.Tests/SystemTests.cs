@@ -15,7 +15,7 @@ public sealed class InWorldSystem : System.IDisposable
     public void Dispose() { World.Dispose(); }
 }
 
-/// <summary>System and HUD jobs (issue 8) through the screen, on one client in the world.</summary>
+/// <summary>System and HUD jobs through the screen, on one client in the world.</summary>
 public sealed class SystemTests : IClassFixture<InWorldSystem>
 {
     const string Chat = "PC2_Chat/Anchor/Window/";

@@ -40,7 +40,7 @@ public sealed class TeamPlayers : IDisposable
     }
 }
 
-// Teams (issue 17, S.C1-S.C3, S.C8; the team chat of issue 16): the shared client (Arden) leads; Bram and Cora are
+// Teams (S.C1-S.C3, S.C8; the team chat): the shared client (Arden) leads; Bram and Cora are
 // clients on the same server. Nothing on the screen opens the team window: the GM command shwin does.
 public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlayers>
 {
@@ -272,7 +272,7 @@ public sealed class TeamsTests : IClassFixture<InWorld>, IClassFixture<TeamPlaye
         p.Do("wait 0.5");
     }
 
-    /// <summary>Issue 16 (team channel): Arden's line on the team tab reaches his mate Bram and not Cora.</summary>
+    /// <summary>The team channel: Arden's line on the team tab reaches his mate Bram and not Cora.</summary>
     [Fact]
     public void TeamChatReachesTheMateAndNoOutsider()
     {

@@ -216,7 +216,7 @@ public class AttachedFX : IDisposable, IPooledObjSupporter
                                 FX = Singleton<FxManager>.GetInstance().CreateParticleInstance("tempFxObject", SpawnPos, fxWeight, isHide);
                                 StickMode = FxStickMode.TStickMode.Follow;
 
-                                UserBoneID = (byte)(0xff);
+                                UserBoneID = 0xff;
                             }
                         }
                         else

@@ -36,7 +36,7 @@ public static class ClientCommon
     public static void ClientMessageBox(string msg)
     {
         Debug.LogError(msg);
-        SystemMessageBox.ShowCancel("Error", msg, "OK", (string)null);
+        SystemMessageBox.ShowCancel("Error", msg, "OK", null);
     }
 
     public static string MakeMD5(string text)

@@ -308,7 +308,7 @@ class DungeonDetailsPanel:GameUIPanelBase
         if (sheetId == null) return;
         T3Sheets.EntitySheet dungeonSheet = SheetManager.GetInstance().GetDungeonSheet(sheetId);
 
-        if (dungeonSheet == null || (object)dungeonSheet != (object)mDungeonDetail.StaticSheet) return;
+        if (dungeonSheet == null || dungeonSheet != mDungeonDetail.StaticSheet) return;
 
         List<string> sheetIds = new List<string>();
 

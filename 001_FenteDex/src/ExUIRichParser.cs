@@ -1003,7 +1003,7 @@ public class ExUIRichParser
 
         if (!convertError && nR != -1 && nG != -1 && nB != -1)
         {
-            richFont.color = new Color((float)nR / 255.0f, (float)nG / 255.0f, (float)nB / 255.0f);
+            richFont.color = new Color(nR / 255.0f, nG / 255.0f, nB / 255.0f);
         }
         else
         {
@@ -1022,7 +1022,7 @@ public class ExUIRichParser
 
         if (Hr != -1 && Hg != -1 && Hb != -1)
         {
-            richFont.hoverColor = new Color((float)Hr, (float)Hg, (float)Hb);
+            richFont.hoverColor = new Color(Hr, Hg, Hb);
         }
         else
         {

@@ -819,13 +819,13 @@ public class GameItem
                 if (additionalProperties[i].HasModifierValue)
                 {
 
-                    builder.AppendFormat(tpStyleStrAddiProModi, (int)mBaseItem.itemClassValue, string.Empty, additionalProperties[i].ShowName, additionalProperties[i].Modifier);
+                    builder.AppendFormat(tpStyleStrAddiProModi, mBaseItem.itemClassValue, string.Empty, additionalProperties[i].ShowName, additionalProperties[i].Modifier);
                     builder.Append("\n");
                 }
 
                 if (additionalProperties[i].HasMultifierValue)
                 {
-                    builder.AppendFormat(tpStyleStrAddiProMuti, (int)mBaseItem.itemClassValue, string.Empty, additionalProperties[i].ShowName, additionalProperties[i].PercentMultifier);
+                    builder.AppendFormat(tpStyleStrAddiProMuti, mBaseItem.itemClassValue, string.Empty, additionalProperties[i].ShowName, additionalProperties[i].PercentMultifier);
                     builder.Append("\n");
                 }
             }

@@ -167,7 +167,7 @@ public class InstallDataControl : MonoBehaviour
                 ClientEvent eve1 = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
                 if (eve1 != null)
                 {
-                    float progress = (float)i / (float)fileCount;
+                    float progress = i / (float)fileCount;
                     eve1.SetID(GameEventID.GEUpdateProgressChange);
                     eve1.AddParameter(progress);
                     RealSingleton<ClientEventManager>.GetInstance().PushEvent(eve1);

@@ -345,7 +345,7 @@ public class LegacyInvPc: GameUIPanelBase
         }
         mLabelCost.text = value.ToString() + "<I=1,30,30>#item_1:tongqian</I>";
         int readValue = FenteDex.Singleton<MoneyManger>.GetInstance().GetMoneyValue(type);
-        if ((int)readValue >= value)
+        if (readValue >= value)
         {
             mLabelCost.color = Color.white;
         }

@@ -425,7 +425,7 @@ public class LoadGameControl : MonoBehaviour
 
         if (assetCount == 0)
             return 0f;
-        return (float)completeCount / (float)assetCount;
+        return completeCount / (float)assetCount;
     }
     public float GetConfigParseProgress()
     {

@@ -411,7 +411,7 @@ internal class MagicWeaponUpGradePanel : GameUIPanelBase
                 mMainMWLevelLabel.text = string.Format("Lv.{0}/{1}", theMW.GetLevel().ToString(), theMWsheet.GetMaxLevel().ToString());
             mUpLevelPreViewLevelLabel.text = string.Empty;
 
-            mExpProgressBar.sliderValue = (float)theMW.GetExp() / (float)theMW.GetMaxExp();
+            mExpProgressBar.sliderValue = theMW.GetExp() / (float)theMW.GetMaxExp();
             if (mExpProgressBar.centerLabel != null)
             {
                 mExpProgressBar.centerLabel.text = string.Format("{0}/{1}", theMW.GetExp().ToString(), theMW.GetMaxExp().ToString());
@@ -663,7 +663,7 @@ internal class MagicWeaponUpGradePanel : GameUIPanelBase
         if (mExpProgressBar.centerLabel != null)
         {
             mExpProgressBar.centerLabel.text = string.Format("{0}/{1}", FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewExp, FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewMaxExp);
-            mExpProgressBar.sliderValue = (float)FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewExp / (float)FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewMaxExp;
+            mExpProgressBar.sliderValue = FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewExp / (float)FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mPreViewMaxExp;
         }
         if (mMainMWLevelLabel != null)
             if(FenteDex.Singleton<FenteDex.MagicWeaponManager>.GetInstance().mLevelPreview>theMW.GetLevel())
@@ -1063,7 +1063,7 @@ internal class MagicWeaponUpGradePanel : GameUIPanelBase
                 mMainMWLevelLabel.text = string.Format("Lv.{0}/{1}", theMW.GetLevel().ToString(), theMWsheet.GetMaxLevel().ToString());
             mUpLevelPreViewLevelLabel.text = string.Empty;
 
-            mExpProgressBar.sliderValue = (float)theMW.GetExp() / (float)theMW.GetMaxExp();
+            mExpProgressBar.sliderValue = theMW.GetExp() / (float)theMW.GetMaxExp();
             if (mExpProgressBar.centerLabel != null)
             {
                 mExpProgressBar.centerLabel.text = string.Format("{0}/{1}", theMW.GetExp().ToString(), theMW.GetMaxExp().ToString());

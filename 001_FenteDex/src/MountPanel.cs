@@ -182,7 +182,7 @@ class MountPanel : GameUIPanelBase
             if (maxExp == 0)
                 mExpBars[slot].sliderValue = 0;
             else
-                mExpBars[slot].sliderValue = (float)curExp / (float)maxExp;
+                mExpBars[slot].sliderValue = curExp / (float)maxExp;
         }
     }
 

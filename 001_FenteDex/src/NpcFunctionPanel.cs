@@ -87,7 +87,7 @@ public class NpcFunctionPanel : GameUIPanelBase
         {
             if (i == (int)TBotChatFlags.TeleShop || i == (int)TBotChatFlags.BotChat || i == (int)TBotChatFlags.Tutorial2)
                 continue;
-            if (((long)programmes & (1 << i)) != 0)
+            if ((programmes & (1 << i)) != 0)
             {
                 AddRow(-i, StringManagerParser.instance().GetStaticStringVal("npc_func_" + ((TBotChatFlags)i).ToString()));
             }

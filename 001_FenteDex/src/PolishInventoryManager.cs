@@ -763,7 +763,7 @@ public class PolishInventoryManager : FenteDex.Singleton<PolishInventoryManager>
     /// </summary>
     public GameItem GetWantDisintegrateItem(int place)
     {
-        if (place < 0 || place >= (int)TConst.DISINTEGRATE_MAX_PLACE)
+        if (place < 0 || place >= TConst.DISINTEGRATE_MAX_PLACE)
         {
             return null;
         }

@@ -156,7 +156,7 @@ class RadarNPCInfo
 		}
 		else
 		{
-			mAtlatResource = UIResourceManager.instance.GetAtlasResource( mSpriteSet.atlas, (UISprite)mIcon, new AssetCollectDepEx.AssetCollectDepComplete( UpdataSpriteIcon )) ;
+			mAtlatResource = UIResourceManager.instance.GetAtlasResource( mSpriteSet.atlas, mIcon, new AssetCollectDepEx.AssetCollectDepComplete( UpdataSpriteIcon )) ;
 		}
 		
 		if( mIcon == null)

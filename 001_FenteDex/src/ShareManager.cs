@@ -53,7 +53,7 @@ class ShareManager : Singleton<ShareManager>
     {
         /*请求会断开连接，因此先设置一个长点的ping值*/
         var netMgr = Singleton<GameClient>.GetInstance().GetNetManager();
-        netMgr.SetAdditionalPing((uint)300000);
+        netMgr.SetAdditionalPing(300000);
 
         byte[] mybyte = Encoding.UTF8.GetBytes(GetShareTitle());
         string shareTxt = string.Format("{0}{1}&cid=wx", GetShareText(), GetDownLoadUrl());

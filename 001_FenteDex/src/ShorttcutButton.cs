@@ -426,7 +426,7 @@ public class ShorttcutButton : UIDragableIcon
                 }
                 else if (mShortcut.ShortcutType == EntitySheet.SheetType.Item)
                 {
-                    GameItem item = InventoriesManager.instance.GetItem((int)mShortcut.Slot);
+                    GameItem item = InventoriesManager.instance.GetItem(mShortcut.Slot);
                     if (item != null)
                     {
                         GameUITooltip.ShowTextEx(item.GetTooltip(Singleton<UIItemBase.ItemToolTipCSS>.GetInstance().GetMainTPCSS()),

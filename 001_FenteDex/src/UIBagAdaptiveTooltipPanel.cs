@@ -152,7 +152,7 @@ public class UIBagAdaptiveTooltipPanel : GameUIPanelBase
 		int iMaxHeight = 0;
 		for (int i = 0; i < tooltipManager.mTextList.Count; ++i)
 		{
-			mTooltipLabel.text = (string)tooltipManager.mTextList[i];
+			mTooltipLabel.text = tooltipManager.mTextList[i];
 			ExUIRichLineList rlManager = mTooltipLabel.GetRichLineList();
 			if (iMaxHeight < rlManager.GetHeight(0, rlManager.GetLineCount() - 1))
 				iMaxHeight = rlManager.GetHeight(0, rlManager.GetLineCount() - 1);
@@ -166,7 +166,7 @@ public class UIBagAdaptiveTooltipPanel : GameUIPanelBase
 		pos.y = 0 - iMaxHeight - 50;
 		mButtonsObj.transform.localPosition = pos;
 		
-		mTooltipLabel.text = (string)tooltipManager.mTextList[0];
+		mTooltipLabel.text = tooltipManager.mTextList[0];
 		ObjectCommon.SetObjActive(mButtonsObj, true);
 		
 		if (tooltipManager.mItemInven == TInventory.Bag)
@@ -274,7 +274,7 @@ public class UIBagAdaptiveTooltipPanel : GameUIPanelBase
 					}
 					if (cloneTooltip.toolTipLabel != null && i + 1 < tooltipManager.mTextList.Count)
 					{
-						cloneTooltip.toolTipLabel.text = (string)tooltipManager.mTextList[i + 1];
+						cloneTooltip.toolTipLabel.text = tooltipManager.mTextList[i + 1];
 					}
 				}
 			}

@@ -412,7 +412,7 @@ public class UIBagTooltipPanel : GameUIPanelBase
             }
             ObjectCommon.SetObjActive(mUseButton, false);
         }
-        else if (mgr.mItemInven == Common.TInventory.Equipment || (int)mgr.mItemInven == 0)
+        else if (mgr.mItemInven == Common.TInventory.Equipment || mgr.mItemInven == 0)
         {
             if (null != mEquipObj)
             {

@@ -97,7 +97,7 @@ public class UICharacterSpecialPropertyPanel : GameUIPanelBase
     }
     public override void OnShow()
     {
-        var player = EntityManager.GetInstance().GetUserEntity() as UserEntity;
+        var player = EntityManager.GetInstance().GetUserEntity();
 
         if (player != null)
         {

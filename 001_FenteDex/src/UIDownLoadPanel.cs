@@ -66,7 +66,7 @@ public class UIDownLoadPanel : GameUIPanelBase
       if (mTotalCount != value && value > 0)
       {
         mTotalCount = value;
-        float newValue = (float)mDownLoadedCount / (float)mTotalCount;
+        float newValue = mDownLoadedCount / (float)mTotalCount;
         if (mLoadTotalProgress != null)
         {
           mLoadTotalProgress.sliderValue = newValue;
@@ -86,7 +86,7 @@ public class UIDownLoadPanel : GameUIPanelBase
       if (mDownLoadedCount != value)
       {
         mDownLoadedCount = value;
-        float newValue = (float)mDownLoadedCount / (float)mTotalCount;
+        float newValue = mDownLoadedCount / (float)mTotalCount;
         if (mLoadTotalProgress != null)
         {
           mLoadTotalProgress.sliderValue = newValue;

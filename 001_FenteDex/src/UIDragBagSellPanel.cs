@@ -150,7 +150,7 @@ public class UIDragBagSellPanel : GameUIPanelBase
                     {
                         gameItem = mCheckItemList[i].GetGameItem();
                         var itemIndex = InventoriesManager.instance.GetBagIndex(gameItem);
-                        if (gameItem != null && gameItem.baseItem != null && itemIndex != (int)DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
+                        if (gameItem != null && gameItem.baseItem != null && itemIndex != DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
                         {
                             item.parent.SetActive(true);
                             item.GetUICheckBox().isChecked = true;
@@ -287,7 +287,7 @@ public class UIDragBagSellPanel : GameUIPanelBase
             }
             var itemIndex = InventoriesManager.instance.GetBagIndex(mGameItem);
 
-            if (itemIndex != (int)DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
+            if (itemIndex != DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
             {
                 InventoriesManager.instance.OnSell(TInventory.Bag, itemIndex);
             }
@@ -328,7 +328,7 @@ public class UIDragBagSellPanel : GameUIPanelBase
             }
             var itemIndex = InventoriesManager.instance.GetBagIndex(gameItem);
 
-            if (itemIndex == (int)DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
+            if (itemIndex == DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
             {
                 continue;
             }

@@ -281,7 +281,7 @@ public class UIDungeonRush : GameUIPanelBase
             return;
         }
         float spaceTime = Time.realtimeSinceStartup - rushStart.mcStartTime;
-        spaceTime = (float)rushStart.costTime - spaceTime;
+        spaceTime = rushStart.costTime - spaceTime;
         mClinetCountDownInfo = Singleton<CountDownManager>.GetInstance().RegisterCountDown(spaceTime, FlushCountDown,
             null, CountDownManager.TimeChangeType.Second, 0f, CountDownManager.TimeType.GameClientTime);
     }
@@ -348,7 +348,7 @@ public class UIDungeonRush : GameUIPanelBase
             return;
         }
         float spaceTime = Time.realtimeSinceStartup - rushStart.mcStartTime;
-        spaceTime = (float)rushStart.costTime - spaceTime;
+        spaceTime = rushStart.costTime - spaceTime;
 	   mClinetCountDownInfo = Singleton<CountDownManager>.GetInstance().RegisterCountDown(spaceTime,FlushCountDown,
             null, CountDownManager.TimeChangeType.Second, 0f, CountDownManager.TimeType.GameClientTime);
 

@@ -51,7 +51,7 @@ public class UIExpBarPanel : GameUIPanelBase
         }
         else
         {
-            val = (float)mCurExp / (float)mMaxExp;
+            val = mCurExp / (float)mMaxExp;
             mExp.sliderValue = val;
         }
 

@@ -124,7 +124,7 @@ class UIGemPanel : GameUIPanelBase
 			UIEquip_GemSlot gs = gObj.AddComponent<UIEquip_GemSlot>();
 			gs.gemSlotType = (Common.TGemSlotType)i;
 			mEquipGemSlotArray[i] = gs;
-			gs.gemPanel = this as UIGemPanel;
+			gs.gemPanel = this;
 			gObj.name = gObjName;
 			gObj.transform.parent = mItTemplet.transform.parent;
 			gObj.transform.localPosition = Vector3.zero;
@@ -280,7 +280,7 @@ class UIGemPanel : GameUIPanelBase
 		if (mCurrentGemItem == null)
 			return;
 
-		T3MsgHandle.MsgGem.SendGemEnchase((byte)mCurType, (byte)mCurIndex, (uint)mCurrentGemItem.GetSheetID());
+		T3MsgHandle.MsgGem.SendGemEnchase((byte)mCurType, mCurIndex, mCurrentGemItem.GetSheetID());
 		mCurrentGemItem = null;
 	}
 

@@ -236,7 +236,7 @@ class UINPCPanel : GameUIPanelBase
 				|| i == (int)TBotChatFlags.Tutorial2)
 				continue;
 
-			if (((long)tProgrammes & (1 << i)) != 0)
+			if ((tProgrammes & (1 << i)) != 0)
 			{
 				UINPCFuncItem _Item = mFunListViewTest.AddElmToList<UINPCFuncItem>();
 				_Item.Key = i * -1;
@@ -315,14 +315,14 @@ class UINPCPanel : GameUIPanelBase
 		}
 		else if (mQuestInfo.GetStateValue32() == (byte)QuestState.QuestStatus_Incomplete)//---继续
 		{
-			for (int i = (int)Common.QuestTalkType.QuestTalk_NPC; i < (int)DBNodeCount.MISSIONS__TALK_COUNT; ++i)
+			for (int i = (int)Common.QuestTalkType.QuestTalk_NPC; i < DBNodeCount.MISSIONS__TALK_COUNT; ++i)
 			{
 				Talks _NpcTalk = mQuestInfo.mBranchTalks[i];
 				if (null == _NpcTalk)
 				{
 					continue;
 				}
-				if (_NpcTalk.GetLeafTalkNpcAliasValue32() == (long)mNPCEntity.GetNpcAlias())
+				if (_NpcTalk.GetLeafTalkNpcAliasValue32() == mNPCEntity.GetNpcAlias())
 				{
 					FenteDex.Dialog _Dialog = _NpcTalk.mDialogs[0];
 					if (null != _Dialog)

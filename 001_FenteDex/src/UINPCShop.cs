@@ -88,7 +88,7 @@ public class UINPCShop : GameUIPanelBase
         {
 			return;
         }
-		UIGoodsEx SelectedGoodsEx = mUIGoodsList.GetElmBySlot((int)mSelectedIndex) as UIGoodsEx;
+		UIGoodsEx SelectedGoodsEx = mUIGoodsList.GetElmBySlot(mSelectedIndex) as UIGoodsEx;
 		if (null != SelectedGoodsEx && null != SelectedGoodsEx.mSelectSprite)
 		{
 			SelectedGoodsEx.mSelectSprite.spriteName = "none";
@@ -109,7 +109,7 @@ public class UINPCShop : GameUIPanelBase
 			return;
         }
 		//Click same
-		if (mSelectedIndex == index && (int)mSelectedIndex != InvalidIndex)
+		if (mSelectedIndex == index && mSelectedIndex != InvalidIndex)
 		{
 			OnButtonBuyClicked();
 		}
@@ -135,7 +135,7 @@ public class UINPCShop : GameUIPanelBase
 			}
 			mSelectedIndex = index;
 
-			if ((int)mSelectedIndex != InvalidIndex && null != mGoodsDetailLabel && null != GoodsEx)
+			if (mSelectedIndex != InvalidIndex && null != mGoodsDetailLabel && null != GoodsEx)
 			{
 				mGoodsDetailLabel.text = GoodsEx.GetToolTip();
 			}

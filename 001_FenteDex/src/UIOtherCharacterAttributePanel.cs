@@ -453,7 +453,7 @@ public class UIOtherCharacterAttributePanel : GameUIPanelBase
             for (int i = 0; i < inventoryId.Count; ++i)
             {
                 //类型判断
-                if (inventoryId[i] == 0 && (uint)refSlot[i] == j)
+                if (inventoryId[i] == 0 && refSlot[i] == j)
                 {
                     ItemSheet sheet = SheetManager.GetInstance().GetItemSheet(itemSheetId[i]);
                     if (sheet == null)
@@ -501,7 +501,7 @@ public class UIOtherCharacterAttributePanel : GameUIPanelBase
             for (int i =0 ; i < inventoryId.Count;++i )
             {
                 //类型判断
-                if(inventoryId[i] == 2 && (uint)refSlot[i] == j)
+                if(inventoryId[i] == 2 && refSlot[i] == j)
                 {
                     ItemSheet sheet = SheetManager.GetInstance().GetItemSheet(itemSheetId[i]);
                     if (sheet == null)

@@ -183,7 +183,7 @@ internal class UIOtherCharacterGemPanel : GameUIPanelBase
 								{
 									if ((byte)gemSlot.mItemSheet.gemType < 10)
 									{
-										array[(int)(byte)gemSlot.mItemSheet.gemType] += (uint)gemSlot.mItemSheet.gemValue;
+										array[(byte)gemSlot.mItemSheet.gemType] += (uint)gemSlot.mItemSheet.gemValue;
 									}
 								}
 							}

@@ -25,7 +25,7 @@ internal class UIOtherGemEquip : MonoBehaviour
 			GameObject child2 = ObjectCommon.GetChild(base.gameObject, strPath, true);
 			if (!(child2 == null))
 			{
-				this.mUIGemSlotList[(int)b] = child2.AddComponent<UIOtherCharacterGemSlot>();
+				this.mUIGemSlotList[b] = child2.AddComponent<UIOtherCharacterGemSlot>();
 			}
 		}
 	}
@@ -259,7 +259,7 @@ internal class UIOtherGemEquip : MonoBehaviour
 	{
 		if (index < 4)
 		{
-			return this.mUIGemSlotList[(int)index];
+			return this.mUIGemSlotList[index];
 		}
 		return null;
 	}

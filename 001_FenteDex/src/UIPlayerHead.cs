@@ -118,7 +118,7 @@ public class UIPlayerHead : GameUIPanelBase
 			GameObject buffs = ObjectCommon.GetChild(mWindow, "ib");
 			if(null != buffs)
 			{
-				mBuffes = buffs.AddComponent<BuffIconList>() as BuffIconList;
+				mBuffes = buffs.AddComponent<BuffIconList>();
 				if(null != mBuffes)
 				{
 					// The list is added as a component at runtime and initialised with "MODIFIERS"
@@ -496,13 +496,13 @@ public class UIPlayerHead : GameUIPanelBase
 				{
     				mHp.centerLabel.text = string.Format("{0}/{1}", tmpCurrent, tmpMax);
 				}
-    			mHp.sliderValue = (float)tmpCurrent / (float)tmpMax;
+    			mHp.sliderValue = tmpCurrent / (float)tmpMax;
 			}
 
 			// The flash flag limits events to transitions: with a threshold of 0.3, a ratio of
 			// 0.25 pushes true only if HP is not already flashing, and a ratio of 0.5 pushes false
 			// only if it is.
-			if (!UIMedicinePanel.mHpFlash && ((float)tmpCurrent / (float)tmpMax) <= xyjClient.Setting.MedicationBeginFlashValue)
+			if (!UIMedicinePanel.mHpFlash && (tmpCurrent / (float)tmpMax) <= xyjClient.Setting.MedicationBeginFlashValue)
 			{
 				// At exactly 0 HP no warning is started, so the flash begins only while the value
 				// is above zero.
@@ -522,7 +522,7 @@ public class UIPlayerHead : GameUIPanelBase
 					}
 				}
 			}
-			else if (UIMedicinePanel.mHpFlash && ((float)tmpCurrent / (float)tmpMax) > xyjClient.Setting.MedicationBeginFlashValue)
+			else if (UIMedicinePanel.mHpFlash && (tmpCurrent / (float)tmpMax) > xyjClient.Setting.MedicationBeginFlashValue)
 			{
 				//NGUI 更新数据时会导致数据滞后，所以需要拿最新数据的自己算，而不用NGUI的
 				ClientEvent tmpEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
@@ -555,12 +555,12 @@ public class UIPlayerHead : GameUIPanelBase
 				{
     				mMp.centerLabel.text = string.Format("{0}/{1}", tmpCurrent, tmpMax);
 				}
-				mMp.sliderValue = (float)tmpCurrent / (float)tmpMax;
+				mMp.sliderValue = tmpCurrent / (float)tmpMax;
 			}
 
 			//蓝药物品使用后没有进入主循环，所以这里要判断一下，这样才能让气泡框飞出
 			//NGUI 更新数据时会导致数据滞后，所以需要拿最新数据的自己算，而不用NGUI的
-			if (!UIMedicinePanel.mMpFlash && ((float)tmpCurrent / (float)tmpMax) <= xyjClient.Setting.MedicationBeginFlashValue)
+			if (!UIMedicinePanel.mMpFlash && (tmpCurrent / (float)tmpMax) <= xyjClient.Setting.MedicationBeginFlashValue)
 			{
 				if (tmpCurrent != 0)
 				{
@@ -579,7 +579,7 @@ public class UIPlayerHead : GameUIPanelBase
 					
 				}
 			}
-			else if (UIMedicinePanel.mMpFlash && ((float)tmpCurrent / (float)tmpMax) > xyjClient.Setting.MedicationBeginFlashValue)
+			else if (UIMedicinePanel.mMpFlash && (tmpCurrent / (float)tmpMax) > xyjClient.Setting.MedicationBeginFlashValue)
 			{
 				//NGUI 更新数据时会导致数据滞后，所以需要拿最新数据的自己算，而不用NGUI的
 				ClientEvent tmpEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
@@ -611,7 +611,7 @@ public class UIPlayerHead : GameUIPanelBase
 				{
     				mSp.centerLabel.text = string.Format("{0}/{1}", tmpCurrent, tmpMax);
 				}
-				mSp.sliderValue = (float)tmpCurrent/(float)tmpMax;
+				mSp.sliderValue = tmpCurrent / (float)tmpMax;
 			}
 
 			break;
@@ -715,7 +715,7 @@ public class UIPlayerHead : GameUIPanelBase
 		{
 			// For example, 4500 of 18000 gives 0.25, so the slider is set to 0.25 and the label
 			// reads "25.00%".
-			nPercent = (float)mCurExp / (float)mMaxExp;
+			nPercent = mCurExp / (float)mMaxExp;
 			mEXP.sliderValue = nPercent;
 		}
 

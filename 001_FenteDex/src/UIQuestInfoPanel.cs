@@ -139,7 +139,7 @@ public class UIQuestInfoPanel : GameUIPanelBase
             }
 
             int positionIndex = 0;
-            for (int i = 0; i != (int)DBNodeCount.MISSIONS__REWARDITEM_COUNT; i++)
+            for (int i = 0; i != DBNodeCount.MISSIONS__REWARDITEM_COUNT; i++)
             {
                 if (positionIndex == MaxQuestItemCount)
                 {
@@ -334,7 +334,7 @@ public class UIQuestInfoPanel : GameUIPanelBase
                     return;
 
                 int slot = 0;
-                for (int j = 0; j != (int)DBNodeCount.MISSIONS__REWARDITEM_COUNT; j++)
+                for (int j = 0; j != DBNodeCount.MISSIONS__REWARDITEM_COUNT; j++)
                 {
                     ItemSheet itemSheet = SheetManager.GetInstance().GetSheetByID(mInfo.GetQuestItem(j).getSheetId()) as ItemSheet;
                     if (null == itemSheet)
@@ -412,7 +412,7 @@ public class UIQuestInfoPanel : GameUIPanelBase
                 }
 
                 int positionIndex = 0;
-                for (int i = 0; i != (int)DBNodeCount.MISSIONS__REWARDITEM_COUNT; i++)
+                for (int i = 0; i != DBNodeCount.MISSIONS__REWARDITEM_COUNT; i++)
                 {
                     if (positionIndex == MaxQuestItemCount)
                     {

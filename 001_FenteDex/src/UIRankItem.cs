@@ -165,7 +165,7 @@ class UIRankItem : EXUIListItemTest
     {
         string style = string.Empty;
 
-        long mshowPoint = (long)Singleton<RankManager>.GetInstance().mRanks[(int)rankType];
+        long mshowPoint = Singleton<RankManager>.GetInstance().mRanks[(int)rankType];
 
         if (rank == 0)
         {

@@ -716,8 +716,8 @@ public class UISceneMapPanel : GameUIPanelBase
 	{
 		int posX = 0;
 		int posY =0;
-		eve.GetParameter<int>(ref posX, (int)0);
-		eve.GetParameter<int>(ref posY,(int)0);
+		eve.GetParameter<int>(ref posX, 0);
+		eve.GetParameter<int>(ref posY, 0);
 		
 		GameClient.ServerPosToClientPos(posX, posY, 0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 		

@@ -1311,7 +1311,7 @@ public class UISkillList : GameUIPanelBase
                 return null;
             }
 
-            skillId = (int)skillPhrase.GetSkillInfo().ID;
+            skillId = skillPhrase.GetSkillInfo().ID;
 
         }
 

@@ -185,7 +185,7 @@ public class UISpriteAnimationEx : MonoBehaviour
         	// Maps time linearly onto frames: 10 sprites, a 30 s loop and a time of 12 give frame
         	// 4; times at or past the loop length leave the sprite unchanged, and mIndex is never
         	// updated here.
-        	ins = (int)((float)mSpriteCount * time / mSecondPerLoop);
+        	ins = (int)(mSpriteCount * time / mSecondPerLoop);
 		}
         if(ins >= mSpriteCount || ins < 0) {
             return;
@@ -237,7 +237,7 @@ public class UISpriteAnimationEx : MonoBehaviour
         if (mSpriteNames.Count > 0) {
             // For example, a 30 s loop over 10 names gives 3 s per frame; with no names the
             // previous per-frame time is kept.
-            mSecondPerFrame = mSecondPerLoop / (float)mSpriteNames.Count;
+            mSecondPerFrame = mSecondPerLoop / mSpriteNames.Count;
         }
 
         mSpriteCount = mSpriteNames.Count;

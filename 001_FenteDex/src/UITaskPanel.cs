@@ -262,7 +262,7 @@ public class UITaskPanel : GameUIPanelBase
             return;
         }
 
-        UIQuestListItemNew currentAddedItem = getListItemById(tmpList, (int)quest.GetIDValue32());
+        UIQuestListItemNew currentAddedItem = getListItemById(tmpList, quest.GetIDValue32());
         if (null == currentAddedItem)
         {
             currentAddedItem = tmpList.AddElmToList<UIQuestListItemNew>();

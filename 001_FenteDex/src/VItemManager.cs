@@ -460,7 +460,7 @@ public class VItemManager : Singleton<VItemManager>
                 {
                     CConsumePrice price = new CConsumePrice();
                     price.type = replaceItem.ConsumeType;
-                    price.count = (int)Mathf.Ceil((float)iNeed / (float)rate);
+                    price.count = (int)Mathf.Ceil(iNeed / (float)rate);
                     totalPrice.Add(price);
                     canAfford = true;
                     return true;

@@ -119,7 +119,7 @@ public class CountDownManager : Singleton<CountDownManager>
             float deltaTime = 0;
             if (timeType == TimeType.GameClientTime)
             {
-                time = (float)Common.ClientTime.GetInstance().TickTime / 1000f;
+                time = Common.ClientTime.GetInstance().TickTime / 1000f;
                 deltaTime = Common.ClientTime.GetInstance().DeltaTime;
             }
             else
@@ -234,7 +234,7 @@ public class CountDownManager : Singleton<CountDownManager>
             info.timeType = useDeltaTimeType;
             if (info.timeType == TimeType.GameClientTime)
             {
-                info.startTime = (float)Common.ClientTime.GetInstance().TickTime / 1000f + startDelay;
+                info.startTime = Common.ClientTime.GetInstance().TickTime / 1000f + startDelay;
             }
             else
             {
@@ -324,7 +324,7 @@ public class CountDownManager : Singleton<CountDownManager>
         while (i < waitingList.Count)
         {
             CountDonwRegisterInfo info = waitingList[i];
-            float now = info.timeType == TimeType.GameClientTime ? (float)Common.ClientTime.GetInstance().TickTime / 1000f : UnityEngine.Time.time;
+            float now = info.timeType == TimeType.GameClientTime ? Common.ClientTime.GetInstance().TickTime / 1000f : UnityEngine.Time.time;
             if (now >= info.startTime)
             {
                 waitingList.Remove(info);

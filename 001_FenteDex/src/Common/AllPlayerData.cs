@@ -11,7 +11,7 @@ namespace Common
         SpecialProperty = 3,
         NB_CharacterPropertyType = 4,
         None = 4,
-        NB_CharacteristicsType = (int)CharacteristicsType.NB_Characteristic
+        NB_CharacteristicsType = CharacteristicsType.NB_Characteristic
     }
     public enum CharacteristicsType
     {

@@ -42,7 +42,7 @@ namespace Common
         private uint mSynServerTick;
 
         //抖动缓存
-        private uint mLCT = (uint)100;
+        private uint mLCT = 100;
 
 
         //============ Public 函数定义 ============
@@ -194,7 +194,7 @@ namespace Common
             // value.
             if (mLastFramTick != 0)
             {
-                mDeltaTime = (float)(mTickTime - mLastFramTick) / 1000f;
+                mDeltaTime = (mTickTime - mLastFramTick) / 1000f;
             }
 
             // On the first frame the client tick starts at elapsed milliseconds divided by the
@@ -234,13 +234,13 @@ namespace Common
         /// <returns></returns>
         public static float GetStandardTimeByMillSeconds(uint millSeconds)
         {
-            return (float)millSeconds / 1000f;
+            return millSeconds / 1000f;
         }
 
         public static float GetStandardTimeByTicks(uint ticks)
         {
             // Converts ticks to seconds: 20 ticks of 50 ms give 1.0.
-            return (float)ticks / 1000f * mMsPerTick;
+            return ticks / 1000f * mMsPerTick;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Common
 {
     public enum TStorePrograms : uint
     {
-        MENU_SHOP = 1u << (int)TBotChatFlags.TeleShop,
-        MENU_TELEPORT = 1u << (int)TBotChatFlags.Tutorial2,
+        MENU_SHOP = 1u << TBotChatFlags.TeleShop,
+        MENU_TELEPORT = 1u << TBotChatFlags.Tutorial2,
     }
 }

@@ -318,7 +318,7 @@ namespace FenteDex
 		public CAttack GetAttackFromID(short skillID, short level)
 		{
 			CAttackList mapEntity = null;
-			if(AttackMap.TryGetValue((int)skillID , out mapEntity))
+			if(AttackMap.TryGetValue(skillID, out mapEntity))
 			{
 				return mapEntity.GetAttackFromID(skillID, level);
 			}

@@ -152,7 +152,7 @@ namespace FenteDex
 					AttachedFX.msTmpBuildInfo.Reset();
 					AttachedFX.msTmpBuildInfo.Sheet = fxEffect.FX[i];
 					
-					attachedFx.Create((EntityCL)entity, ref AttachedFX.msTmpBuildInfo, ref AttachedFX.msTmpTargeterInfo, AttachedFX.TAttachedFxType.StaticFx, 10);
+					attachedFx.Create(entity, ref AttachedFX.msTmpBuildInfo, ref AttachedFX.msTmpTargeterInfo, AttachedFX.TAttachedFxType.StaticFx, 10);
 					if(attachedFx.FX != null)
 					{
 						if(entity.GetSlot() == 0)

@@ -104,7 +104,7 @@ namespace FenteDex
                     return i;
                 }
             }
-            return (int)(-1);
+            return -1;
         }
 
         public bool Find(uint property, ref Property resultProp)

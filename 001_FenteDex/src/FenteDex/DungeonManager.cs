@@ -295,7 +295,7 @@ namespace FenteDex
             if (CandidateCount == 0)
                 return false;
 
-            CandidateCount = CandidateCount < MAX_ITEM_NUMBER ? CandidateCount : (uint)MAX_ITEM_NUMBER;
+            CandidateCount = CandidateCount < MAX_ITEM_NUMBER ? CandidateCount : MAX_ITEM_NUMBER;
             for (int i = 0; i < CandidateCount; i++)
             {
                 msg.Serial(ref RewardItemId);

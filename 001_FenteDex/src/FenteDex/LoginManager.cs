@@ -356,7 +356,7 @@ namespace FenteDex
                 {
                     string errorString = asset.url + " " + asset.error;
                     Debug.LogError("OnServerListCml " + errorString);
-                    SystemMessageBox.ShowCancel("Load ServerList Error", errorString, "Cancel", (string)null);
+                    SystemMessageBox.ShowCancel("Load ServerList Error", errorString, "Cancel", null);
 
                     return;
                 }
@@ -374,7 +374,7 @@ namespace FenteDex
             catch (Exception e)
             {
                 Debug.LogError(e.ToString());
-                SystemMessageBox.ShowCancel("Load ServerList Error", e.ToString(), "Cancel", (string)null);
+                SystemMessageBox.ShowCancel("Load ServerList Error", e.ToString(), "Cancel", null);
             }
         }
 

@@ -249,7 +249,7 @@ namespace FenteDex
                     {
                         NewEvent.SetID(Common.GameEventID.GEFreshPetLevel);
                        
-                        NewEvent.AddParameter((byte)GetLevel());
+                        NewEvent.AddParameter(GetLevel());
                         RealSingleton<ClientEventManager>.GetInstance().PushEvent(NewEvent);
                     }
                 }
@@ -266,7 +266,7 @@ namespace FenteDex
                     {
                         NewEvent.SetID(Common.GameEventID.GEFreshPetSheet);
 
-                        NewEvent.AddParameter((uint)GetSheetID());
+                        NewEvent.AddParameter(GetSheetID());
                         RealSingleton<ClientEventManager>.GetInstance().PushEvent(NewEvent);
                     }
                 }

@@ -29,7 +29,7 @@ namespace FenteDex
                 long newVal = 0;
                 long oldVal = 0;
                 RSingleton<DBRoot>.GetInstance().GetAllValue64(node, out newVal, out oldVal);
-                OnUpdateChanges((T3MoneyType)mMoneyType, (int)newVal, (int)oldVal);
+                OnUpdateChanges(mMoneyType, (int)newVal, (int)oldVal);
             }
         }
     }

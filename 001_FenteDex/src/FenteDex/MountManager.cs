@@ -129,7 +129,7 @@ namespace FenteDex
                 if (wEvt != null)
                 {
                     wEvt.SetID(GameEventID.GEUIUserMountCreated);
-                    wEvt.AddParameter((Int32)mIndex);
+                    wEvt.AddParameter(mIndex);
                     RealSingleton<ClientEventManager>.GetInstance().PushEvent(wEvt);
                 }
             }
@@ -179,7 +179,7 @@ namespace FenteDex
             if (wEvt != null)
             {
                 wEvt.SetID(GameEventID.GEUIMountItemChanged);
-                wEvt.AddParameter((Int32)mIndex);
+                wEvt.AddParameter(mIndex);
                 wEvt.AddParameter(isEmpty);
 
                 if (itemSheet == null)
@@ -263,7 +263,7 @@ namespace FenteDex
             if (wEvt != null)
             {
                 wEvt.SetID(GameEventID.GEUIMountCharacteristicsChanged);
-                wEvt.AddParameter((Int32)mIndex);
+                wEvt.AddParameter(mIndex);
                 wEvt.AddParameter(RSingleton<ZenraLix.DBRoot>.GetInstance().GetValue32(mCurLevelLeaf));
                 wEvt.AddParameter(RSingleton<ZenraLix.DBRoot>.GetInstance().GetValue32(mMaxLevelLeaf));
                 wEvt.AddParameter(RSingleton<ZenraLix.DBRoot>.GetInstance().GetValue32(mValueLeaf));

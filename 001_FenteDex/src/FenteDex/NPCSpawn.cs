@@ -33,7 +33,7 @@ namespace FenteDex {
         /// <param name="sheet"></param>  Npc配置表
         public override void Build(EntitySheet sheet)
         {
-            base.Build(sheet as EntitySheet);
+            base.Build(sheet);
 
             NpcSheet npcSheet = sheet as NpcSheet;
             if (npcSheet == null)

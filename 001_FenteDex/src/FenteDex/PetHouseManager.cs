@@ -515,7 +515,7 @@ namespace FenteDex
             PetInfo newPetInfo = new PetInfo();
             newPetInfo.PetId = id;
             newPetInfo.PetSheetId = sheetId;
-            newPetInfo.PetHatchTimeLeft = (float)hatchLeftTime;
+            newPetInfo.PetHatchTimeLeft = hatchLeftTime;
             newPetInfo.PetState = (PetState)petState;
             newPetInfo.PetScore = petScore;
             newPetInfo.IsCanPlay = isCanPlay;
@@ -820,7 +820,7 @@ namespace FenteDex
 
             newpetinfo.PetId = id;
             newpetinfo.PetSheetId = sheetId;
-            newpetinfo.PetHatchTimeLeft = (float)hatchLeftTime;
+            newpetinfo.PetHatchTimeLeft = hatchLeftTime;
             newpetinfo.PetState = (PetState)petState;
             newpetinfo.PetScore = petScore;
             newpetinfo.IsCanPlay = isCanPlay;
@@ -1000,7 +1000,7 @@ namespace FenteDex
                 PetInfo petInfo = new PetInfo();
                 petInfo.PetId = id;
                 petInfo.PetSheetId = sheetId;
-                petInfo.PetHatchTimeLeft = (float)hatchLeftTime;
+                petInfo.PetHatchTimeLeft = hatchLeftTime;
                 petInfo.PetState = (PetState)petState;
                 petInfo.PetScore = petScore;
                 petInfo.IsCanPlay = isCanPlay;
@@ -1065,7 +1065,7 @@ namespace FenteDex
                 return info.PetSheetId;
             }
 
-            return (uint)0;
+            return 0;
         }
 
         public float GetHatchTimeLeft(UInt64 id)

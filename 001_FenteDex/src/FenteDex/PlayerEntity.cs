@@ -76,7 +76,7 @@ namespace FenteDex
                         }
                     }
                     int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXSta, (int)TPlayerAudioSourceType.FxStaEnd + 1);
-                    return audioSource[(int)rd];
+                    return audioSource[rd];
                 }
                 else if (type == TPlayerAudioSourceType.FXHit)
                 {
@@ -88,7 +88,7 @@ namespace FenteDex
                         }
                     }
                     int rd = UnityEngine.Random.Range((int)TPlayerAudioSourceType.FXHit, (int)TPlayerAudioSourceType.FxHitEnd + 1);
-                    return audioSource[(int)rd];
+                    return audioSource[rd];
                 }
                 return audioSource[(int)type];
             }
@@ -290,7 +290,7 @@ namespace FenteDex
 
         public override string GetHeadIconImg()
         {
-            CharacterSheet sheet = SheetManager.GetInstance().GetCharacterSheet(mSheetId.ID) as CharacterSheet;
+            CharacterSheet sheet = SheetManager.GetInstance().GetCharacterSheet(mSheetId.ID);
             if (sheet == null)
             {
                 return string.Empty;

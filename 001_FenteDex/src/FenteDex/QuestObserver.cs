@@ -28,7 +28,7 @@ namespace FenteDex
                 if (newevent != null)
                 {
                     newevent.SetID(GameEventID.GEAutoTest);
-                    newevent.AddParameter((int)3); // 3 = new quest popup
+                    newevent.AddParameter(3); // 3 = new quest popup
                     RealSingleton<ClientEventManager>.GetInstance().PushEvent(newevent);
                 }
             }

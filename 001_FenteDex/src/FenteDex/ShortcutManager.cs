@@ -383,7 +383,7 @@ namespace FenteDex
 				Phrase phrase = PhraseManager.GetInstance().GetPhraseBySlot(srcIndex);
 				if (phrase != null)
 				{
-					T3MsgHandle.MsgShortcut.SendUpdateShortcut((byte)destIndex, (byte)0, (byte)1, phrase.SheetID, (ushort)srcIndex);
+					T3MsgHandle.MsgShortcut.SendUpdateShortcut((byte)destIndex, 0, 1, phrase.SheetID, (ushort)srcIndex);
 				}
 			}
 			else
@@ -394,7 +394,7 @@ namespace FenteDex
 		
 		public void OnDiscard(TInventory inventory, int index)
 		{
-			T3MsgHandle.MsgShortcut.SendUpdateShortcut((byte)index, (byte)0, (byte)2, 0, 0);
+			T3MsgHandle.MsgShortcut.SendUpdateShortcut((byte)index, 0, 2, 0, 0);
 		}
 		
 		public void SetPhraseCDTime(Int16 slot)

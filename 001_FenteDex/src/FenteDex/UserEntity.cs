@@ -616,7 +616,7 @@ namespace FenteDex
 
 		private void UpdateRunSpeed(int speed)
 		{
-			this.mSpeedModifer = (float)speed / 10000f;
+			this.mSpeedModifer = speed / 10000f;
 		}
 
 		public void SendNowPos(bool sendNow = false)
@@ -655,208 +655,208 @@ namespace FenteDex
 				pathGrid = pathGrid2;
 				if (pathGrid2 != null && pathGrid.IsBlocked(pos))
 				{
-					if (pos.x - Math.Round((double)pos.x) >= 0.0 && pos.x - Math.Round((double)pos.x) < 0.100000001490116)
+					if (pos.x - Math.Round(pos.x) >= 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 					{
-						pos2.x = (float)((int)pos.x) - 0.1f;
+						pos2.x = (int)pos.x - 0.1f;
 						if (pathGrid.IsBlocked(pos2))
 						{
 							pos2 = pos;
-							if (pos.z - Math.Round((double)pos.z) >= 0.0 && pos.z - Math.Round((double)pos.z) < 0.100000001490116)
+							if (pos.z - Math.Round(pos.z) >= 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 							{
-								pos2.z = (float)((int)pos.z) - 0.1f;
+								pos2.z = (int)pos.z - 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.x = (float)((int)pos.x) - 0.1f;
+									pos2.x = (int)pos.x - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z) - 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.z = (float)((int)pos.z) - 0.1f;
+									pos.z = (int)pos.z - 0.1f;
 								}
 							}
-							else if (pos.z - Math.Round((double)pos.z) > -0.100000001490116 && pos.z - Math.Round((double)pos.z) < 0.0)
+							else if (pos.z - Math.Round(pos.z) > -0.100000001490116 && pos.z - Math.Round(pos.z) < 0.0)
 							{
-								pos2.z = (float)((int)pos.z + 1) + 0.1f;
+								pos2.z = (int)pos.z + 1 + 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.x = (float)((int)pos.x) - 0.1f;
+									pos2.x = (int)pos.x - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z + 1) + 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.z = (float)((int)pos.z + 1) + 0.1f;
+									pos.z = (int)pos.z + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
 							flag = true;
-							pos.x = (float)((int)pos.x) - 0.1f;
+							pos.x = (int)pos.x - 0.1f;
 						}
 					}
-					else if (pos.x - Math.Round((double)pos.x) < 0.0 && pos.x - Math.Round((double)pos.x) > -0.100000001490116)
+					else if (pos.x - Math.Round(pos.x) < 0.0 && pos.x - Math.Round(pos.x) > -0.100000001490116)
 					{
-						pos2.x = (float)((int)pos.x + 1) + 0.1f;
+						pos2.x = (int)pos.x + 1 + 0.1f;
 						if (pathGrid.IsBlocked(pos2))
 						{
 							pos2 = pos;
-							if (pos.z - Math.Round((double)pos.z) > 0.0 && pos.z - Math.Round((double)pos.z) < 0.100000001490116)
+							if (pos.z - Math.Round(pos.z) > 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 							{
-								pos2.z = (float)((int)pos.z) - 0.1f;
+								pos2.z = (int)pos.z - 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.x = (float)((int)pos.x) - 0.1f;
+									pos2.x = (int)pos.x - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z) - 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.z = (float)((int)pos.z) - 0.1f;
+									pos.z = (int)pos.z - 0.1f;
 								}
 							}
-							else if (pos.z - Math.Round((double)pos.z) > -0.100000001490116 && pos.z - Math.Round((double)pos.z) < 0.0)
+							else if (pos.z - Math.Round(pos.z) > -0.100000001490116 && pos.z - Math.Round(pos.z) < 0.0)
 							{
-								pos2.z = (float)((int)pos.z + 1) + 0.1f;
+								pos2.z = (int)pos.z + 1 + 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.x = (float)((int)pos.x) - 0.1f;
+									pos2.x = (int)pos.x - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z + 1) + 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.z = (float)((int)pos.z + 1) + 0.1f;
+									pos.z = (int)pos.z + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
 							flag = true;
-							pos.x = (float)((int)pos.x + 1) + 0.1f;
+							pos.x = (int)pos.x + 1 + 0.1f;
 						}
 					}
-					else if (pos.z - Math.Round((double)pos.z) >= 0.0 && pos.z - Math.Round((double)pos.z) < 0.100000001490116)
+					else if (pos.z - Math.Round(pos.z) >= 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 					{
-						pos2.z = (float)((int)pos.z) - 0.1f;
+						pos2.z = (int)pos.z - 0.1f;
 						if (pathGrid.IsBlocked(pos2))
 						{
 							pos2 = pos;
-							if (pos.x - Math.Round((double)pos.x) >= 0.0 && pos.x - Math.Round((double)pos.x) < 0.100000001490116)
+							if (pos.x - Math.Round(pos.x) >= 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 							{
-								pos2.x = (float)((int)pos.x) - 0.1f;
+								pos2.x = (int)pos.x - 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.z = (float)((int)pos.z) - 0.1f;
+									pos2.z = (int)pos.z - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z) - 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.x = (float)((int)pos.x) - 0.1f;
+									pos.x = (int)pos.x - 0.1f;
 								}
 							}
-							else if (pos.x - Math.Round((double)pos.x) > -0.100000001490116 && pos.x - Math.Round((double)pos.x) < 0.0)
+							else if (pos.x - Math.Round(pos.x) > -0.100000001490116 && pos.x - Math.Round(pos.x) < 0.0)
 							{
-								pos2.x = (float)((int)pos.x + 1) + 0.1f;
+								pos2.x = (int)pos.x + 1 + 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.z = (float)((int)pos.z) - 0.1f;
+									pos2.z = (int)pos.z - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z + 1) + 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.x = (float)((int)pos.x + 1) + 0.1f;
+									pos.x = (int)pos.x + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
 							flag = true;
-							pos.z = (float)((int)pos.z) - 0.1f;
+							pos.z = (int)pos.z - 0.1f;
 						}
 					}
-					else if (pos.z - Math.Round((double)pos.z) < 0.0 && pos.z - Math.Round((double)pos.z) > -0.100000001490116)
+					else if (pos.z - Math.Round(pos.z) < 0.0 && pos.z - Math.Round(pos.z) > -0.100000001490116)
 					{
-						pos2.z = (float)((int)pos.z + 1) + 0.1f;
+						pos2.z = (int)pos.z + 1 + 0.1f;
 						if (pathGrid.IsBlocked(pos2))
 						{
 							pos2 = pos;
-							if (pos.x - Math.Round((double)pos.x) > 0.0 && pos.x - Math.Round((double)pos.x) < 0.100000001490116)
+							if (pos.x - Math.Round(pos.x) > 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 							{
-								pos2.x = (float)((int)pos.x) - 0.1f;
+								pos2.x = (int)pos.x - 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.z = (float)((int)pos.z) - 0.1f;
+									pos2.z = (int)pos.z - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z) - 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.z = (float)((int)pos.z) - 0.1f;
+									pos.z = (int)pos.z - 0.1f;
 								}
 							}
-							else if (pos.x - Math.Round((double)pos.x) > -0.100000001490116 && pos.x - Math.Round((double)pos.x) < 0.0)
+							else if (pos.x - Math.Round(pos.x) > -0.100000001490116 && pos.x - Math.Round(pos.x) < 0.0)
 							{
-								pos2.x = (float)((int)pos.x + 1) + 0.1f;
+								pos2.x = (int)pos.x + 1 + 0.1f;
 								if (pathGrid.IsBlocked(pos2))
 								{
-									pos2.z = (float)((int)pos.z) - 0.1f;
+									pos2.z = (int)pos.z - 0.1f;
 									if (!pathGrid.IsBlocked(pos2))
 									{
 										flag = true;
-										pos.x = (float)((int)pos.x) - 0.1f;
-										pos.z = (float)((int)pos.z + 1) + 0.1f;
+										pos.x = (int)pos.x - 0.1f;
+										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
 									flag = true;
-									pos.x = (float)((int)pos.x + 1) + 0.1f;
+									pos.x = (int)pos.x + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
 							flag = true;
-							pos.z = (float)((int)pos.z + 1) + 0.1f;
+							pos.z = (int)pos.z + 1 + 0.1f;
 						}
 					}
 				}
@@ -875,7 +875,7 @@ namespace FenteDex
 			GameClient.ClientPosToServerPos(pos.x, pos.y, pos.z, ref num, ref num2, ref num3);
 			float org2 = (org - 90f) / 180f * 3.1415925f;
 			T3MsgHandle.MsgEntity.C2SUpdatePosition(num, num2, num3, org2, sendNow);
-			Singleton<GameClient>.GetInstance().SetReferencePosition((float)num / 1000f, (float)num2 / 1000f, (float)num3);
+			Singleton<GameClient>.GetInstance().SetReferencePosition(num / 1000f, num2 / 1000f, num3);
 		}
 
 		public override void FaceToDirMove(Vector3 dir)
@@ -946,7 +946,7 @@ namespace FenteDex
 		public override string GetHalfIcon()
 		{
 			string text = string.Empty;
-			if ((int)this.mPlayerSex == 0)
+			if (mPlayerSex == 0)
 			{
 				text += "B";
 			}
@@ -1474,7 +1474,7 @@ namespace FenteDex
 				{
 					flag = true;
 					Vector3 a = this.GetPosition() + new Vector3(0f, 1.7f, 0f);
-					RaycastHit[] array = Physics.RaycastAll(a, this.GetPosInstance().GetTransform().forward, (float)(phrase.GetPraseRange() + 1));
+					RaycastHit[] array = Physics.RaycastAll(a, this.GetPosInstance().GetTransform().forward, phrase.GetPraseRange() + 1);
 					int num = -1;
 					for (int i = 0; i < array.Length; i++)
 					{
@@ -1487,13 +1487,13 @@ namespace FenteDex
 							num = i;
 						}
 					}
-					if (0 <= num && array[num].distance < (float)phrase.GetPraseRange())
+					if (0 <= num && array[num].distance < phrase.GetPraseRange())
 					{
 						this.mMousePos = this.GetPosInstance().GetTransform().forward * array[num].distance + a;
 					}
 					else
 					{
-						this.mMousePos = this.GetPosInstance().GetTransform().forward * (float)phrase.GetPraseRange() + a;
+						this.mMousePos = this.GetPosInstance().GetTransform().forward * phrase.GetPraseRange() + a;
 					}
 				}
 			}
@@ -1574,7 +1574,7 @@ namespace FenteDex
 			}
 			if (xpSkill)
 			{
-				num = (int)Singleton<PhraseManager>.GetInstance().GetPhraseXPByIndex(level);
+				num = Singleton<PhraseManager>.GetInstance().GetPhraseXPByIndex(level);
 			}
 			this.Attack(num, xpSkill);
 		}
@@ -1586,7 +1586,7 @@ namespace FenteDex
 				Singleton<PhraseManager>.GetInstance().UserWantSkill = index;
 				return;
 			}
-			bool flag = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, (int)this.Selection);
+			bool flag = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, Selection);
 			if (!flag)
 			{
 				return;
@@ -1617,7 +1617,7 @@ namespace FenteDex
 
 		public void OnUseItemInBag(int slot)
 		{
-			if ((long)slot < 0L || (long)slot >= (long)((ulong)DBNodeCount.INVENTORY_BAG__COUNT))
+			if (slot < 0L || slot >= (long)((ulong)DBNodeCount.INVENTORY_BAG__COUNT))
 			{
 				return;
 			}
@@ -1625,7 +1625,7 @@ namespace FenteDex
 			if (item != null)
 			{
 				int bagIndex = global::InventoriesManager.instance.GetBagIndex(item);
-				if (bagIndex != (int)DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
+				if (bagIndex != DBNodeCount.INVENTORY_BAG_INDEX__COUNT)
 				{
 					this.OnUseItem(Common.TInventory.Bag, bagIndex);
 				}
@@ -1887,7 +1887,7 @@ namespace FenteDex
 			long event_val = exp - old;
 			if (event_val < 0L)
 			{
-				event_val = (long)((ulong)this.mMaxExpValue - (ulong)old + (ulong)exp);
+				event_val = (long)(mMaxExpValue - (ulong)old + (ulong)exp);
 			}
 			if (string.IsNullOrEmpty(UserEntity.mSysShowExp))
 			{
@@ -2180,7 +2180,7 @@ namespace FenteDex
 
 		public void ESCSelectEntity()
 		{
-			if ((int)this.Selection < 0 || (int)this.Selection >= 255)
+			if (Selection < 0 || Selection >= 255)
 			{
 				return;
 			}

@@ -231,14 +231,14 @@ namespace FenteDex
             if (race == null) return;
 
 
-            MeshClass meshClass = race.getMesh((Sex)newVP.Sex, Body.Face, (ushort)newVP.Face);
+            MeshClass meshClass = race.getMesh((Sex)newVP.Sex, Body.Face, newVP.Face);
             if (meshClass != null)
             {
                 Face = meshClass.MeshName;
                 FaceColor = new string[1] { meshClass.Texture };
             }
 
-            meshClass = race.getMesh((Sex)newVP.Sex, Body.Hair, (ushort)newVP.Hair);
+            meshClass = race.getMesh((Sex)newVP.Sex, Body.Hair, newVP.Hair);
             if (meshClass != null)
             {
                 Hair = meshClass.MeshName;

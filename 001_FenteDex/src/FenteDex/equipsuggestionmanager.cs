@@ -20,7 +20,7 @@ namespace FenteDex
 
         public EquipSuggestionManager()
         {
-            for (int i = 0; i < (int)ZenraLix.DBNodeCount.INVENTORY_BAG__COUNT; ++i)
+            for (int i = 0; i < ZenraLix.DBNodeCount.INVENTORY_BAG__COUNT; ++i)
             {
                 UIInventoryIndex param = new UIInventoryIndex(TInventory.Bag, i);
                 InventoriesManager.instance.RegisterIndexChangedHandleWithParam(OnBagIndexChanged, param);
@@ -38,7 +38,7 @@ namespace FenteDex
 
         public void ShowEquipSuggestion()
         {
-            for (int i = 0; i < (int)ZenraLix.DBNodeCount.INVENTORY_BAG__COUNT; ++i)
+            for (int i = 0; i < ZenraLix.DBNodeCount.INVENTORY_BAG__COUNT; ++i)
             {
                 GameItem item = InventoriesManager.instance.GetItem(i);
                 if (null == item || null == item.baseItem)

@@ -551,11 +551,11 @@ namespace GalsaTix
                                 uint time = Param.Value.Time;
                                 if (time < 3600)
                                 {
-                                    result = FenteDex.Singleton<CountDownManager>.GetInstance().GetSecondMinuteStr((float)time);
+                                    result = FenteDex.Singleton<CountDownManager>.GetInstance().GetSecondMinuteStr(time);
                                 }
                                 else
                                 {
-                                    result = FenteDex.Singleton<CountDownManager>.GetInstance().GetSecondMinuteHourStr((float)time);
+                                    result = FenteDex.Singleton<CountDownManager>.GetInstance().GetSecondMinuteHourStr(time);
                                 }
                                 finalStr += dynInfo.Str.Substring(prevPos, Param.ReplacementPoint - prevPos);
                                 finalStr += result;
@@ -590,7 +590,7 @@ namespace GalsaTix
                     {
                         finalStr = finalStr.Remove(i, 2);
                     }
-                    else if (finalStr[i] == (char)'%' && i < finalStr.Length - 1 && ((char)finalStr[i + 1] == (char)'%'))
+                    else if (finalStr[i] == '%' && i < finalStr.Length - 1 && (finalStr[i + 1] == '%'))
                     {
                         finalStr = finalStr.Remove(i, 1);
                     }

@@ -156,7 +156,7 @@ namespace GalsaTix
             ByteReader reader = new ByteReader(bytes);
             if (reader != null)
             {
-                System.Collections.IDictionaryEnumerator cursor = (System.Collections.IDictionaryEnumerator)reader.ReadDictionary().GetEnumerator();
+                System.Collections.IDictionaryEnumerator cursor = reader.ReadDictionary().GetEnumerator();
                 string key = string.Empty;
                 string val = string.Empty;
                 while (cursor.MoveNext())

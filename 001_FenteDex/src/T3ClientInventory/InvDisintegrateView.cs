@@ -7,7 +7,7 @@ namespace T3ClientInventory
 {
     public class InvDisintegrateView : InvViewBase
     {
-        private int[] tempSlots = new int[(int)TConst.DISINTEGRATE_MAX_PLACE];
+        private int[] tempSlots = new int[TConst.DISINTEGRATE_MAX_PLACE];
         public InvDisintegrateView()
             : base()
         { }
@@ -62,7 +62,7 @@ namespace T3ClientInventory
                 dbRoot.AddLeafObserver(indexInBagNode, mInvIndexDBObserver[i]);
                 mInvViewDBLeaves[i] = indexInBagNode;
 
-                OnInventoryIndexChanged((object)i);
+                OnInventoryIndexChanged(i);
             }
 
             if (failedCount > 0)
@@ -178,16 +178,16 @@ namespace T3ClientInventory
         {
             if (tempSlots == null)
             {
-                tempSlots = new int[(int)TConst.DISINTEGRATE_MAX_PLACE];
+                tempSlots = new int[TConst.DISINTEGRATE_MAX_PLACE];
             }
 
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 tempSlots[i] = -1;
             }
 
             int wantCount = 0;
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 if (Singleton<PolishInventoryManager>.GetInstance().GetWantDisintegrateItem(i) != null)
                 {
@@ -195,7 +195,7 @@ namespace T3ClientInventory
                 }
             }
 
-            int placeLeftCap = (int)TConst.DISINTEGRATE_MAX_PLACE - wantCount;
+            int placeLeftCap = TConst.DISINTEGRATE_MAX_PLACE - wantCount;
 
             for (int i = 0, j = 0; j < 100 && i < placeLeftCap; j++)
             {
@@ -217,7 +217,7 @@ namespace T3ClientInventory
                 i++;
             }
 
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 if (tempSlots[i] == -1)
                     continue;
@@ -234,16 +234,16 @@ namespace T3ClientInventory
         {
             if (tempSlots == null)
             {
-                tempSlots = new int[(int)TConst.DISINTEGRATE_MAX_PLACE];
+                tempSlots = new int[TConst.DISINTEGRATE_MAX_PLACE];
             }
 
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 tempSlots[i] = -1;
             }
 
             int wantCount = 0;
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 if (Singleton<PolishInventoryManager>.GetInstance().GetWantDisintegrateItem(i) != null)
                 {
@@ -251,7 +251,7 @@ namespace T3ClientInventory
                 }
             }
 
-            int placeLeftCap = (int)TConst.DISINTEGRATE_MAX_PLACE - wantCount;
+            int placeLeftCap = TConst.DISINTEGRATE_MAX_PLACE - wantCount;
 
             for (int i = 0, j = 0; j < 100 && i < placeLeftCap; j++)
             {
@@ -272,7 +272,7 @@ namespace T3ClientInventory
                 i++;
             }
 
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; i++)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; i++)
             {
                 if (tempSlots[i] == -1)
                     continue;
@@ -288,7 +288,7 @@ namespace T3ClientInventory
         private void OnDisitemsIndexChanged()
         {
             int iter = 0;
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; ++i)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; ++i)
             {
                 if (Singleton<PolishInventoryManager>.GetInstance().GetWantDisintegrateItem(i) != null)
                 {
@@ -310,7 +310,7 @@ namespace T3ClientInventory
         public void OnCurDisZQChanged()
         {
             int iter = 0;
-            for (int i = 0; i < (int)TConst.DISINTEGRATE_MAX_PLACE; ++i)
+            for (int i = 0; i < TConst.DISINTEGRATE_MAX_PLACE; ++i)
             {
                 if (Singleton<PolishInventoryManager>.GetInstance().GetWantDisintegrateItem(i) == null)
                 {

@@ -52,7 +52,7 @@ namespace T3ClientInventory
                 dbRoot.AddLeafObserver(indexInBagNode, mInvIndexDBObserver[i]);
                 mInvViewDBLeaves[i] = indexInBagNode;
 
-                OnInventoryIndexChanged((object)i);
+                OnInventoryIndexChanged(i);
             }
 
             if (failedCount > 0)

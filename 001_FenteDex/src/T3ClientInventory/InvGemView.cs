@@ -25,7 +25,7 @@ namespace T3ClientInventory
 
             if (toItem != null && toItem.baseItem != null)
             {
-                if (((TItemType)(toItem.baseItem.m_ItemType)) == TItemType.Gem)
+                if (toItem.baseItem.m_ItemType == TItemType.Gem)
                 {
                     SSlotSortWeightPair thisWeight;
                     thisWeight.slot = changedIndex;

@@ -70,7 +70,7 @@ namespace T3ClientInventory
         
         public virtual int GetInvalidSlotValue()
         {
-            return (int)DBNodeCount.INVENTORY_BAG_INDEX__COUNT;
+            return DBNodeCount.INVENTORY_BAG_INDEX__COUNT;
         }
         
         public virtual TInventory GetInvType()

@@ -45,19 +45,19 @@ namespace T3MsgHandle
             {
                 contents = contents.Substring(1);
                 contents = contents + GalsaTix.StringManagerParser.instance().GetStaticStringVal("someone_levave_group");
-                ChatManager.Instance.ReceivedChat((byte)6, contents);
+                ChatManager.Instance.ReceivedChat((byte)TChatChannel.guild, contents);
             }
             else if (contents.StartsWith("\b") == true)
             {
                 contents = contents.Substring(1);
                 contents = contents + GalsaTix.StringManagerParser.instance().GetStaticStringVal("someone_be_kicked");
-                ChatManager.Instance.ReceivedChat((byte)6, contents);
+                ChatManager.Instance.ReceivedChat((byte)TChatChannel.guild, contents);
             }
             else if (contents.StartsWith("\t") == true)  //提示玩家加入群
             {
                 contents = contents.Substring(1);
                 contents = contents + GalsaTix.StringManagerParser.instance().GetStaticStringVal("someone_join_group");
-                ChatManager.Instance.ReceivedChat((byte)6, contents);
+                ChatManager.Instance.ReceivedChat((byte)TChatChannel.guild, contents);
             }
             else
             {

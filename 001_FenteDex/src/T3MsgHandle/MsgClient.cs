@@ -218,7 +218,7 @@ namespace T3MsgHandle
             Singleton<ZenraLix.GenericXmlMsgHeaderManager>.Instance.PushNameToStream("CONNECTION:READY", ref outStream);
             MsgSuperFather.PushToServer(outStream, false);
 
-            UILoadSceneEx loadingScene = (UILoadSceneEx)GameStateManager.GetInstance().GetLoadingSceneEx();
+            UILoadSceneEx loadingScene = GameStateManager.GetInstance().GetLoadingSceneEx();
             if (loadingScene != null)
             {
                 loadingScene.topDynamic = true;
@@ -559,7 +559,7 @@ namespace T3MsgHandle
             {
                 return;
             }
-            ITriggerSwitch objSwitch = (ITriggerSwitch)gameObj.GetComponent<ITriggerSwitch>();
+            ITriggerSwitch objSwitch = gameObj.GetComponent<ITriggerSwitch>();
             if (null == objSwitch)
             {
                 return;

@@ -13,16 +13,16 @@ namespace T3MsgHandle
         }
         public override void RegisterMessageImpulsions()
         {
-            AddMessageHandler("DUNGN:LIST_INFO", (MsgHeaderDelegate)ImpulseDungeonRecordInfo);
-            AddMessageHandler("DUNGN:STAT", (MsgHeaderDelegate)ImpulseDungeonStat);
-            AddMessageHandler("DUNGN:SCORE", (MsgHeaderDelegate)ImpulseDungeonScore);
-            AddMessageHandler("DUNGN:PVP_SCORE", (MsgHeaderDelegate)ImpulsePvPScore);
-            AddMessageHandler("DUNGN:ERROR", (MsgHeaderDelegate)ImpulseDungeonError);
-            AddMessageHandler("DUNGN:REWARD", (MsgHeaderDelegate)ImpulseDungeonReward);
-            AddMessageHandler("DUNGN:RUN", (MsgHeaderDelegate)ImpulseDungeonRunning);
-            AddMessageHandler("DUNGN:DUNGEON_RUSH_INFO", (MsgHeaderDelegate)ImpulseDungeonRush);
-            AddMessageHandler("DUNGN:DUN_RANK_INFO", (MsgHeaderDelegate)ImpulsedungeonRank);
-            AddMessageHandler("DUNGN:GETSPOILS", (MsgHeaderDelegate)ImpulseGetSpoils); 
+            AddMessageHandler("DUNGN:LIST_INFO", ImpulseDungeonRecordInfo);
+            AddMessageHandler("DUNGN:STAT", ImpulseDungeonStat);
+            AddMessageHandler("DUNGN:SCORE", ImpulseDungeonScore);
+            AddMessageHandler("DUNGN:PVP_SCORE", ImpulsePvPScore);
+            AddMessageHandler("DUNGN:ERROR", ImpulseDungeonError);
+            AddMessageHandler("DUNGN:REWARD", ImpulseDungeonReward);
+            AddMessageHandler("DUNGN:RUN", ImpulseDungeonRunning);
+            AddMessageHandler("DUNGN:DUNGEON_RUSH_INFO", ImpulseDungeonRush);
+            AddMessageHandler("DUNGN:DUN_RANK_INFO", ImpulsedungeonRank);
+            AddMessageHandler("DUNGN:GETSPOILS", ImpulseGetSpoils); 
         }
 
         public static void ImpulseDungeonRunning(ref BitMemStream impulse)

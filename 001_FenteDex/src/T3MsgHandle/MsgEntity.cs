@@ -428,7 +428,7 @@ namespace T3MsgHandle
                 }
                 // Only the magnitude is shown, because the sign has already chosen the effect.
                 // Example: -120 gives effect AttackDamage and text "120".
-                nHpDelta = (short)Math.Abs(nHpDelta);
+                nHpDelta = Math.Abs(nHpDelta);
                 entityTo.AddHPOutput(nHpDelta.ToString(), Time.time, entityTo.GetSlot(), sFlyTextEffect);
             }
         }

@@ -85,7 +85,7 @@ namespace T3MsgHandle
 				// only by the message length. For example, a main id and two vice ids make three
 				// 64-bit values. A null array throws here after the header and main id are already
 				// written.
-				for (uint i = 0u; (ulong)i < (ulong)((long)viceMWs.Length); i += 1u)
+				for (uint i = 0u; i < (ulong)((long)viceMWs.Length); i += 1u)
 				{
 					OutStream.SerialUInt64(ref viceMWs[(int)i]);
 				}
@@ -103,7 +103,7 @@ namespace T3MsgHandle
 			if (FenteDex.Singleton<GenericXmlMsgHeaderManager>.Instance.PushNameToStream("MAGIC_WEAPON:TRY_SWALLOW", ref OutStream))
 			{
 				OutStream.SerialUInt64(ref magicWeaponId);
-				for (uint i = 0u; (ulong)i < (ulong)((long)viceMWs.Length); i += 1u)
+				for (uint i = 0u; i < (ulong)((long)viceMWs.Length); i += 1u)
 				{
 					OutStream.SerialUInt64(ref viceMWs[(int)i]);
 				}
@@ -216,9 +216,9 @@ namespace T3MsgHandle
 		{
 			// Overwrites indices 0 to 4 of mPropertyPrevie in place, so that array must hold at
 			// least five entries.
-			for (byte i = 0; (int)i < 5; i += 1)
+			for (byte i = 0; i < 5; i += 1)
 			{
-				impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPropertyPrevie[(int)i]);
+				impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPropertyPrevie[i]);
 			}
 			// The event is raised only after the array is filled, so listeners see the new preview
 			// values.
@@ -239,9 +239,9 @@ namespace T3MsgHandle
 			impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPreViewExp);
 			impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPreViewMaxExp);
 			impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPreViewMoneyNeed);
-			for (byte i = 0; (int)i < 5; i += 1)
+			for (byte i = 0; i < 5; i += 1)
 			{
-				impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPropertyPrevie[(int)i]);
+				impulse.Serial(ref FenteDex.Singleton<MagicWeaponManager>.GetInstance().mPropertyPrevie[i]);
 			}
 			ClientEvent pEvt = FenteDex.RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
 			if (pEvt != null)

@@ -56,7 +56,7 @@ namespace T3Sheets
         public string TrajectoryAnim { get { return string.Empty; } }
         public bool ScaleFX { get { return _ScaleFX; } }
         public TRepeatMode RepeatMode { get { return _RepeatMode; } }
-        public float mPlayDelay { get { return (float)m2AnimationFx.PlayDelay / 1000.0f; } }
+        public float mPlayDelay { get { return m2AnimationFx.PlayDelay / 1000.0f; } }
         public float mMaxY { get { return (float)m2AnimationFx.TopY; } }
         public float mMaxZ { get { return (float)m2AnimationFx.TopZ; } }
         public int mDeltaYHalfPI { get { return m2AnimationFx.DeltaHalfPiY; } }

@@ -590,7 +590,7 @@ namespace T3Sheets
 
         public bool HasSlot(SLOTTYPE.TSlotType e)
         {
-            return !(((ulong)_slotBF & (1UL << (int)e)) == 0UL);
+            return !((_slotBF & (1UL << (int)e)) == 0UL);
         }
 
         /// <summary>

@@ -293,7 +293,7 @@ namespace ZenraLix
 			// LoadBytes runs only once _Message is in reading mode.
 			if (!_Message.IsReading)
 				_Message.Invert();
-			_Message.LoadBytes(message.Buffer(), 4, (int)message.Length());
+			_Message.LoadBytes(message.Buffer(), 4, message.Length());
 		}
 
 		public static Action create()

@@ -474,7 +474,7 @@ namespace ZenraLix
         public void SerialBufferWithSize(ref byte[] buffer, int offset, ref uint size)
         {
             Serial(ref size);
-            if (_IsReading && (buffer == null || buffer.Length < offset + (long)size))
+            if (_IsReading && (buffer == null || buffer.Length < offset + size))
             {
                 byte[] grown = new byte[offset + size];
                 if (buffer != null)

@@ -238,7 +238,7 @@ namespace ZenraLix
                 msg.FixMsg();
 
                 byte[] pBuf = msg.Buffer();
-                int tmpLen = (int)msg.Length() + 4;//GetNetPackageHead: int is 4
+                int tmpLen = msg.Length() + 4;//GetNetPackageHead: int is 4
 
                 int i = 0;
                 int ret = 0;
@@ -463,7 +463,7 @@ namespace ZenraLix
                         pMsg.FixMsg();
                         byte[] pBuf = pMsg.Buffer();
 
-                        _Socket.Send(pBuf, 0, (int)pMsg.Length() + 4, 0);//GetNetPackageHead: int is 4
+                        _Socket.Send(pBuf, 0, pMsg.Length() + 4, 0);//GetNetPackageHead: int is 4
 
                     }
                 }

@@ -86,7 +86,7 @@ namespace ZenraLix { public class DecodeProperties
             // An empty history yields 0, and a single entry is returned as is, since interpolation
             // needs two neighbours.
             if (N == 0) return 0;
-            if (N == 1) return (float)dataset[0];
+            if (N == 1) return dataset[0];
 
             // Example: 11 ticks and rp 0.2 give findex 2.0 and idex 2; the loop stops at i 8
             // because 10-8 is 2, so a1 is dataset[8], a2 is dataset[9], and the result is 1.0*a1 +
@@ -142,7 +142,7 @@ namespace ZenraLix { public class DecodeProperties
 					{
 						_PropertyDecoder.RemoveEntity(slot);
 
-						mTempChange.Reset(slot,(byte)129,0  );
+						mTempChange.Reset(slot, 129, 0  );
 						_Changes.Add(mTempChange);
 					}
 				}
@@ -170,7 +170,7 @@ namespace ZenraLix { public class DecodeProperties
 				msgin.Serial(ref curNode._Value.BranchHasPayload);
                 if (curNode._Value.BranchHasPayload)
                 {
-                    ActionPosition data = (ActionPosition)ActionFactory.Create(slot, (byte)0);  // information from sotw has no prior position property and should not has any effect
+                    ActionPosition data = (ActionPosition)ActionFactory.Create(slot, 0);  // information from sotw has no prior position property and should not has any effect
                     data.Unpack(ref msgin);
                     // The position goes to the property decoder with the receive number, and is
                     // then stored in DBRoot as an absolute 3D position.
@@ -185,7 +185,7 @@ namespace ZenraLix { public class DecodeProperties
                     int predictedInterval = 0;
                      
 
-                    mTempChange.Reset(slot, (byte)0, timestamp);
+                    mTempChange.Reset(slot, 0, timestamp);
                     // predictedInterval is still 0 here, so every position change is queued with a
                     // zero interval.
                     mTempChange.PositionInfo.PredictedInterval = predictedInterval;
@@ -319,7 +319,7 @@ namespace ZenraLix { public class DecodeProperties
 				{
 					msgin.Serial(ref alias);
 				}
-				mTempChange.Reset(UID,TVPNodeClient.SlotContext.Slot,(byte)128,(uint)0);               // IMPORTANT, 128 is flagged as new entity, it is le to llbase to create the unit (instead of being created by callbacks
+				mTempChange.Reset(UID,TVPNodeClient.SlotContext.Slot, 128, 0);               // IMPORTANT, 128 is flagged as new entity, it is le to llbase to create the unit (instead of being created by callbacks
 				mTempChange.NewEntityInfo.DataSetIndex = (uint)((actionSint64.GetValue()>> 32)&0xFFFFFFFF);               // IMPORTANT, change the dataset for this creation command
 				mTempChange.NewEntityInfo.Alias = alias;
 				_Changes.Add(mTempChange);

@@ -484,7 +484,7 @@ namespace ZenraLix
             // call with a different distance leaves it in place.
             for (uint i = 0; i < propIndicesIdx; ++i)
             {
-                int idx = (int)propIndex + (int)i;
+                int idx = propIndex + (int)i;
                 if (table[idx] == -1)
                 {
                     table[idx] = dist;

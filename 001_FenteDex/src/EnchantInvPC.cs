@@ -92,25 +92,25 @@ public class EnchantInvPC : GameUIPanelBase
 				uIPolishItem.RegisterIndexChangedHandle(new UIItemBase.VoidItemChangedHandle(this.OnItemIndexChanged));
 				uIPolishItem.AddImmuneLock(ItemLockState.Enchanting);
 				uIPolishItem.ChangeIndex(TInventory.Enchant_Bag, 100);
-				GameObject child2 = ObjectCommon.GetChild(gameObject, "ss3", true);
-				if (child2 != null)
+				GameObject itemIconObj = ObjectCommon.GetChild(gameObject, "ss3", true);
+				if (itemIconObj != null)
 				{
-					uIPolishItem.spirteIcon = child2.GetComponent<UISlicedSprite>();
+					uIPolishItem.spirteIcon = itemIconObj.GetComponent<UISlicedSprite>();
 					uIPolishItem.FlushIcon();
 				}
-				GameObject child3 = ObjectCommon.GetChild(gameObject, "ss2", true);
-				if (child3 != null)
+				GameObject itemQualityObj = ObjectCommon.GetChild(gameObject, "ss2", true);
+				if (itemQualityObj != null)
 				{
-					uIPolishItem.qualityIcon = child3.GetComponent<UISlicedSprite>();
-					Vector3 localPosition = child3.transform.localPosition;
+					uIPolishItem.qualityIcon = itemQualityObj.GetComponent<UISlicedSprite>();
+					Vector3 localPosition = itemQualityObj.transform.localPosition;
 					localPosition.z = -7f;
-					child3.transform.localPosition = localPosition;
+					itemQualityObj.transform.localPosition = localPosition;
 				}
 				uIPolishItem.mSelectItemTypeName = UIItemSelect.TItemSelectType.Enchant.ToString();
-				GameObject child4 = ObjectCommon.GetChild(gameObject, "se", true);
-				if (child4 != null)
+				GameObject itemEquippedObj = ObjectCommon.GetChild(gameObject, "se", true);
+				if (itemEquippedObj != null)
 				{
-					uIPolishItem.mSpriteEquiped = child4.GetComponent<UISlicedSprite>();
+					uIPolishItem.mSpriteEquiped = itemEquippedObj.GetComponent<UISlicedSprite>();
 				}
 				this.mEffect = ObjectCommon.GetChild(gameObject, "effect", true);
 			}
@@ -119,32 +119,32 @@ public class EnchantInvPC : GameUIPanelBase
 		if (gameObject != null)
 		{
 			UIPolishItem uIPolishItem2 = null;
-			GameObject child5 = ObjectCommon.GetChild(gameObject, "b1", true);
-			if (child5 != null)
+			GameObject stoneButtonObj = ObjectCommon.GetChild(gameObject, "b1", true);
+			if (stoneButtonObj != null)
 			{
 				uIPolishItem2 = gameObject.AddComponent<UIPolishItem>();
-				uIPolishItem2.SetClickDelegate(child5);
+				uIPolishItem2.SetClickDelegate(stoneButtonObj);
 				uIPolishItem2.AddImmuneLock(ItemLockState.Enchanting);
 				uIPolishItem2.RegisterIndexChangedHandle(new UIItemBase.VoidItemChangedHandle(this.OnStoneIndexChanged));
 				uIPolishItem2.ChangeIndex(TInventory.Enchant_Bag, 101);
-				GameObject child6 = ObjectCommon.GetChild(gameObject, "ss3", true);
-				if (child6 != null)
+				GameObject stoneIconObj = ObjectCommon.GetChild(gameObject, "ss3", true);
+				if (stoneIconObj != null)
 				{
-					uIPolishItem2.spirteIcon = child6.GetComponent<UISlicedSprite>();
+					uIPolishItem2.spirteIcon = stoneIconObj.GetComponent<UISlicedSprite>();
 					uIPolishItem2.FlushIcon();
 				}
-				GameObject child7 = ObjectCommon.GetChild(gameObject, "ss2", true);
-				if (child7 != null)
+				GameObject stoneQualityObj = ObjectCommon.GetChild(gameObject, "ss2", true);
+				if (stoneQualityObj != null)
 				{
-					uIPolishItem2.qualityIcon = child7.GetComponent<UISlicedSprite>();
-					Vector3 localPosition2 = child7.transform.localPosition;
+					uIPolishItem2.qualityIcon = stoneQualityObj.GetComponent<UISlicedSprite>();
+					Vector3 localPosition2 = stoneQualityObj.transform.localPosition;
 					localPosition2.z = -7f;
-					child7.transform.localPosition = localPosition2;
+					stoneQualityObj.transform.localPosition = localPosition2;
 				}
-				GameObject child8 = ObjectCommon.GetChild(gameObject, "l2", true);
-				if (child8 != null)
+				GameObject stoneCostLabelObj = ObjectCommon.GetChild(gameObject, "l2", true);
+				if (stoneCostLabelObj != null)
 				{
-					this.mLabelStoneCost = child8.GetComponent<ExUIRichLabel>();
+					this.mLabelStoneCost = stoneCostLabelObj.GetComponent<ExUIRichLabel>();
 				}
 			}
 		}
@@ -231,21 +231,21 @@ public class EnchantInvPC : GameUIPanelBase
 	{
 		if (this.mRLPrice != null)
 		{
-			int num = 0;
+			int priceValue = 0;
 			T3MoneyType t3MoneyType = T3MoneyType.NB_MoneyType;
-			if (!Singleton<PolishInventoryManager>.GetInstance().GetEnchantPrice(ref t3MoneyType, ref num))
+			if (!Singleton<PolishInventoryManager>.GetInstance().GetEnchantPrice(ref t3MoneyType, ref priceValue))
 			{
 				this.mRLPrice.text = string.Empty;
 			}
-			else if (t3MoneyType >= T3MoneyType.NB_MoneyType || num <= 0)
+			else if (t3MoneyType >= T3MoneyType.NB_MoneyType || priceValue <= 0)
 			{
 				this.mRLPrice.text = string.Empty;
 			}
 			else
 			{
-				this.mRLPrice.text = Singleton<MoneyManger>.GetInstance().GetPriceText(t3MoneyType, num);
-				int num2 = Singleton<MoneyManger>.GetInstance().GetMoneyValue(t3MoneyType);
-				if (num > num2)
+				this.mRLPrice.text = Singleton<MoneyManger>.GetInstance().GetPriceText(t3MoneyType, priceValue);
+				int moneyLeft = Singleton<MoneyManger>.GetInstance().GetMoneyValue(t3MoneyType);
+				if (priceValue > moneyLeft)
 				{
 					this.mRLPrice.color = Color.red;
 				}
@@ -259,28 +259,28 @@ public class EnchantInvPC : GameUIPanelBase
 		{
 			int enchantZQCost = Singleton<PolishInventoryManager>.GetInstance().GetEnchantZQCost();
 			this.mRLZQ.text = ((enchantZQCost > 0) ? (enchantZQCost.ToString() + "<I=1,30,30>#item_1:zhenqi</I>") : string.Empty);
-			int num3 = 0;
+			int lingQiLeft = 0;
 			UserEntity userEntity = Singleton<EntityManager>.GetInstance().GetEntity(0) as UserEntity;
 			if (userEntity != null)
 			{
-				num3 = Singleton<Riches>.GetInstance().GetRiches(TRichesType.LingQi);
+				lingQiLeft = Singleton<Riches>.GetInstance().GetRiches(TRichesType.LingQi);
 			}
-			if (enchantZQCost > num3)
+			if (enchantZQCost > lingQiLeft)
 			{
 				this.mRLZQ.color = Color.red;
 				if (this.mLabReplacePrice != null)
 				{
 					T3MoneyType t3MoneyType2 = T3MoneyType.NB_MoneyType;
-					int num4 = 0;
+					int replacePrice = 0;
 					int enchantStoneTotalCount = Singleton<PolishInventoryManager>.GetInstance().GetEnchantStoneTotalCount();
-					Singleton<PolishInventoryManager>.GetInstance().GetPolishReplaceMoney(enchantStoneTotalCount, ref t3MoneyType2, ref num4);
-					if (num4 <= 0 || t3MoneyType2 == T3MoneyType.NB_MoneyType)
+					Singleton<PolishInventoryManager>.GetInstance().GetPolishReplaceMoney(enchantStoneTotalCount, ref t3MoneyType2, ref replacePrice);
+					if (replacePrice <= 0 || t3MoneyType2 == T3MoneyType.NB_MoneyType)
 					{
 						this.mLabReplacePrice.text = string.Empty;
 					}
 					else
 					{
-						this.mLabReplacePrice.text = string.Format("{0}{1}", num4, Singleton<MoneyManger>.GetInstance().GetMoneyLabelImagePkg(t3MoneyType2));
+						this.mLabReplacePrice.text = string.Format("{0}{1}", replacePrice, Singleton<MoneyManger>.GetInstance().GetMoneyLabelImagePkg(t3MoneyType2));
 					}
 				}
 			}
@@ -298,23 +298,23 @@ public class EnchantInvPC : GameUIPanelBase
 	private void OnNextAddPropChanged()
 	{
 		GameItem currentEnchantItem = Singleton<PolishInventoryManager>.GetInstance().GetCurrentEnchantItem();
-		List<string> list = null;
+		List<string> nextPropStrs = null;
 		if (currentEnchantItem != null && currentEnchantItem.baseItem != null)
 		{
 			int addPrpLockCount = ItemCommonConf.GetAddPrpLockCount(currentEnchantItem.baseItem.ItemClass);
-			list = Singleton<PolishInventoryManager>.GetInstance().GetNextAdditionalPropStrs(addPrpLockCount);
+			nextPropStrs = Singleton<PolishInventoryManager>.GetInstance().GetNextAdditionalPropStrs(addPrpLockCount);
 		}
-		if (list != null && list.Count != 0)
+		if (nextPropStrs != null && nextPropStrs.Count != 0)
 		{
 			Color classColor = ItemCommonConf.GetClassColor(currentEnchantItem.baseItem.ItemClass);
 			for (int i = 0; i < 10; i++)
 			{
-				if (list.Count > i)
+				if (nextPropStrs.Count > i)
 				{
 					if (this.mLabelNextProps[i] != null)
 					{
 						this.mLabelNextProps[i].color = classColor;
-						this.mLabelNextProps[i].text = list[i];
+						this.mLabelNextProps[i].text = nextPropStrs[i];
 					}
 				}
 				else if (this.mLabelNextProps[i] != null)
@@ -356,7 +356,7 @@ public class EnchantInvPC : GameUIPanelBase
 
 	private void OnStoneCountChanged()
 	{
-		string text = string.Empty;
+		string stoneCountText = string.Empty;
 		GameItem currentEnchantItem = Singleton<PolishInventoryManager>.GetInstance().GetCurrentEnchantItem();
 		GameItem enchantItem = Singleton<PolishInventoryManager>.GetInstance().GetEnchantItem(101U);
 		if (currentEnchantItem != null && enchantItem != null)
@@ -367,51 +367,51 @@ public class EnchantInvPC : GameUIPanelBase
 			{
 				if (enchantCostCount > enchantStoneTotalCount)
 				{
-					text = string.Format(UIPolishPcEx.styStrStoneCount, "TextDecrease", enchantStoneTotalCount, enchantCostCount);
+					stoneCountText = string.Format(UIPolishPcEx.styStrStoneCount, "TextDecrease", enchantStoneTotalCount, enchantCostCount);
 				}
 				else
 				{
-					text = string.Format(UIPolishPcEx.styStrStoneCount, "TextAscend", enchantStoneTotalCount, enchantCostCount);
+					stoneCountText = string.Format(UIPolishPcEx.styStrStoneCount, "TextAscend", enchantStoneTotalCount, enchantCostCount);
 				}
 			}
 			else
 			{
-				text = string.Empty;
+				stoneCountText = string.Empty;
 			}
 		}
 		else
 		{
-			text = string.Empty;
+			stoneCountText = string.Empty;
 		}
 		if (this.mLabelStoneCost != null)
 		{
-			this.mLabelStoneCost.text = text;
+			this.mLabelStoneCost.text = stoneCountText;
 		}
 		if (this.mLabelStoneCountOnPanel != null)
 		{
-			this.mLabelStoneCountOnPanel.text = text;
+			this.mLabelStoneCountOnPanel.text = stoneCountText;
 		}
 	}
 
 	private void OnCurrentAddPropChanged()
 	{
 		GameItem currentEnchantItem = Singleton<PolishInventoryManager>.GetInstance().GetCurrentEnchantItem();
-		List<string> list = null;
+		List<string> currentPropStrs = null;
 		if (currentEnchantItem != null && currentEnchantItem.baseItem != null)
 		{
-			list = Singleton<PolishInventoryManager>.GetInstance().GetCurrentEnchantProps();
+			currentPropStrs = Singleton<PolishInventoryManager>.GetInstance().GetCurrentEnchantProps();
 		}
-		if (list != null && list.Count != 0)
+		if (currentPropStrs != null && currentPropStrs.Count != 0)
 		{
 			Color classColor = ItemCommonConf.GetClassColor(currentEnchantItem.baseItem.ItemClass);
 			for (int i = 0; i < 10; i++)
 			{
-				if (list.Count > i)
+				if (currentPropStrs.Count > i)
 				{
 					if (this.mLabelCurrentProps[i] != null)
 					{
 						this.mLabelCurrentProps[i].color = classColor;
-						this.mLabelCurrentProps[i].text = list[i];
+						this.mLabelCurrentProps[i].text = currentPropStrs[i];
 					}
 				}
 				else if (this.mLabelCurrentProps[i] != null)
@@ -506,26 +506,26 @@ public class EnchantInvPC : GameUIPanelBase
 			}
 			if (this.mRLEquipScoreNext != null)
 			{
-				int num = nextPropBattleScore - (int)currentEnchantItem.GetWeight();
-				string text = (num >= 0) ? "TextAscend" : "TextDecrease";
-				this.mRLEquipScoreNext.text = string.Format(UIPolishPcEx.styStrScoreWithColor, text, nextPropBattleScore);
+				int scoreDiff = nextPropBattleScore - (int)currentEnchantItem.GetWeight();
+				string scoreStyle = (scoreDiff >= 0) ? "TextAscend" : "TextDecrease";
+				this.mRLEquipScoreNext.text = string.Format(UIPolishPcEx.styStrScoreWithColor, scoreStyle, nextPropBattleScore);
 				if (this.mRLScoreDiff != null)
 				{
 					this.mRLScoreDiff.gameObject.SetActive(true);
-					if (num > 0)
+					if (scoreDiff > 0)
 					{
 						this.mRLScoreDiff.text = "+";
-						this.mRLScoreDiff.text += num.ToString();
+						this.mRLScoreDiff.text += scoreDiff.ToString();
 						this.mRLScoreDiff.color = Color.green;
 					}
-					else if (num == 0)
+					else if (scoreDiff == 0)
 					{
 						this.mRLScoreDiff.text = "--";
 						this.mRLScoreDiff.color = Color.white;
 					}
 					else
 					{
-						this.mRLScoreDiff.text = num.ToString();
+						this.mRLScoreDiff.text = scoreDiff.ToString();
 						this.mRLScoreDiff.color = Color.red;
 					}
 				}
@@ -533,11 +533,11 @@ public class EnchantInvPC : GameUIPanelBase
 				{
 					this.mRLSH.gameObject.SetActive(true);
 					this.mRLSH.color = Color.white;
-					if (num > 0)
+					if (scoreDiff > 0)
 					{
 						this.mRLSH.text = UIPolishPcEx.PolishScoreHigherTip;
 					}
-					else if (num == 0)
+					else if (scoreDiff == 0)
 					{
 						this.mRLSH.text = UIPolishPcEx.PolishScoreEqualTip;
 					}

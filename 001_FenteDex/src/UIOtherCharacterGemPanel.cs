@@ -60,11 +60,11 @@ internal class UIOtherCharacterGemPanel : GameUIPanelBase
 		base.StartCoroutine(this.InitGemSlots());
 		if (this.mDragPanel != null)
 		{
-			float num = this.mDragPanel.transform.localPosition.y - this.mDragPanelStartPos.y;
+			float dragOffset = this.mDragPanel.transform.localPosition.y - this.mDragPanelStartPos.y;
 			if (this.mDragPanel.panel != null)
 			{
 				Vector4 clipRange = this.mDragPanel.panel.clipRange;
-				clipRange.y += num;
+				clipRange.y += dragOffset;
 				this.mDragPanel.panel.clipRange = clipRange;
 				this.mDragPanel.transform.localPosition = this.mDragPanelStartPos;
 			}
@@ -160,19 +160,19 @@ internal class UIOtherCharacterGemPanel : GameUIPanelBase
 
 	public void FlushProperty()
 	{
-		uint[] array = new uint[10];
+		uint[] gemValues = new uint[10];
 		for (int i = 0; i < 10; i++)
 		{
-			array[i] = 0u;
+			gemValues[i] = 0u;
 		}
 		for (int j = 0; j < 12; j++)
 		{
 			UIOtherGemEquip uioitherGemEquip = this.mEquipGemSlotArray[j];
 			if (!(uioitherGemEquip == null))
 			{
-				for (byte b = 0; b < 4; b += 1)
+				for (byte gemSlotIndex = 0; gemSlotIndex < 4; gemSlotIndex += 1)
 				{
-					UIOtherCharacterGemSlot gemSlot = uioitherGemEquip.GetGemSlot(b);
+					UIOtherCharacterGemSlot gemSlot = uioitherGemEquip.GetGemSlot(gemSlotIndex);
 					if (!(gemSlot == null))
 					{
 						if (gemSlot.mEnable)
@@ -183,7 +183,7 @@ internal class UIOtherCharacterGemPanel : GameUIPanelBase
 								{
 									if ((byte)gemSlot.mItemSheet.gemType < 10)
 									{
-										array[(byte)gemSlot.mItemSheet.gemType] += (uint)gemSlot.mItemSheet.gemValue;
+										gemValues[(byte)gemSlot.mItemSheet.gemType] += (uint)gemSlot.mItemSheet.gemValue;
 									}
 								}
 							}
@@ -196,7 +196,7 @@ internal class UIOtherCharacterGemPanel : GameUIPanelBase
 		{
 			if (this.mPropertyLabelArray[k] != null)
 			{
-				this.mPropertyLabelArray[k].text = array[k].ToString();
+				this.mPropertyLabelArray[k].text = gemValues[k].ToString();
 			}
 		}
 	}

@@ -19,13 +19,13 @@ internal class UIOtherGemEquip : MonoBehaviour
 			}
 		}
 		this.InitList();
-		for (byte b = 0; b < 4; b += 1)
+		for (byte gemIndex = 0; gemIndex < 4; gemIndex += 1)
 		{
-			string strPath = string.Format("TweenObj/it{0}", b + 2);
-			GameObject child2 = ObjectCommon.GetChild(base.gameObject, strPath, true);
-			if (!(child2 == null))
+			string strPath = string.Format("TweenObj/it{0}", gemIndex + 2);
+			GameObject gemSlotObj = ObjectCommon.GetChild(base.gameObject, strPath, true);
+			if (!(gemSlotObj == null))
 			{
-				this.mUIGemSlotList[b] = child2.AddComponent<UIOtherCharacterGemSlot>();
+				this.mUIGemSlotList[gemIndex] = gemSlotObj.AddComponent<UIOtherCharacterGemSlot>();
 			}
 		}
 	}
@@ -45,60 +45,60 @@ internal class UIOtherGemEquip : MonoBehaviour
 	public void FlushEuipIcon()
 	{
 		TGemSlotType tgemSlotType = this.mGemSlotType;
-		bool flag = false;
+		bool iconFound = false;
 		if (this.equipts != null)
 		{
-			int num = -1;
-			int num2 = -1;
+			int targetRefSlot = -1;
+			int targetInventoryId = -1;
 			switch (tgemSlotType)
 			{
 			case TGemSlotType.GemSlotWeapon:
-				num = 0;
-				num2 = 0;
+				targetRefSlot = 0;
+				targetInventoryId = 0;
 				break;
 			case TGemSlotType.GemSlotHead:
-				num = 1;
-				num2 = 2;
+				targetRefSlot = 1;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotShield:
-				num = 1;
-				num2 = 0;
+				targetRefSlot = 1;
+				targetInventoryId = 0;
 				break;
 			case TGemSlotType.GemSlotNecklace:
-				num = 5;
-				num2 = 2;
+				targetRefSlot = 5;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotChest:
-				num = 6;
-				num2 = 2;
+				targetRefSlot = 6;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotArms:
-				num = 7;
-				num2 = 2;
+				targetRefSlot = 7;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotWristL:
-				num = 8;
-				num2 = 2;
+				targetRefSlot = 8;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotWristR:
-				num = 9;
-				num2 = 2;
+				targetRefSlot = 9;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotFingerL:
-				num = 13;
-				num2 = 2;
+				targetRefSlot = 13;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotFingerR:
-				num = 14;
-				num2 = 2;
+				targetRefSlot = 14;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotLegs:
-				num = 15;
-				num2 = 2;
+				targetRefSlot = 15;
+				targetInventoryId = 2;
 				break;
 			case TGemSlotType.GemSlotFeet:
-				num = 18;
-				num2 = 2;
+				targetRefSlot = 18;
+				targetInventoryId = 2;
 				break;
 			}
 			if (this.equipts == null)
@@ -107,13 +107,13 @@ internal class UIOtherGemEquip : MonoBehaviour
 			}
 			this.equipts.ClearItem();
 			this.mLabel1.text = string.Empty;
-			if (num2 == 0)
+			if (targetInventoryId == 0)
 			{
 				for (int i = 0; i < 2; i++)
 				{
 					for (int j = 0; j < this.inventoryId.Count; j++)
 					{
-						if (this.inventoryId[j] == (uint)num2 && this.refSlot[j] == (uint)num)
+						if (this.inventoryId[j] == (uint)targetInventoryId && this.refSlot[j] == (uint)targetRefSlot)
 						{
 							ItemSheet itemSheet = SheetManager.GetInstance().GetItemSheet(this.itemSheetId[j]);
 							if (itemSheet == null || this.equipts == null)
@@ -121,19 +121,19 @@ internal class UIOtherGemEquip : MonoBehaviour
 								return;
 							}
 							this.equipts.FlushItemIcon(itemSheet.m_Atlas, itemSheet.m_Icon, false);
-							flag = true;
+							iconFound = true;
 							break;
 						}
 					}
 				}
 			}
-			else if (num2 == 2)
+			else if (targetInventoryId == 2)
 			{
 				for (int k = 0; k < 23; k++)
 				{
 					for (int l = 0; l < this.inventoryId.Count; l++)
 					{
-						if (this.inventoryId[l] == (uint)num2 && this.refSlot[l] == (uint)num)
+						if (this.inventoryId[l] == (uint)targetInventoryId && this.refSlot[l] == (uint)targetRefSlot)
 						{
 							ItemSheet itemSheet2 = SheetManager.GetInstance().GetItemSheet(this.itemSheetId[l]);
 							if (itemSheet2 == null || this.equipts == null)
@@ -141,13 +141,13 @@ internal class UIOtherGemEquip : MonoBehaviour
 								return;
 							}
 							this.equipts.FlushItemIcon(itemSheet2.m_Atlas, itemSheet2.m_Icon, false);
-							flag = true;
+							iconFound = true;
 							break;
 						}
 					}
 				}
 			}
-			if (!flag)
+			if (!iconFound)
 			{
 				this.mLabel1.text = this.GetSlotName();
 			}

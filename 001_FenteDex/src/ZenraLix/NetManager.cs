@@ -421,15 +421,15 @@ namespace ZenraLix
 				// message definitions for GameClient.InitMsg; both are also kept on ScriptsLoader.
 				case SYSTEM_PROTOCOL_UPDATE_CODE:
 					{
-						uint num=0;
-						msgin.Serial(ref num);
-						byte[] bufferXml = ReadBytes(ref msgin, num);
+						uint xmlLength=0;
+						msgin.Serial(ref xmlLength);
+						byte[] bufferXml = ReadBytes(ref msgin, xmlLength);
 						FenteDex.RealSingleton<DBXMLManager>.GetInstance().Init(bufferXml);
                         ScriptsLoader.mDBString = bufferXml;
 						
-						uint num2=0;
-						msgin.Serial(ref num2);
-						byte[] bufferMsg = ReadBytes(ref msgin, num2);
+						uint msgLength=0;
+						msgin.Serial(ref msgLength);
+						byte[] bufferMsg = ReadBytes(ref msgin, msgLength);
 						FenteDex.Singleton<FenteDex.GameClient>.GetInstance().InitMsg(bufferMsg);
                         ScriptsLoader.mMsgString = bufferMsg;
 					}

@@ -807,8 +807,7 @@ public class FxManager : Singleton<FxManager>
             return false;
         if (go == null)
             return false;
-        bool flag = gameObjectPool.AddCache(key, go);
-        if (!flag)
+        if (!gameObjectPool.AddCache(key, go))
         {
             return false;
         }

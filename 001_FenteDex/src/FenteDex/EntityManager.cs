@@ -102,8 +102,7 @@ namespace FenteDex
         /// <param name="ie"></param>
         public void AddDropEntity(uint id, byte ie)
         {
-            bool b = mDropEntitys.ContainsKey(id);
-            if (b)
+            if (mDropEntitys.ContainsKey(id))
             {
                 List<byte> list = mDropEntitys[id];
                 if (list != null)

@@ -25,8 +25,7 @@ namespace FenteDex
             GameClient.ServerPosToClientPos( serverPosX, serverPosY, 0, ref x, ref y, ref z );
             pos.Set( x, z );
 
-            bool b = dictionary.ContainsKey(monsterName);
-            if (!b)
+            if (!dictionary.ContainsKey(monsterName))
             {
                 dictionary.Add(monsterName, pos);
             }

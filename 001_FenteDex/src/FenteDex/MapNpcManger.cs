@@ -16,8 +16,7 @@ namespace FenteDex
         }
         public bool onReceiveNpcListChanged(uint alias, uint npcNameId, int x, int y)
         {
-            bool b = MapNpcList.ContainsKey(alias);
-            if (!b)
+            if (!MapNpcList.ContainsKey(alias))
             {
                 MapNpcInfo info = new MapNpcInfo();
                 info.strId = npcNameId;
@@ -28,8 +27,7 @@ namespace FenteDex
         }
         public bool onReceiveNpcEntireInfo(uint alias, TNPCMissionGiverState npcState, int x, int y)
         {
-            bool b = MapNpcAllList.ContainsKey(alias);
-            if (!b)
+            if (!MapNpcAllList.ContainsKey(alias))
             {
                 MapNpcAllInfo info = new MapNpcAllInfo();
                 info.strId = alias;

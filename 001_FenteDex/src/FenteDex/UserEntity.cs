@@ -242,8 +242,8 @@ namespace FenteDex
 
 		public override bool EngineBuild()
 		{
-			bool flag = base.EngineBuild();
-			if (!flag)
+			bool built = base.EngineBuild();
+			if (!built)
 			{
 				return false;
 			}
@@ -556,18 +556,18 @@ namespace FenteDex
 			this.mCurrentBehavior.Reset();
 			this.mCurrentBehavior.Behav.Set((ulong)prop);
 			Array.Clear(CharacterEntity.mVP, 0, CharacterEntity.mVP.Length);
-			int num = 0;
-			for (ushort num2 = 19; num2 <= 50; num2 += 1)
+			int leafIndex = 0;
+			for (ushort vpIndex = 19; vpIndex <= 50; vpIndex += 1)
 			{
-				num = instance.GetChildLeaf(this.mDBEntry, num2);
-				if (DBRoot.CheckLeafNode(num))
+				leafIndex = instance.GetChildLeaf(this.mDBEntry, vpIndex);
+				if (DBRoot.CheckLeafNode(leafIndex))
 				{
-					ulong value = (ulong)instance.GetValue64(num);
+					ulong value = (ulong)instance.GetValue64(leafIndex);
 					if (value == 0UL)
 					{
 						break;
 					}
-					CharacterEntity.mVP[num2 - 19] = value;
+					CharacterEntity.mVP[vpIndex - 19] = value;
 				}
 			}
 			this.mCurrentBehavior.Targets.UnPack(CharacterEntity.mVP, (uint)CharacterEntity.mVP.Length);
@@ -576,8 +576,8 @@ namespace FenteDex
 
 		public override void UpdateVisualPropertyMode(uint gameCycle, long prop)
 		{
-			long num = prop & 255L;
-			int mode = (int)num;
+			long modeBits = prop & 255L;
+			int mode = (int)modeBits;
 			this.mTheoreticalMode = (MBEHAV.EMode)mode;
 			this.SetMode(this.mTheoreticalMode);
 		}
@@ -647,8 +647,8 @@ namespace FenteDex
 		private void SendPos(Vector3 pos, float org, bool sendNow = false)
 		{
 			SimpleAI.Navigation.PathGrid pathGrid = null;
-			Vector3 pos2 = pos;
-			bool flag = false;
+			Vector3 probePos = pos;
+			bool adjusted = false;
 			if (null != AIController.GetInstance().GetPathGridCompnent())
 			{
 				SimpleAI.Navigation.PathGrid pathGrid2 = AIController.GetInstance().GetPathGridCompnent().PathGrid;
@@ -657,205 +657,205 @@ namespace FenteDex
 				{
 					if (pos.x - Math.Round(pos.x) >= 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 					{
-						pos2.x = (int)pos.x - 0.1f;
-						if (pathGrid.IsBlocked(pos2))
+						probePos.x = (int)pos.x - 0.1f;
+						if (pathGrid.IsBlocked(probePos))
 						{
-							pos2 = pos;
+							probePos = pos;
 							if (pos.z - Math.Round(pos.z) >= 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 							{
-								pos2.z = (int)pos.z - 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.z = (int)pos.z - 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.x = (int)pos.x - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.x = (int)pos.x - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.z = (int)pos.z - 0.1f;
 								}
 							}
 							else if (pos.z - Math.Round(pos.z) > -0.100000001490116 && pos.z - Math.Round(pos.z) < 0.0)
 							{
-								pos2.z = (int)pos.z + 1 + 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.z = (int)pos.z + 1 + 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.x = (int)pos.x - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.x = (int)pos.x - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.z = (int)pos.z + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
-							flag = true;
+							adjusted = true;
 							pos.x = (int)pos.x - 0.1f;
 						}
 					}
 					else if (pos.x - Math.Round(pos.x) < 0.0 && pos.x - Math.Round(pos.x) > -0.100000001490116)
 					{
-						pos2.x = (int)pos.x + 1 + 0.1f;
-						if (pathGrid.IsBlocked(pos2))
+						probePos.x = (int)pos.x + 1 + 0.1f;
+						if (pathGrid.IsBlocked(probePos))
 						{
-							pos2 = pos;
+							probePos = pos;
 							if (pos.z - Math.Round(pos.z) > 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 							{
-								pos2.z = (int)pos.z - 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.z = (int)pos.z - 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.x = (int)pos.x - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.x = (int)pos.x - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.z = (int)pos.z - 0.1f;
 								}
 							}
 							else if (pos.z - Math.Round(pos.z) > -0.100000001490116 && pos.z - Math.Round(pos.z) < 0.0)
 							{
-								pos2.z = (int)pos.z + 1 + 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.z = (int)pos.z + 1 + 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.x = (int)pos.x - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.x = (int)pos.x - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.z = (int)pos.z + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
-							flag = true;
+							adjusted = true;
 							pos.x = (int)pos.x + 1 + 0.1f;
 						}
 					}
 					else if (pos.z - Math.Round(pos.z) >= 0.0 && pos.z - Math.Round(pos.z) < 0.100000001490116)
 					{
-						pos2.z = (int)pos.z - 0.1f;
-						if (pathGrid.IsBlocked(pos2))
+						probePos.z = (int)pos.z - 0.1f;
+						if (pathGrid.IsBlocked(probePos))
 						{
-							pos2 = pos;
+							probePos = pos;
 							if (pos.x - Math.Round(pos.x) >= 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 							{
-								pos2.x = (int)pos.x - 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.x = (int)pos.x - 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.z = (int)pos.z - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.z = (int)pos.z - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.x = (int)pos.x - 0.1f;
 								}
 							}
 							else if (pos.x - Math.Round(pos.x) > -0.100000001490116 && pos.x - Math.Round(pos.x) < 0.0)
 							{
-								pos2.x = (int)pos.x + 1 + 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.x = (int)pos.x + 1 + 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.z = (int)pos.z - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.z = (int)pos.z - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.x = (int)pos.x + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
-							flag = true;
+							adjusted = true;
 							pos.z = (int)pos.z - 0.1f;
 						}
 					}
 					else if (pos.z - Math.Round(pos.z) < 0.0 && pos.z - Math.Round(pos.z) > -0.100000001490116)
 					{
-						pos2.z = (int)pos.z + 1 + 0.1f;
-						if (pathGrid.IsBlocked(pos2))
+						probePos.z = (int)pos.z + 1 + 0.1f;
+						if (pathGrid.IsBlocked(probePos))
 						{
-							pos2 = pos;
+							probePos = pos;
 							if (pos.x - Math.Round(pos.x) > 0.0 && pos.x - Math.Round(pos.x) < 0.100000001490116)
 							{
-								pos2.x = (int)pos.x - 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.x = (int)pos.x - 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.z = (int)pos.z - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.z = (int)pos.z - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z - 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.z = (int)pos.z - 0.1f;
 								}
 							}
 							else if (pos.x - Math.Round(pos.x) > -0.100000001490116 && pos.x - Math.Round(pos.x) < 0.0)
 							{
-								pos2.x = (int)pos.x + 1 + 0.1f;
-								if (pathGrid.IsBlocked(pos2))
+								probePos.x = (int)pos.x + 1 + 0.1f;
+								if (pathGrid.IsBlocked(probePos))
 								{
-									pos2.z = (int)pos.z - 0.1f;
-									if (!pathGrid.IsBlocked(pos2))
+									probePos.z = (int)pos.z - 0.1f;
+									if (!pathGrid.IsBlocked(probePos))
 									{
-										flag = true;
+										adjusted = true;
 										pos.x = (int)pos.x - 0.1f;
 										pos.z = (int)pos.z + 1 + 0.1f;
 									}
 								}
 								else
 								{
-									flag = true;
+									adjusted = true;
 									pos.x = (int)pos.x + 1 + 0.1f;
 								}
 							}
 						}
 						else
 						{
-							flag = true;
+							adjusted = true;
 							pos.z = (int)pos.z + 1 + 0.1f;
 						}
 					}
@@ -869,13 +869,13 @@ namespace FenteDex
 			{
 				return;
 			}
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			GameClient.ClientPosToServerPos(pos.x, pos.y, pos.z, ref num, ref num2, ref num3);
-			float org2 = (org - 90f) / 180f * 3.1415925f;
-			T3MsgHandle.MsgEntity.C2SUpdatePosition(num, num2, num3, org2, sendNow);
-			Singleton<GameClient>.GetInstance().SetReferencePosition(num / 1000f, num2 / 1000f, num3);
+			int serverX = 0;
+			int serverY = 0;
+			int serverZ = 0;
+			GameClient.ClientPosToServerPos(pos.x, pos.y, pos.z, ref serverX, ref serverY, ref serverZ);
+			float orgRadians = (org - 90f) / 180f * 3.1415925f;
+			T3MsgHandle.MsgEntity.C2SUpdatePosition(serverX, serverY, serverZ, orgRadians, sendNow);
+			Singleton<GameClient>.GetInstance().SetReferencePosition(serverX / 1000f, serverY / 1000f, serverZ);
 		}
 
 		public override void FaceToDirMove(Vector3 dir)
@@ -889,10 +889,10 @@ namespace FenteDex
 			AIController.GetInstance().StopAllAutoAction();
 			Singleton<PhraseManager>.GetInstance().SetAutoState(false);
 			Singleton<PetHouseManager>.GetInstance().OnPlayerMove();
-			bool flag = true;
+			bool canMove = true;
 			dir.Normalize();
 			Vector3 Pos = base.GetPosition() + dir;
-			if (flag)
+			if (canMove)
 			{
 				this.mPlayBlockRun = false;
 				this.MoveToPosition(Pos, 0u);
@@ -945,29 +945,29 @@ namespace FenteDex
 
 		public override string GetHalfIcon()
 		{
-			string text = string.Empty;
+			string iconName = string.Empty;
 			if (mPlayerSex == 0)
 			{
-				text += "B";
+				iconName += "B";
 			}
 			else
 			{
-				text += "G";
+				iconName += "G";
 			}
 			if (this.mPlayerRace == Common.ERace.Human)
 			{
-				text += "R";
+				iconName += "R";
 			}
 			else if (this.mPlayerRace == Common.ERace.Immortal)
 			{
-				text += "X";
+				iconName += "X";
 			}
 			else if (this.mPlayerRace == Common.ERace.Ogre)
 			{
-				text += "Y";
+				iconName += "Y";
 			}
-			text += "_m";
-			return text;
+			iconName += "_m";
+			return iconName;
 		}
 
 		public override string GetHeadIconImg()
@@ -1069,84 +1069,84 @@ namespace FenteDex
 			{
 				return;
 			}
-			int leaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":SPEED_FACTOR");
-			int leaf2 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":LEVEL");
-			int leaf3 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":EXP_VALUE");
-			int leaf4 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":MAX_EXP");
-			int leaf5 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":VIP_LEVEL");
-			int leaf6 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":VIP_EXP_VALUE");
-			int leaf7 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ZHENQI");
-			int leaf8 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":PVP_SCORE");
-			int leaf9 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":PVP_HONOR");
-			int leaf10 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":SKILLCULTIVATION");
-			int leaf11 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BATTLE_SCORE");
-			int leaf12 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ENERGY");
-			int leaf13 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":MAX_ENERGY");
-			int leaf14 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BUY_ENERGY_TIMES");
-			int leaf15 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BUY_ENERGY_PRICE");
-			int leaf16 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":FRIEND_GET_ENERGY_LIMIT");
-			int leaf17 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":GIVE_ENERGY_FRIEND_NUM_LIMIT");
-			int leaf18 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":RECOVER_MEDICINE_PRICE");
-			this.mLevelValue = (byte)RSingleton<DBRoot>.GetInstance().GetValue8(leaf2);
-			this.mExpValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(leaf3);
-			this.mMaxExpValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(leaf4);
-			this.mVipLevelValue = (byte)RSingleton<DBRoot>.GetInstance().GetValue8(leaf5);
-			this.mVipExpValue = RSingleton<DBRoot>.GetInstance().GetValue64(leaf6);
-			this.mZhenQiValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(leaf7);
-			this.mPvPScore = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf8);
+			int speedFactorLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":SPEED_FACTOR");
+			int levelLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":LEVEL");
+			int expLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":EXP_VALUE");
+			int maxExpLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":MAX_EXP");
+			int vipLevelLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":VIP_LEVEL");
+			int vipExpLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":VIP_EXP_VALUE");
+			int zhenQiLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ZHENQI");
+			int pvpScoreLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":PVP_SCORE");
+			int pvpHonorLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":PVP_HONOR");
+			int skillCultivationLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":SKILLCULTIVATION");
+			int battleScoreLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BATTLE_SCORE");
+			int energyLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ENERGY");
+			int maxEnergyLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":MAX_ENERGY");
+			int buyEnergyTimesLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BUY_ENERGY_TIMES");
+			int buyEnergyPriceLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":BUY_ENERGY_PRICE");
+			int friendGetEnergyLimitLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":FRIEND_GET_ENERGY_LIMIT");
+			int giveEnergyFriendNumLimitLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":GIVE_ENERGY_FRIEND_NUM_LIMIT");
+			int recoverMedicinePriceLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":RECOVER_MEDICINE_PRICE");
+			this.mLevelValue = (byte)RSingleton<DBRoot>.GetInstance().GetValue8(levelLeaf);
+			this.mExpValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(expLeaf);
+			this.mMaxExpValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(maxExpLeaf);
+			this.mVipLevelValue = (byte)RSingleton<DBRoot>.GetInstance().GetValue8(vipLevelLeaf);
+			this.mVipExpValue = RSingleton<DBRoot>.GetInstance().GetValue64(vipExpLeaf);
+			this.mZhenQiValue = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(zhenQiLeaf);
+			this.mPvPScore = (int)RSingleton<DBRoot>.GetInstance().GetValue64(pvpScoreLeaf);
 			this.SetPvPScore(this.mPvPScore);
-			this.mPvPHonor = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(leaf9);
+			this.mPvPHonor = (uint)RSingleton<DBRoot>.GetInstance().GetValue64(pvpHonorLeaf);
 			this.SetPvPHonor(this.mPvPHonor);
-			this.mSkillCultivationValue = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf10);
-			this.mEnergy = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf12);
-			this.mMaxEnergy = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf13);
-			this.mBuyEnergyTimes = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf14);
-			this.mBuyEnergyPrice = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf15);
-			this.mFriendGetEnergyTimes = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf16);
-			this.mGiveEnergy2FriendNum = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf17);
-			this.mRecoverMedicinePrice = (int)RSingleton<DBRoot>.GetInstance().GetValue64(leaf18);
-			this.mBattleScoreValue = RSingleton<DBRoot>.GetInstance().GetValue64(leaf11);
-			int leaf19 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TSTART");
-			int leaf20 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TEND");
-			int leaf21 = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TYPE");
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf21, this.mCastTypeObserver);
-			this.mCastTypeObserver.Init(leaf19, leaf20);
+			this.mSkillCultivationValue = (int)RSingleton<DBRoot>.GetInstance().GetValue64(skillCultivationLeaf);
+			this.mEnergy = (int)RSingleton<DBRoot>.GetInstance().GetValue64(energyLeaf);
+			this.mMaxEnergy = (int)RSingleton<DBRoot>.GetInstance().GetValue64(maxEnergyLeaf);
+			this.mBuyEnergyTimes = (int)RSingleton<DBRoot>.GetInstance().GetValue64(buyEnergyTimesLeaf);
+			this.mBuyEnergyPrice = (int)RSingleton<DBRoot>.GetInstance().GetValue64(buyEnergyPriceLeaf);
+			this.mFriendGetEnergyTimes = (int)RSingleton<DBRoot>.GetInstance().GetValue64(friendGetEnergyLimitLeaf);
+			this.mGiveEnergy2FriendNum = (int)RSingleton<DBRoot>.GetInstance().GetValue64(giveEnergyFriendNumLimitLeaf);
+			this.mRecoverMedicinePrice = (int)RSingleton<DBRoot>.GetInstance().GetValue64(recoverMedicinePriceLeaf);
+			this.mBattleScoreValue = RSingleton<DBRoot>.GetInstance().GetValue64(battleScoreLeaf);
+			int actStartLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TSTART");
+			int actEndLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TEND");
+			int actTypeLeaf = RSingleton<DBRoot>.GetInstance().GetLeaf(serverDBBranch, ":ACT_TYPE");
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(actTypeLeaf, this.mCastTypeObserver);
+			this.mCastTypeObserver.Init(actStartLeaf, actEndLeaf);
 			this.mCastTypeObserver.OnUpdateChanges = new CastTypeObserver.UpdatChanges(this.OnUpdateCastInfo);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf, this.mRunSpeedObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(speedFactorLeaf, this.mRunSpeedObserver);
 			this.mRunSpeedObserver.OnUpdateChanges = new RunSpeedObserver.UpdatChanges(this.UpdateRunSpeed);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf2, this.mLvlObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(levelLeaf, this.mLvlObserver);
 			this.mLvlObserver.OnUpdateChanges = new LevelObserver.UpdateChanges(this.OnUpdateLvl);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf3, this.mExpObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(expLeaf, this.mExpObserver);
 			this.mExpObserver.OnUpdateChanges = new ExpObserver.UpdateChanges(this.OnUpdateExp);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf4, this.mMaxExpObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(maxExpLeaf, this.mMaxExpObserver);
 			this.mMaxExpObserver.OnUpdateChanges = new MaxExpObserver.UpdateChanges(this.OnUpdateMaxExp);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf5, this.mVipLvlObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(vipLevelLeaf, this.mVipLvlObserver);
 			this.mVipLvlObserver.OnUpdateChanges = new VipLevelObserver.UpdateChanges(this.OnUpdateVipLvl);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf6, this.mVipExpObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(vipExpLeaf, this.mVipExpObserver);
 			this.mVipExpObserver.OnUpdateChanges = new VipExpObserver.UpdateChanges(this.OnUpdateVipExp);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf7, this.mZhenQiObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(zhenQiLeaf, this.mZhenQiObserver);
 			this.mZhenQiObserver.OnUpdateChanges = new ZhenQiObserver.UpdateChanges(this.OnUpdateZhenQi);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf8, this.mPvPScoreObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(pvpScoreLeaf, this.mPvPScoreObserver);
 			this.mPvPScoreObserver.OnUpdateChanges = new PvPScoreObserver.UpdateChanges(this.OnUpdatePvPScore);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf9, this.mPvPHonorObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(pvpHonorLeaf, this.mPvPHonorObserver);
 			this.mPvPHonorObserver.OnUpdateChanges = new PvPHonorObserver.UpdateChanges(this.OnUpdatePvPHonor);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf10, this.mSkillCultivationObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(skillCultivationLeaf, this.mSkillCultivationObserver);
 			this.mSkillCultivationObserver.OnUpdateChanges = new SkillCultivationObserver.UpdateChanges(this.OnUpdateSkillCultivation);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf12, this.mEnergyObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(energyLeaf, this.mEnergyObserver);
 			this.mEnergyObserver.OnUpdateChanges = new EnergyObserver.UpdateChanges(this.OnUpdateEnergy);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf13, this.mMaxEnergyObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(maxEnergyLeaf, this.mMaxEnergyObserver);
 			this.mMaxEnergyObserver.OnUpdateChanges = new EnergyObserver.UpdateChanges(this.OnUpdateMaxEnergy);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf14, this.mBuyEnergyTimesObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(buyEnergyTimesLeaf, this.mBuyEnergyTimesObserver);
 			this.mBuyEnergyTimesObserver.OnUpdateChanges = new BuyEnergyTimesObserver.UpdateChanges(this.OnUpdateBuyEnergyTimes);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf15, this.mBuyEnergyPriceObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(buyEnergyPriceLeaf, this.mBuyEnergyPriceObserver);
 			this.mBuyEnergyPriceObserver.OnUpdateChanges = new BuyEnergyPriceObserver.UpdateChanges(this.OnUpdateBuyEnergyPrice);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf16, this.mFriendGetEnergyLimitObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(friendGetEnergyLimitLeaf, this.mFriendGetEnergyLimitObserver);
 			this.mFriendGetEnergyLimitObserver.OnUpdateChanges = new FriendGetEnergyLimitObserver.UpdateChanges(this.OnUpdateFriendGetEnergyTimes);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf17, this.mGiveEnergy2FriendNumLimitObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(giveEnergyFriendNumLimitLeaf, this.mGiveEnergy2FriendNumLimitObserver);
 			this.mGiveEnergy2FriendNumLimitObserver.OnUpdateChanges = new GiveEnergy2FriendNumLimitObserver.UpdateChanges(this.OnUpdateGiveEnergy2FriendNum);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf18, this.mRecoverMedicinePriceObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(recoverMedicinePriceLeaf, this.mRecoverMedicinePriceObserver);
 			this.mRecoverMedicinePriceObserver.OnUpdateChanges = new RecoverMedicinePriceObserver.UpdateChanges(this.OnUpdateRecoverMedicinePrice);
-			RSingleton<DBRoot>.GetInstance().AddLeafObserver(leaf11, this.mBattleScoreObserver);
+			RSingleton<DBRoot>.GetInstance().AddLeafObserver(battleScoreLeaf, this.mBattleScoreObserver);
 			this.mBattleScoreObserver.OnUpdateChanges = new BattleScoreObserver.UpdateChanges(this.OnUpdateBattleScore);
 		}
 
@@ -1223,8 +1223,8 @@ namespace FenteDex
 				this.AttachSelectionFX(target, gameObject);
 				return;
 			}
-			string text = this.mTempText.ToString();
-			string result = Singleton<CharacterVersionManager>.GetInstance().GetAssetPath(text);
+			string effectName = this.mTempText.ToString();
+			string result = Singleton<CharacterVersionManager>.GetInstance().GetAssetPath(effectName);
 			if (string.IsNullOrEmpty(result))
 			{
 				return;
@@ -1232,7 +1232,7 @@ namespace FenteDex
 			this.mTempText.Length = 0;
 			BatchAssetEx batchAssetEx = AssetManager.instance.CreateBatchAsset(new BatchAssetEx.BatchComplete(this.LoadComplete));
 			AssetCollectDepEx assetCollectDepEx = AssetManager.instance.AddAsset2Batch(batchAssetEx, result, null, AssetPRI.DownloadPRI_Plain);
-			assetCollectDepEx.depParams.Add(text);
+			assetCollectDepEx.depParams.Add(effectName);
 			batchAssetEx.FoundComplete();
 		}
 
@@ -1354,32 +1354,32 @@ namespace FenteDex
 					return;
 				}
 				EntityCL entity = Singleton<EntityManager>.GetInstance().GetEntity(this.mSelectionSlot);
-				EntityCL entity2 = Singleton<EntityManager>.GetInstance().GetEntity(value);
+				EntityCL newEntity = Singleton<EntityManager>.GetInstance().GetEntity(value);
 				if (entity != null)
 				{
-					if (entity2 == null || (entity2 != null && entity2 != entity))
+					if (newEntity == null || (newEntity != null && newEntity != entity))
 					{
 						this.RemoveSelectionEffect(entity);
 					}
 					entity.OnEntityLost -= this.LostEntity;
 				}
-				if (entity2 != null)
+				if (newEntity != null)
 				{
 					this.mSelectionSlot = value;
-					bool flag = entity2.IsMonster();
-					if (!flag)
+					bool isMonster = newEntity.IsMonster();
+					if (!isMonster)
 					{
 						T3MsgHandle.MsgEntity.SelectTarget(this.mSelectionSlot);
 					}
 					this.SetTargetSlot(this.mSelectionSlot);
-					if (entity2.IsCharacter())
+					if (newEntity.IsCharacter())
 					{
-						entity2.OnEntityLost += this.LostEntity;
-						if (entity == null || (entity != null && entity != entity2))
+						newEntity.OnEntityLost += this.LostEntity;
+						if (entity == null || (entity != null && entity != newEntity))
 						{
-							this.AddSelectionEffect(entity2);
+							this.AddSelectionEffect(newEntity);
 						}
-						if (!entity2.IsNPC() && Singleton<DungeonManager>.GetInstance().DungeonPlaying())
+						if (!newEntity.IsNPC() && Singleton<DungeonManager>.GetInstance().DungeonPlaying())
 						{
 							GameUIManager.instance.ShowWindow("PTI_TargetInfo", true, null);
 							ClientEvent clientEvent = RealSingleton<ClientEventManager>.GetInstance().CreateEvent();
@@ -1387,7 +1387,7 @@ namespace FenteDex
 							{
 								clientEvent.SetID(GameEventID.GEUIChangeRenderTarget);
 								clientEvent.AddParameter((int)this.mSelectionSlot);
-								clientEvent.AddParameter(entity2.GetShortName());
+								clientEvent.AddParameter(newEntity.GetShortName());
 								RealSingleton<ClientEventManager>.GetInstance().PushEvent(clientEvent);
 							}
 						}
@@ -1412,8 +1412,8 @@ namespace FenteDex
 
 		public void OnUpdateCastInfo(int castType, uint castBegin, uint castEnd)
 		{
-			uint num = (castEnd - castBegin) * Common.ClientTime.GetInstance().MsPerTick;
-			this.mCastTime = num / 1000f;
+			uint castMs = (castEnd - castBegin) * Common.ClientTime.GetInstance().MsPerTick;
+			this.mCastTime = castMs / 1000f;
 			this.mActionType = (Common.TActionType)castType;
 			if (this.mOnSetProgress != null)
 			{
@@ -1449,7 +1449,7 @@ namespace FenteDex
 
 		public void ApplyAttack(Phrase phrase)
 		{
-			bool flag = false;
+			bool hitRun = false;
 			this.mStages.RemoveUserPostitionStage();
 			Common.TTargetType targetType = phrase.GetTargetType();
 			CharacterEntity characterEntity = null;
@@ -1461,49 +1461,49 @@ namespace FenteDex
 					NPCEntity npcentity = characterEntity as NPCEntity;
 					if (npcentity != null)
 					{
-						flag = npcentity.mCanHitRun;
+						hitRun = npcentity.mCanHitRun;
 					}
 					else
 					{
-						flag = false;
+						hitRun = false;
 					}
 					Vector3 rhs = characterEntity.GetPosition() - this.GetPosition();
 					this.Dir(rhs);
 				}
 				else
 				{
-					flag = true;
-					Vector3 a = this.GetPosition() + new Vector3(0f, 1.7f, 0f);
-					RaycastHit[] array = Physics.RaycastAll(a, this.GetPosInstance().GetTransform().forward, phrase.GetPraseRange() + 1);
-					int num = -1;
-					for (int i = 0; i < array.Length; i++)
+					hitRun = true;
+					Vector3 rayStart = this.GetPosition() + new Vector3(0f, 1.7f, 0f);
+					RaycastHit[] hits = Physics.RaycastAll(rayStart, this.GetPosInstance().GetTransform().forward, phrase.GetPraseRange() + 1);
+					int nearest = -1;
+					for (int i = 0; i < hits.Length; i++)
 					{
-						if (num < 0)
+						if (nearest < 0)
 						{
-							num = i;
+							nearest = i;
 						}
-						else if (array[num].distance > array[i].distance)
+						else if (hits[nearest].distance > hits[i].distance)
 						{
-							num = i;
+							nearest = i;
 						}
 					}
-					if (0 <= num && array[num].distance < phrase.GetPraseRange())
+					if (0 <= nearest && hits[nearest].distance < phrase.GetPraseRange())
 					{
-						this.mMousePos = this.GetPosInstance().GetTransform().forward * array[num].distance + a;
+						this.mMousePos = this.GetPosInstance().GetTransform().forward * hits[nearest].distance + rayStart;
 					}
 					else
 					{
-						this.mMousePos = this.GetPosInstance().GetTransform().forward * phrase.GetPraseRange() + a;
+						this.mMousePos = this.GetPosInstance().GetTransform().forward * phrase.GetPraseRange() + rayStart;
 					}
 				}
 			}
 			this.BuildUserBehaver(0, 0);
-			short num2 = (short)phrase.GetSpecialEffectID();
-			if (num2 == 0)
+			short effectId = (short)phrase.GetSpecialEffectID();
+			if (effectId == 0)
 			{
-				num2 = (short)phrase.GetSkillID();
+				effectId = (short)phrase.GetSkillID();
 			}
-			this.UpdateCurrentAttack(num2, (short)(this.mSkillIndex + 1));
+			this.UpdateCurrentAttack(effectId, (short)(this.mSkillIndex + 1));
 			if (phrase.GetCastTime() != 0f)
 			{
 				this.SetAnimationStateKeyEx(Common.TAnimStateStateId.AcidCastInit);
@@ -1516,24 +1516,24 @@ namespace FenteDex
 			}
 			else
 			{
-				flag = false;
+				hitRun = false;
 			}
 			if (this.mPlayerRole != Common.ERole.WuSheng)
 			{
 				return;
 			}
-			if (!flag)
+			if (!hitRun)
 			{
 				return;
 			}
 			Vector3 forward = this.GetPosInstance().GetTransform().forward;
 			Vector3 position = this.GetPosition();
-			bool flag2 = true;
+			bool pathClear = true;
 			if (Singleton<SimpleWorld>.GetInstance().IsBlocked(position + forward * 2f))
 			{
-				flag2 = false;
+				pathClear = false;
 			}
-			if (!flag2)
+			if (!pathClear)
 			{
 				return;
 			}
@@ -1558,7 +1558,7 @@ namespace FenteDex
 
 		public override void AttackImpl(int index, int level = 0, bool xpSkill = false)
 		{
-			int num = index;
+			int phraseIndex = index;
 			if (this.mAnimationManager != null && !this.mAnimationManager.CurrentAnim.IsBrk())
 			{
 				if (xpSkill)
@@ -1568,15 +1568,15 @@ namespace FenteDex
 				}
 				else
 				{
-					Singleton<PhraseManager>.GetInstance().UserWantSkill = num;
+					Singleton<PhraseManager>.GetInstance().UserWantSkill = phraseIndex;
 				}
 				return;
 			}
 			if (xpSkill)
 			{
-				num = Singleton<PhraseManager>.GetInstance().GetPhraseXPByIndex(level);
+				phraseIndex = Singleton<PhraseManager>.GetInstance().GetPhraseXPByIndex(level);
 			}
-			this.Attack(num, xpSkill);
+			this.Attack(phraseIndex, xpSkill);
 		}
 
 		private void Attack(int index, bool bXPFlag = false)
@@ -1586,8 +1586,8 @@ namespace FenteDex
 				Singleton<PhraseManager>.GetInstance().UserWantSkill = index;
 				return;
 			}
-			bool flag = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, Selection);
-			if (!flag)
+			bool executed = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, Selection);
+			if (!executed)
 			{
 				return;
 			}
@@ -1641,8 +1641,8 @@ namespace FenteDex
 			if (sheet.m_ItemType == Common.TItemType.Medicine)
 			{
 				ScoresInfo scoresInfo = this.GetScoresManager().GetScore(ScoresType.HP).GetScoresInfo();
-				ScoresInfo scoresInfo2 = this.GetScoresManager().GetScore(ScoresType.MP).GetScoresInfo();
-				if (scoresInfo != null && scoresInfo.Max == scoresInfo.Current && scoresInfo2 != null && scoresInfo2.Max == scoresInfo2.Current)
+				ScoresInfo mpScoresInfo = this.GetScoresManager().GetScore(ScoresType.MP).GetScoresInfo();
+				if (scoresInfo != null && scoresInfo.Max == scoresInfo.Current && mpScoresInfo != null && mpScoresInfo.Max == mpScoresInfo.Current)
 				{
 					RSingleton<MessageCodeMgr>.GetInstance().ShowMessage("HP_FULL");
 					return;
@@ -1715,17 +1715,17 @@ namespace FenteDex
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.WRIST))
 				{
-					GameItem item2 = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 8);
-					GameItem item3 = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 9);
-					if (item2 == null)
+					GameItem firstWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 8);
+					GameItem secondWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 9);
+					if (firstWristItem == null)
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 8);
 					}
-					else if (item3 == null)
+					else if (secondWristItem == null)
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 9);
 					}
-					else if (item2.GetWeight() <= item3.GetWeight())
+					else if (firstWristItem.GetWeight() <= secondWristItem.GetWeight())
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 8);
 					}
@@ -1736,17 +1736,17 @@ namespace FenteDex
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FINGERS))
 				{
-					GameItem item4 = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 13);
-					GameItem item5 = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 14);
-					if (item4 == null)
+					GameItem firstRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 13);
+					GameItem secondRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 14);
+					if (firstRingItem == null)
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 13);
 					}
-					else if (item5 == null)
+					else if (secondRingItem == null)
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 14);
 					}
-					else if (item4.GetWeight() <= item5.GetWeight())
+					else if (firstRingItem.GetWeight() <= secondRingItem.GetWeight())
 					{
 						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 13);
 					}
@@ -1824,10 +1824,10 @@ namespace FenteDex
 			{
 				return;
 			}
-			string text = (value <= 0) ? "DecreaseAttribute" : "AddAttribute";
-			string arg = (value <= 0) ? value.ToString() : string.Format("+{0}", value.ToString());
-			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal(type.ToString()) + arg;
-			this.ShowAttributeChanged(message, text);
+			string styleName = (value <= 0) ? "DecreaseAttribute" : "AddAttribute";
+			string valueText = (value <= 0) ? value.ToString() : string.Format("+{0}", value.ToString());
+			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal(type.ToString()) + valueText;
+			this.ShowAttributeChanged(message, styleName);
 		}
 
 		public void ShowBattleScoreChange(int newValue, int oldValue)
@@ -1836,11 +1836,11 @@ namespace FenteDex
 			{
 				return;
 			}
-			string text = (newValue < oldValue) ? "DecreaseAttribute" : "AddAttribute";
-			int num = newValue - oldValue;
-			string arg = (num <= 0) ? num.ToString() : string.Format("+{0}", num.ToString());
-			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal("BattleScore") + arg;
-			this.ShowAttributeChanged(message, text);
+			string styleName = (newValue < oldValue) ? "DecreaseAttribute" : "AddAttribute";
+			int delta = newValue - oldValue;
+			string deltaText = (delta <= 0) ? delta.ToString() : string.Format("+{0}", delta.ToString());
+			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal("BattleScore") + deltaText;
+			this.ShowAttributeChanged(message, styleName);
 		}
 
 		public void ShowCharacteristics(Common.CharacteristicsType type, int value)
@@ -1849,10 +1849,10 @@ namespace FenteDex
 			{
 				return;
 			}
-			string text = (value <= 0) ? "DecreaseAttribute" : "AddAttribute";
-			string arg = (value <= 0) ? value.ToString() : string.Format("+{0}", value.ToString());
-			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal(type.ToString()) + arg;
-			this.ShowAttributeChanged(message, text);
+			string styleName = (value <= 0) ? "DecreaseAttribute" : "AddAttribute";
+			string valueText = (value <= 0) ? value.ToString() : string.Format("+{0}", value.ToString());
+			string message = GalsaTix.StringManagerParser.instance().GetStaticStringVal(type.ToString()) + valueText;
+			this.ShowAttributeChanged(message, styleName);
 		}
 
 		public void ShowAttributeChanged(string showinfo, string color)
@@ -1942,10 +1942,10 @@ namespace FenteDex
 			{
 				UserEntity.mSysShowZhenqi = GalsaTix.StringManagerParser.instance().GetStaticStringVal("sys_show_zhenqi");
 			}
-			int num = zhenQi - old;
-			if (num > 0)
+			int zhenQiDelta = zhenQi - old;
+			if (zhenQiDelta > 0)
 			{
-				this.ShowZhenQi(num);
+				this.ShowZhenQi(zhenQiDelta);
 			}
 		}
 
@@ -2069,14 +2069,14 @@ namespace FenteDex
 			{
 				return;
 			}
-			int num = Singleton<Riches>.GetInstance().GetRiches(trichesType) - Singleton<Riches>.GetInstance().GetOldRiches(trichesType);
+			int lingQiDelta = Singleton<Riches>.GetInstance().GetRiches(trichesType) - Singleton<Riches>.GetInstance().GetOldRiches(trichesType);
 			if (string.IsNullOrEmpty(UserEntity.mSysShowLingqi))
 			{
 				UserEntity.mSysShowLingqi = GalsaTix.StringManagerParser.instance().GetStaticStringVal("sys_show_lingqi");
 			}
-			if (num > 0)
+			if (lingQiDelta > 0)
 			{
-				this.ShowLingQi(num);
+				this.ShowLingQi(lingQiDelta);
 			}
 		}
 

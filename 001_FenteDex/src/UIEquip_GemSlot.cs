@@ -230,7 +230,7 @@ class UIEquip_GemSlot : MonoBehaviour
 			}
 		case Common.TGemSlotType.GemSlotHead://头盔
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 1);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Head);
 			}
 		case Common.TGemSlotType.GemSlotShield://盾
 			{
@@ -238,39 +238,39 @@ class UIEquip_GemSlot : MonoBehaviour
 			}
 		case Common.TGemSlotType.GemSlotNecklace://项链
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 5);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Necklace);
 			}
 		case Common.TGemSlotType.GemSlotChest://盔甲
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 6);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Chest);
 			}
 		case Common.TGemSlotType.GemSlotArms://护肩
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 7);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Arms);
 			}
 		case Common.TGemSlotType.GemSlotWristL://左护腕
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 8);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristl);
 			}
 		case Common.TGemSlotType.GemSlotWristR://右护腕
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 9);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristr);
 			}
 		case Common.TGemSlotType.GemSlotFingerL://左戒指
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 13);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingel);
 			}
 		case Common.TGemSlotType.GemSlotFingerR://右戒指
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 14);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingerr);
 			}
 		case Common.TGemSlotType.GemSlotLegs://护腿
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 15);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Legs);
 			}
 		case Common.TGemSlotType.GemSlotFeet://靴子
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 18);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Feet);
 			}
 		default:
 			{

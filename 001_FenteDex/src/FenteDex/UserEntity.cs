@@ -1691,93 +1691,93 @@ namespace FenteDex
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.CHEST))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 6);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Chest);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.HEADDRESS))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 0);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Headdress);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.HEAD))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 1);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Head);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FACE))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 2);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Face);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.NECKLACE))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 5);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Necklace);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.ARMS))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 7);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Arms);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.WRIST))
 				{
-					GameItem firstWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 8);
-					GameItem secondWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 9);
+					GameItem firstWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristl);
+					GameItem secondWristItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristr);
 					if (firstWristItem == null)
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 8);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristl);
 					}
 					else if (secondWristItem == null)
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 9);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristr);
 					}
 					else if (firstWristItem.GetWeight() <= secondWristItem.GetWeight())
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 8);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristl);
 					}
 					else
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 9);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Wristr);
 					}
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FINGERS))
 				{
-					GameItem firstRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 13);
-					GameItem secondRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, 14);
+					GameItem firstRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingel);
+					GameItem secondRingItem = global::InventoriesManager.instance.GetItem(Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingerr);
 					if (firstRingItem == null)
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 13);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingel);
 					}
 					else if (secondRingItem == null)
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 14);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingerr);
 					}
 					else if (firstRingItem.GetWeight() <= secondRingItem.GetWeight())
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 13);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingel);
 					}
 					else
 					{
-						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 14);
+						global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fingerr);
 					}
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.LEGS))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 15);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Legs);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FEET))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 18);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Feet);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FASHION_HEADGEAR))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 19);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fashion_Headgear);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FASHION_RAIMENT))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 20);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fashion_Raiment);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FASHION_ARM))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 21);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fashion_Arm);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.FASHION_WING))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, 22);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Equipment, (int)SLOTTYPE.TSlotEquipment.Fashion_Wing);
 				}
 				else
 				{

@@ -157,7 +157,7 @@ public static class NGUITools
 	/// <summary>A copy of prefab as a child of parent, at the origin with unit scale and the parent's layer.</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		GameObject go = Object.Instantiate(prefab);
 		if (go != null && parent != null)
 		{
 			Transform t = go.transform;

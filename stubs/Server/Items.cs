@@ -769,7 +769,7 @@ namespace GameServer
                     SendMessageKey("ITEM_CANNOT_SELL");
                     return;
                 }
-                int n = Math.Min((int)quantity, s.Quantity);
+                int n = Math.Min(quantity, s.Quantity);
                 if (n <= 0) return;
                 int price = row.IsEquipment ? row.Weight / 10 : row.SellPrice;
                 s.Quantity -= n;

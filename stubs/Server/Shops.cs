@@ -306,7 +306,7 @@ namespace GameServer
                     Log("#" + Id + " " + what + ": no such goods or no quantity");
                     return;
                 }
-                long cost = (long)g.Price * quantity;
+                long cost = g.Price * quantity;
                 if (!ShopsPay(g.PriceSheet, cost))
                 {
                     Log("#" + Id + " " + what + " " + quantity + " x " + g.Sheet + ": cannot pay " + cost + " " + g.PriceSheet);

@@ -112,13 +112,13 @@ namespace UnityEngine
         internal static void StopByName(MonoBehaviour owner, string methodName)
         {
             foreach (Coroutine c in s_Running.ToArray())
-                if ((object)c.m_Owner == (object)owner && c.m_MethodName == methodName) Finish(c);
+                if (c.m_Owner == (object)owner && c.m_MethodName == methodName) Finish(c);
         }
 
         internal static void StopByRoutine(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (Coroutine c in s_Running.ToArray())
-                if ((object)c.m_Owner == (object)owner && c.m_Routine == routine) Finish(c);
+                if (c.m_Owner == (object)owner && c.m_Routine == routine) Finish(c);
         }
 
         internal static void StopCoroutine(Coroutine c)
@@ -129,7 +129,7 @@ namespace UnityEngine
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_Running.ToArray())
-                if ((object)c.m_Owner == (object)owner) Finish(c);
+                if (c.m_Owner == (object)owner) Finish(c);
         }
     }
 
@@ -161,12 +161,12 @@ namespace UnityEngine
 
         internal static void Cancel(MonoBehaviour owner, string method)
         {
-            s_Entries.RemoveAll(e => (object)e.owner == (object)owner && (method == null || e.method == method));
+            s_Entries.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
         }
 
         internal static bool IsInvoking(MonoBehaviour owner, string method)
         {
-            return s_Entries.Exists(e => (object)e.owner == (object)owner && (method == null || e.method == method));
+            return s_Entries.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
         }
 
         internal static void Run()

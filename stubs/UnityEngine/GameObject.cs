@@ -311,7 +311,7 @@ namespace UnityEngine
                 int slash = path.IndexOf('/');
                 string first = slash < 0 ? path : path.Substring(0, slash);
                 string rest = slash < 0 ? null : path.Substring(slash + 1);
-                IEnumerable<GameObject> candidates = fromRoot ? (IEnumerable<GameObject>)HeadlessEngine.s_Roots.ToArray() : HeadlessEngine.AllLiveGameObjects();
+                IEnumerable<GameObject> candidates = fromRoot ? HeadlessEngine.s_Roots.ToArray() : HeadlessEngine.AllLiveGameObjects();
                 foreach (GameObject go in candidates)
                 {
                     if (go.name != first) continue;

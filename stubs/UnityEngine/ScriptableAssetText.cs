@@ -30,7 +30,7 @@ namespace UnityEngine
                 {
                     List<string> l = new List<string>();
                     foreach (string s in raw.TrimStart('[').TrimEnd(']').Split(',')) if (s.Trim().Length > 0) l.Add(s.Trim());
-                    v = f.FieldType == typeof(string[]) ? (object)l.ToArray() : l;
+                    v = f.FieldType == typeof(string[]) ? l.ToArray() : l;
                 }
                 else if (typeof(Object).IsAssignableFrom(f.FieldType)) v = bundle.Load(raw, f.FieldType == typeof(Object) ? null : f.FieldType);
                 else v = PrefabText.ConvertValue(raw, f.FieldType);

@@ -25,7 +25,7 @@ namespace UnityEngine
         Texture2D m_Texture;
         Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 
-        public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
+        public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 
         public WWW(string url, WWWForm form) : this(url, form != null ? form.data : null, form != null ? form.headers : null) { }
 

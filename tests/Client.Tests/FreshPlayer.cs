@@ -74,7 +74,7 @@ public sealed class FreshPlayer : IDisposable
         mContext.LoadFromAssemblyName(new AssemblyName("Native")).GetType("HeadlessNative.NativeLayer", true)
             .GetMethod("Install").Invoke(null, new object[] { client });
         mPlayer.GetType("HeadlessPlayer.HeadlessScene", true).GetMethod("Build").Invoke(null, null);
-        mSession = Activator.CreateInstance(mPlayer.GetType("HeadlessPlayer.PlayerSession", true), (TextWriter)mOut);
+        mSession = Activator.CreateInstance(mPlayer.GetType("HeadlessPlayer.PlayerSession", true), mOut);
         Call("RunFrames", 1);
     }
 

@@ -327,7 +327,7 @@ public sealed class SocialTests : IClassFixture<InWorld>, IClassFixture<SecondPl
             b.Do("click " + Power + "b/b1");
             See(b, row + "b_power \"Give energy\"");
             Assert.Equal(before + GameService.EnergyPerGift, b.Character.EnergyCollected);
-            Assert.Equal(Math.Min(100u, energy + (uint)GameService.EnergyPerGift), b.Character.Energy);
+            Assert.Equal(Math.Min(100u, energy + GameService.EnergyPerGift), b.Character.Energy);
             Assert.False(b.Character.EnergyFrom.ContainsKey(w.Character));
             CloseFriends(b);
         }

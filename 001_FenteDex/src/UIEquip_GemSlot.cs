@@ -226,7 +226,7 @@ class UIEquip_GemSlot : MonoBehaviour
 		switch(mGemSlotType) {
 		case Common.TGemSlotType.GemSlotWeapon://武器
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Handling, 0);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Handling, (int)SLOTTYPE.THandSlot.Right);
 			}
 		case Common.TGemSlotType.GemSlotHead://头盔
 			{
@@ -234,7 +234,7 @@ class UIEquip_GemSlot : MonoBehaviour
 			}
 		case Common.TGemSlotType.GemSlotShield://盾
 			{
-				return InventoriesManager.instance.GetItem(Common.TInventory.Handling, 1);
+				return InventoriesManager.instance.GetItem(Common.TInventory.Handling, (int)SLOTTYPE.THandSlot.Left);
 			}
 		case Common.TGemSlotType.GemSlotNecklace://项链
 			{

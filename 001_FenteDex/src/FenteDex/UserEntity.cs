@@ -1683,11 +1683,11 @@ namespace FenteDex
 				}
 				if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.RIGHT_HAND) || item.baseItem.HasSlot(SLOTTYPE.TSlotType.TWO_HANDS))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Handling, 0);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Handling, (int)SLOTTYPE.THandSlot.Right);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.LEFT_HAND))
 				{
-					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Handling, 1);
+					global::InventoriesManager.instance.OnReplace(inventory, index, Common.TInventory.Handling, (int)SLOTTYPE.THandSlot.Left);
 				}
 				else if (item.baseItem.HasSlot(SLOTTYPE.TSlotType.CHEST))
 				{

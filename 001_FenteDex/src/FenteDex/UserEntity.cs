@@ -946,7 +946,7 @@ namespace FenteDex
 		public override string GetHalfIcon()
 		{
 			string iconName = string.Empty;
-			if (mPlayerSex == 0)
+			if (this.mPlayerSex == 0)
 			{
 				iconName += "B";
 			}
@@ -1586,7 +1586,7 @@ namespace FenteDex
 				Singleton<PhraseManager>.GetInstance().UserWantSkill = index;
 				return;
 			}
-			bool executed = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, Selection);
+			bool executed = Singleton<PhraseManager>.GetInstance().ExecutePhrase(index, this.Selection);
 			if (!executed)
 			{
 				return;
@@ -1887,7 +1887,7 @@ namespace FenteDex
 			long event_val = exp - old;
 			if (event_val < 0L)
 			{
-				event_val = (long)(mMaxExpValue - (ulong)old + (ulong)exp);
+				event_val = (long)(this.mMaxExpValue - (ulong)old + (ulong)exp);
 			}
 			if (string.IsNullOrEmpty(UserEntity.mSysShowExp))
 			{
@@ -2180,7 +2180,7 @@ namespace FenteDex
 
 		public void ESCSelectEntity()
 		{
-			if (Selection < 0 || Selection >= 255)
+			if (this.Selection < 0 || this.Selection >= 255)
 			{
 				return;
 			}

@@ -1268,7 +1268,7 @@ public class GameItem
         mNameId = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":NAMEID");
         mInfoVersion = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":INFO_VERSION");
         mEnchant = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":ENCHANT");
-        mLoadedFromDB = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":USER_COLOR");
+        mLoadedFromDB = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":LOADED_FROM_DB");
         mResealFlag = RSingleton<ZenraLix.DBRoot>.GetInstance().GetLeaf(branch, ":RESALE_FLAG");
         mShownSheet = GetSheetID();
         if (mShownSheet != 0 && slot >= 0) sShownCounts[mShownSheet] = ShownCount(mShownSheet) + GetQuantity();

@@ -129,7 +129,7 @@ public class GameItemEx
         mNameId = FenteDex.RSingleton<DBRoot>.GetInstance().GetLeaf(branch, ":NAMEID");
         mInfoVersion = FenteDex.RSingleton<DBRoot>.GetInstance().GetLeaf(branch, ":INFO_VERSION");
         mEnchant = FenteDex.RSingleton<DBRoot>.GetInstance().GetLeaf(branch, ":ENCHANT");
-        mLoadedFromDB = FenteDex.RSingleton<DBRoot>.GetInstance().GetLeaf(branch, ":USER_COLOR");
+        mLoadedFromDB = FenteDex.RSingleton<DBRoot>.GetInstance().GetLeaf(branch, ":LOADED_FROM_DB");
 
         staticProperties = new ItemStaticProperty(branch, null, false);
         additionalProperties = new ItemAdditonalProperty(branch, null, false);

@@ -59,7 +59,7 @@ namespace GameServer
         public int Quantity { get; set; }
         public bool Bound { get; set; }
         /// <summary>In the bag when the character entered the world (written as the loaded-from-database flag, the
-        /// USER_COLOR leaf GameItem reads it from): such items are not news to the client.</summary>
+        /// LOADED_FROM_DB leaf GameItem reads it from): such items are not news to the client.</summary>
         [System.Text.Json.Serialization.JsonIgnore] public bool Loaded { get; set; }
     }
 
@@ -552,7 +552,7 @@ namespace GameServer
                     v.Add(new KeyValuePair<string, long>(p + "PRICE", row != null ? row.SellPrice : 0));
                     v.Add(new KeyValuePair<string, long>(p + "WEIGHT", row != null ? row.Weight : 0));
                     v.Add(new KeyValuePair<string, long>(p + "RESALE_FLAG", s.Bound ? 1 : 0));
-                    v.Add(new KeyValuePair<string, long>(p + "USER_COLOR", s.Loaded ? 1 : 0));
+                    v.Add(new KeyValuePair<string, long>(p + "LOADED_FROM_DB", s.Loaded ? 1 : 0));
                     v.Add(new KeyValuePair<string, long>(p + "SHEET", s.Sheet));
                 }
                 for (int i = 0; i < c.BagIndex.Count; i++) v.Add(new KeyValuePair<string, long>("INVENTORY:BAG_INDEX:" + i + ":INDEX_IN_BAG", c.BagIndex[i]));

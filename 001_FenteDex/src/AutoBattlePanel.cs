@@ -80,6 +80,7 @@ class AutoBattlePanel : GameUIPanelBase
 
     public override void OnRemove()
     {
+        RealSingleton<ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEUIDungeonRunChanged, OnDungeonRunChanged);
         mPicObj = null;
         mIsAutoFighting = false;
     }

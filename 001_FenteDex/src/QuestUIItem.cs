@@ -13,6 +13,7 @@ public class QuestUIItem : UIItemBase
 
     protected override void OnIconDestroy()
     {
+        ClientEventManager.GetInstance().RemoveProcessFunction(GameEventID.GEUIQuestItemSelece, QuestItemSelece);
         mQuestItem = null;
         mQuantityLabel = null;
         base.OnIconDestroy();

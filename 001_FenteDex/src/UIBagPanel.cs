@@ -252,7 +252,7 @@ public class UIBagPanel : GameUIPanelBase
 
     public override void OnRemove()
     {
-
+        InventoriesManager.instance.UnRegisterMoneyDelegate(OnUpdateMoney);
     }
 
 

@@ -70,6 +70,8 @@ public class UIExpBarPanel : GameUIPanelBase
 
     public override void OnRemove()
     {
+        ClientEventManager.Instance.RemoveProcessFunction(Common.GameEventID.GEExpChanged, OnExpChanged);
+        ClientEventManager.Instance.RemoveProcessFunction(Common.GameEventID.GEMaxExpChanged, OnMaxExpChanged);
         mExp = null;
         mMaxExp = 0;
         mCurExp = 0;

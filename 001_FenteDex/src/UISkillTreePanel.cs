@@ -310,6 +310,7 @@ public class UISkillTreePanel : GameUIPanelBase {
 		mLvlupCondiObj = null;
 		FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GELevelChanged, new FenteDex.ClientEventManager.VoidDelegate(OnUserLevelChange));
 		FenteDex.RealSingleton<FenteDex.ClientEventManager>.GetInstance().RemoveProcessFunction(Common.GameEventID.GEZhenQiChanged, new FenteDex.ClientEventManager.VoidDelegate(OnZhenQiChange));
+		InventoriesManager.instance.UnRegisterMoneyDelegate(new InventoriesManager.DelMoneyChanged(OnUpdateMoney));
 		FenteDex.Singleton<FenteDex.PhraseManager>.GetInstance().OnLearnedSkillReceive = null;
 	}
 	public override void OnShow() {

@@ -47,7 +47,7 @@ public class UICharacterAttributePanel : GameUIPanelBase
     /// </summary>
     public static string[] NameUIEquip_Lab_Characteristics = new string[] { "l3", "l4", "l5", "l6", "l7" };
 
-    public static string[] NameUIEquip_Lab_Scores = new string[] { "l10", "l11" };
+    public static string[] NameUIEquip_Lab_Scores = new string[] { "l10", "l11", "l9" };
 
     public static string[] NameUIEquip_Lab_BattleProp = new string[] 
                                                       { 

@@ -322,6 +322,10 @@ public class ItemsTests : IClassFixture<InWorld>, IClassFixture<SecondPlayer>, I
         w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l3 \"" + ch[0] + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/equip/t2/rl1 \"" + score + "\"");
         w.Shows("PAT_attribute/Anchor/Window/lv1/at2/l1 \"" + bp[2] + "-" + bp[0] + "\"");
+        // The energy has a score label of its own (l9), shown and kept up to date while the sheet is open.
+        w.Shows("PAT_attribute/Anchor/Window/lv1/at1/l9 \"" + Me.Energy + "\"");
+        GameService.SetEnergy(Accounts.Shared.Find(w.AccountName), 37);
+        w.Until("PAT_attribute/Anchor/Window/lv1/at1/l9 \"37\"");
         // b2: the special properties the server computes (l2 shows the force of state 8, l9 the resistance of state 11).
         int[] force, fend;
         GameService.SpecialProperties(Me, out force, out fend);

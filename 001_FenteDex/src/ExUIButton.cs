@@ -546,6 +546,8 @@ public class ExUIButton : ExUIWidget
 				// from a drag or scroll.
 				mPressedPosition = mTran.position;
 			}
+			// World position at release, taken before the snap-back below moves the button home.
+			Vector3 releasedPosition = mTran.position;
 			
 			if(pressed && mDir != Direction.None)        // 在按下时偏移位置
 			{
@@ -563,7 +565,7 @@ public class ExUIButton : ExUIWidget
 			// 2) 按钮响应
 			if(!pressed && OnButtonClick != null && UICamera.currentTouch != null && UICamera.currentTouch.current == gameObject)
 			{
-				if(mTran.position.x == mPressedPosition.x && mTran.position.y == mPressedPosition.y)
+				if(releasedPosition.x == mPressedPosition.x && releasedPosition.y == mPressedPosition.y)
 				{
 					OnButtonClick();
 				}
@@ -572,8 +574,8 @@ public class ExUIButton : ExUIWidget
 					// Movement is measured in world space, scaled by UIRoot.mWorldToViewScale, so
 					// motion of a parent counts too. For example, offsets of 30 and 30 give 1800,
 					// below 50 squared (2500), so the click still fires.
-					float distX = Mathf.Abs(mTran.position.x - mPressedPosition.x)*UIRoot.mWorldToViewScale;
-					float distY = Mathf.Abs(mTran.position.y - mPressedPosition.y)*UIRoot.mWorldToViewScale;
+					float distX = Mathf.Abs(releasedPosition.x - mPressedPosition.x)*UIRoot.mWorldToViewScale;
+					float distY = Mathf.Abs(releasedPosition.y - mPressedPosition.y)*UIRoot.mWorldToViewScale;
 
 					if((distX*distX + distY*distY) < mAllowDistance*mAllowDistance)
 					{

@@ -43,9 +43,9 @@ public class LoginState : GameState
 
     public override void LeaveState(GameState nextState)
     {
+        GameUIManager.instance.ShowWindow("PLo_Login", false);
         if (!Singleton<GameClient>.GetInstance().mIsLogin)
         {
-            GameUIManager.instance.ShowWindow("PLo_Login", false);
             Singleton<GameClient>.GetInstance().mIsLogin = true;
         }
     }

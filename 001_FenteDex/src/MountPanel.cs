@@ -140,7 +140,10 @@ class MountPanel : GameUIPanelBase
     {
         Avatar urId = MountManager.GetInstance().GetMountAvatar(id);
         if (urId != null)
+        {
+            mMountAvater.atlas.spriteMaterial = urId.GetFullAvatar();
             return;
+        }
 
         mMountAvater.atlas.spriteMaterial = null;
     }

@@ -217,6 +217,7 @@ public class UIAndroidSelectPlayer : GameUIPanelBase
         if (null == charSummary)
         {
             Debug.LogWarning("SelectChar && summary == null");
+            GameUIManager.instance.ShowLoadingWindow(LoadingWord.Connecting, false);
             return;
         }
         Singleton<GameClient>.GetInstance().SetSelectCharIndex(mCharacteSelect);

@@ -206,6 +206,11 @@ public class UIDragableIcon : UIIconBase
             draggedIcon = null;
             UpdateCursor();
         }
+        else
+        {
+            // No drag under way: a copy left by an earlier drop outside any icon is stale.
+            draggedIconCopy = null;
+        }
 	}
 
     protected virtual void OnItemPress(bool isPressed)

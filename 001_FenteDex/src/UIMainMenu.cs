@@ -81,7 +81,7 @@ public class UIMainMenu : GameUIPanelBase
             bagButton = ObjectCommon.GetChild(this.gameObject, "b2", true);
 		    equipButton = ObjectCommon.GetChild(this.gameObject, "b1", true);
 		    taskButton = ObjectCommon.GetChild(this.gameObject, "b5", true);
-		    skillButton = ObjectCommon.GetChild(this.gameObject, "b2", true);
+		    skillButton = ObjectCommon.GetChild(this.gameObject, "b3", true);
 		    mPolishButton = ObjectCommon.GetChild(this.gameObject, "b4", true);
 		    mMountButton = ObjectCommon.GetChild(this.gameObject, "b7", true);
             mSystemSettingButton = ObjectCommon.GetChild(this.gameObject, "b10", true);

@@ -30,6 +30,8 @@ public class UISceneMapPanel : GameUIPanelBase
 
 	private List<GameObject> mNameObjList;
 
+	private GameObject mDungeonGuideObj;
+
 	private Vector3 mTempVec3 = Vector3.zero;
 	private Vector3 mConvertVec3 = new Vector3(0, 0, -10);
 
@@ -717,14 +719,19 @@ public class UISceneMapPanel : GameUIPanelBase
 		int posX = 0;
 		int posY =0;
 		eve.GetParameter<int>(ref posX, 0);
-		eve.GetParameter<int>(ref posY, 0);
+		eve.GetParameter<int>(ref posY, 1);
 		
 		GameClient.ServerPosToClientPos(posX, posY, 0, ref mTempVec3.x, ref mTempVec3.y, ref mTempVec3.z);
 		
 		//transfer to Coordinate
 		ConvertCoordinate(ref mTempVec3);
 		Debug.Log("on recieved the dungeon guide");
+		if (mDungeonGuideObj != null)
+		{
+			UnityEngine.MonoBehaviour.DestroyImmediate(mDungeonGuideObj);
+		}
 		GameObject objGuide = NGUITools.AddChild(mSceneMapObj);
+		mDungeonGuideObj = objGuide;
 		UISprite sprTemp = objGuide.AddComponent<UISprite>();
 		sprTemp.gameObject.layer = gameObject.layer;
 		sprTemp.transform.localPosition = mTempVec3;

@@ -83,7 +83,7 @@ class TeamPvEManager : FenteDex.Singleton<TeamPvEManager>
     {
         for (uint index = 0; index < ZenraLix.DBNodeCount.MULTIPVE__COUNT; ++index)
         {
-            if (mPves[index].GetSheetId() == sheetId)
+            if (mPves[index] != null && mPves[index].GetSheetId() == sheetId)
             {
                 return mPves[index];
             }
@@ -224,7 +224,7 @@ public class UITeamPvE : GameUIPanelBase
 
         for (uint i = 0; i < ZenraLix.DBNodeCount.MULTIPVE__COUNT; i++)
         {
-            if (TeamPvEManager.Instance.mPves[i].GetSheetId() == 0)
+            if (TeamPvEManager.Instance.mPves[i] == null || TeamPvEManager.Instance.mPves[i].GetSheetId() == 0)
             {
                 continue;
             }
@@ -282,7 +282,7 @@ public class UITeamPvE : GameUIPanelBase
         for (byte i = 0; i < mPveList.GetCount(); ++i)
         {
             UITeamPveItem temp = mPveList.GetElmBySlot(i) as UITeamPveItem;
-            if (temp.mPveDb.GetSheetId() == sheetId)
+            if (temp.mPveDb != null && temp.mPveDb.GetSheetId() == sheetId)
             {
                 return temp;
             }

@@ -1070,7 +1070,7 @@ namespace T3Sheets
                             if (iIndex < (int)Common.CharacterPropertyType.NB_CharacteristicsType)
                             {
                                 valueBuilder.AppendFormat("{0}:{1}",
-                                    StringManagerParser.instance().GetStaticStringVal(((Common.CharacterPropertyType)iIndex).ToString()), sProp.Modifier);
+                                    StringManagerParser.instance().GetStaticStringVal(((Common.CharacteristicsType)iIndex).ToString()), sProp.Modifier);
                                 valueBuilder.Append("\n");
                             }
                         }break;	      
@@ -1239,7 +1239,7 @@ namespace T3Sheets
                                             {
                                                 valueBuilder.Append(addSign);
                                                 valueBuilder.AppendFormat("{0} +{1}",
-                                                    StringManagerParser.instance().GetStaticStringVal(((Common.CharacterPropertyType)iIndex).ToString()), sProp.Modifier);
+                                                    StringManagerParser.instance().GetStaticStringVal(((Common.CharacteristicsType)iIndex).ToString()), sProp.Modifier);
                                                 valueBuilder.Append("\n");
                                             }
                                         }

@@ -43,15 +43,15 @@ namespace ZenraLix
             return (KeyStr);
         }
         // r/w based on buffer mode
-        public static void SerialString(BitMemStream mem, string id)
+        public static void SerialString(BitMemStream mem, ref string id)
         {
-            GetInstance().LocalSerialString(mem, id);
+            GetInstance().LocalSerialString(mem, ref id);
         }
         public static string EmptyId()
         {
             return string.Empty;
         }
-        public void LocalSerialString(BitMemStream mem, string id)
+        public void LocalSerialString(BitMemStream mem, ref string id)
         {
             string theStr = string.Empty;
 
